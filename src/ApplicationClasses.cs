@@ -463,7 +463,7 @@ public partial class General
         if (DepartmentId > 0)
         {
             var objempdal = new NsCAPDAL.CAPEmpDAL();
-            var dtEmployees = objempdal.GetEmployeesListVELTEVIO(DepartmentId, 'A', 0, '-');
+            var dtEmployees = objempdal.GetEmployeesListJNTU(DepartmentId, 'A', 0, '-');
             if (dtEmployees != null)
             {
                 sbstaff.Append("<option value='0'>-Select-</option>");
@@ -688,8 +688,8 @@ public class ITextEvents : PdfPageEventHelper
 
 
         //Header phrase
-        iTextSharp.text.Font pgfont = FontFactory.GetFont("Helvetica Neue", 8, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.BLACK);
-        iTextSharp.text.Font normalFont = FontFactory.GetFont("Helvetica Neue", 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+        iTextSharp.text.Font pgfont = FontFactory.GetFont("Helvetica Neue", 8, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.Black);
+        iTextSharp.text.Font normalFont = FontFactory.GetFont("Helvetica Neue", 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
         PdfPTable pageheading = new PdfPTable(new float[] { 1000, 190.16F });
         pageheading.TotalWidth = 1190.16F;

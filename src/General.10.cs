@@ -1,13 +1,10 @@
 using System;
 using System.Web;
 using System.Net.Mail;
-using NsCAPUI.Admin;
 using System.Data;
 using NsCAPDAL;
 using System.Text;
 using System.Web.Security;
-using CalendarExtender;
-using CAPEnums;
 using System.Security.Cryptography;
 using System.IO.Ports;
 

@@ -9,8 +9,6 @@ using System.Data.SqlClient;
 using System.Security.Cryptography;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using NsCAPDDL;
-using NsCAPBOL;
 using NsCAPDAL;
 using System.Net.Mail;
 using Newtonsoft.Json;

@@ -3,11 +3,8 @@ using System.Data;
 using System.Web;
 using System.Data.SqlClient;
 using System.Text;
-using GSMCommunication;
 using iTextSharp.text.pdf;
-using PDUConverter;
 using System.Net.Mail;
-using ClampData;
 
 public partial class General
 {

@@ -6,9 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 
-using ExceptionHandling;
 using NsCAPDAL;
-using NsCAPEntities;
 
 #endregion
 

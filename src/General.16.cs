@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Web;
 using System.Text;
-using NsCAPDomainObj;
 using NsCAPDAL;
 
 /// <summary>
@@ -10,7 +9,6 @@ using NsCAPDAL;
 /// </summary>
 public partial class General
 {
-    private CAPAdminDAL objDal;
 
     #region Attendance
 

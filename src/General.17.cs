@@ -12,11 +12,9 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Text.RegularExpressions;
 using AmountInWords;
-using GSMCommunication;
 
 public partial class General
 {
-	private NsCAPDAL.CAPAdminDAL objDal;
 
 	// ------------------------------- Semester Internal Marks ----------------------
 

@@ -4,8 +4,6 @@ using System.Web;
 using System.Text;
 using System.Web.Security;
 using System.Web.SessionState;
-using GSMCommunication;
-using System.Web.UI.DataVisualization.Charting;
 using System.Web.UI;
 using iTextSharp.text;
 using iTextSharp.text.pdf;

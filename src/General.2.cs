@@ -83,7 +83,7 @@ public partial class General
                 if (IncludeReportHead)
                 {
                     SBlnk.Append("<div id='tblReport' style='background-color:White'>");
-                    SBlnk.Append(this.ReportHead("STUDENT FEES PAYMENT DETAILS", new string[] { "RollNo", "Name", "Branch", "Semester" }, new string[] { RollNumber, rdrInfo["StudentName"].ToString(), rdrInfo["Branch"].ToString(), rdrInfo["Semester"].ToString() }));
+                    SBlnk.Append(ReportHead("STUDENT FEES PAYMENT DETAILS", new string[] { "RollNo", "Name", "Branch", "Semester" }, new string[] { RollNumber, rdrInfo["StudentName"].ToString(), rdrInfo["Branch"].ToString(), rdrInfo["Semester"].ToString() }));
                     Width = 90;
                 }
                 SBlnk.Append("<table  border='1' cellspacing='0' cellpadding='2' width='" + Width + "%'>");

@@ -12,7 +12,6 @@ using System.Text.RegularExpressions;
 using System.Web.Services;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json;
-using NsJsonObjects;
 
 using NsCAPDAL;
 

@@ -9,9 +9,8 @@ using System.Web.UI.HtmlControls;
 using NsCAPDAL;
 using System.Text;
 
-public class General
+public partial class General
 {
-    private CAPEmpDAL objEmp;
     public string ShowLessonPlan(int SubjectId, int SessionId, int SectionId)
     {
         StringBuilder stb = new StringBuilder();

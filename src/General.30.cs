@@ -12,8 +12,6 @@ using NsCAPDAL;
 using System.Web.Configuration;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using PDUConverter;
-using GSMCommunication;
 using AmountInWords;
 public partial class General
 {

@@ -10,9 +10,6 @@ using iTextSharp.text;
 
 using iTextSharp.text.pdf;
 
-using GSMComm;
-using PDUConversion;
-using Ajax;
 using Newtonsoft.Json;
 
 /// <summary>

@@ -10,7 +10,7 @@ namespace NsCAPDAL
     /// that field, so one instance must serve one call at a time. Its ConEmp, tranEmp, dsEmp, dtEmp
     /// and ErrorMessage fields are likewise overwritten by each call.
     /// </summary>
-    public class CAPEmpDAL
+    public partial class CAPEmpDAL
     {
         private SqlConnection ConEmp;
         private SqlCommand CmdEmp;
