@@ -1,10 +1,12 @@
 #!/usr/bin/env bash
 # Installs what a new Debian machine lacks to build and run the project: Mono (with its ASP.NET
-# host xsp4). The dotnet SDK comes with the machine; NuGet packages arrive with the restore.
+# FastCGI host, served by nginx). The dotnet SDK comes with the machine; NuGet packages arrive with the restore.
 set -euo pipefail
 need=()
 command -v mono >/dev/null 2>&1 || need+=(mono-complete)
-command -v xsp4 >/dev/null 2>&1 || need+=(mono-xsp4)
+command -v fastcgi-mono-server4 >/dev/null 2>&1 || need+=(mono-fastcgi-server4)
+command -v nginx >/dev/null 2>&1 || need+=(nginx)
+command -v curl >/dev/null 2>&1 || need+=(curl)
 if [ ${#need[@]} -gt 0 ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null

@@ -219,6 +219,7 @@ public partial class General
     public static int FeedbackMaxPoints
     {
         get { return _feedbackmaxpoints; }
+        set { _feedbackmaxpoints = value; }
     }
 
     public static string DateConversion(string SelectedDate)
