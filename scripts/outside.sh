@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the stand-ins for the outside services, where not already running: the SMS HTTP gateway
-# (stubs/SmsGateway, 127.0.0.1:8095, messages in .run/sms-gateway.log) and the SMTP server
+# (stubs/SmsGateway, 127.0.0.1:8025, messages in .run/sms-gateway.log) and the SMTP server
 # (stubs/Smtp, 127.0.0.1:587 with STARTTLS, mails in .run/mail/). The SMTP certificate is made
 # here once and added to Mono's trusted certificates.
 set -euo pipefail
@@ -11,14 +11,14 @@ if [ ! -f .run/smtp.crt ]; then
         -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -keyout .run/smtp.key -out .run/smtp.crt 2>/dev/null
     cert-sync --quiet .run/smtp.crt
 fi
-if ! ss -ltn | grep -q '127.0.0.1:8095 '; then
-    nohup python3 stubs/SmsGateway/sms_gateway.py 8095 .run/sms-gateway.log > .run/sms-gateway.out 2>&1 &
+if ! ss -ltn | grep -q '127.0.0.1:8025 '; then
+    nohup python3 stubs/SmsGateway/sms_gateway.py 8025 .run/sms-gateway.log > .run/sms-gateway.out 2>&1 &
 fi
 if ! ss -ltn | grep -q '127.0.0.1:587 '; then
     nohup python3 stubs/Smtp/smtp_server.py 587 .run/smtp.crt .run/smtp.key .run/mail > .run/smtp.out 2>&1 &
 fi
 for _ in $(seq 20); do
-    ss -ltn | grep -q '127.0.0.1:8095 ' && ss -ltn | grep -q '127.0.0.1:587 ' && exit 0
+    ss -ltn | grep -q '127.0.0.1:8025 ' && ss -ltn | grep -q '127.0.0.1:587 ' && exit 0
     sleep 0.5
 done
 echo "the SMS gateway or SMTP stand-in did not start; see .run/" >&2

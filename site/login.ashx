@@ -2,6 +2,7 @@
 // The site's log-in: login.ashx?userid=admin&password=...  (staff, CheckLogIn), or
 // login.ashx?rollno=...&password=...&logintype=S  (students, CheckStudentLogIn). The row the
 // log-in returns fills the Session keys the code reads: UserId, LevelId, DepartmentId.
+// login.ashx alone tells who is logged in.
 using System;
 using System.Data;
 using System.Web;
@@ -14,6 +15,12 @@ public class LogIn : IHttpHandler, IRequiresSessionState
     public void ProcessRequest(HttpContext context)
     {
         HttpRequest request = context.Request;
+        if (request["userid"] == null && request["rollno"] == null)
+        {
+            context.Response.Write(context.Session["UserId"] == null ? "Not logged in." : string.Format("Logged in: UserId {0}, LevelId {1}, DepartmentId {2}",
+                context.Session["UserId"], context.Session["LevelId"], context.Session["DepartmentId"]));
+            return;
+        }
         NsCAPDAL.CAPAdminDAL dal = new NsCAPDAL.CAPAdminDAL();
         DataTable details;
         string error;

@@ -16,7 +16,7 @@ from urllib.parse import parse_qs, urlparse
 port, log_path = int(sys.argv[1]), sys.argv[2]
 credits = int(sys.argv[3]) if len(sys.argv) > 3 else 1000
 mobile_param = sys.argv[4] if len(sys.argv) > 4 else 'mobile'
-message_param = sys.argv[5] if len(sys.argv) > 5 else 'msg'
+message_param = sys.argv[5] if len(sys.argv) > 5 else 'message'
 lock = threading.Lock()
 
 

@@ -1,5 +1,8 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
@@ -9,11 +12,17 @@ namespace CAP.Tests
     /// <summary>
     /// Sets HttpContext.Current to a request on the site's ajax folder with an in-process session,
     /// as the site gives the code it calls (report heads read the request; the DAL reads the session).
+    /// The worker is hosted at "/" over site/, so Server.MapPath works.
     /// </summary>
     public static class WebRequest
     {
         public static HttpContext Begin(int userId = 1, int levelId = 1, int departmentId = 1)
         {
+            if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
+            {
+                AppDomain.CurrentDomain.SetData(".appVPath", "/");
+                AppDomain.CurrentDomain.SetData(".appPath", SiteDir());
+            }
             var context = new HttpContext(new Worker());
             var session = new HttpSessionStateContainer(Guid.NewGuid().ToString("N"), new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
@@ -21,14 +30,25 @@ namespace CAP.Tests
             context.Session["UserId"] = userId;
             context.Session["LevelId"] = levelId;
             context.Session["DepartmentId"] = departmentId;
-            context.Session["DepartmentID"] = departmentId;
             HttpContext.Current = context;
+            // Inside a request Mono swaps in System.Web's configuration system, which looks for the
+            // connection strings in the site's Web.config chain and not in the tests' App.config:
+            // the client one is put back.
+            FieldInfo field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            if (field != null && field.GetValue(null)?.GetType().Name != "ClientConfigurationSystem")
+                field.SetValue(null, Activator.CreateInstance(typeof(ConfigurationManager).Assembly
+                    .GetType("System.Configuration.ClientConfigurationSystem"), true));
             return context;
+        }
+
+        private static string SiteDir([CallerFilePath] string here = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "site")) + "/";
         }
 
         private class Worker : SimpleWorkerRequest
         {
-            public Worker() : base("/", AppDomain.CurrentDomain.BaseDirectory, "ajax/ajax.aspx", "", new StringWriter()) { }
+            public Worker() : base("ajax/ajax.aspx", "", new StringWriter()) { }
 
             public override string GetKnownRequestHeader(int index)
             {

@@ -1,0 +1,14 @@
+-- Seed data, loaded after db/schema.sql and db/procedures/*.sql; re-runnable.
+-- The first administrator: log in as user name admin, password admin (stored as typed: CheckLogIn compares
+-- the password it is given with tblUsers.Password as it is). Employee 1, level 1 (Administrator),
+-- department ADMIN (Administration).
+INSERT IGNORE INTO tblDepartments (DepartmentCode, DepartmentName) VALUES ('ADMIN', 'Administration');
+INSERT IGNORE INTO tblEmployees (EmployeeId, EmployeeCode, EmployeeName, EmployeeType, DepartmentId)
+  SELECT 1, 'ADMIN', 'Administrator', 'N', DepartmentId FROM tblDepartments WHERE DepartmentCode = 'ADMIN';
+INSERT IGNORE INTO tblUserLevels (LevelId, LevelName) VALUES (1, 'Administrator');
+INSERT IGNORE INTO tblUsers (EmployeeId, UserName, Password, LevelId)
+  SELECT EmployeeId, 'admin', 'admin', 1 FROM tblEmployees WHERE EmployeeCode = 'ADMIN';
+-- The SMS HTTP gateway (the gateway stand-in on loopback): address without http://, parameter names and values.
+INSERT IGNORE INTO tblSMSLoginDetails (Id, smsurl, uidparamname, uidparamvalue, pwdparamname, pwdparamvalue, sidparamname, sidparamvalue,
+  mobileparamname, msgparamname, otherparams, balancelink)
+  VALUES (1, '127.0.0.1:8025/sendsms', 'user', 'cap', 'password', 'cap', 'sender', 'COLLEGE', 'mobile', 'message', '', 'http://127.0.0.1:8025/balance?user=cap&password=cap');

@@ -1,0 +1,148 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+using System.Collections.Generic;
+using System.Linq;
+using NsCAPDAL;
+using Xunit;
+
+namespace CAP.Tests
+{
+    public class Part03LogInTests : IClassFixture<Part03Class>
+    {
+        readonly Part03Class c;
+        public Part03LogInTests(Part03Class c) { this.c = c; }
+
+        [Fact]
+        public void TheSeededAdministratorLogsInAndAWrongPasswordIsRefused()
+        {
+            Part03Sql.Begin();
+            var dal = new CAPAdminDAL();
+            DataTable dt;
+            Assert.Equal("", dal.CheckLogIn("admin", "admin", out dt));
+            Assert.Equal(1, dt.Rows.Count);
+            Assert.Equal(1, Convert.ToInt32(dt.Rows[0]["UserId"]));
+            Assert.Equal(1, Convert.ToInt32(dt.Rows[0]["LevelId"]));
+            Assert.True(Convert.ToInt32(dt.Rows[0]["DepartmentId"]) > 0);
+            Assert.Equal("Administrator", dt.Rows[0]["LevelName"]);
+
+            Assert.Contains("Invalid user name or password", dal.CheckLogIn("admin", "Admin", out dt));
+            Assert.Equal(0, dt.Rows.Count);
+        }
+
+        [Fact]
+        public void UsersArePutInListedChangedAndRemoved()
+        {
+            Part03Sql.Begin();
+            var dal = new CAPAdminDAL();
+            string tag = Part03Sql.Tag();
+            int emp = Part03Sql.Employee("P3 User " + c.Tag + tag), other = Part03Sql.Employee("P3 Other " + c.Tag + tag);
+            Assert.Contains(dal.GetUserLevels().Rows(), r => r["LevelName"].ToString() == "Faculty");
+
+            Assert.Equal("", dal.UpdateUserPassword(emp, "pw" + tag, 4, "u" + tag));
+            DataTable dt;
+            Assert.Equal("", dal.CheckLogIn("u" + tag, "pw" + tag, out dt));
+            Assert.Equal(emp, Convert.ToInt32(dt.Rows[0]["UserId"]));
+            Assert.Equal(4, Convert.ToInt32(dt.Rows[0]["LevelId"]));
+
+            var users = dal.GetEmployeesWithLevels(true, 'T', "P3 User " + c.Tag + tag, 0);
+            Assert.Equal("u" + tag, Assert.Single(users.Rows())["UserName"]);
+            Assert.Equal(2, dal.GetEmployeesWithLevels(false, 'T', tag, 0).Rows.Count);
+            Assert.Equal("Duplicate data not allowed..", dal.UpdateUserPassword(other, "x", 4, "u" + tag));
+
+            // the users screen hands both employees' log-ins over at once (EmployeeId, UserName, Password, LevelId)
+            var table = new DataTable();
+            table.Columns.Add("EmployeeId", typeof(int)); table.Columns.Add("UserName"); table.Columns.Add("Password"); table.Columns.Add("LevelId", typeof(int));
+            table.Rows.Add(emp, "u" + tag, "new" + tag, 3);
+            table.Rows.Add(other, "o" + tag, "o" + tag, 5);
+            Assert.Equal("", dal.InsertUser(table, emp + "," + other));
+            Assert.Equal("", dal.CheckLogIn("u" + tag, "new" + tag, out dt));
+            Assert.Equal(3, Convert.ToInt32(dt.Rows[0]["LevelId"]));
+            Assert.Equal(2, dal.GetEmployeesWithLevels(true, 'A', tag, 0).Rows.Count);
+
+            Assert.Contains("Old password is wrong", dal.ChangePassword("u" + tag, "wrong", "x", 'E'));
+            Assert.Equal("", dal.ChangePassword("u" + tag, "new" + tag, "third" + tag, 'E'));
+            Assert.Equal("", dal.CheckLogIn("u" + tag, "third" + tag, out dt));
+
+            Assert.Equal("", dal.DeleteUser(emp));
+            Assert.NotEqual("", dal.CheckLogIn("u" + tag, "third" + tag, out dt));
+            Assert.Single(dal.GetEmployeesWithLevels(true, 'T', tag, 0).Rows());
+        }
+
+        [Fact]
+        public void StudentsAndParentsLogInWithTheirOwnPasswords()
+        {
+            Part03Sql.Begin();
+            var dal = new CAPAdminDAL();
+            int student = c.StudentIds[0];
+            string roll = c.RollNos[0], tag = Part03Sql.Tag();
+            string err;
+            Assert.Equal("", dal.ResetStudentPassword(student, "s" + tag));
+            var dt = dal.CheckStudentLogIn(roll, "s" + tag, out err, 'S');
+            Assert.Equal("", err);
+            Assert.Equal(student, Convert.ToInt32(dt.Rows[0]["UserId"]));
+            Assert.Equal(c.BranchId, Convert.ToInt32(dt.Rows[0]["BranchId"]));
+            Assert.Equal(1, dal.CheckStudentLogIn(roll, "s" + tag, out err, 'P').Rows.Count);
+
+            Assert.Equal("", dal.ChangePassword(roll, "s" + tag, "p" + tag, 'P'));
+            Assert.Equal(1, dal.CheckStudentLogIn(roll, "p" + tag, out err, 'P').Rows.Count);
+            Assert.Equal(0, dal.CheckStudentLogIn(roll, "p" + tag, out err, 'S').Rows.Count);
+            Assert.Contains("Invalid roll number or password", err);
+            Assert.Equal("", dal.ResetStudentPassword(student, "r" + tag));
+            Assert.Equal(1, dal.CheckStudentLogIn(roll, "r" + tag, out err, 'S').Rows.Count);
+            Assert.Contains("Old password is wrong", dal.ChangePassword(roll, "bad", "x", 'S'));
+        }
+
+        [Fact]
+        public void ManagementCredentialsAreKeptAndChecked()
+        {
+            Part03Sql.Begin();
+            var dal = new CAPAdminDAL();
+            string tag = Part03Sql.Tag();
+            Assert.Equal("", dal.UpdateChairmanCredentials("ch" + tag, "pw" + tag));
+            Assert.Equal("ch" + tag, dal.GetChairmanCredentials().Rows[0]["LoginId"]);
+            Assert.Equal("", dal.CheckChairmanCredentials("ch" + tag, "pw" + tag));
+            Assert.Contains("Invalid login id or password", dal.CheckChairmanCredentials("ch" + tag, "no"));
+        }
+
+        [Fact]
+        public void TheSmsGatewaySettingsComeFromTheSeed()
+        {
+            Part03Sql.Begin();
+            var dt = new CAPAdminDAL().GetSMSDetails();
+            Assert.Equal(1, dt.Rows.Count);
+            foreach (var col in new[] { "smsurl", "uidparamname", "uidparamvalue", "pwdparamname", "pwdparamvalue", "sidparamname", "sidparamvalue", "mobileparamname", "msgparamname", "otherparams", "balancelink" })
+                Assert.True(dt.Columns.Contains(col), col);
+            Assert.StartsWith("127.0.0.1", dt.Rows[0]["smsurl"].ToString());
+        }
+
+        [Fact]
+        public void ScreensFollowTheUsersLevelAndTheAdministratorSeesThemAll()
+        {
+            Part03Sql.Begin();
+            var dal = new CAPAdminDAL();
+            string tag = Part03Sql.Tag();
+            Part03Sql.Exec("INSERT INTO tblModules (ModuleName) VALUES (@p0)", "P3 Module " + tag);
+            int module = Convert.ToInt32(Part03Sql.Scalar("SELECT ModuleId FROM tblModules WHERE ModuleName = @p0", "P3 Module " + tag));
+            Part03Sql.Exec("INSERT INTO tblScreens (ModuleId, ScreenName, LinkPage) VALUES (@p0, 'Open', @p1), (@p0, 'Closed', @p2)", module, "open" + tag + ".aspx", "closed" + tag + ".aspx");
+            int open = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("open" + tag + ".aspx").Rows[0]["ScreenId"]);
+            Part03Sql.Exec("INSERT INTO tblUserLevelPermissions (LevelId, ScreenId, IsAdd, IsEdit, IsDelete) VALUES (4, @p0, 1, 0, 0)", open);
+            int emp = Part03Sql.Employee("P3 Screens " + c.Tag + tag);
+            Assert.Equal("", dal.UpdateUserPassword(emp, "x", 4, "s" + tag));
+
+            Assert.Contains(dal.GetUserModules(emp).Rows(), r => Convert.ToInt32(r["ModuleId"]) == module);
+            Assert.Equal("Open", Assert.Single(dal.GetUserScreensByModule(emp, module).Rows())["ScreenName"]);
+            Assert.Equal(2, dal.GetUserScreensByModule(1, module).Rows.Count);
+            var rights = dal.GetUserPermissions(emp, open).Rows[0];
+            Assert.Equal(1, Convert.ToInt32(rights["IsAdd"]));
+            Assert.Equal(0, Convert.ToInt32(rights["IsEdit"]));
+            var levels = dal.GetPermissionsByModuleAndLevel(module, 4).Tables[0];
+            Assert.Equal(new[] { 1, 0 }, levels.Rows().Select(r => Convert.ToInt32(r["IsPermitted"])).ToArray());
+
+            Part03Sql.Exec("INSERT IGNORE INTO tblStudentScreens (ScreenId, ScreenName, IsShow) VALUES (9301, 'P3 marks', 1)");
+            Assert.Equal("", dal.UpdateStudentScreenPermissions("Update tblStudentScreens Set IsShow=0 Where ScreenId=9301"));
+            Assert.Contains(dal.GetStudentScreens().Rows(), r => Convert.ToInt32(r["ScreenId"]) == 9301 && Convert.ToInt32(r["IsShow"]) == 0);
+        }
+    }
+}

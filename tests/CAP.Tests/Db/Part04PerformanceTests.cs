@@ -1,0 +1,127 @@
+using System;
+using System.Data;
+using System.Linq;
+using NsCAPDAL;
+using Xunit;
+
+namespace CAP.Tests
+{
+    public class Part04PerformanceTests
+    {
+        /// <summary>The class's marks tables and an internal exam of its first semester (max 30 theory, 50 lab), with marks:
+        /// student 1 25 + 40, student 2 28 + 37 (the same total), student 3 20 + 30. Gives the exam's id and the marks table.</summary>
+        static (int, string) Marks(Part04Class c)
+        {
+            Part04Class.Assert(new CAPAdminDAL().CreateMarksTables(c.CourseId, c.BranchId, c.Sem1, 1));
+            string t = Part04Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
+            Part04Db.Exec("insert into tblExamNames (ExamName, ExamType) values (@p0, 'M')", "Mid " + c.Tag);
+            int exam = Part04Db.Int("select SerialNo from tblExamNames where ExamName=@p0", "Mid " + c.Tag);
+            Part04Db.Exec("insert into tblInternalExams (SemesterId, ExamNameId, SequenceOrder, TheoryMaxMarks, LabMaxMarks) values (@p0, @p1, 1, 30, 50)", c.Sem1, exam);
+            int[,] m = { { 25, 40 }, { 28, 37 }, { 20, 30 } };
+            for (int i = 0; i < 3; i++)
+                Part04Db.Exec("insert into " + t + "_Marks (RollNo, ExamId, SubjectId, Marks) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)",
+                    c.RollNos[i], exam, c.Sub1, m[i, 0], c.Sub2, m[i, 1]);
+            return (exam, t);
+        }
+
+        static void Drop(int exam)
+        {
+            Part04Db.Exec("delete from tblInternalExams where ExamNameId=@p0", exam);
+            Part04Db.Exec("delete from tblExamNames where SerialNo=@p0", exam);
+        }
+
+        [Fact]
+        public void RankAndProgressReport_OfAnInternalExam()
+        {
+            using (var c = new Part04Class(3))
+            {
+                var (exam, _) = Marks(c);
+                try
+                {
+                    var dal = new CAPAdminDAL();
+                    DataSet ds = dal.GenerateStudentRank(c.CourseId, c.BranchId, c.Sem1, 1, exam);
+                    Assert.Equal(4, ds.Tables.Count);
+                    Assert.Equal(25, Convert.ToInt32(ds.Tables[1].Rows[0]["M" + c.Tag.Substring(0, 3)]));
+
+                    // a tie on the total goes to the better mark in the first subject
+                    DataTable rank = new General().ShowStudentsRank(c.CourseId, c.BranchId, c.Sem1, 1, exam);
+                    Assert.Equal(new[] { c.RollNos[1], c.RollNos[0], c.RollNos[2] }, rank.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).ToArray());
+                    Assert.Equal(new[] { 65, 65, 50 }, rank.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["TotalMarks"])).ToArray());
+
+                    DataSet pr = dal.GenerateProgressReport(c.CourseId, c.BranchId, c.Sem1, 1, exam);
+                    Assert.Equal(3, pr.Tables[0].Rows.Count);
+                    Assert.Equal(6, pr.Tables[3].Rows.Count);
+                    Assert.Equal(50.0, Convert.ToDouble(pr.Tables[3].Rows.Cast<DataRow>().First(r => Convert.ToInt32(r["SubjectId"]) == c.Sub2)["MaxMarks"]));
+                    Assert.Equal(6, dal.GenerateProgressReport(c.CourseId, c.BranchId, c.Sem1, 1, exam + ",0", "").Tables[3].Rows.Count);
+                    DataSet one = dal.GenerateProgressReport(c.RollNos[2], exam.ToString(), "31-Dec-2025");
+                    Assert.Single(one.Tables[0].Rows);
+                    Assert.Equal(2, one.Tables[3].Rows.Count);
+                    Assert.Equal("Mid " + c.Tag, one.Tables[2].Rows[0]["ExamName"]);
+                }
+                finally { Drop(exam); }
+            }
+        }
+
+        [Fact]
+        public void PresentAndPastPerformance_WithBacklogs()
+        {
+            using (var c = new Part04Class(3))
+            {
+                var (exam, t) = Marks(c);
+                try
+                {
+                    var dal = new CAPAdminDAL();
+                    Part04Db.Begin();
+                    DataSet now = dal.ShowStudentPresentPerformance(c.RollNos[0]);
+                    Assert.Equal(8, now.Tables.Count);
+                    string html = new General().StudentPresentPerformance(c.RollNos[0], false, true, false, false, true);
+                    Assert.Contains("Student A " + c.Tag, html);
+                    Assert.Contains("Mid " + c.Tag, html);
+                    Assert.Contains("25/30", html);
+                    Assert.Contains("40/50", html);
+
+                    // a semester on: the first semester's final marks and a backlog in the lab
+                    Part04Db.Exec("insert into " + t + "_FinalMarks (RollNo, SubjectId, Marks) values (@p0, @p1, 70), (@p0, @p2, 45)", c.RollNos[0], c.Sub1, c.Sub2);
+                    Part04Db.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem2);
+                    var back = new DataTable();
+                    foreach (var col in new[] { "StudentId", "SubjectId", "Semester" }) back.Columns.Add(col, typeof(int));
+                    back.Rows.Add(c.StudentIds[0], c.Sub2, c.Sem1);
+                    string clear = "Delete From tblFailedStudents Where StudentId=" + c.StudentIds[0];
+                    Assert.Equal("", dal.SaveStudentBacklogs(clear, back));
+                    Assert.Equal("", dal.SaveStudentBacklogs(clear, back));
+
+                    DataSet past = dal.ShowStudentPastPerformance(c.RollNos[0], out char system);
+                    Assert.Equal('M', system);
+                    Assert.Equal(c.Sem1, Convert.ToInt32(past.Tables[1].Rows.Cast<DataRow>().Single()["SemesterId"]));
+                    Assert.Equal("F", past.Tables[4].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == c.Sub2)["result"]);
+                    Assert.Equal(2, past.Tables[5].Rows.Count);
+                    dal.ShowStudentPastPerformance(c.RollNos[0], out string table);
+                    Assert.Equal(t + "_Marks", table, ignoreCase: true);
+                    dal.ShowStudentPastPerformance(c.RollNos[0], out table, out system);
+
+                    html = new General().StudentPastPerformance(c.RollNos[0], true, false, true, true, out system);
+                    Assert.Contains("Student A " + c.Tag, html);
+                    Assert.Contains("70", html);
+                    Assert.Contains("Mid " + c.Tag, html);
+                    html = new General().StudentPastPerformanceOld(c.RollNos[0], true, false, true, true, out system);
+                    Assert.Contains("Student A " + c.Tag, html);
+
+                    Assert.Single(dal.ShowStudentBacklogs(c.RollNos[0]).Tables[1].Rows);
+                    Assert.Single(dal.ShowStudentBacklogs(c.RollNos[0], c.Sem1).Tables[1].Rows);
+                    Assert.Empty(dal.ShowStudentBacklogs(c.RollNos[0], c.Sem2).Tables[1].Rows);
+                    DataTable list = dal.ShowStudentsBacklogs(c.CourseId, c.BranchId, -1, 0, -1, 2024).Tables[0];
+                    Assert.Equal(c.RollNos[0], list.Rows.Cast<DataRow>().Single()["RollNo"]);
+                    Assert.Single(dal.ShowSemesterBacklogs(c.BranchId, c.Sem1).Tables[0].Rows);
+                    Assert.Empty(dal.ShowSemesterBacklogs(c.BranchId, c.Sem2).Tables[0].Rows);
+                    DataTable entry = dal.ShowDetailsToBacklogsEntry(c.RollNos[0]).Tables[1];
+                    Assert.True(Convert.ToBoolean(entry.Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == c.Sub2)["Failed"]));
+                }
+                finally
+                {
+                    Part04Db.Exec("delete from tblFailedStudents where StudentId=@p0", c.StudentIds[0]);
+                    Drop(exam);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,167 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using NsCAPDAL;
+
+namespace CAP.Tests
+{
+    /// <summary>Part 4's helpers: text SQL through the stand-in (parameters @p0, @p1, ...), a request with a session as the site
+    /// gives the code it calls, and a class (course, branch, two semesters, subjects, students) made with unique names for a test.</summary>
+    public static class Part04Db
+    {
+        static readonly Random Rnd = new Random();
+
+        public static string Tag() { lock (Rnd) return Rnd.Next(100000, 999999).ToString(); }
+
+        public static DataTable Table(string sql, params object[] args)
+        {
+            using (var con = new SqlConnection(ConfigurationManager.ConnectionStrings["CAPCon"].ConnectionString))
+            using (var da = new SqlDataAdapter(sql, con))
+            {
+                for (int i = 0; i < args.Length; i++) da.SelectCommand.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
+                var dt = new DataTable();
+                da.Fill(dt);
+                return dt;
+            }
+        }
+
+        public static void Exec(string sql, params object[] args) => Table(sql, args);
+
+        public static int Int(string sql, params object[] args)
+        {
+            DataTable dt = Table(sql, args);
+            return dt.Rows.Count == 0 || dt.Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(dt.Rows[0][0]);
+        }
+
+        /// <summary>WebRequest.Begin's request on a worker hosted over site/ (Server.MapPath of the photo path works), with the
+        /// tests' App.config put back as the configuration (under Mono, System.Web's own loses CAPCon inside a request).</summary>
+        public static void Begin()
+        {
+            if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
+            {
+                AppDomain.CurrentDomain.SetData(".appVPath", "/");
+                AppDomain.CurrentDomain.SetData(".appPath", SiteDir());
+            }
+            var context = new System.Web.HttpContext(new Worker());
+            var session = new System.Web.SessionState.HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
+                new System.Web.SessionState.SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true,
+                System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false);
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            context.Session["UserId"] = 1;
+            context.Session["LevelId"] = 1;
+            context.Session["DepartmentId"] = 1;
+            System.Web.HttpContext.Current = context;
+            var field = typeof(ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            if (field != null && field.GetValue(null)?.GetType().Name != "ClientConfigurationSystem")
+                lock (Rnd)
+                    field.SetValue(null, Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
+        }
+
+        static string SiteDir([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+        {
+            return System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "..", "site")) + "/";
+        }
+
+        class Worker : System.Web.Hosting.SimpleWorkerRequest
+        {
+            public Worker() : base("ajax/ajax.aspx", "", new System.IO.StringWriter()) { }
+            public override string GetKnownRequestHeader(int index) => index == HeaderHost ? "127.0.0.1:8080" : base.GetKnownRequestHeader(index);
+        }
+    }
+
+    /// <summary>A course of two years (semesters 1, 2 in the first, 3 in the second), a branch, two subjects of the first semester
+    /// (a theory and a lab), and the students asked for on the rolls of its first semester, section A (roll numbers T + tag + n).
+    /// The ids are the smallest free ones: the DAL sends course, branch, year and semester ids as TinyInt.</summary>
+    public class Part04Class : IDisposable
+    {
+        public readonly string Tag = Part04Db.Tag();
+        public readonly int CourseId, BranchId, Sem1, Sem2, Sem3, Year1, Year2, Sub1, Sub2;
+        public readonly int[] StudentIds;
+        public readonly string[] RollNos;
+        public string Course => "C" + Tag;
+
+        /// <summary>Inserts a row under the smallest id (from 1) not yet used in the table; tried again if another test took it first.</summary>
+        static int Insert(string table, string idColumn, string sql, params object[] args)
+        {
+            for (int i = 0; ; i++)
+            {
+                int id = Part04Db.Int("select min(x) from (select 1 x union select " + idColumn + " + 1 from " + table + ") f where x not in (select " + idColumn + " from " + table + ")");
+                try
+                {
+                    Part04Db.Exec(sql, new object[] { id }.Concat(args).ToArray());
+                    return id;
+                }
+                catch (SqlException) when (i < 5) { }
+            }
+        }
+
+        public Part04Class(int students = 2)
+        {
+            Part04Db.Begin();
+            CourseId = Insert("tblCourses", "CourseId", "insert into tblCourses (CourseId, CourseName, Duration) values (@p0, @p1, 2)", Course);
+            Year1 = Insert("tblYears", "YearId", "insert into tblYears (YearId, CourseId, YearNo, YearName) values (@p0, @p1, 1, 'I Year')", CourseId);
+            Year2 = Insert("tblYears", "YearId", "insert into tblYears (YearId, CourseId, YearNo, YearName) values (@p0, @p1, 2, 'II Year')", CourseId);
+            string sem = "insert into tblSemesters (SemesterId, CourseId, YearId, SemesterNo, SemesterName) values (@p0, @p1, @p2, @p3, @p4)";
+            Sem1 = Insert("tblSemesters", "SemesterId", sem, CourseId, Year1, 1, "I-I Sem " + Tag);
+            Sem2 = Insert("tblSemesters", "SemesterId", sem, CourseId, Year1, 2, "I-II Sem " + Tag);
+            Sem3 = Insert("tblSemesters", "SemesterId", sem, CourseId, Year2, 3, "II-I Sem " + Tag);
+            BranchId = Insert("tblBranches", "BranchId", "insert into tblBranches (BranchId, CourseId, BranchName, ShortName) values (@p0, @p1, @p2, @p3)",
+                CourseId, "Branch " + Tag, "B" + Tag);
+            Sub1 = Subject("M" + Tag.Substring(0, 3), "Maths", 'T');
+            Sub2 = Subject("L" + Tag.Substring(0, 3), "Physics Lab", 'L');
+            StudentIds = new int[students];
+            RollNos = new string[students];
+            for (int i = 0; i < students; i++)
+            {
+                RollNos[i] = "T" + Tag + (i + 1);
+                StudentIds[i] = Student(RollNos[i], "Student " + (char)('A' + i) + " " + Tag, i % 2 == 0 ? 'M' : 'F');
+            }
+        }
+
+        public int Subject(string shortForm, string name, char type, int semesterId = 0)
+        {
+            Part04Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, SubjectType, ShortForm, Credits, TotalMaxMarks) " +
+                "values (@p0, @p1, @p2, @p3, @p4, @p5, @p0, 4, 100)", shortForm, CourseId, BranchId, semesterId == 0 ? Sem1 : semesterId, name, type.ToString());
+            return Part04Db.Int("select SubjectId from tblSubjects where BranchId=@p0 and SubjectCode=@p1", BranchId, shortForm);
+        }
+
+        public int Student(string rollNo, string name, char gender, int semesterId = 0)
+        {
+            Part04Db.Exec("insert into tblStudents (FullName, CourseId, BranchId, SemesterId, SectionId, Gender, DOA, Caste, SeatType, MobileNo, FatherName, JoinedBatch) " +
+                "values (@p0, @p1, @p2, @p3, 1, @p4, '2024-08-01', 'BC', NULL, '9000000001', 'Father', 2024)", name, CourseId, BranchId, semesterId == 0 ? Sem1 : semesterId, gender.ToString());
+            int id = Part04Db.Int("select max(StudentId) from tblStudents where FullName=@p0", name);
+            Part04Db.Exec("insert into tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) values (@p0, @p1, @p2, @p3, @p4, 1, 2024, @p5)",
+                id, rollNo, name, BranchId, semesterId == 0 ? Sem1 : semesterId, CourseId);
+            return id;
+        }
+
+        public static void Assert(string err)
+        {
+            if (err != "") throw new InvalidOperationException(err);
+        }
+
+        public void Dispose()
+        {
+            foreach (DataRow t in Part04Db.Table("select TableName from tblClassTables where CourseId=@p0", CourseId).Rows)
+                foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
+                    Part04Db.Exec("drop table if exists " + t[0] + x);
+            foreach (string sql in new[] {
+                "delete from tblLateralAttendanceHeld where RollNo like concat('T', @p1, '%')",
+                "delete from tblCumulativeAttendance where BranchId=@p2",
+                "delete from tblLabsHeld where SubjectId in (select SubjectId from tblSubjects where BranchId=@p2)",
+                "delete from tblPlacements where BranchId=@p2",
+                "delete from tblCampusSelections where BranchId=@p2",
+                "delete from tblFeesDues where StudentId in (select StudentId from tblStudents where CourseId=@p0)",
+                "delete from tblStudents where CourseId=@p0",
+                "delete from tblSubjects where BranchId=@p2",
+                "delete from tblClassTables where CourseId=@p0",
+                "delete from tblBranches where CourseId=@p0",
+                "delete from tblSemesters where CourseId=@p0",
+                "delete from tblYears where CourseId=@p0",
+                "delete from tblCourses where CourseId=@p0" })
+                Part04Db.Exec(sql, CourseId, Tag, BranchId);
+        }
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Data;
+using System.Linq;
+using NsCAPDAL;
+using Xunit;
+
+namespace CAP.Tests
+{
+    /// <summary>Subjects, their import and grading, lab batches and the students in them, batch regulations, credits, and the course look-ups.</summary>
+    public class Part05SubjectsTests : IClassFixture<Part05Class>
+    {
+        readonly Part05Class c;
+        public Part05SubjectsTests(Part05Class c) { this.c = c; Part01Web.Begin(); }
+
+        [Fact]
+        public void SubjectsAreKeptShownAndRemoved()
+        {
+            var dal = new CAPAdminDAL();
+            int id = c.Subject("MA");
+            int lab = c.Subject("LB", 'L');
+            string code = "MA" + c.Sfx;
+            Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateSubject(0, code, c.C.CourseId, c.C.BranchId, c.C.Sem1, "Again", 'T', 3, 40, "X", 5, 0, "R20", 0,
+                30, 12, 30, 12, 70, 28, 100, 40, 1));
+            Assert.Equal("", dal.InsertUpdateSubject(id, code, c.C.CourseId, c.C.BranchId, c.C.Sem1, "Mathematics " + c.Sfx, 'T', 4, 45, code, 5, 0, "R20", 0,
+                30, 12, 30, 12, 70, 28, 100, 40, 1));
+            DataTable subjects = dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1);
+            Assert.Equal("Mathematics " + c.Sfx, Part05Class.Row(subjects, "SubjectId", id)["SubjectName"]);
+            Assert.Equal(4m, Part05Class.Row(subjects, "SubjectId", id)["Credits"]);
+            Assert.True(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "R20"), "SubjectId", lab));
+            Assert.Equal(0, dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "R99").Rows.Count);
+            Assert.True(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "0"), "SubjectId", lab));
+            Assert.True(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true), "SubjectId", id));
+            Assert.True(Part05Class.Has(dal.GetAllLabSubjects(), "SubjectId", lab));
+            Assert.False(Part05Class.Has(dal.GetAllLabSubjects(), "SubjectId", id));
+            string html = new General().ShowSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true, "go()", true, "R20");
+            Assert.Contains("<option value='" + id + "' title='T'>Mathematics " + c.Sfx + "</option>", html);
+            Assert.Contains("<option value='" + lab + "' title='L'>" + code.Replace("MA", "LB") + "</option>",
+                new General().ShowSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, false, true));
+
+            Assert.Equal("", dal.SaveSubjectsGrading(id + "," + lab, "G,M"));
+            Assert.Equal("G", Part01Db.Scalar("select Grading from tblSubjects where SubjectId=@p0", id));
+            Assert.Equal("M", Part01Db.Scalar("select Grading from tblSubjects where SubjectId=@p0", lab));
+
+            c.TimeTable(lab, c.Teacher1, 1, 1);
+            Assert.True(dal.TimeTableExistenceChecking(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1));
+            Assert.False(dal.TimeTableExistenceChecking(c.C.CourseId, c.C.BranchId, c.C.Sem2, 1));
+            Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteSubject(lab));
+            Assert.Equal("", dal.DeleteSubject(id));
+            Assert.False(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true), "SubjectId", id));
+        }
+
+        [Fact]
+        public void SubjectsAreImportedOnlyForTheCoursesBranchesAndSemesters()
+        {
+            var dal = new CAPAdminDAL();
+            string sem = Part01Db.Scalar("select SemesterName from tblSemesters where SemesterId=@p0", c.C.Sem2).ToString();
+            string branch = Part01Db.Scalar("select ShortName from tblBranches where BranchId=@p0", c.C.BranchId).ToString();
+            var dt = new DataTable();
+            foreach (string col in new[] { "Branch", "Semester", "SubjectCode", "SubjectName", "ShortForm", "SubjectType" }) dt.Columns.Add(col);
+            dt.Columns.Add("Credits", typeof(decimal)); dt.Columns.Add("IntMaxMarks", typeof(int)); dt.Columns.Add("ExtMaxMarks", typeof(int)); dt.Columns.Add("SessionId");
+            dt.Rows.Add(branch, sem, "IM1" + c.Sfx, "Imported One", "IM1", "T", 3m, 30, 70, "s" + c.Sfx);
+            dt.Rows.Add("NOBRANCH", "NOSEM", "IM2" + c.Sfx, "Imported Two", "IM2", "T", 3m, 30, 70, "s" + c.Sfx);
+            Assert.Equal("Invalid branch:NOBRANCH  Invalid semester:NOSEM", dal.ImportSubjectsData(c.C.CourseId, "R20", dt, "s" + c.Sfx));
+            Assert.Equal(0, Part01Db.Int("select count(*) from tblSubjectsTemp where SessionId=@p0", "s" + c.Sfx));
+            dt.Rows.RemoveAt(1);
+            Assert.Equal("", dal.ImportSubjectsData(c.C.CourseId, "R20", dt, "s" + c.Sfx));
+            DataRow r = Part05Class.Row(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem2, "R20"), "SubjectCode", "IM1" + c.Sfx);
+            Assert.Equal("Imported One", r["SubjectName"]);
+            Assert.Equal(100, Convert.ToInt32(r["TotalMaxMarks"]));
+        }
+
+        [Fact]
+        public void LabBatchesAndTheirStudentsAreKept()
+        {
+            var dal = new CAPAdminDAL();
+            Assert.Equal("", dal.InsertUpdateLabBatches(0, c.C.CourseId, c.C.BranchId, c.C.Sem1, 2, 1));
+            Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateLabBatches(0, c.C.CourseId, c.C.BranchId, c.C.Sem1, 3, 1));
+            int batchId = Convert.ToInt32(dal.GetLabBatches(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1).Rows[0]["BatchId"]);
+            Assert.Equal("", dal.InsertUpdateLabBatches(batchId, c.C.CourseId, c.C.BranchId, c.C.Sem1, 3, 1));
+            Assert.Contains("<option value='3'>Batch 3</option>", new General().ShowBatches(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1, "All", "pick()"));
+
+            var students = new DataTable();
+            students.Columns.Add("StudentId", typeof(int)); students.Columns.Add("BatchId", typeof(int));
+            students.Rows.Add(c.Students[0], 1);
+            Assert.Equal("", dal.SaveBatchStudents((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, 1, students, 1));
+            students.Rows[0]["StudentId"] = c.Students[1]; students.Rows[0]["BatchId"] = 2;
+            Assert.Equal("", dal.SaveBatchStudents(students, c.Students[1] + ",x"));
+            DataSet list = dal.GetBatchList((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, 1, 1);
+            Assert.Equal(1, Convert.ToInt32(Part05Class.Row(list.Tables[0], "RollNo", c.Rolls[0])["InBatch"]));
+            Assert.Equal(2, Convert.ToInt32(Part05Class.Row(list.Tables[0], "RollNo", c.Rolls[1])["BatchId"]));
+            Assert.Equal(3, Convert.ToInt32(list.Tables[1].Rows[0]["NoOfBatches"]));
+            // batches with students in them stay
+            Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteLabBatch(batchId));
+            foreach (int b in new[] { 1, 2 })
+                Assert.Equal("", dal.SaveBatchStudents((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, (byte)b, students.Clone(), 1));
+            Assert.False(Part05Class.Has(dal.GetBatchList((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, 1, 1).Tables[0], "InBatch", 1));
+            Assert.Equal("", dal.DeleteLabBatch(batchId));
+            Assert.Equal(0, dal.GetLabBatches(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1).Rows.Count);
+        }
+
+        [Fact]
+        public void BatchRegulationsAndCreditsAreKept()
+        {
+            var dal = new CAPAdminDAL();
+            Assert.Equal("", dal.SaveBatchRegulationAndMarks('I', c.C.CourseId, 2023, "R19", 70, 30, 28, 40, 50, 25, 20, 35, 100, 50, 40, 60));
+            Assert.Equal("Duplicate data not allowed..", dal.SaveBatchRegulationAndMarks('I', c.C.CourseId, 2023, "R19", 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1));
+            Assert.Equal("", dal.SaveBatchRegulationAndMarks('U', c.C.CourseId, 2023, "R23", 75, 25, 30, 40, 50, 25, 20, 35, 100, 50, 40, 60));
+            DataRow r = dal.GetBatchRegulationAnExamSystem(c.C.CourseId, 2023).Rows[0];
+            Assert.Equal("R23", r["Regulation"]);
+            Assert.Equal(75, Convert.ToInt32(r["ExtTheory"]));
+            Assert.Equal(30, Convert.ToInt32(r["ExtTheoryPass"]));
+            Assert.Equal(40, Convert.ToInt32(r["TotalTheoryPass"]));
+            int r23 = c.Subject("RG", 'T', "R23");
+            c.Subject("OL", 'T', "R19");
+            Assert.Equal(r23, Convert.ToInt32(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, 2023).Rows.Cast<DataRow>().Single()["SubjectId"]));
+
+            Assert.Equal("", dal.InsertUpdateCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2, 20, 'I'));
+            Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2, 22, 'I'));
+            Assert.Equal("", dal.InsertUpdateCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2, 24, 'U'));
+            DataSet credits = dal.GetCredits(c.C.CourseId);
+            Assert.Equal(24, Convert.ToInt32(Part05Class.Row(credits.Tables[0], "FromSemester", c.C.Sem1)["NoOfCredits"]));
+            Assert.True(Part05Class.Has(credits.Tables[1], "SemesterId", c.C.Sem2));
+            Assert.Equal("", dal.DeleteCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2));
+            Assert.Equal(0, dal.GetCredits(c.C.CourseId).Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void CourseLookupsListTheClass()
+        {
+            var dal = new CAPAdminDAL();
+            string course = "C" + c.Sfx;
+            DataTableCollection courses = dal.GetCourses(true);
+            Assert.Equal("0", courses[0].Rows[0]["CourseId"].ToString());
+            Assert.True(Part05Class.Has(courses[0], "CourseName", course));
+            Assert.False(Part05Class.Has(dal.GetCourses(false)[0], "CourseId", 0));
+            Assert.True(Part05Class.Has(dal.getSemesters(c.C.CourseId), "SemesterId", c.C.Sem2));
+            Assert.True(Part05Class.Has(dal.GetBranchesByCourse(course), "BranchId", c.C.BranchId));
+            Assert.True(Part05Class.Has(dal.GetSelectedBranchesByCourseAndDept(c.C.DepartmentId, c.C.CourseId), "BranchId", c.C.BranchId));
+            Assert.Equal(0, dal.GetSelectedBranchesByCourseAndDept(c.C.DepartmentId + 100000, c.C.CourseId).Rows.Count);
+            Assert.Equal(2, dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1, 'R').Rows.Count);
+            Assert.Equal(2, dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, '-').Rows.Count);
+            Part01Db.Exec("update tblStudents set HostelId=1, RoomNo='12' where StudentId=@p0", c.Students[0]);
+            Assert.Equal(c.Rolls[0], dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, 'H', 1, "12", 0, 0).Rows.Cast<DataRow>().Single()["RollNo"]);
+            Assert.Equal(c.Rolls[1], dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, 'T', 0, "0", 0, 0).Rows.Cast<DataRow>().Single()["RollNo"]);
+            Assert.Equal(2023, Convert.ToInt32(Part05Class.Row(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem1)["Batch"]));
+            Assert.False(Part05Class.Has(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem2));
+            Assert.True(Part05Class.Has(dal.GetBatchAndSemester(c.C.CourseId, true), "SemesterId", c.C.Sem2));
+            Assert.Matches("^[0-9]{4}-[0-9]{4}$", dal.GetAcademicYear(c.C.CourseId, c.C.Sem1));
+            DataRow sem = Part05Class.Row(dal.BindAcademicInstuctionsToGridViewOnLoad(), "SemesterId", c.C.Sem1);
+            Assert.Equal(2, Convert.ToInt32(sem["NoOfStudents"]));
+            string err;
+            Assert.Equal(2, dal.GetAllStudentsForProjects(c.C.CourseId, c.C.BranchId, c.C.Year1, 1, true, out err).Rows.Count);
+            Assert.Equal("", err);
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using NsCAPDAL;
+
+namespace CAP.Tests
+{
+    public static class Part06Web
+    {
+        /// <summary>A request with a session as the site gives it.</summary>
+        public static System.Web.HttpContext Begin(int userId = 1, int levelId = 1, int departmentId = 1) => Part01Web.Begin(userId, levelId, departmentId);
+
+        /// <summary>The repository's folder.</summary>
+        public static string RepoDir([System.Runtime.CompilerServices.CallerFilePath] string here = "") =>
+            System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", ".."));
+    }
+
+    /// <summary>Part 6's fixture: Part 1's course, branch and department, with students and staff made for a test class under
+    /// unique names; Dispose removes them and what the tests hung on them.</summary>
+    public class Part06Fixture : IDisposable
+    {
+        public readonly Part01Class Cls;
+
+        public Part06Fixture()
+        {
+            Part06Web.Begin();
+            Cls = new Part01Class();
+        }
+        public readonly List<string> Cleanup = new List<string>();
+        readonly List<int> emps = new List<int>();
+        int desigId;
+
+        public string Sfx => Cls.Sfx;
+
+        public static void Check(string err)
+        {
+            if (err != "") throw new InvalidOperationException(err);
+        }
+
+        /// <summary>A student of the branch's first semester (section A) with a roll number made from the suffix.</summary>
+        public int Student(string tag, out string roll)
+        {
+            roll = "R6" + Sfx + tag;
+            return Cls.Admit(roll, "Student " + tag + Sfx);
+        }
+
+        /// <summary>An employee of the fixture's department, put in as the staff form does.</summary>
+        public int Employee(string name, char type = 'T')
+        {
+            if (desigId == 0)
+            {
+                Check(new CAPAdminDAL().InsertUpdateDesignation('I', 0, "Desig6" + Sfx, 'T', 0, '0'));
+                desigId = Part01Db.Int("select DesignationId from tblDesignations where Designation=@p0", "Desig6" + Sfx);
+            }
+            int id;
+            Check(new CAPEmpDAL().InsertUpdateEmployee(0, type, name + Sfx, "AB", desigId, Cls.DepartmentId, 'M', "12-Jan-1980", "01-Jun-2010",
+                "Main Road", "", "", "9000000000", "x@y.in", out id, "E6" + Sfx + emps.Count, "", "", "M", "", "", "", "", "", "", "", "", 0));
+            emps.Add(id);
+            return id;
+        }
+
+        public void Dispose()
+        {
+            foreach (string sql in Cleanup) Part01Db.Exec(sql);
+            foreach (int e in emps) Part01Db.Exec("delete from tblEmployees where EmployeeId=@p0", e);
+            if (desigId > 0) Part01Db.Exec("delete from tblDesignations where DesignationId=@p0", desigId);
+            Cls.Dispose();
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.IO;
+using System.Net;
+using Xunit;
+
+namespace CAP.Tests
+{
+    /// <summary>The site as a browser reaches it: ./test.sh serves it on 127.0.0.1:8080 first.</summary>
+    public class SiteTests
+    {
+        private readonly CookieContainer cookies = new CookieContainer();
+
+        private string Get(string pathAndQuery)
+        {
+            var request = (HttpWebRequest)System.Net.WebRequest.Create("http://127.0.0.1:8080/" + pathAndQuery);
+            request.CookieContainer = cookies;
+            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return reader.ReadToEnd();
+        }
+
+        [Fact]
+        public void SettingsAreLoadedAtStart()
+        {
+            var college = new NsCAPDAL.CAPAdminDAL().GetCollegeDetails();
+            string expected = college.Rows.Count > 0 ? college.Rows[0]["CollegeName"].ToString() : "";
+            Assert.Equal(expected, Get("ajax/call.ashx?method=get_CollegeName"));
+            Assert.Equal("127.0.0.1:8025/sendsms", Get("ajax/call.ashx?method=get_SMSUrl"));
+        }
+
+        [Fact]
+        public void LogInFillsTheSessionAndARefusedOneDoesNot()
+        {
+            Assert.Equal("Not logged in.", Get("login.ashx"));
+            Assert.Equal("Logged in: admin", Get("login.ashx?userid=admin&password=admin"));
+            Assert.Equal("Logged in: UserId 1, LevelId 1, DepartmentId 1", Get("login.ashx"));
+            Assert.StartsWith("Log-in refused", Get("login.ashx?userid=admin&password=wrong"));
+            Assert.Equal("Not logged in.", Get("login.ashx"));
+        }
+
+        [Fact]
+        public void TheAjaxEntryAnswersUnknownMethodsAndMissingValuesPlainly()
+        {
+            Assert.Equal("Unknown method: General.NoSuchReport", Get("ajax/call.ashx?method=NoSuchReport"));
+            Assert.Equal("Missing value: SelectedDate", Get("ajax/call.ashx?method=DateConversion"));
+            Assert.Equal("05-Mar-2024", Get("ajax/call.ashx?method=DateConversion&SelectedDate=5/3/2024"));
+        }
+
+        [Fact]
+        public void TheAjaxEntryRunsAReportADalListAndGivesOutValues()
+        {
+            using (var made = new Part01Class())
+            {
+                Assert.Contains(">Branch " + made.Sfx + "</option>", Get("ajax/call.ashx?method=ShowBranchAndYear&CourseId=" + made.CourseId));
+                Assert.Contains("<td>Branch " + made.Sfx + "</td>", Get("ajax/call.ashx?class=CAPAdminDAL&method=GetBranches&CourseId=" + made.CourseId));
+            }
+            Assert.Contains("<div>dtDetails: <table border='1'>", Get("ajax/call.ashx?class=CAPAdminDAL&method=CheckLogIn&UserId=admin&Password=admin"));
+        }
+    }
+}
