@@ -100,10 +100,11 @@ CREATE TABLE IF NOT EXISTS tblFeeFines (FeeTypeId INT NOT NULL, FromDay INT NOT 
 CREATE TABLE IF NOT EXISTS tblSemesterFees (SemesterFeeId INT AUTO_INCREMENT PRIMARY KEY, CourseId INT NOT NULL, YearId INT NOT NULL, FeeTypeId INT NOT NULL,
   DueDate DATE NULL, Batch INT NULL, UNIQUE KEY uqSemesterFee (FeeTypeId, YearId, Batch),
   CONSTRAINT fkSemesterFeeType FOREIGN KEY (FeeTypeId) REFERENCES tblFeeTypes (FeeTypeId) ON DELETE CASCADE) ENGINE=InnoDB;
--- what a student owes: one row a fee head and year
+-- what a student owes: one row a fee head and year. DueDate and Permission (the due date before it was put off) are yyyy-mm-dd text:
+-- UpdateStudentFees' given SQL writes dd-MMM-yyyy text into them, which triggers (db/procedures/CAPAdminDAL.sql) turn into yyyy-mm-dd
 CREATE TABLE IF NOT EXISTS tblFeesDues (SlNo INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, RollNo VARCHAR(15) NULL, FeeTypeId INT NULL,
   RevenueId INT NOT NULL, YearId INT NOT NULL DEFAULT 0, Amount DOUBLE NOT NULL DEFAULT 0, ActualAmount DOUBLE NULL, RAmount DOUBLE NOT NULL DEFAULT 0,
-  AmountPaid DOUBLE NOT NULL DEFAULT 0, BalanceAmount DOUBLE NOT NULL DEFAULT 0, DueDate DATE NULL, Permission DATE NULL, Remarks VARCHAR(100) NULL,
+  AmountPaid DOUBLE NOT NULL DEFAULT 0, BalanceAmount DOUBLE NOT NULL DEFAULT 0, DueDate VARCHAR(30) NULL, Permission VARCHAR(30) NULL, Remarks VARCHAR(100) NULL,
   IsDetainedYearFee TINYINT(1) NOT NULL DEFAULT 0, AcadamicYear INT NULL, AdjustmentType CHAR(1) NULL, UserId INT NULL,
   CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, UNIQUE KEY uqDue (StudentId, RevenueId, YearId, IsDetainedYearFee),
   CONSTRAINT fkDueStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE,
@@ -830,3 +831,84 @@ CREATE TABLE IF NOT EXISTS tblCertificateReceipts (SerialNo INT AUTO_INCREMENT P
   DOP DATE NOT NULL, Remarks VARCHAR(100) NULL, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixCertificateDOP (DOP),
   CONSTRAINT fkCertificateReceiptStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
 -- end of Part 2
+-- Part 7: results, invigilation, counselling, assignments, faculty requests and leaves
+-- external marks of a course's branch and batch: uspSaveMarks registers (and makes) tblExtMarks_<course>_<branch>_<batch> with its
+-- tblExtCredits_<..> (SqlBulkCopy: StudentId, SemesterId, SubjectId, MarksType I internal / E external, Marks (-1 absent), Grade, Credits, Result P/F,
+-- HeldMonth, HeldYear; credits: StudentId, SemesterId, Credits, SGPA)
+CREATE TABLE IF NOT EXISTS tblMarksTables (TableName VARCHAR(50) NOT NULL PRIMARY KEY, CourseId INT NOT NULL, BranchId INT NOT NULL, Batch INT NOT NULL,
+  ShortNames VARCHAR(500) NULL, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, UNIQUE KEY uqMarksTable (CourseId, BranchId, Batch)) ENGINE=InnoDB;
+-- external max and pass marks of a course's regulation by subject type (SqlBulkCopy: CourseId, Regulation, SubjectType, MaxMarks, PassMarks)
+CREATE TABLE IF NOT EXISTS tblExternalMaxMarks (CourseId INT NOT NULL, Regulation VARCHAR(15) NOT NULL, SubjectType CHAR(1) NOT NULL, MaxMarks INT NOT NULL DEFAULT 0,
+  PassMarks INT NOT NULL DEFAULT 0, PRIMARY KEY (CourseId, Regulation, SubjectType)) ENGINE=InnoDB;
+-- results of a class's subjects by faculty (SqlBulkCopy: SemesterId, SectionId, SubjectId, EmployeeId, Appeared, Passed, PassPercent)
+CREATE TABLE IF NOT EXISTS tblFacultyAnalysis (SemesterId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1, SubjectId INT NOT NULL, EmployeeId INT NULL,
+  Appeared INT NOT NULL DEFAULT 0, Passed INT NOT NULL DEFAULT 0, PassPercent DOUBLE NULL, PRIMARY KEY (SemesterId, SectionId, SubjectId)) ENGINE=InnoDB;
+-- invigilation: duties and their remuneration (CalculationType U per unit / F fixed)
+CREATE TABLE IF NOT EXISTS tblInvDesignations (DesigId INT AUTO_INCREMENT PRIMARY KEY, Designation VARCHAR(100) NOT NULL, Remunerated TINYINT(1) NOT NULL DEFAULT 0,
+  CalculationType CHAR(1) NULL, MinimumAmount DOUBLE NOT NULL DEFAULT 0, AmountPerUnit DOUBLE NOT NULL DEFAULT 0, ApplyTA TINYINT(1) NOT NULL DEFAULT 0,
+  ApplyDA TINYINT(1) NOT NULL DEFAULT 0, UNIQUE KEY uqInvDesignation (Designation)) ENGINE=InnoDB;
+-- (SqlBulkCopy: SerialNo, InvDate, SubjectId, EmployeeId, DesigId, FromTime, ToTime, RoomNo); EmployeeId NULL: a date and subject posted with no staff
+CREATE TABLE IF NOT EXISTS tblInvigilations (SerialNo INT NOT NULL PRIMARY KEY, InvDate DATE NOT NULL, SubjectId INT NULL, EmployeeId INT NULL, DesigId INT NULL,
+  FromTime VARCHAR(10) NULL, ToTime VARCHAR(10) NULL, RoomNo VARCHAR(10) NULL, UNIQUE KEY uqInvigilation (InvDate, EmployeeId, SubjectId),
+  CONSTRAINT fkInvEmployee FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkInvDesignation FOREIGN KEY (DesigId) REFERENCES tblInvDesignations (DesigId)) ENGINE=InnoDB;
+-- roll numbers FromRollNo..ToRollNo of a class seated in a room for a subject's exam, as set SetId
+CREATE TABLE IF NOT EXISTS tblSeatingPlanSets (SerialNo INT AUTO_INCREMENT PRIMARY KEY, EDate DATE NOT NULL, RoomNo VARCHAR(10) NOT NULL, CourseId INT NOT NULL,
+  BranchId INT NOT NULL, SemesterId INT NOT NULL, Regulation VARCHAR(15) NULL, SubjectId INT NOT NULL, SetId INT NOT NULL DEFAULT 1, FromRollNo VARCHAR(15) NOT NULL,
+  ToRollNo VARCHAR(15) NOT NULL, UNIQUE KEY uqSeatingPlanSet (EDate, RoomNo, SubjectId, SetId)) ENGINE=InnoDB;
+ALTER TABLE tblSeatTypes ADD COLUMN IF NOT EXISTS ShortName VARCHAR(10) NULL INVISIBLE;
+CREATE TABLE IF NOT EXISTS tblSpecializations (SerialNo INT AUTO_INCREMENT PRIMARY KEY, Specialization VARCHAR(50) NOT NULL, UNIQUE KEY uqSpecialization (Specialization)) ENGINE=InnoDB;
+-- work a superior gives to staff (Status P pending / C completed), and the staff's responses
+CREATE TABLE IF NOT EXISTS tblStaffAssignments (AssignmentNo INT NOT NULL PRIMARY KEY, Assignment VARCHAR(200) NOT NULL, AssignedBy INT NOT NULL,
+  AssignedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, Attachments VARCHAR(300) NULL,
+  CONSTRAINT fkStaffAssignmentBy FOREIGN KEY (AssignedBy) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStaffAssignmentDetails (AssignmentNo INT NOT NULL, EmployeeId INT NOT NULL, Status CHAR(1) NOT NULL DEFAULT 'P', Remarks VARCHAR(200) NULL,
+  CompletedDate DATETIME NULL, PRIMARY KEY (AssignmentNo, EmployeeId),
+  CONSTRAINT fkStaffAssignmentDetail FOREIGN KEY (AssignmentNo) REFERENCES tblStaffAssignments (AssignmentNo) ON DELETE CASCADE,
+  CONSTRAINT fkStaffAssignmentEmployee FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStaffResponses (ResponseId INT NOT NULL PRIMARY KEY, AssignmentNo INT NOT NULL, EmployeeId INT NOT NULL, Response VARCHAR(200) NOT NULL,
+  Attachments VARCHAR(300) NULL, ResponseDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  CONSTRAINT fkStaffResponseDetail FOREIGN KEY (AssignmentNo, EmployeeId) REFERENCES tblStaffAssignmentDetails (AssignmentNo, EmployeeId)) ENGINE=InnoDB;
+-- a period of an absent faculty's subject given to another on a date
+CREATE TABLE IF NOT EXISTS tblClassSubstitutes (SNo INT AUTO_INCREMENT PRIMARY KEY, ADate DATE NOT NULL, Period INT NOT NULL, OldEmployeeId INT NULL, OldSubjectId INT NOT NULL,
+  NewEmployeeId INT NOT NULL, NewSubjectId INT NULL, UNIQUE KEY uqClassSubstitute (ADate, Period, OldSubjectId),
+  CONSTRAINT fkSubstituteNewEmployee FOREIGN KEY (NewEmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- a student's counsellor (one a student; SqlBulkCopy: StudentId, StaffId) and the counselling notes
+CREATE TABLE IF NOT EXISTS tblStudentCounselling (StudentId INT NOT NULL PRIMARY KEY, StaffId INT NOT NULL, KEY ixCounsellingStaff (StaffId),
+  CONSTRAINT fkCounsellingStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE,
+  CONSTRAINT fkCounsellingStaff FOREIGN KEY (StaffId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblCounsellingComments (CommentId INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, StaffId INT NOT NULL, StaffComments VARCHAR(500) NOT NULL,
+  StdComments VARCHAR(500) NULL, CommentDate DATE NOT NULL, KEY ixCommentStudent (StudentId),
+  CONSTRAINT fkCommentStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE,
+  CONSTRAINT fkCommentStaff FOREIGN KEY (StaffId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- faculty leave requests (LeaveId the kind of leave; Status Pending, Recommended by the HOD, Approved, Rejected, Cancelled) and the classes
+-- a faculty asks others to take (Status P pending, A accepted)
+CREATE TABLE IF NOT EXISTS tblLeaveRequests (SlNo INT AUTO_INCREMENT PRIMARY KEY, EmployeeId INT NOT NULL, LeaveId INT NOT NULL, FromDate DATE NOT NULL, ToDate DATE NOT NULL,
+  FN CHAR(1) NULL, AN CHAR(1) NULL, Reason VARCHAR(1000) NULL, Attachments VARCHAR(500) NULL, Status VARCHAR(20) NOT NULL DEFAULT 'Pending', HODRemarks VARCHAR(1000) NULL,
+  PrincipalRemarks VARCHAR(1000) NULL, CancelledBy CHAR(1) NULL, AppliedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixLeaveRequestEmp (EmployeeId, FromDate),
+  CONSTRAINT fkLeaveRequestEmployee FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblSubstituteRequests (Id INT AUTO_INCREMENT PRIMARY KEY, RequestedBy INT NOT NULL, EmployeeId INT NOT NULL, ClassDate DATE NOT NULL, Period INT NOT NULL,
+  SubjectId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1, Status CHAR(1) NOT NULL DEFAULT 'P', SubstituteSubjectId INT NULL,
+  RequestedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, UNIQUE KEY uqSubstituteRequest (RequestedBy, ClassDate, Period),
+  CONSTRAINT fkSubstituteRequestBy FOREIGN KEY (RequestedBy) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkSubstituteRequestTo FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- assignments a faculty gives to students of a subject, the students', their remarks and marks, and the students' responses
+CREATE TABLE IF NOT EXISTS tblStudentAssignments (ANumber INT NOT NULL PRIMARY KEY, Assignment VARCHAR(300) NOT NULL, EmployeeId INT NOT NULL, SubjectId INT NOT NULL,
+  DueDate DATE NULL, Attachments VARCHAR(200) NULL, PostedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  CONSTRAINT fkStudentAssignmentEmployee FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkStudentAssignmentSubject FOREIGN KEY (SubjectId) REFERENCES tblSubjects (SubjectId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStudentAssignmentDetails (ANumber INT NOT NULL, StudentId INT NOT NULL, Remarks VARCHAR(200) NULL, Marks INT NULL, PRIMARY KEY (ANumber, StudentId),
+  CONSTRAINT fkStudentAssignmentDetail FOREIGN KEY (ANumber) REFERENCES tblStudentAssignments (ANumber) ON DELETE CASCADE,
+  CONSTRAINT fkStudentAssignmentStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStudentAssignmentResponses (RNumber INT NOT NULL PRIMARY KEY, ANumber INT NOT NULL, StudentId INT NOT NULL, Attachments VARCHAR(200) NULL,
+  Notes VARCHAR(200) NULL, ResponseDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  CONSTRAINT fkStudentResponseDetail FOREIGN KEY (ANumber, StudentId) REFERENCES tblStudentAssignmentDetails (ANumber, StudentId)) ENGINE=InnoDB;
+-- end of Part 7
+-- SMS log (issue 5): one row a message, written by SqlBulkCopy in the column order of SMSProcess's table
+CREATE TABLE IF NOT EXISTS tblSMSLog (Code VARCHAR(20) NULL, ReceipName VARCHAR(100) NULL, MobileNo VARCHAR(15) NOT NULL,
+  SendingMessage VARCHAR(1000) NOT NULL, SendStatus TINYINT(1) NOT NULL DEFAULT 0, DOS DATETIME NOT NULL, SendBy INT NULL,
+  SMSLogId INT AUTO_INCREMENT PRIMARY KEY, KEY ixSMSLogDOS (DOS)) ENGINE=InnoDB;
+-- attendance (A) and marks (M) SMS sent for a class, on a date or for an exam
+CREATE TABLE IF NOT EXISTS tblSMSSendStatus (SendStatusId INT AUTO_INCREMENT PRIMARY KEY, SMSFor CHAR(1) NOT NULL, BranchId INT NOT NULL,
+  SemesterId INT NOT NULL, SectionId INT NOT NULL, ExamId INT NULL, DateOfAttendance DATE NULL, EmployeeId INT NOT NULL, SentOn DATETIME NOT NULL,
+  CONSTRAINT fkSMSSendBranch FOREIGN KEY (BranchId) REFERENCES tblBranches (BranchId)) ENGINE=InnoDB;

@@ -198,7 +198,7 @@ BEGIN
   FROM tblStudents s JOIN tblCourses c ON c.CourseId = s.CourseId JOIN tblBranches b ON b.BranchId = s.BranchId
     LEFT JOIN tblRollNumbers r ON r.StudentId = s.StudentId LEFT JOIN tblRollNumbers_alumini a ON a.StudentId = s.StudentId
   WHERE (IFNULL(p_CourseId, 0) = 0 OR s.CourseId = p_CourseId) AND IFNULL(IFNULL(r.Batch, a.Batch), IFNULL(s.JoinedBatch, YEAR(s.DOA))) = p_AdmissionYear
-  GROUP BY c.CourseName, b.BranchId, b.ShortName, Category;
+  GROUP BY c.CourseName, b.BranchId, b.ShortName, IFNULL(NULLIF(s.Caste, ''), 'Others');
   SELECT * FROM tmpP4Cat ORDER BY Course, Branch, Category;
   SELECT Category, SUM(Boys) Boys, SUM(Girls) Girls, SUM(Total) Total FROM tmpP4Cat GROUP BY Category ORDER BY Category;
 END//
@@ -212,7 +212,7 @@ BEGIN
     IF(IFNULL(p_IsByCasteCategory, 0) = 1, IFNULL(NULLIF(s.Caste, ''), 'Others'), '') Category, SUM(s.Gender = 'M') Boys, SUM(s.Gender = 'F') Girls, COUNT(*) Total
   FROM tblRollNumbers r JOIN tblStudents s ON s.StudentId = r.StudentId JOIN tblCourses c ON c.CourseId = r.CId JOIN tblBranches b ON b.BranchId = r.BranchId
     JOIN tblSemesters m ON m.SemesterId = r.SemesterId JOIN tblYears y ON y.YearId = m.YearId
-  GROUP BY c.CourseId, c.CourseName, b.BranchId, b.ShortName, y.YearNo, y.YearName, Category;
+  GROUP BY c.CourseId, c.CourseName, b.BranchId, b.ShortName, y.YearNo, y.YearName, IF(IFNULL(p_IsByCasteCategory, 0) = 1, IFNULL(NULLIF(s.Caste, ''), 'Others'), '');
   SELECT Course, Branch, YearName, Category, Boys, Girls, Total, CourseId, BranchId, YearNo FROM tmpP4Str ORDER BY Course, Branch, YearNo, Category;
   SELECT Course, SUM(Boys) Boys, SUM(Girls) Girls, SUM(Total) Total FROM tmpP4Str GROUP BY CourseId, Course ORDER BY Course;
 END//
@@ -420,27 +420,36 @@ BEGIN
         UNION SELECT DISTINCT ExamId, 99 FROM tmpP4SM WHERE ExamId NOT IN (SELECT ExamNameId FROM tblInternalExams WHERE SemesterId = v_S)) x
     JOIN tblExamNames n ON n.SerialNo = x.ExamId JOIN tblInternalTypes t ON t.ExamType = n.ExamType ORDER BY t.InternalId, x.SequenceOrder, x.ExamId;
 END//
--- a student's earlier semesters: particulars with tenth and inter marks, the semesters, their subjects, backlogs a semester, marks a subject (final internal
--- as IMarks, result F while a backlog), internal exam marks, then the attendance of each semester ('attended\held' a subject). examsystem G when the course
--- has external grades, else M; MarksTableName: the marks table of his present class
+-- a student's earlier semesters: particulars with tenth and inter marks, the semesters, their subjects, backlogs a semester, marks a subject (the
+-- external results of his course, branch and batch (Part 7's tblMarksTables: internal I and external E rows); without them the final internal marks,
+-- result F while a backlog), internal exam marks, then the attendance of each semester ('attended\held' a subject). examsystem G when the course
+-- has external grades, else M; MarksTableName: his batch's external marks table
 DROP PROCEDURE IF EXISTS uspGetStudentPastPerformance//
 CREATE PROCEDURE uspGetStudentPastPerformance(IN p_RollNo VARCHAR(15), INOUT p_MarksTableName VARCHAR(50), INOUT p_examsystem CHAR(1))
 BEGIN
-  DECLARE v_Id, v_C, v_B, v_S, v_Sec, v_No, v_Sem INT;
+  DECLARE v_Id, v_C, v_B, v_S, v_Sec, v_No, v_Sem, v_Batch INT;
   DECLARE v_Cols TEXT;
   DECLARE v_Done INT DEFAULT 0;
   DECLARE cur CURSOR FOR SELECT SemesterId FROM tmpP4Sems ORDER BY SemesterNo;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   CALL uspP4Student(p_RollNo, v_Id, v_C, v_B, v_S, v_Sec);
   SELECT SemesterNo INTO v_No FROM tblSemesters WHERE SemesterId = v_S;
+  SET v_Batch = (SELECT IFNULL(AcadamicBatch, Batch) FROM (SELECT AcadamicBatch, Batch FROM tblRollNumbers WHERE StudentId = v_Id
+    UNION ALL SELECT AcadamicBatch, Batch FROM tblRollNumbers_alumini WHERE StudentId = v_Id) x LIMIT 1);
   SET p_examsystem = IF(EXISTS (SELECT 1 FROM tblExternalGrades WHERE CourseId = v_C), 'G', 'M');
-  SET p_MarksTableName = (SELECT CONCAT(c.TableName, '_Marks') FROM tblClassTables c WHERE c.BranchId = v_B AND c.SemesterId = v_S AND c.SectionId = IFNULL(v_Sec, 1)
-    AND c.HasMarks = 1 ORDER BY c.AcadamicYear DESC LIMIT 1);
-  DROP TEMPORARY TABLE IF EXISTS tmpP4Sems;
+  SET p_MarksTableName = (SELECT t.TableName FROM tblMarksTables t WHERE t.CourseId = v_C AND t.BranchId = v_B AND t.Batch = v_Batch
+    AND EXISTS (SELECT 1 FROM information_schema.TABLES i WHERE i.TABLE_SCHEMA = DATABASE() AND i.TABLE_NAME = LOWER(t.TableName)) LIMIT 1);
+  DROP TEMPORARY TABLE IF EXISTS tmpP4Sems, tmpP4Ext;
   CREATE TEMPORARY TABLE tmpP4Sems ENGINE=MEMORY SELECT SemesterId, SemesterName, SemesterNo FROM tblSemesters WHERE CourseId = v_C AND SemesterNo < v_No;
+  CREATE TEMPORARY TABLE tmpP4Ext (SemesterId INT, SubjectId INT PRIMARY KEY, IMarks DOUBLE, EMarks DOUBLE, Credits DOUBLE, Grade VARCHAR(3), Result CHAR(1)) ENGINE=MEMORY;
+  IF p_MarksTableName IS NOT NULL THEN
+    SET @p4Q = CONCAT('INSERT INTO tmpP4Ext SELECT MAX(SemesterId), SubjectId, MAX(IF(MarksType = ''I'', Marks, NULL)), MAX(IF(MarksType = ''E'', Marks, NULL)),',
+      ' MAX(IF(MarksType = ''E'', Credits, NULL)), MAX(IF(MarksType = ''E'', Grade, NULL)), MAX(IF(MarksType = ''E'', Result, NULL)) FROM ', p_MarksTableName,
+      ' WHERE StudentId = ? GROUP BY SubjectId'), @p4R = v_Id;
+    PREPARE st FROM @p4Q; EXECUTE st USING @p4R; DEALLOCATE PREPARE st;
+  END IF;
   CALL uspP4StudentMarks(p_RollNo, v_B, NULL);
-  SELECT s.FullName StudentName, c.CourseName Course, b.BranchName Branch, m.SemesterName Semester, v_C CourseId, v_B BranchId, v_S SemesterId,
-    IFNULL((SELECT Batch FROM tblRollNumbers WHERE StudentId = v_Id), (SELECT MAX(Batch) FROM tblRollNumbers_alumini WHERE StudentId = v_Id)) Batch,
+  SELECT s.FullName StudentName, c.CourseName Course, b.BranchName Branch, m.SemesterName Semester, v_C CourseId, v_B BranchId, v_S SemesterId, v_Batch Batch,
     IF(ar.TTotalMarks IS NULL, '', CONCAT(IFNULL(ar.TObtained, ''), '/', ar.TTotalMarks)) TMarks, ROUND(COALESCE(ar.SSCPerc, s.TenthMarks), 2) TPercent,
     IF(ar.ITotalMarks IS NULL, '', CONCAT(IFNULL(ar.IObtained, ''), '/', ar.ITotalMarks)) IMarks, ROUND(COALESCE(ar.InterPerc, s.InterMarks), 2) IPercent
   FROM tblStudents s JOIN tblCourses c ON c.CourseId = v_C JOIN tblBranches b ON b.BranchId = v_B JOIN tblSemesters m ON m.SemesterId = v_S
@@ -450,14 +459,16 @@ BEGIN
   FROM tblSubjects j JOIN tblSemesters m ON m.SemesterId = j.SemesterId WHERE j.BranchId = v_B AND m.SemesterNo < v_No ORDER BY m.SemesterNo, j.DisplayOrder, j.SubjectId;
   SELECT m.SemesterId, m.SemesterName, (SELECT COUNT(*) FROM tblFailedStudents f WHERE f.StudentId = v_Id AND f.Semester = m.SemesterId) NoOfBacklogs
   FROM tblSemesters m WHERE m.CourseId = v_C AND m.SemesterNo < v_No ORDER BY m.SemesterNo;
-  SELECT x.*, g.GradeLetter grade, g.GradePoints gradepoints FROM (
-    SELECT j.SemesterId, j.SubjectId, IFNULL(j.ShortForm, j.SubjectCode) ShortForm, j.TotalMaxMarks totalmaxmarks, j.Credits subjectcredits, sf.Marks IMarks,
-      CAST(NULL AS DOUBLE) EMarks, IF(f.StudentId IS NULL, j.Credits, 0) Credits, IF(f.StudentId IS NULL, 'P', 'F') result, j.Regulation
-    FROM tblSubjects j JOIN tblSemesters m ON m.SemesterId = j.SemesterId LEFT JOIN tmpP4SF sf ON sf.SubjectId = j.SubjectId
-      LEFT JOIN tblFailedStudents f ON f.StudentId = v_Id AND f.SubjectId = j.SubjectId
-    WHERE j.BranchId = v_B AND m.SemesterNo < v_No AND (sf.SubjectId IS NOT NULL OR f.StudentId IS NOT NULL)) x
-    LEFT JOIN tblExternalGrades g ON g.CourseId = v_C AND g.Regulation = x.Regulation AND x.totalmaxmarks > 0
-      AND IF(x.result = 'F', 0, IFNULL(x.IMarks, 0) * 100 / x.totalmaxmarks) BETWEEN g.FromPercent AND g.ToPercent
+  SELECT x.SemesterId, x.SubjectId, x.ShortForm, x.totalmaxmarks, x.subjectcredits, x.IMarks, x.EMarks, x.Credits, x.grade,
+    (SELECT g.GradePoints FROM tblExternalGrades g WHERE g.CourseId = v_C AND g.Regulation = x.Regulation AND g.GradeLetter = x.grade LIMIT 1) gradepoints, x.result
+  FROM (SELECT j.SemesterId, j.SubjectId, IFNULL(j.ShortForm, j.SubjectCode) ShortForm, j.TotalMaxMarks totalmaxmarks, j.Credits subjectcredits, j.Regulation,
+          COALESCE(e.IMarks, sf.Marks) IMarks, e.EMarks, IFNULL(e.Credits, IF(f.StudentId IS NULL, j.Credits, 0)) Credits,
+          IFNULL(e.Result, IF(f.StudentId IS NULL, 'P', 'F')) result,
+          IFNULL(e.Grade, (SELECT g.GradeLetter FROM tblExternalGrades g WHERE g.CourseId = v_C AND g.Regulation = j.Regulation AND j.TotalMaxMarks > 0
+            AND (IFNULL(sf.Marks, 0) + 0) * 100 / j.TotalMaxMarks BETWEEN g.FromPercent AND g.ToPercent LIMIT 1)) grade
+        FROM tblSubjects j JOIN tblSemesters m ON m.SemesterId = j.SemesterId LEFT JOIN tmpP4Ext e ON e.SubjectId = j.SubjectId
+          LEFT JOIN tmpP4SF sf ON sf.SubjectId = j.SubjectId LEFT JOIN tblFailedStudents f ON f.StudentId = v_Id AND f.SubjectId = j.SubjectId
+        WHERE j.BranchId = v_B AND m.SemesterNo < v_No AND (e.SubjectId IS NOT NULL OR sf.SubjectId IS NOT NULL OR f.StudentId IS NOT NULL)) x
   ORDER BY x.SemesterId, x.SubjectId;
   SELECT m.ExamId examid, n.ExamName examname, m.SemesterId semesterid, m.SubjectId subjectid, IFNULL(j.ShortForm, j.SubjectCode) shortform, m.Marks marks
   FROM tmpP4SM m JOIN tmpP4Sems s ON s.SemesterId = m.SemesterId JOIN tblExamNames n ON n.SerialNo = m.ExamId JOIN tblSubjects j ON j.SubjectId = m.SubjectId

@@ -78,10 +78,15 @@ BEGIN
   ORDER BY d.ClassDate, w.Period;
   DROP TEMPORARY TABLE tmpP5WorkOrder;
 END//
+-- the academic year the students of a semester are in (their batch and the semester's year of study), else the college's current one
 DROP PROCEDURE IF EXISTS uspGetAcademicYear//
 CREATE PROCEDURE uspGetAcademicYear(IN p_CourseId INT, IN p_SemesterId INT, OUT p_AcademicYear VARCHAR(10))
 BEGIN
-  SELECT CONCAT(FromYear, '-', ToYear) INTO p_AcademicYear FROM tblAcadamicYear ORDER BY Id LIMIT 1;
+  DECLARE v_From INT;
+  SELECT MAX(r.Batch) + y.YearNo - 1 INTO v_From FROM tblRollNumbers r JOIN tblSemesters s ON s.SemesterId = r.SemesterId JOIN tblYears y ON y.YearId = s.YearId
+  WHERE r.SemesterId = p_SemesterId GROUP BY y.YearNo;
+  IF v_From IS NULL THEN SELECT FromYear INTO v_From FROM tblAcadamicYear ORDER BY Id LIMIT 1; END IF;
+  SET p_AcademicYear = CONCAT(v_From, '-', v_From + 1);
 END//
 -- each semester of a course with the batch (year of joining) studying in it; withbatchnull: semesters with nobody on the rolls too
 DROP PROCEDURE IF EXISTS uspGetBatchAndSemester//

@@ -101,20 +101,29 @@ BEGIN
   ELSE UPDATE tblProjects SET ReportFileExtension = p_FileExtension WHERE ProjectId = p_ProjectId;
   END IF;
 END//
--- projects whose title, account number, guide or a student's name or roll number holds the word; a roll number limits them to his branch
+-- called by CAPAdminDAL.ProjectSearch (SearchWord, RollNo: the academic projects whose title, account number, guide or a student's
+-- name or roll number holds the word; a roll number limits them to his branch) and by CAPEmpDAL.ProjectSearch / GetProjectDetails
+-- (no RollNo: the library's project reports by a word, or one by ProjectId)
 DROP PROCEDURE IF EXISTS uspProjectSearch//
-CREATE PROCEDURE uspProjectSearch(IN p_SearchWord VARCHAR(50), IN p_RollNo VARCHAR(15))
+CREATE PROCEDURE uspProjectSearch(IN p_SearchWord VARCHAR(50), IN p_RollNo VARCHAR(15), IN p_ProjectId INT)
 BEGIN
   DECLARE v_Word VARCHAR(52) DEFAULT CONCAT('%', IFNULL(p_SearchWord, ''), '%');
-  SELECT p.ProjectId, p.ProjectName, b.ShortName Branch, sm.SemesterName Semester, p.Batch, e.EmployeeName GuideName, p.ProjectType, p.AccNo,
-      p.SubmitInLibrary, p.ReportFileExtension, p.AbstractFileExtension,
-      (SELECT GROUP_CONCAT(r.RollNo ORDER BY r.RollNo SEPARATOR ', ') FROM tblProjectDetails d JOIN tblRollNumbers r ON r.StudentId = d.StudentId WHERE d.ProjectId = p.ProjectId) RollNos
-    FROM tblProjects p JOIN tblBranches b ON b.BranchId = p.BranchId JOIN tblEmployees e ON e.EmployeeId = p.GuideId
-    LEFT JOIN tblSemesters sm ON sm.SemesterId = p.SemesterId
-    WHERE (p.ProjectName LIKE v_Word OR p.AccNo LIKE v_Word OR e.EmployeeName LIKE v_Word
-        OR EXISTS (SELECT 1 FROM tblProjectDetails d JOIN tblRollNumbers r ON r.StudentId = d.StudentId WHERE d.ProjectId = p.ProjectId AND (r.RollNo LIKE v_Word OR r.StudentName LIKE v_Word)))
-      AND (IFNULL(p_RollNo, '') = '' OR p.BranchId = (SELECT BranchId FROM tblRollNumbers WHERE RollNo = p_RollNo))
-    ORDER BY p.ProjectName;
+  IF p_RollNo IS NULL THEN
+    SELECT p.SlNo ProjectId, p.Title, p.ProjectGuide, p.StudentNames, p.TeamSize, p.Place, p.Year, c.CourseName, b.BranchName
+      FROM tblLibraryProjects p LEFT JOIN tblCourses c ON c.CourseId = p.CourseId LEFT JOIN tblBranches b ON b.BranchId = p.BranchId
+      WHERE IF(p_ProjectId IS NOT NULL, p.SlNo = p_ProjectId, CONCAT_WS(' ', p.Title, p.ProjectGuide, p.StudentNames) LIKE v_Word)
+      ORDER BY p.Year DESC, p.Title;
+  ELSE
+    SELECT p.ProjectId, p.ProjectName, b.ShortName Branch, sm.SemesterName Semester, p.Batch, e.EmployeeName GuideName, p.ProjectType, p.AccNo,
+        p.SubmitInLibrary, p.ReportFileExtension, p.AbstractFileExtension,
+        (SELECT GROUP_CONCAT(r.RollNo ORDER BY r.RollNo SEPARATOR ', ') FROM tblProjectDetails d JOIN tblRollNumbers r ON r.StudentId = d.StudentId WHERE d.ProjectId = p.ProjectId) RollNos
+      FROM tblProjects p JOIN tblBranches b ON b.BranchId = p.BranchId JOIN tblEmployees e ON e.EmployeeId = p.GuideId
+      LEFT JOIN tblSemesters sm ON sm.SemesterId = p.SemesterId
+      WHERE (p.ProjectName LIKE v_Word OR p.AccNo LIKE v_Word OR e.EmployeeName LIKE v_Word
+          OR EXISTS (SELECT 1 FROM tblProjectDetails d JOIN tblRollNumbers r ON r.StudentId = d.StudentId WHERE d.ProjectId = p.ProjectId AND (r.RollNo LIKE v_Word OR r.StudentName LIKE v_Word)))
+        AND (p_RollNo = '' OR p.BranchId = (SELECT BranchId FROM tblRollNumbers WHERE RollNo = p_RollNo))
+      ORDER BY p.ProjectName;
+  END IF;
 END//
 DROP PROCEDURE IF EXISTS uspInsertUpdateStudentAchievement//
 CREATE PROCEDURE uspInsertUpdateStudentAchievement(IN p_SerialNo INT, IN p_RollNo VARCHAR(15), IN p_DOA VARCHAR(11), IN p_Remarks VARCHAR(200))

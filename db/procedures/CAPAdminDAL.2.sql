@@ -134,7 +134,7 @@ DROP PROCEDURE IF EXISTS uspP1AddSemester//
 CREATE PROCEDURE uspP1AddSemester(IN p_CourseId INT, IN p_YearId INT, IN p_No INT, IN p_Name VARCHAR(50))
 BEGIN
   DECLARE v_Id, v_Dup, v_Try INT;
-    SET v_Dup = 1, v_Try = 0;
+  SET v_Dup = 1, v_Try = 0;
   WHILE v_Dup = 1 AND v_Try < 8 DO
     BEGIN
       DECLARE CONTINUE HANDLER FOR 1062 SET v_Dup = 1;
@@ -145,7 +145,26 @@ BEGIN
     END;
   END WHILE;
   IF v_Dup = 1 THEN
-      INSERT INTO tblSemesters (SemesterId, CourseId, YearId, SemesterNo, SemesterName) VALUES (v_Id, p_CourseId, p_YearId, p_No, p_Name);
+    INSERT INTO tblSemesters (SemesterId, CourseId, YearId, SemesterNo, SemesterName) VALUES (v_Id, p_CourseId, p_YearId, p_No, p_Name);
+  END IF;
+END//
+-- one year of study of a course, on the lowest free id
+DROP PROCEDURE IF EXISTS uspP1AddYear//
+CREATE PROCEDURE uspP1AddYear(IN p_CourseId INT, IN p_No INT, OUT v_Id INT)
+BEGIN
+  DECLARE v_Dup, v_Try INT;
+  SET v_Dup = 1, v_Try = 0;
+  WHILE v_Dup = 1 AND v_Try < 8 DO
+    BEGIN
+      DECLARE CONTINUE HANDLER FOR 1062 SET v_Dup = 1;
+      SET v_Dup = 0, v_Try = v_Try + 1;
+      SELECT IFNULL(MIN(t.Id + 1), 1) INTO v_Id FROM (SELECT 0 Id UNION ALL SELECT YearId FROM tblYears) t
+        WHERE NOT EXISTS (SELECT 1 FROM tblYears u WHERE u.YearId = t.Id + 1);
+      INSERT INTO tblYears (YearId, CourseId, YearNo, YearName) VALUES (v_Id, p_CourseId, p_No, CONCAT(ELT(p_No, 'I', 'II', 'III', 'IV', 'V'), ' Year'));
+    END;
+  END WHILE;
+  IF v_Dup = 1 THEN
+    INSERT INTO tblYears (YearId, CourseId, YearNo, YearName) VALUES (v_Id, p_CourseId, p_No, CONCAT(ELT(p_No, 'I', 'II', 'III', 'IV', 'V'), ' Year'));
   END IF;
 END//
 -- new courses from a comma list of names, each with its years (I..IV) and two semesters a year
@@ -173,8 +192,8 @@ BEGIN
       END IF;
       SET y = 1;
       WHILE y <= 4 DO
-        INSERT INTO tblYears (CourseId, YearNo, YearName) VALUES (v_Id, y, CONCAT(ELT(y, 'I', 'II', 'III', 'IV'), ' Year'));
-        SET v_Year = LAST_INSERT_ID(), m = 1;
+        CALL uspP1AddYear(v_Id, y, v_Year);
+        SET m = 1;
         WHILE m <= 2 DO
           CALL uspP1AddSemester(v_Id, v_Year, (y - 1) * 2 + m, CONCAT(ELT(y, 'I', 'II', 'III', 'IV'), '-', ELT(m, 'I', 'II'), ' Sem'));
           SET m = m + 1;

@@ -179,7 +179,7 @@ BEGIN
   SELECT IFNULL(MAX(CAST(SUBSTRING(RollNo, LENGTH(v_Prefix) + 1) AS UNSIGNED)), 0) INTO v_Last FROM tblRollNumbers
     WHERE RollNo LIKE CONCAT(v_Prefix, '%') AND SUBSTRING(RollNo, LENGTH(v_Prefix) + 1) REGEXP '^[0-9]+$';
   INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, StudentType, AdmissionNo, CId, AcadamicBatch)
-    SELECT StudentId, CONCAT(v_Prefix, LPAD(v_Last + ROW_NUMBER() OVER (ORDER BY AdmissionNo IS NULL, AdmissionNo + 0, AdmissionNo, StudentId), IF(v_Type = 'L', 2, 3), '0')),
+    SELECT StudentId, CONCAT(v_Prefix, LPAD(v_Last + ROW_NUMBER() OVER (ORDER BY AdmissionNo IS NULL, LENGTH(AdmissionNo), AdmissionNo, StudentId), IF(v_Type = 'L', 2, 3), '0')),
         FullName, BranchId, p_SemesterId, IFNULL(SectionId, 1), 2000 + CAST(p_YearCode AS UNSIGNED), AdmissionType, AdmissionNo, CourseId,
         2000 + CAST(p_YearCode AS UNSIGNED) - IF(AdmissionType = 'L', 1, 0)
       FROM tblStudents st WHERE st.CourseId = p_CourseId AND st.BranchId = p_BranchId AND st.AdmissionType = v_Type

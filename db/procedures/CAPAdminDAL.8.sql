@@ -56,7 +56,7 @@ BEGIN
   SELECT m.SubjectId, m.ExamId, m.MaxMarks, m.Batch FROM tblInternalMaxMarks m JOIN tblSubjects s ON s.SubjectId = m.SubjectId
     WHERE s.BranchId = p_branchid AND s.SemesterId = p_semesterid ORDER BY m.Batch, m.SubjectId, m.ExamId;
 END//
--- a class's subjects (an employee's only, when given) into tmpClassSubjects, its students into tmpClassStudents, the max marks of its subjects
+-- a class's subjects (those an employee teaches, when one is given who is not an administrator: 0, 1 or a level 1 user see all) into tmpClassSubjects, its students into tmpClassStudents, the max marks of its subjects
 -- in its semester's exams into tmpClassMaxMarks; v_T the base name of its per-class tables
 DROP PROCEDURE IF EXISTS uspPrepareClassMarks//
 CREATE PROCEDURE uspPrepareClassMarks(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_EmployeeId INT, OUT p_Base VARCHAR(50))
@@ -71,8 +71,8 @@ BEGIN
   CREATE TEMPORARY TABLE tmpClassSubjects AS
     SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.ShortForm, s.SubjectType, s.Credits, s.IntMaxMarks, s.ElectiveId, s.DisplayOrder FROM tblSubjects s
       WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId AND (v_Reg IS NULL OR s.Regulation = v_Reg)
-        AND (IFNULL(p_EmployeeId, 0) = 0 OR EXISTS (SELECT 1 FROM tblFacultyAssignments f WHERE f.SubjectId = s.SubjectId AND f.EmployeeId = p_EmployeeId
-                                                    AND f.SectionName = v_Sec));
+        AND (IFNULL(p_EmployeeId, 0) <= 1 OR EXISTS (SELECT 1 FROM tblUsers u WHERE u.EmployeeId = p_EmployeeId AND u.LevelId = 1)
+             OR EXISTS (SELECT 1 FROM tblFacultyAssignments f WHERE f.SubjectId = s.SubjectId AND f.EmployeeId = p_EmployeeId AND f.SectionName = v_Sec));
   CREATE TEMPORARY TABLE tmpClassStudents AS
     SELECT r.StudentId, r.RollNo, r.StudentName, r.SectionId, IFNULL(NULLIF(st.RoomNo, ''), '-') RoomNo FROM tblRollNumbers r JOIN tblStudents st ON st.StudentId = r.StudentId
       WHERE r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND r.SectionId = v_Sec;

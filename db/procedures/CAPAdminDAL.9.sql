@@ -164,8 +164,12 @@ END//
 DROP PROCEDURE IF EXISTS uspUpdateUserPassword//
 CREATE PROCEDURE uspUpdateUserPassword(IN p_EmployeeId INT, IN p_Password VARCHAR(50), IN p_LevelId INT, IN p_UserName VARCHAR(20))
 BEGIN
-  INSERT INTO tblUsers (EmployeeId, UserName, Password, LevelId) VALUES (p_EmployeeId, p_UserName, p_Password, p_LevelId)
-  ON DUPLICATE KEY UPDATE UserName = p_UserName, Password = p_Password, LevelId = p_LevelId;
+  -- an employee's log-in, put in or changed; a user name another employee has is refused (unique key)
+  IF EXISTS (SELECT 1 FROM tblUsers WHERE EmployeeId = p_EmployeeId) THEN
+    UPDATE tblUsers SET UserName = p_UserName, Password = p_Password, LevelId = p_LevelId WHERE EmployeeId = p_EmployeeId;
+  ELSE
+    INSERT INTO tblUsers (EmployeeId, UserName, Password, LevelId) VALUES (p_EmployeeId, p_UserName, p_Password, p_LevelId);
+  END IF;
 END//
 DROP PROCEDURE IF EXISTS uspDeleteUser//
 CREATE PROCEDURE uspDeleteUser(IN p_EmployeeId INT)

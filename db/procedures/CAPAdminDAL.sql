@@ -57,8 +57,25 @@ BEGIN
   IF v IS NULL OR v = '' THEN RETURN NULL; END IF;
   IF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN RETURN STR_TO_DATE(LEFT(v, 10), '%Y-%m-%d'); END IF;
   IF v REGEXP '^[0-9]{1,2}[-/. ][A-Za-z]{3}[-/. ][0-9]{4}' THEN RETURN STR_TO_DATE(REGEXP_REPLACE(v, '[/. ]', '-'), '%d-%b-%Y'); END IF;
-  IF v REGEXP '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}' THEN RETURN STR_TO_DATE(REGEXP_REPLACE(LEFT(v, 10), '[/.]', '-'), '%d-%m-%Y'); END IF;
+  IF v REGEXP '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}' THEN RETURN STR_TO_DATE(REGEXP_REPLACE(REGEXP_SUBSTR(v, '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}'), '[/.]', '-'), '%d-%m-%Y'); END IF;
   RETURN NULL;
+END//
+-- due dates of tblFeesDues kept as yyyy-mm-dd text whatever form they are written in; when one SET moves DueDate and sets Permission=DueDate
+-- (UpdateStudentFees), Permission keeps the earlier due date, as SQL Server's SET reads the row as it was
+DROP TRIGGER IF EXISTS trgP1FeesDuesInsert//
+CREATE TRIGGER trgP1FeesDuesInsert BEFORE INSERT ON tblFeesDues FOR EACH ROW
+BEGIN
+  SET NEW.DueDate = IFNULL(DATE_FORMAT(fnToDate(NEW.DueDate), '%Y-%m-%d'), NULLIF(NEW.DueDate, '')),
+    NEW.Permission = IFNULL(DATE_FORMAT(fnToDate(NEW.Permission), '%Y-%m-%d'), NULLIF(NEW.Permission, ''));
+END//
+DROP TRIGGER IF EXISTS trgP1FeesDuesUpdate//
+CREATE TRIGGER trgP1FeesDuesUpdate BEFORE UPDATE ON tblFeesDues FOR EACH ROW
+BEGIN
+  SET NEW.DueDate = IFNULL(DATE_FORMAT(fnToDate(NEW.DueDate), '%Y-%m-%d'), NULLIF(NEW.DueDate, '')),
+    NEW.Permission = IFNULL(DATE_FORMAT(fnToDate(NEW.Permission), '%Y-%m-%d'), NULLIF(NEW.Permission, ''));
+  IF NOT (NEW.DueDate <=> OLD.DueDate) AND NEW.Permission <=> NEW.DueDate AND NOT (NEW.Permission <=> OLD.Permission) THEN
+    SET NEW.Permission = OLD.DueDate;
+  END IF;
 END//
 -- the base name of a class's per-class tables for the current academic year, registered in tblClassTables
 DROP PROCEDURE IF EXISTS uspGetClassTableName//

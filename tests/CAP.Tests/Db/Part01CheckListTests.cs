@@ -70,7 +70,7 @@ namespace CAP.Tests
                 Assert.Contains(rep.Tables[2].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["StudentId"]) == id && Convert.ToInt32(r["CId"]) == cid);
                 Assert.Equal("for a visa", dal.ShowStudentCheckList_Originals(roll).Rows[0]["Remarks"]);
                 dal.ShowStudentCheckList("NOSUCH" + c.Sfx, out err);
-                Assert.Equal("Invalid Roll No", err);
+                Assert.StartsWith("Invalid Roll No", err);
             }
             finally
             {

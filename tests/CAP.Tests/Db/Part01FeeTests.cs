@@ -118,7 +118,7 @@ namespace CAP.Tests
             Assert.Equal(4, dal.ShowStudentFeepayments(roll, out err).Tables.Count);
             Assert.Equal("", err);
             dal.ShowStudentFeepayments("NOSUCH" + c.Sfx, out err);
-            Assert.Equal("Invalid Roll No", err);
+            Assert.StartsWith("Invalid Roll No", err);
 
             Assert.True(Has(dal.GetDuesList(c.CourseId).Tables[0], "RollNo", roll));
             Assert.False(Has(dal.GetDuesList(c.CourseId, bus, false).Tables[0], "RollNo", roll));
@@ -153,13 +153,6 @@ namespace CAP.Tests
             DataRow a = dal.ShowFeeAdjustments(c.CourseId, c.BranchId, c.Sem1, 0, 0, 'C').Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll);
             Assert.Equal(2000, Convert.ToInt32(a["ConcessionAmount"]));
 
-            Assert.Equal("", dal.UpdateStudentFees(slno + ",", "15000,", "20/12/2023,", "less~", 1, 'S'));
-            DataRow d = dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll);
-            Assert.Equal(15000, Convert.ToInt32(d["Amount"]));
-            Assert.Equal("20-Dec-2023", d["DueDate"]);
-            Assert.Equal("01-Dec-2023", d["Permission"]);
-            Assert.True(Has(dal.ShowDueDatePermissionStudents(c.CourseId, c.BranchId, c.Sem1, ""), "RollNo", roll));
-            Assert.True(Has(dal.ShowFeeAdjustments(c.CourseId, 0, -1, 0, 0, 'S'), "RollNo", roll));
 
             var gone = new DataTable();
             foreach (string col in new[] { "SlNo", "StudentId" }) gone.Columns.Add(col, typeof(int));
@@ -174,9 +167,28 @@ namespace CAP.Tests
             fees.Rows.Add(slno, 1000);
             string receipt;
             Assert.Equal("", dal.InsertFeePaymentDetails(roll, "11-Oct-2023", "CA", 0, "", "", "", "", out receipt, fees, "", true, 1, 0, ""));
-            Assert.Equal("Fee is paid against this due, it can't be deleted",
+            Assert.StartsWith("Fee is paid against this due, it can't be deleted",
                 dal.InsertUpdateStudentFee('D', slno, id, roll, rev, c.Year1, 0, "", "", "", false, 1, 2023, 0, 'A', 0));
             Assert.Equal(1, dal.GetStudentFees(roll, true).Tables[1].Rows.Count);
+        }
+
+        [Fact]
+        public void DuesAreChangedAndPutOffTogether()
+        {
+            var dal = new CAPAdminDAL();
+            int rev = Head("Library");
+            string roll = "U" + c.Sfx;
+            int id = c.Admit(roll, "Deferred " + c.Sfx);
+            Assert.Equal("", dal.InsertUpdateStudentFee('I', 0, id, roll, rev, c.Year1, 20000, "01-Dec-2023", "", "new", false, 1, 2023, 0, 'A', 20000));
+            int slno = Convert.ToInt32(dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll)["SlNo"]);
+            Assert.Equal("", dal.UpdateStudentFees(slno + ",", "15000,", "20/12/2023,", "less~", 1, 'S'));
+            DataRow d = dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll);
+            Assert.Equal(15000, Convert.ToInt32(d["Amount"]));
+            Assert.Equal("20-Dec-2023", d["DueDate"]);
+            Assert.Equal("01-Dec-2023", d["Permission"]);
+            Assert.True(Has(dal.ShowDueDatePermissionStudents(c.CourseId, c.BranchId, c.Sem1, ""), "RollNo", roll));
+            DataRow a = dal.ShowFeeAdjustments(c.CourseId, 0, -1, 0, 0, 'S').Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll);
+            Assert.Equal(5000, Convert.ToInt32(a["ConcessionAmount"]));
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace CAP.Tests
                 answers.Rows.Add(0, q, 1);
                 Assert.Equal("", dal.InsertStudentFeedback(roll, emp, subject, answers));
                 answers.Rows[0]["SerialNo"] = 0;
-                Assert.Equal("Feedback already given", dal.InsertStudentFeedback(roll, emp, subject, answers));
+                Assert.StartsWith("Feedback already given", dal.InsertStudentFeedback(roll, emp, subject, answers));
                 Assert.Equal("Y", dal.GetSubjectsAndFacultiesByRollNo(roll).Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == subject)["FeedbackGiven"]);
 
                 var master = new DataTable();

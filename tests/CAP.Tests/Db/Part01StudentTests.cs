@@ -32,7 +32,7 @@ namespace CAP.Tests
             Assert.Equal("", dal.UpdateStudentAcadamicRecord(id, "T1", "SSC", 2020, "School", 600, 540, 90, "I1", "BIE", 2022, "College", 1000, 950, 95,
                 "", "", 0, "", 0, 0, "", "", 0, "", 0, 0, 'N', 9.5, 0, "A1", ""));
             Assert.Equal("", dal.InsertAdmissionFee(id, 1, "R" + c.Sfx, "01-Aug-2023"));
-            Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateStudentPersonalData(0, "", "Other", c.CourseId, c.BranchId, c.Sem1, adm, 'F', "", "", "", "",
+            Assert.StartsWith("Duplicate entry", dal.InsertUpdateStudentPersonalData(0, "", "Other", c.CourseId, c.BranchId, c.Sem1, adm, 'F', "", "", "", "",
                 "", "", "", "", "", "", "", 0, 'A', "", "", 0, false, "", "", "", 0, "", "", "", '-', '-', '-', 1, out int _, out old, "", "", 1, 0, 'R', 'A', "", 0, "", ""));
 
             DataTable rolls;

@@ -46,9 +46,9 @@ namespace CAP.Tests
         public static void DropCourse(int courseId)
         {
             if (courseId == 0) return;
-            foreach (DataRow t in Table("select TableName from tblClassTables where CourseId=@p0", courseId).Rows)
-                foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                    Exec("drop table if exists " + t[0] + x);
+            foreach (DataRow t in Table("select t.table_name from information_schema.tables t join tblClassTables c on left(t.table_name, length(c.TableName) + 1) = " +
+                "concat(lower(c.TableName), '_') where t.table_schema=database() and c.CourseId=@p0", courseId).Rows)
+                Exec("drop table " + t[0]);
             foreach (string sql in new[] {
                 "delete from tblFeesPayments where StudentId in (select StudentId from tblStudents where CourseId=@p0)",
                 "delete from tblDetainedStudents where CId=@p0",
@@ -104,8 +104,11 @@ namespace CAP.Tests
 
         class Worker : System.Web.Hosting.SimpleWorkerRequest
         {
-            public Worker() : base("ajax/ajax.aspx", "", new System.IO.StringWriter()) { }
+            public Worker() : base("ajax/call.ashx", "", new System.IO.StringWriter()) { }
             public override string GetKnownRequestHeader(int index) => index == HeaderHost ? "127.0.0.1:8080" : base.GetKnownRequestHeader(index);
+            public override string GetFilePath() => "/ajax/call.ashx";
+            public override string GetUriPath() => "/ajax/call.ashx";
+            public override string GetPathInfo() => "";
         }
     }
 

@@ -59,7 +59,7 @@ namespace CAP.Tests
             string subject = g.ShowSemesterInternalMarks_Subject(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1 + "," + c.Mid2, "Mid1|Mid2", c.Course, c.Branch, "I Sem",
                 true, "", "TA", 0, ">", c.T1, false, true);
             Assert.Contains(c.Rolls[0], subject);
-            Assert.Contains(">34<", subject.Replace(" ", ""));
+            Assert.Contains("<span style='color:Red'>A</span>", subject);
 
             DataTable rep = new CAPAdminDAL().GetMarksReport(c.Course, c.Branch, "23", '1', 'I', 1);
             Assert.Equal(15.0, Convert.ToDouble(rep.Select("RollNo='" + c.Rolls[0] + "' and SubjectId=" + c.T1 + " and ExamId=" + c.Mid1)[0]["Marks"]));

@@ -135,7 +135,7 @@ namespace CAP.Tests
             if (CourseId == 0) return;
             foreach (DataRow t in Part02Db.Table("select TableName from tblClassTables where CourseId=@p0", CourseId).Rows)
                 foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                    Part02Db.Exec("drop table if exists " + t[0] + x);
+                    Part02Db.Exec("drop table if exists " + t[0] + x, new object[0]);
             foreach (string sql in new[] {
                 "delete from tblInternalExams where ExamNameId in (select SerialNo from tblExamNames where ExamName like @p1)",
                 "delete from tblExamNames where ExamName like @p1",

@@ -109,7 +109,7 @@ namespace CAP.Tests
             int topic = Count("SELECT SerialNo FROM tblUnitsCovered WHERE SubjectId = @p0", c.Physics);
             topics.Rows[0]["SerialNo"] = topic; topics.Rows[0]["Topics"] = "Optics and lenses";
             day[1].Rows[2]["Period1"] = "P";
-            Assert.Equal("", dal.SaveAttendance(day[0], day[1], table + "_AttendancePeriods", "11-Mar-2024", topics, "Update", c.Faculty2));
+            Assert.Equal("", dal.SaveAttendance(day[0], day[1], table + "_AttendancePeriods", "11/03/2024", topics, "Update", c.Faculty2));
             Assert.Equal("Optics and lenses", Part03Sql.Scalar("SELECT Topics FROM tblUnitsCovered WHERE SubjectId = @p0", c.Physics));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblecaphistory WHERE HistoryType = 'A' AND HistoryMode = 'U' AND UserId = @p0", c.Faculty2));
             Assert.Equal(c.PhysicsShort, dal.GetDayAttendanceHeld(c.CourseId, c.BranchId, c.SemesterId, 1, "11/03/2024", out string same).Tables[0].Rows[0]["Period2"]);
@@ -191,14 +191,14 @@ namespace CAP.Tests
             Assert.Equal("", dal.DeleteFacultyAdjustment(serial, false));
             Assert.Equal(0, dal.GetDetailsToFacultyAdjustments(c.CourseId, c.BranchId, c.SemesterId, 1, "13-May-2024").Tables[1].Rows.Count);
 
-            // Physics taught as an elective: its sections' slots that day, then the elective's attendance
-            Part03Sql.Exec("UPDATE tblSubjects SET SubjectType = 'E' WHERE SubjectId = @p0", c.Physics);
+            // Physics taught as an elective (type Z): its sections' slots that day, then the elective's attendance
+            Part03Sql.Exec("UPDATE tblSubjects SET SubjectType = 'Z' WHERE SubjectId = @p0", c.Physics);
             DataSet elective = dal.ShowFacultyElectiveSubjectsOnDay(c.CourseId, c.BranchId, c.SemesterId, "13-May-2024", c.Faculty2, out msg, out table);
             Assert.Equal(c.Physics, Convert.ToInt32(elective.Tables[0].Rows[0]["SubjectId"]));
             var day = Day(new DateTime(2024, 5, 13), out table, new object[] { "-", "-SPZ-" }, new object[] { c.RollNos[0], null, "P" });
             var topics = Table("SerialNo,EmployeeId,SubjectId,SectionId,CoveredDate,Period,UnitNo,Topics,Remarks");
             Assert.Equal("", dal.SaveElectiveAttendance(new[] { day[0] }, new[] { day[1] }, new[] { table + "_AttendancePeriods" }, "", new[] { topics }, new[] { 1 }));
-            Assert.Equal("", dal.SaveElectiveAttendance(new[] { day[0] }, new[] { day[1] }, new[] { table + "_AttendancePeriods" }, "13-May-2024", new[] { topics }, new[] { 1 }));
+            Assert.Equal("", dal.SaveElectiveAttendance(new[] { day[0] }, new[] { day[1] }, new[] { table + "_AttendancePeriods" }, "13/05/2024", new[] { topics }, new[] { 1 }));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM " + table + "_Attendance WHERE DOAttendance = '2024-05-13'"));
             Part03Sql.Exec("UPDATE tblSubjects SET SubjectType = 'T' WHERE SubjectId = @p0", c.Physics);
         }
@@ -235,7 +235,7 @@ namespace CAP.Tests
         }
 
         [Fact]
-        public void ExamFeesSubstitutesExtraClassesAndBiometricDaysAreKept()
+        public void AnExamFeeOwedIsShownAndTakenOnAReceipt()
         {
             var dal = new CAPAdminDAL();
             Part03Sql.Exec("INSERT INTO tblExamRegistrationAmount (StudentId, SemesterId, Amount) VALUES (@p0, @p1, 750)", c.StudentIds[0], c.SemesterId);
@@ -243,6 +243,12 @@ namespace CAP.Tests
             Assert.Equal("", dal.SaveExamFeeReceipt(c.StudentIds[0], c.SemesterId + ",", "10-Jun-2024", c.RollNos[0], 750, out string receipt, 1));
             Assert.NotEqual("", receipt);
             Assert.Equal(0, dal.GetStudentExamFees(c.RollNos[0]).Rows.Count);
+        }
+
+        [Fact]
+        public void SubstitutesExtraClassesAndBiometricDaysAreKept()
+        {
+            var dal = new CAPAdminDAL();
 
             var subs = Table("StudentId,SubjectId,SubstituteSubjectId");
             Add(subs, c.StudentIds[2], c.Physics, c.Maths);

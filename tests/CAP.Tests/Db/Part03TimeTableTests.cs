@@ -24,6 +24,7 @@ namespace CAP.Tests
         public void ATimetableIsPutInShownChangedAndRemoved()
         {
             var dal = new CAPAdminDAL();
+            Assert.Equal("", dal.InsertFacultyAssigning(c.BranchId, c.SemesterId, c.Maths + "," + c.Physics, c.Faculty1 + "," + c.Faculty2, 2, "", ""));
             var slots = Slots(new[] { 1, 1, c.Maths, 0 }, new[] { 1, 2, c.Physics, 0 }, new[] { 1, 3, c.Lab, 1 }, new[] { 1, 3, c.Lab, 2 }, new[] { 2, 1, c.Physics, 0 });
             Assert.Equal("", dal.SaveTimeTable(0, c.CourseId, c.BranchId, c.SemesterId, slots, 0, 2, "", "03-Jun-2024", 3));
             Assert.Contains("Duplicate", dal.SaveTimeTable(0, c.CourseId, c.BranchId, c.SemesterId, Slots(), 0, 2, "", "03-Jun-2024", 3));
@@ -75,7 +76,7 @@ namespace CAP.Tests
             var day = dal.GetDayTimeTable(c.CourseId, 3).Tables[0].Rows.Cast<DataRow>().ToArray();
             Assert.Equal(2, day.Length);
             Assert.Equal("P3 Faculty One " + c.Tag, day[0]["EmployeeName"]);
-            Assert.Equal(2, dal.GetDayTimeTable(c.CourseId, 0).Tables[0].Rows.Count);
+            Assert.Equal(2, dal.GetDayTimeTable(c.CourseId, 0).Tables[0].Rows.Cast<DataRow>().Count(r => Convert.ToInt32(r["SectionId"]) == 1));
             Assert.Contains(dal.GetLabSchedule(1).Tables[0].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["SubjectId"]) == c.Lab && Convert.ToInt32(r["DayId"]) == 3);
             Assert.Equal("", dal.DeleteTimeTable(selection));
         }

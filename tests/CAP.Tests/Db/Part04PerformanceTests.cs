@@ -67,7 +67,7 @@ namespace CAP.Tests
         {
             using (var c = new Part04Class(3))
             {
-                var (exam, t) = Marks(c);
+                var (exam, _) = Marks(c);
                 try
                 {
                     var dal = new CAPAdminDAL();
@@ -80,12 +80,25 @@ namespace CAP.Tests
                     Assert.Contains("25/30", html);
                     Assert.Contains("40/50", html);
 
-                    // a semester on: the first semester's final marks and a backlog in the lab
-                    Part04Db.Exec("insert into " + t + "_FinalMarks (RollNo, SubjectId, Marks) values (@p0, @p1, 70), (@p0, @p2, 45)", c.RollNos[0], c.Sub1, c.Sub2);
+                    // a semester on: the first semester's results (Part 7's SaveJNTUMarks: Maths 24 + 46 passed, the lab 20 + absent) and the lab a backlog
                     Part04Db.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem2);
+                    var ext = new DataTable();
+                    foreach (var col in new[] { "StudentId", "SemesterId", "SubjectId" }) ext.Columns.Add(col, typeof(int));
+                    ext.Columns.Add("MarksType"); ext.Columns.Add("Marks", typeof(double)); ext.Columns.Add("Grade"); ext.Columns.Add("Credits", typeof(double));
+                    ext.Columns.Add("Result"); ext.Columns.Add("HeldMonth", typeof(int)); ext.Columns.Add("HeldYear", typeof(int));
+                    var intl = ext.Clone();
+                    ext.Rows.Add(c.StudentIds[0], c.Sem1, c.Sub1, "E", 46, "B", 4, "P", 12, 2024);
+                    ext.Rows.Add(c.StudentIds[0], c.Sem1, c.Sub2, "E", -1, "F", 0, "F", 12, 2024);
+                    intl.Rows.Add(c.StudentIds[0], c.Sem1, c.Sub1, "I", 24, null, null, null, 12, 2024);
+                    intl.Rows.Add(c.StudentIds[0], c.Sem1, c.Sub2, "I", 20, null, null, null, 12, 2024);
+                    var credits = new DataTable();
+                    foreach (var col in new[] { "StudentId", "SemesterId" }) credits.Columns.Add(col, typeof(int));
+                    credits.Columns.Add("Credits", typeof(double)); credits.Columns.Add("SGPA", typeof(double));
+                    credits.Rows.Add(c.StudentIds[0], c.Sem1, 4, null);
                     var back = new DataTable();
                     foreach (var col in new[] { "StudentId", "SubjectId", "Semester" }) back.Columns.Add(col, typeof(int));
                     back.Rows.Add(c.StudentIds[0], c.Sub2, c.Sem1);
+                    Assert.Equal("", dal.SaveJNTUMarks(c.CourseId, c.BranchId, c.Sem2, c.Sem1, ext, "M,L", 'R', credits, intl, back.Clone(), 2024));
                     string clear = "Delete From tblFailedStudents Where StudentId=" + c.StudentIds[0];
                     Assert.Equal("", dal.SaveStudentBacklogs(clear, back));
                     Assert.Equal("", dal.SaveStudentBacklogs(clear, back));
@@ -96,12 +109,12 @@ namespace CAP.Tests
                     Assert.Equal("F", past.Tables[4].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == c.Sub2)["result"]);
                     Assert.Equal(2, past.Tables[5].Rows.Count);
                     dal.ShowStudentPastPerformance(c.RollNos[0], out string table);
-                    Assert.Equal(t + "_Marks", table, ignoreCase: true);
+                    Assert.StartsWith("tblExtMarks_", table);
                     dal.ShowStudentPastPerformance(c.RollNos[0], out table, out system);
 
                     html = new General().StudentPastPerformance(c.RollNos[0], true, false, true, true, out system);
                     Assert.Contains("Student A " + c.Tag, html);
-                    Assert.Contains("70", html);
+                    Assert.Contains("<td class='cellBorder' >46</td>", html.Replace("style='color:Red'", ""));
                     Assert.Contains("Mid " + c.Tag, html);
                     html = new General().StudentPastPerformanceOld(c.RollNos[0], true, false, true, true, out system);
                     Assert.Contains("Student A " + c.Tag, html);
@@ -119,6 +132,12 @@ namespace CAP.Tests
                 finally
                 {
                     Part04Db.Exec("delete from tblFailedStudents where StudentId=@p0", c.StudentIds[0]);
+                    foreach (DataRow m in Part04Db.Table("select TableName from tblMarksTables where BranchId=@p0", c.BranchId).Rows)
+                    {
+                        Part04Db.Exec("drop table " + m[0]);
+                        Part04Db.Exec("drop table " + m[0].ToString().Replace("Marks", "Credits"));
+                    }
+                    Part04Db.Exec("delete from tblMarksTables where BranchId=@p0", c.BranchId);
                     Drop(exam);
                 }
             }

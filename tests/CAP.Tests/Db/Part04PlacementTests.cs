@@ -30,7 +30,7 @@ namespace CAP.Tests
             Assert.Equal("Chennai", ds.Tables[0].Rows[0]["Location"]);
             Assert.Equal("C", ds.Tables[0].Rows[0]["CompanyType"].ToString());
 
-            Assert.Equal("Data already existing", dal.InsertUpdateCompany(0, name, "R&D", "", "", "", "", "", "", "", "", "", "", 'S'));
+            Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCompany(0, name, "R&D", "", "", "", "", "", "", "", "", "", "", 'S'));
             Assert.Equal("", dal.DeleteCompany(id));
             Assert.Equal(0, CompanyId(name));
         }

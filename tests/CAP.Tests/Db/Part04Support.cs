@@ -144,9 +144,9 @@ namespace CAP.Tests
 
         public void Dispose()
         {
-            foreach (DataRow t in Part04Db.Table("select TableName from tblClassTables where CourseId=@p0", CourseId).Rows)
-                foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                    Part04Db.Exec("drop table if exists " + t[0] + x);
+            foreach (DataRow t in Part04Db.Table("select t.TABLE_NAME from information_schema.TABLES t join tblClassTables c on t.TABLE_NAME like concat(lower(c.TableName), '\\_%')" +
+                " where t.TABLE_SCHEMA = database() and c.CourseId=@p0", CourseId).Rows)
+                Part04Db.Exec("drop table " + t[0]);
             foreach (string sql in new[] {
                 "delete from tblLateralAttendanceHeld where RollNo like concat('T', @p1, '%')",
                 "delete from tblCumulativeAttendance where BranchId=@p2",

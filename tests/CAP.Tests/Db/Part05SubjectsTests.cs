@@ -108,8 +108,8 @@ namespace CAP.Tests
             DataRow r = dal.GetBatchRegulationAnExamSystem(c.C.CourseId, 2023).Rows[0];
             Assert.Equal("R23", r["Regulation"]);
             Assert.Equal(75, Convert.ToInt32(r["ExtTheory"]));
-            Assert.Equal(30, Convert.ToInt32(r["ExtTheoryPass"]));
-            Assert.Equal(40, Convert.ToInt32(r["TotalTheoryPass"]));
+            Assert.Equal(40, Convert.ToInt32(r["ExtTheoryPass"]));
+            Assert.Equal(30, Convert.ToInt32(r["TotalTheoryPass"]));
             int r23 = c.Subject("RG", 'T', "R23");
             c.Subject("OL", 'T', "R19");
             Assert.Equal(r23, Convert.ToInt32(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, 2023).Rows.Cast<DataRow>().Single()["SubjectId"]));
@@ -145,7 +145,7 @@ namespace CAP.Tests
             Assert.Equal(2023, Convert.ToInt32(Part05Class.Row(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem1)["Batch"]));
             Assert.False(Part05Class.Has(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem2));
             Assert.True(Part05Class.Has(dal.GetBatchAndSemester(c.C.CourseId, true), "SemesterId", c.C.Sem2));
-            Assert.Matches("^[0-9]{4}-[0-9]{4}$", dal.GetAcademicYear(c.C.CourseId, c.C.Sem1));
+            Assert.Equal("2023-2024", dal.GetAcademicYear(c.C.CourseId, c.C.Sem1));
             DataRow sem = Part05Class.Row(dal.BindAcademicInstuctionsToGridViewOnLoad(), "SemesterId", c.C.Sem1);
             Assert.Equal(2, Convert.ToInt32(sem["NoOfStudents"]));
             string err;

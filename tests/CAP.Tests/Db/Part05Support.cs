@@ -43,10 +43,10 @@ namespace CAP.Tests
             return Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0 and BranchId=@p1", code + Sfx, C.BranchId);
         }
 
-        /// <summary>A timetable for section 1 in force from 1-Jan-2020 with the slots given (day, period, subject), and the subject's teacher.</summary>
+        /// <summary>Slots (day, period) of a subject in section 1's timetable in force from 1-Jan-2020, and the subject's teacher.</summary>
         public void TimeTable(int subjectId, int teacher, params int[] dayPeriods)
         {
-            Part01Db.Exec("insert into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF) values (@p0, @p1, @p2, 1, '2020-01-01')", C.CourseId, C.BranchId, C.Sem1);
+            Part01Db.Exec("insert ignore into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF) values (@p0, @p1, @p2, 1, '2020-01-01')", C.CourseId, C.BranchId, C.Sem1);
             int sel = Part01Db.Int("select SelectionId from tblTimeTable where BranchId=@p0 and SemesterId=@p1", C.BranchId, C.Sem1);
             for (int i = 0; i < dayPeriods.Length; i += 2)
                 Part01Db.Exec("insert into tblTimeTableDetails (SelectionId, DayId, Period, SubjectId) values (@p0, @p1, @p2, @p3)", sel, dayPeriods[i], dayPeriods[i + 1], subjectId);

@@ -61,10 +61,18 @@ namespace CAP.Tests
 
         public void Dispose()
         {
-            foreach (string sql in Cleanup) Part01Db.Exec(sql);
-            foreach (int e in emps) Part01Db.Exec("delete from tblEmployees where EmployeeId=@p0", e);
-            if (desigId > 0) Part01Db.Exec("delete from tblDesignations where DesignationId=@p0", desigId);
+            // what refers to the class's students goes first; what they refer to (heads, staff) once they are gone
+            Try(Cleanup);
             Cls.Dispose();
+            Try(Cleanup);
+            foreach (int e in emps) Try(new[] { "delete from tblEmployees where EmployeeId=" + e });
+            if (desigId > 0) Try(new[] { "delete from tblDesignations where DesignationId=" + desigId });
+        }
+
+        static void Try(IEnumerable<string> sqls)
+        {
+            foreach (string sql in sqls)
+                try { Part01Db.Exec(sql); } catch (System.Data.SqlClient.SqlException) { }
         }
     }
 }

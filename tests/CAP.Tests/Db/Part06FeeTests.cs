@@ -1,0 +1,92 @@
+using System;
+using System.Data;
+using System.Linq;
+using NsCAPDAL;
+using Xunit;
+
+namespace CAP.Tests
+{
+    /// <summary>Fee defaulters, previous years' dues, the day's receipts, receipt search and print, staff-wise collection.</summary>
+    public class Part06FeeTests : IClassFixture<Part06Fixture>
+    {
+        readonly Part06Fixture f;
+        public Part06FeeTests(Part06Fixture f) { this.f = f; Part06Web.Begin(); }
+
+        static bool Has(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Any(r => r[col].ToString() == val.ToString());
+
+        int Head(string name)
+        {
+            name += " " + f.Sfx;
+            f.Cleanup.Add("delete from tblRevenueHeads where RevenueName='" + name + "'");
+            f.Cleanup.Insert(0, "delete from tblFeeTypes where RevenueId=(select RevenueId from tblRevenueHeads where RevenueName='" + name + "')");
+            Part01Db.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
+                "select RevenueId from tblRevenueHeads) t where not exists (select 1 from tblRevenueHeads u where u.RevenueId = t.RevenueId + 1)", name);
+            return Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
+        }
+
+        [Fact]
+        public void FeesOwedPaidAndPrintedOnTheDaysReports()
+        {
+            var dal = new CAPAdminDAL();
+            int rev = Head("Course Fee"), lib = Head("Library Fee");
+            Assert.Equal("", dal.InsertUpdateFeeTypes('I', 0, f.Cls.CourseId, 40000, 10, f.Cls.Year1, 0, 'S', rev, 'A', 2023, 0));
+            Assert.Equal("", dal.InsertUpdateFeeTypes('I', 0, f.Cls.CourseId, 2000, 0, f.Cls.Year1, 0, 'S', lib, 'A', 2023, 0));
+            int ft = Part01Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev), libFt = Part01Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", lib);
+            string roll, roll2;
+            int sid = f.Student("F1", out roll), sid2 = f.Student("F2", out roll2);
+            var dates = new DataTable();
+            foreach (string col in new[] { "SemesterFeeId", "CourseId", "YearId", "FeeTypeId" }) dates.Columns.Add(col, typeof(int));
+            dates.Columns.Add("DueDate", typeof(DateTime)); dates.Columns.Add("Batch", typeof(int));
+            dates.Rows.Add(0, f.Cls.CourseId, f.Cls.Year1, ft, new DateTime(2023, 9, 15), 2023);
+            Assert.Equal("", dal.ApplyStudentsFees(f.Cls.CourseId, f.Cls.Year1, 2023, dates, ft.ToString(), 2023));
+
+            var fees = new DataTable("TblFees");
+            fees.Columns.Add("RevenueId", typeof(int)); fees.Columns.Add("YearId", typeof(int));
+            fees.Columns.Add("PayingAmount", typeof(double)); fees.Columns.Add("FineAmount", typeof(double));
+            fees.Rows.Add(rev, f.Cls.Year1, 30000, 0);
+            string receipt;
+            Assert.Equal("", dal.InsertFeePaymentDetails(roll, "10-Oct-2023", "DD", 0, "DD77" + f.Sfx, "Main Branch", "05-Oct-2023", "SBI", out receipt, fees, "", true, 1, 0, "first term"));
+
+            // defaulters: both owe the course fee past its due date (one in part)
+            DataSet def = dal.GetFeeDefaultersNew(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, 'A', ft);
+            Assert.Equal(10000.0, Convert.ToDouble(def.Tables[0].Select("RollNo='" + roll + "'")[0]["Balance"]));
+            Assert.Equal(40000.0, Convert.ToDouble(def.Tables[0].Select("RollNo='" + roll2 + "'")[0]["Balance"]));
+            Assert.Equal(2L, Convert.ToInt64(def.Tables[1].Rows[0]["NoOfStudents"]));
+
+            // the receipt found by number and printed; the due line shows what is still owed
+            double due;
+            DataSet rs = dal.SearchReceipts(receipt, "10-Oct-2023", "", out due);
+            Assert.Equal(10000.0, due);
+            Assert.Equal(roll, rs.Tables[0].Rows[0]["ReceivedFrom"]);
+            Assert.Equal("DD77" + f.Sfx, rs.Tables[2].Rows[0]["DDNo"]);
+            string html = new General().ReceiptOnWhitePaper(null, receipt, "10-Oct-2023");
+            Assert.Contains(roll, html);
+            Assert.Contains("Course Fee " + f.Sfx, html);
+            Assert.Contains("30000.00", html);
+            Assert.Contains("DD No:DD77" + f.Sfx, html);
+            Assert.Contains("Due Amount:&nbsp;10000.00", html);
+            Assert.Contains("first term", html);
+            Assert.Empty(dal.SearchReceipts("", "11-Oct-2023", "", out due).Tables[0].Select("ReceiptNo='" + receipt + "'"));
+            Assert.NotEmpty(dal.SearchReceipts("", "01-Oct-2023", "31-Oct-2023", out due).Tables[0].Select("ReceiptNo='" + receipt + "'"));
+
+            // the day's receipts by head, and receipt by receipt
+            Assert.Equal(30000.0, Convert.ToDouble(dal.GetAggregateReceiptsReport("10/10/2023").Select("RevenueId=" + rev)[0]["Amount"]));
+            DataSet day = dal.GetFeeParticularsOnDay("10/10/2023");
+            Assert.True(Has(day.Tables[0], "ReceiptNo", receipt) && Has(day.Tables[1], "RevenueId", rev));
+            Assert.Equal(30000.0, Convert.ToDouble(day.Tables[2].Select("ReceiptNo='" + receipt + "'")[0]["Amount"]));
+            DataSet staff = dal.StaffFeeCollection("10-Oct-2023", "10-Oct-2023");
+            Assert.True(Convert.ToDouble(staff.Tables[0].Select("UserId=1")[0]["Amount"]) >= 30000);
+            Assert.True(Has(staff.Tables[1], "ReceiptNo", receipt));
+
+            // last year's library fee entered for the class: "-" leaves a student out; saved again it takes the new amount
+            DataSet prev = dal.GetPreviousFeeDues(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, f.Cls.Year1);
+            Assert.True(Has(prev.Tables[0], "RollNo", roll2) && Has(prev.Tables[1], "FeeTypeId", libFt));
+            Assert.Equal("", dal.SavePreviousDues(new[] { sid, sid2 }, f.Cls.Year1, new[] { libFt }, new[] { "1500", "-" }));
+            Assert.Equal("", dal.SavePreviousDues(new[] { sid, 0 }, f.Cls.Year1, new[] { libFt }, new[] { "1800", "-" }));
+            DataTable dues = dal.GetPreviousFeeDues(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, f.Cls.Year1).Tables[2];
+            Assert.Equal(1800.0, Convert.ToDouble(dues.Select("StudentId=" + sid + " and RevenueId=" + lib)[0]["Amount"]));
+            Assert.Empty(dues.Select("StudentId=" + sid2 + " and RevenueId=" + lib));
+            Assert.Contains("Index was outside", dal.SavePreviousDues(new[] { sid }, f.Cls.Year1, new[] { libFt, ft }, new[] { "100" }));
+        }
+    }
+}
