@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 using Xunit;
@@ -5,6 +6,7 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>The site as a browser reaches it: ./test.sh serves it on 127.0.0.1:8080 first.</summary>
+    [Collection("College details")]
     public class SiteTests
     {
         private readonly CookieContainer cookies = new CookieContainer();
@@ -21,9 +23,15 @@ namespace CAP.Tests
         [Fact]
         public void SettingsAreLoadedAtStart()
         {
-            var college = new NsCAPDAL.CAPAdminDAL().GetCollegeDetails();
-            string expected = college.Rows.Count > 0 ? college.Rows[0]["CollegeName"].ToString() : "";
-            Assert.Equal(expected, Get("ajax/call.ashx?method=get_CollegeName"));
+            string name = "College " + Part01Db.Suffix();
+            Assert.Equal("", Get("ajax/call.ashx?class=CAPAdminDAL&method=InsertCollegeDetails&CollegeName=" + name + "&CollegeAddress=Main Road"
+                + "&ContactNumber=0861&Website=c.in&EmailId=a@c.in&AffiliatedTo=JNTU&CollegeCode=STC&ShortName=STC&ApprovedBy=AICTE"
+                + "&UniversityPlace=Anantapur&SubHeading=Autonomous"));
+            // A changed Web.config restarts the site, as a new start would.
+            File.SetLastWriteTimeUtc(Path.Combine(SmsTests.Run(), "..", "site", "Web.config"), DateTime.UtcNow);
+            for (int i = 0; i < 60 && Get("ajax/call.ashx?method=get_CollegeName") != name; i++)
+                System.Threading.Thread.Sleep(500);
+            Assert.Contains("<span class='reportHeading1'>" + name + "::", Get("ajax/call.ashx?method=JNTUReportHead"));
             Assert.Equal("127.0.0.1:8025/sendsms", Get("ajax/call.ashx?method=get_SMSUrl"));
         }
 
