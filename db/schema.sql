@@ -161,10 +161,12 @@ CREATE TABLE IF NOT EXISTS tblStudentFeedback (SerialNo INT NOT NULL, QuestionId
 CREATE TABLE IF NOT EXISTS tblActivityFeedback (RollNo VARCHAR(15) NOT NULL, QuestionId INT NOT NULL, GradeId INT NOT NULL, TermId INT NULL, PostedDate DATETIME NULL) ENGINE=InnoDB;
 -- the per-class tables (attendance, marks) made by uspCreateAttendanceTables / uspCreateMarksTables (db/procedures/CAPAdminDAL.sql):
 -- TableName is the base name; the tables are <TableName>_AttendancePeriods, _Attendance, _AttendanceHeld, _AttendanceAttend, _Marks, _FinalMarks.
--- uspGetClassTableName gives (and registers) the base name of a class for the current academic year.
-CREATE TABLE IF NOT EXISTS tblClassTables (CourseId INT NOT NULL, BranchId INT NOT NULL, SemesterId INT NOT NULL, SectionId INT NOT NULL, AcadamicYear INT NOT NULL,
-  TableName VARCHAR(50) NOT NULL, HasAttendance TINYINT(1) NOT NULL DEFAULT 0, HasMarks TINYINT(1) NOT NULL DEFAULT 0, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
-  PRIMARY KEY (BranchId, SemesterId, SectionId, AcadamicYear), UNIQUE KEY uqClassTableName (TableName)) ENGINE=InnoDB;
+-- uspGetClassTableName gives (and registers) the base name of a class for the current academic year: tblclass<ClassTableId>, never used again;
+-- uspDeleteBranch drops a deleted branch's tables.
+CREATE TABLE IF NOT EXISTS tblClassTables (ClassTableId INT NOT NULL AUTO_INCREMENT, CourseId INT NOT NULL, BranchId INT NOT NULL, SemesterId INT NOT NULL,
+  SectionId INT NOT NULL, AcadamicYear INT NOT NULL, TableName VARCHAR(50) NULL, HasAttendance TINYINT(1) NOT NULL DEFAULT 0, HasMarks TINYINT(1) NOT NULL DEFAULT 0,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, PRIMARY KEY (BranchId, SemesterId, SectionId, AcadamicYear), UNIQUE KEY uqClassTableId (ClassTableId),
+  UNIQUE KEY uqClassTableName (TableName)) ENGINE=InnoDB;
 -- who teaches a subject to a section (SectionName: the section's id); Sessions and AttendancePermission as the screen sends them
 CREATE TABLE IF NOT EXISTS tblFacultyAssignments (SubjectId INT NOT NULL, EmployeeId INT NOT NULL, SectionName INT NOT NULL DEFAULT 1, BranchId INT NOT NULL, SemesterId INT NOT NULL,
   Sessions VARCHAR(10) NULL, AttendancePermission VARCHAR(10) NULL, PRIMARY KEY (SubjectId, EmployeeId, SectionName), KEY ixFacultyClass (BranchId, SemesterId, SectionName),
@@ -220,7 +222,7 @@ CREATE TABLE IF NOT EXISTS tblEmployees (
   BloodGroup VARCHAR(5) NULL,
   EmergencyContactNo VARCHAR(30) NULL,
   CasteId INT NULL,
-  Status CHAR(1) NOT NULL DEFAULT 'W',
+  Status CHAR(1) NOT NULL DEFAULT 'P',
   ResignDate DATE NULL,
   UNIQUE KEY uqEmployeeCode (EmployeeCode),
   KEY ixEmpDept (DepartmentId),
@@ -276,6 +278,11 @@ CREATE TABLE IF NOT EXISTS tblOtherAllowanceDetails (
   PRIMARY KEY (EmployeeId, AllowanceId, MonthName),
   CONSTRAINT fkOthAllEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
   CONSTRAINT fkOthAllHead FOREIGN KEY (AllowanceId) REFERENCES tblAllowances (AllowanceId)
+) ENGINE=InnoDB;
+-- pay heads of a designation with their monthly amounts (SqlBulkCopy in InsertUpdateSalaryHeads: SalaryHeadId, SalaryHead, Amount, DesignationId)
+CREATE TABLE IF NOT EXISTS tblSalaryHeads (
+  SalaryHeadId INT NOT NULL PRIMARY KEY, SalaryHead VARCHAR(50) NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, DesignationId INT NOT NULL,
+  UNIQUE KEY uqSalaryHead (DesignationId, SalaryHead), CONSTRAINT fkSalaryHeadDesig FOREIGN KEY (DesignationId) REFERENCES tblDesignations (DesignationId)
 ) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblLoans (
   LoanId INT NOT NULL AUTO_INCREMENT PRIMARY KEY, EmployeeId INT NOT NULL, LoanAmount INT NOT NULL, InterestRate DECIMAL(6,2) NOT NULL DEFAULT 0,

@@ -24,15 +24,29 @@ CREATE PROCEDURE uspGetStudentsDayAttendance(IN p_CourseId INT, IN p_BranchId IN
   OUT p_TableName VARCHAR(50), IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11), IN p_IsForGeneralReport TINYINT(1))
 BEGIN
   DECLARE v_D DATE DEFAULT fnToDate(p_DOA);
+  DECLARE v_Cols, v_Range VARCHAR(1000);
   SET p_Section = IF(IFNULL(p_Section, 0) = 0, 1, p_Section);
   CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
   CALL uspP3ClassStudents(p_BranchId, p_SemesterId, p_Section);
   IF IFNULL(p_IsForGeneralReport, 0) = 1 THEN
     CALL uspP3Slots(p_TableName, IFNULL(fnToDate(p_FromDate), '1900-01-01'), IFNULL(fnToDate(p_ToDate), '9999-12-31'), p_BranchId, p_SemesterId, p_Section);
-    SELECT DOA DOAttendance, DATE_FORMAT(DOA, '%d/%m/%Y') DOA, COUNT(DISTINCT Period) NoOfPeriods, BatchId FROM tmpP3Held GROUP BY DOA, BatchId ORDER BY DOA, BatchId;
-    SELECT m.RollNo, DATE_FORMAT(m.DOA, '%d/%m/%Y') DOA, st.StudentId, COUNT(DISTINCT m.Period) NoOfPeriods, 0 BatchId
+    -- a day's row (its periods, and those held for the whole class) and a row a day and lab batch; a student's row a day (his marks, and the
+    -- periods he was absent in those held for him); read by GetGeneralAttendanceData and, by the period columns, GetGeneralAttendanceData_Old
+    SELECT GROUP_CONCAT(COLUMN_NAME ORDER BY CAST(SUBSTRING(COLUMN_NAME, 7) AS UNSIGNED)) INTO v_Cols
+    FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(CONCAT(p_TableName, '_attendanceperiods')) AND COLUMN_NAME REGEXP '^Period[0-9]+$';
+    DROP TEMPORARY TABLE IF EXISTS tmpP3Day0, tmpP3DayB, tmpP3Absent;
+    CREATE TEMPORARY TABLE tmpP3Day0 ENGINE=MEMORY SELECT DOA, COUNT(DISTINCT Period) n FROM tmpP3Held WHERE BatchId = 0 GROUP BY DOA;
+    CREATE TEMPORARY TABLE tmpP3DayB ENGINE=MEMORY SELECT DOA, BatchId, COUNT(DISTINCT Period) n FROM tmpP3Held WHERE BatchId > 0 GROUP BY DOA, BatchId;
+    CREATE TEMPORARY TABLE tmpP3Absent ENGINE=MEMORY SELECT m.RollNo, m.DOA, COUNT(DISTINCT m.Period) n
     FROM tmpP3Marks m JOIN tmpP3Students st ON st.RollNo = m.RollNo JOIN tmpP3Held h ON h.DOA = m.DOA AND h.Period = m.Period AND h.BatchId IN (0, st.BatchId)
-    WHERE m.Status = 'A' GROUP BY m.RollNo, m.DOA, st.StudentId;
+    WHERE m.Status = 'A' GROUP BY m.RollNo, m.DOA;
+    SET v_Range = CONCAT(' BETWEEN ''', IFNULL(fnToDate(p_FromDate), '1900-01-01'), ''' AND ''', IFNULL(fnToDate(p_ToDate), '9999-12-31'), '''');
+    CALL uspExecSql(CONCAT('SELECT p.DOAttendance, DATE_FORMAT(p.DOAttendance, ''%d/%m/%Y'') DOA, ', v_Cols, ', IFNULL(d.n, 0) NoOfPeriods, 0 BatchId FROM ',
+      p_TableName, '_AttendancePeriods p LEFT JOIN tmpP3Day0 d ON d.DOA = p.DOAttendance WHERE p.DOAttendance', v_Range,
+      ' UNION ALL SELECT NULL, DATE_FORMAT(DOA, ''%d/%m/%Y''), ', REGEXP_REPLACE(v_Cols, 'Period[0-9]+', 'NULL'), ', n, BatchId FROM tmpP3DayB ORDER BY 2, 1 DESC'));
+    CALL uspExecSql(CONCAT('SELECT a.RollNo, a.DOAttendance, DATE_FORMAT(a.DOAttendance, ''%d/%m/%Y'') DOA, a.', REPLACE(v_Cols, ',', ', a.'),
+      ', st.StudentId, IFNULL(x.n, 0) NoOfPeriods, 0 BatchId FROM ', p_TableName, '_Attendance a JOIN tmpP3Students st ON st.RollNo = a.RollNo',
+      ' LEFT JOIN tmpP3Absent x ON x.RollNo = a.RollNo AND x.DOA = a.DOAttendance WHERE a.DOAttendance', v_Range, ' ORDER BY a.RollNo, a.DOAttendance'));
     SELECT StudentId, RollNo, StudentName, JoinDate, BatchId FROM tmpP3Students ORDER BY RollNo;
   ELSE
     IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date of attendance'; END IF;

@@ -271,7 +271,7 @@ BEGIN
   DELETE FROM tmpP5Busy WHERE NOT (StartTime < v_To AND EndTime > v_From);
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, d.DepartmentName Department, g.Designation, e.CellPhone
   FROM tblEmployees e LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId LEFT JOIN tblDesignations g ON g.DesignationId = e.DesignationId
-  WHERE e.EmployeeType = 'T' AND e.Status = 'W' AND (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId)
+  WHERE e.EmployeeType = 'T' AND e.Status = 'P' AND (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId)
     AND NOT EXISTS (SELECT 1 FROM tmpP5Busy x WHERE x.EmployeeId = e.EmployeeId)
     AND NOT EXISTS (SELECT 1 FROM tblEmployeeLeaves l WHERE l.EmployeeId = e.EmployeeId AND v_D BETWEEN l.LeaveFrom AND IFNULL(l.LeaveTo, l.LeaveFrom))
   ORDER BY e.EmployeeName;

@@ -248,7 +248,7 @@ BEGIN
   WHERE (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId);
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, IFNULL(SUM(l.Periods), 0) TotalPeriods
   FROM tblEmployees e LEFT JOIN tmpP5Load l ON l.EmployeeId = e.EmployeeId
-  WHERE e.EmployeeType = 'T' AND e.Status = 'W' AND (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId)
+  WHERE e.EmployeeType = 'T' AND e.Status = 'P' AND (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId)
   GROUP BY e.EmployeeId, e.EmployeeCode, e.EmployeeName ORDER BY e.EmployeeName;
   SELECT * FROM tmpP5Load ORDER BY EmployeeId, CourseName, BranchCode, SemesterName, SubjectCode;
   DROP TEMPORARY TABLE tmpP5Load;

@@ -4,11 +4,13 @@ DROP FUNCTION IF EXISTS ufnP7Date//
 CREATE FUNCTION ufnP7Date(p_Text VARCHAR(30)) RETURNS DATE DETERMINISTIC
 BEGIN
   DECLARE v VARCHAR(30) DEFAULT TRIM(p_Text);
+  DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL;
   IF v IS NULL OR v = '' THEN RETURN NULL; END IF;
   IF v REGEXP '^[0-9]{1,2}-[A-Za-z]{3}-[0-9]{4}' THEN RETURN STR_TO_DATE(LEFT(v, 11), '%d-%b-%Y'); END IF;
   IF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN RETURN DATE(v); END IF;
   IF v REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN RETURN STR_TO_DATE(LEFT(v, 10), '%d/%m/%Y'); END IF;
-  RETURN STR_TO_DATE(LEFT(v, 10), '%d-%m-%Y');
+  IF v REGEXP '^[0-9]{1,2}-[0-9]{1,2}-[0-9]{4}' THEN RETURN STR_TO_DATE(LEFT(v, 10), '%d-%m-%Y'); END IF;
+  RETURN NULL;
 END//
 -- the marks table of a course's branch and batch (made with its credits table when missing)
 DROP PROCEDURE IF EXISTS uspP7MarksTable//

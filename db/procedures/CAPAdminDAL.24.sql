@@ -26,7 +26,7 @@ BEGIN
   DECLARE v_D DATE DEFAULT ufnP7Date(p_EDate);
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, d.DepartmentCode, g.Designation FROM tblEmployees e LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
     LEFT JOIN tblDesignations g ON g.DesignationId = e.DesignationId
-    WHERE e.Status = 'W' AND NOT EXISTS (SELECT 1 FROM tblInvigilations i WHERE i.EmployeeId = e.EmployeeId AND i.InvDate = v_D
+    WHERE e.Status <> 'R' AND NOT EXISTS (SELECT 1 FROM tblInvigilations i WHERE i.EmployeeId = e.EmployeeId AND i.InvDate = v_D
       AND (p_FTime IS NULL OR i.FromTime IS NULL OR (i.FromTime < IFNULL(p_TTime, '99') AND IFNULL(i.ToTime, '99') > p_FTime)))
     AND NOT EXISTS (SELECT 1 FROM tblLeaveRequests l WHERE l.EmployeeId = e.EmployeeId AND l.Status IN ('Approved', 'Recommended', 'Pending') AND v_D BETWEEN l.FromDate AND l.ToDate)
     ORDER BY e.EmployeeName;
@@ -50,7 +50,7 @@ DROP PROCEDURE IF EXISTS uspgetEmployees//
 CREATE PROCEDURE uspgetEmployees(IN p_DepartmentId INT)
 BEGIN
   SELECT EmployeeId, EmployeeCode, EmployeeName, CONCAT(EmployeeCode, ' - ', EmployeeName) CodeName FROM tblEmployees
-  WHERE Status = 'W' AND (IFNULL(p_DepartmentId, 0) = 0 OR DepartmentId = p_DepartmentId) ORDER BY EmployeeName;
+  WHERE Status <> 'R' AND (IFNULL(p_DepartmentId, 0) = 0 OR DepartmentId = p_DepartmentId) ORDER BY EmployeeName;
 END//
 -- the sets seated in a room at an exam: each set's roll numbers and how many students it holds
 DROP PROCEDURE IF EXISTS uspgetBenches//
@@ -134,7 +134,7 @@ DROP PROCEDURE IF EXISTS uspShowDesignationStaff//
 CREATE PROCEDURE uspShowDesignationStaff(IN p_strDesig VARCHAR(200))
 BEGIN
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, g.Designation FROM tblEmployees e JOIN tblDesignations g ON g.DesignationId = e.DesignationId
-  WHERE e.Status = 'W' AND FIND_IN_SET(e.DesignationId, REPLACE(p_strDesig, ' ', '')) > 0 ORDER BY g.Designation, e.EmployeeName;
+  WHERE e.Status <> 'R' AND FIND_IN_SET(e.DesignationId, REPLACE(p_strDesig, ' ', '')) > 0 ORDER BY g.Designation, e.EmployeeName;
 END//
 DROP PROCEDURE IF EXISTS uspGetmaxassignmentnumber//
 CREATE PROCEDURE uspGetmaxassignmentnumber()
@@ -173,7 +173,7 @@ END//
 DROP PROCEDURE IF EXISTS uspGetStaff//
 CREATE PROCEDURE uspGetStaff(IN p_DeptId INT)
 BEGIN
-  SELECT EmployeeId, EmployeeCode, EmployeeName FROM tblEmployees WHERE Status = 'W' AND (IFNULL(p_DeptId, 0) = 0 OR DepartmentId = p_DeptId) ORDER BY EmployeeName;
+  SELECT EmployeeId, EmployeeCode, EmployeeName FROM tblEmployees WHERE Status <> 'R' AND (IFNULL(p_DeptId, 0) = 0 OR DepartmentId = p_DeptId) ORDER BY EmployeeName;
 END//
 -- work given to an employee between two dates
 DROP PROCEDURE IF EXISTS uspGetAssignments//
@@ -282,7 +282,7 @@ CREATE PROCEDURE uspShowStaff(IN p_Period INT, IN p_EmployeeId INT, IN p_DeptId 
 BEGIN
   DECLARE v_D DATE DEFAULT CURDATE();
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, p.DepartmentCode FROM tblEmployees e LEFT JOIN tblDepartments p ON p.DepartmentId = e.DepartmentId
-  WHERE e.Status = 'W' AND (p_EmployeeId IS NULL OR e.EmployeeId <> p_EmployeeId) AND (p_DeptId IS NULL OR e.DepartmentId = p_DeptId)
+  WHERE e.Status <> 'R' AND (p_EmployeeId IS NULL OR e.EmployeeId <> p_EmployeeId) AND (p_DeptId IS NULL OR e.DepartmentId = p_DeptId)
     AND NOT EXISTS (SELECT 1 FROM tblFacultyAssignments f JOIN tblTimeTableDetails d ON d.SubjectId = f.SubjectId JOIN tblTimeTable t ON t.SelectionId = d.SelectionId
       AND t.SectionId = f.SectionName WHERE f.EmployeeId = e.EmployeeId AND d.Period = p_Period AND d.DayId = WEEKDAY(v_D) + 1
       AND t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D))

@@ -87,7 +87,7 @@ CREATE PROCEDURE uspGetEmployeeCheckListReport(IN p_DepartmentId INT)
 BEGIN
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, g.Designation, d.DepartmentName
     FROM tblEmployees e LEFT JOIN tblDesignations g ON g.DesignationId = e.DesignationId LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
-    WHERE (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId) AND e.Status = 'W' ORDER BY d.DepartmentName, e.EmployeeName;
+    WHERE (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId) AND e.ResignDate IS NULL ORDER BY d.DepartmentName, e.EmployeeName;
   SELECT CId, CName FROM tblCertificates WHERE CType IN ('E', 'B') ORDER BY CName;
   SELECT l.EmployeeId, l.CId, l.OriginalZerox, l.DOS, l.FileFullName FROM tblEmpCheckList l JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
     WHERE p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId;

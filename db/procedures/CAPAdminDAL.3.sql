@@ -288,7 +288,7 @@ BEGIN
     FROM tblFacultyAssignments f JOIN tblSubjects s ON s.SubjectId = f.SubjectId JOIN tblEmployees e ON e.EmployeeId = f.EmployeeId
     WHERE f.BranchId = p_BranchId AND f.SemesterId = p_SemesterId AND (IFNULL(p_Section, 0) = 0 OR f.SectionName = p_Section) ORDER BY s.SubjectName, f.SectionName;
   SELECT SubjectId, SubjectCode, SubjectName, ShortForm, SubjectType FROM tblSubjects WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId ORDER BY SubjectName;
-  SELECT e.EmployeeId, e.EmployeeName, e.DepartmentId FROM tblEmployees e WHERE e.EmployeeType = 'T' AND e.Status = 'W' ORDER BY e.EmployeeName;
+  SELECT e.EmployeeId, e.EmployeeName, e.DepartmentId FROM tblEmployees e WHERE e.EmployeeType = 'T' AND e.ResignDate IS NULL ORDER BY e.EmployeeName;
 END//
 -- the faculty of a section's subjects given by subject code (aligned comma lists of codes and employee ids)
 DROP PROCEDURE IF EXISTS uspUpdateTimeTableEmployeeIds//

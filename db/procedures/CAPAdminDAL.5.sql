@@ -280,14 +280,14 @@ BEGIN
     LEFT JOIN tblRollNumbers rn ON rn.RollNo = t.RollNo ORDER BY t.DOR, t.ReceiptNo;
   DROP TEMPORARY TABLE tmpDayReg;
 END//
--- the table of a batch's external marks (its credits in the same name with Credits for Marks): tblBatch<batch>_<course>_Marks
+-- the table of a branch's batch's external marks (Part 7's: registered in tblMarksTables, made where missing by uspP7MarksTable)
 DROP PROCEDURE IF EXISTS uspGetExternalMarksTable//
-CREATE PROCEDURE uspGetExternalMarksTable(IN p_CourseId INT, IN p_Batch INT, OUT p_TableName VARCHAR(50))
+CREATE PROCEDURE uspGetExternalMarksTable(IN p_CourseId INT, IN p_BranchId INT, IN p_Batch INT, OUT p_TableName VARCHAR(50))
 BEGIN
-  SET p_TableName = CONCAT('tblBatch', IFNULL(p_Batch, 0), '_', p_CourseId, '_Marks');
+  CALL uspP7MarksTable(p_CourseId, p_BranchId, p_Batch, NULL, NULL, p_TableName);
 END//
--- external marks entry: a class's students (a batch's when Year is given), the marks semester's subjects, the marks entered (when the batch's
--- external marks table is there); TableName that table
+-- external marks entry: a class's students (a batch's when Year is given), the marks semester's subjects, the marks entered in it;
+-- TableName the batch's external marks table
 DROP PROCEDURE IF EXISTS uspGetStudentsListToExternalMarksEntry//
 CREATE PROCEDURE uspGetStudentsListToExternalMarksEntry(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_MarksSemester INT,
   IN p_Year VARCHAR(4), OUT p_TableName VARCHAR(50), IN p_examsystem CHAR(1))
@@ -298,7 +298,7 @@ BEGIN
   IF v_Batch IS NULL THEN
     SELECT MAX(Batch) INTO v_Batch FROM tblRollNumbers WHERE CId = p_CourseId AND BranchId = p_BranchId AND (p_SemesterId IS NULL OR SemesterId = p_SemesterId);
   END IF;
-  CALL uspGetExternalMarksTable(p_CourseId, v_Batch, p_TableName);
+  CALL uspGetExternalMarksTable(p_CourseId, p_BranchId, v_Batch, p_TableName);
   SELECT NULLIF(Regulation, '') INTO v_Reg FROM tblBatchRegulation WHERE CourseId = p_CourseId AND Batch = v_Batch;
   IF v_Reg IS NULL THEN SELECT NULLIF(Regulation, '') INTO v_Reg FROM tblSemesters WHERE SemesterId = v_Sem; END IF;
   DROP TEMPORARY TABLE IF EXISTS tmpExtStudents;
@@ -308,11 +308,11 @@ BEGIN
   SELECT StudentId, RollNo, StudentName, SectionId, Batch, IFNULL(p_examsystem, 'M') ExamSystem FROM tmpExtStudents ORDER BY RollNo;
   SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.ShortForm, s.SubjectType, s.Credits, s.IntMaxMarks, s.ExtMaxMarks, s.ExtPassMarks, s.TotalPassMarks
     FROM tblSubjects s WHERE s.BranchId = p_BranchId AND s.SemesterId = v_Sem AND (v_Reg IS NULL OR s.Regulation = v_Reg) ORDER BY s.DisplayOrder, s.SubjectCode;
-  IF EXISTS (SELECT 1 FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(p_TableName) AND COLUMN_NAME = 'RollNo') THEN
-    SET @uspSLEM = CONCAT('SELECT m.* FROM ', p_TableName, ' m JOIN tmpExtStudents t ON t.RollNo = m.RollNo ORDER BY m.RollNo');
-    PREPARE st FROM @uspSLEM; EXECUTE st; DEALLOCATE PREPARE st;
+  IF p_TableName IS NOT NULL THEN
+    SET @uspSLEM = CONCAT('SELECT t.RollNo, m.* FROM ', p_TableName, ' m JOIN tmpExtStudents t ON t.StudentId = m.StudentId WHERE m.SemesterId = ? ORDER BY t.RollNo, m.SubjectId'), @s = v_Sem;
+    PREPARE st FROM @uspSLEM; EXECUTE st USING @s; DEALLOCATE PREPARE st;
   ELSE
-    SELECT RollNo FROM tmpExtStudents WHERE 1 = 0;
+    SELECT RollNo, StudentId FROM tmpExtStudents WHERE 1 = 0;
   END IF;
   DROP TEMPORARY TABLE tmpExtStudents;
 END//

@@ -195,14 +195,14 @@ BEGIN
   END IF;
 END//
 -- marks of an earlier semester (SemesterId1) of a branch's students now in SemesterId (or of a batch): the students, the subjects, the marks entered
--- (when the batch's external marks table is there); the theory and lab max marks, TableName that table
+-- (I internal / E external); the theory and lab max marks; TableName the batch's external marks table
 DROP PROCEDURE IF EXISTS uspGetStudentsToPreviousMarks//
 CREATE PROCEDURE uspGetStudentsToPreviousMarks(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SemesterId1 INT, IN p_ExamType CHAR(1), IN p_Batch INT,
   OUT p_TheoryMaxMarks INT, OUT p_LabMaxMarks INT, OUT p_TableName VARCHAR(50))
 BEGIN
   DECLARE v_Batch INT DEFAULT NULLIF(p_Batch, 0);
   IF v_Batch IS NULL THEN SELECT MAX(Batch) INTO v_Batch FROM tblRollNumbers WHERE CId = p_CourseId AND BranchId = p_BranchId AND SemesterId = p_SemesterId; END IF;
-  CALL uspGetExternalMarksTable(p_CourseId, v_Batch, p_TableName);
+  CALL uspGetExternalMarksTable(p_CourseId, p_BranchId, v_Batch, p_TableName);
   SELECT IFNULL(MAX(IF(SubjectType = 'L', NULL, IF(p_ExamType = 'I', IntMaxMarks, ExtMaxMarks))), 0), IFNULL(MAX(IF(SubjectType = 'L', IF(p_ExamType = 'I', IntMaxMarks, ExtMaxMarks), NULL)), 0)
     INTO p_TheoryMaxMarks, p_LabMaxMarks FROM tblSubjects WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId1;
   DROP TEMPORARY TABLE IF EXISTS tmpPrevStudents;
@@ -211,11 +211,12 @@ BEGIN
   SELECT StudentId, RollNo, StudentName, SectionId, Batch FROM tmpPrevStudents ORDER BY RollNo;
   SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.ShortForm, s.SubjectType, s.Credits, s.IntMaxMarks, s.ExtMaxMarks FROM tblSubjects s JOIN tblSemesters sm ON sm.SemesterId = s.SemesterId
     WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId1 AND (IFNULL(sm.Regulation, '') = '' OR s.Regulation = sm.Regulation) ORDER BY s.DisplayOrder, s.SubjectCode;
-  IF EXISTS (SELECT 1 FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(p_TableName) AND COLUMN_NAME = 'RollNo') THEN
-    SET @uspGSPM = CONCAT('SELECT m.* FROM ', p_TableName, ' m JOIN tmpPrevStudents t ON t.RollNo = m.RollNo ORDER BY m.RollNo');
-    PREPARE st FROM @uspGSPM; EXECUTE st; DEALLOCATE PREPARE st;
+  IF p_TableName IS NOT NULL THEN
+    SET @uspGSPM = CONCAT('SELECT t.RollNo, m.* FROM ', p_TableName, ' m JOIN tmpPrevStudents t ON t.StudentId = m.StudentId WHERE m.SemesterId = ? ',
+      'AND (? IS NULL OR m.MarksType = ?) ORDER BY t.RollNo, m.SubjectId'), @s = p_SemesterId1, @t = IF(p_ExamType IN ('I', 'E'), p_ExamType, NULL);
+    PREPARE st FROM @uspGSPM; EXECUTE st USING @s, @t, @t; DEALLOCATE PREPARE st;
   ELSE
-    SELECT RollNo FROM tmpPrevStudents WHERE 1 = 0;
+    SELECT RollNo, StudentId FROM tmpPrevStudents WHERE 1 = 0;
   END IF;
   DROP TEMPORARY TABLE tmpPrevStudents;
 END//

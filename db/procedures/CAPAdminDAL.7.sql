@@ -76,6 +76,23 @@ BEGIN
   SELECT d.CourseId, d.YearId, y.YearName, DATE_FORMAT(d.DueDate, '%d-%b-%Y') DueDate, d.FineAmount FROM tblExamDueDates d JOIN tblYears y ON y.YearId = d.YearId
     WHERE d.CourseId = p_CourseId AND (p_YearId IS NULL OR d.YearId = p_YearId) ORDER BY y.YearNo, d.DueDate;
 END//
+-- invigilation duties (Part 7's tblInvigilations) between two dates, of a department or an employee: the duties, then their count an employee
+DROP PROCEDURE IF EXISTS uspShowInvigilations//
+CREATE PROCEDURE uspShowInvigilations(IN p_DepartmentId INT, IN p_EmployeeId INT, IN p_FromDate DATETIME, IN p_ToDate DATETIME)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS tmpInvDuties;
+  CREATE TEMPORARY TABLE tmpInvDuties AS
+    SELECT i.SerialNo, i.InvDate, i.FromTime, i.ToTime, i.RoomNo, s.SubjectCode, s.SubjectName, e.EmployeeId, e.EmployeeCode, e.EmployeeName, dp.DepartmentCode, d.Designation
+      FROM tblInvigilations i JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId LEFT JOIN tblDepartments dp ON dp.DepartmentId = e.DepartmentId
+      LEFT JOIN tblInvDesignations d ON d.DesigId = i.DesigId LEFT JOIN tblSubjects s ON s.SubjectId = i.SubjectId
+      WHERE i.InvDate BETWEEN DATE(p_FromDate) AND DATE(p_ToDate) AND (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId)
+        AND (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId);
+  SELECT SerialNo, DATE_FORMAT(InvDate, '%d-%b-%Y') InvDate, FromTime, ToTime, RoomNo, SubjectCode, SubjectName, EmployeeId, EmployeeCode, EmployeeName, DepartmentCode,
+      Designation FROM tmpInvDuties ORDER BY tmpInvDuties.InvDate, FromTime, EmployeeName;
+  SELECT EmployeeId, EmployeeCode, EmployeeName, DepartmentCode, COUNT(*) Duties FROM tmpInvDuties GROUP BY EmployeeId, EmployeeCode, EmployeeName, DepartmentCode
+    ORDER BY EmployeeName;
+  DROP TEMPORARY TABLE tmpInvDuties;
+END//
 -- question paper of an exam's subject
 DROP PROCEDURE IF EXISTS uspSaveExampaper//
 CREATE PROCEDURE uspSaveExampaper(OUT p_SerialNo INT, IN p_ExamDate VARCHAR(11), IN p_ExamId INT, IN p_SubjectId INT)

@@ -44,10 +44,24 @@ CREATE PROCEDURE uspUpdateBranch(IN p_BranchId INT, IN p_DepartmentId INT, IN p_
 BEGIN
   UPDATE tblBranches SET DepartmentId = NULLIF(p_DepartmentId, 0), Sections = IF(IFNULL(p_Sections, 0) > 0, p_Sections, Sections) WHERE BranchId = p_BranchId;
 END//
+-- a branch no longer referred to; its per-class tables go with it
 DROP PROCEDURE IF EXISTS uspDeleteBranch//
 CREATE PROCEDURE uspDeleteBranch(IN p_BranchId INT)
 BEGIN
+  DECLARE v_T VARCHAR(50);
+  DECLARE v_Done INT DEFAULT 0;
+  DECLARE cur CURSOR FOR SELECT t.TABLE_NAME FROM information_schema.TABLES t JOIN tblClassTables c ON LEFT(t.TABLE_NAME, LENGTH(c.TableName) + 1) = CONCAT(c.TableName, '_')
+    WHERE t.TABLE_SCHEMA = DATABASE() AND c.BranchId = p_BranchId;
+  DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   DELETE FROM tblBranches WHERE BranchId = p_BranchId;
+  OPEN cur;
+  l: LOOP
+    FETCH cur INTO v_T;
+    IF v_Done = 1 THEN LEAVE l; END IF;
+    CALL uspExecSql(CONCAT('DROP TABLE IF EXISTS `', v_T, '`'));
+  END LOOP;
+  CLOSE cur;
+  DELETE FROM tblClassTables WHERE BranchId = p_BranchId;
 END//
 -- a date as the code writes it (dd-MMM-yyyy, dd/MM/yyyy, dd-MM-yyyy, yyyy-MM-dd, dd MMM yyyy); NULL when empty
 DROP FUNCTION IF EXISTS fnToDate//
@@ -84,12 +98,12 @@ BEGIN
   DECLARE v_Year INT;
   SELECT IFNULL((SELECT MAX(FromYear) FROM tblAcadamicYear), YEAR(CURDATE())) INTO v_Year;
   SET p_SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId);
-  SELECT TableName INTO p_TableName FROM tblClassTables WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = p_SectionId AND AcadamicYear = v_Year;
-  IF p_TableName IS NULL THEN
-    SET p_TableName = CONCAT('tblclass', v_Year, '_', p_BranchId, '_', p_SemesterId, '_', p_SectionId);
-    INSERT INTO tblClassTables (CourseId, BranchId, SemesterId, SectionId, AcadamicYear, TableName)
-      VALUES (IFNULL(p_CourseId, (SELECT CourseId FROM tblBranches WHERE BranchId = p_BranchId)), p_BranchId, p_SemesterId, p_SectionId, v_Year, p_TableName);
+  INSERT IGNORE INTO tblClassTables (CourseId, BranchId, SemesterId, SectionId, AcadamicYear)
+    VALUES (IFNULL(p_CourseId, (SELECT CourseId FROM tblBranches WHERE BranchId = p_BranchId)), p_BranchId, p_SemesterId, p_SectionId, v_Year);
+  IF ROW_COUNT() > 0 THEN
+    UPDATE tblClassTables SET TableName = CONCAT('tblclass', ClassTableId) WHERE ClassTableId = LAST_INSERT_ID();
   END IF;
+  SELECT TableName INTO p_TableName FROM tblClassTables WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = p_SectionId AND AcadamicYear = v_Year;
 END//
 DROP PROCEDURE IF EXISTS uspExecSql//
 CREATE PROCEDURE uspExecSql(IN p_Sql TEXT)

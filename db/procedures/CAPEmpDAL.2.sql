@@ -78,6 +78,17 @@ BEGIN
   FROM tblAllowances a LEFT JOIN tblOtherAllowanceDetails o ON o.AllowanceId = a.AllowanceId AND o.EmployeeId = p_EmployeeId AND o.MonthName = p_MonthName
   ORDER BY a.AllowanceName;
 END//
+-- a pay head of a designation (SalaryHeadId 0: new, taking the lowest free id as it reaches the DAL as TinyInt)
+DROP PROCEDURE IF EXISTS uspInsertUpdateSalaryHead//
+CREATE PROCEDURE uspInsertUpdateSalaryHead(IN p_SalaryHeadId INT, IN p_SalaryHead VARCHAR(50), IN p_Amount DOUBLE, IN p_DesignationId INT)
+BEGIN
+  IF IFNULL(p_SalaryHeadId, 0) > 0 THEN
+    UPDATE tblSalaryHeads SET SalaryHead = p_SalaryHead, Amount = IFNULL(p_Amount, 0), DesignationId = p_DesignationId WHERE SalaryHeadId = p_SalaryHeadId;
+  ELSE
+    INSERT INTO tblSalaryHeads (SalaryHeadId, SalaryHead, Amount, DesignationId) SELECT IFNULL(MIN(t.Id + 1), 1), p_SalaryHead, IFNULL(p_Amount, 0), p_DesignationId
+      FROM (SELECT 0 Id UNION ALL SELECT SalaryHeadId FROM tblSalaryHeads) t WHERE NOT EXISTS (SELECT 1 FROM tblSalaryHeads u WHERE u.SalaryHeadId = t.Id + 1);
+  END IF;
+END//
 DROP PROCEDURE IF EXISTS uspInsertUpdateLoan//
 CREATE PROCEDURE uspInsertUpdateLoan(IN p_LoanId INT, IN p_EmployeeId INT, IN p_LoanAmount INT, IN p_InterestRate DOUBLE, IN p_LoanDate VARCHAR(11),
   IN p_LoanPurpose VARCHAR(50), IN p_EMI INT, IN p_RecoveryFrom VARCHAR(5), IN p_NoOfEMIs INT)

@@ -86,7 +86,7 @@ BEGIN
   SELECT StudentId INTO v_Id FROM tblRollNumbers WHERE RollNo = p_RollNo;
   SELECT r.StudentId, r.RollNo, r.StudentName, b.BranchName, s.SemesterName FROM tblRollNumbers r JOIN tblBranches b ON b.BranchId = r.BranchId
     LEFT JOIN tblSemesters s ON s.SemesterId = r.SemesterId WHERE r.StudentId = v_Id;
-  SELECT x.ReturnId returnid, x.IssueId, x.AccNo, t.Title, DATE_FORMAT(x.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(x.DOR, '%d-%b-%Y') DOR, x.FineAmount,
+  SELECT x.ReturnId returnid, x.IssueId, x.AccNo, t.Title, DATE_FORMAT(x.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(x.DOR, '%d-%b-%Y') DOR, x.FineAmount ChargedFine,
     IFNULL(x.FinePayable, x.FineAmount) - x.PaidAmount fineamount, x.PaidAmount
   FROM tblLibraryReturns x JOIN tblLibraryAccNumbers a ON a.AccNo = x.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
   WHERE x.StudentId = v_Id AND IFNULL(x.FinePayable, x.FineAmount) > x.PaidAmount ORDER BY x.DOR;

@@ -184,4 +184,23 @@ BEGIN
     LEFT JOIN tblEmployeesQualifications q ON q.EmployeeId = e.EmployeeId
   WHERE e.EmployeeCode = p_EmpCode;
 END//
+-- a month's pay of the designation's working staff (MonthName as the allowances keep it, e.g. Mar24): 0 each employee with his pay heads,
+-- other allowances, standing deductions and net; 1 the designation's pay heads; 2 the allowances and 3 the deductions by employee
+DROP PROCEDURE IF EXISTS uspGeneratePaySlipByDesignation//
+CREATE PROCEDURE uspGeneratePaySlipByDesignation(IN p_DesignationId INT, IN p_MonthName VARCHAR(5))
+BEGIN
+  DECLARE v_Heads DECIMAL(18,2) DEFAULT (SELECT IFNULL(SUM(Amount), 0) FROM tblSalaryHeads WHERE DesignationId = p_DesignationId);
+  SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, g.Designation, d.DepartmentName, e.BankName, e.BankAcNo, e.PFNo, p_MonthName MonthName, v_Heads PayHeads,
+    (SELECT IFNULL(SUM(o.Amount), 0) FROM tblOtherAllowanceDetails o WHERE o.EmployeeId = e.EmployeeId AND o.MonthName = p_MonthName) Allowances,
+    (SELECT IFNULL(SUM(s.Amount), 0) FROM tblSalaryDeductions s WHERE s.EmployeeId = e.EmployeeId) Deductions,
+    v_Heads + (SELECT IFNULL(SUM(o.Amount), 0) FROM tblOtherAllowanceDetails o WHERE o.EmployeeId = e.EmployeeId AND o.MonthName = p_MonthName)
+      - (SELECT IFNULL(SUM(s.Amount), 0) FROM tblSalaryDeductions s WHERE s.EmployeeId = e.EmployeeId) NetPay
+  FROM tblEmployees e JOIN tblDesignations g ON g.DesignationId = e.DesignationId LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
+  WHERE e.DesignationId = p_DesignationId AND e.Status = 'P' ORDER BY e.EmployeeName;
+  SELECT SalaryHeadId, SalaryHead, Amount FROM tblSalaryHeads WHERE DesignationId = p_DesignationId ORDER BY SalaryHeadId;
+  SELECT o.EmployeeId, a.AllowanceName, o.Amount FROM tblOtherAllowanceDetails o JOIN tblAllowances a ON a.AllowanceId = o.AllowanceId
+    JOIN tblEmployees e ON e.EmployeeId = o.EmployeeId WHERE e.DesignationId = p_DesignationId AND e.Status = 'P' AND o.MonthName = p_MonthName ORDER BY o.EmployeeId, a.AllowanceName;
+  SELECT s.EmployeeId, h.DeductionHead, s.Amount FROM tblSalaryDeductions s JOIN tblDeductionHeads h ON h.DeductionId = s.DeductionId
+    JOIN tblEmployees e ON e.EmployeeId = s.EmployeeId WHERE e.DesignationId = p_DesignationId AND e.Status = 'P' ORDER BY s.EmployeeId, h.DeductionHead;
+END//
 DELIMITER ;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
+using static CAP.Tests.Part01Db;
 
 namespace CAP.Tests
 {
@@ -15,7 +16,7 @@ namespace CAP.Tests
         static int Certificate(string name, char type)
         {
             Assert.Equal("", new CAPAdminDAL().InsertUpdateCertificate(0, name, type));
-            return Part01Db.Int("select CId from tblCertificates where CName=@p0", name);
+            return Int("select CId from tblCertificates where CName=@p0", name);
         }
 
         [Fact]
@@ -26,20 +27,20 @@ namespace CAP.Tests
             int cid = Certificate(name, 'S');
             try
             {
-                Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCertificate(0, name, 'S'));
+                Assert.Equal(Dup, dal.InsertUpdateCertificate(0, name, 'S'));
                 Assert.Equal("", dal.InsertUpdateCertificate(cid, name + "X", 'B'));
-                Assert.Contains(dal.GetCertificates().Rows.Cast<DataRow>(), r => r["CName"].ToString() == name + "X");
-                Assert.Contains(dal.GetCertificates('E', true).Rows.Cast<DataRow>(), r => Convert.ToInt32(r["CId"]) == cid);
-                Assert.DoesNotContain(dal.GetCertificates('E', false).Rows.Cast<DataRow>(), r => Convert.ToInt32(r["CId"]) == cid);
-                Assert.Contains(dal.GetCertificateTypes().Rows.Cast<DataRow>(), r => r["fullname"].ToString() == "Original");
+                Assert.Contains(dal.GetCertificates().All(), r => r["CName"].ToString() == name + "X");
+                Assert.Contains(dal.GetCertificates('E', true).All(), r => I(r["CId"]) == cid);
+                Assert.DoesNotContain(dal.GetCertificates('E', false).All(), r => I(r["CId"]) == cid);
+                Assert.Contains(dal.GetCertificateTypes().All(), r => r["fullname"].ToString() == "Original");
                 int id = c.Admit("CL" + c.Sfx, "Listed " + c.Sfx);
-                Part01Db.Exec("insert into tblCheckList (StudentId, CId) values (@p0, @p1)", id, cid);
-                Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteCertificate(cid));
-                Part01Db.Exec("delete from tblCheckList where CId=@p0", cid);
+                Exec("insert into tblCheckList (StudentId, CId) values (@p0, @p1)", id, cid);
+                Assert.Equal(InUse, dal.DeleteCertificate(cid));
+                Exec("delete from tblCheckList where CId=@p0", cid);
                 Assert.Equal("", dal.DeleteCertificate(cid));
-                Assert.DoesNotContain(dal.GetCertificates().Rows.Cast<DataRow>(), r => Convert.ToInt32(r["CId"]) == cid);
+                Assert.DoesNotContain(dal.GetCertificates().All(), r => I(r["CId"]) == cid);
             }
-            finally { Part01Db.Exec("delete from tblCheckList where CId=@p0", cid); Part01Db.Exec("delete from tblCertificates where CId=@p0", cid); }
+            finally { Exec("delete from tblCheckList where CId=@p0", cid); Exec("delete from tblCertificates where CId=@p0", cid); }
         }
 
         [Fact]
@@ -54,29 +55,24 @@ namespace CAP.Tests
                 string err;
                 DataSet ds = dal.ShowStudentCheckList(roll, out err);
                 Assert.Equal("", err);
-                Assert.Equal("N", ds.Tables[1].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["CId"]) == cid)["SStatus"]);
-                var list = new DataTable();
-                list.Columns.Add("StudentId", typeof(int)); list.Columns.Add("CId", typeof(int)); list.Columns.Add("OriginalZerox"); list.Columns.Add("DOS");
-                list.Rows.Add(id, cid, "O", "01-Aug-2023");
-                var originals = new DataTable();
-                foreach (string col in new[] { "SerialNo", "StudentId", "CId" }) originals.Columns.Add(col, typeof(int));
-                originals.Columns.Add("TransactionType"); originals.Columns.Add("TransactionDate"); originals.Columns.Add("Remarks");
-                originals.Rows.Add(0, id, cid, "R", "02-Aug-2024", "for a visa");
+                Assert.Equal("N", ds.Tables[1].All().Single(r => I(r["CId"]) == cid)["SStatus"]);
+                var list = Tbl("StudentId:i,CId:i,OriginalZerox,DOS", id, cid, "O", "01-Aug-2023");
+                var originals = Tbl("SerialNo:i,StudentId:i,CId:i,TransactionType,TransactionDate,Remarks", 0, id, cid, "R", "02-Aug-2024", "for a visa");
                 Assert.Equal("", dal.SaveStudentCheckList(id + ",", cid + ",", list, originals));
-                DataRow row = dal.ShowStudentCheckList(roll, out err).Tables[1].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["CId"]) == cid);
+                DataRow row = dal.ShowStudentCheckList(roll, out err).Tables[1].All().Single(r => I(r["CId"]) == cid);
                 Assert.Equal("Y", row["SStatus"]);
                 Assert.Equal("R", row["LastTransaction"]);
                 DataSet rep = dal.ShowStudentsCheckList(c.BranchId, c.Sem1, 2023);
-                Assert.Contains(rep.Tables[2].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["StudentId"]) == id && Convert.ToInt32(r["CId"]) == cid);
+                Assert.Contains(rep.Tables[2].All(), r => I(r["StudentId"]) == id && I(r["CId"]) == cid);
                 Assert.Equal("for a visa", dal.ShowStudentCheckList_Originals(roll).Rows[0]["Remarks"]);
                 dal.ShowStudentCheckList("NOSUCH" + c.Sfx, out err);
                 Assert.StartsWith("Invalid Roll No", err);
             }
             finally
             {
-                Part01Db.Exec("delete from tblCheckListOriginalsTransactions where CId=@p0", cid);
-                Part01Db.Exec("delete from tblCheckList where CId=@p0", cid);
-                Part01Db.Exec("delete from tblCertificates where CId=@p0", cid);
+                Exec("delete from tblCheckListOriginalsTransactions where CId=@p0", cid);
+                Exec("delete from tblCheckList where CId=@p0", cid);
+                Exec("delete from tblCertificates where CId=@p0", cid);
             }
         }
 
@@ -85,8 +81,8 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             string code = "E" + c.Sfx, cname = "Experience Letter " + c.Sfx;
-            Part01Db.Exec("insert into tblEmployees (EmployeeCode, EmployeeName, DepartmentId) values (@p0, @p1, @p2)", code, "Staff " + c.Sfx, c.DepartmentId);
-            int emp = Part01Db.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
+            Exec("insert into tblEmployees (EmployeeCode, EmployeeName, DepartmentId) values (@p0, @p1, @p2)", code, "Staff " + c.Sfx, c.DepartmentId);
+            int emp = Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
             int cid = Certificate(cname, 'E');
             try
             {
@@ -101,17 +97,17 @@ namespace CAP.Tests
                 Assert.Contains("value='05-Jan-2024'", html);
                 Assert.Contains("value='Update'", html);
                 string err;
-                Assert.Equal("Y", dal.ShowEmployeeCheckList(code, out err).Tables[1].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["CId"]) == cid)["SStatus"]);
+                Assert.Equal("Y", dal.ShowEmployeeCheckList(code, out err).Tables[1].All().Single(r => I(r["CId"]) == cid)["SStatus"]);
                 DataSet rep = dal.ShowEmployeeCheckList(c.DepartmentId);
-                Assert.Contains(rep.Tables[2].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["EmployeeId"]) == emp);
+                Assert.Contains(rep.Tables[2].All(), r => I(r["EmployeeId"]) == emp);
                 Assert.Equal("", dal.DeleteStaffCertificates(emp));
-                Assert.Equal("N", dal.ShowEmployeeCheckList(emp, out err).Tables[1].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["CId"]) == cid)["SStatus"]);
+                Assert.Equal("N", dal.ShowEmployeeCheckList(emp, out err).Tables[1].All().Single(r => I(r["CId"]) == cid)["SStatus"]);
             }
             finally
             {
-                Part01Db.Exec("delete from tblEmpCheckList where EmployeeId=@p0", emp);
-                Part01Db.Exec("delete from tblCertificates where CId=@p0", cid);
-                Part01Db.Exec("delete from tblEmployees where EmployeeId=@p0", emp);
+                Exec("delete from tblEmpCheckList where EmployeeId=@p0", emp);
+                Exec("delete from tblCertificates where CId=@p0", cid);
+                Exec("delete from tblEmployees where EmployeeId=@p0", emp);
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
+using static CAP.Tests.Part01Db;
 
 namespace CAP.Tests
 {
@@ -17,8 +18,8 @@ namespace CAP.Tests
         {
             foreach (string h in heads)
             {
-                Part01Db.Exec("delete from tblFeeTypes where RevenueId=(select RevenueId from tblRevenueHeads where RevenueName=@p0)", h);
-                Part01Db.Exec("delete from tblRevenueHeads where RevenueName=@p0 and RevenueId not in (select RevenueId from tblFeesDues)", h);
+                Exec("delete from tblFeeTypes where RevenueId=(select RevenueId from tblRevenueHeads where RevenueName=@p0)", h);
+                Exec("delete from tblRevenueHeads where RevenueName=@p0 and RevenueId not in (select RevenueId from tblFeesDues)", h);
             }
         }
 
@@ -26,18 +27,18 @@ namespace CAP.Tests
         {
             name += " " + c.Sfx;
             heads.Add(name);
-            Part01Db.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
+            Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
                 "select RevenueId from tblRevenueHeads) t where not exists (select 1 from tblRevenueHeads u where u.RevenueId = t.RevenueId + 1)", name);
-            return Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
+            return Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
         }
 
         int FeeType(int rev, int amount, int year = -1)
         {
             Assert.Equal("", new CAPAdminDAL().InsertUpdateFeeTypes('I', 0, c.CourseId, amount, 10, year < 0 ? c.Year1 : year, 0, 'S', rev, 'A', 2023, 0));
-            return Part01Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
+            return Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
         }
 
-        static bool Has(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Any(r => r[col].ToString() == val.ToString());
+        static bool Has(DataTable t, string col, object val) => t.All().Any(r => r[col].ToString() == val.ToString());
 
         [Fact]
         public void FeeTypesAreKeptAndShownByYearAndSemester()
@@ -46,7 +47,7 @@ namespace CAP.Tests
             int rev = Head("Tuition"), sub = Head("Lab");
             string name = "Tuition " + c.Sfx;
             int ft = FeeType(rev, 40000), subFt = FeeType(sub, 500, 0);
-            Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateFeeTypes('I', 0, c.CourseId, 1, 0, c.Year1, 0, 'S', rev, 'A', 2023, 0));
+            Assert.Equal(Dup, dal.InsertUpdateFeeTypes('I', 0, c.CourseId, 1, 0, c.Year1, 0, 'S', rev, 'A', 2023, 0));
             Assert.True(Has(dal.GetFeeTypes(c.CourseId), "FeeName", name));
             Assert.True(Has(dal.GetFeeTypes(-1), "FeeTypeId", ft));
             Assert.True(Has(dal.GetFeeTypesByYear(c.CourseId, c.Year1), "FeeName", name));
@@ -59,13 +60,11 @@ namespace CAP.Tests
             Assert.Contains(">" + name + "</option>", gen.ShowFeeTypesBySemester(c.CourseId, c.Sem1, 'R'));
 
             Assert.Equal("", dal.InsertUpdateFeeTypes('U', ft, c.CourseId, 45000, 20, c.Year1, 0, 'S', rev, 'A', 2023, 30000));
-            Assert.Equal(45000, Convert.ToInt32(dal.GetFeeTypesByYear(c.CourseId, c.Year1).Rows.Cast<DataRow>().Single(r => r["FeeName"].ToString() == name)["Amount"]));
+            Assert.Equal(45000, I(dal.GetFeeTypesByYear(c.CourseId, c.Year1).All().Single(r => r["FeeName"].ToString() == name)["Amount"]));
             Assert.Equal("", dal.MapFeeTypesToMainHead("Update tblFeeTypes Set ParentId=" + ft + " Where FeeTypeId=" + subFt));
             Assert.True(Has(dal.GetSubFeeTypes(ft), "FeeTypeId", subFt));
 
-            var fines = new DataTable();
-            fines.Columns.Add("FeeTypeId", typeof(int)); fines.Columns.Add("FromDay", typeof(int)); fines.Columns.Add("ToDay", typeof(int)); fines.Columns.Add("Fine", typeof(int));
-            fines.Rows.Add(ft, 1, 10, 50); fines.Rows.Add(ft, 11, 30, 100);
+            var fines = Tbl("FeeTypeId:i,FromDay:i,ToDay:i,Fine:i", ft, 1, 10, 50, ft, 11, 30, 100);
             Assert.Equal("", dal.InsertUpdateFeeFines(fines, ft.ToString()));
             Assert.Equal(2, dal.GetFeeFines(ft).Rows.Count);
             DataSet all = dal.GetFeeTypesAndFines();
@@ -88,21 +87,15 @@ namespace CAP.Tests
             bool status;
             dal.GetFeeDueDates(c.CourseId, out status);
             Assert.True(status);
-            Assert.Equal("15-Sep-2023", dal.GetFeeDueDates(c.CourseId, 2023, c.Year1).Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["FeeTypeId"]) == ft)["DueDate"]);
-            var dates = new DataTable();
-            foreach (string col in new[] { "SemesterFeeId", "CourseId", "YearId", "FeeTypeId" }) dates.Columns.Add(col, typeof(int));
-            dates.Columns.Add("DueDate", typeof(DateTime)); dates.Columns.Add("Batch", typeof(int));
-            dates.Rows.Add(0, c.CourseId, c.Year1, busFt, new DateTime(2023, 10, 1), 2023);
+            Assert.Equal("15-Sep-2023", dal.GetFeeDueDates(c.CourseId, 2023, c.Year1).All().Single(r => I(r["FeeTypeId"]) == ft)["DueDate"]);
+            var dates = Tbl("SemesterFeeId:i,CourseId:i,YearId:i,FeeTypeId:i,DueDate:t,Batch:i", 0, c.CourseId, c.Year1, busFt, new DateTime(2023, 10, 1), 2023);
             Assert.Equal("", dal.ApplyStudentsFees(c.CourseId, c.Year1, 2023, dates, ft + "," + busFt, 2023));
             DataTable dues = dal.GetStudentFees(roll).Tables[1];
             Assert.Equal(2, dues.Rows.Count);
-            Assert.Equal("01-Oct-2023", dues.Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["RevenueId"]) == bus)["DueDate"]);
+            Assert.Equal("01-Oct-2023", dues.All().Single(r => I(r["RevenueId"]) == bus)["DueDate"]);
             Assert.Equal(2, dal.getFeePaymentDeatails(roll).Tables[1].Rows.Count);
 
-            var fees = new DataTable("TblFees");
-            fees.Columns.Add("RevenueId", typeof(int)); fees.Columns.Add("YearId", typeof(int));
-            fees.Columns.Add("PayingAmount", typeof(double)); fees.Columns.Add("FineAmount", typeof(double));
-            fees.Rows.Add(rev, c.Year1, 30000, 0); fees.Rows.Add(bus, c.Year1, 9000, 0);
+            var fees = Tbl("TblFees|RevenueId:i,YearId:i,PayingAmount:d,FineAmount:d", rev, c.Year1, 30000, 0, bus, c.Year1, 9000, 0);
             string receipt;
             Assert.Equal("", dal.InsertFeePaymentDetails(roll, "10-Oct-2023", "CA", 0, "", "", "", "", out receipt, fees, "", true, 1, 0, "first term"));
             Assert.NotEqual("", receipt);
@@ -147,24 +140,19 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertUpdateStudentFee('I', 0, id, roll, rev2, c.Year1, 700, "", "", "new", false, 1, 2023, 0, 'A', 700));
             Assert.Contains("Duplicate", dal.InsertUpdateStudentFee('I', 0, id, roll, rev, c.Year1, 1, "", "", "", false, 1, 2023, 0, 'A', 1));
             DataSet adj = dal.GetStudentFeesToAdjust(roll);
-            int slno = Convert.ToInt32(adj.Tables[1].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["RevenueId"]) == rev)["SlNo"]);
-            int slno2 = Convert.ToInt32(adj.Tables[1].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["RevenueId"]) == rev2)["SlNo"]);
+            int slno = I(adj.Tables[1].All().Single(r => I(r["RevenueId"]) == rev)["SlNo"]);
+            int slno2 = I(adj.Tables[1].All().Single(r => I(r["RevenueId"]) == rev2)["SlNo"]);
             Assert.Equal("", dal.InsertUpdateStudentFee('U', slno, id, roll, rev, c.Year1, 18000, "", "", "concession", false, 1, 2023, 0, 'C', 20000));
-            DataRow a = dal.ShowFeeAdjustments(c.CourseId, c.BranchId, c.Sem1, 0, 0, 'C').Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll);
-            Assert.Equal(2000, Convert.ToInt32(a["ConcessionAmount"]));
+            DataRow a = dal.ShowFeeAdjustments(c.CourseId, c.BranchId, c.Sem1, 0, 0, 'C').All().Single(r => r["RollNo"].ToString() == roll);
+            Assert.Equal(2000, I(a["ConcessionAmount"]));
 
 
-            var gone = new DataTable();
-            foreach (string col in new[] { "SlNo", "StudentId" }) gone.Columns.Add(col, typeof(int));
-            gone.Columns.Add("RollNo"); gone.Columns.Add("RevenueId", typeof(int)); gone.Columns.Add("YearId", typeof(int)); gone.Columns.Add("Amount", typeof(double));
-            gone.Columns.Add("Remarks"); gone.Columns.Add("DeletedBy", typeof(int)); gone.Columns.Add("DeletedDate", typeof(DateTime)); gone.Columns.Add("TransactionType");
-            gone.Rows.Add(slno2, id, roll, rev2, c.Year1, 700, "waived", 1, DateTime.Now, "R");
+            var gone = Tbl("SlNo:i,StudentId:i,RollNo,RevenueId:i,YearId:i,Amount:d,Remarks,DeletedBy:i,DeletedDate:t,TransactionType",
+                slno2, id, roll, rev2, c.Year1, 700, "waived", 1, DateTime.Now, "R");
             Assert.Equal("", dal.DeleteStudentFeesDues(slno2 + ",", gone));
             Assert.True(Has(dal.GetFeeDeletedHistory(c.CourseId, 0, -1, 0, 0, 'R').Tables[0], "RollNo", roll));
 
-            var fees = new DataTable("TblFees");
-            fees.Columns.Add("SlNo", typeof(int)); fees.Columns.Add("PayingAmount", typeof(double));
-            fees.Rows.Add(slno, 1000);
+            var fees = Tbl("TblFees|SlNo:i,PayingAmount:d", slno, 1000);
             string receipt;
             Assert.Equal("", dal.InsertFeePaymentDetails(roll, "11-Oct-2023", "CA", 0, "", "", "", "", out receipt, fees, "", true, 1, 0, ""));
             Assert.StartsWith("Fee is paid against this due, it can't be deleted",
@@ -180,15 +168,15 @@ namespace CAP.Tests
             string roll = "U" + c.Sfx;
             int id = c.Admit(roll, "Deferred " + c.Sfx);
             Assert.Equal("", dal.InsertUpdateStudentFee('I', 0, id, roll, rev, c.Year1, 20000, "01-Dec-2023", "", "new", false, 1, 2023, 0, 'A', 20000));
-            int slno = Convert.ToInt32(dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll)["SlNo"]);
+            int slno = I(dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).All().Single(r => r["RollNo"].ToString() == roll)["SlNo"]);
             Assert.Equal("", dal.UpdateStudentFees(slno + ",", "15000,", "20/12/2023,", "less~", 1, 'S'));
-            DataRow d = dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll);
-            Assert.Equal(15000, Convert.ToInt32(d["Amount"]));
+            DataRow d = dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).All().Single(r => r["RollNo"].ToString() == roll);
+            Assert.Equal(15000, I(d["Amount"]));
             Assert.Equal("20-Dec-2023", d["DueDate"]);
             Assert.Equal("01-Dec-2023", d["Permission"]);
             Assert.True(Has(dal.ShowDueDatePermissionStudents(c.CourseId, c.BranchId, c.Sem1, ""), "RollNo", roll));
-            DataRow a = dal.ShowFeeAdjustments(c.CourseId, 0, -1, 0, 0, 'S').Rows.Cast<DataRow>().Single(r => r["RollNo"].ToString() == roll);
-            Assert.Equal(5000, Convert.ToInt32(a["ConcessionAmount"]));
+            DataRow a = dal.ShowFeeAdjustments(c.CourseId, 0, -1, 0, 0, 'S').All().Single(r => r["RollNo"].ToString() == roll);
+            Assert.Equal(5000, I(a["ConcessionAmount"]));
         }
 
         [Fact]
@@ -199,28 +187,19 @@ namespace CAP.Tests
             string roll = "K" + c.Sfx;
             c.Admit(roll, "Imported " + c.Sfx);
             Assert.Equal(3, dal.GetDataToImportCommitedFees().Tables.Count);
-            var dt = new DataTable();
-            dt.Columns.Add("RollNo"); dt.Columns.Add("RevenueId", typeof(int)); dt.Columns.Add("YearId", typeof(int)); dt.Columns.Add("Amount", typeof(double));
-            dt.Columns.Add("DueDate", typeof(DateTime)); dt.Columns.Add("AcadamicYear", typeof(int));
-            dt.Rows.Add(roll, rev, c.Year1, 12000, new DateTime(2024, 1, 31), 2024);
+            var dt = Tbl("RollNo,RevenueId:i,YearId:i,Amount:d,DueDate:t,AcadamicYear:i", roll, rev, c.Year1, 12000, new DateTime(2024, 1, 31), 2024);
             Assert.Equal("", dal.ImportCommittedFees(dt));
-            var adv = new DataTable();
-            adv.Columns.Add("RollNo"); adv.Columns.Add("Amount", typeof(double));
-            adv.Rows.Add(roll, 5000);
+            var adv = Tbl("RollNo,Amount:d", roll, 5000);
             Assert.Equal("", dal.ImportCommittedFees(dt, adv));
             DataRow due = dal.GetStudentFees(roll).Tables[1].Rows[0];
-            Assert.Equal(5000, Convert.ToInt32(due["AmountPaid"]));
-            Assert.Equal(7000, Convert.ToInt32(due["BalanceAmount"]));
+            Assert.Equal(5000, I(due["AmountPaid"]));
+            Assert.Equal(7000, I(due["BalanceAmount"]));
 
-            var master = new DataTable();
-            foreach (string col in new[] { "SerialNo", "RollNo", "ReceiptDate", "PayMode", "DDNo", "DDDate", "Branch", "Bank", "ReceiptNo" }) master.Columns.Add(col);
-            var details = new DataTable();
-            foreach (string col in new[] { "RefNo", "FeeTypeId", "RevenueId", "PayingAmount", "FineAmount", "YearId" }) details.Columns.Add(col, typeof(int));
-            master.Rows.Add("1", roll, "12-Jan-2024", "CA", "", "", "", "", "IMP" + c.Sfx);
-            details.Rows.Add(1, 0, rev, 2000, 0, c.Year1);
+            var master = Tbl("SerialNo,RollNo,ReceiptDate,PayMode,DDNo,DDDate,Branch,Bank,ReceiptNo", "1", roll, "12-Jan-2024", "CA", "", "", "", "", "IMP" + c.Sfx);
+            var details = Tbl("RefNo:i,FeeTypeId:i,RevenueId:i,PayingAmount:i,FineAmount:i,YearId:i", 1, 0, rev, 2000, 0, c.Year1);
             Assert.Equal("", dal.ImportFeeReceipts(master, details, 1));
             Assert.True(Has(dal.GetDataToImportReceipts().Tables[3], "ReceiptNo", "IMP" + c.Sfx));
-            Assert.Equal(5000, Convert.ToInt32(dal.GetStudentFees(roll).Tables[1].Rows[0]["BalanceAmount"]));
+            Assert.Equal(5000, I(dal.GetStudentFees(roll).Tables[1].Rows[0]["BalanceAmount"]));
             Assert.StartsWith("Error in Receipt.No:IMP" + c.Sfx, dal.ImportFeeReceipts(master, details, 1));
         }
     }

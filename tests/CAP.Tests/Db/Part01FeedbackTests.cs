@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
+using static CAP.Tests.Part01Db;
 
 namespace CAP.Tests
 {
@@ -15,7 +16,7 @@ namespace CAP.Tests
         static int Question(string text, int category = 1)
         {
             Assert.Equal("", new CAPAdminDAL().InsertUpdateFeedbackQuestion(0, text, category, true));
-            return Part01Db.Int("select QuestionId from tblFeedbackQuestions where Question=@p0", text);
+            return Int("select QuestionId from tblFeedbackQuestions where Question=@p0", text);
         }
 
         [Fact]
@@ -26,31 +27,31 @@ namespace CAP.Tests
             int q = Question(text);
             try
             {
-                Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateFeedbackQuestion(0, text, 1, true));
+                Assert.Equal(Dup, dal.InsertUpdateFeedbackQuestion(0, text, 1, true));
                 Assert.Equal("", dal.InsertUpdateFeedbackQuestion(q, text + "?", 2, false));
-                DataRow row = dal.GetFeedbackQuestions().Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["QuestionId"]) == q);
+                DataRow row = dal.GetFeedbackQuestions().All().Single(r => I(r["QuestionId"]) == q);
                 Assert.Equal(text + "?", row["Question"]);
-                Assert.Contains(dal.GetFeedbackQuestions(false).Rows.Cast<DataRow>(), r => Convert.ToInt32(r["QuestionId"]) == q);
-                Assert.DoesNotContain(dal.GetFeedbackQuestions(true).Rows.Cast<DataRow>(), r => Convert.ToInt32(r["QuestionId"]) == q);
-                Assert.Contains(dal.GetFeedbackQuestions(2).Rows.Cast<DataRow>(), r => Convert.ToInt32(r["QuestionId"]) == q);
+                Assert.Contains(dal.GetFeedbackQuestions(false).All(), r => I(r["QuestionId"]) == q);
+                Assert.DoesNotContain(dal.GetFeedbackQuestions(true).All(), r => I(r["QuestionId"]) == q);
+                Assert.Contains(dal.GetFeedbackQuestions(2).All(), r => I(r["QuestionId"]) == q);
                 Assert.Equal("", dal.DeleteFeedbackQuestion(q));
-                Assert.DoesNotContain(dal.GetFeedbackQuestions().Rows.Cast<DataRow>(), r => Convert.ToInt32(r["QuestionId"]) == q);
+                Assert.DoesNotContain(dal.GetFeedbackQuestions().All(), r => I(r["QuestionId"]) == q);
                 Assert.Equal(5, dal.GetGradeList().Rows.Count);
             }
-            finally { Part01Db.Exec("delete from tblFeedbackQuestions where QuestionId=@p0", q); }
+            finally { Exec("delete from tblFeedbackQuestions where QuestionId=@p0", q); }
         }
 
         int Employee(string code)
         {
-            Part01Db.Exec("insert into tblEmployees (EmployeeCode, EmployeeName, EmployeeType, DepartmentId) values (@p0, @p1, 'T', @p2)", code, "Faculty " + code, c.DepartmentId);
-            return Part01Db.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
+            Exec("insert into tblEmployees (EmployeeCode, EmployeeName, EmployeeType, DepartmentId) values (@p0, @p1, 'T', @p2)", code, "Faculty " + code, c.DepartmentId);
+            return Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
         }
 
         int Subject(string code)
         {
-            Part01Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, ShortForm) values (@p0, @p1, @p2, @p3, @p4, @p0)",
+            Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, ShortForm) values (@p0, @p1, @p2, @p3, @p4, @p0)",
                 code, c.CourseId, c.BranchId, c.Sem1, "Subject " + code);
-            return Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0 and BranchId=@p1", code, c.BranchId);
+            return Int("select SubjectId from tblSubjects where SubjectCode=@p0 and BranchId=@p1", code, c.BranchId);
         }
 
         [Fact]
@@ -62,23 +63,23 @@ namespace CAP.Tests
             {
                 Assert.Equal("", dal.InsertFacultyAssigning(c.BranchId, c.Sem1, sub + ",", e1 + ",", 1, "4,", "Y,"));
                 DataSet ds = dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 1);
-                DataRow a = ds.Tables[0].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == sub);
-                Assert.Equal(e1, Convert.ToInt32(a["EmployeeId"]));
+                DataRow a = ds.Tables[0].All().Single(r => I(r["SubjectId"]) == sub);
+                Assert.Equal(e1, I(a["EmployeeId"]));
                 Assert.Equal("Y", a["AttendancePermission"]);
-                Assert.Contains(ds.Tables[1].Rows.Cast<DataRow>(), r => r["SubjectCode"].ToString() == "S1" + c.Sfx);
-                Assert.Contains(ds.Tables[2].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["EmployeeId"]) == e2);
+                Assert.Contains(ds.Tables[1].All(), r => r["SubjectCode"].ToString() == "S1" + c.Sfx);
+                Assert.Contains(ds.Tables[2].All(), r => I(r["EmployeeId"]) == e2);
                 Assert.Equal("", dal.UpdateTimeTable(c.CourseId, c.BranchId, c.Sem1, 1, "S1" + c.Sfx + ",", e2 + ","));
-                Assert.Equal(e2, Convert.ToInt32(dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 1).Tables[0].Rows.Cast<DataRow>()
-                    .Single(r => Convert.ToInt32(r["SubjectId"]) == sub)["EmployeeId"]));
+                Assert.Equal(e2, I(dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 1).Tables[0].All()
+                    .Single(r => I(r["SubjectId"]) == sub)["EmployeeId"]));
                 Assert.NotEqual("", dal.UpdateTimeTable(c.CourseId, c.BranchId, c.Sem1, 1, "NOSUCH,", e2 + ","));
                 Assert.Equal("", dal.DeleteAssignedFaculty(sub, e2, 1));
-                Assert.DoesNotContain(dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 0).Tables[0].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["SubjectId"]) == sub);
+                Assert.DoesNotContain(dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 0).Tables[0].All(), r => I(r["SubjectId"]) == sub);
             }
             finally
             {
-                Part01Db.Exec("delete from tblFacultyAssignments where SubjectId=@p0", sub);
-                Part01Db.Exec("delete from tblSubjects where SubjectId=@p0", sub);
-                Part01Db.Exec("delete from tblEmployees where EmployeeId in (@p0, @p1)", e1, e2);
+                Exec("delete from tblFacultyAssignments where SubjectId=@p0", sub);
+                Exec("delete from tblSubjects where SubjectId=@p0", sub);
+                Exec("delete from tblEmployees where EmployeeId in (@p0, @p1)", e1, e2);
             }
         }
 
@@ -94,37 +95,26 @@ namespace CAP.Tests
             {
                 Assert.Equal("", dal.InsertFacultyAssigning(c.BranchId, c.Sem1, subject + ",", emp + ",", 1, "", ""));
                 string err;
-                DataRow mine = dal.GetSubjectsAndFacultiesByRollNo(roll, 0, out err).Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == subject);
-                Assert.Equal(emp, Convert.ToInt32(mine["EmployeeId"]));
+                DataRow mine = dal.GetSubjectsAndFacultiesByRollNo(roll, 0, out err).All().Single(r => I(r["SubjectId"]) == subject);
+                Assert.Equal(emp, I(mine["EmployeeId"]));
                 Assert.Equal("N", mine["FeedbackGiven"]);
-                var answers = new DataTable();
-                foreach (string col in new[] { "SerialNo", "QuestionId", "GradeId" }) answers.Columns.Add(col, typeof(int));
-                answers.Rows.Add(0, q, 1);
+                var answers = Tbl("SerialNo:i,QuestionId:i,GradeId:i", 0, q, 1);
                 Assert.Equal("", dal.InsertStudentFeedback(roll, emp, subject, answers));
                 answers.Rows[0]["SerialNo"] = 0;
                 Assert.StartsWith("Feedback already given", dal.InsertStudentFeedback(roll, emp, subject, answers));
-                Assert.Equal("Y", dal.GetSubjectsAndFacultiesByRollNo(roll).Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == subject)["FeedbackGiven"]);
+                Assert.Equal("Y", dal.GetSubjectsAndFacultiesByRollNo(roll).All().Single(r => I(r["SubjectId"]) == subject)["FeedbackGiven"]);
 
-                var master = new DataTable();
-                foreach (string col in new[] { "SerialNo" }) master.Columns.Add(col, typeof(int));
-                master.Columns.Add("RollNo");
-                foreach (string col in new[] { "EmployeeId", "SubjectId", "SectionId", "TermId" }) master.Columns.Add(col, typeof(int));
-                master.Columns.Add("PostedDate", typeof(DateTime));
-                master.Rows.Add(-1, roll2, emp, subject, 1, 1, DateTime.Now);
-                var details = answers.Clone();
-                details.Rows.Add(-1, q, 2);
-                var activity = new DataTable();
-                activity.Columns.Add("RollNo"); activity.Columns.Add("QuestionId", typeof(int)); activity.Columns.Add("GradeId", typeof(int));
-                activity.Columns.Add("TermId", typeof(int)); activity.Columns.Add("PostedDate", typeof(DateTime));
-                activity.Rows.Add(roll2, q, 3, 1, DateTime.Now);
+                var master = Tbl("SerialNo:i,RollNo,EmployeeId:i,SubjectId:i,SectionId:i,TermId:i,PostedDate:t", -1, roll2, emp, subject, 1, 1, DateTime.Now);
+                var details = Tbl("SerialNo:i,QuestionId:i,GradeId:i", -1, q, 2);
+                var activity = Tbl("RollNo,QuestionId:i,GradeId:i,TermId:i,PostedDate:t", roll2, q, 3, 1, DateTime.Now);
                 Assert.Equal("", dal.InsertStudentFeedback(master, details, activity));
 
                 int posted;
                 DataSet ds = dal.GetStudentFeedback(emp, subject, 0, 0, out posted);
                 Assert.Equal(2, posted);
-                Assert.Equal(2, ds.Tables[2].Rows.Cast<DataRow>().Count(r => Convert.ToInt32(r["QuestionId"]) == q));
-                Assert.Single(dal.GetStudentFeedback(emp, subject, 0, 1).Tables[2].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["QuestionId"]) == q
-                    && Convert.ToInt32(r["GradeId"]) == 2);
+                Assert.Equal(2, ds.Tables[2].All().Count(r => I(r["QuestionId"]) == q));
+                Assert.Single(dal.GetStudentFeedback(emp, subject, 0, 1).Tables[2].All(), r => I(r["QuestionId"]) == q
+                    && I(r["GradeId"]) == 2);
                 string html = new General().ShowFeedbackReport(emp, subject, 0, 0, 0, 'S');
                 Assert.Contains("Explains clearly " + c.Sfx, html);
                 Assert.Contains("No.Of Students Posted</b></td><td align='center' class='fbcellBorder'><b>2</b>", html);
@@ -132,13 +122,13 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("delete from tblStudentFeedback where SerialNo in (select SerialNo from tblStudentFeedbackMaster where EmployeeId=@p0 and SubjectId=@p1)", emp, subject);
-                Part01Db.Exec("delete from tblStudentFeedbackMaster where EmployeeId=@p0 and SubjectId=@p1", emp, subject);
-                Part01Db.Exec("delete from tblActivityFeedback where RollNo=@p0", roll2);
-                Part01Db.Exec("delete from tblFeedbackQuestions where QuestionId=@p0", q);
-                Part01Db.Exec("delete from tblFacultyAssignments where SubjectId=@p0", subject);
-                Part01Db.Exec("delete from tblSubjects where SubjectId=@p0", subject);
-                Part01Db.Exec("delete from tblEmployees where EmployeeId=@p0", emp);
+                Exec("delete from tblStudentFeedback where SerialNo in (select SerialNo from tblStudentFeedbackMaster where EmployeeId=@p0 and SubjectId=@p1)", emp, subject);
+                Exec("delete from tblStudentFeedbackMaster where EmployeeId=@p0 and SubjectId=@p1", emp, subject);
+                Exec("delete from tblActivityFeedback where RollNo=@p0", roll2);
+                Exec("delete from tblFeedbackQuestions where QuestionId=@p0", q);
+                Exec("delete from tblFacultyAssignments where SubjectId=@p0", subject);
+                Exec("delete from tblSubjects where SubjectId=@p0", subject);
+                Exec("delete from tblEmployees where EmployeeId=@p0", emp);
             }
         }
     }

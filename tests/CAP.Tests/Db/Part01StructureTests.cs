@@ -2,6 +2,7 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
+using static CAP.Tests.Part01Db;
 
 namespace CAP.Tests
 {
@@ -16,29 +17,29 @@ namespace CAP.Tests
         {
             Part01Web.Begin();
             var dal = new CAPAdminDAL();
-            string sfx = Part01Db.Suffix();
+            string sfx = Suffix();
             Assert.Equal("", dal.InsertCourses("S" + sfx + ", T" + sfx));
-            int course = Part01Db.Int("select CourseId from tblCourses where CourseName=@p0", "S" + sfx);
-            int course2 = Part01Db.Int("select CourseId from tblCourses where CourseName=@p0", "T" + sfx);
+            int course = Int("select CourseId from tblCourses where CourseName=@p0", "S" + sfx);
+            int course2 = Int("select CourseId from tblCourses where CourseName=@p0", "T" + sfx);
             int dept = 0;
             try
             {
                 Assert.Equal(4, dal.GetYearDetails(course).Rows.Count);
                 Assert.Equal("", dal.InsertUpdateDepartment('I', 0, "D" + sfx, "Dept " + sfx, 0, 0));
-                dept = Part01Db.Int("select DepartmentId from tblDepartments where DepartmentCode=@p0", "D" + sfx);
+                dept = Int("select DepartmentId from tblDepartments where DepartmentCode=@p0", "D" + sfx);
                 Assert.Equal("", dal.InsertUpdateDepartment('U', dept, "D" + sfx, "Department " + sfx, 0, 0));
-                Assert.Contains(dal.GetDepartments(0).Rows.Cast<DataRow>(), r => r["DepartmentName"].ToString() == "Department " + sfx);
+                Assert.Contains(dal.GetDepartments(0).All(), r => r["DepartmentName"].ToString() == "Department " + sfx);
                 Assert.Equal("Department " + sfx, dal.GetDepartments(dept).Rows[0]["DepartmentName"]);
 
                 Assert.Equal("", dal.InsertUpdateBranch(0, "Branch " + sfx, "BR" + sfx, course, dept));
-                int branch = Part01Db.Int("select BranchId from tblBranches where BranchName=@p0", "Branch " + sfx);
-                Assert.Equal("BR" + sfx.Substring(0, 1), Part01Db.Scalar("select BranchCode from tblBranches where BranchId=@p0", branch));
+                int branch = Int("select BranchId from tblBranches where BranchName=@p0", "Branch " + sfx);
+                Assert.Equal("BR" + sfx.Substring(0, 1), Scalar("select BranchCode from tblBranches where BranchId=@p0", branch));
                 Assert.Equal("", dal.UpdateBranch(branch, dept, 3));
                 Assert.Equal("", dal.InsertUpdateBranch(branch, "Branch " + sfx + "X", "BR" + sfx, course, dept));
                 DataSet ds = dal.GetBranches(course);
-                DataRow b = ds.Tables[0].Rows.Cast<DataRow>().Single();
+                DataRow b = ds.Tables[0].All().Single();
                 Assert.Equal("Branch " + sfx + "X", b["BranchName"]);
-                Assert.Equal(3, System.Convert.ToInt32(b["Sections"]));
+                Assert.Equal(3, I(b["Sections"]));
                 Assert.Equal(8, ds.Tables[1].Rows.Count);
                 Assert.Equal("I-I Sem", ds.Tables[1].Rows[0]["SemesterName"]);
 
@@ -50,22 +51,28 @@ namespace CAP.Tests
                 Assert.Contains("Department " + sfx, gen.FillDepartmentsCheckBoxList());
                 Assert.Contains("Department " + sfx, gen.FillUserDepartments(true));
                 Assert.Equal("Main Library", gen.GetLibBudgetArea().Rows[0]["DepartmentName"]);
-                Assert.Equal(dept, System.Convert.ToInt32(dal.GetDepartmentsByCourse(course).Rows[0]["DepartmentId"]));
+                var ddl = new System.Web.UI.WebControls.DropDownList();
+                gen.FillDepartmentDropDown(ddl, "-Select-", "");
+                Assert.Equal(dept.ToString(), ddl.Items.FindByText("Department " + sfx).Value);
+                ddl = new System.Web.UI.WebControls.DropDownList();
+                Assert.Equal("", dal.FillDepartments(ddl));
+                Assert.Equal(dept.ToString(), ddl.Items.FindByText("Department " + sfx).Value);
+                Assert.Equal(dept, I(dal.GetDepartmentsByCourse(course).Rows[0]["DepartmentId"]));
 
-                Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteDepartment(dept));
-                Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteCourses(course.ToString()));
+                Assert.Equal(InUse, dal.DeleteDepartment(dept));
+                Assert.Equal(InUse, dal.DeleteCourses(course.ToString()));
                 Assert.Equal("", dal.DeleteBranch(branch));
                 Assert.Equal(0, dal.GetBranches(course).Tables[0].Rows.Count);
                 Assert.Equal("", dal.DeleteDepartment(dept));
                 Assert.Equal("", dal.DeleteCourses(course + "," + course2));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblCourses where CourseId in (@p0,@p1)", course, course2));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblSemesters where CourseId=@p0", course));
+                Assert.Equal(0, Int("select count(*) from tblCourses where CourseId in (@p0,@p1)", course, course2));
+                Assert.Equal(0, Int("select count(*) from tblSemesters where CourseId=@p0", course));
             }
             finally
             {
-                Part01Db.DropCourse(course);
-                Part01Db.DropCourse(course2);
-                Part01Db.Exec("delete from tblDepartments where DepartmentId=@p0", dept);
+                DropCourse(course);
+                DropCourse(course2);
+                Exec("delete from tblDepartments where DepartmentId=@p0", dept);
             }
         }
 
@@ -75,10 +82,10 @@ namespace CAP.Tests
             Part01Web.Begin();
             {
                 var dal = new CAPAdminDAL();
-                Assert.Equal("Duplicate data not allowed..", dal.InsertCourses("C" + c.Sfx));
-                Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateDepartment('I', 0, "D" + c.Sfx, "Other " + c.Sfx, 0, 0));
-                Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateBranch(0, "Branch " + c.Sfx, "Z" + c.Sfx, c.CourseId, c.DepartmentId));
-                Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateBranch(0, "Other " + c.Sfx, c.BranchCode + c.Sfx.Substring(2), c.CourseId, 0));
+                Assert.Equal(Dup, dal.InsertCourses("C" + c.Sfx));
+                Assert.Equal(Dup, dal.InsertUpdateDepartment('I', 0, "D" + c.Sfx, "Other " + c.Sfx, 0, 0));
+                Assert.Equal(Dup, dal.InsertUpdateBranch(0, "Branch " + c.Sfx, "Z" + c.Sfx, c.CourseId, c.DepartmentId));
+                Assert.Equal(Dup, dal.InsertUpdateBranch(0, "Other " + c.Sfx, c.BranchCode + c.Sfx.Substring(2), c.CourseId, 0));
             }
         }
 
@@ -89,12 +96,12 @@ namespace CAP.Tests
             {
                 var dal = new CAPAdminDAL();
                 Assert.Equal("", dal.InsertUpdateSeatDetails('I', 0, c.CourseId, c.BranchId, 60, 30, 'R'));
-                Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateSeatDetails('I', 0, c.CourseId, c.BranchId, 10, 10, 'R'));
-                DataRow seat = dal.GetSeatDetails(c.CourseId, c.BranchId).Rows.Cast<DataRow>().Single();
-                Assert.Equal(90, System.Convert.ToInt32(seat["TotalSeats"]));
-                int sno = System.Convert.ToInt32(seat["SNo"]);
+                Assert.Equal(Dup, dal.InsertUpdateSeatDetails('I', 0, c.CourseId, c.BranchId, 10, 10, 'R'));
+                DataRow seat = dal.GetSeatDetails(c.CourseId, c.BranchId).All().Single();
+                Assert.Equal(90, I(seat["TotalSeats"]));
+                int sno = I(seat["SNo"]);
                 Assert.Equal("", dal.InsertUpdateSeatDetails('U', sno, c.CourseId, c.BranchId, 66, 0, 'R'));
-                Assert.Equal(66, System.Convert.ToInt32(dal.GetSeatDetails(c.CourseId, 0).Rows[0]["TotalSeats"]));
+                Assert.Equal(66, I(dal.GetSeatDetails(c.CourseId, 0).Rows[0]["TotalSeats"]));
                 Assert.Equal("", dal.DeleteSeatDetails(sno));
                 Assert.Equal(0, dal.GetSeatDetails(c.CourseId, c.BranchId).Rows.Count);
             }
@@ -105,49 +112,51 @@ namespace CAP.Tests
         {
             Part01Web.Begin();
             var dal = new CAPAdminDAL();
-            string name = "Desig " + Part01Db.Suffix();
+            string name = "Desig " + Suffix();
             Assert.Equal("", dal.InsertUpdateDesignation('I', 0, name, 'N', 5, 'Y'));
-            int id = Part01Db.Int("select DesignationId from tblDesignations where Designation=@p0", name);
+            int id = Int("select DesignationId from tblDesignations where Designation=@p0", name);
             try
             {
-                Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateDesignation('I', 0, name, 'N', 0, '0'));
+                Assert.Equal(Dup, dal.InsertUpdateDesignation('I', 0, name, 'N', 0, '0'));
                 Assert.Equal("", dal.InsertUpdateDesignation('U', id, name + "X", 'N', 4, 'N'));
                 Assert.Equal(name + "X", dal.GetDesignations(id).Rows[0]["Designation"]);
-                Assert.Contains(dal.GetDesignations('N').Rows.Cast<DataRow>(), r => System.Convert.ToInt32(r["DesigId"]) == id);
+                Assert.Contains(dal.GetDesignations('N').All(), r => I(r["DesigId"]) == id);
                 Assert.Equal("", dal.DeleteDesignation(id));
                 Assert.Equal(0, dal.GetDesignations(id).Rows.Count);
             }
-            finally { Part01Db.Exec("delete from tblDesignations where DesignationId=@p0", id); }
+            finally { Exec("delete from tblDesignations where DesignationId=@p0", id); }
         }
 
         [Fact]
         public void ListsOfNationalitiesAndSeatTypesAreShown()
         {
             Part01Web.Begin();
-            string seat = "Seat" + Part01Db.Suffix();
-            Part01Db.Exec("insert into tblSeatTypes (SeatType) values (@p0)", seat);
+            string seat = "Seat" + Suffix();
+            Exec("insert into tblSeatTypes (SeatType) values (@p0)", seat);
             try
             {
                 Assert.Contains("<option value='Indian'>Indian</option>", new General().ShowNationality());
                 Assert.Contains(">" + seat + "</option>", General.FillSeatTypesDropDown(""));
             }
-            finally { Part01Db.Exec("delete from tblSeatTypes where SeatType=@p0", seat); }
+            finally { Exec("delete from tblSeatTypes where SeatType=@p0", seat); }
         }
 
         [Fact]
-        public void ClassTablesAreMadeOnceForAClass()
+        public void ClassTablesAreMadeOnceForAClassAndGoWithTheBranch()
         {
             Part01Web.Begin();
-            {
-                var dal = new CAPAdminDAL();
-                Assert.Equal("", dal.CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
-                Assert.Equal("", dal.CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
-                Assert.Equal("", dal.CreateMarksTables(c.CourseId, c.BranchId, c.Sem1, 1));
-                string name = Part01Db.Scalar("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).ToString();
-                foreach (string t in new[] { "_attendanceperiods", "_attendance", "_attendanceheld", "_attendanceattend", "_marks", "_finalmarks" })
-                    Assert.Equal(1, Part01Db.Int("select count(*) from information_schema.tables where table_schema=database() and table_name=@p0", name + t));
-                Assert.NotEqual("", dal.CreateAttendanceTables(c.CourseId, 250, c.Sem1, 1));
-            }
+            var dal = new CAPAdminDAL();
+            Assert.Equal("", dal.InsertUpdateBranch(0, "Classes " + c.Sfx, "K" + c.Sfx, c.CourseId, 0));
+            int branch = Int("select BranchId from tblBranches where BranchName=@p0", "Classes " + c.Sfx);
+            Assert.Equal("", dal.CreateAttendanceTables(c.CourseId, branch, c.Sem1, 1));
+            Assert.Equal("", dal.CreateAttendanceTables(c.CourseId, branch, c.Sem1, 1));
+            Assert.Equal("", dal.CreateMarksTables(c.CourseId, branch, c.Sem1, 1));
+            string name = Scalar("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", branch, c.Sem1).ToString();
+            string count = "select count(*) from information_schema.tables where table_schema=database() and table_name like concat(@p0, '%')";
+            Assert.Equal(6, Int(count, name + "_"));
+            Assert.NotEqual("", dal.CreateAttendanceTables(c.CourseId, 250, c.Sem1, 1));
+            Assert.Equal("", dal.DeleteBranch(branch));
+            Assert.Equal(0, Int(count, name + "_"));
         }
     }
 }

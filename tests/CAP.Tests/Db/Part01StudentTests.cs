@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
+using static CAP.Tests.Part01Db;
 
 namespace CAP.Tests
 {
@@ -12,7 +13,7 @@ namespace CAP.Tests
         readonly Part01Class c;
         public Part01StudentTests(Part01Class c) { this.c = c; }
 
-        static DataRow Row(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Single(r => r[col].ToString() == val.ToString());
+        static DataRow Row(DataTable t, string col, object val) => t.All().Single(r => r[col].ToString() == val.ToString());
 
         [Fact]
         public void AdmissionIsCompletedGivenARollNumberAndFound()
@@ -20,20 +21,16 @@ namespace CAP.Tests
             Part01Web.Begin();
             var dal = new CAPAdminDAL();
             string adm = "A" + c.Sfx, name = "Asha " + c.Sfx;
-            int id; char old;
-            Assert.Equal("", dal.InsertUpdateStudentPersonalData(0, "", name, c.CourseId, c.BranchId, c.Sem1, adm, 'F', "B+", "05-Mar-2005", "OC", "Indian", "Hindu",
-                "Telugu", "mole", "HT" + c.Sfx, "1500", "OC", "01-Aug-2023", 0, 'A', "", "9000000001", 0, false, "a@x.in", "EAMCET", "Jr College", 12, "", "", "",
-                'N', 'D', 'P', 1, out id, out old, "Rao", "Asha", 1, 0, 'R', 'A', "", 2023, "secret", "P123"));
+            int id;
+            Assert.Equal("", c.Form(0, "", name, adm, false, "secret", out id));
             Assert.True(id > 0);
-            Assert.Equal('N', old);
             Assert.Equal("", dal.UpdateParentDetails(id, "Father " + c.Sfx, "Farmer", "9000000002", "f@x.in", "Mother", "Home", "", "Guardian", "", "", 120000, 'N', "", ""));
             Assert.Equal("", dal.UpdateStudentAddress(id, "1-2", "Main Rd", 0, 0, 0, 0, "500001", "1-2", "Main Rd", 0, 0, 0, 0, "500001", "Telangana", "Hyderabad",
                 "", "", "", "", "", "", "Permanent " + c.Sfx, "Communication", 'N'));
             Assert.Equal("", dal.UpdateStudentAcadamicRecord(id, "T1", "SSC", 2020, "School", 600, 540, 90, "I1", "BIE", 2022, "College", 1000, 950, 95,
                 "", "", 0, "", 0, 0, "", "", 0, "", 0, 0, 'N', 9.5, 0, "A1", ""));
             Assert.Equal("", dal.InsertAdmissionFee(id, 1, "R" + c.Sfx, "01-Aug-2023"));
-            Assert.StartsWith("Duplicate entry", dal.InsertUpdateStudentPersonalData(0, "", "Other", c.CourseId, c.BranchId, c.Sem1, adm, 'F', "", "", "", "",
-                "", "", "", "", "", "", "", 0, 'A', "", "", 0, false, "", "", "", 0, "", "", "", '-', '-', '-', 1, out int _, out old, "", "", 1, 0, 'R', 'A', "", 0, "", ""));
+            Assert.StartsWith("Duplicate entry", c.Form(0, "", "Other", adm, false, "", out int _));
 
             DataTable rolls;
             Assert.Equal("", dal.GenerateRollNos(c.CourseId, c.BranchId, "23", out rolls, c.Sem1, 'R'));
@@ -48,13 +45,11 @@ namespace CAP.Tests
             Assert.Equal(90.0, Convert.ToDouble(ds.Tables[1].Rows[0]["SSCPerc"]));
             Assert.Equal("R" + c.Sfx, ds.Tables[2].Rows[0]["ReceiptNo"]);
             string err;
-            Assert.Equal(id, Convert.ToInt32(dal.GetStudentDetails(adm, out err).Rows[0]["StudentId"]));
+            Assert.Equal(id, I(dal.GetStudentDetails(adm, out err).Rows[0]["StudentId"]));
             Assert.Equal(roll, dal.GetStudentDetails(roll, out err).Rows[0]["RollNo"]);
-            Assert.NotNull(Part01Db.Scalar("select StudentPassword from tblStudentLogId where StudentId=@p0", id));
+            Assert.NotNull(Scalar("select StudentPassword from tblStudentLogId where StudentId=@p0", id));
 
-            Assert.Equal("", dal.InsertUpdateStudentPersonalData(id, "", name + " K", c.CourseId, c.BranchId, c.Sem1, adm, 'F', "B+", "05-Mar-2005", "OC", "Indian",
-                "Hindu", "Telugu", "", "", "", "OC", "01-Aug-2023", 0, 'A', "", "9000000001", 0, false, "", "EAMCET", "", 0, "", "", "", '-', '-', '-', 1,
-                out id, out old, "", "", 1, 0, 'R', 'A', "", 2023, "", ""));
+            Assert.Equal("", c.Form(id, "", name + " K", adm, false, "", out id));
             string course, branch, sem, sname; char type;
             Assert.Equal("", dal.GetStudentInformation(roll, out course, out branch, out sem, out sname, out type));
             Assert.Equal(name + " K", sname);
@@ -70,8 +65,8 @@ namespace CAP.Tests
             Assert.Equal("", dal.ChangeStudentAddresses(roll, "9111111111", "new@x.in"));
             Assert.Equal("9111111111", dal.GetStudentAddresses(roll).Rows[0]["MobileNo"]);
             Assert.Equal("Father " + c.Sfx, dal.GetParentsAddress(roll).Rows[0]["FatherName"]);
-            Assert.Contains(dal.GetParentsAddress(c.BranchId, c.Sem1, 0).Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
-            Assert.Contains(dal.GetParentsAddress(c.CourseId, c.BranchId, 2023, 1).Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
+            Assert.Contains(dal.GetParentsAddress(c.BranchId, c.Sem1, 0).All(), r => r["RollNo"].ToString() == roll);
+            Assert.Contains(dal.GetParentsAddress(c.CourseId, c.BranchId, 2023, 1).All(), r => r["RollNo"].ToString() == roll);
         }
 
         [Fact]
@@ -87,18 +82,18 @@ namespace CAP.Tests
             Assert.True(a > 0);
             Assert.Equal("", dal.ImportStudent(0, "Imported " + c.Sfx, 'F', "Father", "", 0, "01-01-2005", "", "", "", "", "", "", 0, "", 'M', "", "", "",
                 c.CourseId, c.BranchId, "01-Aug-2023", out b, 0, 0, 0, false, 'R', c.Sem1, "", "", "", "", "", "", "", "I" + c.Sfx, 2023, "", 0));
-            Assert.Equal("I" + c.Sfx, Part01Db.Scalar("select RollNo from tblRollNumbers where StudentId=@p0", b));
+            Assert.Equal("I" + c.Sfx, Scalar("select RollNo from tblRollNumbers where StudentId=@p0", b));
             Assert.Equal("", dal.SaveStudent(0, "Quick " + c.Sfx, 'M', c.BranchId, c.Sem1, "23", "Father"));
-            int q = Part01Db.Int("select StudentId from tblStudents where FullName=@p0", "Quick " + c.Sfx);
-            Assert.Equal(c.CourseId, Part01Db.Int("select CourseId from tblStudents where StudentId=@p0", q));
+            int q = Int("select StudentId from tblStudents where FullName=@p0", "Quick " + c.Sfx);
+            Assert.Equal(c.CourseId, Int("select CourseId from tblStudents where StudentId=@p0", q));
 
             Assert.Equal("", dal.UpdateRollNos(a + "," + q, "S" + c.Sfx + ",Q" + c.Sfx, c.CourseId, c.BranchId, c.Sem1));
-            Assert.Equal("S" + c.Sfx, Part01Db.Scalar("select RollNo from tblRollNumbers where StudentId=@p0", a));
-            Assert.Equal("Duplicate data not allowed..", dal.UpdateRollNos(b.ToString(), "S" + c.Sfx, c.CourseId, c.BranchId, c.Sem1));
+            Assert.Equal("S" + c.Sfx, Scalar("select RollNo from tblRollNumbers where StudentId=@p0", a));
+            Assert.Equal(Dup, dal.UpdateRollNos(b.ToString(), "S" + c.Sfx, c.CourseId, c.BranchId, c.Sem1));
 
             Assert.Equal("", dal.DeleteStudent("S" + c.Sfx, (int)a, "C", 1));
             Assert.Equal("", dal.DeleteStudents(b + "," + q, 'C'));
-            Assert.Equal(0, Part01Db.Int("select count(*) from tblStudents where StudentId in (@p0,@p1,@p2)", a, b, q));
+            Assert.Equal(0, Int("select count(*) from tblStudents where StudentId in (@p0,@p1,@p2)", a, b, q));
         }
 
         [Fact]
@@ -111,9 +106,7 @@ namespace CAP.Tests
             {
                 int s1 = p.Admit("P1" + p.Sfx, "One"), s2 = p.Admit("P2" + p.Sfx, "Two"), s3 = p.Admit("P3" + p.Sfx, "Three");
                 Assert.Equal(3, dal.GetStudentsForPromotions(p.CourseId, p.BranchId, p.Sem1, 0).Rows.Count);
-                var detained = new DataTable();
-                detained.Columns.Add("StudentId", typeof(int));
-                detained.Rows.Add(s3);
+                var detained = Tbl("StudentId:i", s3);
                 string table; int sections;
                 Assert.Equal("", dal.StudentsPromotion(p.CourseId, p.Sem1, p.BranchId, 0, detained, true, out table, out sections, true, 2024));
                 Assert.StartsWith("tblclass", table);
@@ -125,7 +118,7 @@ namespace CAP.Tests
                 Assert.Equal(0, dal.GetDetainedStudents(p.CourseId, p.BranchId, p.Sem1, 'C', 0).Tables[0].Rows.Count);
 
                 Assert.Equal("", dal.PromoteDetainedStudents(s3 + ",", p.Sem1 + ",", "01-Jul-2024,", 1));
-                Assert.Contains(dal.GetRejoinedStudents().Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == "P3" + p.Sfx);
+                Assert.Contains(dal.GetRejoinedStudents().All(), r => r["RollNo"].ToString() == "P3" + p.Sfx);
                 Assert.Equal(0, dal.GetDetainedStudents(p.CourseId, 2023).Rows.Count);
                 Assert.NotEqual("", dal.StudentsPromotion(p.CourseId, p.Sem1, p.BranchId, 0, new DataTable(), false, out table, out sections, true, 2024));
                 Assert.Equal(1, dal.GetStudentsForPromotions(p.CourseId, p.BranchId, p.Sem1, 0).Rows.Count);
@@ -140,21 +133,21 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string roll = "H" + c.Sfx;
             int id = c.Admit(roll, "Scholar " + c.Sfx, true);
-            Assert.Contains(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1).Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
-            Assert.Single(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, "BC", 0).Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
-            Assert.DoesNotContain(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, "OC", 0).Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
+            Assert.Contains(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1).All(), r => r["RollNo"].ToString() == roll);
+            Assert.Single(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, "BC", 0).All(), r => r["RollNo"].ToString() == roll);
+            Assert.DoesNotContain(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, "OC", 0).All(), r => r["RollNo"].ToString() == roll);
             Assert.Equal(2, dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, true).Tables.Count);
-            Assert.Contains(dal.GetScholarshipStudents(0, 0, -1, false, "BC", 'R', 2023).Tables[0].Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
+            Assert.Contains(dal.GetScholarshipStudents(0, 0, -1, false, "BC", 'R', 2023).Tables[0].All(), r => r["RollNo"].ToString() == roll);
             Assert.NotNull(dal.GetHostelScholarshipStudents().Tables[0]);
 
             string err;
             DataSet sec = dal.GetStudentsForSections(c.CourseId, c.BranchId, 0, out err, c.Sem1);
             Assert.Equal("", err);
-            Assert.Contains(sec.Tables[0].Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
+            Assert.Contains(sec.Tables[0].All(), r => r["RollNo"].ToString() == roll);
             Assert.Equal("A", sec.Tables[1].Rows[0]["SectionName"]);
             Assert.Equal("", dal.UpdateStudentsSection("Update tblRollNumbers Set SectionId=2 Where StudentId=" + id));
-            Assert.Single(dal.GetStudentsForSections(c.CourseId, c.BranchId, 2, out err, c.Sem1).Tables[0].Rows.Cast<DataRow>());
-            Assert.Contains(dal.GetCouncilingStudents(c.CourseId, 2023, 0).Rows.Cast<DataRow>(), r => r["RollNo"].ToString() == roll);
+            Assert.Single(dal.GetStudentsForSections(c.CourseId, c.BranchId, 2, out err, c.Sem1).Tables[0].All());
+            Assert.Contains(dal.GetCouncilingStudents(c.CourseId, 2023, 0).All(), r => r["RollNo"].ToString() == roll);
         }
     }
 }

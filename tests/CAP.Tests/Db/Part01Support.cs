@@ -1,12 +1,18 @@
 using System;
 using System.Data;
+using System.Configuration;
 using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
 using NsCAPDAL;
 
 namespace CAP.Tests
 {
-    /// <summary>Part 1's test helpers: plain SQL through the stand-in (ids of rows made by name, rows of other parts'
-    /// tables a test needs, clean-up), and a course with a branch and a department made for a test class.</summary>
+    /// <summary>Plain SQL through the stand-in: ids of rows made by name, rows of other parts' tables a test needs, clean-up.</summary>
     public static class Part01Db
     {
         static readonly Random Rnd = new Random();
@@ -29,6 +35,22 @@ namespace CAP.Tests
         }
 
         public static void Exec(string sql, params object[] args) => Scalar(sql, args);
+        public const string Dup = "Duplicate data not allowed..", InUse = "Can't be deleted as it is using by other tables";
+        public static int I(object v) => Convert.ToInt32(v);
+
+        /// <summary>A table from "[TableName|]Col[:i|d|t],..." (int, double, DateTime, else string) and its rows' values one after another.</summary>
+        public static DataTable Tbl(string spec, params object[] values)
+        {
+            var dt = new DataTable(spec.Contains("|") ? spec.Split('|')[0] : "");
+            foreach (string col in spec.Split('|').Last().Split(','))
+            {
+                string[] p = col.Split(':');
+                dt.Columns.Add(p[0], p.Length == 1 ? typeof(string) : p[1] == "i" ? typeof(int) : p[1] == "d" ? typeof(double) : typeof(DateTime));
+            }
+            for (int i = 0; i < values.Length; i += dt.Columns.Count) dt.Rows.Add(values.Skip(i).Take(dt.Columns.Count).ToArray());
+            return dt;
+        }
+        public static System.Collections.Generic.IEnumerable<DataRow> All(this DataTable t) => System.Linq.Enumerable.Cast<DataRow>(t.Rows);
 
         public static DataTable Table(string sql, params object[] args)
         {
@@ -66,48 +88,37 @@ namespace CAP.Tests
         }
     }
 
-    /// <summary>WebRequest.Begin's request and session, on a worker hosted at "/" over site/ (AppDomain .appVPath/.appPath) so that
-    /// Server.MapPath works, and with the tests' App.config as the configuration: under Mono, reading the DAL's connection string
-    /// inside WebRequest.Begin's request fails (its worker is not hosted, and System.Web's configuration system is asked).</summary>
+    /// <summary>WebRequest.Begin's request and session, on a worker hosted at "/" over site/ so that Server.MapPath works, with the tests'
+    /// App.config as the configuration: under Mono, the DAL can't read its connection string inside WebRequest.Begin's request.</summary>
     public static class Part01Web
     {
-        public static System.Web.HttpContext Begin(int userId = 1, int levelId = 1, int departmentId = 1)
+        public static HttpContext Begin()
         {
             if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
             {
                 AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 AppDomain.CurrentDomain.SetData(".appPath", SiteDir());
             }
-            var context = new System.Web.HttpContext(new Worker());
-            var session = new System.Web.SessionState.HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
-                new System.Web.SessionState.SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true,
-                System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false);
-            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(context, session);
-            context.Session["UserId"] = userId;
-            context.Session["LevelId"] = levelId;
-            context.Session["DepartmentId"] = departmentId;
-            System.Web.HttpContext.Current = context;
-            // Mono swaps in System.Web's configuration system, which inside a request looks for the connection strings
-            // in the site's Web.config chain and not in the tests' App.config: the client one is put back.
-            var field = typeof(System.Configuration.ConfigurationManager).GetField("configSystem",
-                System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            if (field != null && field.GetValue(null)?.GetType().Name != "ClientConfigurationSystem")
-                field.SetValue(null, Activator.CreateInstance(typeof(System.Configuration.ConfigurationManager).Assembly
-                    .GetType("System.Configuration.ClientConfigurationSystem"), true));
+            var context = new HttpContext(new Worker());
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            context.Session["UserId"] = context.Session["LevelId"] = context.Session["DepartmentId"] = 1;
+            HttpContext.Current = context;
+            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            if (field?.GetValue(null)?.GetType().Name != "ClientConfigurationSystem")
+                field?.SetValue(null, Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
             return context;
         }
 
-        static string SiteDir([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-        {
-            return System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "..", "site")) + "/";
-        }
+        static string SiteDir([System.Runtime.CompilerServices.CallerFilePath] string here = "") =>
+            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "site")) + "/";
 
-        class Worker : System.Web.Hosting.SimpleWorkerRequest
+        class Worker : SimpleWorkerRequest
         {
-            public Worker() : base("ajax/call.ashx", "", new System.IO.StringWriter()) { }
+            public Worker() : base("ajax/call.ashx", "", new StringWriter()) { }
             public override string GetKnownRequestHeader(int index) => index == HeaderHost ? "127.0.0.1:8080" : base.GetKnownRequestHeader(index);
             public override string GetFilePath() => "/ajax/call.ashx";
-            public override string GetUriPath() => "/ajax/call.ashx";
+            public override string GetUriPath() => GetFilePath();
             public override string GetPathInfo() => "";
         }
     }
@@ -151,14 +162,20 @@ namespace CAP.Tests
         }
 
         /// <summary>A student admitted to the branch's first semester through the admission form, with the roll number given.</summary>
-        public int Admit(string rollNo, string name, bool scholarship = false, int seatType = 0, string admissionNo = "")
+        public int Admit(string rollNo, string name, bool scholarship = false)
         {
-            var dal = new CAPAdminDAL();
-            int id; char old;
-            Check(dal.InsertUpdateStudentPersonalData(0, rollNo, name, CourseId, BranchId, Sem1, admissionNo, 'M', "O+", "12-Jan-2005", "BC", "Indian", "Hindu",
-                "Telugu", "", "HT" + rollNo, "", "BC", "01-Aug-2023", seatType, 'A', "", "9000000001", 0, scholarship, "", "EAMCET", "", 0, "", "", "", '-', '-', '-', 1,
-                out id, out old, "", name, 1, 0, 'R', 'A', "", 2023, "", ""));
+            int id;
+            Check(Form(0, rollNo, name, "", scholarship, "", out id));
             return id;
+        }
+
+        /// <summary>The admission form: StudentId 0 puts a student in (on the branch's first semester), else changes him.</summary>
+        public string Form(int studentId, string rollNo, string name, string admissionNo, bool scholarship, string password, out int id)
+        {
+            char old;
+            return new CAPAdminDAL().InsertUpdateStudentPersonalData(studentId, rollNo, name, CourseId, BranchId, Sem1, admissionNo, 'M', "O+", "12-Jan-2005", "BC",
+                "Indian", "Hindu", "Telugu", "", "HT" + rollNo, "", "BC", "01-Aug-2023", 0, 'A', "", "9000000001", 0, scholarship, "", "EAMCET", "", 0, "", "", "",
+                '-', '-', '-', 1, out id, out old, "", name, 1, 0, 'R', 'A', "", 2023, password, "");
         }
 
         public void Dispose()

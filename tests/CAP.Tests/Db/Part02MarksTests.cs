@@ -65,6 +65,14 @@ namespace CAP.Tests
             Assert.Equal(15.0, Convert.ToDouble(rep.Select("RollNo='" + c.Rolls[0] + "' and SubjectId=" + c.T1 + " and ExamId=" + c.Mid1)[0]["Marks"]));
             DataTable mine = new CAPAdminDAL().GetStudentsMarksReport(c.Rolls[2], '1');
             Assert.Equal(9, mine.Select("ExamId>0").Length);
+
+            // an exam's marks saved again by the table's own columns
+            var again = new DataTable();
+            again.Columns.Add("RollNo"); again.Columns.Add("ExamId", typeof(int)); again.Columns.Add("SubjectId", typeof(int)); again.Columns.Add("Marks", typeof(double));
+            again.Rows.Add(c.Rolls[0], c.Mid1, c.T1, 16);
+            Part02Db.Ok(new CAPAdminDAL().SaveInternalMarks(table, c.Mid1, again));
+            Assert.Single(new CAPAdminDAL().GetInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1, out table, 0).Tables[3].Rows);
+            Assert.StartsWith("Error : Invalid table name", new CAPAdminDAL().SaveInternalMarks("tblNoSuch" + c.Sfx, c.Mid1, again));
         }
 
         [Fact]
@@ -99,6 +107,7 @@ namespace CAP.Tests
             Assert.Contains("Mid1 " + c.Sfx, report);
             Assert.Contains("Mid Exams", report);
             Assert.Contains(">24&nbsp;</td>", report);
+            Assert.Contains(">24&nbsp;</td>", g.ShowSemesterFinalInternalMarks_Old12Jan18(c.CourseId, c.BranchId, c.Sem1, 1, "", "", c.Course, c.Branch, "I Sem", "A", true, ""));
             string jntu = g.ShowSemesterFinalInternalMarks_JNTU(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1 + "," + c.Mid2, "Mid1|Mid2", c.Course, c.Branch, "I Sem", "A", true, "");
             Assert.Contains(">24</td>", jntu);
 

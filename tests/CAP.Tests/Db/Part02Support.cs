@@ -32,6 +32,18 @@ namespace CAP.Tests
 
         public static void Exec(string sql, params object[] args) => Scalar(sql, args);
 
+        /// <summary>Drops a table where there is one (the stand-in takes a batch's IF as T-SQL's, so through a procedure).</summary>
+        public static void Drop(string table)
+        {
+            using (var con = new SqlConnection(General.GetConnectionString()))
+            using (var cmd = new SqlCommand("uspExecSql", con) { CommandType = CommandType.StoredProcedure })
+            {
+                cmd.Parameters.AddWithValue("@Sql", "DROP TABLE IF EXISTS " + table);
+                con.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
         public static DataTable Table(string sql, params object[] args)
         {
             using (var con = new SqlConnection(General.GetConnectionString()))
@@ -135,8 +147,14 @@ namespace CAP.Tests
             if (CourseId == 0) return;
             foreach (DataRow t in Part02Db.Table("select TableName from tblClassTables where CourseId=@p0", CourseId).Rows)
                 foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                    Part02Db.Exec("drop table if exists " + t[0] + x, new object[0]);
+                    Part02Db.Drop(t[0] + x);
+            foreach (DataRow t in Part02Db.Table("select TableName from tblMarksTables where CourseId=@p0", CourseId).Rows)
+            {
+                Part02Db.Drop(t[0].ToString());
+                Part02Db.Drop(t[0].ToString().Replace("Marks", "Credits"));
+            }
             foreach (string sql in new[] {
+                "delete from tblMarksTables where CourseId=@p0",
                 "delete from tblInternalExams where ExamNameId in (select SerialNo from tblExamNames where ExamName like @p1)",
                 "delete from tblExamNames where ExamName like @p1",
                 "delete from tblExamSchedule where SerialNo in (select d.SerialNo from tblExamScheduleDetails d join tblSubjects s on s.SubjectId = d.SubjectId where s.CourseId=@p0)",

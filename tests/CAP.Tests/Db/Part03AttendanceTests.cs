@@ -9,7 +9,7 @@ namespace CAP.Tests
     public class Part03AttendanceTests : IClassFixture<Part03Class>
     {
         readonly Part03Class c;
-        public Part03AttendanceTests(Part03Class c) { this.c = c; Part03Sql.Begin(); }
+        public Part03AttendanceTests(Part03Class c) { this.c = c; WebRequest.Begin(); }
 
         static void Add(DataTable t, params object[] values)
         {
@@ -65,6 +65,9 @@ namespace CAP.Tests
             var report = new General().GetGeneralAttendanceData(c.CourseId, c.BranchId, c.SemesterId, 1, "01-Jan-2024", "31-Jan-2024", out string err);
             Assert.Equal("", err);
             Assert.Equal(new[] { "2/1", "2/0", "2/2" }, Rows(report).Select(r => r["DaysHeld"] + "/" + r["DaysAttended"]).ToArray());
+            // the older report counts whole days: a day with an absence is not attended
+            report = new General().GetGeneralAttendanceData_Old(c.CourseId, c.BranchId, c.SemesterId, 1, "01-Jan-2024", "31-Jan-2024", out err);
+            Assert.Equal(new[] { "1/0", "1/0", "1/1" }, Rows(report).Select(r => r["DaysHeld"] + "/" + r["DaysAttended"]).ToArray());
             Assert.Equal(0, Rows(new General().GetGeneralAttendanceData(c.CourseId, c.BranchId, c.SemesterId, 1, "01-Feb-2023", "28-Feb-2023", out err))
                 .Sum(r => Convert.ToInt32(r["DaysHeld"])));
         }
@@ -120,12 +123,13 @@ namespace CAP.Tests
             day[1].Rows[1]["Period1"] = "P";
             Assert.Equal("", dal.UpdateStudentDayAttendance(table, "11-Mar-2024", day[1], c.CourseId, c.BranchId, c.SemesterId, 1, 2));
             Assert.Equal(1, Count("SELECT ClassesHeld FROM " + table + "_AttendanceHeld WHERE MonthNYear = '03-2024' AND SubjectId = @p0", c.Maths));
-            Assert.Equal(3, Count("SELECT COUNT(*) FROM " + table + "_AttendanceAttend WHERE SubjectId = @p0", c.Maths));
+            string march = " WHERE SerialNo = (SELECT MAX(SerialNo) FROM " + table + "_AttendanceHeld WHERE MonthNYear = '03-2024') AND SubjectId = @p0";
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM " + table + "_AttendanceAttend" + march, c.Maths));
 
             Assert.Equal("", dal.DeleteClassAttendance(c.RollNos[0], "11-Mar-2024", "11-Mar-2024", 1, c.Faculty1));
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM " + table + "_AttendanceAttend WHERE SubjectId = @p0", c.Maths));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM " + table + "_AttendanceAttend" + march, c.Maths));
             Assert.Equal("", dal.DeleteClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "11-Mar-2024", "11-Mar-2024", c.Physics, 0, c.Faculty1));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM " + table + "_AttendanceHeld WHERE SubjectId = @p0", c.Physics));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM " + table + "_AttendanceHeld WHERE MonthNYear = '03-2024' AND SubjectId = @p0", c.Physics));
             Assert.Equal(1, dal.CheckAttendanceExisting(table, "11-Mar-2024"));
             Assert.Equal("", dal.DeleteClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "11-Mar-2024", "11-Mar-2024", 0, 0, c.Faculty1));
             Assert.Equal(0, dal.CheckAttendanceExisting(table, "11-Mar-2024"));
@@ -258,12 +262,12 @@ namespace CAP.Tests
             Assert.Equal(c.MathsShort, Rows(ds.Tables[2]).Single()["SubstituteShortForm"]);
 
             Assert.Equal("", dal.SaveExtraClassWork(0, "14-Jun-2024", 1, c.Lab, 2, 1, 2));
-            int extra = Convert.ToInt32(dal.GetExtraClassWorkReport("14-Jun-2024").Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == c.Lab)["SerialNo"]);
+            int extra = Convert.ToInt32(dal.GetExtraClassWorkReport("14/06/2024").Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == c.Lab)["SerialNo"]);
             Assert.Contains("Duplicate", dal.SaveExtraClassWork(0, "14-Jun-2024", 1, c.Lab, 2, 1, 2));
             Assert.Equal("", dal.SaveExtraClassWork(extra, "15-Jun-2024", 1, c.Lab, 3, 1, 2));
-            Assert.Equal(3, Convert.ToInt32(dal.GetExtraClassWorks(c.CourseId, c.BranchId, c.SemesterId, 1, "15-Jun-2024").Rows[0]["NoOfPeriods"]));
+            Assert.Equal(3, Convert.ToInt32(dal.GetExtraClassWorks(c.CourseId, c.BranchId, c.SemesterId, 1, "15/06/2024").Rows[0]["NoOfPeriods"]));
             Assert.Equal("", dal.DeleteExtraClassWork(extra));
-            Assert.Equal(0, dal.GetExtraClassWorks(c.CourseId, c.BranchId, c.SemesterId, 1, "15-Jun-2024").Rows.Count);
+            Assert.Equal(0, dal.GetExtraClassWorks(c.CourseId, c.BranchId, c.SemesterId, 1, "15/06/2024").Rows.Count);
 
             string device = "9" + c.Tag.Substring(1);
             Part03Sql.Exec("UPDATE tblEmployees SET DeviceId = @p0 WHERE EmployeeId = @p1", device, c.Faculty1);

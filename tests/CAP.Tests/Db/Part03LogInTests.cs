@@ -17,7 +17,7 @@ namespace CAP.Tests
         [Fact]
         public void TheSeededAdministratorLogsInAndAWrongPasswordIsRefused()
         {
-            Part03Sql.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             DataTable dt;
             Assert.Equal("", dal.CheckLogIn("admin", "admin", out dt));
@@ -34,7 +34,7 @@ namespace CAP.Tests
         [Fact]
         public void UsersArePutInListedChangedAndRemoved()
         {
-            Part03Sql.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string tag = Part03Sql.Tag();
             int emp = Part03Sql.Employee("P3 User " + c.Tag + tag), other = Part03Sql.Employee("P3 Other " + c.Tag + tag);
@@ -73,7 +73,7 @@ namespace CAP.Tests
         [Fact]
         public void StudentsAndParentsLogInWithTheirOwnPasswords()
         {
-            Part03Sql.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             int student = c.StudentIds[0];
             string roll = c.RollNos[0], tag = Part03Sql.Tag();
@@ -97,7 +97,7 @@ namespace CAP.Tests
         [Fact]
         public void ManagementCredentialsAreKeptAndChecked()
         {
-            Part03Sql.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string tag = Part03Sql.Tag();
             Assert.Equal("", dal.UpdateChairmanCredentials("ch" + tag, "pw" + tag));
@@ -109,7 +109,7 @@ namespace CAP.Tests
         [Fact]
         public void TheSmsGatewaySettingsComeFromTheSeed()
         {
-            Part03Sql.Begin();
+            WebRequest.Begin();
             var dt = new CAPAdminDAL().GetSMSDetails();
             Assert.Equal(1, dt.Rows.Count);
             foreach (var col in new[] { "smsurl", "uidparamname", "uidparamvalue", "pwdparamname", "pwdparamvalue", "sidparamname", "sidparamvalue", "mobileparamname", "msgparamname", "otherparams", "balancelink" })
@@ -120,7 +120,7 @@ namespace CAP.Tests
         [Fact]
         public void ScreensFollowTheUsersLevelAndTheAdministratorSeesThemAll()
         {
-            Part03Sql.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string tag = Part03Sql.Tag();
             Part03Sql.Exec("INSERT INTO tblModules (ModuleName) VALUES (@p0)", "P3 Module " + tag);

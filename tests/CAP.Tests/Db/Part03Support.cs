@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -12,22 +11,7 @@ namespace CAP.Tests
     public static class Part03Sql
     {
         public static readonly Random Rnd = new Random();
-        static object clientConfig;
 
-        /// <summary>WebRequest.Begin, then the application's own configuration back: under Mono the first HttpContext puts
-        /// System.Web's configuration system in, which looks for a hosted Web.config and so loses CAPCon.</summary>
-        public static void Begin()
-        {
-            var field = typeof(ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            WebRequest.Begin();
-            if (field == null || field.GetValue(null).GetType().Name == "ClientConfigurationSystem") return;
-            lock (Rnd)
-            {
-                if (clientConfig == null)
-                    clientConfig = Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true);
-                field.SetValue(null, clientConfig);
-            }
-        }
         public static string Tag() { lock (Rnd) return Rnd.Next(100000, 999999).ToString(); }
 
         static SqlCommand Command(SqlConnection con, string sql, object[] args)
@@ -93,7 +77,7 @@ namespace CAP.Tests
 
         void Make()
         {
-            Part03Sql.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             // course ids are taken lowest-free: another part's tests may take the same one at the same time
             for (int i = 0; i < 5 && dal.InsertCourses("P3C" + Tag) != ""; i++) System.Threading.Thread.Sleep(200);
@@ -135,9 +119,13 @@ namespace CAP.Tests
 
         public void Dispose()
         {
-            foreach (DataRow t in Part03Sql.Table("SELECT TableName FROM tblClassTables WHERE BranchId = @p0", BranchId).Rows)
-                foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                    Part03Sql.Exec("DROP TABLE IF EXISTS " + t[0] + x);
+            try
+            {
+                foreach (DataRow t in Part03Sql.Table("SELECT TableName FROM tblClassTables WHERE BranchId = @p0", BranchId).Rows)
+                    foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
+                        Part03Sql.Exec("DROP TABLE IF EXISTS " + t[0] + x);
+            }
+            catch (SqlException) { }
             string subjects = "(SELECT SubjectId FROM tblSubjects WHERE BranchId = " + BranchId + ")";
             foreach (string sql in new[] {
                 "DELETE FROM tblLabsHeld WHERE SubjectId IN " + subjects, "DELETE FROM tblElectiveHeld WHERE SubjectId IN " + subjects,

@@ -9,7 +9,7 @@ namespace CAP.Tests
     public class Part03TimeTableTests : IClassFixture<Part03Class>
     {
         readonly Part03Class c;
-        public Part03TimeTableTests(Part03Class c) { this.c = c; Part03Sql.Begin(); }
+        public Part03TimeTableTests(Part03Class c) { this.c = c; WebRequest.Begin(); }
 
         /// <summary>Slots as the timetable screen hands them over (SelectionId, DayId, Period, SubjectId, BatchId).</summary>
         static DataTable Slots(params int[][] rows)

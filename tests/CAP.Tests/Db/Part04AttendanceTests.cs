@@ -63,7 +63,8 @@ namespace CAP.Tests
                 Assert.Equal(1, Convert.ToInt32(Row(st.Tables[1], "SubjectId", c.Sub1)["Attended"]));
                 Assert.Equal(0, Convert.ToInt32(Row(st.Tables[1], "SubjectId", c.Sub2)["Attended"]));
                 Assert.Equal(4, dal.ShowStudentAttendance(r1, "01-2025", true).Tables[2].Rows.Count);
-                Assert.Empty(dal.ShowStudentAttendance(r1, "02-2025").Tables[1].Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["Held"]) > 0));
+                Assert.Equal(2, dal.ShowStudentAttendance(r1, "01-2025", false).Tables.Count);
+                Assert.DoesNotContain(dal.ShowStudentAttendance(r1, "02-2025").Tables[1].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["Held"]) > 0);
 
                 DataSet month = dal.ShowSubjectAttendance(c.Sub2, 1, "01-2025");
                 Assert.Equal(1, Convert.ToInt32(Row(month.Tables[1], "RollNo", r0)["Attended"]));

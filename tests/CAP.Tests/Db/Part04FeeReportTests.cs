@@ -25,9 +25,9 @@ namespace CAP.Tests
                 {
                     // student 1 owes 800 since January 2025; student 2 has paid; student 3, a scholar, owes 500 due in 2099
                     string due = "insert into tblFeesDues (StudentId, RollNo, FeeTypeId, RevenueId, YearId, Amount, AmountPaid, DueDate, AcadamicYear) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, 2024)";
-                    Part04Db.Exec(due, c.StudentIds[0], c.RollNos[0], ft, rev, c.Year1, 1000, 200, new DateTime(2025, 1, 10));
-                    Part04Db.Exec(due, c.StudentIds[1], c.RollNos[1], ft, rev, c.Year1, 1000, 1000, new DateTime(2025, 1, 10));
-                    Part04Db.Exec(due, c.StudentIds[2], c.RollNos[2], ft, rev, c.Year1, 500, 0, new DateTime(2099, 1, 10));
+                    Part04Db.Exec(due, c.StudentIds[0], c.RollNos[0], ft, rev, c.Year1, 1000, 200, "2025-01-10");
+                    Part04Db.Exec(due, c.StudentIds[1], c.RollNos[1], ft, rev, c.Year1, 1000, 1000, "2025-01-10");
+                    Part04Db.Exec(due, c.StudentIds[2], c.RollNos[2], ft, rev, c.Year1, 500, 0, "2099-01-10");
                     Part04Db.Exec("update tblStudents set Scholarship=1, Caste='SC' where StudentId=@p0", c.StudentIds[2]);
 
                     DataTable def = dal.GetFeeDefaulters(c.CourseId, c.BranchId, c.Sem1, 0, 'A', ft).Tables[0];

@@ -80,6 +80,13 @@ namespace CAP.Tests
                     Assert.Contains("25/30", html);
                     Assert.Contains("40/50", html);
 
+                    // attended one of the two Maths periods held on 06-Jan-2025
+                    Part04Class.Assert(dal.CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
+                    string t = Part04Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
+                    string m = "M" + c.Tag.Substring(0, 3);
+                    Part04Db.Exec("insert into " + t + "_AttendancePeriods (DOAttendance, Period1, Period2) values ('2025-01-06', @p0, @p0)", m);
+                    Part04Db.Exec("insert into " + t + "_Attendance (RollNo, DOAttendance, Period1, Period2) values (@p0, '2025-01-06', 'P', 'A')", c.RollNos[0]);
+
                     // a semester on: the first semester's results (Part 7's SaveJNTUMarks: Maths 24 + 46 passed, the lab 20 + absent) and the lab a backlog
                     Part04Db.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem2);
                     var ext = new DataTable();
@@ -108,13 +115,16 @@ namespace CAP.Tests
                     Assert.Equal(c.Sem1, Convert.ToInt32(past.Tables[1].Rows.Cast<DataRow>().Single()["SemesterId"]));
                     Assert.Equal("F", past.Tables[4].Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["SubjectId"]) == c.Sub2)["result"]);
                     Assert.Equal(2, past.Tables[5].Rows.Count);
+                    Assert.Equal("1\\2", past.Tables[6].Rows[0][m]);
                     dal.ShowStudentPastPerformance(c.RollNos[0], out string table);
                     Assert.StartsWith("tblExtMarks_", table);
                     dal.ShowStudentPastPerformance(c.RollNos[0], out table, out system);
 
                     html = new General().StudentPastPerformance(c.RollNos[0], true, false, true, true, out system);
                     Assert.Contains("Student A " + c.Tag, html);
-                    Assert.Contains("<td class='cellBorder' >46</td>", html.Replace("style='color:Red'", ""));
+                    Assert.Contains(">46</td>", html);
+                    Assert.Contains("PREVIOUS SEMESTERS ATTENDANCE", html);
+                    Assert.Contains("50.00", html);
                     Assert.Contains("Mid " + c.Tag, html);
                     html = new General().StudentPastPerformanceOld(c.RollNos[0], true, false, true, true, out system);
                     Assert.Contains("Student A " + c.Tag, html);

@@ -90,15 +90,33 @@ namespace CAP.Tests
                 DataTable final = dal.GetFinalYearStudentsList(c.CourseId, out string year);
                 Assert.Equal(new[] { c.RollNos[0] }, Rolls(final));
                 Assert.Matches(@"^(\d{4}-\d{4})?$", year);
-
-                Assert.Equal("", NoError(dal));
             }
         }
 
-        static string NoError(CAPAdminDAL dal)
+        [Fact]
+        public void CurrentSchedule_ShowsTheClassInItsRoomNow()
         {
-            dal.GetCurrentSchedule(out string err);
-            return err;
+            using (var c = new Part04Class(1))
+            {
+                // the class's timetable from 2024 puts Maths in room R-tag in period 1 of this week day; period 1 runs all day
+                Part04Db.Exec("insert into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF, RoomNo) values (@p0, @p1, @p2, 1, '2024-06-01', @p3)",
+                    c.CourseId, c.BranchId, c.Sem1, "R" + c.Tag.Substring(0, 4));
+                int sel = Part04Db.Int("select SelectionId from tblTimeTable where BranchId=@p0", c.BranchId);
+                Part04Db.Exec("insert into tblTimeTableDetails (SelectionId, DayId, Period, SubjectId, BatchId) values (@p0, weekday(curdate()) + 1, 1, @p1, 0)", sel, c.Sub1);
+                Part04Db.Exec("insert into tblPeriods (BranchId, PeriodNo, StartTime, EndTime) values (@p0, 1, '00:00:00', '23:59:59')", c.BranchId);
+                try
+                {
+                    DataTable now = new CAPAdminDAL().GetCurrentSchedule(out string err);
+                    Assert.Equal("", err);
+                    DataRow row = now.Rows.Cast<DataRow>().Single(r => r["RoomNo"].ToString() == "R" + c.Tag.Substring(0, 4));
+                    Assert.Equal("M" + c.Tag.Substring(0, 3), row["Subject"]);
+                }
+                finally
+                {
+                    Part04Db.Exec("delete from tblPeriods where BranchId=@p0", c.BranchId);
+                    Part04Db.Exec("delete from tblTimeTable where BranchId=@p0", c.BranchId);
+                }
+            }
         }
     }
 }

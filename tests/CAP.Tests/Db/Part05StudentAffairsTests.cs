@@ -139,6 +139,9 @@ namespace CAP.Tests
 
                 Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev.ToString(), 0, 0, 0, 0, false, false, false).Tables[0], "RollNo", roll));
                 Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 0, c.C.Year1, false).Tables[0], "RollNo", roll));
+                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "").Tables[0], "RollNo", roll));
+                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "", false).Tables[0], "RollNo", roll));
+                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, rev2, c.C.Year1, false, false).Tables[0], "RollNo", roll));
             }
             finally
             {

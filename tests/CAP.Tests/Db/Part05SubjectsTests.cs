@@ -113,6 +113,10 @@ namespace CAP.Tests
             int r23 = c.Subject("RG", 'T', "R23");
             c.Subject("OL", 'T', "R19");
             Assert.Equal(r23, Convert.ToInt32(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, 2023).Rows.Cast<DataRow>().Single()["SubjectId"]));
+            // the semester's own regulation picks its subjects when none is asked for
+            Assert.Equal("", dal.UpdateSemesterBatchAndRegulation("Update tblSemesters Set Regulation='R23' Where SemesterId=" + c.C.Sem1));
+            Assert.Equal(r23, Convert.ToInt32(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1).Rows.Cast<DataRow>().Single()["SubjectId"]));
+            Assert.Equal("", dal.UpdateSemesterBatchAndRegulation("Update tblSemesters Set Regulation=Null Where SemesterId=" + c.C.Sem1));
 
             Assert.Equal("", dal.InsertUpdateCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2, 20, 'I'));
             Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2, 22, 'I'));
@@ -148,6 +152,16 @@ namespace CAP.Tests
             Assert.Equal("2023-2024", dal.GetAcademicYear(c.C.CourseId, c.C.Sem1));
             DataRow sem = Part05Class.Row(dal.BindAcademicInstuctionsToGridViewOnLoad(), "SemesterId", c.C.Sem1);
             Assert.Equal(2, Convert.ToInt32(sem["NoOfStudents"]));
+            var branches = new System.Web.UI.WebControls.DropDownList();
+            dal.FillBranchesToDropDown(c.C.CourseId, branches);
+            Assert.NotNull(branches.Items.FindByValue(c.C.BranchId.ToString()));
+            var years = new System.Web.UI.WebControls.DropDownList();
+            dal.FillYearsToDropDown(c.C.CourseId, years);
+            Assert.NotNull(years.Items.FindByValue(c.C.Year1.ToString()));
+            Assert.True(Part05Class.Has(dal.GetYearsByCourseId(c.C.CourseId), "YearId", c.C.Year1));
+            Assert.Equal(2023, Convert.ToInt32(Part05Class.Row(dal.GetYearsByCourseId(c.C.CourseId, true), "YearId", c.C.Year1)["Batch"]));
+            Assert.True(Part05Class.Has(dal.GetBranchesAndSemestersByCourseId(c.C.CourseId).Tables[1], "SemesterId", c.C.Sem1));
+            Assert.True(Part05Class.Has(dal.GetBranchesAndSemestersByCourseId(c.C.CourseId, true).Tables[2], "BranchId", c.C.BranchId));
             string err;
             Assert.Equal(2, dal.GetAllStudentsForProjects(c.C.CourseId, c.C.BranchId, c.C.Year1, 1, true, out err).Rows.Count);
             Assert.Equal("", err);

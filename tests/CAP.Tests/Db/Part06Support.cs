@@ -8,7 +8,7 @@ namespace CAP.Tests
     public static class Part06Web
     {
         /// <summary>A request with a session as the site gives it.</summary>
-        public static System.Web.HttpContext Begin(int userId = 1, int levelId = 1, int departmentId = 1) => Part01Web.Begin(userId, levelId, departmentId);
+        public static System.Web.HttpContext Begin(int userId = 1, int levelId = 1, int departmentId = 1) => WebRequest.Begin(userId, levelId, departmentId);
 
         /// <summary>The repository's folder.</summary>
         public static string RepoDir([System.Runtime.CompilerServices.CallerFilePath] string here = "") =>

@@ -187,6 +187,12 @@ namespace CAP.Tests
                 Assert.Equal(1200m, Convert.ToDecimal(Row(dal.GetAllowancesByEmployee(e, "Mar24"), "AllowanceId", a)["Amount"]));
                 Assert.Equal(0m, Convert.ToDecimal(Row(dal.GetAllowancesByEmployee(e, "Apr24"), "AllowanceId", a)["Amount"]));
 
+                Assert.Equal("", dal.InsertUpdateSalaryHead(0, "Basic", 20000, o.DesigId));
+                Assert.Equal("Data already existing", dal.InsertUpdateSalaryHead(0, "Basic", 1, o.DesigId));
+                DataSet slip = dal.GeneratePaySlip(o.DesigId, "Mar24");
+                Assert.Equal(20450m, Convert.ToDecimal(Row(slip.Tables[0], "EmployeeId", e)["NetPay"]));
+                Assert.Equal("Basic", slip.Tables[1].Rows[0]["SalaryHead"]);
+                Assert.Equal(2, slip.Tables[2].Rows.Count + slip.Tables[3].Rows.Count);
                 Part01Db.Exec("delete from tblSalaryDeductions where EmployeeId=@p0", e);
                 Part01Db.Exec("delete from tblOtherAllowanceDetails where EmployeeId=@p0", e);
                 Assert.Equal("", dal.DeleteDeductionHead(d));

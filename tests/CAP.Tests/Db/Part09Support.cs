@@ -100,6 +100,7 @@ namespace CAP.Tests
             foreach (int e in emps) DropEmployee(e);
             Part01Db.Exec("delete from tblLibraryRules where DesignationId=@p0 or CourseId=@p1", DesigId, Cls.CourseId);
             Part01Db.Exec("delete from tblLeaveRules where DesigId=@p0", DesigId);
+            Part01Db.Exec("delete from tblSalaryHeads where DesignationId=@p0", DesigId);
             Part01Db.Exec("delete from tblDesignations where DesignationId=@p0", DesigId);
             Cls.Dispose();
         }

@@ -1,0 +1,115 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+using NsCAPDAL;
+using Xunit;
+
+namespace CAP.Tests
+{
+    /// <summary>Backup and restore through the master database's procedures (db/master.sql). Restores are tried on scratch databases,
+    /// so the shared college database is only read.</summary>
+    public class Part06BackupTests
+    {
+        static string Master => General.DecryptFromBase64String(ConfigurationManager.ConnectionStrings["ConMaster"].ToString(), "KEY_HERE");
+
+        /// <summary>A statement run in the master database as is (through uspP6Exec, so the stand-in does not translate it); gives the first value.</summary>
+        static object Sql(string sql)
+        {
+            using (var con = new SqlConnection(Master))
+            using (var cmd = new SqlCommand("uspP6Exec", con) { CommandType = CommandType.StoredProcedure })
+            {
+                cmd.Parameters.AddWithValue("@Sql", sql);
+                con.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        static void Proc(string name, params object[] nameValues)
+        {
+            using (var con = new SqlConnection(Master))
+            using (var cmd = new SqlCommand(name, con) { CommandType = CommandType.StoredProcedure })
+            {
+                for (int i = 0; i < nameValues.Length; i += 2) cmd.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1]);
+                con.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        static void Drop(params string[] dbs)
+        {
+            foreach (string db in dbs)
+            {
+                Sql("DROP DATABASE IF EXISTS `" + db + "`");
+                Sql("DELETE FROM master.tblBackups WHERE BackupDb = '" + db + "'");
+            }
+        }
+
+        [Fact]
+        public void TheCollegeDatabaseIsBackedUpUnderTheFilesName()
+        {
+            Part06Web.Begin();
+            string sfx = Part01Db.Suffix(), news = "Backed up " + sfx;
+            new CAPAdminDAL().InsertUpdateDeleteNewsEvent(0, news, "I");
+            try
+            {
+                string db;
+                Assert.Equal("", new CAPAdminDAL().DatabaseBackUp(@"D:\Backups\ecapdb_p6" + sfx + ".bak", out db));
+                Assert.Equal("ecapdb", db);
+                Assert.Equal(1L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM bk_ecapdb_p6" + sfx + ".tblNewsEvents WHERE EventDesc = '" + news + "'")));
+                Assert.Equal(@"D:\Backups\ecapdb_p6" + sfx + ".bak", Sql("SELECT DBPath FROM master.tblBackups WHERE BackupDb = 'bk_ecapdb_p6" + sfx + "'"));
+                Assert.Contains("Give the backup file path", new CAPAdminDAL().DatabaseBackUp("", out db));
+            }
+            finally
+            {
+                Part01Db.Exec("delete from tblNewsEvents where EventDesc=@p0", news);
+                Drop("bk_ecapdb_p6" + sfx);
+            }
+        }
+
+        [Fact]
+        public void ADatabaseAndItsLibraryAreRestoredFromTheirBackups()
+        {
+            Part06Web.Begin();
+            string sfx = Part01Db.Suffix(), scratch = "p6scratch" + sfx, path = "/tmp/p6/college" + sfx + ".bak", lib = "/tmp/p6/library" + sfx + ".bak";
+            try
+            {
+                Sql("CREATE DATABASE " + scratch);
+                Sql("CREATE TABLE " + scratch + ".tblNotes (Id INT PRIMARY KEY, Note VARCHAR(20))");
+                Sql("CREATE TABLE " + scratch + ".tblLibraryBooks (Id INT PRIMARY KEY, Title VARCHAR(20))");
+                Sql("INSERT INTO " + scratch + ".tblNotes VALUES (1, 'kept'), (2, 'kept too')");
+                Sql("INSERT INTO " + scratch + ".tblLibraryBooks VALUES (1, 'Optics')");
+                Proc("uspDBBackUp", "@DBPath", path, "@dbname", scratch);
+                Proc("uspLibraryBackUp", "@DBPath", lib, "@dbname", scratch);
+                Sql("DELETE FROM " + scratch + ".tblNotes WHERE Id = 2");
+                Sql("UPDATE " + scratch + ".tblNotes SET Note = 'changed'");
+                Sql("DELETE FROM " + scratch + ".tblLibraryBooks");
+
+                Assert.Equal("", new CAPAdminDAL().LibraryDataRestore(lib));
+                Assert.Equal("Optics", Sql("SELECT Title FROM " + scratch + ".tblLibraryBooks"));
+                Assert.Equal("changed", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1"));
+                Assert.Equal("", new CAPAdminDAL().RestoreDatabase(path));
+                Assert.Equal(2L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM " + scratch + ".tblNotes")));
+                Assert.Equal("kept", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1"));
+                Assert.Contains("No backup found", new CAPAdminDAL().RestoreDatabase("/tmp/p6/none" + sfx + ".bak"));
+                Assert.Contains("No backup found", new CAPAdminDAL().LibraryDataRestore(path));
+            }
+            finally { Drop(scratch, "bk_college" + sfx, "bk_library" + sfx); }
+        }
+
+        [Fact]
+        public void TheLibraryIsBackedUp()
+        {
+            Part06Web.Begin();
+            string sfx = Part01Db.Suffix();
+            try
+            {
+                Assert.Equal("", new CAPAdminDAL().LibraryDataBackUp(@"E:\lib\library" + sfx + ".bak"));
+                Assert.Equal("ecapdb", Sql("SELECT SourceDb FROM master.tblBackups WHERE BackupDb = 'bk_library" + sfx + "' AND Kind = 'L'"));
+                Assert.Equal(0L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = 'bk_library" + sfx + "' AND TABLE_NAME NOT REGEXP '^tbl(library|journal|books|lost|extraissue|backvolumes|entrytypes|publisherplaces)'")));
+                Assert.True(Convert.ToInt64(Sql("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = 'bk_library" + sfx + "'")) > 5);
+            }
+            finally { Drop("bk_library" + sfx); }
+        }
+    }
+}
