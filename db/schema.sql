@@ -262,7 +262,7 @@ CREATE TABLE IF NOT EXISTS tblEmployeeAssignedCourses (
   KEY ixAssCrsEmp (EmployeeId), CONSTRAINT fkAssCrsEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)
 ) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblDeductionHeads (
-  DeductionId INT NOT NULL AUTO_INCREMENT PRIMARY KEY, DeductionHead VARCHAR(50) NOT NULL, UNIQUE KEY uqDeductionHead (DeductionHead)
+  DeductionId INT NOT NULL AUTO_INCREMENT PRIMARY KEY, DeductionHead VARCHAR(50) NOT NULL, IsAmtOrPercent CHAR(1) NOT NULL DEFAULT 'A', UNIQUE KEY uqDeductionHead (DeductionHead)
 ) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblSalaryDeductions (
   EmployeeId INT NOT NULL, DeductionId INT NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
@@ -297,7 +297,7 @@ CREATE TABLE IF NOT EXISTS tblLeaveRules (
 ) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblEmployeeLeaves (
   LeaveId INT NOT NULL AUTO_INCREMENT PRIMARY KEY, EmployeeId INT NOT NULL, LeaveType CHAR(1) NOT NULL,
-  LeaveFrom DATE NULL, LeaveTo DATE NULL, PermissionDate DATE NULL, PermissionTime INT NULL, AppliedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  LeaveFrom DATE NULL, LeaveTo DATE NULL, PermissionDate DATE NULL, PermissionTime INT NULL, HalfDayOn VARCHAR(11) NULL, AppliedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
   KEY ixEmpLeaveEmp (EmployeeId), CONSTRAINT fkEmpLeaveEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)
 ) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblCompensationLeaves (
@@ -919,3 +919,127 @@ CREATE TABLE IF NOT EXISTS tblSMSLog (Code VARCHAR(20) NULL, ReceipName VARCHAR(
 CREATE TABLE IF NOT EXISTS tblSMSSendStatus (SendStatusId INT AUTO_INCREMENT PRIMARY KEY, SMSFor CHAR(1) NOT NULL, BranchId INT NOT NULL,
   SemesterId INT NOT NULL, SectionId INT NOT NULL, ExamId INT NULL, DateOfAttendance DATE NULL, EmployeeId INT NOT NULL, SentOn DATETIME NOT NULL,
   CONSTRAINT fkSMSSendBranch FOREIGN KEY (BranchId) REFERENCES tblBranches (BranchId)) ENGINE=InnoDB;
+-- Part 8: certificates, alumni, conferences, workshops, internships, locations, academic calendar, periods, class rooms
+-- certificates asked of a course's students (SqlBulkCopy: CourseId, CId)
+CREATE TABLE IF NOT EXISTS tblCoursesWithCertificates (CourseId INT NOT NULL, CId INT NOT NULL, PRIMARY KEY (CourseId, CId),
+  CONSTRAINT fkCourseCertCourse FOREIGN KEY (CourseId) REFERENCES tblCourses (CourseId) ON DELETE CASCADE,
+  CONSTRAINT fkCourseCertCertificate FOREIGN KEY (CId) REFERENCES tblCertificates (CId)) ENGINE=InnoDB;
+-- alumni: names the history refers to (MasterType C company, D designation, H higher course, L college, P place), and what each does now (W working / S studying)
+CREATE TABLE IF NOT EXISTS tblAlumniMasters (MasterId INT AUTO_INCREMENT PRIMARY KEY, MasterType CHAR(1) NOT NULL, MasterName VARCHAR(100) NOT NULL,
+  UNIQUE KEY uqAlumniMaster (MasterType, MasterName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblAlumniHistory (SerialNo INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, PresentStatus CHAR(1) NOT NULL, CompanyId INT NULL,
+  DesignationId INT NULL, Experience DOUBLE NULL, Package DOUBLE NULL, AlmCourseId INT NULL, CollegeId INT NULL, LocationId INT NULL, JoinDate DATE NULL, UserId INT NULL,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAlumniStudent (StudentId),
+  CONSTRAINT fkAlumniCompany FOREIGN KEY (CompanyId) REFERENCES tblAlumniMasters (MasterId), CONSTRAINT fkAlumniDesignation FOREIGN KEY (DesignationId) REFERENCES tblAlumniMasters (MasterId),
+  CONSTRAINT fkAlumniCourse FOREIGN KEY (AlmCourseId) REFERENCES tblAlumniMasters (MasterId), CONSTRAINT fkAlumniCollege FOREIGN KEY (CollegeId) REFERENCES tblAlumniMasters (MasterId),
+  CONSTRAINT fkAlumniLocation FOREIGN KEY (LocationId) REFERENCES tblAlumniMasters (MasterId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHolidays (HolidayId INT AUTO_INCREMENT PRIMARY KEY, HolidayName VARCHAR(100) NOT NULL, HolidayDate DATE NOT NULL, NoOfDays INT NOT NULL DEFAULT 1,
+  UNIQUE KEY uqHolidayDate (HolidayDate)) ENGINE=InnoDB;
+-- a faculty's assignments for an internal (sessional) exam of a subject and section; students' marks (SqlBulkCopy: ANumber, StudentId, Marks, Remarks)
+CREATE TABLE IF NOT EXISTS tblSubjectInternalAssignments (Id INT AUTO_INCREMENT PRIMARY KEY, SubjectId INT NOT NULL, FacultyId INT NOT NULL, InternalId INT NOT NULL,
+  SectionId INT NOT NULL DEFAULT 1, Assignment VARCHAR(500) NOT NULL, DueDate DATE NULL, Attachments VARCHAR(200) NULL, PostedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  KEY ixSubjectAssignment (SubjectId, InternalId, SectionId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStudentsAssignmentsDetails (ANumber INT NOT NULL, StudentId INT NOT NULL, Marks DOUBLE NULL, Remarks VARCHAR(200) NULL, PRIMARY KEY (ANumber, StudentId),
+  CONSTRAINT fkSubjectAssignmentDetail FOREIGN KEY (ANumber) REFERENCES tblSubjectInternalAssignments (Id) ON DELETE CASCADE) ENGINE=InnoDB;
+-- the month and year a batch's semester exam (R regular / S supplementary) was held
+CREATE TABLE IF NOT EXISTS tblExamHeldDetails (CourseId INT NOT NULL, Batch INT NOT NULL, SemesterId INT NOT NULL, ExamType CHAR(1) NOT NULL DEFAULT 'R', HeldMonth INT NOT NULL,
+  HeldYear INT NOT NULL, PRIMARY KEY (CourseId, Batch, SemesterId, ExamType, HeldMonth, HeldYear)) ENGINE=InnoDB;
+-- internal marks of past semesters imported (rows by SqlBulkCopy into tbltempdata: RollNo, SubjectCode, Marks)
+CREATE TABLE IF NOT EXISTS tbltempdata (RollNo VARCHAR(15) NULL, SubjectCode VARCHAR(15) NULL, Marks VARCHAR(10) NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblPreviousInternalMarks (StudentId INT NOT NULL, SubjectId INT NOT NULL, SemesterId INT NOT NULL, Marks DOUBLE NULL, UserId INT NULL,
+  PRIMARY KEY (StudentId, SubjectId), CONSTRAINT fkPrevMarksStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- faculty development: venues and organizations named, conferences (ConferenceType as the page sends it), resource-person visits, workshops
+CREATE TABLE IF NOT EXISTS tblVenues (VenueId INT AUTO_INCREMENT PRIMARY KEY, VenueName VARCHAR(100) NOT NULL, UNIQUE KEY uqVenueName (VenueName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblOrganizations (OrganizationId INT AUTO_INCREMENT PRIMARY KEY, OrganizationName VARCHAR(100) NOT NULL, UNIQUE KEY uqOrganizationName (OrganizationName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblFacultyConferences (SerialNo INT AUTO_INCREMENT PRIMARY KEY, FacultyId INT NOT NULL, Theme VARCHAR(200) NOT NULL, FromDate DATE NULL, ToDate DATE NULL,
+  OrganizedBy INT NULL, VenueId INT NULL, Title VARCHAR(100) NULL, ConferenceType CHAR(1) NULL, UNIQUE KEY uqFacultyConference (FacultyId, Theme, FromDate),
+  CONSTRAINT fkConferenceFaculty FOREIGN KEY (FacultyId) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkConferenceOrganization FOREIGN KEY (OrganizedBy) REFERENCES tblOrganizations (OrganizationId),
+  CONSTRAINT fkConferenceVenue FOREIGN KEY (VenueId) REFERENCES tblVenues (VenueId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblFacultyResourceVisits (SerialNo INT AUTO_INCREMENT PRIMARY KEY, FacultyId INT NOT NULL, Specialization VARCHAR(100) NOT NULL, VisitDate DATE NULL,
+  Organization VARCHAR(100) NULL, Place VARCHAR(100) NULL, UNIQUE KEY uqResourceVisit (FacultyId, VisitDate, Organization),
+  CONSTRAINT fkResourceVisitFaculty FOREIGN KEY (FacultyId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblFacultyWorkshops (SerialNo INT AUTO_INCREMENT PRIMARY KEY, FacultyId INT NOT NULL, Theme VARCHAR(200) NOT NULL, FromDate DATE NULL, ToDate DATE NULL,
+  OrganizedBy INT NULL, VenueId INT NULL, WorkshopType CHAR(1) NULL, UNIQUE KEY uqFacultyWorkshop (FacultyId, Theme, FromDate),
+  CONSTRAINT fkWorkshopFaculty FOREIGN KEY (FacultyId) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkWorkshopOrganization FOREIGN KEY (OrganizedBy) REFERENCES tblOrganizations (OrganizationId),
+  CONSTRAINT fkWorkshopVenue FOREIGN KEY (VenueId) REFERENCES tblVenues (VenueId)) ENGINE=InnoDB;
+-- designations of committee members
+CREATE TABLE IF NOT EXISTS tblComitteDesignations (DesignationId INT AUTO_INCREMENT PRIMARY KEY, Designation VARCHAR(50) NOT NULL, UNIQUE KEY uqComitteDesignation (Designation)) ENGINE=InnoDB;
+INSERT IGNORE INTO tblComitteDesignations VALUES (1,'Chairman'),(2,'Convener'),(3,'Co-ordinator'),(4,'Member');
+-- conferences a department holds: committees (SqlBulkCopy: SerialNo, ComitteNo, ComitteName), their students (SerialNo, ComitteNo, StudentId, Designation),
+-- staff (uspsaveihconferencecomittestaff) and papers presented (SerialNo, PaperNo, PaperTitle, PresentedBy, Institution)
+CREATE TABLE IF NOT EXISTS tblIHConferences (SerialNo INT AUTO_INCREMENT PRIMARY KEY, DepartmentId INT NOT NULL, Title VARCHAR(100) NOT NULL, Theme VARCHAR(200) NULL,
+  Objective VARCHAR(200) NULL, FromDate DATE NULL, ToDate DATE NULL, Remarks VARCHAR(2000) NULL, NoOfAttended INT NOT NULL DEFAULT 0, NoOfPresentations INT NOT NULL DEFAULT 0,
+  UNIQUE KEY uqIHConference (DepartmentId, Title, FromDate), CONSTRAINT fkIHConferenceDepartment FOREIGN KEY (DepartmentId) REFERENCES tblDepartments (DepartmentId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblihconferencecomittes (SerialNo INT NOT NULL, ComitteNo INT NOT NULL, ComitteName VARCHAR(100) NOT NULL, PRIMARY KEY (SerialNo, ComitteNo),
+  CONSTRAINT fkIHConferenceComitte FOREIGN KEY (SerialNo) REFERENCES tblIHConferences (SerialNo) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblihconferencestudents (SerialNo INT NOT NULL, ComitteNo INT NOT NULL, StudentId INT NOT NULL, Designation VARCHAR(50) NULL,
+  PRIMARY KEY (SerialNo, ComitteNo, StudentId), CONSTRAINT fkIHConferenceStudentComitte FOREIGN KEY (SerialNo, ComitteNo) REFERENCES tblihconferencecomittes (SerialNo, ComitteNo) ON DELETE CASCADE,
+  CONSTRAINT fkIHConferenceStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblihconferencestaff (SerialNo INT NOT NULL, ComitteNo INT NOT NULL, StaffId INT NOT NULL, Designation VARCHAR(50) NULL,
+  PRIMARY KEY (SerialNo, ComitteNo, StaffId), CONSTRAINT fkIHConferenceStaffComitte FOREIGN KEY (SerialNo, ComitteNo) REFERENCES tblihconferencecomittes (SerialNo, ComitteNo) ON DELETE CASCADE,
+  CONSTRAINT fkIHConferenceStaff FOREIGN KEY (StaffId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblihnconferencepapers (SerialNo INT NOT NULL, PaperNo INT NOT NULL, PaperTitle VARCHAR(200) NOT NULL, PresentedBy VARCHAR(100) NULL,
+  Institution VARCHAR(100) NULL, PRIMARY KEY (SerialNo, PaperNo), CONSTRAINT fkIHConferencePaper FOREIGN KEY (SerialNo) REFERENCES tblIHConferences (SerialNo) ON DELETE CASCADE) ENGINE=InnoDB;
+-- workshops a department holds, the same way
+CREATE TABLE IF NOT EXISTS tblIHWorkshops (SerialNo INT AUTO_INCREMENT PRIMARY KEY, DepartmentId INT NOT NULL, Theme VARCHAR(200) NOT NULL, Objective VARCHAR(200) NULL,
+  FromDate DATE NULL, ToDate DATE NULL, Remarks VARCHAR(2000) NULL, NoOfAttended INT NOT NULL DEFAULT 0, UNIQUE KEY uqIHWorkshop (DepartmentId, Theme, FromDate),
+  CONSTRAINT fkIHWorkshopDepartment FOREIGN KEY (DepartmentId) REFERENCES tblDepartments (DepartmentId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblihworkshopcomittes (SerialNo INT NOT NULL, ComitteNo INT NOT NULL, ComitteName VARCHAR(100) NOT NULL, PRIMARY KEY (SerialNo, ComitteNo),
+  CONSTRAINT fkIHWorkshopComitte FOREIGN KEY (SerialNo) REFERENCES tblIHWorkshops (SerialNo) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblihworkshopstudents (SerialNo INT NOT NULL, ComitteNo INT NOT NULL, StudentId INT NOT NULL, Designation VARCHAR(50) NULL,
+  PRIMARY KEY (SerialNo, ComitteNo, StudentId), CONSTRAINT fkIHWorkshopStudentComitte FOREIGN KEY (SerialNo, ComitteNo) REFERENCES tblihworkshopcomittes (SerialNo, ComitteNo) ON DELETE CASCADE,
+  CONSTRAINT fkIHWorkshopStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblihworkshopstaff (SerialNo INT NOT NULL, ComitteNo INT NOT NULL, StaffId INT NOT NULL, Designation VARCHAR(50) NULL,
+  PRIMARY KEY (SerialNo, ComitteNo, StaffId), CONSTRAINT fkIHWorkshopStaffComitte FOREIGN KEY (SerialNo, ComitteNo) REFERENCES tblihworkshopcomittes (SerialNo, ComitteNo) ON DELETE CASCADE,
+  CONSTRAINT fkIHWorkshopStaff FOREIGN KEY (StaffId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblIndustrialTours (SerialNo INT AUTO_INCREMENT PRIMARY KEY, DepartmentId INT NOT NULL, IndustryName VARCHAR(100) NOT NULL, PlaceName VARCHAR(100) NULL,
+  SemesterId INT NULL, BranchId INT NULL, StartDate DATE NULL, NoOfDays INT NOT NULL DEFAULT 1, Organizer INT NULL, UNIQUE KEY uqIndustrialTour (BranchId, SemesterId, IndustryName, StartDate),
+  CONSTRAINT fkTourDepartment FOREIGN KEY (DepartmentId) REFERENCES tblDepartments (DepartmentId), CONSTRAINT fkTourBranch FOREIGN KEY (BranchId) REFERENCES tblBranches (BranchId),
+  CONSTRAINT fkTourOrganizer FOREIGN KEY (Organizer) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- scholarship (Vidya Deevena) amounts released to students a quarter, taken in from tblSchAppNoTemp (RollNo, ApplicationNo, Amount)
+CREATE TABLE IF NOT EXISTS tblVidyaDeevena (SerialNo INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, ApplicationNo VARCHAR(30) NULL, AcademicYear INT NOT NULL, QuarterNo INT NOT NULL,
+  RevenueId INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0, ReleasedOn DATE NULL, UserId INT NULL, UNIQUE KEY uqVidyaDeevena (StudentId, AcademicYear, QuarterNo),
+  CONSTRAINT fkVidyaDeevenaStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- dates up to which syllabus coverage / attendance is verified for a class (SqlBulkCopy: CourseId, BranchId, SemesterId, SetDate as the page writes it)
+CREATE TABLE IF NOT EXISTS tblsyllabuscoveragedate (CourseId INT NOT NULL, BranchId INT NOT NULL, SemesterId INT NOT NULL, SetDate VARCHAR(30) NULL, PRIMARY KEY (BranchId, SemesterId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblattendanceverifydate (CourseId INT NOT NULL, BranchId INT NOT NULL, SemesterId INT NOT NULL, SetDate VARCHAR(30) NULL, PRIMARY KEY (BranchId, SemesterId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblSyllabusCoverage (SerialNo INT AUTO_INCREMENT PRIMARY KEY, SubjectId INT NOT NULL, FacultyId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1, UpToDate DATE NULL,
+  NopAsPerTT INT NULL, CNopAsOnDate INT NULL, NopEngaged INT NULL, NoUToBeCovered DOUBLE NULL, UnitsCovered DOUBLE NULL, UCoveredPercent DOUBLE NULL,
+  FacultyRemarks VARCHAR(500) NULL, HODRemarks VARCHAR(500) NULL, BatchId INT NULL, UNIQUE KEY uqSyllabusCoverage (SubjectId, SectionId, UpToDate)) ENGINE=InnoDB;
+-- work a faculty does besides teaching (WorkType D department / C college / S society; WorkPeriodType P from-to dates / A a year)
+CREATE TABLE IF NOT EXISTS tblFacultyAdditionalWork (SerialNo INT AUTO_INCREMENT PRIMARY KEY, EmployeeId INT NOT NULL, WorkType CHAR(1) NOT NULL, WorkPeriodType CHAR(1) NOT NULL,
+  FromDate DATE NULL, ToDate DATE NULL, WorkYear INT NULL, NameOfWork VARCHAR(100) NOT NULL, WorkDescription VARCHAR(200) NULL,
+  CONSTRAINT fkAdditionalWorkEmployee FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- states (S), districts (D), mandals (M), villages (V); ParentId the place above (0 for a state). SqlBulkCopy: LocationId, LocationName, LocationType, ParentId
+CREATE TABLE IF NOT EXISTS tblLocations (LocationId INT NOT NULL PRIMARY KEY, LocationName VARCHAR(50) NOT NULL, LocationType CHAR(1) NOT NULL, ParentId INT NOT NULL DEFAULT 0,
+  UNIQUE KEY uqLocation (LocationType, ParentId, LocationName)) ENGINE=InnoDB;
+-- kinds of staff leave (LType, IncPH include public holidays, ChkLE, ChkUpload as the page sends them)
+CREATE TABLE IF NOT EXISTS tblLeaveTypes (LId INT AUTO_INCREMENT PRIMARY KEY, LName VARCHAR(150) NOT NULL, LSName VARCHAR(10) NOT NULL, HODLimit INT NOT NULL DEFAULT 0,
+  LType CHAR(1) NULL, IncPH CHAR(1) NULL, ChkLE CHAR(1) NULL, ChkUpload CHAR(1) NULL, UNIQUE KEY uqLeaveName (LName), UNIQUE KEY uqLeaveShortName (LSName)) ENGINE=InnoDB;
+-- internships of a class's students (SqlBulkCopy: SerialNo, StudentId)
+CREATE TABLE IF NOT EXISTS tblInternships (SerialNo INT AUTO_INCREMENT PRIMARY KEY, Title VARCHAR(100) NOT NULL, Remarks VARCHAR(200) NULL, CourseId INT NOT NULL, BranchId INT NOT NULL,
+  SemesterId INT NOT NULL, Batch INT NULL, CompanyId INT NULL, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  CONSTRAINT fkInternshipBranch FOREIGN KEY (BranchId) REFERENCES tblBranches (BranchId), CONSTRAINT fkInternshipCompany FOREIGN KEY (CompanyId) REFERENCES tblCompanies (CompanyId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblInternshipDetails (SerialNo INT NOT NULL, StudentId INT NOT NULL, PRIMARY KEY (SerialNo, StudentId),
+  CONSTRAINT fkInternshipDetail FOREIGN KEY (SerialNo) REFERENCES tblInternships (SerialNo) ON DELETE CASCADE,
+  CONSTRAINT fkInternshipStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- fees the government pays for scholarship students, by proceedings (RefNo); what each student's share paid (SqlBulkCopy: SerialNo, StudentId, YearId, RevenueId, Amount)
+CREATE TABLE IF NOT EXISTS tblGovtReceipts (SerialNo INT AUTO_INCREMENT PRIMARY KEY, RecDate DATE NOT NULL, TotalAmount INT NOT NULL DEFAULT 0, RefNo VARCHAR(20) NOT NULL, DDNo VARCHAR(15) NULL,
+  DDDate DATE NULL, Bank VARCHAR(30) NULL, ScholarshipType CHAR(1) NULL, UserId INT NULL, UNIQUE KEY uqGovtRefNo (RefNo)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblGovtReceiptDetails (SerialNo INT NOT NULL, StudentId INT NOT NULL, YearId INT NOT NULL DEFAULT 0, RevenueId INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0,
+  PRIMARY KEY (SerialNo, StudentId, YearId, RevenueId), CONSTRAINT fkGovtReceiptDetail FOREIGN KEY (SerialNo) REFERENCES tblGovtReceipts (SerialNo),
+  CONSTRAINT fkGovtReceiptStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- a semester's academic calendar (SqlBulkCopy: SemesterId, StartDate, EndDate, InstructionDescription, AcademicYear; dates as the page writes them)
+CREATE TABLE IF NOT EXISTS tblAcadamicCalender (SemesterId INT NOT NULL, StartDate VARCHAR(30) NOT NULL, EndDate VARCHAR(30) NULL, InstructionDescription VARCHAR(200) NOT NULL,
+  AcademicYear INT NULL, KEY ixCalenderSemester (SemesterId)) ENGINE=InnoDB;
+-- class rooms and labs (SubjectType T class room / L lab; LabCodes the lab subjects' codes)
+CREATE TABLE IF NOT EXISTS tblClassRooms (SNo INT AUTO_INCREMENT PRIMARY KEY, RoomNo VARCHAR(10) NOT NULL, CourseId INT NULL, YearId INT NULL, SubjectType CHAR(1) NOT NULL DEFAULT 'T',
+  LabCodes VARCHAR(200) NULL, Benches INT NOT NULL DEFAULT 0, BenchRows INT NULL, BenchColumns INT NULL, BranchId INT NULL, SectionId INT NULL, UNIQUE KEY uqRoomNo (RoomNo)) ENGINE=InnoDB;
+-- period timings of a year's branch (SqlBulkCopy: PeriodId, YearId, BranchId, PeriodNo, StartTime, EndTime)
+CREATE TABLE IF NOT EXISTS tblPeriods (PeriodId INT AUTO_INCREMENT PRIMARY KEY, YearId INT NULL, BranchId INT NOT NULL, PeriodNo INT NOT NULL, StartTime TIME NULL, EndTime TIME NULL,
+  UNIQUE KEY uqPeriod (BranchId, YearId, PeriodNo)) ENGINE=InnoDB;
+-- the name SaveUserLevelsAndPermissions' SqlBulkCopy gives Part 3's tblUserLevelPermissions
+CREATE OR REPLACE VIEW tblUserLevelsPermissions AS SELECT * FROM tblUserLevelPermissions;
+-- end of Part 8

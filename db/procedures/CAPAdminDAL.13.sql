@@ -5,8 +5,10 @@ CREATE PROCEDURE uspInsertUpdateCompany(IN p_CompanyId INT, IN p_CompanyName VAR
   IN p_RecruitmentPolicy VARCHAR(300), IN p_PayScales VARCHAR(50), IN p_Benifits VARCHAR(100), IN p_CompanyType CHAR(1))
 BEGIN
   IF IFNULL(p_CompanyId, 0) = 0 THEN
-    INSERT INTO tblCompanies (CompanyName, Division, Address, Location, ContactPerson, Designation, ContactNumber, EmailId, Profile, RecruitmentPolicy, PayScales, Benifits, CompanyType)
-    VALUES (p_CompanyName, IFNULL(p_Division, ''), p_Address, p_Location, p_ContactPerson, p_Designation, p_ContactNumber, p_EmailId, p_Profile, p_RecruitmentPolicy, p_PayScales, p_Benifits, p_CompanyType);
+    -- the smallest free id: the DAL sends CompanyId as TinyInt in places
+    INSERT INTO tblCompanies (CompanyId, CompanyName, Division, Address, Location, ContactPerson, Designation, ContactNumber, EmailId, Profile, RecruitmentPolicy, PayScales, Benifits, CompanyType)
+    VALUES ((SELECT MIN(x) FROM (SELECT 1 x UNION SELECT CompanyId + 1 FROM tblCompanies) f WHERE x NOT IN (SELECT CompanyId FROM tblCompanies)),
+      p_CompanyName, IFNULL(p_Division, ''), p_Address, p_Location, p_ContactPerson, p_Designation, p_ContactNumber, p_EmailId, p_Profile, p_RecruitmentPolicy, p_PayScales, p_Benifits, p_CompanyType);
   ELSE
     UPDATE tblCompanies SET CompanyName = p_CompanyName, Division = IFNULL(p_Division, ''), Address = p_Address, Location = p_Location, ContactPerson = p_ContactPerson,
       Designation = p_Designation, ContactNumber = p_ContactNumber, EmailId = p_EmailId, Profile = p_Profile, RecruitmentPolicy = p_RecruitmentPolicy,

@@ -266,7 +266,7 @@ BEGIN
     IFNULL(p.StartTime, SEC_TO_TIME(32400 + (d.Period - 1) * 3000)) StartTime, IFNULL(p.EndTime, SEC_TO_TIME(32400 + d.Period * 3000)) EndTime
   FROM tblTimeTable t JOIN tblTimeTableDetails d ON d.SelectionId = t.SelectionId JOIN tblFacultyAssignments f ON f.SubjectId = d.SubjectId AND f.SectionName = t.SectionId
   JOIN tblSubjects s ON s.SubjectId = d.SubjectId JOIN tblBranches b ON b.BranchId = t.BranchId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
-  LEFT JOIN tblPeriods p ON p.BranchId = t.BranchId AND p.PeriodNo = d.Period
+  LEFT JOIN tblPeriods p ON p.BranchId = t.BranchId AND p.PeriodNo = d.Period AND (p.YearId IS NULL OR p.YearId = m.YearId)
   WHERE t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D) AND d.DayId = DAYOFWEEK(v_D) - 1;
   DELETE FROM tmpP5Busy WHERE NOT (StartTime < v_To AND EndTime > v_From);
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, d.DepartmentName Department, g.Designation, e.CellPhone

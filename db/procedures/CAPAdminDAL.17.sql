@@ -52,7 +52,7 @@ BEGIN
         UNION SELECT DAYOFWEEK(sa.AssignmentDate) - 1, sa.Period, sa.SubjectId, IFNULL(sa.BranchId, j.BranchId), IFNULL(sa.SemesterId, j.SemesterId), IFNULL(sa.SectionId, 1), 'A'
         FROM tblFacultySpecialAssignments sa JOIN tblSubjects j ON j.SubjectId = sa.SubjectId WHERE sa.EmployeeId = p_EmployeeId AND sa.AssignmentDate = p_On) w
   JOIN tblSubjects s ON s.SubjectId = w.SubjectId JOIN tblBranches b ON b.BranchId = w.BranchId JOIN tblSemesters m ON m.SemesterId = w.SemesterId
-  JOIN tblCourses c ON c.CourseId = b.CourseId LEFT JOIN tblPeriods p ON p.BranchId = w.BranchId AND p.PeriodNo = w.Period;
+  JOIN tblCourses c ON c.CourseId = b.CourseId LEFT JOIN tblPeriods p ON p.BranchId = w.BranchId AND p.PeriodNo = w.Period AND (p.YearId IS NULL OR p.YearId = m.YearId);
 END//
 DROP PROCEDURE IF EXISTS uspGetEmployeeWorkOrder//
 CREATE PROCEDURE uspGetEmployeeWorkOrder(IN p_EmployeeCode VARCHAR(15), IN p_EmployeeId INT, OUT p_EndPeriod INT, IN p_scheduledate VARCHAR(30))

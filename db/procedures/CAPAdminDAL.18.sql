@@ -252,12 +252,12 @@ BEGIN
         FileExtension = IFNULL(NULLIF(p_FileExtension, ''), FileExtension), EmployeeType = p_employeetype
       WHERE SerialNo = p_SerialNo;
     DELETE FROM tblCircularDetails WHERE SerialNo = p_SerialNo
-      AND EmployeeId NOT IN (SELECT EmployeeId FROM tblEmployees WHERE Status = 'W' AND (v_To = '' OR FIND_IN_SET(DepartmentId, v_To))
+      AND EmployeeId NOT IN (SELECT EmployeeId FROM tblEmployees WHERE Status <> 'R' AND (v_To = '' OR FIND_IN_SET(DepartmentId, v_To))
         AND (p_employeetype IS NULL OR EmployeeType = p_employeetype));
   END IF;
   IF IFNULL(p_Circular_Type, 'S') = 'E' THEN
     INSERT IGNORE INTO tblCircularDetails (SerialNo, EmployeeId)
-      SELECT p_SerialNo, EmployeeId FROM tblEmployees WHERE Status = 'W' AND (v_To = '' OR FIND_IN_SET(DepartmentId, v_To))
+      SELECT p_SerialNo, EmployeeId FROM tblEmployees WHERE Status <> 'R' AND (v_To = '' OR FIND_IN_SET(DepartmentId, v_To))
         AND (p_employeetype IS NULL OR EmployeeType = p_employeetype);
   END IF;
 END//

@@ -376,6 +376,13 @@ BEGIN
       WHERE FIND_IN_SET(f.FeeTypeId, REPLACE(p_StrFeeTypes, ' ', '')) > 0 AND f.CourseId = p_CourseId AND r.Batch = p_Batch AND f.YearId IN (0, p_YearId)
         AND f.SeatTypeId IN (0, IFNULL(st.SeatType, 0)) AND f.AdmissionType IN ('A', st.AdmissionType);
 END//
+-- the periods (timings) of a course's branches; tblPeriods is NsCAPDAL.Admin.cs's (part 8) table
+DROP PROCEDURE IF EXISTS uspGetPeriodsByCourseId//
+CREATE PROCEDURE uspGetPeriodsByCourseId(IN p_CourseId INT)
+BEGIN
+  SELECT p.*, b.BranchName, b.ShortName Branch FROM tblPeriods p JOIN tblBranches b ON b.BranchId = p.BranchId WHERE b.CourseId = p_CourseId
+    ORDER BY b.BranchName, p.PeriodNo;
+END//
 -- years of study of a course (not given or -1: all); IsIncludeBatch: the batch now in each year
 DROP PROCEDURE IF EXISTS uspGetYearDetails//
 CREATE PROCEDURE uspGetYearDetails(IN p_CourseId INT, IN p_IsIncludeBatch TINYINT(1))

@@ -58,9 +58,18 @@ END//
 DROP PROCEDURE IF EXISTS uspSaveBank//
 CREATE PROCEDURE uspSaveBank(IN p_Mode CHAR(1), IN p_BankId INT, IN p_BankName VARCHAR(100))
 BEGIN
+  DECLARE v_Dup, v_Try INT DEFAULT 0;
   IF p_Mode = 'I' THEN
-    INSERT INTO tblBanks (BankId, BankName) SELECT IFNULL(MIN(t.Id + 1), 1), TRIM(p_BankName) FROM (SELECT 0 Id UNION ALL SELECT BankId FROM tblBanks) t
-      WHERE NOT EXISTS (SELECT 1 FROM tblBanks u WHERE u.BankId = t.Id + 1);
+    -- the smallest free id (the page sends it as TinyInt); tried again when another took it at the same time
+    REPEAT
+      BEGIN
+        DECLARE CONTINUE HANDLER FOR 1062 SET v_Dup = 1;
+        SET v_Dup = 0, v_Try = v_Try + 1;
+        INSERT INTO tblBanks (BankId, BankName) SELECT IFNULL(MIN(t.Id + 1), 1), TRIM(p_BankName) FROM (SELECT 0 Id UNION ALL SELECT BankId FROM tblBanks) t
+          WHERE NOT EXISTS (SELECT 1 FROM tblBanks u WHERE u.BankId = t.Id + 1);
+      END;
+    UNTIL v_Dup = 0 OR v_Try >= 5 OR EXISTS (SELECT 1 FROM tblBanks WHERE BankName = TRIM(p_BankName)) END REPEAT;
+    IF v_Dup = 1 THEN INSERT INTO tblBanks (BankName) VALUES (TRIM(p_BankName)); END IF;
   ELSEIF p_Mode = 'U' THEN UPDATE tblBanks SET BankName = TRIM(p_BankName) WHERE BankId = p_BankId;
   ELSEIF p_Mode = 'D' THEN
     IF EXISTS (SELECT 1 FROM tblFeesPayments WHERE BankId = p_BankId) OR EXISTS (SELECT 1 FROM tblAdmissionFee WHERE BankId = p_BankId) THEN

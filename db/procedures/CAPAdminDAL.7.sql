@@ -161,9 +161,18 @@ END//
 DROP PROCEDURE IF EXISTS uspSaveExamName//
 CREATE PROCEDURE uspSaveExamName(IN p_Mode CHAR(1), IN p_SerialNo INT, IN p_ExamName VARCHAR(30), IN p_ExamType CHAR(1))
 BEGIN
+  DECLARE v_Dup, v_Try INT DEFAULT 0;
   IF p_Mode = 'I' THEN
-    INSERT INTO tblExamNames (SerialNo, ExamName, ExamType) SELECT IFNULL(MIN(t.Id + 1), 1), TRIM(p_ExamName), IFNULL(p_ExamType, 'M')
-      FROM (SELECT 0 Id UNION ALL SELECT SerialNo FROM tblExamNames) t WHERE NOT EXISTS (SELECT 1 FROM tblExamNames u WHERE u.SerialNo = t.Id + 1);
+    -- the smallest free id (the pages send it as TinyInt); tried again when another took it at the same time
+    REPEAT
+      BEGIN
+        DECLARE CONTINUE HANDLER FOR 1062 SET v_Dup = 1;
+        SET v_Dup = 0, v_Try = v_Try + 1;
+        INSERT INTO tblExamNames (SerialNo, ExamName, ExamType) SELECT IFNULL(MIN(t.Id + 1), 1), TRIM(p_ExamName), IFNULL(p_ExamType, 'M')
+          FROM (SELECT 0 Id UNION ALL SELECT SerialNo FROM tblExamNames) t WHERE NOT EXISTS (SELECT 1 FROM tblExamNames u WHERE u.SerialNo = t.Id + 1);
+      END;
+    UNTIL v_Dup = 0 OR v_Try >= 5 OR EXISTS (SELECT 1 FROM tblExamNames WHERE ExamName = TRIM(p_ExamName)) END REPEAT;
+    IF v_Dup = 1 THEN INSERT INTO tblExamNames (ExamName, ExamType) VALUES (TRIM(p_ExamName), IFNULL(p_ExamType, 'M')); END IF;
   ELSEIF p_Mode = 'U' THEN UPDATE tblExamNames SET ExamName = TRIM(p_ExamName), ExamType = IFNULL(p_ExamType, ExamType) WHERE SerialNo = p_SerialNo;
   ELSEIF p_Mode = 'D' THEN DELETE FROM tblExamNames WHERE SerialNo = p_SerialNo;
   END IF;

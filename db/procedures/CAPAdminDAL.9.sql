@@ -182,6 +182,8 @@ BEGIN
   IF NOT EXISTS (SELECT 1 FROM tblUsers WHERE UserName = p_UserName AND BINARY Password = BINARY p_Password) THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid user name or password';
   END IF;
+  -- each log-in is kept for the staff log-in report (GetStaffLogins)
+  INSERT INTO tblLoginTimes (EmployeeId) SELECT EmployeeId FROM tblUsers WHERE UserName = p_UserName;
   SELECT u.EmployeeId AS UserId, u.EmployeeId, u.UserName, u.LevelId, l.LevelName, IFNULL(e.DepartmentId, 0) AS DepartmentId, d.DepartmentName,
          e.EmployeeCode, e.EmployeeName, e.EmployeeType
   FROM tblUsers u JOIN tblUserLevels l ON l.LevelId = u.LevelId JOIN tblEmployees e ON e.EmployeeId = u.EmployeeId

@@ -27,21 +27,28 @@ BEGIN
     AND (IFNULL(p_SearchWord, '') = '' OR e.EmployeeName LIKE CONCAT('%', p_SearchWord, '%') OR e.EmployeeCode LIKE CONCAT('%', p_SearchWord, '%'))
   ORDER BY e.EmployeeName;
 END//
--- Mode I/U/D; ids reach the DAL as TinyInt, so a new head takes the lowest free number
+-- Mode I/U/D; isAmtOrPercent A an amount, P a percentage; ids reach the DAL as TinyInt, so a new head takes the lowest free number
 DROP PROCEDURE IF EXISTS uspInsertUpdateDeductionHeads//
-CREATE PROCEDURE uspInsertUpdateDeductionHeads(IN p_Mode CHAR(1), IN p_DeductionId INT, IN p_DeductionHead VARCHAR(50))
+CREATE PROCEDURE uspInsertUpdateDeductionHeads(IN p_Mode CHAR(1), IN p_DeductionId INT, IN p_DeductionHead VARCHAR(50), IN p_isAmtOrPercent VARCHAR(1))
 BEGIN
   IF p_Mode = 'D' THEN DELETE FROM tblDeductionHeads WHERE DeductionId = p_DeductionId;
-  ELSEIF p_Mode = 'U' OR IFNULL(p_DeductionId, 0) > 0 THEN UPDATE tblDeductionHeads SET DeductionHead = p_DeductionHead WHERE DeductionId = p_DeductionId;
+  ELSEIF p_Mode = 'U' OR IFNULL(p_DeductionId, 0) > 0 THEN
+    UPDATE tblDeductionHeads SET DeductionHead = p_DeductionHead, IsAmtOrPercent = IFNULL(NULLIF(p_isAmtOrPercent, ''), IsAmtOrPercent) WHERE DeductionId = p_DeductionId;
   ELSE
-    INSERT INTO tblDeductionHeads (DeductionId, DeductionHead) SELECT IFNULL(MIN(t.Id + 1), 1), p_DeductionHead
+    INSERT INTO tblDeductionHeads (DeductionId, DeductionHead, IsAmtOrPercent) SELECT IFNULL(MIN(t.Id + 1), 1), p_DeductionHead, IFNULL(NULLIF(p_isAmtOrPercent, ''), 'A')
       FROM (SELECT 0 Id UNION ALL SELECT DeductionId FROM tblDeductionHeads) t WHERE NOT EXISTS (SELECT 1 FROM tblDeductionHeads u WHERE u.DeductionId = t.Id + 1);
   END IF;
 END//
+-- 0 the heads; with a designation also 1 its working staff and 2 their standing deductions
 DROP PROCEDURE IF EXISTS uspGetDeductionHeads//
-CREATE PROCEDURE uspGetDeductionHeads()
+CREATE PROCEDURE uspGetDeductionHeads(IN p_DesignationId INT)
 BEGIN
-  SELECT DeductionId, DeductionHead FROM tblDeductionHeads ORDER BY DeductionHead;
+  SELECT DeductionId, DeductionHead, IsAmtOrPercent FROM tblDeductionHeads ORDER BY DeductionHead;
+  IF p_DesignationId IS NOT NULL THEN
+    SELECT EmployeeId, EmployeeCode, EmployeeName FROM tblEmployees WHERE DesignationId = p_DesignationId AND Status = 'P' ORDER BY EmployeeName;
+    SELECT s.EmployeeId, s.DeductionId, s.Amount FROM tblSalaryDeductions s JOIN tblEmployees e ON e.EmployeeId = s.EmployeeId
+      WHERE e.DesignationId = p_DesignationId AND e.Status = 'P' ORDER BY s.EmployeeId, s.DeductionId;
+  END IF;
 END//
 -- every head with the employee's standing amount (0 where none)
 DROP PROCEDURE IF EXISTS uspGetDeductionsByEmployee//
@@ -173,7 +180,7 @@ END//
 -- a leave (LeaveFrom..LeaveTo) or, for LeaveType P, a permission of PermissionTime minutes on PermissionDate; overlapping leaves are refused
 DROP PROCEDURE IF EXISTS uspInsertUpdateEmployeeLeave//
 CREATE PROCEDURE uspInsertUpdateEmployeeLeave(IN p_LeaveId INT, IN p_EmployeeId INT, IN p_LeaveType CHAR(1), IN p_LeaveFrom VARCHAR(11), IN p_LeaveTo VARCHAR(11),
-  IN p_PermissionDate VARCHAR(11), IN p_PermissionTime INT)
+  IN p_PermissionDate VARCHAR(11), IN p_PermissionTime INT, IN p_HalfDayOn VARCHAR(11))
 BEGIN
   DECLARE v_From DATE DEFAULT ufnP9Date(p_LeaveFrom);
   DECLARE v_To DATE DEFAULT IFNULL(ufnP9Date(p_LeaveTo), ufnP9Date(p_LeaveFrom));
@@ -185,13 +192,13 @@ BEGIN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Leave already applied for these days';
   END IF;
   IF IFNULL(p_LeaveId, 0) = 0 THEN
-    INSERT INTO tblEmployeeLeaves (EmployeeId, LeaveType, LeaveFrom, LeaveTo, PermissionDate, PermissionTime)
+    INSERT INTO tblEmployeeLeaves (EmployeeId, LeaveType, LeaveFrom, LeaveTo, PermissionDate, PermissionTime, HalfDayOn)
       VALUES (p_EmployeeId, p_LeaveType, IF(p_LeaveType = 'P', NULL, v_From), IF(p_LeaveType = 'P', NULL, v_To), IF(p_LeaveType = 'P', ufnP9Date(p_PermissionDate), NULL),
-        IF(p_LeaveType = 'P', p_PermissionTime, NULL));
+        IF(p_LeaveType = 'P', p_PermissionTime, NULL), NULLIF(p_HalfDayOn, ''));
   ELSE
     UPDATE tblEmployeeLeaves SET LeaveType = p_LeaveType, LeaveFrom = IF(p_LeaveType = 'P', NULL, v_From), LeaveTo = IF(p_LeaveType = 'P', NULL, v_To),
-      PermissionDate = IF(p_LeaveType = 'P', ufnP9Date(p_PermissionDate), NULL), PermissionTime = IF(p_LeaveType = 'P', p_PermissionTime, NULL)
-      WHERE LeaveId = p_LeaveId AND EmployeeId = p_EmployeeId;
+      PermissionDate = IF(p_LeaveType = 'P', ufnP9Date(p_PermissionDate), NULL), PermissionTime = IF(p_LeaveType = 'P', p_PermissionTime, NULL),
+      HalfDayOn = NULLIF(p_HalfDayOn, '') WHERE LeaveId = p_LeaveId AND EmployeeId = p_EmployeeId;
   END IF;
 END//
 DROP PROCEDURE IF EXISTS uspSaveCompensationLeave//

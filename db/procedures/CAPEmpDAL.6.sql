@@ -395,16 +395,6 @@ BEGIN
     ORDER BY t.Title;
   END IF;
 END//
--- project reports in the library: by a word of title, guide or students, or one by its number
-DROP PROCEDURE IF EXISTS uspProjectSearch//
-CREATE PROCEDURE uspProjectSearch(IN p_SearchWord VARCHAR(20), IN p_ProjectId INT)
-BEGIN
-  SELECT p.SlNo ProjectId, p.Title, p.ProjectGuide, p.StudentNames, p.TeamSize, p.Place, p.Year, c.CourseName, b.BranchName
-  FROM tblLibraryProjects p LEFT JOIN tblCourses c ON c.CourseId = p.CourseId LEFT JOIN tblBranches b ON b.BranchId = p.BranchId
-  WHERE IF(p_ProjectId IS NOT NULL, p.SlNo = p_ProjectId,
-    CONCAT_WS(' ', p.Title, p.ProjectGuide, p.StudentNames) LIKE CONCAT('%', IFNULL(p_SearchWord, ''), '%'))
-  ORDER BY p.Year DESC, p.Title;
-END//
 -- a department's request for books (SerialNo 0: new; Mode D removes it); the books come as the DataSet's XML
 -- (<ReqDs><ReqTable><Title/><Author/><Publisher/><Edition/><NoOfCopies/></ReqTable>...)
 DROP PROCEDURE IF EXISTS uspSaveLibrayrRequisition//

@@ -29,16 +29,16 @@ namespace CAP.Tests
             {
                 Assert.Equal(Dup, dal.InsertUpdateCertificate(0, name, 'S'));
                 Assert.Equal("", dal.InsertUpdateCertificate(cid, name + "X", 'B'));
-                Assert.Contains(dal.GetCertificates().All(), r => r["CName"].ToString() == name + "X");
-                Assert.Contains(dal.GetCertificates('E', true).All(), r => I(r["CId"]) == cid);
-                Assert.DoesNotContain(dal.GetCertificates('E', false).All(), r => I(r["CId"]) == cid);
-                Assert.Contains(dal.GetCertificateTypes().All(), r => r["fullname"].ToString() == "Original");
+                Assert.True(Has(dal.GetCertificates(), "CName", name + "X"));
+                Assert.True(Has(dal.GetCertificates('E', true), "CId", cid));
+                Assert.False(Has(dal.GetCertificates('E', false), "CId", cid));
+                Assert.True(Has(dal.GetCertificateTypes(), "fullname", "Original"));
                 int id = c.Admit("CL" + c.Sfx, "Listed " + c.Sfx);
                 Exec("insert into tblCheckList (StudentId, CId) values (@p0, @p1)", id, cid);
                 Assert.Equal(InUse, dal.DeleteCertificate(cid));
                 Exec("delete from tblCheckList where CId=@p0", cid);
                 Assert.Equal("", dal.DeleteCertificate(cid));
-                Assert.DoesNotContain(dal.GetCertificates().All(), r => I(r["CId"]) == cid);
+                Assert.False(Has(dal.GetCertificates(), "CId", cid));
             }
             finally { Exec("delete from tblCheckList where CId=@p0", cid); Exec("delete from tblCertificates where CId=@p0", cid); }
         }
@@ -55,11 +55,11 @@ namespace CAP.Tests
                 string err;
                 DataSet ds = dal.ShowStudentCheckList(roll, out err);
                 Assert.Equal("", err);
-                Assert.Equal("N", ds.Tables[1].All().Single(r => I(r["CId"]) == cid)["SStatus"]);
+                Assert.Equal("N", Row(ds.Tables[1], "CId", cid)["SStatus"]);
                 var list = Tbl("StudentId:i,CId:i,OriginalZerox,DOS", id, cid, "O", "01-Aug-2023");
                 var originals = Tbl("SerialNo:i,StudentId:i,CId:i,TransactionType,TransactionDate,Remarks", 0, id, cid, "R", "02-Aug-2024", "for a visa");
                 Assert.Equal("", dal.SaveStudentCheckList(id + ",", cid + ",", list, originals));
-                DataRow row = dal.ShowStudentCheckList(roll, out err).Tables[1].All().Single(r => I(r["CId"]) == cid);
+                DataRow row = Row(dal.ShowStudentCheckList(roll, out err).Tables[1], "CId", cid);
                 Assert.Equal("Y", row["SStatus"]);
                 Assert.Equal("R", row["LastTransaction"]);
                 DataSet rep = dal.ShowStudentsCheckList(c.BranchId, c.Sem1, 2023);
@@ -97,11 +97,11 @@ namespace CAP.Tests
                 Assert.Contains("value='05-Jan-2024'", html);
                 Assert.Contains("value='Update'", html);
                 string err;
-                Assert.Equal("Y", dal.ShowEmployeeCheckList(code, out err).Tables[1].All().Single(r => I(r["CId"]) == cid)["SStatus"]);
+                Assert.Equal("Y", Row(dal.ShowEmployeeCheckList(code, out err).Tables[1], "CId", cid)["SStatus"]);
                 DataSet rep = dal.ShowEmployeeCheckList(c.DepartmentId);
-                Assert.Contains(rep.Tables[2].All(), r => I(r["EmployeeId"]) == emp);
+                Assert.True(Has(rep.Tables[2], "EmployeeId", emp));
                 Assert.Equal("", dal.DeleteStaffCertificates(emp));
-                Assert.Equal("N", dal.ShowEmployeeCheckList(emp, out err).Tables[1].All().Single(r => I(r["CId"]) == cid)["SStatus"]);
+                Assert.Equal("N", Row(dal.ShowEmployeeCheckList(emp, out err).Tables[1], "CId", cid)["SStatus"]);
             }
             finally
             {

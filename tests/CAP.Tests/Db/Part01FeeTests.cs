@@ -38,8 +38,6 @@ namespace CAP.Tests
             return Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
         }
 
-        static bool Has(DataTable t, string col, object val) => t.All().Any(r => r[col].ToString() == val.ToString());
-
         [Fact]
         public void FeeTypesAreKeptAndShownByYearAndSemester()
         {
@@ -60,7 +58,7 @@ namespace CAP.Tests
             Assert.Contains(">" + name + "</option>", gen.ShowFeeTypesBySemester(c.CourseId, c.Sem1, 'R'));
 
             Assert.Equal("", dal.InsertUpdateFeeTypes('U', ft, c.CourseId, 45000, 20, c.Year1, 0, 'S', rev, 'A', 2023, 30000));
-            Assert.Equal(45000, I(dal.GetFeeTypesByYear(c.CourseId, c.Year1).All().Single(r => r["FeeName"].ToString() == name)["Amount"]));
+            Assert.Equal(45000, I(Row(dal.GetFeeTypesByYear(c.CourseId, c.Year1), "FeeName", name)["Amount"]));
             Assert.Equal("", dal.MapFeeTypesToMainHead("Update tblFeeTypes Set ParentId=" + ft + " Where FeeTypeId=" + subFt));
             Assert.True(Has(dal.GetSubFeeTypes(ft), "FeeTypeId", subFt));
 
@@ -87,12 +85,12 @@ namespace CAP.Tests
             bool status;
             dal.GetFeeDueDates(c.CourseId, out status);
             Assert.True(status);
-            Assert.Equal("15-Sep-2023", dal.GetFeeDueDates(c.CourseId, 2023, c.Year1).All().Single(r => I(r["FeeTypeId"]) == ft)["DueDate"]);
+            Assert.Equal("15-Sep-2023", Row(dal.GetFeeDueDates(c.CourseId, 2023, c.Year1), "FeeTypeId", ft)["DueDate"]);
             var dates = Tbl("SemesterFeeId:i,CourseId:i,YearId:i,FeeTypeId:i,DueDate:t,Batch:i", 0, c.CourseId, c.Year1, busFt, new DateTime(2023, 10, 1), 2023);
             Assert.Equal("", dal.ApplyStudentsFees(c.CourseId, c.Year1, 2023, dates, ft + "," + busFt, 2023));
             DataTable dues = dal.GetStudentFees(roll).Tables[1];
             Assert.Equal(2, dues.Rows.Count);
-            Assert.Equal("01-Oct-2023", dues.All().Single(r => I(r["RevenueId"]) == bus)["DueDate"]);
+            Assert.Equal("01-Oct-2023", Row(dues, "RevenueId", bus)["DueDate"]);
             Assert.Equal(2, dal.getFeePaymentDeatails(roll).Tables[1].Rows.Count);
 
             var fees = Tbl("TblFees|RevenueId:i,YearId:i,PayingAmount:d,FineAmount:d", rev, c.Year1, 30000, 0, bus, c.Year1, 9000, 0);
@@ -140,10 +138,10 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertUpdateStudentFee('I', 0, id, roll, rev2, c.Year1, 700, "", "", "new", false, 1, 2023, 0, 'A', 700));
             Assert.Contains("Duplicate", dal.InsertUpdateStudentFee('I', 0, id, roll, rev, c.Year1, 1, "", "", "", false, 1, 2023, 0, 'A', 1));
             DataSet adj = dal.GetStudentFeesToAdjust(roll);
-            int slno = I(adj.Tables[1].All().Single(r => I(r["RevenueId"]) == rev)["SlNo"]);
-            int slno2 = I(adj.Tables[1].All().Single(r => I(r["RevenueId"]) == rev2)["SlNo"]);
+            int slno = I(Row(adj.Tables[1], "RevenueId", rev)["SlNo"]);
+            int slno2 = I(Row(adj.Tables[1], "RevenueId", rev2)["SlNo"]);
             Assert.Equal("", dal.InsertUpdateStudentFee('U', slno, id, roll, rev, c.Year1, 18000, "", "", "concession", false, 1, 2023, 0, 'C', 20000));
-            DataRow a = dal.ShowFeeAdjustments(c.CourseId, c.BranchId, c.Sem1, 0, 0, 'C').All().Single(r => r["RollNo"].ToString() == roll);
+            DataRow a = Row(dal.ShowFeeAdjustments(c.CourseId, c.BranchId, c.Sem1, 0, 0, 'C'), "RollNo", roll);
             Assert.Equal(2000, I(a["ConcessionAmount"]));
 
 
@@ -168,14 +166,14 @@ namespace CAP.Tests
             string roll = "U" + c.Sfx;
             int id = c.Admit(roll, "Deferred " + c.Sfx);
             Assert.Equal("", dal.InsertUpdateStudentFee('I', 0, id, roll, rev, c.Year1, 20000, "01-Dec-2023", "", "new", false, 1, 2023, 0, 'A', 20000));
-            int slno = I(dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).All().Single(r => r["RollNo"].ToString() == roll)["SlNo"]);
+            int slno = I(Row(dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0), "RollNo", roll)["SlNo"]);
             Assert.Equal("", dal.UpdateStudentFees(slno + ",", "15000,", "20/12/2023,", "less~", 1, 'S'));
-            DataRow d = dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0).All().Single(r => r["RollNo"].ToString() == roll);
+            DataRow d = Row(dal.GetStudentFees(c.BranchId, c.Sem1, 0, rev, 0, 0), "RollNo", roll);
             Assert.Equal(15000, I(d["Amount"]));
             Assert.Equal("20-Dec-2023", d["DueDate"]);
             Assert.Equal("01-Dec-2023", d["Permission"]);
             Assert.True(Has(dal.ShowDueDatePermissionStudents(c.CourseId, c.BranchId, c.Sem1, ""), "RollNo", roll));
-            DataRow a = dal.ShowFeeAdjustments(c.CourseId, 0, -1, 0, 0, 'S').All().Single(r => r["RollNo"].ToString() == roll);
+            DataRow a = Row(dal.ShowFeeAdjustments(c.CourseId, 0, -1, 0, 0, 'S'), "RollNo", roll);
             Assert.Equal(5000, I(a["ConcessionAmount"]));
         }
 

@@ -29,13 +29,13 @@ namespace CAP.Tests
             {
                 Assert.Equal(Dup, dal.InsertUpdateFeedbackQuestion(0, text, 1, true));
                 Assert.Equal("", dal.InsertUpdateFeedbackQuestion(q, text + "?", 2, false));
-                DataRow row = dal.GetFeedbackQuestions().All().Single(r => I(r["QuestionId"]) == q);
+                DataRow row = Row(dal.GetFeedbackQuestions(), "QuestionId", q);
                 Assert.Equal(text + "?", row["Question"]);
-                Assert.Contains(dal.GetFeedbackQuestions(false).All(), r => I(r["QuestionId"]) == q);
-                Assert.DoesNotContain(dal.GetFeedbackQuestions(true).All(), r => I(r["QuestionId"]) == q);
-                Assert.Contains(dal.GetFeedbackQuestions(2).All(), r => I(r["QuestionId"]) == q);
+                Assert.True(Has(dal.GetFeedbackQuestions(false), "QuestionId", q));
+                Assert.False(Has(dal.GetFeedbackQuestions(true), "QuestionId", q));
+                Assert.True(Has(dal.GetFeedbackQuestions(2), "QuestionId", q));
                 Assert.Equal("", dal.DeleteFeedbackQuestion(q));
-                Assert.DoesNotContain(dal.GetFeedbackQuestions().All(), r => I(r["QuestionId"]) == q);
+                Assert.False(Has(dal.GetFeedbackQuestions(), "QuestionId", q));
                 Assert.Equal(5, dal.GetGradeList().Rows.Count);
             }
             finally { Exec("delete from tblFeedbackQuestions where QuestionId=@p0", q); }
@@ -63,17 +63,17 @@ namespace CAP.Tests
             {
                 Assert.Equal("", dal.InsertFacultyAssigning(c.BranchId, c.Sem1, sub + ",", e1 + ",", 1, "4,", "Y,"));
                 DataSet ds = dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 1);
-                DataRow a = ds.Tables[0].All().Single(r => I(r["SubjectId"]) == sub);
+                DataRow a = Row(ds.Tables[0], "SubjectId", sub);
                 Assert.Equal(e1, I(a["EmployeeId"]));
                 Assert.Equal("Y", a["AttendancePermission"]);
-                Assert.Contains(ds.Tables[1].All(), r => r["SubjectCode"].ToString() == "S1" + c.Sfx);
-                Assert.Contains(ds.Tables[2].All(), r => I(r["EmployeeId"]) == e2);
+                Assert.True(Has(ds.Tables[1], "SubjectCode", "S1" + c.Sfx));
+                Assert.True(Has(ds.Tables[2], "EmployeeId", e2));
                 Assert.Equal("", dal.UpdateTimeTable(c.CourseId, c.BranchId, c.Sem1, 1, "S1" + c.Sfx + ",", e2 + ","));
                 Assert.Equal(e2, I(dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 1).Tables[0].All()
                     .Single(r => I(r["SubjectId"]) == sub)["EmployeeId"]));
                 Assert.NotEqual("", dal.UpdateTimeTable(c.CourseId, c.BranchId, c.Sem1, 1, "NOSUCH,", e2 + ","));
                 Assert.Equal("", dal.DeleteAssignedFaculty(sub, e2, 1));
-                Assert.DoesNotContain(dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 0).Tables[0].All(), r => I(r["SubjectId"]) == sub);
+                Assert.False(Has(dal.GetAssignedFaculty(c.CourseId, c.BranchId, c.Sem1, 0).Tables[0], "SubjectId", sub));
             }
             finally
             {
@@ -95,14 +95,14 @@ namespace CAP.Tests
             {
                 Assert.Equal("", dal.InsertFacultyAssigning(c.BranchId, c.Sem1, subject + ",", emp + ",", 1, "", ""));
                 string err;
-                DataRow mine = dal.GetSubjectsAndFacultiesByRollNo(roll, 0, out err).All().Single(r => I(r["SubjectId"]) == subject);
+                DataRow mine = Row(dal.GetSubjectsAndFacultiesByRollNo(roll, 0, out err), "SubjectId", subject);
                 Assert.Equal(emp, I(mine["EmployeeId"]));
                 Assert.Equal("N", mine["FeedbackGiven"]);
                 var answers = Tbl("SerialNo:i,QuestionId:i,GradeId:i", 0, q, 1);
                 Assert.Equal("", dal.InsertStudentFeedback(roll, emp, subject, answers));
                 answers.Rows[0]["SerialNo"] = 0;
                 Assert.StartsWith("Feedback already given", dal.InsertStudentFeedback(roll, emp, subject, answers));
-                Assert.Equal("Y", dal.GetSubjectsAndFacultiesByRollNo(roll).All().Single(r => I(r["SubjectId"]) == subject)["FeedbackGiven"]);
+                Assert.Equal("Y", Row(dal.GetSubjectsAndFacultiesByRollNo(roll), "SubjectId", subject)["FeedbackGiven"]);
 
                 var master = Tbl("SerialNo:i,RollNo,EmployeeId:i,SubjectId:i,SectionId:i,TermId:i,PostedDate:t", -1, roll2, emp, subject, 1, 1, DateTime.Now);
                 var details = Tbl("SerialNo:i,QuestionId:i,GradeId:i", -1, q, 2);

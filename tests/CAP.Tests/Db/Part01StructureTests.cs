@@ -28,7 +28,7 @@ namespace CAP.Tests
                 Assert.Equal("", dal.InsertUpdateDepartment('I', 0, "D" + sfx, "Dept " + sfx, 0, 0));
                 dept = Int("select DepartmentId from tblDepartments where DepartmentCode=@p0", "D" + sfx);
                 Assert.Equal("", dal.InsertUpdateDepartment('U', dept, "D" + sfx, "Department " + sfx, 0, 0));
-                Assert.Contains(dal.GetDepartments(0).All(), r => r["DepartmentName"].ToString() == "Department " + sfx);
+                Assert.True(Has(dal.GetDepartments(0), "DepartmentName", "Department " + sfx));
                 Assert.Equal("Department " + sfx, dal.GetDepartments(dept).Rows[0]["DepartmentName"]);
 
                 Assert.Equal("", dal.InsertUpdateBranch(0, "Branch " + sfx, "BR" + sfx, course, dept));
@@ -120,7 +120,7 @@ namespace CAP.Tests
                 Assert.Equal(Dup, dal.InsertUpdateDesignation('I', 0, name, 'N', 0, '0'));
                 Assert.Equal("", dal.InsertUpdateDesignation('U', id, name + "X", 'N', 4, 'N'));
                 Assert.Equal(name + "X", dal.GetDesignations(id).Rows[0]["Designation"]);
-                Assert.Contains(dal.GetDesignations('N').All(), r => I(r["DesigId"]) == id);
+                Assert.True(Has(dal.GetDesignations('N'), "DesigId", id));
                 Assert.Equal("", dal.DeleteDesignation(id));
                 Assert.Equal(0, dal.GetDesignations(id).Rows.Count);
             }

@@ -13,8 +13,6 @@ namespace CAP.Tests
         readonly Part01Class c;
         public Part01StudentTests(Part01Class c) { this.c = c; }
 
-        static DataRow Row(DataTable t, string col, object val) => t.All().Single(r => r[col].ToString() == val.ToString());
-
         [Fact]
         public void AdmissionIsCompletedGivenARollNumberAndFound()
         {
@@ -65,8 +63,8 @@ namespace CAP.Tests
             Assert.Equal("", dal.ChangeStudentAddresses(roll, "9111111111", "new@x.in"));
             Assert.Equal("9111111111", dal.GetStudentAddresses(roll).Rows[0]["MobileNo"]);
             Assert.Equal("Father " + c.Sfx, dal.GetParentsAddress(roll).Rows[0]["FatherName"]);
-            Assert.Contains(dal.GetParentsAddress(c.BranchId, c.Sem1, 0).All(), r => r["RollNo"].ToString() == roll);
-            Assert.Contains(dal.GetParentsAddress(c.CourseId, c.BranchId, 2023, 1).All(), r => r["RollNo"].ToString() == roll);
+            Assert.True(Has(dal.GetParentsAddress(c.BranchId, c.Sem1, 0), "RollNo", roll));
+            Assert.True(Has(dal.GetParentsAddress(c.CourseId, c.BranchId, 2023, 1), "RollNo", roll));
         }
 
         [Fact]
@@ -118,7 +116,7 @@ namespace CAP.Tests
                 Assert.Equal(0, dal.GetDetainedStudents(p.CourseId, p.BranchId, p.Sem1, 'C', 0).Tables[0].Rows.Count);
 
                 Assert.Equal("", dal.PromoteDetainedStudents(s3 + ",", p.Sem1 + ",", "01-Jul-2024,", 1));
-                Assert.Contains(dal.GetRejoinedStudents().All(), r => r["RollNo"].ToString() == "P3" + p.Sfx);
+                Assert.True(Has(dal.GetRejoinedStudents(), "RollNo", "P3" + p.Sfx));
                 Assert.Equal(0, dal.GetDetainedStudents(p.CourseId, 2023).Rows.Count);
                 Assert.NotEqual("", dal.StudentsPromotion(p.CourseId, p.Sem1, p.BranchId, 0, new DataTable(), false, out table, out sections, true, 2024));
                 Assert.Equal(1, dal.GetStudentsForPromotions(p.CourseId, p.BranchId, p.Sem1, 0).Rows.Count);
@@ -133,21 +131,21 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string roll = "H" + c.Sfx;
             int id = c.Admit(roll, "Scholar " + c.Sfx, true);
-            Assert.Contains(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1).All(), r => r["RollNo"].ToString() == roll);
+            Assert.True(Has(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1), "RollNo", roll));
             Assert.Single(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, "BC", 0).All(), r => r["RollNo"].ToString() == roll);
-            Assert.DoesNotContain(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, "OC", 0).All(), r => r["RollNo"].ToString() == roll);
+            Assert.False(Has(dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, "OC", 0), "RollNo", roll));
             Assert.Equal(2, dal.GetScholarshipStudents(c.CourseId, c.BranchId, c.Sem1, true).Tables.Count);
-            Assert.Contains(dal.GetScholarshipStudents(0, 0, -1, false, "BC", 'R', 2023).Tables[0].All(), r => r["RollNo"].ToString() == roll);
+            Assert.True(Has(dal.GetScholarshipStudents(0, 0, -1, false, "BC", 'R', 2023).Tables[0], "RollNo", roll));
             Assert.NotNull(dal.GetHostelScholarshipStudents().Tables[0]);
 
             string err;
             DataSet sec = dal.GetStudentsForSections(c.CourseId, c.BranchId, 0, out err, c.Sem1);
             Assert.Equal("", err);
-            Assert.Contains(sec.Tables[0].All(), r => r["RollNo"].ToString() == roll);
+            Assert.True(Has(sec.Tables[0], "RollNo", roll));
             Assert.Equal("A", sec.Tables[1].Rows[0]["SectionName"]);
             Assert.Equal("", dal.UpdateStudentsSection("Update tblRollNumbers Set SectionId=2 Where StudentId=" + id));
             Assert.Single(dal.GetStudentsForSections(c.CourseId, c.BranchId, 2, out err, c.Sem1).Tables[0].All());
-            Assert.Contains(dal.GetCouncilingStudents(c.CourseId, 2023, 0).All(), r => r["RollNo"].ToString() == roll);
+            Assert.True(Has(dal.GetCouncilingStudents(c.CourseId, 2023, 0), "RollNo", roll));
         }
     }
 }

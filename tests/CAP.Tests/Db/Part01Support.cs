@@ -37,6 +37,8 @@ namespace CAP.Tests
         public static void Exec(string sql, params object[] args) => Scalar(sql, args);
         public const string Dup = "Duplicate data not allowed..", InUse = "Can't be deleted as it is using by other tables";
         public static int I(object v) => Convert.ToInt32(v);
+        public static bool Has(DataTable t, string col, object val) => t.All().Any(r => r[col].ToString() == val.ToString());
+        public static DataRow Row(DataTable t, string col, object val) => t.All().Single(r => r[col].ToString() == val.ToString());
 
         /// <summary>A table from "[TableName|]Col[:i|d|t],..." (int, double, DateTime, else string) and its rows' values one after another.</summary>
         public static DataTable Tbl(string spec, params object[] values)

@@ -192,5 +192,48 @@ namespace CAP.Tests
             Assert.Equal(new[] { 4, 3, 3 }, dal.GetExamRegisteredStudents(c.CourseId, c.BranchId, c.Sem1, 1).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["NoOfSubjects"])));
             Assert.Equal(3, dal.GetExamRegistrations(c.BranchId, -1, "15-Mar-2024", "15-Mar-2024", 'R', out err).Select("RollNo like 'X" + c.Sfx + "%'").Length);
         }
+
+        [Fact]
+        public void SeatingPlansOfARoomAreKept()
+        {
+            var dal = new CAPAdminDAL();
+            string room = "R" + c.Sfx;
+            Part02Db.Exec("delete from tblExamRegistrations where CourseId=@p0", c.CourseId);
+            Part02Db.Ok(dal.InsertBulkRegistration(c.CourseId, c.BranchId, c.Sem1, 1, "15/03/2024", "04-2024", c.Rolls, new[] { "0", "0", "0" }, 1200, out string[] receipts, 0, 1));
+            Part02Db.Exec("insert into tblClassRooms (SNo, RoomNo, SubjectType, Benches, BenchRows, BenchColumns) select ifnull(min(t.SNo + 1), 1), @p0, 'T', 6, 2, 3 " +
+                "from (select 0 SNo union all select SNo from tblClassRooms) t where not exists (select 1 from tblClassRooms u where u.SNo = t.SNo + 1)", room);
+            int roomId = Part02Db.Int("select SNo from tblClassRooms where RoomNo=@p0", room);
+            try
+            {
+                Part02Db.Ok(dal.CheckRoomAvailabilityForSeatingPlan(room, "20-Apr-2024", 'M', out int capacity, out int row, out int col, out int serial));
+                Assert.Equal(new[] { 6, 0 }, new[] { capacity, serial });
+                Assert.Equal(3, dal.GetExamRegisteredStudents(c.T1, "20/04/2024").Rows.Count);
+                var seats = new DataTable();
+                foreach (string x in new[] { "SerialNo", "RowIndex", "ColIndex" }) seats.Columns.Add(x, typeof(int));
+                seats.Columns.Add("RollNo"); seats.Columns.Add("SubjectId", typeof(int));
+                for (int i = 0; i < 3; i++) seats.Rows.Add(0, 1, i + 1, c.Rolls[i], c.T1);
+                Part02Db.Ok(dal.SaveSeatingPlan(room, "20-Apr-2024 10:00 AM", seats, out serial, 0, c.Regulation));
+                Part02Db.Ok(dal.CheckRoomAvailabilityForSeatingPlan(room, "20-Apr-2024", 'M', out capacity, out row, out col, out int taken));
+                Assert.Equal(new[] { 1, 3 }, new[] { row, col });
+                Assert.Empty(dal.GetExamRegisteredStudents(c.T1, "20/04/2024").Rows);
+                Assert.Equal(3, dal.GetSeatingPlan(room, new DateTime(2024, 4, 20, 10, 0, 0), out string regulation, out string exam, out string subject).Rows.Count);
+                Assert.Equal(c.Regulation, regulation);
+                Assert.Equal("Subject TA", subject);
+                Assert.Equal(c.Course + " I-I Sem", dal.GetSeatingPlan(room, new DateTime(2024, 4, 20), out regulation, out exam, out subject, "10:00 AM").Rows.Count > 0 ? exam : "");
+                Assert.Equal(new DateTime(2024, 4, 20, 10, 0, 0), dal.GetSeatingPlanBySubjectId(c.T1, out DateTime doe).Rows.Count == 3 ? doe : DateTime.MinValue);
+                seats.Clear(); seats.Rows.Add(0, 2, 1, c.Rolls[0], c.T1);
+                Assert.NotEqual("", dal.SaveSeatingPlan(room, "", seats, out int none, serial, c.Regulation));
+                Part02Db.Ok(dal.SaveSeatingPlanDetails("update tblSeatingPlanDetails set RowIndex = 2 where SerialNo = " + serial + " and ColIndex = 3"));
+                System.IO.File.WriteAllText("/tmp/p2seat.txt", string.Join("|", Part02Db.Table("select concat(SerialNo,':',RowIndex,':',ColIndex,':',RollNo) from tblSeatingPlanDetails where SerialNo=@p0", serial).Rows.Cast<DataRow>().Select(r => r[0].ToString())) + " serial " + serial);
+                Assert.Equal(2, Convert.ToInt32(dal.GetSeatingPlan(room, new DateTime(2024, 4, 20, 10, 0, 0), out regulation, out exam, out subject).Rows[2]["RowIndex"]));
+                Part02Db.Ok(dal.DeleteSeatingPlan(serial));
+                Assert.Empty(dal.GetSeatingPlan(room, new DateTime(2024, 4, 20, 10, 0, 0), out regulation, out exam, out subject).Rows);
+
+                DataSet benches = dal.ExamSittingArrangement(roomId, c.CourseId, c.BranchId, c.Sem1, c.Mid1, 2, out int count, out int rows, out int cols);
+                Assert.Equal(new[] { 6, 2, 3 }, new[] { count, rows, cols });
+                Assert.Equal(new[] { 1, 1, 2 }, benches.Tables[1].Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["BenchNo"])));
+            }
+            finally { Part02Db.Exec("delete from tblClassRooms where SNo=@p0", roomId); }
+        }
     }
 }

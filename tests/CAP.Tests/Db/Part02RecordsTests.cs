@@ -138,6 +138,34 @@ namespace CAP.Tests
         }
 
         [Fact]
+        public void PastPerformanceCountsTheCoursesGradePoints()
+        {
+            var dal = new CAPAdminDAL();
+            Part02Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 90, 100, 10, "O", "Outstanding", c.Regulation));
+            Part02Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 80, 89.99, 9, "A", "Excellent", c.Regulation));
+            Part02Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 0, 79.99, 5, "C", "Pass", c.Regulation));
+            Part02Db.Exec("update tblSubjects set TotalMaxMarks = 100 where CourseId=@p0", c.CourseId);
+            Part02Db.Exec("update tblRollNumbers set SemesterId=@p0 where StudentId=@p1", c.Sem2, c.Students[1]);
+            try
+            {
+                dal.GetExamRegisteredStudents(c.CourseId, c.BranchId, c.Sem2, 1, c.Sem1, out string table, 2023);
+                foreach (int s in new[] { c.T1, c.T2, c.L1 })
+                    Part02Db.Exec("insert into " + table + " (StudentId, SemesterId, SubjectId, MarksType, Marks, Grade, Credits, Result) values (@p0, @p1, @p2, 'I', 20, null, null, null), " +
+                        "(@p0, @p1, @p2, 'E', 65, 'A', 3, 'P')", c.Students[1], c.Sem1, s);
+                string report = new General().StudentPastPerformance(c.Rolls[1], true, false, false, true, out char system);
+                Assert.Equal('G', system);
+                // grade A in each subject: its 9 points
+                Assert.Contains("CGPA:&nbsp;9.00", report);
+            }
+            finally
+            {
+                Part02Db.Exec("update tblRollNumbers set SemesterId=@p0 where StudentId=@p1", c.Sem1, c.Students[1]);
+                Part02Db.Exec("delete from tblExtMarks_" + c.CourseId + "_" + c.BranchId + "_2023 where StudentId=@p0", c.Students[1]);
+                Part02Db.Exec("delete from tblExternalGrades where CourseId=@p0", c.CourseId);
+            }
+        }
+
+        [Fact]
         public void AttendanceEnteredAsAMonthsTotalsCounts()
         {
             var dal = new CAPAdminDAL();
@@ -188,7 +216,7 @@ namespace CAP.Tests
             Assert.Equal(3, ds.Tables[0].Rows.Count);
             Assert.Equal(4, ds.Tables[1].Rows.Count);
             ds = dal.GetExamRegisteredStudents(c.CourseId, c.BranchId, c.Sem1, 1, c.Sem1, out table, 2023);
-            Assert.Equal(c.Rolls[0], ds.Tables[2].Rows.Cast<DataRow>().Single()["RollNo"]);
+            Assert.Equal(61.0, Convert.ToDouble(ds.Tables[2].Select("RollNo='" + c.Rolls[0] + "'").Single()["Marks"]));
             Assert.Equal(3, dal.GetExamRegisteredStudents(c.CourseId, c.BranchId, -1, 0, c.Sem1, out table, 0, 'G').Tables[0].Rows.Count);
             dal.GetStudentsToImportMarks(c.CourseId, c.BranchId, c.Sem1, c.Sem1, out int theory, out int lab, out table);
             Assert.Equal(new[] { 75, 50 }, new[] { theory, lab });

@@ -100,9 +100,15 @@ namespace CAP.Tests
             Regulation = "R" + Sfx;
             Part02Db.Exec("update tblSemesters set Regulation=@p0 where SemesterId=@p1", Regulation, Sem1);
             Branch = "Q" + Sfx.Substring(0, 2);
-            Part02Db.Exec("insert into tblBranches (BranchId, CourseId, BranchName, ShortName, BranchCode) select ifnull(min(t.BranchId + 1), 1), @p0, @p1, @p2, @p2 " +
-                "from (select 0 BranchId union all select BranchId from tblBranches) t where not exists (select 1 from tblBranches u where u.BranchId = t.BranchId + 1)",
-                CourseId, "Exams " + Sfx, Branch);
+            for (int i = 0; ; i++)   // the smallest free id (the DAL sends it as TinyInt); again when another test took it
+                try
+                {
+                    Part02Db.Exec("insert into tblBranches (BranchId, CourseId, BranchName, ShortName, BranchCode) select ifnull(min(t.BranchId + 1), 1), @p0, @p1, @p2, @p2 " +
+                        "from (select 0 BranchId union all select BranchId from tblBranches) t where not exists (select 1 from tblBranches u where u.BranchId = t.BranchId + 1)",
+                        CourseId, "Exams " + Sfx, Branch);
+                    break;
+                }
+                catch (SqlException) when (i < 5) { }
             BranchId = Part02Db.Int("select BranchId from tblBranches where BranchName=@p0", "Exams " + Sfx);
             for (int i = 0; i < 3; i++)
             {

@@ -133,5 +133,23 @@ namespace CAP.Tests
                 Assert.Equal(15, Convert.ToInt32(Row(dal.ShowStudentAttendance(r0, "02-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
             }
         }
+
+        // uspGetPastAttendance stands in Part 2's CAPAdminDAL.8.sql; these calls also send @NoOfBatches (output), @Category and @Scholarship
+        [Fact]
+        public void MonthlyAttendanceReport_OfAMonthEnteredAsTotals()
+        {
+            using (var c = new Part04Class())
+            {
+                string t = MarkTwoDays(c);
+                Part04Db.Exec("insert into " + t + "_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) values (90, '02-2025', @p0, 20)", c.Sub1);
+                Part04Db.Exec("insert into " + t + "_AttendanceAttend (SerialNo, RollNo, SubjectId, ClassesAttended) values (90, @p0, @p1, 18)", c.RollNos[0], c.Sub1);
+                var dal = new CAPAdminDAL();
+                DataSet ds = dal.ShowMonthlyAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "02-2025", out int batches);
+                Assert.Equal(1, batches);
+                Assert.Equal(18, Convert.ToInt32(ds.Tables[0].Rows[0]["ClassesAttended"]));
+                ds = dal.ShowMonthlyAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "02-2025", out batches, "BC", true);
+                Assert.NotEmpty(ds.Tables);
+            }
+        }
     }
 }

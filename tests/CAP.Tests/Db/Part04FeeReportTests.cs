@@ -19,8 +19,8 @@ namespace CAP.Tests
                 string fee = "Fee " + c.Tag;
                 Part04Db.Exec("insert into tblRevenueHeads (RevenueName) values (@p0)", fee);
                 int rev = Part04Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", fee);
-                Part04Db.Exec("insert into tblFeeTypes (CourseId, RevenueId, Amount, YearId) values (@p0, @p1, 1000, @p2)", c.CourseId, rev, c.Year1);
-                int ft = Part04Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
+                int ft = Part04Class.Insert("tblFeeTypes", "FeeTypeId", "insert into tblFeeTypes (FeeTypeId, CourseId, RevenueId, Amount, YearId) values (@p0, @p1, @p2, 1000, @p3)",
+                    c.CourseId, rev, c.Year1);
                 try
                 {
                     // student 1 owes 800 since January 2025; student 2 has paid; student 3, a scholar, owes 500 due in 2099

@@ -14,8 +14,7 @@ namespace CAP.Tests
         {
             Part04Class.Assert(new CAPAdminDAL().CreateMarksTables(c.CourseId, c.BranchId, c.Sem1, 1));
             string t = Part04Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
-            Part04Db.Exec("insert into tblExamNames (ExamName, ExamType) values (@p0, 'M')", "Mid " + c.Tag);
-            int exam = Part04Db.Int("select SerialNo from tblExamNames where ExamName=@p0", "Mid " + c.Tag);
+            int exam = Part04Class.Insert("tblExamNames", "SerialNo", "insert into tblExamNames (SerialNo, ExamName, ExamType) values (@p0, @p1, 'M')", "Mid " + c.Tag);
             Part04Db.Exec("insert into tblInternalExams (SemesterId, ExamNameId, SequenceOrder, TheoryMaxMarks, LabMaxMarks) values (@p0, @p1, 1, 30, 50)", c.Sem1, exam);
             int[,] m = { { 25, 40 }, { 28, 37 }, { 20, 30 } };
             for (int i = 0; i < 3; i++)

@@ -83,7 +83,7 @@ namespace CAP.Tests
         public string Course => "C" + Tag;
 
         /// <summary>Inserts a row under the smallest id (from 1) not yet used in the table; tried again if another test took it first.</summary>
-        static int Insert(string table, string idColumn, string sql, params object[] args)
+        public static int Insert(string table, string idColumn, string sql, params object[] args)
         {
             for (int i = 0; ; i++)
             {
@@ -109,6 +109,10 @@ namespace CAP.Tests
             Sem3 = Insert("tblSemesters", "SemesterId", sem, CourseId, Year2, 3, "II-I Sem " + Tag);
             BranchId = Insert("tblBranches", "BranchId", "insert into tblBranches (BranchId, CourseId, BranchName, ShortName) values (@p0, @p1, @p2, @p3)",
                 CourseId, "Branch " + Tag, "B" + Tag);
+            // class tables left by an earlier class under these ids (the ids are reused) would count in this one's reports
+            foreach (DataRow t in Part04Db.Table("select TABLE_NAME from information_schema.TABLES where TABLE_SCHEMA = database() and TABLE_NAME regexp @p0",
+                "^tblclass[0-9]+_" + BranchId + "_(" + Sem1 + "|" + Sem2 + "|" + Sem3 + ")_").Rows)
+                Part04Db.Exec("drop table " + t[0]);
             Sub1 = Subject("M" + Tag.Substring(0, 3), "Maths", 'T');
             Sub2 = Subject("L" + Tag.Substring(0, 3), "Physics Lab", 'L');
             StudentIds = new int[students];

@@ -60,6 +60,8 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             int sub = c.Subject("WO", 'T', "R20", 40);
             c.TimeTable(sub, c.Teacher1, 1, 1, 1, 3, 3, 2);   // Monday periods 1 and 3, Wednesday period 2
+            Part01Db.Exec("insert into tblPeriods (YearId, BranchId, PeriodNo, StartTime, EndTime) values (@p0, @p1, 1, '09:30', '10:20'), (@p0, @p1, 2, '10:20', '11:10'), " +
+                "(@p0, @p1, 3, '11:20', '12:10')", c.C.Year1, c.C.BranchId);
             int periods;
             DataTable order = dal.GetEmployeeWorkOrder(c.Code1, out periods, "");
             Assert.Equal(3, periods);
@@ -87,7 +89,7 @@ namespace CAP.Tests
             Assert.Contains("Invigilation " + c.Sfx, day);
             Assert.Contains("02:00 PM-04:00 PM", day);
             string mine = new General().GenerateEmployeeSchedule(c.Teacher1, "15-Jan-2024", false);
-            Assert.Contains("Period-1", mine);
+            Assert.Contains("Period-1<br/>09:30 AM- 10:20 AM", mine);
             Assert.Contains("Period-3", mine);
             Assert.DoesNotContain("Period-2", mine);
 

@@ -67,7 +67,7 @@ namespace CAP.Tests
         {
             foreach (string sql in new[] {
                 "delete from tblFacultySpecialAssignments where EmployeeId in (@p1, @p2)",
-                "delete from tblTimeTable where BranchId=@p0", "delete from tblFacultyAssignments where BranchId=@p0",
+                "delete from tblTimeTable where BranchId=@p0", "delete from tblPeriods where BranchId=@p0", "delete from tblFacultyAssignments where BranchId=@p0",
                 "delete from tblLabBatches where BranchId=@p0", "delete from tblSubjects where BranchId=@p0",
                 "delete from tblBatchRegulation where CourseId=@p3", "delete from tblCredits where CourseId=@p3",
                 "delete from tblEmployees where EmployeeId in (@p1, @p2)" })

@@ -118,8 +118,8 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int absent = f.Employee("Absent"), free = f.Employee("Free"), s1 = f.Subject("AD1", f.Cls.Sem1), s2 = f.Subject("AD2", f.Cls.Sem1);
-            Assert.Equal(2, dal.fillSubjects(s1).Rows.Count);
-            Assert.Equal(2, dal.getSubjects(s1).Rows.Count);
+            Assert.Single(Part07Env.Rows(dal.fillSubjects(s1), "SubjectId", s2));
+            Assert.Single(Part07Env.Rows(dal.getSubjects(s2), "SubjectId", s1));
             Assert.Single(Part07Env.Rows(dal.showStaff(0, 3, f.Cls.DepartmentId), "EmployeeId", free));
             Assert.Equal("", dal.saveSubstituteFaculty(3, f.Code("Absent"), free, s1, s2, 0));
             Assert.Contains("Duplicate", dal.saveSubstituteFaculty(3, f.Code("Absent"), free, s1, s2, 0));

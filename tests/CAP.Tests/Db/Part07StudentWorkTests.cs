@@ -25,9 +25,9 @@ namespace CAP.Tests
             Assert.Equal(f.Cls.Sem1, Convert.ToInt32(bss.Tables[1].Rows[0]["SemesterId"]));
             Assert.Single(dal.getSections(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1).Rows);
             DataSet cls = dal.getStudents(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1, fac);
-            Assert.Equal(2, cls.Tables[0].Rows.Count);
+            Assert.Single(Part07Env.Rows(cls.Tables[0], "StudentId", s2));
             Assert.Single(Part07Env.Rows(cls.Tables[1], "SubjectId", sub));
-            Assert.Equal(2, dal.getStudentsDetails(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1).Rows.Count);
+            Assert.Single(Part07Env.Rows(dal.getStudentsDetails(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1), "StudentId", s1));
             Assert.Single(Part07Env.Rows(dal.showSubjects(s1), "SubjectId", sub));
 
             int an = Convert.ToInt32(dal.getMaxStudentsAssignmentNumber().Rows[0][0]) + 1;

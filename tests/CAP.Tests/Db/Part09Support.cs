@@ -1,10 +1,32 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
+using Xunit;
 using NsCAPDAL;
 
 namespace CAP.Tests
 {
+    /// <summary>Part 9's short test helpers.</summary>
+    public abstract class Part09T
+    {
+        protected const string Dup = "Data already existing", InUse = "Can't be deleted as it is using by other tables";
+        protected static void Ok(string err) => Assert.Equal("", err);
+        protected static void Eq<T>(T expected, T actual) => Assert.Equal(expected, actual);
+        protected static int I(object v) => Convert.ToInt32(v);
+        protected static decimal D(object v) => Convert.ToDecimal(v);
+        protected static DataRow Row(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Single(r => r[col].ToString() == val.ToString());
+        protected static bool Has(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Any(r => r[col].ToString() == val.ToString());
+        protected static DataRow One(DataTable t) => t.Rows.Cast<DataRow>().Single();
+        protected static DataTable Tbl(params string[] cols)
+        {
+            var t = new DataTable();
+            foreach (string c in cols) t.Columns.Add(c);
+            return t;
+        }
+        protected static int Id(DataTable t, string col, object val, string idCol) => I(Row(t, col, val)[idCol]);
+    }
+
     /// <summary>Part 9's fixture: a course, branch and department (Part 1's), a designation, and employees and library books
     /// made with unique names; Dispose removes them with what tests hung on them.</summary>
     public class Part09Office : IDisposable
