@@ -315,4 +315,170 @@ BEGIN
     ORDER BY st.RollNo;
   DROP TEMPORARY TABLE tmpP6Tot;
 END//
+-- the sections to report on (temporary tmpP6Sections): the one given, or every section of the branch's semester that has students
+DROP PROCEDURE IF EXISTS uspP6Sections//
+CREATE PROCEDURE uspP6Sections(IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Sections;
+  CREATE TEMPORARY TABLE tmpP6Sections (SectionId INT PRIMARY KEY) ENGINE=MEMORY;
+  IF IFNULL(p_Section, 0) > 0 THEN INSERT INTO tmpP6Sections VALUES (p_Section);
+  ELSE INSERT INTO tmpP6Sections SELECT DISTINCT SectionId FROM tblRollNumbers WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId;
+  END IF;
+END//
+-- a class's students absent on a date (in a period, or in any period held): their absent periods; OnlyHostel H/Y hostellers, D/N day scholars
+DROP PROCEDURE IF EXISTS uspGetAbsentiesReport//
+CREATE PROCEDURE uspGetAbsentiesReport(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_PeriodId INT, IN p_Date VARCHAR(12),
+  IN p_OnlyHostel VARCHAR(1))
+BEGIN
+  DECLARE v_D DATE DEFAULT fnToDate(p_Date);
+  DECLARE v_Done INT DEFAULT 0;
+  DECLARE v_Sec INT;
+  DECLARE c CURSOR FOR SELECT SectionId FROM tmpP6Sections ORDER BY SectionId;
+  DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
+  IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
+  CALL uspP6Sections(p_BranchId, p_SemesterId, p_Section);
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent;
+  CREATE TEMPORARY TABLE tmpP6Absent (StudentId INT, SectionId INT, Periods VARCHAR(100), NoOfPeriods INT) ENGINE=MEMORY;
+  OPEN c;
+  l: LOOP
+    FETCH c INTO v_Sec;
+    IF v_Done = 1 THEN LEAVE l; END IF;
+    CALL uspP6ClassAttendance(p_CourseId, p_BranchId, p_SemesterId, v_Sec, v_D, v_D);
+    DROP TEMPORARY TABLE IF EXISTS tmpP6Marks;
+    CREATE TEMPORARY TABLE tmpP6Marks ENGINE=MEMORY SELECT RollNo, Period, Status FROM tmpP3Marks;
+    INSERT INTO tmpP6Absent
+      SELECT st.StudentId, v_Sec, GROUP_CONCAT(DISTINCT h.Period ORDER BY h.Period), COUNT(DISTINCT h.Period) FROM tmpP3Students st
+        JOIN tmpP3Held h ON (h.BatchId = 0 OR h.BatchId = st.BatchId) AND (IFNULL(p_PeriodId, 0) = 0 OR h.Period = p_PeriodId)
+        LEFT JOIN tmpP6Marks m ON m.RollNo = st.RollNo AND m.Period = h.Period
+        WHERE IFNULL(m.Status, 'A') = 'A' GROUP BY st.StudentId;
+  END LOOP;
+  CLOSE c;
+  SELECT r.StudentId, r.RollNo, r.StudentName, sc.SectionName Section, a.Periods AbsentPeriods, a.NoOfPeriods, s.MobileNo, s.FatherMobileNo,
+      IFNULL(s.HostelId, 0) HostelId, IFNULL(NULLIF(s.RoomNo, ''), '-') RoomNo
+    FROM tmpP6Absent a JOIN tblRollNumbers r ON r.StudentId = a.StudentId JOIN tblStudents s ON s.StudentId = a.StudentId LEFT JOIN tblSections sc ON sc.SectionId = a.SectionId
+    WHERE IFNULL(p_OnlyHostel, '') = '' OR (p_OnlyHostel IN ('H', 'Y') AND s.HostelId IS NOT NULL) OR (p_OnlyHostel IN ('D', 'N') AND s.HostelId IS NULL)
+    ORDER BY a.SectionId, r.RollNo;
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent, tmpP6Marks;
+END//
+-- students absent the whole of each of the last NoOfDays days attendance was held up to a date (DateBefore, or fdate)
+DROP PROCEDURE IF EXISTS uspGetConsequentNoOfDaysAbsentiesStudents//
+CREATE PROCEDURE uspGetConsequentNoOfDaysAbsentiesStudents(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_NoOfDays INT,
+  IN p_DateBefore VARCHAR(12), IN p_fdate VARCHAR(12), IN p_OnlyHostel VARCHAR(1))
+BEGIN
+  DECLARE v_D DATE DEFAULT IFNULL(fnToDate(p_DateBefore), fnToDate(p_fdate));
+  DECLARE v_N INT DEFAULT GREATEST(IFNULL(p_NoOfDays, 1), 1);
+  DECLARE v_Done INT DEFAULT 0;
+  DECLARE v_Sec INT;
+  DECLARE c CURSOR FOR SELECT SectionId FROM tmpP6Sections ORDER BY SectionId;
+  DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
+  IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
+  IF p_SemesterId IS NULL THEN SELECT MIN(SemesterId) INTO p_SemesterId FROM tblRollNumbers WHERE BranchId = p_BranchId; END IF;
+  CALL uspP6Sections(p_BranchId, p_SemesterId, p_Section);
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent;
+  CREATE TEMPORARY TABLE tmpP6Absent (StudentId INT, SectionId INT, FromDate DATE, ToDate DATE) ENGINE=MEMORY;
+  OPEN c;
+  l: LOOP
+    FETCH c INTO v_Sec;
+    IF v_Done = 1 THEN LEAVE l; END IF;
+    CALL uspP6ClassAttendance(p_CourseId, p_BranchId, p_SemesterId, v_Sec, DATE_SUB(v_D, INTERVAL 120 DAY), v_D);
+    DROP TEMPORARY TABLE IF EXISTS tmpP6Days, tmpP6Present;
+    CREATE TEMPORARY TABLE tmpP6Days ENGINE=MEMORY SELECT DISTINCT DOA FROM tmpP3Held ORDER BY DOA DESC LIMIT v_N;
+    SELECT COUNT(*), MIN(DOA), MAX(DOA) INTO @p6n, @p6from, @p6to FROM tmpP6Days;
+    CREATE TEMPORARY TABLE tmpP6Present ENGINE=MEMORY SELECT DISTINCT RollNo FROM tmpP3Marks WHERE Status = 'P' AND DOA >= @p6from;
+    IF @p6n = v_N THEN
+      INSERT INTO tmpP6Absent SELECT st.StudentId, v_Sec, @p6from, @p6to FROM tmpP3Students st
+        WHERE NOT EXISTS (SELECT 1 FROM tmpP6Present p WHERE p.RollNo = st.RollNo) AND (st.JoinDate IS NULL OR st.JoinDate <= @p6from);
+    END IF;
+  END LOOP;
+  CLOSE c;
+  SELECT r.StudentId, r.RollNo, r.StudentName, sc.SectionName Section, DATE_FORMAT(a.FromDate, '%d-%b-%Y') FromDate, DATE_FORMAT(a.ToDate, '%d-%b-%Y') ToDate,
+      v_N NoOfDays, s.MobileNo, s.FatherMobileNo, IFNULL(s.HostelId, 0) HostelId
+    FROM tmpP6Absent a JOIN tblRollNumbers r ON r.StudentId = a.StudentId JOIN tblStudents s ON s.StudentId = a.StudentId LEFT JOIN tblSections sc ON sc.SectionId = a.SectionId
+    WHERE IFNULL(p_OnlyHostel, '') = '' OR (p_OnlyHostel IN ('H', 'Y') AND s.HostelId IS NOT NULL) OR (p_OnlyHostel IN ('D', 'N') AND s.HostelId IS NULL)
+    ORDER BY a.SectionId, r.RollNo;
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent, tmpP6Days, tmpP6Present;
+END//
+-- a course's classes day by day between two dates: strength, students present in at least one period, absent the whole day, and the percentage
+DROP PROCEDURE IF EXISTS uspgetdailyattendance//
+CREATE PROCEDURE uspgetdailyattendance(IN p_courseid INT, IN p_branchid INT, IN p_semesterid INT, IN p_fromdate VARCHAR(11), IN p_todate VARCHAR(11))
+BEGIN
+  DECLARE v_From DATE DEFAULT fnToDate(p_fromdate);
+  DECLARE v_To DATE DEFAULT IFNULL(fnToDate(p_todate), fnToDate(p_fromdate));
+  DECLARE v_Done INT DEFAULT 0;
+  DECLARE v_C, v_B, v_S, v_Sec INT;
+  DECLARE c CURSOR FOR SELECT DISTINCT r.CId, r.BranchId, r.SemesterId, r.SectionId FROM tblRollNumbers r
+    WHERE (p_courseid IS NULL OR r.CId = p_courseid) AND (p_branchid IS NULL OR r.BranchId = p_branchid) AND (p_semesterid IS NULL OR r.SemesterId = p_semesterid)
+    ORDER BY r.BranchId, r.SemesterId, r.SectionId;
+  DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
+  IF v_From IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid from date'; END IF;
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Daily;
+  CREATE TEMPORARY TABLE tmpP6Daily (DOA DATE, BranchId INT, SemesterId INT, SectionId INT, Strength INT, Present INT) ENGINE=MEMORY;
+  OPEN c;
+  l: LOOP
+    FETCH c INTO v_C, v_B, v_S, v_Sec;
+    IF v_Done = 1 THEN LEAVE l; END IF;
+    IF EXISTS (SELECT 1 FROM tblClassTables WHERE BranchId = v_B AND SemesterId = v_S AND SectionId = v_Sec AND HasAttendance = 1) THEN
+      CALL uspP6ClassAttendance(v_C, v_B, v_S, v_Sec, v_From, v_To);
+      DROP TEMPORARY TABLE IF EXISTS tmpP6Days;
+      CREATE TEMPORARY TABLE tmpP6Days ENGINE=MEMORY SELECT DOA, COUNT(DISTINCT RollNo) Present FROM tmpP3Marks WHERE Status = 'P' GROUP BY DOA;
+      INSERT INTO tmpP6Daily SELECT h.DOA, v_B, v_S, v_Sec, (SELECT COUNT(*) FROM tmpP3Students), IFNULL(MAX(d.Present), 0)
+        FROM tmpP3Held h LEFT JOIN tmpP6Days d ON d.DOA = h.DOA GROUP BY h.DOA;
+    END IF;
+  END LOOP;
+  CLOSE c;
+  SELECT DATE_FORMAT(d.DOA, '%d-%b-%Y') DOAttendance, d.BranchId, b.ShortName Branch, d.SemesterId, sm.SemesterName Semester, sc.SectionName Section,
+      d.Strength, d.Present, d.Strength - d.Present Absent, ROUND(IF(d.Strength = 0, 0, d.Present * 100 / d.Strength), 2) Percentage
+    FROM tmpP6Daily d JOIN tblBranches b ON b.BranchId = d.BranchId LEFT JOIN tblSemesters sm ON sm.SemesterId = d.SemesterId LEFT JOIN tblSections sc ON sc.SectionId = d.SectionId
+    ORDER BY d.DOA, b.ShortName, d.SemesterId, d.SectionId;
+  SELECT d.BranchId, b.ShortName Branch, d.SemesterId, d.SectionId, COUNT(*) NoOfDays, ROUND(AVG(IF(d.Strength = 0, 0, d.Present * 100 / d.Strength)), 2) AveragePercentage
+    FROM tmpP6Daily d JOIN tblBranches b ON b.BranchId = d.BranchId GROUP BY d.BranchId, b.ShortName, d.SemesterId, d.SectionId ORDER BY b.ShortName, d.SemesterId, d.SectionId;
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Daily, tmpP6Days;
+END//
+-- the periods of a day's time tables whose attendance is not posted, with the faculty who take them (a department, course, class or period;
+-- each not given: all); then a row a faculty with how many
+DROP PROCEDURE IF EXISTS uspGetAttendanceNotPostedFaculty//
+CREATE PROCEDURE uspGetAttendanceNotPostedFaculty(IN p_ReportDate DATETIME, IN p_DepartmentId INT, IN p_courseid INT, IN p_reporttype CHAR(1), IN p_periodid INT,
+  IN p_branchid INT, IN p_semesterid INT, IN p_section INT)
+BEGIN
+  DECLARE v_D DATE DEFAULT DATE(p_ReportDate);
+  DECLARE v_Done INT DEFAULT 0;
+  DECLARE v_C, v_B, v_S, v_Sec, v_Id INT;
+  DECLARE v_T VARCHAR(50);
+  DECLARE c CURSOR FOR SELECT DISTINCT t.CourseId, t.BranchId, t.SemesterId, t.SectionId FROM tblTimeTable t
+    WHERE (p_courseid IS NULL OR t.CourseId = p_courseid) AND (p_branchid IS NULL OR t.BranchId = p_branchid)
+      AND (p_semesterid IS NULL OR t.SemesterId = p_semesterid) AND (p_section IS NULL OR t.SectionId = p_section);
+  DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
+  IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Slots, tmpP6Posted;
+  CREATE TEMPORARY TABLE tmpP6Slots (BranchId INT, SemesterId INT, SectionId INT, Period INT, SubjectId INT) ENGINE=MEMORY;
+  CREATE TEMPORARY TABLE tmpP6Posted (BranchId INT, SemesterId INT, SectionId INT, Period INT) ENGINE=MEMORY;
+  OPEN c;
+  l: LOOP
+    FETCH c INTO v_C, v_B, v_S, v_Sec;
+    IF v_Done = 1 THEN LEAVE l; END IF;
+    SET v_Id = ufnP3TimeTableId(v_B, v_S, v_Sec, v_D);
+    INSERT INTO tmpP6Slots SELECT v_B, v_S, v_Sec, d.Period, d.SubjectId FROM tblTimeTableDetails d
+      WHERE d.SelectionId = v_Id AND d.DayId = WEEKDAY(v_D) + 1 AND (IFNULL(p_periodid, 0) = 0 OR d.Period = p_periodid);
+    CALL uspP3ClassTable(v_C, v_B, v_S, v_Sec, v_T);
+    CALL uspP3Slots(v_T, v_D, v_D, v_B, v_S, v_Sec);
+    INSERT INTO tmpP6Posted SELECT DISTINCT v_B, v_S, v_Sec, Period FROM tmpP3Held;
+  END LOOP;
+  CLOSE c;
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Due;
+  CREATE TEMPORARY TABLE tmpP6Due ENGINE=MEMORY
+    SELECT DISTINCT x.BranchId, x.SemesterId, x.SectionId, x.Period, x.SubjectId, f.EmployeeId FROM tmpP6Slots x
+      JOIN tblFacultyAssignments f ON f.SubjectId = x.SubjectId AND f.SectionName = x.SectionId
+      JOIN tblEmployees e ON e.EmployeeId = f.EmployeeId
+    WHERE (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId)
+      AND NOT EXISTS (SELECT 1 FROM tmpP6Posted p WHERE p.BranchId = x.BranchId AND p.SemesterId = x.SemesterId AND p.SectionId = x.SectionId AND p.Period = x.Period);
+  SELECT d.EmployeeId, e.EmployeeCode, e.EmployeeName, e.CellPhone, dp.DepartmentName, b.ShortName Branch, sm.SemesterName Semester, sc.SectionName Section,
+      d.Period, s.ShortForm Subject, s.SubjectName, DATE_FORMAT(v_D, '%d-%b-%Y') ReportDate
+    FROM tmpP6Due d JOIN tblEmployees e ON e.EmployeeId = d.EmployeeId LEFT JOIN tblDepartments dp ON dp.DepartmentId = e.DepartmentId
+    JOIN tblBranches b ON b.BranchId = d.BranchId LEFT JOIN tblSemesters sm ON sm.SemesterId = d.SemesterId LEFT JOIN tblSections sc ON sc.SectionId = d.SectionId
+    JOIN tblSubjects s ON s.SubjectId = d.SubjectId
+    ORDER BY e.EmployeeName, b.ShortName, d.SemesterId, d.SectionId, d.Period;
+  SELECT d.EmployeeId, e.EmployeeName, dp.DepartmentName, COUNT(*) NoOfPeriods FROM tmpP6Due d JOIN tblEmployees e ON e.EmployeeId = d.EmployeeId
+    LEFT JOIN tblDepartments dp ON dp.DepartmentId = e.DepartmentId GROUP BY d.EmployeeId, e.EmployeeName, dp.DepartmentName ORDER BY e.EmployeeName;
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Slots, tmpP6Posted, tmpP6Due;
+END//
 DELIMITER ;

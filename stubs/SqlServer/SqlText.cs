@@ -165,6 +165,7 @@ namespace CapSqlServerStub
                         (t.Is("SELECT") && (first == "INSERT" || prev.Is("UNION") || prev.Is("ALL") || prev.Is("EXCEPT") || prev.Is("INTERSECT") || first == "CREATE")) ||
                         (t.Is("SET") && first == "UPDATE" && !seenSet) ||
                         (prev.Is("KEY") || prev.Is("FOR")) ||
+                        (t.Is("IF") && (prev.Is("TABLE") || prev.Is("VIEW") || prev.Is("PROCEDURE") || prev.Is("INDEX") || prev.Is("DATABASE"))) ||
                         (first == "BEGIN" || first == "COMMIT" || first == "ROLLBACK") && (t.Is("TRAN") || t.Is("TRANSACTION"));
                     if (!cont) break;
                 }

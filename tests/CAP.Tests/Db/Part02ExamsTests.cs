@@ -213,6 +213,7 @@ namespace CAP.Tests
                 seats.Columns.Add("RollNo"); seats.Columns.Add("SubjectId", typeof(int));
                 for (int i = 0; i < 3; i++) seats.Rows.Add(0, 1, i + 1, c.Rolls[i], c.T1);
                 Part02Db.Ok(dal.SaveSeatingPlan(room, "20-Apr-2024 10:00 AM", seats, out serial, 0, c.Regulation));
+                Assert.True(serial > 0);
                 Part02Db.Ok(dal.CheckRoomAvailabilityForSeatingPlan(room, "20-Apr-2024", 'M', out capacity, out row, out col, out int taken));
                 Assert.Equal(new[] { 1, 3 }, new[] { row, col });
                 Assert.Empty(dal.GetExamRegisteredStudents(c.T1, "20/04/2024").Rows);
@@ -224,7 +225,6 @@ namespace CAP.Tests
                 seats.Clear(); seats.Rows.Add(0, 2, 1, c.Rolls[0], c.T1);
                 Assert.NotEqual("", dal.SaveSeatingPlan(room, "", seats, out int none, serial, c.Regulation));
                 Part02Db.Ok(dal.SaveSeatingPlanDetails("update tblSeatingPlanDetails set RowIndex = 2 where SerialNo = " + serial + " and ColIndex = 3"));
-                System.IO.File.WriteAllText("/tmp/p2seat.txt", string.Join("|", Part02Db.Table("select concat(SerialNo,':',RowIndex,':',ColIndex,':',RollNo) from tblSeatingPlanDetails where SerialNo=@p0", serial).Rows.Cast<DataRow>().Select(r => r[0].ToString())) + " serial " + serial);
                 Assert.Equal(2, Convert.ToInt32(dal.GetSeatingPlan(room, new DateTime(2024, 4, 20, 10, 0, 0), out regulation, out exam, out subject).Rows[2]["RowIndex"]));
                 Part02Db.Ok(dal.DeleteSeatingPlan(serial));
                 Assert.Empty(dal.GetSeatingPlan(room, new DateTime(2024, 4, 20, 10, 0, 0), out regulation, out exam, out subject).Rows);

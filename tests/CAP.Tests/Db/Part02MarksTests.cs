@@ -36,7 +36,7 @@ namespace CAP.Tests
             Assert.Contains("<option value='" + c.Mid1 + "'>Mid1 " + c.Sfx + "</option>", exams);
             Assert.Contains("'>Asg " + c.Sfx + "</option>", g.ShowInternalExams(c.CourseId, c.Sem1, "go()"));
 
-            DataSet ds = new CAPAdminDAL().GetInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1, out string table, 0);
+            DataSet ds = new CAPAdminDAL().GetInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1, out string table);
             Assert.Equal(5, ds.Tables.Count);
             Assert.Equal(20.0, Convert.ToDouble(Part02Db.Row(ds.Tables[0], "SubjectId", c.T1)["MaxMarks"]));
             Assert.Equal(40.0, Convert.ToDouble(Part02Db.Row(ds.Tables[0], "SubjectId", c.L1)["MaxMarks"]));

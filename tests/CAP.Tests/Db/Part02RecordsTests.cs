@@ -221,6 +221,7 @@ namespace CAP.Tests
             dal.GetStudentsToImportMarks(c.CourseId, c.BranchId, c.Sem1, c.Sem1, out int theory, out int lab, out table);
             Assert.Equal(new[] { 75, 50 }, new[] { theory, lab });
             Assert.Equal(61.0, Convert.ToDouble(dal.GetStudentsToImportMarks(c.CourseId, c.BranchId, c.Sem1, c.Sem1, out theory, out lab, out table).Tables[2].Rows[0]["Marks"]));
+            Assert.Equal(3, dal.GetStudentsMarks(c.CourseId, c.BranchId, c.Sem1, c.Sem1, 'E', 2023).Tables[0].Rows.Count);
             DataSet uni = dal.GetStudentsToImportUniversityMarks(c.CourseId, c.Sem1);
             Assert.Equal(3, uni.Tables[0].Rows.Count);
             Assert.Equal(4, uni.Tables[1].Rows.Count);

@@ -6,7 +6,11 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    /// <summary>College set-up and settings: one-row tables shared by all, so each test puts back what it found.</summary>
+    /// <summary>College set-up and settings: one-row tables other tests read too (the site's start, SMS, attendance fines), so these
+    /// run alone, after the parallel tests, and each puts back what it found.</summary>
+    [CollectionDefinition("Part05Settings", DisableParallelization = true)]
+    public class Part05SettingsCollection { }
+
     [Collection("Part05Settings")]
     public class Part05SettingsTests
     {
