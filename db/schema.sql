@@ -743,7 +743,7 @@ CREATE TABLE IF NOT EXISTS tblFines (FineId INT NOT NULL PRIMARY KEY, FineType V
   LateFine INT NOT NULL DEFAULT 0, UNIQUE KEY uqFineType (FineType)) ENGINE=InnoDB;
 -- end of Part 5
 -- Part 2: exams and marks
--- the given SQL (SaveSemesterInternalMaxMarks) names the subjects tbljntusubjects: Part 5's tblSubjects under that name
+-- the given SQL (SaveSemesterInternalMaxMarks, GetSubjectsForMarks) names the subjects tbljntusubjects: Part 5's tblSubjects under that name
 CREATE OR REPLACE VIEW tblJNTUSubjects AS SELECT * FROM tblSubjects;
 CREATE TABLE IF NOT EXISTS tblBanks (BankId INT AUTO_INCREMENT PRIMARY KEY, BankName VARCHAR(100) NOT NULL, UNIQUE KEY uqBankName (BankName)) ENGINE=InnoDB;
 -- counselling (convener) fees received by DD for a batch's students (details by SqlBulkCopy: SerialNo, StudentId, Amount)
@@ -1029,7 +1029,7 @@ CREATE TABLE IF NOT EXISTS tblInternshipDetails (SerialNo INT NOT NULL, StudentI
 CREATE TABLE IF NOT EXISTS tblGovtReceipts (SerialNo INT AUTO_INCREMENT PRIMARY KEY, RecDate DATE NOT NULL, TotalAmount INT NOT NULL DEFAULT 0, RefNo VARCHAR(20) NOT NULL, DDNo VARCHAR(15) NULL,
   DDDate DATE NULL, Bank VARCHAR(30) NULL, ScholarshipType CHAR(1) NULL, UserId INT NULL, UNIQUE KEY uqGovtRefNo (RefNo)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblGovtReceiptDetails (SerialNo INT NOT NULL, StudentId INT NOT NULL, YearId INT NOT NULL DEFAULT 0, RevenueId INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0,
-  PRIMARY KEY (SerialNo, StudentId, YearId, RevenueId), CONSTRAINT fkGovtReceiptDetail FOREIGN KEY (SerialNo) REFERENCES tblGovtReceipts (SerialNo),
+  PRIMARY KEY (SerialNo, StudentId, YearId, RevenueId), CONSTRAINT fkGovtReceiptDetail FOREIGN KEY (SerialNo) REFERENCES tblGovtReceipts (SerialNo) ON DELETE CASCADE,
   CONSTRAINT fkGovtReceiptStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
 -- a semester's academic calendar (SqlBulkCopy: SemesterId, StartDate, EndDate, InstructionDescription, AcademicYear; dates as the page writes them)
 CREATE TABLE IF NOT EXISTS tblAcadamicCalender (SemesterId INT NOT NULL, StartDate VARCHAR(30) NOT NULL, EndDate VARCHAR(30) NULL, InstructionDescription VARCHAR(200) NOT NULL,
@@ -1043,3 +1043,88 @@ CREATE TABLE IF NOT EXISTS tblPeriods (PeriodId INT AUTO_INCREMENT PRIMARY KEY, 
 -- the name SaveUserLevelsAndPermissions' SqlBulkCopy gives Part 3's tblUserLevelPermissions
 CREATE OR REPLACE VIEW tblUserLevelsPermissions AS SELECT * FROM tblUserLevelPermissions;
 -- end of Part 8
+-- Part 10: bank and cash, salary heads and payslips, lesson plans, staff leaves, increments and promotions
+CREATE TABLE IF NOT EXISTS tblAccountTransactions (TransId INT AUTO_INCREMENT PRIMARY KEY, TransType CHAR(1) NOT NULL, TransName VARCHAR(50) NOT NULL, TransDate DATE NOT NULL,
+  Amount INT NOT NULL DEFAULT 0, Narration VARCHAR(100) NULL, KEY ixAccTransDate (TransType, TransDate)) ENGINE=InnoDB;
+-- bills to clear (BillType P payable / R receivable), paid in part by BillClearing2
+CREATE TABLE IF NOT EXISTS tblBills (BillId INT AUTO_INCREMENT PRIMARY KEY, BillType CHAR(1) NOT NULL, DepartmentId INT NULL, BillNo VARCHAR(20) NULL, BillDate DATE NULL,
+  PartyName VARCHAR(100) NULL, Amount INT NOT NULL DEFAULT 0, Balance INT NOT NULL DEFAULT 0, Cleared TINYINT(1) NOT NULL DEFAULT 0, ClearedDate DATE NULL,
+  PayMethod CHAR(2) NULL, BankId VARCHAR(50) NULL, DDNo VARCHAR(20) NULL, DDBranch VARCHAR(50) NULL, DDDate VARCHAR(11) NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblBankAccounts (AccNo VARCHAR(50) NOT NULL PRIMARY KEY, AccHolderName VARCHAR(100) NOT NULL, BankId INT NOT NULL, Branch VARCHAR(50) NULL,
+  City VARCHAR(50) NULL, OpeningBalance INT NOT NULL DEFAULT 0, OpeningDate DATE NULL,
+  CONSTRAINT fkBankAccBank FOREIGN KEY (BankId) REFERENCES tblBanks (BankId)) ENGINE=InnoDB;
+-- TransType D deposit / W withdrawal (bank), R / P cash received / paid (AccNo NULL)
+CREATE TABLE IF NOT EXISTS tblBankCashTransactions (SerialNo BIGINT AUTO_INCREMENT PRIMARY KEY, AccNo VARCHAR(50) NULL, TransType CHAR(1) NOT NULL, TransDate DATE NOT NULL,
+  Amount INT NOT NULL DEFAULT 0, Narration VARCHAR(200) NULL, UserId INT NULL,
+  CONSTRAINT fkBankCashAcc FOREIGN KEY (AccNo) REFERENCES tblBankAccounts (AccNo) ON UPDATE CASCADE) ENGINE=InnoDB;
+-- given SQL: insert into tblcashonhand values(@OnDate,@Amount)
+CREATE TABLE IF NOT EXISTS tblcashonhand (OnDate VARCHAR(30) NOT NULL, Amount INT NOT NULL DEFAULT 0) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblReceivedCheques (SerialNo INT AUTO_INCREMENT PRIMARY KEY, ChequeNo VARCHAR(20) NOT NULL, ChequeDate DATE NULL, BankName VARCHAR(100) NULL,
+  Amount INT NOT NULL DEFAULT 0, ReceivedFrom VARCHAR(100) NULL, ReceivedOn DATE NULL, Status CHAR(1) NOT NULL DEFAULT 'P', ClearedOn DATE NULL, Remarks VARCHAR(200) NULL) ENGINE=InnoDB;
+-- a faculty's teaching plan of a subject (SqlBulkCopy: EmployeeId, SubjectId, SectionId, UnitNo, ProbableDates, CompletedDates, Remarks)
+CREATE TABLE IF NOT EXISTS tblTeachingPlan (EmployeeId INT NOT NULL, SubjectId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1, UnitNo INT NOT NULL DEFAULT 1,
+  ProbableDates VARCHAR(150) NULL, CompletedDates VARCHAR(150) NULL, Remarks VARCHAR(2100) NULL, KEY ixTeachingPlan (EmployeeId, SubjectId, SectionId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblDownloadDate (LastDownLoad DATETIME NULL) ENGINE=InnoDB;
+-- opening leaves granted a year (SqlBulkCopy: Year, EmployeeId, LId, NoOfLeaves) and the balances carried (SqlBulkCopy: AcademicYear, EmployeeId, LId, OpeningLeaves)
+CREATE TABLE IF NOT EXISTS tblStaffLeaves (Year INT NOT NULL, EmployeeId INT NOT NULL, LId INT NOT NULL, NoOfLeaves DECIMAL(6,2) NOT NULL DEFAULT 0,
+  PRIMARY KEY (Year, EmployeeId, LId), CONSTRAINT fkStaffLeavesEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkStaffLeavesType FOREIGN KEY (LId) REFERENCES tblLeaveTypes (LId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblstaffopeningleaves (AcademicYear INT NOT NULL, EmployeeId INT NOT NULL, LId INT NOT NULL, OpeningLeaves DECIMAL(6,2) NOT NULL DEFAULT 0,
+  PRIMARY KEY (AcademicYear, EmployeeId, LId), CONSTRAINT fkOpenLeavesEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkOpenLeavesType FOREIGN KEY (LId) REFERENCES tblLeaveTypes (LId)) ENGINE=InnoDB;
+-- leaves a year by employee and leave type (SqlBulkCopy: EmployeeId, LId, NoOfLeaves)
+CREATE TABLE IF NOT EXISTS tblLeaveRulesNew (EmployeeId INT NOT NULL, LId INT NOT NULL, NoOfLeaves DECIMAL(6,2) NOT NULL DEFAULT 0, PRIMARY KEY (EmployeeId, LId),
+  CONSTRAINT fkLeaveRulesNewEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId), CONSTRAINT fkLeaveRulesNewType FOREIGN KEY (LId) REFERENCES tblLeaveTypes (LId)) ENGINE=InnoDB;
+-- classes of a faculty on leave taken by others (SqlBulkCopy: ID, LeaveSlno, ClassDate, Period, SubjectId, EmployeeId, Status)
+CREATE TABLE IF NOT EXISTS tblSubstituteFaculty (ID INT NOT NULL PRIMARY KEY, LeaveSlno INT NOT NULL, ClassDate DATE NULL, Period INT NULL, SubjectId INT NULL, EmployeeId INT NOT NULL,
+  Status CHAR(1) NOT NULL DEFAULT 'P', KEY ixSubstLeave (LeaveSlno), CONSTRAINT fkSubstFacEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- loss of pay days (SqlBulkCopy: EmployeeId, LOPDate, NoOfDays)
+CREATE TABLE IF NOT EXISTS tblLOPStaff (EmployeeId INT NOT NULL, LOPDate DATE NOT NULL, NoOfDays DECIMAL(4,2) NOT NULL DEFAULT 1, PRIMARY KEY (EmployeeId, LOPDate),
+  CONSTRAINT fkLOPStaffEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- pay: head names, each employee's heads and deductions (SqlBulkCopy: EmployeeId, SalaryHeadId/DeductionId, Amount), deduction slabs
+CREATE TABLE IF NOT EXISTS tblSalaryHeadsMaster (SalHeadId INT AUTO_INCREMENT PRIMARY KEY, SalHeadName VARCHAR(50) NOT NULL, IsAmtOrPercent CHAR(1) NOT NULL DEFAULT 'A',
+  UNIQUE KEY uqSalHeadName (SalHeadName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblEmployeeSalary (EmployeeId INT NOT NULL, SalaryHeadId INT NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, PRIMARY KEY (EmployeeId, SalaryHeadId),
+  CONSTRAINT fkEmpSalaryEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblEmployeeSalaryDeductions (EmployeeId INT NOT NULL, DeductionId INT NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, PRIMARY KEY (EmployeeId, DeductionId),
+  CONSTRAINT fkEmpSalDedEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId), CONSTRAINT fkEmpSalDedHead FOREIGN KEY (DeductionId) REFERENCES tblDeductionHeads (DeductionId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblDeductionCriteria (Id INT AUTO_INCREMENT PRIMARY KEY, DeductionId INT NOT NULL, FromAmt DOUBLE NOT NULL DEFAULT 0, ToAmt DOUBLE NOT NULL DEFAULT 0,
+  DedAmt DOUBLE NOT NULL DEFAULT 0, DedPer DOUBLE NOT NULL DEFAULT 0, UNIQUE KEY uqDedCriteria (DeductionId, FromAmt),
+  CONSTRAINT fkDedCriteriaHead FOREIGN KEY (DeductionId) REFERENCES tblDeductionHeads (DeductionId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblEmployeesRelaxationDays (EmployeeId INT NOT NULL PRIMARY KEY, RelaxDays INT NOT NULL DEFAULT 0,
+  CONSTRAINT fkRelaxDaysEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- payslips of a month (YearMonth as the code writes it, M/yyyy) and their lines (SqlBulkCopy: PayslipId, HeadName, Amount, Type E/D, SeqNo)
+CREATE TABLE IF NOT EXISTS tblPaySlipMaster (PaySlipId INT AUTO_INCREMENT PRIMARY KEY, YearMonth VARCHAR(10) NOT NULL, EmpCode VARCHAR(20) NOT NULL, EmpName VARCHAR(100) NOT NULL,
+  EmpType VARCHAR(20) NULL, Department VARCHAR(100) NULL, DOJ VARCHAR(100) NULL, Designation VARCHAR(100) NULL, LopDays DOUBLE NOT NULL DEFAULT 0, NoOfDaysPaid DOUBLE NOT NULL DEFAULT 0,
+  UNIQUE KEY uqPaySlip (YearMonth, EmpCode)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblPaySlipDetails (PayslipId INT NOT NULL, HeadName VARCHAR(50) NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, Type CHAR(1) NOT NULL, SeqNo INT NOT NULL DEFAULT 0,
+  KEY ixPaySlipDet (PayslipId), CONSTRAINT fkPaySlipDet FOREIGN KEY (PayslipId) REFERENCES tblPaySlipMaster (PaySlipId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblGreetingViewStatus (Number VARCHAR(25) NOT NULL, ViewedOn DATE NOT NULL, PRIMARY KEY (Number, ViewedOn)) ENGINE=InnoDB;
+-- lesson plans: chapters and parts of a unit, a session's plan (SqlBulkCopy into tblLessonPlan in this column order), sessions held
+CREATE TABLE IF NOT EXISTS tblLPChapters (ChapterId INT AUTO_INCREMENT PRIMARY KEY, EmployeeId INT NOT NULL, SectionId INT NOT NULL, SubjectId INT NOT NULL, UnitId INT NOT NULL,
+  ChapterName VARCHAR(300) NOT NULL, UNIQUE KEY uqLPChapter (SubjectId, SectionId, UnitId, ChapterName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblLPParts (PartId INT AUTO_INCREMENT PRIMARY KEY, ChapterId INT NOT NULL, EmployeeId INT NOT NULL, SectionId INT NOT NULL, SubjectId INT NOT NULL, UnitId INT NOT NULL,
+  PartName VARCHAR(300) NOT NULL, UNIQUE KEY uqLPPart (ChapterId, PartName), CONSTRAINT fkLPPartChapter FOREIGN KEY (ChapterId) REFERENCES tblLPChapters (ChapterId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblLessonPlan (SubjectId INT NOT NULL, SessionId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1, FacultyId INT NULL, Unit VARCHAR(50) NULL, Chapter VARCHAR(300) NULL,
+  Part VARCHAR(300) NULL, Introduction VARCHAR(1000) NULL, KA VARCHAR(500) NULL, KB VARCHAR(500) NULL, KC VARCHAR(500) NULL, KD VARCHAR(500) NULL, KE VARCHAR(500) NULL, KF VARCHAR(500) NULL,
+  VA VARCHAR(500) NULL, HO VARCHAR(500) NULL, PP VARCHAR(500) NULL, CRQA VARCHAR(500) NULL, CRQB VARCHAR(500) NULL, CRQC VARCHAR(500) NULL, CRQD VARCHAR(500) NULL, CRQE VARCHAR(500) NULL,
+  CRQF VARCHAR(500) NULL, CRQG VARCHAR(500) NULL, CRQH VARCHAR(500) NULL, CRQI VARCHAR(500) NULL, HomeWork VARCHAR(500) NULL, PreparedBy VARCHAR(100) NULL, UpdatedBy VARCHAR(100) NULL,
+  KEY ixLessonPlan (SubjectId, SectionId, SessionId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblSessionConduct (SerialNo INT AUTO_INCREMENT PRIMARY KEY, SubjectId INT NOT NULL, FacultyId INT NOT NULL, SessionId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1,
+  ConductedOn DATE NOT NULL, Verified TINYINT(1) NOT NULL DEFAULT 0, Remarks VARCHAR(100) NULL, UNIQUE KEY uqSessionConduct (SubjectId, SectionId, SessionId)) ENGINE=InnoDB;
+-- session-wise plan (SqlBulkCopy: SubjectId, EmployeeId, SectionId, SessionNo, UnitNo, Topics, PDate)
+CREATE TABLE IF NOT EXISTS tblLPlan (SubjectId INT NOT NULL, EmployeeId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1, SessionNo INT NOT NULL, UnitNo VARCHAR(20) NULL, Topics VARCHAR(1000) NULL,
+  PDate DATE NULL, KEY ixLPlan (SubjectId, SectionId, SessionNo)) ENGINE=InnoDB;
+-- transport and hostel subscriptions of staff (SqlBulkCopy: EmployeeId, Route, Halt, FromDate / EmployeeId, HostelId, RoomNo, FromDate)
+CREATE TABLE IF NOT EXISTS tblEmployeeHalts (EmployeeId INT NOT NULL, Route VARCHAR(150) NULL, Halt VARCHAR(150) NULL, FromDate DATE NULL, Status CHAR(1) NOT NULL DEFAULT 'A',
+  ToDate DATE NULL, Remarks VARCHAR(250) NULL, KEY ixEmpHalts (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblEmpHostelRegistration (EmployeeId INT NOT NULL, HostelId INT NOT NULL, RoomNo VARCHAR(150) NULL, FromDate DATE NULL, Status CHAR(1) NOT NULL DEFAULT 'A',
+  ToDate DATE NULL, Remarks VARCHAR(250) NULL, KEY ixEmpHostel (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblEmployeeIncrements (SerialNo INT AUTO_INCREMENT PRIMARY KEY, EmployeeId INT NOT NULL, IncMonthYear DATE NOT NULL, Amount INT NOT NULL DEFAULT 0,
+  UNIQUE KEY uqIncrement (EmployeeId, IncMonthYear), CONSTRAINT fkIncrementEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- SqlBulkCopy: SerialNo, EmployeeId, OldDesignationId, NewDesignationId, PromotionDate, Remarks
+CREATE TABLE IF NOT EXISTS tblemployeepromotion (SerialNo INT NOT NULL PRIMARY KEY, EmployeeId INT NOT NULL, OldDesignationId INT NULL, NewDesignationId INT NOT NULL, PromotionDate DATE NULL,
+  Remarks VARCHAR(200) NULL, CONSTRAINT fkPromotionEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblBookReservations (SlNo INT AUTO_INCREMENT PRIMARY KEY, RollNo VARCHAR(15) NULL, EmployeeId INT NULL, TitleId INT NOT NULL, AuthorId INT NULL,
+  ReservedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, Remarks VARCHAR(200) NULL) ENGINE=InnoDB;
+-- end of Part 10

@@ -161,6 +161,8 @@ namespace CAP.Tests
             }
             foreach (string sql in new[] {
                 "delete from tblMarksTables where CourseId=@p0",
+                "delete from tblBatchRegulation where CourseId=@p0",
+                "delete from tblCouncilingPayments where DDNo=concat('DD', substring(@p2, 2))",
                 "delete from tblInternalExams where ExamNameId in (select SerialNo from tblExamNames where ExamName like @p1)",
                 "delete from tblExamNames where ExamName like @p1",
                 "delete from tblExamSchedule where SerialNo in (select d.SerialNo from tblExamScheduleDetails d join tblSubjects s on s.SubjectId = d.SubjectId where s.CourseId=@p0)",

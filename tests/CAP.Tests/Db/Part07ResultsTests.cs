@@ -41,6 +41,7 @@ namespace CAP.Tests
             Assert.Equal(1, Part01Db.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
             Assert.Equal("", dal.SaveJNTUMarks(c, b, s1, s1, m, "EX1", 'R', cr, im, Failed(), bt));
 
+            Assert.Equal(3, dal.GetAluminiMarks(c, b, s1, bt).Tables[2].Rows.Count);
             DataSet all = dal.GetAllYearsMarks(c, b, s1, bt);
             Assert.Single(Part07Env.Rows(all.Tables[0], "SubjectId", sub));
             Assert.Equal(3, Part07Env.Rows(all.Tables[2], "SubjectId", sub).Length);
@@ -121,7 +122,7 @@ namespace CAP.Tests
         [Fact]
         public void PreviousYearsDataIsReadFromTheDatabaseTheSettingsName()
         {
-            MySql("CREATE DATABASE IF NOT EXISTS " + OldDb);
+            MySql("DROP DATABASE IF EXISTS " + OldDb + "; CREATE DATABASE " + OldDb);
             MySql(null, System.IO.Path.Combine(Db(), "schema.sql"));
             foreach (string p in new[] { "CAPAdminDAL.sql", "CAPAdminDAL.22.sql", "CAPAdminDAL.23.sql" }) MySql(null, System.IO.Path.Combine(Db(), "procedures", p));
             MySql("USE " + OldDb + ";\nINSERT IGNORE INTO tblCourses (CourseId, CourseName) VALUES (200, 'Old course');\n" +
@@ -148,7 +149,10 @@ namespace CAP.Tests
                 Assert.Equal("Old subject", ds.Tables[0].Rows[0]["SubjectName"]);
                 Assert.Equal("OLD900", ds.Tables[1].Rows[0]["RollNo"]);
                 Assert.Equal(44.0, Convert.ToDouble(ds.Tables[2].Rows[0]["Marks"]));
-                Assert.Equal(2, old.GetAluminiMarks(200, 200, 200, 2015).Tables.Count >= 3 ? 2 : 0);
+                Assert.Single(old.GetAluminiMarks(200, 200, 200, 2015).Tables[2].Rows);
+                m.Rows[0]["SemesterId"] = 201; m.Rows[0]["SubjectId"] = 201;
+                Assert.Equal("", old.InsertExternalMarks(tn, m, Credits(), 0, "200", Failed(), 201, "OLD2", 'R', 2015));
+                Assert.Equal("", old.ImportJNTUSupplyMarks(tn, m, Credits(), "delete from " + tn + " where SemesterId=201", 2015));
                 Assert.Single(old.GetAllYearsMarks(200, 200, 200, 2015).Tables[2].Rows);
                 Assert.Single(old.GetFacultyAnalysis(200, 200, 200, 0, 0, 'S', 2015, out tn).Rows);
                 Assert.Equal(0, Part01Db.Int("select count(*) from tblMarksTables where TableName='tblExtMarks_200_200_2015'"));

@@ -1,0 +1,147 @@
+using System;
+using System.Data;
+using System.Linq;
+using NsCAPDAL;
+using Xunit;
+
+namespace CAP.Tests
+{
+    /// <summary>Attendance reports over a class (Part 3's) whose attendance is posted here by faculty: Maths periods 1-2 and the lab (batch 1)
+    /// periods 3-4 on Monday 12 Feb 2024, Physics period 1 on Tuesday 13 Feb; the time table has Maths and Physics on Mondays.</summary>
+    public class Part06AttendanceTests : IClassFixture<Part06AttendanceTests.Posted>
+    {
+        public class Posted : Part03Class
+        {
+            public Posted()
+            {
+                WebRequest.Begin();
+                var dal = new CAPAdminDAL();
+                var slots = new DataTable();
+                foreach (string col in new[] { "SelectionId", "DayId", "Period", "SubjectId", "BatchId" }) slots.Columns.Add(col, typeof(int));
+                slots.Rows.Add(0, 1, 1, Maths, 0); slots.Rows.Add(0, 1, 2, Physics, 0);
+                Check(dal.SaveTimeTable(0, CourseId, BranchId, SemesterId, slots, 0, 1, "", "01-Jan-2024", 3));
+                string rolls = string.Join(",", RollNos) + ",", ids = string.Join(",", StudentIds) + ",";
+                string[] none = new string[0];
+                Check(dal.SaveAttendanceByFaculty(CourseId, BranchId, SemesterId, 1, "12-Feb-2024", "Period1,Period2,", MathsShort + "," + MathsShort + ",",
+                    rolls, new[] { "P,A,", "A,A,", "P,P," }, ids, "T,T,", "0,0,", Maths + "," + Maths + ",", none, none, none, none, none, none));
+                Check(dal.SaveAttendanceByFaculty(CourseId, BranchId, SemesterId, 1, "12-Feb-2024", "Period3,Period4,", "LB,LB,",
+                    rolls, new[] { "P,P,", "E,E,", "E,E," }, ids, "L,L,", "1,1,", Lab + "," + Lab + ",", none, none, none, none, none, none));
+                Check(dal.SaveAttendanceByFaculty(CourseId, BranchId, SemesterId, 1, "13-Feb-2024", "Period1,", PhysicsShort + ",",
+                    rolls, new[] { "P,", "A,", "P," }, ids, "T,", "0,", Physics + ",", none, none, none, none, none, none));
+            }
+
+            static void Check(string err) { if (err != "") throw new InvalidOperationException(err); }
+        }
+
+        readonly Posted c;
+        public Part06AttendanceTests(Posted c) { this.c = c; WebRequest.Begin(); }
+
+        static DataRow Row(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Single(r => r[col].ToString() == val.ToString());
+        static int Int(object v) => Convert.ToInt32(v);
+
+        [Fact]
+        public void ClassAttendanceCountsHeldAndAttendedByBatchAndShowsInTheReports()
+        {
+            var dal = new CAPAdminDAL();
+            DataSet ds = dal.GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "01-Feb-2024", "29-Feb-2024");
+            Assert.Equal(8, ds.Tables.Count);
+            Assert.Equal(2, Int(ds.Tables[1].Select("SubjectId=" + c.Maths)[0]["HeldCount"]));
+            Assert.Equal(2, Int(ds.Tables[1].Select("SubjectId=" + c.Lab + " and BatchId=1")[0]["HeldCount"]));
+            int s0 = c.StudentIds[0], s2 = c.StudentIds[2];
+            Assert.Equal(1, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Maths)[0]["AttendCount"]));
+            Assert.Equal(2, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Lab)[0]["AttendCount"]));
+            Assert.Equal(new[] { 1, 2 }, ds.Tables[5].Rows.Cast<DataRow>().Select(r => Int(r["BatchId"])).ToArray());
+            Assert.Empty(dal.GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "01-Mar-2024", "31-Mar-2024").Tables[1].Rows);
+            Assert.Equal(3, dal.GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "", "").Tables[3].Rows.Count);
+
+            DataTable report = new General().GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "01/02/2024", "29/02/2024", false);
+            DataRow r0 = Row(report, "rollno", c.RollNos[0]), r2 = Row(report, "rollno", c.RollNos[2]);
+            Assert.Equal("1", r0[c.MathsShort]); Assert.Equal("2", r0["LB" + c.Tag]); Assert.Equal(80.0, Convert.ToDouble(r0["Percent"]));
+            Assert.Equal("2", r2[c.MathsShort]); Assert.Equal(100.0, Convert.ToDouble(r2["Percent"]));
+            Assert.Equal("0", Row(report, "rollno", c.RollNos[1])[c.PhysicsShort]);
+            string html = new General().ShowClassAtendance(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "01/02/2024", "29/02/2024", true, true, "P3C", "P3B", "I-I", "A", true, false);
+            Assert.Contains(c.RollNos[2], html);
+            Assert.Contains(c.MathsShort, html);
+
+            DataSet subject = dal.GetClassSubjectAttendance(0, 0, -1, 1, "01-Feb-2024", "29-Feb-2024", c.Physics);
+            Assert.Equal(c.Physics, Int(subject.Tables[0].Rows.Cast<DataRow>().Single()["SubjectId"]));
+            Assert.Equal(1, Int(subject.Tables[4].Select("StudentId=" + s2)[0]["AttendCount"]));
+            DataTable subjectReport = new General().GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, c.Physics, "01/02/2024", "29/02/2024", false);
+            Assert.Equal("1", Row(subjectReport, "rollno", c.RollNos[0])[c.PhysicsShort]);
+
+            DataTable totals = dal.ShowStudentsTotalAttendance(c.CourseId, c.BranchId, c.SemesterId, 1);
+            Assert.Equal(3, Int(Row(totals, "RollNo", c.RollNos[2])["Held"]));
+            Assert.Equal(100.0, Convert.ToDouble(Row(totals, "RollNo", c.RollNos[2])["Percentage"]));
+        }
+
+        [Fact]
+        public void AStudentsAttendanceByRollNumberDayByDayAndInHisRegister()
+        {
+            var dal = new CAPAdminDAL();
+            string course, branch, sem;
+            DataSet ds = dal.GetStudentAttendance(c.RollNos[0], "01-Feb-2024", "29-Feb-2024", out course, out branch, out sem, false);
+            Assert.Equal("P3C" + c.Tag, course);
+            Assert.Single(ds.Tables[3].Rows);
+            Assert.Equal(1, Int(ds.Tables[4].Select("SubjectId=" + c.Physics)[0]["AttendCount"]));
+            Assert.Equal(1, Int(dal.GetStudentSubjectAttendance(c.RollNos[0], "", "", c.Maths).Tables[4].Rows.Cast<DataRow>().Single()["AttendCount"]));
+            string html = new General().ShowStudentAttendance(c.RollNos[0], "01/02/2024", "29/02/2024", true, true, true, false);
+            Assert.Contains(">" + c.MathsShort + "</td>", html);
+            Assert.Contains(">50.00</td>", html);
+            Assert.Contains("80.00", html);
+            Assert.Contains(c.PhysicsShort, new General().ShowStudentAttendanceHorizontal(c.RollNos[0], "01/02/2024", "29/02/2024", true, true, true));
+
+            string err;
+            DataSet days = dal.GetStudentDaywiseAttendance(c.RollNos[1], out err);
+            Assert.Equal("", err);
+            Assert.Equal(3, days.Tables[0].Rows.Count);
+            Assert.Equal("A", days.Tables[0].Select("DOAttendance='13-Feb-2024'")[0]["Status"]);
+            Assert.Equal(0, Int(days.Tables[1].Rows[0]["Attended"]));
+
+            DataSet reg = dal.GetAcademicCalanderDetails_StudentWise(c.RollNos[0], 1, c.CourseId, c.BranchId, c.SemesterId, "", "");
+            Assert.Equal("12-02-2024", reg.Tables[1].Rows.Cast<DataRow>().Single()["DOA"]);
+            string regHtml = new General().ShowStudentAcadamicRegister(c.RollNos[0], 1, c.CourseId, "P3C", c.BranchId, "P3B", c.SemesterId, "I-I", "Student", true, "", "");
+            Assert.Contains("ACADEMIC REGISTER", regHtml);
+            Assert.Contains("1/2", regHtml);
+            string from, to;
+            dal.GetAcademicCalanderDetails_StudentWise(c.RollNos[0], 1, c.CourseId, c.BranchId, c.SemesterId, "01-Feb-2024", "13-Feb-2024", out from, out to);
+            Assert.Equal("01-Feb-2024", from);
+            Assert.Equal(5, dal.GetAcademicCalanderDetails(1, c.CourseId, c.BranchId, c.SemesterId, 0, "", "").Tables[2].Rows.Count);
+        }
+
+        [Fact]
+        public void AbsenteesNotPostedPeriodsAndTheDailyPicture()
+        {
+            var dal = new CAPAdminDAL();
+            DataTable absent = dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "12-Feb-2024", "");
+            Assert.Equal(new[] { c.RollNos[0], c.RollNos[1] }, absent.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).ToArray());
+            Assert.Equal("1,2", Row(absent, "RollNo", c.RollNos[1])["AbsentPeriods"]);
+            Assert.Single(dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 1, "12-Feb-2024", "").Rows);
+            Assert.Empty(dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "12-Feb-2024", "H").Rows);
+            Assert.Equal(c.RollNos[1], dal.getConsequentNoOfDaysAbsentiesStudents(c.CourseId, c.BranchId, c.SemesterId, 1, "13-Feb-2024", 2, "").Rows.Cast<DataRow>().Single()["RollNo"]);
+            Assert.Equal(c.RollNos[1], dal.getConsNoOfDaysAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 0, 1, "13-Feb-2024", "").Rows.Cast<DataRow>().Single()["RollNo"]);
+            Assert.Empty(dal.getConsNoOfDaysAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 0, 3, "13-Feb-2024", "").Rows);
+
+            string err;
+            DataSet none = dal.GetAttendanceNotPostedFaculty("12-Feb-2024", c.CourseId, c.BranchId, c.SemesterId, 1, out err);
+            Assert.Equal("", err);
+            Assert.Empty(none.Tables[0].Rows);
+            DataSet due = dal.GetAttendanceNotPostedFaculty("19-Feb-2024", 0, c.CourseId, out err, 'D', 0);
+            Assert.Equal(new[] { 1, 2 }, due.Tables[0].Select("Branch='P3B'", "Period").Select(r => Int(r["Period"])).ToArray());
+            Assert.Equal(c.PhysicsShort, due.Tables[0].Select("Period=2 and Branch='P3B'")[0]["Subject"]);
+            Assert.Single(dal.GetAttendanceNotPostedFaculty("19-Feb-2024", 0, c.CourseId, out err, 'D', 2).Tables[0].Rows);
+
+            DataSet daily = dal.GetDailyAttendance(c.CourseId, c.BranchId, -1, "12-Feb-2024", "13-Feb-2024", out err);
+            Assert.Equal("", err);
+            Assert.Equal(2, Int(daily.Tables[0].Select("DOAttendance='12-Feb-2024'")[0]["Present"]));
+            Assert.Equal(3, Int(daily.Tables[0].Select("DOAttendance='13-Feb-2024'")[0]["Strength"]));
+
+            string msg;
+            DataSet fac = dal.GetFacultySubjectsAndStudents(c.CourseId, c.BranchId, c.SemesterId, 1, c.Faculty1, "19-Feb-2024", out msg);
+            Assert.Equal("", msg);
+            Assert.Contains(fac.Tables[0].Rows.Cast<DataRow>(), r => Int(r["SubjectId"]) == c.Maths);
+            Assert.Equal(3, fac.Tables[1].Rows.Count);
+            Assert.Equal(1, Int(fac.Tables[2].Rows.Cast<DataRow>().Single()["Period"]));
+            Assert.Empty(fac.Tables[3].Rows);
+        }
+    }
+}
