@@ -559,6 +559,19 @@ CREATE TABLE IF NOT EXISTS tblSupplyMarks (StudentId INT NOT NULL, SubjectId INT
   PRIMARY KEY (StudentId, SubjectId, HeldMonth, HeldYear), CONSTRAINT fkSupplyStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
 -- the certificate types' last serial numbers (UpdateCertificateTypeSerialno): an invisible column added to Part 1's table, so its inserts stay as they are
 ALTER TABLE tblCertificateTypes ADD COLUMN IF NOT EXISTS SerialNo INT NOT NULL DEFAULT 0 INVISIBLE;
+-- accounts: receipts other than fee receipts (by revenue head; ReceivedBy as the screen sends it) and expenditures (by expenditure head),
+-- made by CAPStoresDAL's receipt and expenditure screens; changed and removed through the accounts transactions screen, which writes
+-- tblAccountsHistory (TransType R receipt / E expenditure; TransTableType F fee receipt, A account receipt, E expenditure; Action U / D)
+CREATE TABLE IF NOT EXISTS tblAccReceipts (SlNo INT AUTO_INCREMENT PRIMARY KEY, ReceiptNo VARCHAR(20) NULL, RevenueId INT NOT NULL, Amount INT NOT NULL DEFAULT 0, DOP DATE NOT NULL,
+  PayMethod CHAR(2) NULL, BankId INT NULL, DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL, ReceivedFrom VARCHAR(50) NULL,
+  StudentId INT NULL, IsCollegeReceipt TINYINT(1) NOT NULL DEFAULT 1, GroupId INT NULL, ReceivedBy CHAR(1) NULL, UserId INT NULL,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAccReceiptDate (DOP), CONSTRAINT fkAccReceiptRevenue FOREIGN KEY (RevenueId) REFERENCES tblRevenueHeads (RevenueId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblAccExpenditures (SlNo INT AUTO_INCREMENT PRIMARY KEY, VoucherNo VARCHAR(20) NULL, ExpenditureId INT NOT NULL, Amount INT NOT NULL DEFAULT 0, DOP DATE NOT NULL,
+  PayMethod CHAR(2) NULL, BankId INT NULL, DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL, PaidTo VARCHAR(50) NULL,
+  UserId INT NULL, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAccExpenditureDate (DOP)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblAccountsHistory (SerialNo INT AUTO_INCREMENT PRIMARY KEY, TransType CHAR(1) NOT NULL, TransTableType VARCHAR(2) NOT NULL, SlNo INT NOT NULL,
+  RefNo VARCHAR(20) NULL, Particulars VARCHAR(100) NULL, Action CHAR(1) NOT NULL, OldAmount DOUBLE NULL, NewAmount DOUBLE NULL, OldDate DATE NULL, NewDate DATE NULL,
+  Reason VARCHAR(100) NULL, UserId INT NULL, ActionDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAccHistoryDate (ActionDate)) ENGINE=InnoDB;
 -- end of Part 6
 -- Part 3: log-in and permissions, timetable, attendance entry
 -- user levels (1 the administrator: sees every screen)
@@ -1128,3 +1141,179 @@ CREATE TABLE IF NOT EXISTS tblemployeepromotion (SerialNo INT NOT NULL PRIMARY K
 CREATE TABLE IF NOT EXISTS tblBookReservations (SlNo INT AUTO_INCREMENT PRIMARY KEY, RollNo VARCHAR(15) NULL, EmployeeId INT NULL, TitleId INT NOT NULL, AuthorId INT NULL,
   ReservedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, Remarks VARCHAR(200) NULL) ENGINE=InnoDB;
 -- end of Part 10
+-- Part 12: hostel outings and mess, revenue and expenditure heads, accounts receipts and expenditures, day book, labs and consumables
+CREATE TABLE IF NOT EXISTS tblHostels (HostelId INT AUTO_INCREMENT PRIMARY KEY, HostelName VARCHAR(150) NOT NULL, HostelType VARCHAR(25) NULL,
+  UNIQUE KEY uqHostelName (HostelName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelRoomTypes (TypeId INT AUTO_INCREMENT PRIMARY KEY, RoomType VARCHAR(20) NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
+  UNIQUE KEY uqHostelRoomType (RoomType)) ENGINE=InnoDB;
+-- outings and leaves of hostel students (TransType O outing / L leave); SqlBulkCopy: SerialNo, RollNo, TransType, OutingDate, ExpectedReturn,
+-- PermittedBy, Remarks, ReturnDate; ReturnDate is kept as yyyy-mm-dd hh:mm:ss text (the given SQL writes it as text)
+CREATE TABLE IF NOT EXISTS tblHostelOuting (SerialNo INT NOT NULL PRIMARY KEY, RollNo VARCHAR(15) NOT NULL, TransType CHAR(1) NOT NULL DEFAULT 'O',
+  OutingDate DATETIME NOT NULL, ExpectedReturn DATETIME NOT NULL, PermittedBy VARCHAR(50) NULL, Remarks VARCHAR(200) NULL, ReturnDate VARCHAR(30) NULL,
+  KEY ixOutingRollNo (RollNo), KEY ixOutingDate (OutingDate)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblRevenueHeadGroups (GroupId INT AUTO_INCREMENT PRIMARY KEY, GroupName VARCHAR(50) NOT NULL, UNIQUE KEY uqRevenueGroup (GroupName)) ENGINE=InnoDB;
+-- receipts of the accounts (RevenueId: the first head; a receipt of several heads has its lines in tblAccReceiptDetails)
+CREATE TABLE IF NOT EXISTS tblAccReceipts (SlNo INT AUTO_INCREMENT PRIMARY KEY, ReceiptNo VARCHAR(20) NULL, RevenueId INT NOT NULL, Amount INT NOT NULL DEFAULT 0,
+  DOP DATE NOT NULL, PayMethod CHAR(2) NULL, BankId INT NULL, DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL,
+  ReceivedFrom VARCHAR(50) NULL, StudentId INT NULL, IsCollegeReceipt TINYINT(1) NOT NULL DEFAULT 1, GroupId INT NULL, ReceivedBy CHAR(1) NULL, UserId INT NULL,
+  ChequeStatus VARCHAR(10) NULL, ChequeRemarks VARCHAR(50) NULL, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  UNIQUE KEY uqAccReceiptNo (ReceiptNo), KEY ixAccReceiptDate (DOP)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblAccReceiptDetails (SlNo INT NOT NULL, RevenueId INT NOT NULL, Amount INT NOT NULL DEFAULT 0, PRIMARY KEY (SlNo, RevenueId),
+  KEY ixAccReceiptHead (RevenueId), CONSTRAINT fkAccReceiptDetail FOREIGN KEY (SlNo) REFERENCES tblAccReceipts (SlNo) ON DELETE CASCADE) ENGINE=InnoDB;
+-- payments of the accounts (ExpenditureId 255: fee refund, RefundSlNo the due refunded); BankId is the college bank account paid from
+CREATE TABLE IF NOT EXISTS tblAccExpenditures (SlNo INT AUTO_INCREMENT PRIMARY KEY, VoucherNo VARCHAR(20) NULL, ExpenditureId INT NOT NULL, Amount INT NOT NULL DEFAULT 0,
+  DOP DATE NOT NULL, PayMethod CHAR(2) NULL, BankId VARCHAR(50) NULL, DDNo VARCHAR(50) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL,
+  PaidTo VARCHAR(50) NULL, UserId INT NULL, RefundSlNo INT NULL, ChequeIssued TINYINT(1) NOT NULL DEFAULT 0, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  UNIQUE KEY uqAccVoucherNo (VoucherNo), KEY ixAccExpDate (DOP), KEY ixAccExpHead (ExpenditureId)) ENGINE=InnoDB;
+-- grants the exam cell receives (ReceivedFrom U university / C college)
+CREATE TABLE IF NOT EXISTS tblExamGrants (GrantId INT AUTO_INCREMENT PRIMARY KEY, GrantAmount INT NOT NULL DEFAULT 0, GrantDate DATE NOT NULL, PayMethod CHAR(2) NULL,
+  BankId INT NULL, DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL, ReceivedFrom CHAR(1) NULL) ENGINE=InnoDB;
+-- fee refunds paid (details by SqlBulkCopy with mappings: RefNo, FeeDuesSlno, Amount)
+CREATE TABLE IF NOT EXISTS tblRefunds (RefId INT AUTO_INCREMENT PRIMARY KEY, ChequeNo VARCHAR(50) NULL, BankId INT NULL, RefundDate DATE NULL, Narration VARCHAR(150) NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblRefundDetails (RefNo INT NOT NULL, FeeDuesSlno INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0, KEY ixRefundNo (RefNo),
+  CONSTRAINT fkRefundDetail FOREIGN KEY (RefNo) REFERENCES tblRefunds (RefId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- hostel students' leaving (the stay in tblHostelStudents is marked L)
+CREATE TABLE IF NOT EXISTS tblHostelDeRegistrations (SerialNo INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, RollNo VARCHAR(15) NOT NULL, DeRegDate DATE NULL,
+  ReturnAmount DOUBLE NOT NULL DEFAULT 0, Remarks VARCHAR(200) NULL, CONSTRAINT fkHDeRegStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- hostel data brought from another database (ExportHostelData: SqlBulkCopy of the two tables of uspGetDataToHostelDataImport); uspimporthostelreceipts moves them in
+CREATE TABLE IF NOT EXISTS tblHostelRegistration (StudentId INT NOT NULL, HostelId INT NOT NULL, RoomNo VARCHAR(4) NOT NULL, MenuType CHAR(1) NULL, JoinDate DATE NULL,
+  CautionDeposit INT NOT NULL DEFAULT 0, AmountPaid INT NOT NULL DEFAULT 0) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblTempHostelReceipts (StudentId INT NOT NULL, MonthName VARCHAR(5) NULL, TotalAmount INT NOT NULL DEFAULT 0, AmountPaid INT NOT NULL DEFAULT 0,
+  CautionDeposit INT NOT NULL DEFAULT 0, PaidOn DATE NOT NULL) ENGINE=InnoDB;
+-- end of Part 12
+
+-- Part 11: stores, transport, hostel rooms and bills
+CREATE TABLE IF NOT EXISTS tblStationeryTypes (StationeryId INT NOT NULL PRIMARY KEY, StationeryType VARCHAR(100) NOT NULL, UNIQUE KEY uqStationeryType (StationeryType)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblItems (ItemId INT NOT NULL, ItemType CHAR(1) NOT NULL, ItemName VARCHAR(100) NOT NULL, PRIMARY KEY (ItemId, ItemType), UNIQUE KEY uqItemName (ItemType, ItemName)) ENGINE=InnoDB;
+-- Category: S stationery, F furniture, O other items, C computers; CatId/SubCatId/ItemId: what a supplier of the categorised stores supplies
+CREATE TABLE IF NOT EXISTS tblSuppliers (SupplierId INT NOT NULL PRIMARY KEY, SupplierName VARCHAR(100) NOT NULL, Location VARCHAR(50) NULL, Address VARCHAR(200) NULL,
+  ContactPerson VARCHAR(100) NULL, Phone VARCHAR(15) NULL, EmailId VARCHAR(50) NULL, Website VARCHAR(50) NULL, Category CHAR(1) NULL, CatId INT NULL, SubCatId INT NULL, ItemId INT NULL,
+  UNIQUE KEY uqSupplierName (SupplierName)) ENGINE=InnoDB;
+-- issues of stationery / other items to departments: the detail rows are bulk-copied (IssueId, item, quantity)
+CREATE TABLE IF NOT EXISTS tblDeptStationeryIssues (IssueId INT NOT NULL PRIMARY KEY, DepartmentId INT NOT NULL, IssueDate DATE NOT NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblDeptStationeryIssueDetails (IssueId INT NOT NULL, StationeryId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, PRIMARY KEY (IssueId, StationeryId),
+  CONSTRAINT fkStatIssue FOREIGN KEY (IssueId) REFERENCES tblDeptStationeryIssues (IssueId) ON DELETE CASCADE,
+  CONSTRAINT fkStatIssueItem FOREIGN KEY (StationeryId) REFERENCES tblStationeryTypes (StationeryId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblDeptOtherItemsIssues (IssueId INT NOT NULL PRIMARY KEY, DepartmentId INT NOT NULL, IssueDate DATE NOT NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblDeptOtherItemsIssueDetails (IssueId INT NOT NULL, ItemId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, PRIMARY KEY (IssueId, ItemId),
+  CONSTRAINT fkOtherIssue FOREIGN KEY (IssueId) REFERENCES tblDeptOtherItemsIssues (IssueId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- indents of departments (IndentType S stationery, F furniture, O others, C computers); details bulk-copied (IndentId, item, quantity, ...)
+CREATE TABLE IF NOT EXISTS tblIndents (IndentId INT NOT NULL PRIMARY KEY, IndentType CHAR(1) NULL, DepartmentId INT NOT NULL, IndentDate DATE NOT NULL, CatId INT NULL, SubCatId INT NULL,
+  Status CHAR(1) NOT NULL DEFAULT 'P') ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblIndentsDetails (IndentId INT NOT NULL, ItemId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, IssuedQuantity INT NOT NULL DEFAULT 0, Remarks VARCHAR(200) NULL,
+  PRIMARY KEY (IndentId, ItemId), CONSTRAINT fkIndentDet FOREIGN KEY (IndentId) REFERENCES tblIndents (IndentId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblSystemsIndentsDetails (IndentId INT NOT NULL, HardwareId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, Specification VARCHAR(200) NULL,
+  IssuedQuantity INT NOT NULL DEFAULT 0, PRIMARY KEY (IndentId, HardwareId), CONSTRAINT fkSysIndentDet FOREIGN KEY (IndentId) REFERENCES tblIndents (IndentId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblPurchaseOrders (POId INT NOT NULL PRIMARY KEY, DepartmentId INT NOT NULL, PONo VARCHAR(10) NOT NULL, Category CHAR(1) NULL, SupplierId INT NOT NULL,
+  PODate DATE NOT NULL, CategoryId INT NULL, SubCatId INT NULL, TotalAmount DOUBLE NULL, DiscountAmount DOUBLE NULL, VatPercent DOUBLE NULL, UNIQUE KEY uqPONo (PONo),
+  CONSTRAINT fkPOSupplier FOREIGN KEY (SupplierId) REFERENCES tblSuppliers (SupplierId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblPurchaseOrderDetails (PurchaseOrderId INT NOT NULL, ItemId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, Rate DOUBLE NOT NULL DEFAULT 0,
+  PRIMARY KEY (PurchaseOrderId, ItemId), CONSTRAINT fkPODet FOREIGN KEY (PurchaseOrderId) REFERENCES tblPurchaseOrders (POId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblReceipts (ReceiptId INT NOT NULL PRIMARY KEY, POId INT NOT NULL, BillNo VARCHAR(20) NULL, BillDate DATE NULL, DCNo VARCHAR(20) NULL, DCDate DATE NULL,
+  GrnNo INT NULL, GrnDate DATE NULL, Total INT NULL, MiscCharges INT NULL, CONSTRAINT fkReceiptPO FOREIGN KEY (POId) REFERENCES tblPurchaseOrders (POId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblReceiptDetails (ReceiptID INT NOT NULL, ItemId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, Rate DOUBLE NOT NULL DEFAULT 0, PRIMARY KEY (ReceiptID, ItemId),
+  CONSTRAINT fkReceiptDet FOREIGN KEY (ReceiptID) REFERENCES tblReceipts (ReceiptId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblCentralStoresStock (Category CHAR(1) NOT NULL, ItemId INT NOT NULL, Stock INT NOT NULL DEFAULT 0, PRIMARY KEY (Category, ItemId)) ENGINE=InnoDB;
+-- laboratory equipment and experiments
+CREATE TABLE IF NOT EXISTS tblLabEquipment (EquipmentId INT NOT NULL PRIMARY KEY, EquipmentType VARCHAR(100) NOT NULL, InstallDate DATE NULL, ContactName VARCHAR(75) NULL,
+  Phone VARCHAR(20) NULL, Mobile VARCHAR(20) NULL, LastService DATE NULL, NextService DATE NULL, Remarks VARCHAR(200) NULL, LabId INT NOT NULL DEFAULT 0,
+  UNIQUE KEY uqLabEquipment (LabId, EquipmentType)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblDeptEquipment (EquipmentId INT NOT NULL, DepartmentId INT NOT NULL, LabId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, CalibratedOn DATE NULL,
+  Remarks VARCHAR(200) NULL, PRIMARY KEY (EquipmentId, DepartmentId, LabId), CONSTRAINT fkDeptEquipment FOREIGN KEY (EquipmentId) REFERENCES tblLabEquipment (EquipmentId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblLabExperiments (ExperimentId INT NOT NULL PRIMARY KEY, LabId INT NOT NULL, Experiment VARCHAR(50) NOT NULL, Description VARCHAR(200) NULL,
+  EquipmentIds VARCHAR(20) NULL, UNIQUE KEY uqLabExperiment (LabId, Experiment)) ENGINE=InnoDB;
+-- transport
+CREATE TABLE IF NOT EXISTS tblVehicles (VehicleId INT NOT NULL PRIMARY KEY, RegNumber VARCHAR(20) NOT NULL, VehicleType VARCHAR(50) NULL, Cost INT NULL, Model VARCHAR(30) NULL,
+  EngineNumber VARCHAR(20) NULL, ChasisNumber VARCHAR(20) NULL, Make VARCHAR(50) NULL, Capacity INT NOT NULL DEFAULT 0, DOP DATE NULL, PurchasedFrom VARCHAR(50) NULL,
+  BillNo VARCHAR(20) NULL, DCNo VARCHAR(20) NULL, RCBookFile VARCHAR(50) NULL, UNIQUE KEY uqRegNumber (RegNumber)) ENGINE=InnoDB;
+-- ModuleId: which module's expenditure (e.g. 1 transport)
+CREATE TABLE IF NOT EXISTS tblExpenditureHeads (ExpHeadId INT NOT NULL PRIMARY KEY, ExpenditureName VARCHAR(50) NOT NULL, ModuleId INT NOT NULL DEFAULT 0,
+  UNIQUE KEY uqExpenditureName (ModuleId, ExpenditureName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblVehicleExpenditure (SNo INT AUTO_INCREMENT PRIMARY KEY, VehicleId INT NOT NULL, ExpHeadId INT NOT NULL, BillNumber VARCHAR(10) NULL, BillDate DATE NULL,
+  BillAmount INT NOT NULL DEFAULT 0, BilledBy VARCHAR(100) NULL, MiscCharges DOUBLE NOT NULL DEFAULT 0, Qty DOUBLE NOT NULL DEFAULT 0, Units VARCHAR(20) NULL, Remarks VARCHAR(200) NULL,
+  CONSTRAINT fkVExpVehicle FOREIGN KEY (VehicleId) REFERENCES tblVehicles (VehicleId), CONSTRAINT fkVExpHead FOREIGN KEY (ExpHeadId) REFERENCES tblExpenditureHeads (ExpHeadId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblVehicleLogBook (SerialNo INT AUTO_INCREMENT PRIMARY KEY, VehicleId INT NOT NULL, TravelDate DATE NOT NULL, StartReading INT NOT NULL DEFAULT 0,
+  EndReading INT NOT NULL DEFAULT 0, StartPlace VARCHAR(50) NULL, DestPlace VARCHAR(50) NULL, CONSTRAINT fkLogVehicle FOREIGN KEY (VehicleId) REFERENCES tblVehicles (VehicleId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblVehicleFitness (SerialNo INT AUTO_INCREMENT PRIMARY KEY, VehicleId INT NOT NULL, FCNo VARCHAR(20) NOT NULL, ValidFrom DATE NULL, ValidTo DATE NULL,
+  Amount INT NOT NULL DEFAULT 0, UNIQUE KEY uqFCNo (FCNo), CONSTRAINT fkFitVehicle FOREIGN KEY (VehicleId) REFERENCES tblVehicles (VehicleId)) ENGINE=InnoDB;
+-- Periodicity of the premium: M monthly, Q quarterly, H half-yearly, Y yearly
+CREATE TABLE IF NOT EXISTS tblVehicleInsurance (VehicleId INT NOT NULL, PolicyNo VARCHAR(30) NOT NULL, PolicyName VARCHAR(50) NULL, CompanyName VARCHAR(50) NULL, PremiumAmount INT NULL,
+  PolicyConditions VARCHAR(200) NULL, Benifits VARCHAR(200) NULL, MaturityAmount INT NULL, Periodicity CHAR(1) NULL, PolicyFromDate DATE NULL, PolicyToDate DATE NULL,
+  INSRCode VARCHAR(30) NULL, INSRName VARCHAR(100) NULL, TotalPremium DECIMAL(18,2) NULL, TotalVehValue DECIMAL(18,2) NULL, CertificateNo VARCHAR(30) NULL, PRIMARY KEY (VehicleId, PolicyNo),
+  CONSTRAINT fkInsVehicle FOREIGN KEY (VehicleId) REFERENCES tblVehicles (VehicleId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblVehicleInsuranceReceipts (SerialNo INT AUTO_INCREMENT PRIMARY KEY, VehicleId INT NOT NULL, ReceiptNo VARCHAR(10) NOT NULL, ReceiptDate DATE NULL,
+  Amount INT NOT NULL DEFAULT 0, FromDate DATE NULL, ToDate DATE NULL, PolicyNo VARCHAR(50) NULL, UserId INT NULL, UNIQUE KEY uqInsReceipt (VehicleId, ReceiptNo),
+  CONSTRAINT fkInsRecVehicle FOREIGN KEY (VehicleId) REFERENCES tblVehicles (VehicleId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHalts (HaltId INT NOT NULL PRIMARY KEY, HaltName VARCHAR(50) NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0, UNIQUE KEY uqHaltName (HaltName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblDrivers (DriverId INT NOT NULL PRIMARY KEY, EmployeeId INT NULL, DriverCode VARCHAR(20) NOT NULL, DriverName VARCHAR(100) NULL, Address VARCHAR(200) NULL,
+  MobileNo VARCHAR(15) NULL, DOB DATE NULL, DOJ DATE NULL, LicenceNo VARCHAR(20) NULL, ValidUpto DATE NULL, Experience DOUBLE NULL, UNIQUE KEY uqDriverCode (DriverCode)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblRoutes (RouteId INT NOT NULL PRIMARY KEY, RouteNo VARCHAR(20) NOT NULL, VehicleId INT NULL, StartPoint VARCHAR(50) NULL, DriverId INT NULL,
+  Driver VARCHAR(50) NULL, MobileNo VARCHAR(15) NULL, UNIQUE KEY uqRouteNo (RouteNo), CONSTRAINT fkRouteVehicle FOREIGN KEY (VehicleId) REFERENCES tblVehicles (VehicleId),
+  CONSTRAINT fkRouteDriver FOREIGN KEY (DriverId) REFERENCES tblDrivers (DriverId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblRouteHalts (RouteId INT NOT NULL, HaltId INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0, HaltTime VARCHAR(10) NULL, SequenceNo INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (RouteId, HaltId), CONSTRAINT fkRHRoute FOREIGN KEY (RouteId) REFERENCES tblRoutes (RouteId), CONSTRAINT fkRHHalt FOREIGN KEY (HaltId) REFERENCES tblHalts (HaltId)) ENGINE=InnoDB;
+-- InsertUpdateRoute bulk-copies the route's halts here (RouteId, HaltId, Amount, HaltTime, SequenceNo); uspupdateroutehalts moves them to tblRouteHalts
+CREATE TABLE IF NOT EXISTS tblRouteHalts_Temp (RouteId INT NOT NULL, HaltId INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0, HaltTime VARCHAR(10) NULL, SequenceNo INT NOT NULL DEFAULT 0) ENGINE=InnoDB;
+-- a student's transport: bulk-copied (StudentId, RouteId, HaltId, Amount) by AssignHaltToStudents and ImportTransportStudents; Status A active, D desubscribed
+CREATE TABLE IF NOT EXISTS tblStudentHalts (StudentId INT NOT NULL PRIMARY KEY, RouteId INT NOT NULL, HaltId INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0,
+  JoinDate DATE NULL, Status CHAR(1) NOT NULL DEFAULT 'A', DeSubDate DATE NULL, RefundAmount INT NULL, Remarks VARCHAR(200) NULL,
+  CONSTRAINT fkSHStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE,
+  CONSTRAINT fkSHRoute FOREIGN KEY (RouteId) REFERENCES tblRoutes (RouteId), CONSTRAINT fkSHHalt FOREIGN KEY (HaltId) REFERENCES tblHalts (HaltId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblTransportReceipts (ReceiptNo INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, ReceiptDate DATE NOT NULL, Amount INT NOT NULL DEFAULT 0,
+  CONSTRAINT fkTRStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblTransportSettings (Id INT NOT NULL DEFAULT 1 PRIMARY KEY, DueDate DATE NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblVehicleRenewalHeads (HeadId INT NOT NULL PRIMARY KEY, HeadName VARCHAR(50) NOT NULL, UNIQUE KEY uqRenewalHead (HeadName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblVehicleRenewals (SerialNo INT AUTO_INCREMENT PRIMARY KEY, VehicleId INT NOT NULL, HeadId INT NOT NULL, RenewedOn DATE NOT NULL, PaidAmount DOUBLE NOT NULL DEFAULT 0,
+  PrevDueDate DATE NULL, NextRenewalDate DATE NULL, UserId INT NULL, CONSTRAINT fkRenVehicle FOREIGN KEY (VehicleId) REFERENCES tblVehicles (VehicleId),
+  CONSTRAINT fkRenHead FOREIGN KEY (HeadId) REFERENCES tblVehicleRenewalHeads (HeadId)) ENGINE=InnoDB;
+-- computer systems: hardware items (ProductType H hardware, S software, ...), their POs, receipts, components by serial number, defects
+CREATE TABLE IF NOT EXISTS tblHardwareItems (HardwareId INT NOT NULL PRIMARY KEY, Name VARCHAR(50) NOT NULL, ProductType CHAR(1) NOT NULL, UNIQUE KEY uqHardware (ProductType, Name)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblSystemsPO (POId INT NOT NULL PRIMARY KEY, PONumber VARCHAR(20) NOT NULL, DepartmentId INT NOT NULL, ProductType CHAR(1) NULL, SupplierId INT NULL,
+  PODate DATE NOT NULL, UNIQUE KEY uqSystemsPONumber (PONumber)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblSystemsPODetails (POId INT NOT NULL, HardwareId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, Rate DOUBLE NOT NULL DEFAULT 0, PRIMARY KEY (POId, HardwareId),
+  CONSTRAINT fkSysPODet FOREIGN KEY (POId) REFERENCES tblSystemsPO (POId) ON DELETE CASCADE, CONSTRAINT fkSysPOHw FOREIGN KEY (HardwareId) REFERENCES tblHardwareItems (HardwareId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblSystemsReceipts (ReceiptId INT AUTO_INCREMENT PRIMARY KEY, POId INT NOT NULL, BillNumber VARCHAR(10) NULL, BillDate DATE NULL, TotalValue DOUBLE NULL, MisCharges INT NULL,
+  CONSTRAINT fkSysRecPO FOREIGN KEY (POId) REFERENCES tblSystemsPO (POId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- WarrantyType W under the supplier's warranty, A under an AMC
+CREATE TABLE IF NOT EXISTS tblSystemComponents (ComponentSerialNo VARCHAR(20) NOT NULL PRIMARY KEY, HardwareId INT NOT NULL, POId INT NULL, ReceiptId INT NULL, WarrantyUpto DATE NULL,
+  WarrantyType CHAR(1) NOT NULL DEFAULT 'W', ServiceProvider VARCHAR(50) NULL, ContactNumber VARCHAR(15) NULL, IndentId INT NULL, InstalledOn DATE NULL,
+  CONSTRAINT fkCompHw FOREIGN KEY (HardwareId) REFERENCES tblHardwareItems (HardwareId), CONSTRAINT fkCompReceipt FOREIGN KEY (ReceiptId) REFERENCES tblSystemsReceipts (ReceiptId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- Status P pending, S sent for repair, R repaired, D discarded
+CREATE TABLE IF NOT EXISTS tblDefectiveComponents (SerialNo INT NOT NULL PRIMARY KEY, ComponentSerialNo VARCHAR(20) NOT NULL, ProblemDescription VARCHAR(100) NULL, DefunctSince DATE NULL,
+  Status CHAR(1) NOT NULL DEFAULT 'P', Action VARCHAR(50) NULL, ServiceProvider VARCHAR(50) NULL, BillNumber VARCHAR(10) NULL, BillDate DATE NULL, Amount INT NULL, ContactNo VARCHAR(15) NULL,
+  WarrantyExpiresOn DATE NULL, CONSTRAINT fkDefComp FOREIGN KEY (ComponentSerialNo) REFERENCES tblSystemComponents (ComponentSerialNo) ON DELETE CASCADE) ENGINE=InnoDB;
+-- hostel
+CREATE TABLE IF NOT EXISTS tblHostelCharges (Id INT NOT NULL DEFAULT 1 PRIMARY KEY, CautionDeposit INT NOT NULL DEFAULT 0, RoomCharges INT NOT NULL DEFAULT 0) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelRooms (HostelId INT NOT NULL DEFAULT 1, RoomNo VARCHAR(4) NOT NULL, ReadingTable INT NOT NULL DEFAULT 0, Chair INT NOT NULL DEFAULT 0, BedCot INT NOT NULL DEFAULT 0,
+  Light INT NOT NULL DEFAULT 0, Fan INT NOT NULL DEFAULT 0, InternetConnection TINYINT(1) NOT NULL DEFAULT 0, Others VARCHAR(50) NULL, RoomType INT NULL, RoomCapacity INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (HostelId, RoomNo)) ENGINE=InnoDB;
+-- MenuType V veg, N non-veg; Status A staying, L left
+CREATE TABLE IF NOT EXISTS tblHostelStudents (StudentId INT NOT NULL PRIMARY KEY, HostelId INT NOT NULL, RoomNo VARCHAR(4) NOT NULL, MenuType CHAR(1) NULL, JoinDate DATE NULL,
+  CautionDeposit INT NOT NULL DEFAULT 0, AmountPaid INT NOT NULL DEFAULT 0, IsCheckingRequired TINYINT(1) NOT NULL DEFAULT 0, UserId INT NULL, Status CHAR(1) NOT NULL DEFAULT 'A',
+  CONSTRAINT fkHSStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE,
+  CONSTRAINT fkHSRoom FOREIGN KEY (HostelId, RoomNo) REFERENCES tblHostelRooms (HostelId, RoomNo)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelItemCategories (CategoryId INT NOT NULL PRIMARY KEY, CategoryName VARCHAR(20) NOT NULL, UNIQUE KEY uqHostelItemCategory (CategoryName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelGeneralItems (ItemId INT NOT NULL PRIMARY KEY, ItemName VARCHAR(30) NOT NULL, CategoryId INT NOT NULL, ItemRate DOUBLE NOT NULL DEFAULT 0, ItemUnits VARCHAR(10) NULL,
+  CurrentStock DOUBLE NOT NULL DEFAULT 0, ReOrderLevel INT NOT NULL DEFAULT 0, UNIQUE KEY uqHostelGeneralItem (ItemName),
+  CONSTRAINT fkHGICategory FOREIGN KEY (CategoryId) REFERENCES tblHostelItemCategories (CategoryId)) ENGINE=InnoDB;
+-- ItemType: the special menu's kind of item (e.g. N non-veg, S snacks)
+CREATE TABLE IF NOT EXISTS tblHostelSpecialMenuItems (ItemId INT NOT NULL PRIMARY KEY, ItemName VARCHAR(30) NOT NULL, ItemType CHAR(1) NOT NULL, ItemRate DOUBLE NOT NULL DEFAULT 0, ItemUnits VARCHAR(10) NULL,
+  CurrentStock DOUBLE NOT NULL DEFAULT 0, ReOrderLevel INT NOT NULL DEFAULT 0, UNIQUE KEY uqHostelSpecialItem (ItemType, ItemName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelSuppliers (SupplierId INT NOT NULL PRIMARY KEY, SupplierName VARCHAR(50) NOT NULL, Address VARCHAR(100) NULL, ContactNo VARCHAR(15) NULL, ContactPerson VARCHAR(50) NULL,
+  UNIQUE KEY uqHostelSupplier (SupplierName)) ENGINE=InnoDB;
+-- issues from / receipts into the hostel stores; ItemType G general items, else a special menu's item type; details bulk-copied (IssueId|ReceiptId, ItemId, Quantity, Rate)
+CREATE TABLE IF NOT EXISTS tblHostelIssues (IssueId INT AUTO_INCREMENT PRIMARY KEY, IssueDate DATE NOT NULL, ItemType CHAR(1) NOT NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelIssueDetails (IssueId INT NOT NULL, ItemId INT NOT NULL, Quantity DOUBLE NOT NULL DEFAULT 0, Rate DOUBLE NULL, PRIMARY KEY (IssueId, ItemId),
+  CONSTRAINT fkHIssue FOREIGN KEY (IssueId) REFERENCES tblHostelIssues (IssueId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelReceipts (ReceiptId INT AUTO_INCREMENT PRIMARY KEY, ReceiptDate DATE NOT NULL, SupplierId INT NOT NULL, BillNumber VARCHAR(10) NULL, ItemsType CHAR(1) NOT NULL,
+  CONSTRAINT fkHRSupplier FOREIGN KEY (SupplierId) REFERENCES tblHostelSuppliers (SupplierId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelReceiptDetails (ReceiptId INT NOT NULL, ItemId INT NOT NULL, Quantity DOUBLE NOT NULL DEFAULT 0, Rate DOUBLE NULL, PRIMARY KEY (ReceiptId, ItemId),
+  CONSTRAINT fkHReceipt FOREIGN KEY (ReceiptId) REFERENCES tblHostelReceipts (ReceiptId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- monthly bills (MonthName mm-yy) and payments; a payment is Cleared when the accounts clear it
+CREATE TABLE IF NOT EXISTS tblHostelMonthlyBills (StudentId INT NOT NULL, MonthName VARCHAR(5) NOT NULL, RoomCharges INT NOT NULL DEFAULT 0, ElectricityCharges INT NOT NULL DEFAULT 0,
+  WaterCharges INT NOT NULL DEFAULT 0, MiscCharges INT NOT NULL DEFAULT 0, TotalAmount INT NOT NULL DEFAULT 0, PRIMARY KEY (StudentId, MonthName),
+  CONSTRAINT fkHBStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblHostelFeePayments (ReceiptId INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, MonthName VARCHAR(5) NULL, TotalAmount INT NOT NULL DEFAULT 0,
+  AmountPaid INT NOT NULL DEFAULT 0, CautionDeposit INT NOT NULL DEFAULT 0, PaidOn DATE NOT NULL, Cleared TINYINT(1) NOT NULL DEFAULT 0,
+  CONSTRAINT fkHPStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- end of Part 11

@@ -379,15 +379,16 @@ BEGIN
   WHERE r.CId = p_CourseId AND y.YearNo = (SELECT MAX(y2.YearNo) FROM tblYears y2 WHERE y2.CourseId = p_CourseId)
   ORDER BY b.ShortName, r.SectionId, r.RollNo;
 END//
--- what each class has now: its timetable's slot of this day and period (period times of tblPeriods), room, subject and faculty
+-- what each class has now: its timetable's slot of this day and period (period times of tblPeriods, of the class's year or of all), room, subject
 DROP PROCEDURE IF EXISTS uspGetClassRoomsSchedule//
 CREATE PROCEDURE uspGetClassRoomsSchedule()
 BEGIN
   DECLARE v_Day INT DEFAULT WEEKDAY(CURDATE()) + 1;
   SELECT t.RoomNo, c.CourseName Course, b.ShortName Branch, m.SemesterName Semester, k.SectionName Section, p.PeriodNo Period,
     TIME_FORMAT(p.StartTime, '%H:%i') StartTime, TIME_FORMAT(p.EndTime, '%H:%i') EndTime, j.ShortForm Subject, j.SubjectName, d.BatchId
-  FROM tblTimeTable t JOIN tblTimeTableDetails d ON d.SelectionId = t.SelectionId JOIN tblPeriods p ON p.BranchId = t.BranchId AND p.PeriodNo = d.Period
-    JOIN tblCourses c ON c.CourseId = t.CourseId JOIN tblBranches b ON b.BranchId = t.BranchId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
+  FROM tblTimeTable t JOIN tblTimeTableDetails d ON d.SelectionId = t.SelectionId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
+    JOIN tblPeriods p ON p.BranchId = t.BranchId AND p.PeriodNo = d.Period AND (p.YearId IS NULL OR p.YearId = m.YearId)
+    JOIN tblCourses c ON c.CourseId = t.CourseId JOIN tblBranches b ON b.BranchId = t.BranchId
     JOIN tblSections k ON k.SectionId = t.SectionId JOIN tblSubjects j ON j.SubjectId = d.SubjectId
   WHERE d.DayId = v_Day AND CURTIME() BETWEEN p.StartTime AND p.EndTime
     AND t.SelectionId = (SELECT t2.SelectionId FROM tblTimeTable t2 WHERE t2.BranchId = t.BranchId AND t2.SemesterId = t.SemesterId AND t2.SectionId = t.SectionId

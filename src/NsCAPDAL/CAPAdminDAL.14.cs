@@ -402,7 +402,7 @@ namespace NsCAPDAL
             CmdCAP = new SqlCommand();
             AddParameter("@RollNo", SqlDbType.VarChar, 15, RollNo);
             AddParameter("@MonthNYear", SqlDbType.Char, 7, MonthNYear);
-            AddParameter("@DetailedAttendanceAlso", SqlDbType.Bit, 0, true);
+            AddParameter("@DetailedAttendanceAlso", SqlDbType.Bit, 0, DetailedAttendanceAlso);
             FillDataSet("uspGetStudentMonthlyAttendance");
             return DsCAP;
         }

@@ -636,9 +636,8 @@ namespace NsCAPDAL
                 }
                 catch (SqlException sex)
                 {
-                    // Error 2627 is not matched here, so those duplicates fall through to
-                    // sex.Message.
-                    if (sex.Number == 2267)
+                    // A duplicate key (2627) is reported as a duplicate id.
+                    if (sex.Number == 2627)
                         ErrorMessage = "Duplicate Id not allowed";
                     else
                         ErrorMessage = sex.Message;

@@ -18,7 +18,7 @@ namespace NsCAPDAL
             AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
             AddParameter("@BranchId", SqlDbType.TinyInt, 0, BranchId);
             AddParameter("@MarksSemester", SqlDbType.TinyInt, 0, MarksSemester);
-            AddParameter("@Batch", SqlDbType.TinyInt, 0, Batch);
+            AddParameter("@Batch", SqlDbType.SmallInt, 0, Batch);
             FillDataSet("uspGetExternalMarks");
             return DsCAP;
         }

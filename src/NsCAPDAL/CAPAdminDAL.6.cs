@@ -712,6 +712,7 @@ namespace NsCAPDAL
 
                     if (SlNo > 0)
                     {
+                        SerialNo = SlNo;
                         foreach (DataRow dr in dtSeatingPlan.Rows)
                         {
                             dr["SerialNo"] = SlNo;

@@ -15,7 +15,9 @@ namespace NsCAPDAL
         string ConDBString = General.GetConnectionString();
         public CAPOldData()
         {
-
+            // the previous years' database, as SaveRemoteDetails keeps it (IPAddress~DBName~UserId~Pwd)
+            string[] Remote = new CAPAdminDAL().GetRemoteDBDetails().Split('~');
+            if (Remote.Length == 4) ConStrng = new SqlConnectionStringBuilder(ConDBString) { DataSource = Remote[0], InitialCatalog = Remote[1], UserID = Remote[2], Password = Remote[3] }.ToString();
         }
         #region IDisposable Members
 

@@ -103,7 +103,7 @@ namespace CAP.Tests
                     c.CourseId, c.BranchId, c.Sem1, "R" + c.Tag.Substring(0, 4));
                 int sel = Part04Db.Int("select SelectionId from tblTimeTable where BranchId=@p0", c.BranchId);
                 Part04Db.Exec("insert into tblTimeTableDetails (SelectionId, DayId, Period, SubjectId, BatchId) values (@p0, weekday(curdate()) + 1, 1, @p1, 0)", sel, c.Sub1);
-                Part04Db.Exec("insert into tblPeriods (BranchId, PeriodNo, StartTime, EndTime) values (@p0, 1, '00:00:00', '23:59:59')", c.BranchId);
+                Part04Db.Exec("insert into tblPeriods (YearId, BranchId, PeriodNo, StartTime, EndTime) values (@p0, @p1, 1, '00:00:00', '23:59:59')", c.Year1, c.BranchId);
                 try
                 {
                     DataTable now = new CAPAdminDAL().GetCurrentSchedule(out string err);

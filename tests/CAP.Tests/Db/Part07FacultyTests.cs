@@ -109,6 +109,12 @@ namespace CAP.Tests
             Assert.Equal("Rejected", Part01Db.Scalar("select Status from tblLeaveRequests where SlNo=@p0", id2));
             Assert.Equal("", dal.saveRequest(3, fac, "14-Jun-2031", "14-Jun-2031", "Y", "N", "Third", ""));
             int id3 = Part01Db.Int("select max(SlNo) from tblLeaveRequests where EmployeeId=@p0", fac);
+            Assert.Equal("", dal.approveFacultyRequest(id3, 'P'));
+            Assert.Equal("", dal.cancelApprovedLeaves(id3 + "," + id2));
+            Assert.Equal("Cancelled", Part01Db.Scalar("select Status from tblLeaveRequests where SlNo=@p0", id3));
+            Assert.Equal("Rejected", Part01Db.Scalar("select Status from tblLeaveRequests where SlNo=@p0", id2));
+            Assert.Equal("", dal.saveRequest(3, fac, "15-Jun-2031", "15-Jun-2031", "Y", "N", "Fourth", ""));
+            id3 = Part01Db.Int("select max(SlNo) from tblLeaveRequests where EmployeeId=@p0", fac);
             Assert.Equal("", dal.cancelLeave(id3));
             Assert.Equal(0, Part01Db.Int("select count(*) from tblLeaveRequests where SlNo=@p0", id3));
         }

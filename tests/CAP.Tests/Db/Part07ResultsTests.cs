@@ -62,6 +62,7 @@ namespace CAP.Tests
 
             DataTable sup = Table("StudentId", "SubjectId", "HeldMonth", "HeldYear", "MarksObtained");
             sup.Rows.Add(z, sub, 5, 2032, 30);
+            Assert.Equal("", dal.SaveStudentSupplyMarks("delete from tblSupplyMarks where StudentId=" + z));
             Assert.Equal("", dal.SaveExternalMarks(Marks(), sup, table, "delete from tblSupplyMarks where StudentId=" + z, 'S', bt));
             Assert.Equal("P", Part01Db.Scalar("select Result from " + table + " where StudentId=@p0 and MarksType='E'", z));
             Assert.Equal(0, Part01Db.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
@@ -131,7 +132,8 @@ namespace CAP.Tests
                 "INSERT IGNORE INTO tblBranches (BranchId, CourseId, BranchName, ShortName) VALUES (200, 200, 'Old branch', 'OB');\n" +
                 "INSERT IGNORE INTO tblSubjects (SubjectId, SubjectCode, CourseId, BranchId, SemesterId, SubjectName) VALUES (200, 'OLD1', 200, 200, 200, 'Old subject');\n" +
                 "INSERT IGNORE INTO tblStudents (StudentId, FullName, CourseId, BranchId) VALUES (200, 'Old student', 200, 200);\n" +
-                "INSERT IGNORE INTO tblRollNumbers_alumini (StudentId, RollNo, StudentName, BranchId, SemesterId, CId, Batch) VALUES (200, 'OLD900', 'Old student', 200, 200, 200, 2015);\n");
+                "INSERT IGNORE INTO tblRollNumbers_alumini (StudentId, RollNo, StudentName, BranchId, SemesterId, CId, Batch) VALUES (200, 'OLD900', 'Old student', 200, 200, 200, 2015);\n" +
+                "INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, CId, Batch) VALUES (200, 'OLD900', 'Old student', 200, 200, 200, 2015);\n");
 
             var dal = new CAPAdminDAL();
             string before = dal.GetRemoteDBDetails();
@@ -153,7 +155,8 @@ namespace CAP.Tests
                 m.Rows[0]["SemesterId"] = 201; m.Rows[0]["SubjectId"] = 201;
                 Assert.Equal("", old.InsertExternalMarks(tn, m, Credits(), 0, "200", Failed(), 201, "OLD2", 'R', 2015));
                 Assert.Equal("", old.ImportJNTUSupplyMarks(tn, m, Credits(), "delete from " + tn + " where SemesterId=201", 2015));
-                Assert.Single(old.GetAllYearsMarks(200, 200, 200, 2015).Tables[2].Rows);
+                Assert.Equal(2, old.GetAllYearsMarks(200, 200, 200, 2015).Tables[2].Rows.Count);
+                Assert.Equal("OLD900", old.GetStudentsList(2015, 200, 200).Rows[0]["RollNo"]);
                 Assert.Single(old.GetFacultyAnalysis(200, 200, 200, 0, 0, 'S', 2015, out tn).Rows);
                 Assert.Equal(0, Part01Db.Int("select count(*) from tblMarksTables where TableName='tblExtMarks_200_200_2015'"));
             }
