@@ -142,8 +142,9 @@ BEGIN
     AND EXISTS (SELECT 1 FROM information_schema.TABLES t WHERE t.TABLE_SCHEMA = DATABASE() AND t.TABLE_NAME = LOWER(CONCAT(c.TableName, '_attendanceheld')))
     ORDER BY c.AcadamicYear DESC LIMIT 1);
 END//
--- a class's attendance between two dates, a student and subject (temporary tmpP4Att: RollNo, SubjectId, Held, Attended): the periods marked day by day,
--- the months entered as totals (SaveMonthAttendance, months without day rows) and the months entered cumulatively (tblCumulativeAttendance);
+-- a class's attendance between two dates, a student and subject (temporary tmpP4Att: RollNo, SubjectId, Held, Attended): the periods marked day by day
+-- (Part 3's uspP3Slots), the months entered as totals (SaveMonthAttendance: held rows with MonthNYear 'mm-yyyy', months without day rows) and the months
+-- entered cumulatively (tblCumulativeAttendance);
 -- a lateral-entry student's held classes of a month come from tblLateralAttendanceHeld. tmpP4Class: the class's students now.
 DROP PROCEDURE IF EXISTS uspP4ClassAttendance//
 CREATE PROCEDURE uspP4ClassAttendance(IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, IN p_From DATE, IN p_To DATE)

@@ -249,4 +249,156 @@ BEGIN
     JOIN tblMBAElectiveAreas a ON a.ElectiveId = se.ElectiveId
     WHERE r.CId = p_CourseId AND r.Batch = p_Batch AND (IFNULL(p_BranchId, 0) = 0 OR r.BranchId = p_BranchId) AND se.SemesterId = p_SemesterId;
 END//
+-- Accounts transactions. Receipts (TransType R): fee receipt lines (TransTableType F; FeeSerialNo the line's number in its receipt, RefId the student)
+-- and account receipts (A; RefId the revenue head); expenditures (E; RefId the expenditure head); between two dates, of a roll number /
+-- receiver, of a receipt or voucher number
+DROP PROCEDURE IF EXISTS uspGetAccountTransactions//
+CREATE PROCEDURE uspGetAccountTransactions(IN p_TransType CHAR(1), IN p_TransDate DATETIME, IN p_TransToDate DATETIME, IN p_RollNo VARCHAR(50), IN p_ReceiptNo VARCHAR(20))
+BEGIN
+  DECLARE v_From DATE DEFAULT IFNULL(DATE(p_TransDate), '1900-01-01');
+  DECLARE v_To DATE DEFAULT IFNULL(DATE(p_TransToDate), IFNULL(DATE(p_TransDate), '2999-12-31'));
+  SELECT * FROM (
+    SELECT 'F' TransTableType, p.SlNo, p.StudentId RefId, ROW_NUMBER() OVER (PARTITION BY d.SlNo ORDER BY d.RevenueId, d.YearId) FeeSerialNo, p.ReceiptNo,
+        p.DOP, p.RollNo, r.StudentName Name, h.RevenueName Particulars, d.Amount + d.FineAmount Amount, p.PayMethod, p.BankId, p.DDNo, p.Branch, p.DDDate,
+        p.ReceiptRemarks Narration
+      FROM tblFeesPayments p JOIN tblFeesPaymentDetails d ON d.SlNo = p.SlNo JOIN tblRevenueHeads h ON h.RevenueId = d.RevenueId
+      LEFT JOIN tblRollNumbers r ON r.StudentId = p.StudentId
+      WHERE IFNULL(p_TransType, 'R') IN ('R', 'A', 'F') AND p.DOP BETWEEN v_From AND v_To AND (p_RollNo IS NULL OR p.RollNo = p_RollNo)
+        AND (p_ReceiptNo IS NULL OR p.ReceiptNo = p_ReceiptNo)
+    UNION ALL
+    SELECT 'A', a.SlNo, a.RevenueId, NULL, a.ReceiptNo, a.DOP, a.ReceivedFrom, a.ReceivedFrom, h.RevenueName, a.Amount, a.PayMethod, a.BankId, a.DDNo, a.Branch,
+        a.DDDate, a.Narration
+      FROM tblAccReceipts a JOIN tblRevenueHeads h ON h.RevenueId = a.RevenueId
+      WHERE IFNULL(p_TransType, 'R') IN ('R', 'A') AND a.DOP BETWEEN v_From AND v_To AND (p_RollNo IS NULL OR a.ReceivedFrom = p_RollNo)
+        AND (p_ReceiptNo IS NULL OR a.ReceiptNo = p_ReceiptNo)
+    UNION ALL
+    SELECT 'E', e.SlNo, e.ExpenditureId, NULL, e.VoucherNo, e.DOP, e.PaidTo, e.PaidTo, CAST(e.ExpenditureId AS CHAR), e.Amount, e.PayMethod, e.BankId, e.DDNo, e.Branch,
+        e.DDDate, e.Narration
+      FROM tblAccExpenditures e
+      WHERE IFNULL(p_TransType, 'E') IN ('E', 'P', 'A') AND e.DOP BETWEEN v_From AND v_To AND (p_RollNo IS NULL OR e.PaidTo = p_RollNo)
+        AND (p_ReceiptNo IS NULL OR e.VoucherNo = p_ReceiptNo)) t
+  ORDER BY t.DOP, t.TransTableType, t.SlNo, t.FeeSerialNo;
+END//
+-- a fee receipt's line (its number in the receipt) and the due it paid (temporary values @p6Rev, @p6Year, @p6Amt, @p6Due, @p6Stu)
+DROP PROCEDURE IF EXISTS uspP6FeeLine//
+CREATE PROCEDURE uspP6FeeLine(IN p_SlNo INT, IN p_Line INT)
+BEGIN
+  SET @p6Rev = NULL, @p6Year = NULL, @p6Amt = NULL, @p6Due = NULL, @p6Stu = NULL;
+  SELECT RevenueId, YearId, Amount, DueSlNo INTO @p6Rev, @p6Year, @p6Amt, @p6Due FROM
+    (SELECT RevenueId, YearId, Amount, DueSlNo, ROW_NUMBER() OVER (ORDER BY RevenueId, YearId) rn FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo) x WHERE rn = p_Line;
+  SELECT StudentId INTO @p6Stu FROM tblFeesPayments WHERE SlNo = p_SlNo;
+END//
+-- what a fee receipt line paid changes by p_Delta on the student's due
+DROP PROCEDURE IF EXISTS uspP6ApplyToDue//
+CREATE PROCEDURE uspP6ApplyToDue(IN p_Delta DOUBLE)
+BEGIN
+  UPDATE tblFeesDues SET AmountPaid = AmountPaid + p_Delta, BalanceAmount = Amount - (AmountPaid + p_Delta)
+    WHERE IF(@p6Due IS NOT NULL, SlNo = @p6Due, StudentId = @p6Stu AND RevenueId = @p6Rev AND YearId = @p6Year AND IsDetainedYearFee = 0);
+END//
+-- a receipt changed: a fee receipt (F: its date, payment, remarks, and the amount of line FeeSerialNo, the due following) or an account receipt (A)
+DROP PROCEDURE IF EXISTS uspUpdateAccountReceipt//
+CREATE PROCEDURE uspUpdateAccountReceipt(IN p_SlNo INT, IN p_Amount INT, IN p_TransDate VARCHAR(11), IN p_PayMethod VARCHAR(2), IN p_BankId INT, IN p_DDNo VARCHAR(20),
+  IN p_Branch VARCHAR(50), IN p_DDDate VARCHAR(11), IN p_Narration VARCHAR(200), IN p_RefId INT, IN p_FeeSerialNo INT, IN p_TransTableType VARCHAR(2), IN p_UserId INT,
+  IN p_updatereason VARCHAR(100))
+BEGIN
+  DECLARE v_Date DATE DEFAULT fnToDate(p_TransDate);
+  DECLARE v_OldDate DATE; DECLARE v_Old DOUBLE; DECLARE v_No VARCHAR(20);
+  IF v_Date IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
+  IF p_TransTableType = 'F' THEN
+    SELECT DOP, ReceiptNo INTO v_OldDate, v_No FROM tblFeesPayments WHERE SlNo = p_SlNo;
+    IF v_No IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such receipt'; END IF;
+    UPDATE tblFeesPayments SET DOP = v_Date, PayMethod = p_PayMethod, BankId = NULLIF(p_BankId, 0), DDNo = p_DDNo, Branch = p_Branch, DDDate = fnToDate(p_DDDate),
+        ReceiptRemarks = p_Narration WHERE SlNo = p_SlNo;
+    IF p_FeeSerialNo IS NOT NULL THEN
+      CALL uspP6FeeLine(p_SlNo, p_FeeSerialNo);
+      IF @p6Rev IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
+      SET v_Old = @p6Amt;
+      UPDATE tblFeesPaymentDetails SET Amount = p_Amount WHERE SlNo = p_SlNo AND RevenueId = @p6Rev AND YearId = @p6Year;
+      CALL uspP6ApplyToDue(p_Amount - v_Old);
+    END IF;
+  ELSE
+    SELECT Amount, DOP, ReceiptNo INTO v_Old, v_OldDate, v_No FROM tblAccReceipts WHERE SlNo = p_SlNo;
+    IF v_OldDate IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such receipt'; END IF;
+    UPDATE tblAccReceipts SET Amount = p_Amount, DOP = v_Date, PayMethod = p_PayMethod, BankId = NULLIF(p_BankId, 0), DDNo = p_DDNo, Branch = p_Branch,
+        DDDate = fnToDate(p_DDDate), Narration = p_Narration, RevenueId = IFNULL(NULLIF(p_RefId, 0), RevenueId) WHERE SlNo = p_SlNo;
+  END IF;
+  INSERT INTO tblAccountsHistory (TransType, TransTableType, SlNo, RefNo, Action, OldAmount, NewAmount, OldDate, NewDate, Reason, UserId)
+    VALUES ('R', IFNULL(p_TransTableType, 'A'), p_SlNo, v_No, 'U', v_Old, IF(v_Old IS NULL, NULL, p_Amount), v_OldDate, v_Date, p_updatereason, p_UserId);
+END//
+DROP PROCEDURE IF EXISTS uspUpdateAccountExpenditure//
+CREATE PROCEDURE uspUpdateAccountExpenditure(IN p_SlNo INT, IN p_Amount INT, IN p_TransDate VARCHAR(11), IN p_PayMethod CHAR(2), IN p_BankId INT, IN p_DDNo VARCHAR(20),
+  IN p_Branch VARCHAR(50), IN p_DDDate VARCHAR(11), IN p_Narration VARCHAR(200), IN p_TransTableType CHAR(1), IN p_RefId INT)
+BEGIN
+  DECLARE v_Date DATE DEFAULT fnToDate(p_TransDate);
+  DECLARE v_OldDate DATE; DECLARE v_Old DOUBLE; DECLARE v_No VARCHAR(20);
+  IF v_Date IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
+  SELECT Amount, DOP, VoucherNo INTO v_Old, v_OldDate, v_No FROM tblAccExpenditures WHERE SlNo = p_SlNo;
+  IF v_OldDate IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such expenditure'; END IF;
+  UPDATE tblAccExpenditures SET Amount = p_Amount, DOP = v_Date, PayMethod = p_PayMethod, BankId = NULLIF(p_BankId, 0), DDNo = p_DDNo, Branch = p_Branch,
+      DDDate = fnToDate(p_DDDate), Narration = p_Narration, ExpenditureId = IFNULL(NULLIF(p_RefId, 0), ExpenditureId) WHERE SlNo = p_SlNo;
+  INSERT INTO tblAccountsHistory (TransType, TransTableType, SlNo, RefNo, Action, OldAmount, NewAmount, OldDate, NewDate)
+    VALUES ('E', IFNULL(p_TransTableType, 'E'), p_SlNo, v_No, 'U', v_Old, p_Amount, v_OldDate, v_Date);
+END//
+-- a receipt removed: a fee receipt's line (FeeSlNo; the receipt goes with its last line) or the whole fee receipt (F), the dues it paid
+-- owed again; or an account receipt (A)
+DROP PROCEDURE IF EXISTS uspDeleteAccountReceipt//
+CREATE PROCEDURE uspDeleteAccountReceipt(IN p_SlNo INT, IN p_RefId INT, IN p_FeeSlNo INT, IN p_TransType VARCHAR(2), IN p_UserId INT, IN p_deletereason VARCHAR(100))
+BEGIN
+  DECLARE v_Old DOUBLE; DECLARE v_OldDate DATE; DECLARE v_No VARCHAR(20); DECLARE v_Lines INT;
+  IF p_TransType = 'F' THEN
+    SELECT DOP, ReceiptNo INTO v_OldDate, v_No FROM tblFeesPayments WHERE SlNo = p_SlNo;
+    IF v_No IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such receipt'; END IF;
+    SELECT COUNT(*), SUM(Amount + FineAmount) INTO v_Lines, v_Old FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo;
+    IF p_FeeSlNo IS NOT NULL THEN
+      CALL uspP6FeeLine(p_SlNo, p_FeeSlNo);
+      IF @p6Rev IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
+      SET v_Old = @p6Amt;
+      CALL uspP6ApplyToDue(-@p6Amt);
+      DELETE FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo AND RevenueId = @p6Rev AND YearId = @p6Year;
+      IF v_Lines = 1 THEN DELETE FROM tblFeesPayments WHERE SlNo = p_SlNo; END IF;
+    ELSE
+      WHILE v_Lines > 0 DO
+        CALL uspP6FeeLine(p_SlNo, v_Lines);
+        CALL uspP6ApplyToDue(-@p6Amt);
+        SET v_Lines = v_Lines - 1;
+      END WHILE;
+      DELETE FROM tblFeesPayments WHERE SlNo = p_SlNo;
+    END IF;
+  ELSE
+    SELECT Amount, DOP, ReceiptNo INTO v_Old, v_OldDate, v_No FROM tblAccReceipts WHERE SlNo = p_SlNo;
+    IF v_OldDate IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such receipt'; END IF;
+    DELETE FROM tblAccReceipts WHERE SlNo = p_SlNo;
+  END IF;
+  INSERT INTO tblAccountsHistory (TransType, TransTableType, SlNo, RefNo, Action, OldAmount, OldDate, Reason, UserId)
+    VALUES ('R', IFNULL(p_TransType, 'A'), p_SlNo, v_No, 'D', v_Old, v_OldDate, p_deletereason, p_UserId);
+END//
+DROP PROCEDURE IF EXISTS uspDeleteAccountExpenditure//
+CREATE PROCEDURE uspDeleteAccountExpenditure(IN p_SlNo INT, IN p_RefId INT, IN p_TransType CHAR(1), IN p_UserId INT)
+BEGIN
+  DECLARE v_Old DOUBLE; DECLARE v_OldDate DATE; DECLARE v_No VARCHAR(20);
+  SELECT Amount, DOP, VoucherNo INTO v_Old, v_OldDate, v_No FROM tblAccExpenditures WHERE SlNo = p_SlNo;
+  IF v_OldDate IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such expenditure'; END IF;
+  DELETE FROM tblAccExpenditures WHERE SlNo = p_SlNo;
+  INSERT INTO tblAccountsHistory (TransType, TransTableType, SlNo, RefNo, Action, OldAmount, OldDate, UserId)
+    VALUES ('E', IFNULL(p_TransType, 'E'), p_SlNo, v_No, 'D', v_Old, v_OldDate, p_UserId);
+END//
+-- the changes and removals made to receipts (R) or expenditures (E; A or not given: both) between two dates; IsByEmployee: first a row a user
+DROP PROCEDURE IF EXISTS uspGetAccountsHistoryTracking//
+CREATE PROCEDURE uspGetAccountsHistoryTracking(IN p_TransType CHAR(1), IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11), IN p_IsByEmployee TINYINT(1))
+BEGIN
+  DECLARE v_From DATE DEFAULT IFNULL(fnToDate(p_FromDate), '1900-01-01');
+  DECLARE v_To DATE DEFAULT IFNULL(fnToDate(p_ToDate), '2999-12-31');
+  IF IFNULL(p_IsByEmployee, 0) = 1 THEN
+    SELECT h.UserId, IFNULL(e.EmployeeName, '-') EmployeeName, SUM(h.Action = 'U') NoOfChanges, SUM(h.Action = 'D') NoOfDeletions
+      FROM tblAccountsHistory h LEFT JOIN tblEmployees e ON e.EmployeeId = h.UserId
+      WHERE (IFNULL(p_TransType, 'A') = 'A' OR h.TransType = p_TransType) AND DATE(h.ActionDate) BETWEEN v_From AND v_To
+      GROUP BY h.UserId, e.EmployeeName ORDER BY EmployeeName;
+  END IF;
+  SELECT h.SerialNo, h.TransType, h.TransTableType, h.SlNo, h.RefNo, IF(h.Action = 'U', 'Changed', 'Deleted') Action, h.OldAmount, h.NewAmount,
+      DATE_FORMAT(h.OldDate, '%d-%b-%Y') OldDate, DATE_FORMAT(h.NewDate, '%d-%b-%Y') NewDate, h.Reason, h.UserId, IFNULL(e.EmployeeName, '-') EmployeeName,
+      DATE_FORMAT(h.ActionDate, '%d-%b-%Y %h:%i %p') ActionDate
+    FROM tblAccountsHistory h LEFT JOIN tblEmployees e ON e.EmployeeId = h.UserId
+    WHERE (IFNULL(p_TransType, 'A') = 'A' OR h.TransType = p_TransType) AND DATE(h.ActionDate) BETWEEN v_From AND v_To
+    ORDER BY h.UserId, h.ActionDate;
+END//
 DELIMITER ;

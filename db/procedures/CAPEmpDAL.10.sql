@@ -76,8 +76,8 @@ DROP PROCEDURE IF EXISTS uspGetMonthlySalaryReport//
 CREATE PROCEDURE uspGetMonthlySalaryReport(IN p_DepartmentId INT, IN p_DesignationId INT, IN p_EmployeeCode VARCHAR(20), IN p_SearchYear INT, IN p_fromdate VARCHAR(30), IN p_todate VARCHAR(30),
   IN p_emptype CHAR(1))
 BEGIN
-  DECLARE v_f DATE DEFAULT IFNULL(COALESCE(STR_TO_DATE(p_fromdate, '%d-%b-%Y'), DATE(p_fromdate)), MAKEDATE(IFNULL(p_SearchYear, YEAR(CURDATE())), 1) + INTERVAL 3 MONTH);
-  DECLARE v_t DATE DEFAULT IFNULL(COALESCE(STR_TO_DATE(p_todate, '%d-%b-%Y'), DATE(p_todate)), MAKEDATE(IFNULL(p_SearchYear, YEAR(CURDATE())) + 1, 1) + INTERVAL 3 MONTH - INTERVAL 1 DAY);
+  DECLARE v_f DATE DEFAULT IFNULL(COALESCE(IF(p_fromdate LIKE '____-__-__%', DATE(p_fromdate), STR_TO_DATE(p_fromdate, '%d-%b-%Y'))), MAKEDATE(IFNULL(p_SearchYear, YEAR(CURDATE())), 1) + INTERVAL 3 MONTH);
+  DECLARE v_t DATE DEFAULT IFNULL(COALESCE(IF(p_todate LIKE '____-__-__%', DATE(p_todate), STR_TO_DATE(p_todate, '%d-%b-%Y'))), MAKEDATE(IFNULL(p_SearchYear, YEAR(CURDATE())) + 1, 1) + INTERVAL 3 MONTH - INTERVAL 1 DAY);
   DROP TEMPORARY TABLE IF EXISTS tmpP10Sal;
   CREATE TEMPORARY TABLE tmpP10Sal AS SELECT m.PaySlipId PayslipId, m.EmpCode, m.EmpName, m.DOJ doj, m.Designation desig, DATE_FORMAT(e.DOB, '%d-%b-%Y') dob, m.Department dept, e.PanNo panno,
       CAST(NULL AS CHAR(100)) fathername, e.BankAcNo accno, MONTH(STR_TO_DATE(CONCAT('1/', m.YearMonth), '%d/%c/%Y')) PayslipMonth, m.NoOfDaysPaid noofdayspaid, m.LopDays lopdays, m.YearMonth
@@ -164,7 +164,7 @@ DROP PROCEDURE IF EXISTS uspstaffrejoin//
 CREATE PROCEDURE uspstaffrejoin(IN p_employeecode VARCHAR(20), IN p_joindate VARCHAR(30))
 BEGIN
   IF NOT EXISTS (SELECT 1 FROM tblEmployees WHERE EmployeeCode = p_employeecode) THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such employee'; END IF;
-  UPDATE tblEmployees SET Status = 'P', ResignDate = NULL, DOJ = COALESCE(STR_TO_DATE(p_joindate, '%d-%b-%Y'), DATE(p_joindate), DOJ) WHERE EmployeeCode = p_employeecode;
+  UPDATE tblEmployees SET Status = 'P', ResignDate = NULL, DOJ = COALESCE(IF(p_joindate LIKE '____-__-__%', DATE(p_joindate), STR_TO_DATE(p_joindate, '%d-%b-%Y')), DOJ) WHERE EmployeeCode = p_employeecode;
 END//
 DROP PROCEDURE IF EXISTS uspGetIncrementDetails//
 CREATE PROCEDURE uspGetIncrementDetails(IN p_employeecode VARCHAR(20), IN p_incmonth INT, IN p_incyear INT)
@@ -176,7 +176,7 @@ END//
 DROP PROCEDURE IF EXISTS uspInsertIncrement//
 CREATE PROCEDURE uspInsertIncrement(IN p_mode CHAR(1), IN p_serialno INT, IN p_employeeid INT, IN p_monthyear VARCHAR(30), IN p_amount INT)
 BEGIN
-  DECLARE v_d DATE DEFAULT DATE_FORMAT(COALESCE(STR_TO_DATE(p_monthyear, '%d-%b-%Y'), DATE(p_monthyear)), '%Y-%m-01');
+  DECLARE v_d DATE DEFAULT DATE_FORMAT(COALESCE(IF(p_monthyear LIKE '____-__-__%', DATE(p_monthyear), STR_TO_DATE(p_monthyear, '%d-%b-%Y'))), '%Y-%m-01');
   IF p_mode = 'I' THEN INSERT INTO tblEmployeeIncrements (EmployeeId, IncMonthYear, Amount) VALUES (p_employeeid, v_d, p_amount);
   ELSEIF p_mode = 'U' THEN UPDATE tblEmployeeIncrements SET EmployeeId = p_employeeid, IncMonthYear = v_d, Amount = p_amount WHERE SerialNo = p_serialno;
   ELSE DELETE FROM tblEmployeeIncrements WHERE SerialNo = p_serialno;

@@ -53,7 +53,7 @@ DROP PROCEDURE IF EXISTS uspsavebankaccount//
 CREATE PROCEDURE uspsavebankaccount(IN p_mode CHAR(1), IN p_oldaccno VARCHAR(50), IN p_accno VARCHAR(50), IN p_accholdername VARCHAR(100), IN p_bankid INT, IN p_branch VARCHAR(50),
   IN p_city VARCHAR(50), IN p_opbalance INT, IN p_openingdate VARCHAR(30))
 BEGIN
-  DECLARE v_d DATE DEFAULT COALESCE(STR_TO_DATE(p_openingdate, '%d-%b-%Y'), DATE(p_openingdate));
+  DECLARE v_d DATE DEFAULT COALESCE(IF(p_openingdate LIKE '____-__-__%', DATE(p_openingdate), STR_TO_DATE(p_openingdate, '%d-%b-%Y')));
   IF p_mode = 'I' THEN
     INSERT INTO tblBankAccounts VALUES (p_accno, p_accholdername, p_bankid, p_branch, p_city, IFNULL(p_opbalance, 0), v_d);
   ELSEIF p_mode = 'U' THEN
@@ -73,7 +73,7 @@ DROP PROCEDURE IF EXISTS uspsvaebankcashtransaction//
 CREATE PROCEDURE uspsvaebankcashtransaction(IN p_mode CHAR(1), IN p_serialno BIGINT, IN p_accno VARCHAR(50), IN p_transtype CHAR(1), IN p_transdate VARCHAR(30), IN p_amount INT,
   IN p_narration VARCHAR(200), IN p_userid INT)
 BEGIN
-  DECLARE v_d DATE DEFAULT COALESCE(STR_TO_DATE(p_transdate, '%d-%b-%Y'), DATE(p_transdate));
+  DECLARE v_d DATE DEFAULT COALESCE(IF(p_transdate LIKE '____-__-__%', DATE(p_transdate), STR_TO_DATE(p_transdate, '%d-%b-%Y')));
   IF p_mode = 'I' THEN
     INSERT INTO tblBankCashTransactions (AccNo, TransType, TransDate, Amount, Narration, UserId) VALUES (NULLIF(p_accno, '0'), p_transtype, v_d, p_amount, p_narration, p_userid);
   ELSEIF p_mode = 'U' THEN
@@ -88,8 +88,8 @@ BEGIN
   SELECT t.SerialNo, t.AccNo, k.BankName, t.TransType, DATE_FORMAT(t.TransDate, '%d-%b-%Y') TransDate, t.Amount, t.Narration, t.UserId
     FROM tblBankCashTransactions t LEFT JOIN tblBankAccounts a ON a.AccNo = t.AccNo LEFT JOIN tblBanks k ON k.BankId = a.BankId
     WHERE (p_transtype IS NULL OR p_transtype IN ('A', '0') OR t.TransType = p_transtype) AND (p_accno IS NULL OR t.AccNo = p_accno)
-      AND (p_fdate IS NULL OR t.TransDate >= COALESCE(STR_TO_DATE(p_fdate, '%d-%b-%Y'), DATE(p_fdate)))
-      AND (p_tdate IS NULL OR t.TransDate <= COALESCE(STR_TO_DATE(p_tdate, '%d-%b-%Y'), DATE(p_tdate))) ORDER BY t.TransDate, t.SerialNo;
+      AND (p_fdate IS NULL OR t.TransDate >= COALESCE(IF(p_fdate LIKE '____-__-__%', DATE(p_fdate), STR_TO_DATE(p_fdate, '%d-%b-%Y'))))
+      AND (p_tdate IS NULL OR t.TransDate <= COALESCE(IF(p_tdate LIKE '____-__-__%', DATE(p_tdate), STR_TO_DATE(p_tdate, '%d-%b-%Y')))) ORDER BY t.TransDate, t.SerialNo;
 END//
 DROP PROCEDURE IF EXISTS uspgetcashonhand//
 CREATE PROCEDURE uspgetcashonhand()

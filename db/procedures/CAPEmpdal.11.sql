@@ -73,8 +73,8 @@ END//
 DROP PROCEDURE IF EXISTS uspgetstaffworkdurationdata//
 CREATE PROCEDURE uspgetstaffworkdurationdata(IN p_departmentid INT, IN p_fromdate VARCHAR(30), IN p_todate VARCHAR(30))
 BEGIN
-  DECLARE v_f DATE DEFAULT COALESCE(DATE(p_fromdate), STR_TO_DATE(p_fromdate, '%d-%b-%Y'));
-  DECLARE v_t DATE DEFAULT COALESCE(DATE(p_todate), STR_TO_DATE(p_todate, '%d-%b-%Y'));
+  DECLARE v_f DATE DEFAULT IF(p_fromdate LIKE '____-__-__%', DATE(p_fromdate), STR_TO_DATE(p_fromdate, '%d-%b-%Y'));
+  DECLARE v_t DATE DEFAULT IF(p_todate LIKE '____-__-__%', DATE(p_todate), STR_TO_DATE(p_todate, '%d-%b-%Y'));
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, d.DepartmentName FROM tblEmployees e LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
     WHERE e.Status = 'P' AND (p_departmentid IS NULL OR e.DepartmentId = p_departmentid) ORDER BY e.EmployeeCode;
   SELECT c.USERID EmployeeId, DATE_FORMAT(DATE(c.CHECKTIME), '%d-%b-%Y') WorkDate, DATE_FORMAT(MIN(c.CHECKTIME), '%H:%i') InTime, DATE_FORMAT(MAX(c.CHECKTIME), '%H:%i') OutTime,

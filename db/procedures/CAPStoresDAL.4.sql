@@ -7,7 +7,7 @@ BEGIN
   DECLARE d DATE; DECLARE t VARCHAR(20);
   IF v IS NULL OR v = '' THEN RETURN NULL; END IF;
   IF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN RETURN CAST(LEFT(v, 19) AS DATETIME); END IF;
-  SET d = fnToDate(v);
+  SET d = fnToDate(REGEXP_SUBSTR(v, '^([0-9]{1,2}[-/. ][A-Za-z]{3}[-/. ][0-9]{4}|[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4})'));
   IF d IS NULL THEN RETURN NULL; END IF;
   SET t = REGEXP_SUBSTR(v, '[0-9]{1,2}:[0-9]{2}(:[0-9]{2})? ?([AaPp][Mm])?$');
   IF t IS NULL OR t = '' THEN RETURN d; END IF;

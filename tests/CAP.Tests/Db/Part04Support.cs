@@ -160,6 +160,7 @@ namespace CAP.Tests
                 "delete from tblFeesDues where StudentId in (select StudentId from tblStudents where CourseId=@p0)",
                 "delete from tblStudents where CourseId=@p0",
                 "delete from tblTimeTable where BranchId=@p2",
+                "delete from tblPeriods where BranchId=@p2",
                 "delete from tblSubjects where BranchId=@p2",
                 "delete from tblClassTables where CourseId=@p0",
                 "delete from tblBranches where CourseId=@p0",

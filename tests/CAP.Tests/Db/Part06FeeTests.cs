@@ -88,5 +88,62 @@ namespace CAP.Tests
             Assert.Empty(dues.Select("StudentId=" + sid2 + " and RevenueId=" + lib));
             Assert.Contains("Index was outside", dal.SavePreviousDues(new[] { sid }, f.Cls.Year1, new[] { libFt, ft }, new[] { "100" }));
         }
+
+        [Fact]
+        public void ReceiptsAndExpendituresAreCorrectedAndRemovedWithTheirHistory()
+        {
+            var dal = new CAPAdminDAL();
+            int rev = Head("Tuition");
+            Assert.Equal("", dal.InsertUpdateFeeTypes('I', 0, f.Cls.CourseId, 40000, 0, f.Cls.Year1, 0, 'S', rev, 'A', 2023, 0));
+            int ft = Part01Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
+            string roll;
+            int sid = f.Student("X1", out roll);
+            var dates = new DataTable();
+            foreach (string col in new[] { "SemesterFeeId", "CourseId", "YearId", "FeeTypeId" }) dates.Columns.Add(col, typeof(int));
+            dates.Columns.Add("DueDate", typeof(DateTime)); dates.Columns.Add("Batch", typeof(int));
+            Assert.Equal("", dal.ApplyStudentsFees(f.Cls.CourseId, f.Cls.Year1, 2023, dates, ft.ToString(), 2023));
+            var fees = new DataTable("TblFees");
+            fees.Columns.Add("RevenueId", typeof(int)); fees.Columns.Add("YearId", typeof(int));
+            fees.Columns.Add("PayingAmount", typeof(double)); fees.Columns.Add("FineAmount", typeof(double));
+            fees.Rows.Add(rev, f.Cls.Year1, 30000, 0);
+            string receipt;
+            Assert.Equal("", dal.InsertFeePaymentDetails(roll, "12-Oct-2023", "CA", 0, "", "", "", "", out receipt, fees, "", true, 1, 0, ""));
+            Func<double> balance = () => Convert.ToDouble(Part01Db.Scalar("select Amount - AmountPaid from tblFeesDues where StudentId=@p0 and RevenueId=@p1", sid, rev));
+            Assert.Equal(10000.0, balance());
+
+            DataRow line = dal.GetAccountTransactions('R', "12-Oct-2023", "12-Oct-2023", roll, "").Rows.Cast<DataRow>().Single();
+            Assert.Equal("F", line["TransTableType"]);
+            int slno = Convert.ToInt32(line["SlNo"]);
+            Assert.Equal("", dal.UpdateAccountReceipt(slno, sid, 25000, "13-Oct-2023", "CH", 0, "CH1", "Main", "13-Oct-2023", "cheque", 1, "F", 1, "amount typed wrong"));
+            Assert.Equal(15000.0, balance());
+            DataRow changed = dal.GetAccountTransactions('R', "13-Oct-2023", "13-Oct-2023", "", receipt).Rows.Cast<DataRow>().Single();
+            Assert.Equal(25000.0, Convert.ToDouble(changed["Amount"]));
+            Assert.Empty(dal.GetAccountTransactions('E', "13-Oct-2023", "13-Oct-2023", roll, "").Rows);
+
+            // an account receipt and an expenditure, as the receipt and expenditure screens leave them
+            Part01Db.Exec("insert into tblAccReceipts (ReceiptNo, RevenueId, Amount, DOP, PayMethod, ReceivedFrom) values (@p0, @p1, 500, '2023-10-13', 'CA', @p2)", "AR" + f.Sfx, rev, "Visitor" + f.Sfx);
+            Part01Db.Exec("insert into tblAccExpenditures (VoucherNo, ExpenditureId, Amount, DOP, PayMethod, PaidTo) values (@p0, 1, 900, '2023-10-13', 'CA', 'Plumber')", "VR" + f.Sfx);
+            f.Cleanup.Insert(0, "delete from tblAccReceipts where ReceiptNo='AR" + f.Sfx + "'");
+            f.Cleanup.Add("delete from tblAccExpenditures where VoucherNo='VR" + f.Sfx + "'");
+            f.Cleanup.Add("delete from tblAccountsHistory where RefNo in ('" + receipt + "', 'AR" + f.Sfx + "', 'VR" + f.Sfx + "')");
+            int acc = Convert.ToInt32(dal.GetAccountTransactions('R', "13-Oct-2023", "13-Oct-2023", "", "AR" + f.Sfx).Rows[0]["SlNo"]);
+            int exp = Convert.ToInt32(dal.GetAccountTransactions('E', "13-Oct-2023", "13-Oct-2023", "", "VR" + f.Sfx).Rows[0]["SlNo"]);
+            Assert.Equal("", dal.UpdateAccountReceipt(acc, rev, 600, "13-Oct-2023", "CA", 0, "", "", "", "hall rent", 0, "A", 1, "short by 100"));
+            Assert.Equal("", dal.UpdateAccountExpenditure(exp, 950, "14-Oct-2023", "CA", 0, "", "", "", "repairs", 'E', 0));
+            Assert.Equal(950.0, Convert.ToDouble(dal.GetAccountTransactions('E', "14-Oct-2023", "14-Oct-2023", "", "VR" + f.Sfx).Rows[0]["Amount"]));
+            Assert.Equal("", dal.DeleteAccountReceipt(acc, rev, 0, "A", 1, "duplicate"));
+            Assert.Equal("", dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
+            Assert.StartsWith("No such expenditure", dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
+            Assert.Equal("", dal.DeleteAccountReceipt(slno, sid, 0, "F", 1, "paid by mistake"));
+            Assert.Equal(40000.0, balance());
+
+            string today = DateTime.Today.ToString("dd-MMM-yyyy");
+            DataTable hist = dal.GetAccountTransactionsHistory('R', today, today);
+            Assert.Equal("paid by mistake", hist.Select("RefNo='" + receipt + "' and Action='Deleted'")[0]["Reason"]);
+            Assert.Equal(30000.0, Convert.ToDouble(hist.Select("RefNo='" + receipt + "' and Action='Changed'")[0]["OldAmount"]));
+            DataSet byUser = dal.GetAccountTransactionsHistory('A', today, today, true);
+            Assert.True(Convert.ToInt32(byUser.Tables[0].Select("UserId=1")[0]["NoOfDeletions"]) >= 3);
+            Assert.Contains(byUser.Tables[1].Rows.Cast<DataRow>(), r => r["RefNo"].ToString() == "VR" + f.Sfx);
+        }
     }
 }

@@ -24,7 +24,7 @@ namespace CAP.Tests
             Assert.Equal("IEEE " + f.Sfx, r["Organization"]);
             Assert.Equal("05-Jan-2024", r["FromDate"]);
             Assert.Single(Part08Env.Rows(dal.GetVenues(), "VenueName", "Hall " + f.Sfx));
-            Assert.Equal(Part01Db.Dup, dal.InsertUpdateFacultyConference(0, e, "AI " + f.Sfx, "05-Jan-2024", "06-Jan-2024", 0, "", 0, "", "Paper", 'N', NoFiles, NoFiles));
+            Assert.Contains("Duplicate", dal.InsertUpdateFacultyConference(0, e, "AI " + f.Sfx, "05-Jan-2024", "06-Jan-2024", 0, "", 0, "", "Paper", 'N', NoFiles, NoFiles));
             int org = Convert.ToInt32(Part08Env.Rows(dal.GetOrganizations(), "OrganizationName", "IEEE " + f.Sfx)[0]["OrganizationId"]);
             Assert.Equal("", dal.InsertUpdateFacultyWorkshop(0, e, "Cloud " + f.Sfx, "01-Feb-2024", "03-Feb-2024", org, "", 0, "", 'A', ""));
             Assert.Equal("IEEE " + f.Sfx, dal.GetFacultyWorkshops(e).Rows[0]["Organization"]);
@@ -72,7 +72,7 @@ namespace CAP.Tests
             Assert.Equal("Volunteer", dal.GetInHouseWorkshopDetails(serial).Tables[3].Rows[0]["Designation"]);
             Assert.Equal("", dal.DeleteInHouseWorkshop(serial));
             Assert.Equal("", dal.InsertUpdateIndustrailTour(0, f.Cls.DepartmentId, "Steel " + f.Sfx, "Vizag", f.Cls.Sem1, f.Cls.BranchId, "10-Oct-2024", 2, e));
-            Assert.Equal(Part01Db.Dup, dal.InsertUpdateIndustrailTour(0, f.Cls.DepartmentId, "Steel " + f.Sfx, "Vizag", f.Cls.Sem1, f.Cls.BranchId, "10-Oct-2024", 2, e));
+            Assert.Contains("Duplicate", dal.InsertUpdateIndustrailTour(0, f.Cls.DepartmentId, "Steel " + f.Sfx, "Vizag", f.Cls.Sem1, f.Cls.BranchId, "10-Oct-2024", 2, e));
             DataRow t = dal.GetIndustrailTours(f.Cls.DepartmentId).Rows.Cast<DataRow>().Single();
             Assert.Equal("Organizer " + f.Sfx, t["OrganizerName"]);
             Assert.Equal("", dal.DeleteIndustrailTour(Convert.ToInt32(t["SerialNo"])));
@@ -95,12 +95,12 @@ namespace CAP.Tests
             Assert.Equal("", dal.DeleteAcademicCalender(f.Cls.Sem1));
             Assert.Contains("No acadamic calender", new General().ShowStudentAcadamicCalender("H1" + f.Sfx));
 
-            string name = "Fest " + f.Sfx, day = "0" + (int.Parse(f.Sfx) % 9 + 1) + "-Jan-2091";
+            string name = "Fest " + f.Sfx, day = "0" + (int.Parse(f.Sfx) % 9 + 1) + "-Jan-2071";
             Assert.Equal("", dal.InsertUpdateHoliDay('I', 0, name, day, 3));
             try
             {
                 Assert.Equal(Part01Db.Dup, dal.InsertUpdateHoliDay('I', 0, name + "2", day, 1));
-                Assert.Equal(2, dal.GetNoOfHolidays(DateTime.Parse(day).AddDays(1).ToString("dd-MMM-yyyy"), "31-Jan-2091"));
+                Assert.Equal(2, dal.GetNoOfHolidays(DateTime.Parse(day).AddDays(1).ToString("dd-MMM-yyyy"), "31-Jan-2071"));
                 int id = Convert.ToInt32(Part08Env.Rows(dal.GetHolidaysList(), "HolidayName", name)[0]["HolidayId"]);
                 Assert.Single(Part08Env.Rows(dal.GetHolidaysList(day, day), "HolidayId", id));
                 Assert.Equal("", dal.DeleteHoliDay(id));

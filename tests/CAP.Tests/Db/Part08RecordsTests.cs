@@ -77,7 +77,7 @@ namespace CAP.Tests
             Assert.Equal("", dal.SaveStudentInternship(0, "Summer " + f.Sfx, "Good", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023, rows, 0));
             int serial = Convert.ToInt32(rows.Rows[0]["SerialNo"]);
             Assert.Single(dal.ShowStudentsForInternship(serial).Rows);
-            Assert.Contains("Summer " + f.Sfx, dal.ShowStudentsForInternship(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023).Rows[0]["Internships"].ToString());
+            Assert.Contains("Summer " + f.Sfx, Part08Env.Rows(dal.ShowStudentsForInternship(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023), "StudentId", s)[0]["Internships"].ToString());
             Assert.Single(Part08Env.Rows(dal.SearchInternship(0, "Summer"), "SerialNo", serial));
             Assert.Single(dal.SearchInternshipByCourse(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023, 0, "").Rows);
             Assert.Empty(dal.SearchInternshipByCourse(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem2, 2023, 0, "").Rows);

@@ -18,7 +18,7 @@ namespace CAP.Tests
 
         public int Employee(string name)
         {
-            string code = "P8" + name.Substring(0, 2) + Sfx;
+            string code; lock (emps) code = "P8" + (emps.Count + 10) + Sfx;
             Part01Db.Exec("insert into tblEmployees (EmployeeCode, EmployeeName, DepartmentId) values (@p0,@p1,@p2)", code, name + " " + Sfx, Cls.DepartmentId);
             int id = Part01Db.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
             lock (emps) emps.Add(id);

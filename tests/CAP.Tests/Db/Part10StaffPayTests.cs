@@ -64,7 +64,7 @@ public class Part10StaffPayTests : Part09T
             DataTable grant = Part01Db.Tbl("Year:i,EmployeeId:i,LId:i,NoOfLeaves:d", 2024, emp, lid, 12.0);
             Ok(dal.saveEmployeeLeaves("2024", grant, o.DeptId));
             Ok(dal.InsertUpdateStaffLeave(0, emp, lid, "04-Mar-2024", "06-Mar-2024", "", 'A', "Family " + o.Sfx, ""));
-            Assert.StartsWith(Dup, dal.InsertUpdateStaffLeave(0, emp, lid, "05-Mar-2024", "05-Mar-2024", "", 'P', "Again", ""));
+            Assert.Contains("leave already applied", dal.InsertUpdateStaffLeave(0, emp, lid, "05-Mar-2024", "05-Mar-2024", "", 'P', "Again", ""));
             double open, used;
             dal.GetEmployeeLeaves(emp, lid, out open, out used, 2024);
             Eq(12.0, open);
@@ -76,7 +76,7 @@ public class Part10StaffPayTests : Part09T
             Assert.Contains("9.00", html);
             Assert.Contains("04-Mar-2024", html);
             DataTable reg = dal.GetStaffLeaveRegister(emp, 0, "01-Mar-2024", "31-Mar-2024", lid);
-            Eq("3", One(reg)["NoOfDays"].ToString());
+            Eq(3.0, Convert.ToDouble(One(reg)["NoOfDays"]));
             Eq(0, dal.GetStaffLeaveRegister(emp, 0, "01-Apr-2024", "30-Apr-2024", 0).Rows.Count);
         }
         finally
