@@ -1180,6 +1180,39 @@ CREATE TABLE IF NOT EXISTS tblHostelRegistration (StudentId INT NOT NULL, Hostel
   CautionDeposit INT NOT NULL DEFAULT 0, AmountPaid INT NOT NULL DEFAULT 0) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblTempHostelReceipts (StudentId INT NOT NULL, MonthName VARCHAR(5) NULL, TotalAmount INT NOT NULL DEFAULT 0, AmountPaid INT NOT NULL DEFAULT 0,
   CautionDeposit INT NOT NULL DEFAULT 0, PaidOn DATE NOT NULL) ENGINE=InnoDB;
+-- exam cell payments (PaidFrom U university grant / C college)
+CREATE TABLE IF NOT EXISTS tblExamExpenditures (ExpId INT AUTO_INCREMENT PRIMARY KEY, ExpAmount DOUBLE NOT NULL DEFAULT 0, ExpDate DATE NOT NULL, PayMethod CHAR(2) NULL, BankId INT NULL,
+  DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL, PaidTo VARCHAR(50) NULL, PaidFrom CHAR(1) NULL) ENGINE=InnoDB;
+-- laboratories of departments and the consumables their equipment (Part 11's tblLabEquipment) uses (SqlBulkCopy: equipmentid, consumableid)
+CREATE TABLE IF NOT EXISTS tblLabs (LabId INT AUTO_INCREMENT PRIMARY KEY, DepartmentId INT NOT NULL, LabName VARCHAR(100) NOT NULL, UNIQUE KEY uqLabName (DepartmentId, LabName),
+  CONSTRAINT fkLabDepartment FOREIGN KEY (DepartmentId) REFERENCES tblDepartments (DepartmentId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStoresUnits (UnitId INT AUTO_INCREMENT PRIMARY KEY, UnitName VARCHAR(200) NOT NULL, UNIQUE KEY uqUnitName (UnitName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblConsumables (ConsumableId INT AUTO_INCREMENT PRIMARY KEY, ConsumableName VARCHAR(100) NOT NULL, UnitId INT NULL, UNIQUE KEY uqConsumableName (ConsumableName),
+  CONSTRAINT fkConsumableUnit FOREIGN KEY (UnitId) REFERENCES tblStoresUnits (UnitId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblequipmentwiseconsumables (EquipmentId INT NOT NULL, ConsumableId INT NOT NULL, PRIMARY KEY (EquipmentId, ConsumableId),
+  CONSTRAINT fkEquipConsumable FOREIGN KEY (ConsumableId) REFERENCES tblConsumables (ConsumableId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- the categorised stores (CatType: the kind of goods, e.g. G general, L lab); items, their stock and the adjustments of it to a counted stock
+CREATE TABLE IF NOT EXISTS tblStoresCategories (CatId INT AUTO_INCREMENT PRIMARY KEY, CatName VARCHAR(200) NOT NULL, CatType CHAR(1) NULL, UNIQUE KEY uqStoresCatName (CatName)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStoresSubCategories (SubCatId INT AUTO_INCREMENT PRIMARY KEY, SubCatName VARCHAR(200) NOT NULL, CatId INT NOT NULL, UNIQUE KEY uqStoresSubCat (CatId, SubCatName),
+  CONSTRAINT fkSubCatCat FOREIGN KEY (CatId) REFERENCES tblStoresCategories (CatId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStoresItems (ItemId INT AUTO_INCREMENT PRIMARY KEY, ItemName VARCHAR(200) NOT NULL, CatId INT NOT NULL, SubCatId INT NULL, UnitId INT NULL,
+  EstPrice DOUBLE NOT NULL DEFAULT 0, UNIQUE KEY uqStoresItem (CatId, ItemName), CONSTRAINT fkItemCat FOREIGN KEY (CatId) REFERENCES tblStoresCategories (CatId),
+  CONSTRAINT fkItemSubCat FOREIGN KEY (SubCatId) REFERENCES tblStoresSubCategories (SubCatId), CONSTRAINT fkItemUnit FOREIGN KEY (UnitId) REFERENCES tblStoresUnits (UnitId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStoresStock (ItemId INT NOT NULL PRIMARY KEY, Quantity DOUBLE NOT NULL DEFAULT 0,
+  CONSTRAINT fkStockItem FOREIGN KEY (ItemId) REFERENCES tblStoresItems (ItemId) ON DELETE CASCADE) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblStockAdjustments (SerialNo INT AUTO_INCREMENT PRIMARY KEY, ItemId INT NOT NULL, OldQuantity DOUBLE NOT NULL DEFAULT 0, ActualQuantity DOUBLE NOT NULL DEFAULT 0,
+  UserId VARCHAR(50) NULL, AdjustedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, CONSTRAINT fkAdjItem FOREIGN KEY (ItemId) REFERENCES tblStoresItems (ItemId) ON DELETE CASCADE) ENGINE=InnoDB;
+-- opening stock (SqlBulkCopy of uspgetstoresopstock's rows: itemid, opstock, stockason, itemname, unitname)
+CREATE TABLE IF NOT EXISTS tblstoresopstock (ItemId INT NOT NULL PRIMARY KEY, OpStock DOUBLE NOT NULL DEFAULT 0, StockAsOn DATE NULL, ItemName VARCHAR(200) NULL, UnitName VARCHAR(200) NULL) ENGINE=InnoDB;
+-- budgets of departments a year (SqlBulkCopy of uspGetBudgetDetails's rows: BudYear, DepartmentId, Amount, DepartmentName)
+CREATE TABLE IF NOT EXISTS tblbudgetmaster (BudYear VARCHAR(12) NOT NULL, DepartmentId INT NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0, DepartmentName VARCHAR(100) NULL,
+  PRIMARY KEY (BudYear, DepartmentId)) ENGINE=InnoDB;
+-- items issued to departments against indents, and what departments consumed (details by SqlBulkCopy: ConsumptionId, ItemId, Quantity)
+CREATE TABLE IF NOT EXISTS tblStoresIssues (SerialNo INT AUTO_INCREMENT PRIMARY KEY, IndentId INT NOT NULL, ItemId INT NOT NULL, Quantity DOUBLE NOT NULL DEFAULT 0,
+  IssueDate DATE NOT NULL, Remarks VARCHAR(200) NULL, KEY ixStoresIssueIndent (IndentId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tbldeptconsumes (ConsumptionId INT AUTO_INCREMENT PRIMARY KEY, DepartmentId INT NOT NULL, ConsumedOn DATE NOT NULL) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tbldeptconsumesdetails (ConsumptionId INT NOT NULL, ItemId INT NOT NULL, Quantity DOUBLE NOT NULL DEFAULT 0, PRIMARY KEY (ConsumptionId, ItemId),
+  CONSTRAINT fkConsumeDet FOREIGN KEY (ConsumptionId) REFERENCES tbldeptconsumes (ConsumptionId) ON DELETE CASCADE) ENGINE=InnoDB;
 -- end of Part 12
 
 -- Part 11: stores, transport, hostel rooms and bills

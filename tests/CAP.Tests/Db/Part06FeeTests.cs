@@ -131,10 +131,10 @@ namespace CAP.Tests
             Assert.Equal("", dal.UpdateAccountReceipt(acc, rev, 600, "13-Oct-2023", "CA", 0, "", "", "", "hall rent", 0, "A", 1, "short by 100"));
             Assert.Equal("", dal.UpdateAccountExpenditure(exp, 950, "14-Oct-2023", "CA", 0, "", "", "", "repairs", 'E', 0));
             Assert.Equal(950.0, Convert.ToDouble(dal.GetAccountTransactions('E', "14-Oct-2023", "14-Oct-2023", "", "VR" + f.Sfx).Rows[0]["Amount"]));
-            Assert.Equal("", dal.DeleteAccountReceipt(acc, rev, 0, "A", 1, "duplicate"));
+            Assert.Equal("", dal.DeleteAccountReceipt(acc, "A", rev, 0, 1, "duplicate"));
             Assert.Equal("", dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
             Assert.StartsWith("No such expenditure", dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
-            Assert.Equal("", dal.DeleteAccountReceipt(slno, sid, 0, "F", 1, "paid by mistake"));
+            Assert.Equal("", dal.DeleteAccountReceipt(slno, "F", sid, 0, 1, "paid by mistake"));
             Assert.Equal(40000.0, balance());
 
             string today = DateTime.Today.ToString("dd-MMM-yyyy");
