@@ -11,6 +11,7 @@ BEGIN
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   DROP TEMPORARY TABLE IF EXISTS tmpP8Absent;
   CREATE TEMPORARY TABLE tmpP8Absent (RollNo VARCHAR(15), BranchId INT, SemesterId INT, SectionId INT, AbsentPeriods INT, Periods VARCHAR(30));
+  IF p_Date IS NULL THEN SET v_Done = 1; END IF;
   OPEN cur;
   l: LOOP
     FETCH cur INTO v_T, v_B, v_S, v_K;

@@ -143,5 +143,31 @@ namespace CAP.Tests
             Assert.Equal(1, Int(fac.Tables[2].Rows.Cast<DataRow>().Single()["Period"]));
             Assert.Empty(fac.Tables[3].Rows);
         }
+
+        [Fact]
+        public void TheOtherAttendanceLayoutsRenderTheSameRows()
+        {
+            var g = new General();
+            string from = "01/02/2024", to = "29/02/2024", r = c.RollNos[2];
+            Part01Db.Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
+            var reports = new System.Collections.Generic.Dictionary<string, Func<string>>
+            {
+                ["ShowClassAtendance_Old"] = () => g.ShowClassAtendance_Old(c.CourseId, c.BranchId, c.SemesterId, 1, 0, from, to, true, true, "C", "B", "S", "A", true, false),
+                ["ShowHostlersClassAtendance_Old"] = () => g.ShowHostlersClassAtendance_Old(c.CourseId, c.BranchId, c.SemesterId, 1, 0, from, to, true, true, "C", "B", "S", "A", true, false, false, 0),
+                ["ShowClassSubjectAtendance_Old"] = () => g.ShowClassSubjectAtendance_Old(c.CourseId, c.BranchId, c.SemesterId, 1, c.Maths, from, to, true, true, "C", "B", "S", "A", true),
+                ["ShowStudentAttendance_Old"] = () => g.ShowStudentAttendance_Old(r, from, to, true, true, true, false),
+                ["ShowJNTUClassAttendance"] = () => g.ShowJNTUClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, from, to, "C", "B", "S"),
+                ["ShowJNTUAClassAttendance"] = () => g.ShowJNTUAClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, from, to, "C", "B", "S"),
+                ["ShowHostelersJNTUClassAttendance"] = () => g.ShowHostelersJNTUClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, from, to, "C", "B", "S"),
+            };
+            var failed = new System.Collections.Generic.List<string>();
+            foreach (var kv in reports)
+            {
+                string html = "";
+                try { html = kv.Value(); } catch (Exception e) { failed.Add(kv.Key + ": " + e.GetType().Name + " " + e.Message); continue; }
+                if (!html.Contains(kv.Key == "ShowStudentAttendance_Old" ? c.MathsShort : r)) failed.Add(kv.Key + ": no rows");
+            }
+            Assert.True(failed.Count == 0, string.Join("; ", failed));
+        }
     }
 }

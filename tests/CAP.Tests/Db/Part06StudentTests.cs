@@ -198,5 +198,28 @@ namespace CAP.Tests
             subs.Rows[0]["EDate"] = "";
             Assert.StartsWith("Invalid exam date", dal.ImportExamSchedule(examId, "10:00 AM", "12:00 PM", "R20", subs));
         }
+
+        [Fact]
+        public void MarksSubjectsPreviousAttendanceAndStatusAsTheScreensGiveThem()
+        {
+            var dal = new CAPAdminDAL();
+            string roll;
+            int sid = f.Student("V1", out roll);
+            int subject = Subject("VM");
+            Assert.Equal(subject, Convert.ToInt32(dal.GetSubjectsForMarks(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1).Select("SubjectCode='VM" + f.Sfx + "'")[0]["SubjectId"]));
+            DataSet marks = dal.GetStudentsMarks(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, f.Cls.Sem1, 'E', 2023);
+            Assert.Equal("", new CAPAdminDAL().UpdateStudentsStatus("update tblStudents set StudentStatus='D' where StudentId=" + sid));
+            Assert.Equal("D", Part01Db.Scalar("select StudentStatus from tblStudents where StudentId=@p0", sid));
+            Assert.True(marks.Tables.Count > 0);
+
+            string table = "tblP6PrevAttendance" + f.Sfx;
+            f.Cleanup.Add("drop table if exists " + table);
+            var att = new DataTable();
+            att.Columns.Add("RollNo"); att.Columns.Add("Held", typeof(int)); att.Columns.Add("Attended", typeof(int));
+            att.Rows.Add(roll, 40, 35);
+            Assert.Equal("", dal.SaveStudentsPreviousAttendance(table, att, "create table " + table + " (RollNo varchar(15) primary key, Held int, Attended int)"));
+            Assert.Equal(35, Part01Db.Int("select Attended from " + table + " where RollNo=@p0", roll));
+            Assert.Contains("Duplicate", dal.SaveStudentsPreviousAttendance(table, att, ""));
+        }
     }
 }
