@@ -559,16 +559,8 @@ CREATE TABLE IF NOT EXISTS tblSupplyMarks (StudentId INT NOT NULL, SubjectId INT
   PRIMARY KEY (StudentId, SubjectId, HeldMonth, HeldYear), CONSTRAINT fkSupplyStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
 -- the certificate types' last serial numbers (UpdateCertificateTypeSerialno): an invisible column added to Part 1's table, so its inserts stay as they are
 ALTER TABLE tblCertificateTypes ADD COLUMN IF NOT EXISTS SerialNo INT NOT NULL DEFAULT 0 INVISIBLE;
--- accounts: receipts other than fee receipts (by revenue head; ReceivedBy as the screen sends it) and expenditures (by expenditure head),
--- made by CAPStoresDAL's receipt and expenditure screens; changed and removed through the accounts transactions screen, which writes
--- tblAccountsHistory (TransType R receipt / E expenditure; TransTableType F fee receipt, A account receipt, E expenditure; Action U / D)
-CREATE TABLE IF NOT EXISTS tblAccReceipts (SlNo INT AUTO_INCREMENT PRIMARY KEY, ReceiptNo VARCHAR(20) NULL, RevenueId INT NOT NULL, Amount INT NOT NULL DEFAULT 0, DOP DATE NOT NULL,
-  PayMethod CHAR(2) NULL, BankId INT NULL, DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL, ReceivedFrom VARCHAR(50) NULL,
-  StudentId INT NULL, IsCollegeReceipt TINYINT(1) NOT NULL DEFAULT 1, GroupId INT NULL, ReceivedBy CHAR(1) NULL, UserId INT NULL,
-  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAccReceiptDate (DOP), CONSTRAINT fkAccReceiptRevenue FOREIGN KEY (RevenueId) REFERENCES tblRevenueHeads (RevenueId)) ENGINE=InnoDB;
-CREATE TABLE IF NOT EXISTS tblAccExpenditures (SlNo INT AUTO_INCREMENT PRIMARY KEY, VoucherNo VARCHAR(20) NULL, ExpenditureId INT NOT NULL, Amount INT NOT NULL DEFAULT 0, DOP DATE NOT NULL,
-  PayMethod CHAR(2) NULL, BankId INT NULL, DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL, PaidTo VARCHAR(50) NULL,
-  UserId INT NULL, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAccExpenditureDate (DOP)) ENGINE=InnoDB;
+-- changes and removals made through the accounts transactions screen to fee receipts and to Part 12's tblAccReceipts / tblAccExpenditures
+-- (TransType R receipt / E expenditure; TransTableType F fee receipt, A account receipt, E expenditure; Action U changed / D deleted)
 CREATE TABLE IF NOT EXISTS tblAccountsHistory (SerialNo INT AUTO_INCREMENT PRIMARY KEY, TransType CHAR(1) NOT NULL, TransTableType VARCHAR(2) NOT NULL, SlNo INT NOT NULL,
   RefNo VARCHAR(20) NULL, Particulars VARCHAR(100) NULL, Action CHAR(1) NOT NULL, OldAmount DOUBLE NULL, NewAmount DOUBLE NULL, OldDate DATE NULL, NewDate DATE NULL,
   Reason VARCHAR(100) NULL, UserId INT NULL, ActionDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAccHistoryDate (ActionDate)) ENGINE=InnoDB;

@@ -272,9 +272,9 @@ BEGIN
       WHERE IFNULL(p_TransType, 'R') IN ('R', 'A') AND a.DOP BETWEEN v_From AND v_To AND (p_RollNo IS NULL OR a.ReceivedFrom = p_RollNo)
         AND (p_ReceiptNo IS NULL OR a.ReceiptNo = p_ReceiptNo)
     UNION ALL
-    SELECT 'E', e.SlNo, e.ExpenditureId, NULL, e.VoucherNo, e.DOP, e.PaidTo, e.PaidTo, CAST(e.ExpenditureId AS CHAR), e.Amount, e.PayMethod, e.BankId, e.DDNo, e.Branch,
-        e.DDDate, e.Narration
-      FROM tblAccExpenditures e
+    SELECT 'E', e.SlNo, e.ExpenditureId, NULL, e.VoucherNo, e.DOP, e.PaidTo, e.PaidTo, IFNULL(x.ExpenditureName, CAST(e.ExpenditureId AS CHAR)), e.Amount, e.PayMethod,
+        e.BankId, e.DDNo, e.Branch, e.DDDate, e.Narration
+      FROM tblAccExpenditures e LEFT JOIN tblExpenditureHeads x ON x.ExpHeadId = e.ExpenditureId
       WHERE IFNULL(p_TransType, 'E') IN ('E', 'P', 'A') AND e.DOP BETWEEN v_From AND v_To AND (p_RollNo IS NULL OR e.PaidTo = p_RollNo)
         AND (p_ReceiptNo IS NULL OR e.VoucherNo = p_ReceiptNo)) t
   ORDER BY t.DOP, t.TransTableType, t.SlNo, t.FeeSerialNo;

@@ -36,7 +36,7 @@ namespace CAP.Tests
                 Assert.Equal(150, Int("select Amount from tblAccReceipts where SlNo=@p0", slNo));
                 Assert.True(Has(dal.GetReceipts("01-Mar-2031", "31-Mar-2031", id.ToString(), 0), "SlNo", slNo));
 
-                Assert.StartsWith("Cannot delete or update a parent row", dal.DeleteRevenueHead(id));
+                Assert.StartsWith("Can't be deleted as it is using by other tables", dal.DeleteRevenueHead(id));
 
                 WebRequest.Begin();
                 string html = new General().GenerateDayBookReport(id, name, "05-03-2031", "", null, null, false, true, true, 'D');
@@ -80,7 +80,7 @@ namespace CAP.Tests
 
                 DataSet ds = dal.GetProfitAndLoss(id, "01-Mar-2031", "31-Mar-2031");
                 Assert.True(Has(ds.Tables[1], "Amount", 75));
-                Assert.StartsWith("Cannot delete or update a parent row", dal.DeleteAccExpenditureHead(id));
+                Assert.StartsWith("Can't be deleted as it is using by other tables", dal.DeleteAccExpenditureHead(id));
                 Exec("delete from tblAccExpenditures where SlNo=@p0", slNo);
                 Assert.Equal("", dal.DeleteAccExpenditureHead(id));
             }
@@ -170,8 +170,8 @@ namespace CAP.Tests
                 Assert.Equal(3, act);
                 Assert.Equal(0, cur);
                 Assert.Equal(1, dal.GetHostelsReportData(id, type).Tables[1].Rows.Count);
-                Assert.StartsWith("Cannot delete or update a parent row", dal.DeleteHostel(id));
-                Assert.StartsWith("Cannot delete or update a parent row", dal.InsertUpdateHostelRoomType('D', typeId, "", 0));
+                Assert.StartsWith("Can't be deleted as it is using by other tables", dal.DeleteHostel(id));
+                Assert.StartsWith("Can't be deleted as it is using by other tables", dal.InsertUpdateHostelRoomType('D', typeId, "", 0));
                 Exec("delete from tblHostelRooms where HostelId=@p0", id);
                 Assert.Equal("", dal.InsertUpdateHostelRoomType('D', typeId, "", 0));
                 Assert.Equal("", dal.DeleteHostel(id));
@@ -219,7 +219,7 @@ namespace CAP.Tests
                 Assert.Equal("", dal.SaveOpeningStock(op));
                 Assert.Equal(4d, Convert.ToDouble(Row(dal.getStockRegister(catId, subId), "ItemId", itemId)["OpeningStock"]));
 
-                Assert.StartsWith("Cannot delete or update a parent row", dal.InsertUpdateDeleteCategory(catId, cat, "D"));
+                Assert.StartsWith("Can't be deleted as it is using by other tables", dal.InsertUpdateDeleteCategory(catId, cat, "D"));
                 Assert.Equal("", dal.InsertUpdateDeleteItems(itemId, item, catId, subId, unitId, "D", 0));
                 Assert.Equal("", dal.InsertUpdateDeleteSubCategory(subId, sub, catId, "D"));
                 Assert.Equal("", dal.InsertUpdateDeleteUnits(unitId, unit, "D"));
