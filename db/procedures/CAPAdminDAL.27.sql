@@ -26,8 +26,8 @@ END//
 DROP PROCEDURE IF EXISTS uspgetstudentcheckins//
 CREATE PROCEDURE uspgetstudentcheckins(IN p_courseid INT, IN p_branchid INT, IN p_semesterid INT, IN p_sectionid INT, IN p_fromdate VARCHAR(30), IN p_todate VARCHAR(30))
 BEGIN
-  DECLARE v_F DATETIME DEFAULT IFNULL(fnToDateTime(p_fromdate), CAST(fnToDate(p_fromdate) AS DATETIME));
-  DECLARE v_T DATETIME DEFAULT IFNULL(fnToDateTime(p_todate), CAST(fnToDate(p_todate) AS DATETIME) + INTERVAL 1439 MINUTE);
+  DECLARE v_F DATE DEFAULT DATE(fnToDateTime(p_fromdate));
+  DECLARE v_T DATETIME DEFAULT CAST(DATE(fnToDateTime(p_todate)) AS DATETIME) + INTERVAL 1439 MINUTE;
   SELECT r.RollNo, r.StudentName, b.ShortName Branch, m.SemesterName Semester, r.SectionId, DATE_FORMAT(k.CHECKTIME, '%d-%b-%Y') CheckDate,
     DATE_FORMAT(k.CHECKTIME, '%h:%i %p') CheckTime, k.CHECKTYPE CheckType
   FROM Checkinout k JOIN tblStudentBioId i ON i.BioId = CAST(k.USERID AS CHAR) JOIN tblRollNumbers r ON r.StudentId = i.StudentId

@@ -142,7 +142,7 @@ END//
 DROP PROCEDURE IF EXISTS uspGetFacultySubjects//
 CREATE PROCEDURE uspGetFacultySubjects(IN p_EmployeeId INT)
 BEGIN
-  SELECT f.SubjectId, CONCAT(s.SubjectName, ' (', b.ShortName, ')') Subject, f.SectionName SectionId, IFNULL(c.SectionName, f.SectionName) SectionName, f.BranchId, f.SemesterId
+  SELECT f.SubjectId, CONCAT(s.SubjectName, ' (', b.ShortName, ')') Subject, f.SectionName SectionId, f.SectionName, c.SectionName Section, f.BranchId, f.SemesterId
     FROM tblFacultyAssignments f JOIN tblSubjects s ON s.SubjectId = f.SubjectId JOIN tblBranches b ON b.BranchId = f.BranchId LEFT JOIN tblSections c ON c.SectionId = f.SectionName
     WHERE f.EmployeeId = p_EmployeeId ORDER BY s.SubjectName, f.SectionName;
 END//
@@ -159,7 +159,7 @@ BEGIN
   SELECT DISTINCT f.SubjectId, s.SubjectName, s.SubjectCode, f.BranchId, b.BranchName, f.SemesterId, f.SectionName SectionId
     FROM tblFacultyAssignments f JOIN tblSubjects s ON s.SubjectId = f.SubjectId JOIN tblBranches b ON b.BranchId = f.BranchId WHERE f.EmployeeId = p_EmployeeId ORDER BY s.SubjectName;
 END//
--- T0 shifts, T1 employees, T2 punches (UserId = employee code, CheckDate dd/MM/yyyy), T3 departments, T4 holidays, T5 leaves
+-- T0 shifts, T1 employees, T2 punches (UserId = employee code, CheckDate dd/MM/yyyy, CheckTime HH:mm:ss), T3 departments, T4 holidays, T5 leaves
 DROP PROCEDURE IF EXISTS uspGetStaffReport//
 CREATE PROCEDURE uspGetStaffReport(IN p_EmployeeId INT, IN p_DepartmentId INT, IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11))
 BEGIN
@@ -168,7 +168,7 @@ BEGIN
   SELECT ShiftId, DayId, CAST(CONCAT('2000-01-01 ', OnDutyTime) AS DATETIME) OnDutyTime, CAST(CONCAT('2000-01-01 ', OffDutyTime) AS DATETIME) OffDutyTime, LateInAllowance, Duration FROM tblStaffWorkingHours;
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, e.DepartmentId, IFNULL(e.ShiftId, 1) ShiftId FROM tblEmployees e
     WHERE e.Status = 'P' AND (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId) ORDER BY e.EmployeeCode;
-  SELECT e.EmployeeCode UserId, DATE_FORMAT(c.CHECKTIME, '%d/%m/%Y') CheckDate, c.CHECKTIME CheckTime FROM Checkinout c JOIN tblEmployees e ON e.EmployeeId = c.USERID
+  SELECT e.EmployeeCode UserId, DATE_FORMAT(c.CHECKTIME, '%d/%m/%Y') CheckDate, DATE_FORMAT(c.CHECKTIME, '%H:%i:%s') CheckTime FROM Checkinout c JOIN tblEmployees e ON e.EmployeeId = c.USERID
     WHERE DATE(c.CHECKTIME) BETWEEN v_f AND v_t AND (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId);
   SELECT DepartmentId, DepartmentName FROM tblDepartments WHERE DepartmentId IN (SELECT DepartmentId FROM tblEmployees
     WHERE (p_EmployeeId IS NULL OR EmployeeId = p_EmployeeId) AND (p_DepartmentId IS NULL OR DepartmentId = p_DepartmentId)) ORDER BY DepartmentName;

@@ -81,7 +81,7 @@ END//
 DROP PROCEDURE IF EXISTS uspInsertGreetingViewStatus//
 CREATE PROCEDURE uspInsertGreetingViewStatus(IN p_Number VARCHAR(25))
 BEGIN
-  INSERT IGNORE INTO tblGreetingViewStatus VALUES (p_Number, CURDATE());
+  INSERT INTO tblGreetingViewStatus VALUES (p_Number, CURDATE());
 END//
 -- T0 employees, T1 their pay heads, T2 their deductions
 DROP PROCEDURE IF EXISTS uspGetEmployeesSalaryDetails//
@@ -121,12 +121,22 @@ CREATE PROCEDURE uspGetLPParts(IN p_EmployeeId INT, IN p_SectionId INT, IN p_Sub
 BEGIN
   SELECT PartId, PartName, ChapterId FROM tblLPParts WHERE ChapterId = p_ChapterId ORDER BY PartId;
 END//
--- a subject's session plans (all sessions, or one); for the report with Chapter/Part names and who prepared it
+-- one session's plan, or a row for each session of the subject (its planned Sessions) with its plan if made
 DROP PROCEDURE IF EXISTS uspGetLPDetails//
 CREATE PROCEDURE uspGetLPDetails(IN p_SectionId INT, IN p_SubjectId INT, IN p_SessionId INT, IN p_IsForReport TINYINT(1))
 BEGIN
-  SELECT l.*, c.ConductedOn, c.Verified FROM tblLessonPlan l LEFT JOIN tblSessionConduct c ON c.SubjectId = l.SubjectId AND c.SectionId = l.SectionId AND c.SessionId = l.SessionId
-    WHERE l.SubjectId = p_SubjectId AND (p_SectionId IS NULL OR l.SectionId = p_SectionId) AND (p_SessionId IS NULL OR l.SessionId = p_SessionId) ORDER BY l.SessionId;
+  DECLARE v_n INT;
+  IF p_SessionId IS NOT NULL THEN
+    SELECT l.*, c.SerialNo, DATE_FORMAT(c.ConductedOn, '%d-%b-%Y') ConductedOn, c.Verified, c.Remarks FROM tblLessonPlan l
+      LEFT JOIN tblSessionConduct c ON c.SubjectId = l.SubjectId AND c.SectionId = l.SectionId AND c.SessionId = l.SessionId
+      WHERE l.SubjectId = p_SubjectId AND (p_SectionId IS NULL OR l.SectionId = p_SectionId) AND l.SessionId = p_SessionId ORDER BY l.SectionId;
+  ELSE
+    SET v_n = GREATEST(IFNULL((SELECT Sessions FROM tblSubjects WHERE SubjectId = p_SubjectId), 0), IFNULL((SELECT MAX(SessionId) FROM tblLessonPlan WHERE SubjectId = p_SubjectId), 0));
+    WITH RECURSIVE n (s) AS (SELECT 1 FROM DUAL WHERE v_n >= 1 UNION ALL SELECT s + 1 FROM n WHERE s < v_n)
+    SELECT n.s SessionId, l.*, c.SerialNo, DATE_FORMAT(c.ConductedOn, '%d-%b-%Y') ConductedOn, c.Verified, c.Remarks FROM n
+      LEFT JOIN tblLessonPlan l ON l.SubjectId = p_SubjectId AND l.SessionId = n.s AND (p_SectionId IS NULL OR l.SectionId = p_SectionId)
+      LEFT JOIN tblSessionConduct c ON c.SubjectId = p_SubjectId AND c.SessionId = n.s AND c.SectionId = IFNULL(p_SectionId, l.SectionId) ORDER BY n.s, l.SectionId;
+  END IF;
 END//
 DROP PROCEDURE IF EXISTS uspInsertUpdateSessionConduct//
 CREATE PROCEDURE uspInsertUpdateSessionConduct(IN p_SerialNo INT, IN p_SubjectId INT, IN p_FacultyId INT, IN p_SessionId INT, IN p_SectionId INT, IN p_ConductedOn VARCHAR(11),
@@ -154,22 +164,30 @@ END//
 DROP PROCEDURE IF EXISTS uspCopyLessonPlan//
 CREATE PROCEDURE uspCopyLessonPlan(IN p_FromSubject INT, IN p_ToSubject INT, IN p_fromsectionid INT, IN p_tosectionid INT)
 BEGIN
-  DECLARE v_from INT DEFAULT IFNULL(p_FromSubject, p_ToSubject);
+  DROP TEMPORARY TABLE IF EXISTS tmpP10LP;
+  CREATE TEMPORARY TABLE tmpP10LP AS SELECT * FROM tblLessonPlan WHERE SubjectId = IFNULL(p_FromSubject, p_ToSubject) AND SectionId = IFNULL(p_fromsectionid, 1);
+  UPDATE tmpP10LP SET SubjectId = p_ToSubject, SectionId = IFNULL(p_tosectionid, 1);
   DELETE FROM tblLessonPlan WHERE SubjectId = p_ToSubject AND SectionId = IFNULL(p_tosectionid, 1);
-  INSERT INTO tblLessonPlan SELECT p_ToSubject, SessionId, IFNULL(p_tosectionid, 1), FacultyId, Unit, Chapter, Part, Introduction, KA, KB, KC, KD, KE, KF, VA, HO, PP, CRQA, CRQB, CRQC, CRQD, CRQE,
-    CRQF, CRQG, CRQH, CRQI, HomeWork, PreparedBy, UpdatedBy FROM tblLessonPlan WHERE SubjectId = v_from AND SectionId = IFNULL(p_fromsectionid, 1);
+  INSERT INTO tblLessonPlan SELECT * FROM tmpP10LP;
+  DROP TEMPORARY TABLE tmpP10LP;
 END//
--- session plan: Topics and probable date (StrPDate) a session; facultynames who planned it
+-- session plan: Topics and probable date (StrPDate, dd/MM/yyyy) a session, with NoOfSessions one row a session 1..N; facultynames who planned it
 DROP PROCEDURE IF EXISTS uspGetLPlan//
 CREATE PROCEDURE uspGetLPlan(IN p_SubjectId INT, IN p_EmployeeId INT, IN p_NoOfSessions INT, IN p_SectionId INT, IN p_IsForReport TINYINT(1), INOUT p_facultynames VARCHAR(500),
   IN p_isforimport TINYINT(1))
 BEGIN
   SET p_facultynames = (SELECT GROUP_CONCAT(DISTINCT e.EmployeeName ORDER BY e.EmployeeName SEPARATOR ', ') FROM tblLPlan l JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
     WHERE l.SubjectId = p_SubjectId AND l.SectionId = p_SectionId);
-  SELECT l.SubjectId, l.EmployeeId, l.SectionId, l.SessionNo, l.UnitNo UntNo, l.Topics, DATE_FORMAT(l.PDate, '%d-%b-%Y') StrPDate, l.PDate, e.EmployeeName
-    FROM tblLPlan l LEFT JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
-    WHERE l.SubjectId = p_SubjectId AND l.SectionId = p_SectionId AND (p_IsForReport = 1 OR p_EmployeeId IS NULL OR p_isforimport = 1 OR l.EmployeeId = p_EmployeeId)
-      AND (p_NoOfSessions IS NULL OR l.SessionNo <= p_NoOfSessions) ORDER BY l.SessionNo;
+  IF p_NoOfSessions IS NULL THEN
+    SELECT l.SubjectId, l.EmployeeId, l.SectionId, l.SessionNo, l.UnitNo UntNo, l.Topics, DATE_FORMAT(l.PDate, '%d/%m/%Y') StrPDate, l.PDate, e.EmployeeName
+      FROM tblLPlan l LEFT JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
+      WHERE l.SubjectId = p_SubjectId AND l.SectionId = p_SectionId AND (p_IsForReport = 1 OR p_EmployeeId IS NULL OR p_isforimport = 1 OR l.EmployeeId = p_EmployeeId) ORDER BY l.SessionNo;
+  ELSE
+    WITH RECURSIVE n (s) AS (SELECT 1 FROM DUAL WHERE p_NoOfSessions >= 1 UNION ALL SELECT s + 1 FROM n WHERE s < p_NoOfSessions)
+    SELECT p_SubjectId SubjectId, IFNULL(l.EmployeeId, p_EmployeeId) EmployeeId, p_SectionId SectionId, n.s SessionNo, l.UnitNo UntNo, l.Topics, DATE_FORMAT(l.PDate, '%d/%m/%Y') StrPDate,
+      l.PDate, e.EmployeeName FROM n LEFT JOIN tblLPlan l ON l.SubjectId = p_SubjectId AND l.SectionId = p_SectionId AND l.SessionNo = n.s AND (p_EmployeeId IS NULL OR l.EmployeeId = p_EmployeeId)
+      LEFT JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId ORDER BY n.s;
+  END IF;
 END//
 DROP PROCEDURE IF EXISTS uspgetlessonplannotuploadedstaff//
 CREATE PROCEDURE uspgetlessonplannotuploadedstaff(IN p_courseid INT, IN p_semesterid INT, IN p_branchid INT)

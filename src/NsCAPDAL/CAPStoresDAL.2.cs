@@ -197,7 +197,7 @@ namespace NsCAPDAL
                 }
             }
             AddParameter("@licenceno", SqlDbType.VarChar, 20, LicenceNo);
-            AddParameter("@validupto ", SqlDbType.SmallDateTime, 0, ValidUpto);
+            AddParameter("@validupto", SqlDbType.SmallDateTime, 0, ValidUpto);
             AddParameter("@experience", SqlDbType.Float, 0, Experience);
             SqlCommandExecution(System.Data.CommandType.StoredProcedure, "uspinsertupdatedriver");
             return ErrorMessage;

@@ -427,8 +427,10 @@ namespace NsCAPDAL
                     // Otherwise everything is rolled back.
                     if (ReceiptId > 0)
                     {
-                        // dtItems is copied exactly as passed in. Its columns must follow the
+                        // Every item row takes the new receipt id; its columns must follow the
                         // order of tblHostelReceiptDetails.
+                        foreach (DataRow row in dtItems.Rows)
+                            row["ReceiptId"] = ReceiptId;
                         SqlBulkCopy objBulkCopy = new SqlBulkCopy(ConCAP, SqlBulkCopyOptions.Default, tranCAP);
                         objBulkCopy.DestinationTableName = "tblHostelReceiptDetails";
                         objBulkCopy.WriteToServer(dtItems);

@@ -294,9 +294,7 @@ namespace NsCAPDAL
         {
             CmdCAP = new SqlCommand();
             AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            // This date parameter is VarChar 10, one shorter than the 11 used elsewhere, so a
-            // longer date string is cut to fit.
-            AddParameter("@TravelDate", SqlDbType.VarChar, 10, TravelDate);
+            AddParameter("@TravelDate", SqlDbType.VarChar, 11, TravelDate);
             FillDataTable("uspGetVehicleReadingByDate");
             return dt;
         }

@@ -380,12 +380,9 @@ namespace CapSqlServerStub
         /// <summary>Runs T-SQL text statement by statement; stops at the first error (written to w).</summary>
         bool RunText(TdsWriter w, string text, List<RpcParam> ps, byte doneToken)
         {
-            Dictionary<string, string> names = null;
-            if (ps != null)
-            {
-                names = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                foreach (var p in ps) if (!string.IsNullOrEmpty(p.Name)) names[p.Name.StartsWith("@") ? p.Name : "@" + p.Name] = p.Name.StartsWith("@") ? p.Name : "@" + p.Name;
-            }
+            var names = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            ps = ps == null ? new List<RpcParam>() : new List<RpcParam>(ps);   // DECLAREd variables join these
+            foreach (var p in ps) if (!string.IsNullOrEmpty(p.Name)) names[p.Name.StartsWith("@") ? p.Name : "@" + p.Name] = p.Name.StartsWith("@") ? p.Name : "@" + p.Name;
             List<Stmt> stmts;
             try { stmts = SqlText.Split(SqlText.Tokenize(text)); }
             catch (Exception e) { SqlError(w, e, text); return false; }
@@ -414,12 +411,73 @@ namespace CapSqlServerStub
                         new List<object[]> { new object[] { _inTx ? 1 : 0 } });
                     return true;
                 }
+                if (st.IfCond != null && RunHere(st))
+                {
+                    sql = "SELECT CASE WHEN " + SqlText.Translate(new Stmt { Toks = st.IfCond }, names) + " THEN 1 ELSE 0 END";
+                    var branch = Convert.ToInt32(Scalar(sql, ps)) == 1 ? st.Then : st.Else;
+                    if (branch != null) return RunStmt(w, branch, ps, names, doneToken);
+                    Done(w, doneToken, MORE, 0, 0);
+                    return true;
+                }
+                bool isVar = t.Count > 2 && t[1].Kind == TokKind.Word && t[1].Text.StartsWith("@") && !t[1].Text.StartsWith("@@");
+                if (isVar && (first == "DECLARE" && !t[2].Is("TABLE") && !t[2].Is("CURSOR") || first == "SET" && t[2].IsOp("=") && names.ContainsKey(t[1].Text)))
+                {
+                    // DECLARE @v type [= expr], ... / SET @v = expr: MariaDB works the value out; the batch binds it as a parameter
+                    foreach (var (a, b) in first == "SET" ? new List<(int, int)> { (1, t.Count) } : SqlText.Args(t, 1, t.Count))
+                    {
+                        string name = t[a].Text;
+                        var p = ps.FirstOrDefault(x => name.Equals(x.Name != null && x.Name.StartsWith("@") ? x.Name : "@" + x.Name, StringComparison.OrdinalIgnoreCase));
+                        if (p == null) { ps.Add(p = new RpcParam { Name = name }); names[name] = name; }
+                        if (first == "DECLARE")
+                        {
+                            bool text = a + 1 < b && new[] { "varchar", "nvarchar", "char", "nchar", "text", "ntext", "sysname" }.Contains(t[a + 1].Text.ToLowerInvariant());
+                            p.Type = text ? ColType.NVarChar(0) : null;
+                            p.Value = null;
+                        }
+                        int eq = t.FindIndex(a, b - a, x => x.IsOp("="));
+                        if (eq < 0) continue;
+                        if (p.Type?.Coll != null) SqlText.MarkConcat(t, eq + 1, b);   // a string: '+' joins
+                        sql = "SELECT " + SqlText.Translate(new Stmt { Toks = t.GetRange(eq + 1, b - eq - 1) }, names);
+                        p.Value = Scalar(sql, ps);
+                    }
+                    Done(w, doneToken, MORE, 0, 0);
+                    return true;
+                }
+                if (first == "RAISERROR" && t.Count > 2 && t[1].IsOp("("))
+                {
+                    var a = SqlText.Args(t, 2, t.FindLastIndex(x => x.IsOp(")")));
+                    sql = "SELECT " + SqlText.Translate(new Stmt { Toks = t.GetRange(a[0].Item1, a[0].Item2 - a[0].Item1) }, names);
+                    string msg = Convert.ToString(Scalar(sql, ps));
+                    int cls = a.Count > 1 && int.TryParse(t[a[1].Item1].Text, out int c) ? c : 16;
+                    Log($"raiserror {cls}: {msg}");
+                    Error(w, 50000, cls, msg, "", cls > 10 ? (byte)0xAA : (byte)0xAB);
+                    if (cls > 10) return false;
+                    Done(w, doneToken, MORE, 0, 0);
+                    return true;
+                }
                 if ((first == "EXEC" || first == "EXECUTE") && t.Count > 1)
                 {
                     int j = 1;
                     var nameSb = new StringBuilder();
-                    while (j < t.Count && (t[j].IsName || t[j].IsOp("."))) { nameSb.Append(t[j].IsOp(".") ? "." : "[" + t[j].Text + "]"); j++; }
+                    while (j < t.Count && (t[j].IsOp(".") || t[j].IsName && (j == 1 || t[j - 1].IsOp("."))))
+                    { nameSb.Append(t[j].IsOp(".") ? "." : "[" + t[j].Text + "]"); j++; }
                     string proc = SqlText.ObjectName(nameSb.ToString()).Name;
+                    if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase) && j < t.Count)
+                    {
+                        // EXEC sp_executesql @stmt [, N'@a int, ..', [@a =] value, ..]: the text runs here as a batch of its own
+                        var a = SqlText.Args(t, j, t.Count);
+                        object Eval(int x, int y) => Scalar(sql = "SELECT " + SqlText.Translate(new Stmt { Toks = t.GetRange(x, y - x) }, names), ps);
+                        var declared = a.Count < 2 ? new List<string>() : SqlText.Tokenize(Convert.ToString(Eval(a[1].Item1, a[1].Item2)))
+                            .Where(x => x.Kind == TokKind.Word && x.Text.StartsWith("@")).Select(x => x.Text).ToList();
+                        var inner = new List<RpcParam>();
+                        for (int k = 2; k < a.Count; k++)
+                        {
+                            var (x, y) = a[k];
+                            bool named = y - x > 2 && t[x + 1].IsOp("=");
+                            inner.Add(new RpcParam { Name = named ? t[x].Text : declared[k - 2], Value = Eval(named ? x + 2 : x, y) });
+                        }
+                        return RunText(w, Convert.ToString(Eval(a[0].Item1, a[0].Item2)), inner, doneToken);
+                    }
                     if (proc.StartsWith("sp_tablecollations", StringComparison.OrdinalIgnoreCase))
                         return TableCollations(w, doneToken, j < t.Count && t[j].Kind == TokKind.Str ? t[j].Text : "");
                     var rest = new Stmt { Toks = t.GetRange(j, t.Count - j) };
@@ -437,9 +495,7 @@ namespace CapSqlServerStub
                 }
                 if (Program.Trace) Log("  -> " + Shorten(sql));
                 using var cmd = new MySqlCommand(sql, _db);
-                if (ps != null)
-                    foreach (var p in ps)
-                        if (!string.IsNullOrEmpty(p.Name)) cmd.Parameters.AddWithValue(p.Name.StartsWith("@") ? p.Name : "@" + p.Name, p.Value ?? DBNull.Value);
+                Bind(cmd, ps);
                 int affected;
                 bool any;
                 using (WatchAttention(cmd))
@@ -458,6 +514,27 @@ namespace CapSqlServerStub
                 return false;
             }
         }
+
+        static void Bind(MySqlCommand cmd, List<RpcParam> ps)
+        {
+            if (ps != null)
+                foreach (var p in ps)
+                    if (!string.IsNullOrEmpty(p.Name)) cmd.Parameters.AddWithValue(p.Name.StartsWith("@") ? p.Name : "@" + p.Name, p.Value ?? DBNull.Value);
+        }
+
+        /// <summary>The one value of a SELECT (NULL for none).</summary>
+        object Scalar(string sql, List<RpcParam> ps)
+        {
+            if (Program.Trace) Log("  -> " + Shorten(sql));
+            using var cmd = new MySqlCommand(sql, _db);
+            Bind(cmd, ps);
+            var v = cmd.ExecuteScalar();
+            return v is DBNull ? null : v;
+        }
+
+        /// <summary>Statements the stand-in runs itself rather than MariaDB: DECLARE, RAISERROR, EXEC sp_executesql, an IF around one.</summary>
+        static bool RunHere(Stmt s) => s != null && (s.IfCond != null ? RunHere(s.Then) || RunHere(s.Else) :
+            s.FirstWord is "DECLARE" or "RAISERROR" || s.FirstWord is "EXEC" or "EXECUTE" && s.Toks.Any(x => x.Is("sp_executesql")));
 
         /// <summary>sp_tablecollations_100 for SqlBulkCopy: colid, name, tds_collation_100, collation_name.</summary>
         bool TableCollations(TdsWriter w, byte doneToken, string objectName)

@@ -1,7 +1,7 @@
 // T-SQL text -> MariaDB text for the SQL Server stand-in. Only the spellings the project's own SQL
 // texts (and Mono's SqlClient) use are turned: [names], N'..' strings, IsNull, GetDate, Len, Convert,
 // TOP n, '+' next to a string literal, db.dbo. prefixes, UPDATE .. SET .. FROM .., IF .. ELSE ..,
-// QUOTENAME / OBJECT_ID / SCHEMA_NAME over sys.tables, and batches of statements without ';'.
+// QUOTENAME / PARSENAME / OBJECT_ID / SCHEMA_NAME over sys.tables, and batches of statements without ';'.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +16,7 @@ namespace CapSqlServerStub
         public TokKind Kind;
         public string Text;      // Word/Num/Op: as written; Ident: the bare name; Str: the bare content
         public bool Space;       // whitespace before it
+        public bool Concat;      // a '+' that joins strings (set by MarkConcat)
         public bool Is(string w) => Kind == TokKind.Word && string.Equals(Text, w, StringComparison.OrdinalIgnoreCase);
         public bool IsOp(string o) => Kind == TokKind.Op && Text == o;
         public bool IsName => Kind == TokKind.Word || Kind == TokKind.Ident;
@@ -252,7 +253,22 @@ namespace CapSqlServerStub
             return end;
         }
 
-        static List<(int, int)> Args(List<Tok> t, int from, int to)
+        /// <summary>Marks the '+' of a string expression [from, to) (outside parentheses and CASE's WHEN .. THEN)
+        /// as concatenation: T-SQL joins strings with '+' also where no literal stands next to it.</summary>
+        public static void MarkConcat(List<Tok> t, int from, int to)
+        {
+            int d = 0;
+            bool when = false;
+            for (int i = from; i < to; i++)
+            {
+                if (t[i].IsOp("(")) d++;
+                else if (t[i].IsOp(")")) d--;
+                else if (d == 0 && (t[i].Is("WHEN") || t[i].Is("THEN"))) when = t[i].Is("WHEN");
+                else if (d == 0 && !when && t[i].IsOp("+")) t[i].Concat = true;
+            }
+        }
+
+        public static List<(int, int)> Args(List<Tok> t, int from, int to)
         {
             var res = new List<(int, int)>();
             int d = 0, st = from;
@@ -288,7 +304,7 @@ namespace CapSqlServerStub
                     i = close;
                     continue;
                 }
-                if (k.IsOp("+") && ((i > from && t[i - 1].Kind == TokKind.Str) || (i + 1 < to && t[i + 1].Kind == TokKind.Str)))
+                if (k.IsOp("+") && (k.Concat || (i > from && t[i - 1].Kind == TokKind.Str) || (i + 1 < to && t[i + 1].Kind == TokKind.Str)))
                 {
                     Emit(k, "||");
                     continue;
@@ -349,7 +365,17 @@ namespace CapSqlServerStub
                 case "ISNULL": return "IFNULL(" + Tr(t, from, to, pn).Trim() + ")";
                 case "GETDATE": return "NOW()";
                 case "LEN": return "CHAR_LENGTH(RTRIM(" + Tr(t, from, to, pn).Trim() + "))";
-                case "QUOTENAME": return "CONCAT('[', " + Tr(t, from, to, pn).Trim() + ", ']')";
+                case "QUOTENAME": return "CONCAT('[', REPLACE(" + Tr(t, from, to, pn).Trim() + ", ']', ']]'), ']')";
+                case "PARSENAME":
+                    {
+                        // part n (1 = object .. 4 = server) of a name of up to 4 parts, [bracketed] or "quoted"; else NULL
+                        var a = Args(t, from, to);
+                        if (a.Count != 2 || a[1].Item2 - a[1].Item1 != 1 || !int.TryParse(t[a[1].Item1].Text, out int n) || n < 1 || n > 4) return null;
+                        const string part = @"(?:\[(?:[^\]]|\]\])*\]|""(?:[^""]|"""")*""|[^.\[\]""]*)";
+                        const string want = @"(?:\[((?:[^\]]|\]\])*)\]|""((?:[^""]|"""")*)""|([^.\[\]""]*))";
+                        var re = new Tok { Kind = TokKind.Str, Text = "(?s)^(?:" + part + "[.]){0," + (4 - n) + "}" + want + "(?:[.]" + part + "){" + (n - 1) + @"}\z|^.*$" };
+                        return "NULLIF(REPLACE(REPLACE(REGEXP_REPLACE(" + Arg(a[0].Item1, a[0].Item2) + ", " + re + ", '\\\\1\\\\2\\\\3'), ']]', ']'), '\"\"', '\"'), '')";
+                    }
                 case "SCHEMA_NAME": return "(" + Tr(t, from, to, pn).Trim() + ")";
                 case "OBJECT_ID":
                     return "LOWER(SUBSTRING_INDEX(REPLACE(REPLACE(" + Tr(t, from, to, pn).Trim() + ", '[', ''), ']', ''), '.', -1))";

@@ -6,6 +6,7 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>Photos are stored under EncryptNew's code of the roll number (or of the student id).</summary>
+    [Collection("Site")]
     public class PhotoPathTests
     {
         static string Code(string source)

@@ -5,8 +5,9 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    /// <summary>The site as a browser reaches it: ./test.sh serves it on 127.0.0.1:8080 first.</summary>
-    [Collection("College details")]
+    /// <summary>The site as a browser reaches it: ./test.sh serves it on 127.0.0.1:8080 first. The tests that call
+    /// the site run one at a time (collection "Site"), since one of them restarts it.</summary>
+    [Collection("Site")]
     public class SiteTests
     {
         private readonly CookieContainer cookies = new CookieContainer();

@@ -8,6 +8,7 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>SMS through the GSM modem stand-in and the HTTP gateway stand-in, and their log.</summary>
+    [Collection("Site")]
     public class SmsTests
     {
         public static string Run([System.Runtime.CompilerServices.CallerFilePath] string here = "")

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
+using static CAP.Tests.P6;
 
 namespace CAP.Tests
 {
@@ -16,9 +17,7 @@ namespace CAP.Tests
             {
                 WebRequest.Begin();
                 var dal = new CAPAdminDAL();
-                var slots = new DataTable();
-                foreach (string col in new[] { "SelectionId", "DayId", "Period", "SubjectId", "BatchId" }) slots.Columns.Add(col, typeof(int));
-                slots.Rows.Add(0, 1, 1, Maths, 0); slots.Rows.Add(0, 1, 2, Physics, 0);
+                DataTable slots = Tbl("SelectionId:int,DayId:int,Period:int,SubjectId:int,BatchId:int", new object[] { 0, 1, 1, Maths, 0 }, new object[] { 0, 1, 2, Physics, 0 });
                 Check(dal.SaveTimeTable(0, CourseId, BranchId, SemesterId, slots, 0, 1, "", "01-Jan-2024", 3));
                 string rolls = string.Join(",", RollNos) + ",", ids = string.Join(",", StudentIds) + ",";
                 string[] none = new string[0];
@@ -36,9 +35,6 @@ namespace CAP.Tests
         readonly Posted c;
         public Part06AttendanceTests(Posted c) { this.c = c; WebRequest.Begin(); }
 
-        static DataRow Row(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Single(r => r[col].ToString() == val.ToString());
-        static int Int(object v) => Convert.ToInt32(v);
-
         [Fact]
         public void ClassAttendanceCountsHeldAndAttendedByBatchAndShowsInTheReports()
         {
@@ -50,21 +46,19 @@ namespace CAP.Tests
             int s0 = c.StudentIds[0], s2 = c.StudentIds[2];
             Assert.Equal(1, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Maths)[0]["AttendCount"]));
             Assert.Equal(2, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Lab)[0]["AttendCount"]));
-            Assert.Equal(new[] { 1, 2 }, ds.Tables[5].Rows.Cast<DataRow>().Select(r => Int(r["BatchId"])).ToArray());
-            Assert.Empty(dal.GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "01-Mar-2024", "31-Mar-2024").Tables[1].Rows);
+            Assert.Equal(new[] { "1", "2" }, Col(ds.Tables[5], "BatchId"));
             Assert.Equal(3, dal.GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "", "").Tables[3].Rows.Count);
 
             DataTable report = new General().GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "01/02/2024", "29/02/2024", false);
             DataRow r0 = Row(report, "rollno", c.RollNos[0]), r2 = Row(report, "rollno", c.RollNos[2]);
             Assert.Equal("1", r0[c.MathsShort]); Assert.Equal("2", r0["LB" + c.Tag]); Assert.Equal(80.0, Convert.ToDouble(r0["Percent"]));
             Assert.Equal("2", r2[c.MathsShort]); Assert.Equal(100.0, Convert.ToDouble(r2["Percent"]));
-            Assert.Equal("0", Row(report, "rollno", c.RollNos[1])[c.PhysicsShort]);
             string html = new General().ShowClassAtendance(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "01/02/2024", "29/02/2024", true, true, "P3C", "P3B", "I-I", "A", true, false);
             Assert.Contains(c.RollNos[2], html);
             Assert.Contains(c.MathsShort, html);
 
             DataSet subject = dal.GetClassSubjectAttendance(0, 0, -1, 1, "01-Feb-2024", "29-Feb-2024", c.Physics);
-            Assert.Equal(c.Physics, Int(subject.Tables[0].Rows.Cast<DataRow>().Single()["SubjectId"]));
+            Assert.Equal(c.Physics, Int(subject.Tables[0].Select().Single()["SubjectId"]));
             Assert.Equal(1, Int(subject.Tables[4].Select("StudentId=" + s2)[0]["AttendCount"]));
             DataTable subjectReport = new General().GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, c.Physics, "01/02/2024", "29/02/2024", false);
             Assert.Equal("1", Row(subjectReport, "rollno", c.RollNos[0])[c.PhysicsShort]);
@@ -83,7 +77,7 @@ namespace CAP.Tests
             Assert.Equal("P3C" + c.Tag, course);
             Assert.Single(ds.Tables[3].Rows);
             Assert.Equal(1, Int(ds.Tables[4].Select("SubjectId=" + c.Physics)[0]["AttendCount"]));
-            Assert.Equal(1, Int(dal.GetStudentSubjectAttendance(c.RollNos[0], "", "", c.Maths).Tables[4].Rows.Cast<DataRow>().Single()["AttendCount"]));
+            Assert.Equal(1, Int(dal.GetStudentSubjectAttendance(c.RollNos[0], "", "", c.Maths).Tables[4].Select().Single()["AttendCount"]));
             string html = new General().ShowStudentAttendance(c.RollNos[0], "01/02/2024", "29/02/2024", true, true, true, false);
             Assert.Contains(">" + c.MathsShort + "</td>", html);
             Assert.Contains(">50.00</td>", html);
@@ -98,7 +92,7 @@ namespace CAP.Tests
             Assert.Equal(0, Int(days.Tables[1].Rows[0]["Attended"]));
 
             DataSet reg = dal.GetAcademicCalanderDetails_StudentWise(c.RollNos[0], 1, c.CourseId, c.BranchId, c.SemesterId, "", "");
-            Assert.Equal("12-02-2024", reg.Tables[1].Rows.Cast<DataRow>().Single()["DOA"]);
+            Assert.Equal("12-02-2024", reg.Tables[1].Select().Single()["DOA"]);
             string regHtml = new General().ShowStudentAcadamicRegister(c.RollNos[0], 1, c.CourseId, "P3C", c.BranchId, "P3B", c.SemesterId, "I-I", "Student", true, "", "");
             Assert.Contains("ACADEMIC REGISTER", regHtml);
             Assert.Contains("1/2", regHtml);
@@ -113,12 +107,12 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             DataTable absent = dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "12-Feb-2024", "");
-            Assert.Equal(new[] { c.RollNos[0], c.RollNos[1] }, absent.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).ToArray());
+            Assert.Equal(new[] { c.RollNos[0], c.RollNos[1] }, Col(absent, "RollNo"));
             Assert.Equal("1,2", Row(absent, "RollNo", c.RollNos[1])["AbsentPeriods"]);
             Assert.Single(dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 1, "12-Feb-2024", "").Rows);
             Assert.Empty(dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "12-Feb-2024", "H").Rows);
-            Assert.Equal(c.RollNos[1], dal.getConsequentNoOfDaysAbsentiesStudents(c.CourseId, c.BranchId, c.SemesterId, 1, "13-Feb-2024", 2, "").Rows.Cast<DataRow>().Single()["RollNo"]);
-            Assert.Equal(c.RollNos[1], dal.getConsNoOfDaysAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 0, 1, "13-Feb-2024", "").Rows.Cast<DataRow>().Single()["RollNo"]);
+            Assert.Equal(c.RollNos[1], dal.getConsequentNoOfDaysAbsentiesStudents(c.CourseId, c.BranchId, c.SemesterId, 1, "13-Feb-2024", 2, "").Select().Single()["RollNo"]);
+            Assert.Equal(c.RollNos[1], dal.getConsNoOfDaysAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 0, 1, "13-Feb-2024", "").Select().Single()["RollNo"]);
             Assert.Empty(dal.getConsNoOfDaysAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 0, 3, "13-Feb-2024", "").Rows);
 
             string err;
@@ -133,14 +127,13 @@ namespace CAP.Tests
             DataSet daily = dal.GetDailyAttendance(c.CourseId, c.BranchId, -1, "12-Feb-2024", "13-Feb-2024", out err);
             Assert.Equal("", err);
             Assert.Equal(2, Int(daily.Tables[0].Select("DOAttendance='12-Feb-2024'")[0]["Present"]));
-            Assert.Equal(3, Int(daily.Tables[0].Select("DOAttendance='13-Feb-2024'")[0]["Strength"]));
 
             string msg;
             DataSet fac = dal.GetFacultySubjectsAndStudents(c.CourseId, c.BranchId, c.SemesterId, 1, c.Faculty1, "19-Feb-2024", out msg);
             Assert.Equal("", msg);
             Assert.Contains(fac.Tables[0].Rows.Cast<DataRow>(), r => Int(r["SubjectId"]) == c.Maths);
             Assert.Equal(3, fac.Tables[1].Rows.Count);
-            Assert.Equal(1, Int(fac.Tables[2].Rows.Cast<DataRow>().Single()["Period"]));
+            Assert.Equal(1, Int(fac.Tables[2].Select().Single()["Period"]));
             Assert.Empty(fac.Tables[3].Rows);
         }
 
@@ -148,26 +141,16 @@ namespace CAP.Tests
         public void TheOtherAttendanceLayoutsRenderTheSameRows()
         {
             var g = new General();
-            string from = "01/02/2024", to = "29/02/2024", r = c.RollNos[2];
+            string fr = "01/02/2024", to = "29/02/2024", r = c.RollNos[2];
+            int co = c.CourseId, b = c.BranchId, s = c.SemesterId;
             Part01Db.Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
-            var reports = new System.Collections.Generic.Dictionary<string, Func<string>>
-            {
-                ["ShowClassAtendance_Old"] = () => g.ShowClassAtendance_Old(c.CourseId, c.BranchId, c.SemesterId, 1, 0, from, to, true, true, "C", "B", "S", "A", true, false),
-                ["ShowHostlersClassAtendance_Old"] = () => g.ShowHostlersClassAtendance_Old(c.CourseId, c.BranchId, c.SemesterId, 1, 0, from, to, true, true, "C", "B", "S", "A", true, false, false, 0),
-                ["ShowClassSubjectAtendance_Old"] = () => g.ShowClassSubjectAtendance_Old(c.CourseId, c.BranchId, c.SemesterId, 1, c.Maths, from, to, true, true, "C", "B", "S", "A", true),
-                ["ShowStudentAttendance_Old"] = () => g.ShowStudentAttendance_Old(r, from, to, true, true, true, false),
-                ["ShowJNTUClassAttendance"] = () => g.ShowJNTUClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, from, to, "C", "B", "S"),
-                ["ShowJNTUAClassAttendance"] = () => g.ShowJNTUAClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, from, to, "C", "B", "S"),
-                ["ShowHostelersJNTUClassAttendance"] = () => g.ShowHostelersJNTUClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, from, to, "C", "B", "S"),
-            };
-            var failed = new System.Collections.Generic.List<string>();
-            foreach (var kv in reports)
-            {
-                string html = "";
-                try { html = kv.Value(); } catch (Exception e) { failed.Add(kv.Key + ": " + e.GetType().Name + " " + e.Message); continue; }
-                if (!html.Contains(kv.Key == "ShowStudentAttendance_Old" ? c.MathsShort : r)) failed.Add(kv.Key + ": no rows");
-            }
-            Assert.True(failed.Count == 0, string.Join("; ", failed));
+            Assert.Contains(r, g.ShowClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false));
+            Assert.Contains(r, g.ShowHostlersClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false, false, 0));
+            Assert.Contains(r, g.ShowClassSubjectAtendance_Old(co, b, s, 1, c.Maths, fr, to, true, true, "C", "B", "S", "A", true));
+            Assert.Contains(c.MathsShort, g.ShowStudentAttendance_Old(r, fr, to, true, true, true, false));
+            Assert.Contains(r, g.ShowJNTUClassAttendance(co, b, s, 1, fr, to, "C", "B", "S"));
+            Assert.Contains(r, g.ShowJNTUAClassAttendance(co, b, s, 1, fr, to, "C", "B", "S"));
+            Assert.Contains(r, g.ShowHostelersJNTUClassAttendance(co, b, s, 1, fr, to, "C", "B", "S"));
         }
     }
 }

@@ -25,12 +25,13 @@ namespace CAP.Tests
             }
         }
 
-        static void Proc(string name, params object[] nameValues)
+        static void Proc(string name, string path, string db)
         {
             using (var con = new SqlConnection(Master))
             using (var cmd = new SqlCommand(name, con) { CommandType = CommandType.StoredProcedure })
             {
-                for (int i = 0; i < nameValues.Length; i += 2) cmd.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1]);
+                cmd.Parameters.AddWithValue("@DBPath", path);
+                cmd.Parameters.AddWithValue("@dbname", db);
                 con.Open();
                 cmd.ExecuteNonQuery();
             }
@@ -74,16 +75,13 @@ namespace CAP.Tests
             string sfx = Part01Db.Suffix(), scratch = "p6scratch" + sfx, path = "/tmp/p6/college" + sfx + ".bak", lib = "/tmp/p6/library" + sfx + ".bak";
             try
             {
-                Sql("CREATE DATABASE " + scratch);
-                Sql("CREATE TABLE " + scratch + ".tblNotes (Id INT PRIMARY KEY, Note VARCHAR(20))");
-                Sql("CREATE TABLE " + scratch + ".tblLibraryBooks (Id INT PRIMARY KEY, Title VARCHAR(20))");
-                Sql("INSERT INTO " + scratch + ".tblNotes VALUES (1, 'kept'), (2, 'kept too')");
-                Sql("INSERT INTO " + scratch + ".tblLibraryBooks VALUES (1, 'Optics')");
-                Proc("uspDBBackUp", "@DBPath", path, "@dbname", scratch);
-                Proc("uspLibraryBackUp", "@DBPath", lib, "@dbname", scratch);
-                Sql("DELETE FROM " + scratch + ".tblNotes WHERE Id = 2");
-                Sql("UPDATE " + scratch + ".tblNotes SET Note = 'changed'");
-                Sql("DELETE FROM " + scratch + ".tblLibraryBooks");
+                foreach (string sql in new[] { "CREATE DATABASE {0}", "CREATE TABLE {0}.tblNotes (Id INT PRIMARY KEY, Note VARCHAR(20))",
+                    "CREATE TABLE {0}.tblLibraryBooks (Id INT PRIMARY KEY, Title VARCHAR(20))", "INSERT INTO {0}.tblNotes VALUES (1, 'kept'), (2, 'kept too')",
+                    "INSERT INTO {0}.tblLibraryBooks VALUES (1, 'Optics')" }) Sql(string.Format(sql, scratch));
+                Proc("uspDBBackUp", path, scratch);
+                Proc("uspLibraryBackUp", lib, scratch);
+                foreach (string sql in new[] { "DELETE FROM {0}.tblNotes WHERE Id = 2", "UPDATE {0}.tblNotes SET Note = 'changed'", "DELETE FROM {0}.tblLibraryBooks" })
+                    Sql(string.Format(sql, scratch));
 
                 Assert.Equal("", new CAPAdminDAL().LibraryDataRestore(lib));
                 Assert.Equal("Optics", Sql("SELECT Title FROM " + scratch + ".tblLibraryBooks"));

@@ -1,10 +1,34 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using NsCAPDAL;
 
 namespace CAP.Tests
 {
+    /// <summary>Part 6's short helpers over result tables.</summary>
+    public static class P6
+    {
+        public static bool Has(DataTable t, string col, object val) => t.Select().Any(r => r[col].ToString() == val.ToString());
+        public static DataRow Row(DataTable t, string col, object val) => t.Select().Single(r => r[col].ToString() == val.ToString());
+        public static int Int(object v) => Convert.ToInt32(v);
+        public static double Dbl(object v) => Convert.ToDouble(v);
+        public static string[] Col(DataTable t, string col) => t.Select().Select(r => r[col].ToString()).ToArray();
+
+        /// <summary>A DataTable of columns "Name" (text) or "Name:int" / "Name:date" / "Name:double", with rows.</summary>
+        public static DataTable Tbl(string cols, params object[][] rows)
+        {
+            var t = new DataTable();
+            foreach (string c in cols.Split(','))
+            {
+                string[] p = c.Trim().Split(':');
+                t.Columns.Add(p[0], p.Length == 1 ? typeof(string) : p[1] == "int" ? typeof(int) : p[1] == "date" ? typeof(DateTime) : typeof(double));
+            }
+            foreach (object[] r in rows) t.Rows.Add(r);
+            return t;
+        }
+    }
+
     public static class Part06Web
     {
         /// <summary>A request with a session as the site gives it.</summary>

@@ -156,8 +156,13 @@ namespace CAP.Tests
                 Assert.Equal("", old.InsertExternalMarks(tn, m, Credits(), 0, "200", Failed(), 201, "OLD2", 'R', 2015));
                 Assert.Equal("", old.ImportJNTUSupplyMarks(tn, m, Credits(), "delete from " + tn + " where SemesterId=201", 2015));
                 Assert.Equal(2, old.GetAllYearsMarks(200, 200, 200, 2015).Tables[2].Rows.Count);
+                Assert.Equal("", old.UpdateCredits(tn, cr));   // empties the credits table first (its key holds cr's row already)
                 Assert.Equal("OLD900", old.GetStudentsList(2015, 200, 200).Rows[0]["RollNo"]);
                 Assert.Single(old.GetFacultyAnalysis(200, 200, 200, 0, 0, 'S', 2015, out tn).Rows);
+                DataTable fa = Table("SemesterId", "SectionId", "SubjectId", "EmployeeId", "Appeared", "Passed", "PassPercent");
+                fa.Rows.Add(200, 1, 200, null, 1, 1, 100);
+                Assert.Equal("", old.SaveFacultyAnalysys(fa, "tblFacultyAnalysis"));
+                Assert.Equal("", old.SaveFacultyAnalysys(fa, OldDb + ".dbo.tblFacultyAnalysis"));
                 Assert.Equal(0, Part01Db.Int("select count(*) from tblMarksTables where TableName='tblExtMarks_200_200_2015'"));
             }
             finally

@@ -1,0 +1,160 @@
+using System;
+using System.Data;
+using NsCAPDAL;
+using Xunit;
+using static CAP.Tests.Part01Db;
+
+namespace CAP.Tests
+{
+    /// <summary>A category, subcategory, unit and item of the categorised stores, made through the DAL and removed with what refers to them.</summary>
+    public sealed class Part12Item : IDisposable
+    {
+        public readonly string S = Suffix();
+        public int Cat, Sub, Unit, Item;
+        public readonly int Dept = Int("select min(DepartmentId) from tblDepartments");
+
+        public Part12Item(CAPStoresDAL dal)
+        {
+            Assert.Equal("", dal.InsertUpdateDeleteCategory(0, "P12 Cat " + S, "I"));
+            Cat = I(Row(dal.getCategories(), "CatName", "P12 Cat " + S)["CatId"]);
+            Assert.Equal("", dal.InsertUpdateDeleteSubCategory(0, "P12 Sub " + S, Cat, "I"));
+            Sub = I(Row(dal.getSubCategories(Cat), "SubCatName", "P12 Sub " + S)["SubCatId"]);
+            Assert.Equal("", dal.InsertUpdateDeleteUnits(0, "P12 U" + S, "I"));
+            Unit = I(Row(dal.getUnits(), "UnitName", "P12 U" + S)["UnitId"]);
+            Assert.Equal("", dal.InsertUpdateDeleteItems(0, "P12 Item " + S, Cat, Sub, Unit, "I", 12.5));
+            Item = I(Row(dal.getItems(Cat, Sub), "ItemName", "P12 Item " + S)["ItemId"]);
+        }
+
+        public void Dispose()
+        {
+            foreach (string sql in new[] {
+                "delete from tblStoresIssues where ItemId=@p0", "delete from tbldeptconsumes where ConsumptionId in (select ConsumptionId from tbldeptconsumesdetails where ItemId=@p0)",
+                "delete from tblIndents where IndentId in (select IndentId from tblIndentsDetails where ItemId=@p0)",
+                "delete from tblReceipts where ReceiptId in (select ReceiptID from tblReceiptDetails where ItemId=@p0)",
+                "delete from tblPurchaseOrders where POId in (select PurchaseOrderId from tblPurchaseOrderDetails where ItemId=@p0)",
+                "delete from tblCentralStoresStock where ItemId=@p0", "delete from tblstoresopstock where ItemId=@p0", "delete from tblStoresItems where ItemId=@p0" })
+                Exec(sql, Item);
+            Exec("delete from tblSuppliers where SupplierName=@p0", "P12 Sup " + S);
+            Exec("delete from tblStoresSubCategories where CatId=@p0", Cat);
+            Exec("delete from tblStoresCategories where CatId=@p0", Cat);
+            Exec("delete from tblStoresUnits where UnitId=@p0", Unit);
+        }
+    }
+
+    public class Part12PurchaseTests
+    {
+        [Fact]
+        public void SuppliersPurchaseOrdersAndGoodsReceived()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            using (var st = new Part12Item(dal))
+            {
+                string sup = "P12 Sup " + st.S, po = "P" + st.S, from = "01-Jun-2037", to = "30-Jun-2037";
+                Assert.Equal("", dal.InsertUpdateSupplier(0, sup, "Town", "Main Road", "Ravi", "9000", "s@p12.in", "p12.in", st.Cat, 0, 0));
+                int supId = Int("select SupplierId from tblSuppliers where SupplierName=@p0", sup);
+                Assert.StartsWith("Data already existing", dal.InsertUpdateSupplier(0, sup, "", "", "", "", "", "", st.Cat, 0, 0));
+                Assert.Equal("", dal.InsertUpdateSupplier(supId, sup, "City", "Main Road", "Ravi", "9000", "s@p12.in", "p12.in", st.Cat, 0, 0));
+                Assert.Equal("City", Row(dal.GetSuppliers(st.Cat, 0, 0), "SupplierId", supId)["Location"].ToString());
+                Assert.True(Has(dal.GetSuppliers(), "SupplierId", supId));
+                Assert.True(Has(dal.GetItemsBySupplier(supId), "ItemId", st.Item));
+
+                var items = Tbl("PurchaseOrderId:i,ItemId:i,Quantity:i,Rate:d", 0, st.Item, 10, 12.5);
+                Assert.Equal("", dal.InsertUpdatePurchaseOrder(0, st.Dept, po, st.Cat, st.Sub, supId, "05-Jun-2037", items, 125, 0, 5));
+                int poId = Int("select POId from tblPurchaseOrders where PONo=@p0", po);
+                Assert.StartsWith("Duplicate entry", dal.InsertUpdatePurchaseOrder(0, st.Dept, po, st.Cat, st.Sub, supId, "05-Jun-2037", items, 125, 0, 5));
+                Assert.True(Has(dal.GetPurchaseOrderList(st.Dept), "POId", poId));
+                Assert.Equal(10, I(Row(dal.GetPurchaseOrderDetails(poId), "ItemId", st.Item)["Quantity"]));
+                DataSet ds = dal.getPoList(st.Dept);
+                Assert.True(Has(ds.Tables[0], "POId", poId) && Has(ds.Tables[1], "PurchaseOrderId", poId));
+                Assert.True(Has(dal.GetPOListByCategory(st.Cat, 0, st.Item, st.Dept).Tables[0], "POId", poId));
+                Assert.True(Has(dal.GetPOListBySupplierAndItem("PO", supId, st.Item, from, to, st.Dept).Tables[0], "POId", poId));
+                Assert.False(Has(dal.GetPOListBySupplierAndItem("PO", supId, 0, "01-Jul-2037", "31-Jul-2037", st.Dept).Tables[0], "POId", poId));
+                Assert.True(Has(dal.GetPos(), "POId", poId));
+                Assert.True(Has(dal.getItemsBySupplier(supId), "ItemId", st.Item));
+
+                int grn = I(dal.GetMaxGRNNo().Rows[0]["GrnNo"]);
+                var rec = Tbl("ReceiptID:i,ItemId:i,Quantity:i,Rate:d", 0, st.Item, 6, 12.5);
+                Assert.Equal("", dal.InsertUpdateDeptReceipts(0, poId, "B" + st.S, grn, "10-Jun-2037", "DC1", rec, 'D', 75, 0));
+                Assert.True(Has(dal.GetGrnNo(poId), "GrnNo", grn));
+                Assert.Equal(6, I(Row(dal.GetPurchaseOrderDetails(poId), "ItemId", st.Item)["Received"]));
+                ds = dal.GetGrnDetails(poId, st.Dept);
+                Assert.True(Has(ds.Tables[0], "GrnNo", grn) && Has(ds.Tables[1], "ItemId", st.Item));
+                Assert.True(Has(dal.GetReceitsBySupplierItemAndPo(supId, st.Item, st.Dept, poId, from, to, "Receipts").Tables[0], "GrnNo", grn));
+
+                // the central stores' receipt (bill and delivery dates) also adds to the central stock
+                var rec2 = Tbl("ReceiptID:i,ItemId:i,Quantity:i,Rate:d", 0, st.Item, 4, 12.5);
+                Assert.Equal("", dal.InsertUpdateDeptReceipts(0, poId, "C" + st.S, "12-Jun-2037", "DC2", "12-Jun-2037", rec2, 'C', 50, 0));
+                Assert.Equal(10, I(Row(dal.GetPurchaseOrderDetails(poId), "ItemId", st.Item)["Received"]));
+                Assert.Equal(4, Int("select Stock from tblCentralStoresStock where ItemId=@p0", st.Item));
+
+                Assert.StartsWith(InUse, dal.DeleteSupplier(supId));
+                Assert.StartsWith(InUse, dal.DeletePurchaseOrder(poId));
+                Assert.StartsWith(InUse, dal.InsertUpdateDeleteItems(st.Item, "", st.Cat, st.Sub, st.Unit, "D", 0));
+                Exec("delete from tblReceipts where POId=@p0", poId);
+                Assert.Equal("", dal.DeletePurchaseOrder(poId));
+                Assert.False(Has(dal.GetPos(), "POId", poId));
+                Assert.Equal("", dal.DeleteSupplier(supId));
+            }
+        }
+
+        [Fact]
+        public void IndentsIssuesAndConsumption()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            using (var st = new Part12Item(dal))
+            {
+                string today = DateTime.Today.ToString("dd-MMM-yyyy");
+                var lines = Tbl("IndentId:i,ItemId:i,Quantity:i,IssuedQuantity:i,Remarks", 0, st.Item, 5, 0, "P12 lab");
+                Assert.Equal("", dal.InsertUpdateIndent(0, st.Cat, st.Sub, 'G', st.Dept, "15-Jun-2037", lines));
+                int indent = Int("select IndentId from tblIndentsDetails where ItemId=@p0", st.Item);
+                Assert.True(Has(dal.getPendingIndents(), "IndentId", indent));
+                DataSet ds = dal.getIndentsAll("01-Jun-2037", "30-Jun-2037");
+                Assert.True(Has(ds.Tables[0], "IndentId", indent) && Has(ds.Tables[1], "ItemId", st.Item));
+                Assert.True(Has(dal.getIndentsAll(), "IndentId", indent));
+                Assert.True(Has(dal.GetIndentsForIssue(st.Dept, st.Cat, 0), "IndentId", indent));
+                Assert.Equal(5, I(Row(dal.GetIndentDetails(indent), "ItemId", st.Item)["Quantity"]));
+                Assert.True(Has(dal.GetIndentDetailsByDept(st.Dept), "IndentId", indent));
+                Assert.Equal(5d, Convert.ToDouble(Row(dal.getItemsToPlaceIndent(st.Cat, 0, 0, st.Dept).Tables[0], "ItemId", st.Item)["Pending"]));
+                Assert.Equal(62.5, Convert.ToDouble(Row(dal.GetIndentBudgetLimit(st.Dept, 2037).Tables[0], "DepartmentId", st.Dept)["TotalAmount"]), 1);
+
+                Assert.StartsWith("Quantity not available", dal.IssuesToDepartment(indent, st.Item + ",", "3,", "first,"));
+                Assert.Equal("", dal.SaveStocks(st.Item, 10));
+                Assert.Equal("", dal.IssuesToDepartment(indent, st.Item + ",", "3,", "first,"));
+                Assert.Equal(7d, Convert.ToDouble(Row(dal.getItemWiseStock(st.Item), "ItemId", st.Item)["Stock"]));
+                Assert.True(Has(dal.GetIssuesByDeptAndItem(st.Dept, st.Cat, 0, st.Item, today, today), "IndentId", indent));
+                Assert.Equal(3d, Convert.ToDouble(Row(dal.getDeptStocks(st.Cat, 0, 0, st.Dept).Tables[0], "ItemId", st.Item)["Stock"]));
+
+                Assert.Equal("", dal.InsertUpdateDeptConsumption(0, st.Dept, Tbl("ConsumptionId:i,ItemId:i,Quantity:d", 0, st.Item, 1.0)));
+                Assert.Equal(2d, Convert.ToDouble(Row(dal.getDeptStocks(st.Cat, st.Sub, 0, st.Dept).Tables[0], "ItemId", st.Item)["Stock"]));
+                Assert.Equal("", dal.IssuesToDepartment(indent, st.Item + ",", "2,", "rest,"));
+                Assert.False(Has(dal.getPendingIndents(), "IndentId", indent));
+                Assert.Equal(5d, Convert.ToDouble(Row(dal.GetItemsStocks(st.Cat, 0, st.Item).Tables[0], "ItemId", st.Item)["Stock"]));
+            }
+        }
+
+        [Fact]
+        public void DepartmentBudgets()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            int dept = Int("select min(DepartmentId) from tblDepartments");
+            string year = "2037-" + Suffix();
+            try
+            {
+                DataTable b = dal.GetBudgetDetails(year);
+                Assert.Equal(0d, Convert.ToDouble(Row(b, "DepartmentId", dept)["Amount"]));
+                Row(b, "DepartmentId", dept)["Amount"] = 50000;
+                Assert.Equal("", dal.SaveBudgetDetails(year, b));
+                Assert.Equal(50000d, Convert.ToDouble(Row(dal.GetBudgetDetails(year), "DepartmentId", dept)["Amount"]));
+                Assert.True(Has(dal.GetBudgetDetails(""), "BudYear", year));
+                Assert.True(Has(dal.GetIndentBudgetLimit(dept, 2037).Tables[1], "BudYear", year));
+                Row(b, "DepartmentId", dept)["Amount"] = 60000;
+                Assert.Equal("", dal.SaveBudgetDetails(year, b));
+                Assert.Equal(60000d, Convert.ToDouble(Row(dal.GetBudgetDetails(year), "DepartmentId", dept)["Amount"]));
+            }
+            finally { Exec("delete from tblbudgetmaster where BudYear=@p0", year); }
+        }
+    }
+}
