@@ -27,13 +27,13 @@ DROP PROCEDURE IF EXISTS uspgetstudentcheckins//
 CREATE PROCEDURE uspgetstudentcheckins(IN p_courseid INT, IN p_branchid INT, IN p_semesterid INT, IN p_sectionid INT, IN p_fromdate VARCHAR(30), IN p_todate VARCHAR(30))
 BEGIN
   DECLARE v_F DATE DEFAULT DATE(fnToDateTime(p_fromdate));
-  DECLARE v_T DATETIME DEFAULT CAST(DATE(fnToDateTime(p_todate)) AS DATETIME) + INTERVAL 1439 MINUTE;
+  DECLARE v_T DATE DEFAULT DATE(fnToDateTime(p_todate)) + INTERVAL 1 DAY;
   SELECT r.RollNo, r.StudentName, b.ShortName Branch, m.SemesterName Semester, r.SectionId, DATE_FORMAT(k.CHECKTIME, '%d-%b-%Y') CheckDate,
     DATE_FORMAT(k.CHECKTIME, '%h:%i %p') CheckTime, k.CHECKTYPE CheckType
   FROM Checkinout k JOIN tblStudentBioId i ON i.BioId = CAST(k.USERID AS CHAR) JOIN tblRollNumbers r ON r.StudentId = i.StudentId
     JOIN tblBranches b ON b.BranchId = r.BranchId JOIN tblSemesters m ON m.SemesterId = r.SemesterId
   WHERE r.CId = p_courseid AND (p_branchid IS NULL OR r.BranchId = p_branchid) AND (p_semesterid IS NULL OR r.SemesterId = p_semesterid)
-    AND (p_sectionid IS NULL OR r.SectionId = p_sectionid) AND k.CHECKTIME BETWEEN v_F AND v_T ORDER BY r.RollNo, k.CHECKTIME;
+    AND (p_sectionid IS NULL OR r.SectionId = p_sectionid) AND k.CHECKTIME >= v_F AND k.CHECKTIME < v_T ORDER BY r.RollNo, k.CHECKTIME;
 END//
 -- an exam fee receipt: each semester paid for (a supplementary one with its subjects)
 DROP PROCEDURE IF EXISTS uspgetexamregistrationdetails//

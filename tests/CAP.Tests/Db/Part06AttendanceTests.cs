@@ -143,7 +143,7 @@ namespace CAP.Tests
             var g = new General();
             string fr = "01/02/2024", to = "29/02/2024", r = c.RollNos[2];
             int co = c.CourseId, b = c.BranchId, s = c.SemesterId;
-            Part01Db.Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
+            Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
             Assert.Contains(r, g.ShowClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false));
             Assert.Contains(r, g.ShowHostlersClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false, false, 0));
             Assert.Contains(r, g.ShowClassSubjectAtendance_Old(co, b, s, 1, c.Maths, fr, to, true, true, "C", "B", "S", "A", true));

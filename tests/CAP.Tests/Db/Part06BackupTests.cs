@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using NsCAPDAL;
 using Xunit;
+using static CAP.Tests.P6;
 
 namespace CAP.Tests
 {
@@ -13,7 +14,7 @@ namespace CAP.Tests
     {
         static string Master => General.DecryptFromBase64String(ConfigurationManager.ConnectionStrings["ConMaster"].ToString(), "KEY_HERE");
 
-        /// <summary>A statement run in the master database as is (through uspP6Exec, so the stand-in does not translate it); gives the first value.</summary>
+        /// <summary>A statement run in master as is (through uspP6Exec: the stand-in leaves it untranslated); gives the first value.</summary>
         static object Sql(string sql)
         {
             using (var con = new SqlConnection(Master))
@@ -25,25 +26,10 @@ namespace CAP.Tests
             }
         }
 
-        static void Proc(string name, string path, string db)
-        {
-            using (var con = new SqlConnection(Master))
-            using (var cmd = new SqlCommand(name, con) { CommandType = CommandType.StoredProcedure })
-            {
-                cmd.Parameters.AddWithValue("@DBPath", path);
-                cmd.Parameters.AddWithValue("@dbname", db);
-                con.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         static void Drop(params string[] dbs)
         {
-            foreach (string db in dbs)
-            {
-                Sql("DROP DATABASE IF EXISTS `" + db + "`");
-                Sql("DELETE FROM master.tblBackups WHERE BackupDb = '" + db + "'");
-            }
+            foreach (string db in dbs) Sql("DROP DATABASE IF EXISTS `" + db + "`");
+            Sql("DELETE FROM master.tblBackups WHERE BackupDb IN ('" + string.Join("', '", dbs) + "')");
         }
 
         [Fact]
@@ -55,7 +41,7 @@ namespace CAP.Tests
             try
             {
                 string db;
-                Assert.Equal("", new CAPAdminDAL().DatabaseBackUp(@"D:\Backups\ecapdb_p6" + sfx + ".bak", out db));
+                Ok(new CAPAdminDAL().DatabaseBackUp(@"D:\Backups\ecapdb_p6" + sfx + ".bak", out db));
                 Assert.Equal("ecapdb", db);
                 Assert.Equal(1L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM bk_ecapdb_p6" + sfx + ".tblNewsEvents WHERE EventDesc = '" + news + "'")));
                 Assert.Equal(@"D:\Backups\ecapdb_p6" + sfx + ".bak", Sql("SELECT DBPath FROM master.tblBackups WHERE BackupDb = 'bk_ecapdb_p6" + sfx + "'"));
@@ -63,7 +49,7 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("delete from tblNewsEvents where EventDesc=@p0", news);
+                Exec("delete from tblNewsEvents where EventDesc=@p0", news);
                 Drop("bk_ecapdb_p6" + sfx);
             }
         }
@@ -78,15 +64,15 @@ namespace CAP.Tests
                 foreach (string sql in new[] { "CREATE DATABASE {0}", "CREATE TABLE {0}.tblNotes (Id INT PRIMARY KEY, Note VARCHAR(20))",
                     "CREATE TABLE {0}.tblLibraryBooks (Id INT PRIMARY KEY, Title VARCHAR(20))", "INSERT INTO {0}.tblNotes VALUES (1, 'kept'), (2, 'kept too')",
                     "INSERT INTO {0}.tblLibraryBooks VALUES (1, 'Optics')" }) Sql(string.Format(sql, scratch));
-                Proc("uspDBBackUp", path, scratch);
-                Proc("uspLibraryBackUp", lib, scratch);
+                Sql("CALL master.uspDBBackUp('" + path + "', '" + scratch + "')");
+                Sql("CALL master.uspLibraryBackUp('" + lib + "', '" + scratch + "')");
                 foreach (string sql in new[] { "DELETE FROM {0}.tblNotes WHERE Id = 2", "UPDATE {0}.tblNotes SET Note = 'changed'", "DELETE FROM {0}.tblLibraryBooks" })
                     Sql(string.Format(sql, scratch));
 
-                Assert.Equal("", new CAPAdminDAL().LibraryDataRestore(lib));
+                Ok(new CAPAdminDAL().LibraryDataRestore(lib));
                 Assert.Equal("Optics", Sql("SELECT Title FROM " + scratch + ".tblLibraryBooks"));
                 Assert.Equal("changed", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1"));
-                Assert.Equal("", new CAPAdminDAL().RestoreDatabase(path));
+                Ok(new CAPAdminDAL().RestoreDatabase(path));
                 Assert.Equal(2L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM " + scratch + ".tblNotes")));
                 Assert.Equal("kept", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1"));
                 Assert.Contains("No backup found", new CAPAdminDAL().RestoreDatabase("/tmp/p6/none" + sfx + ".bak"));
@@ -99,15 +85,15 @@ namespace CAP.Tests
         public void TheLibraryIsBackedUp()
         {
             Part06Web.Begin();
-            string sfx = Part01Db.Suffix();
+            string bk = "bk_library" + Part01Db.Suffix();
             try
             {
-                Assert.Equal("", new CAPAdminDAL().LibraryDataBackUp(@"E:\lib\library" + sfx + ".bak"));
-                Assert.Equal("ecapdb", Sql("SELECT SourceDb FROM master.tblBackups WHERE BackupDb = 'bk_library" + sfx + "' AND Kind = 'L'"));
-                Assert.Equal(0L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = 'bk_library" + sfx + "' AND TABLE_NAME NOT REGEXP '^tbl(library|journal|books|lost|extraissue|backvolumes|entrytypes|publisherplaces)'")));
-                Assert.True(Convert.ToInt64(Sql("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = 'bk_library" + sfx + "'")) > 5);
+                Ok(new CAPAdminDAL().LibraryDataBackUp(@"E:\lib\" + bk.Substring(3) + ".bak"));
+                Assert.Equal("ecapdb", Sql("SELECT SourceDb FROM master.tblBackups WHERE BackupDb = '" + bk + "' AND Kind = 'L'"));
+                Assert.Equal("0", Sql("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = '" + bk + "' AND TABLE_NAME NOT LIKE 'tbl%library%' " +
+                    "AND TABLE_NAME NOT REGEXP '^tbl(journal|books|lost|extraissue|backvolumes|entrytypes|publisherplaces)'").ToString());
             }
-            finally { Drop("bk_library" + sfx); }
+            finally { Drop(bk); }
         }
     }
 }

@@ -20,11 +20,11 @@ namespace CAP.Tests
             name += " " + f.Sfx;
             f.Cleanup.Add("delete from tblRevenueHeads where RevenueName='" + name + "'");
             f.Cleanup.Insert(0, "delete from tblFeeTypes where RevenueId=(select RevenueId from tblRevenueHeads where RevenueName='" + name + "')");
-            Part01Db.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
+            Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
                 "select RevenueId from tblRevenueHeads) t where not exists (select 1 from tblRevenueHeads u where u.RevenueId = t.RevenueId + 1)", name);
-            int rev = Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
-            Assert.Equal("", new CAPAdminDAL().InsertUpdateFeeTypes('I', 0, f.Cls.CourseId, amount, 10, f.Cls.Year1, 0, 'S', rev, 'A', 2023, 0));
-            feeType = Part01Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
+            int rev = Q("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
+            Ok(new CAPAdminDAL().InsertUpdateFeeTypes('I', 0, f.C, amount, 10, f.Y, 0, 'S', rev, 'A', 2023, 0));
+            feeType = Q("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
             return rev;
         }
 
@@ -33,12 +33,12 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             DataTable dates = Tbl("SemesterFeeId:int,CourseId:int,YearId:int,FeeTypeId:int,DueDate:date,Batch:int",
-                new object[] { 0, f.Cls.CourseId, f.Cls.Year1, feeType, new DateTime(2023, 9, 15), 2023 });
-            Assert.Equal("", dal.ApplyStudentsFees(f.Cls.CourseId, f.Cls.Year1, 2023, dates, feeType.ToString(), 2023));
-            DataTable fees = Tbl("RevenueId:int,YearId:int,PayingAmount:double,FineAmount:double", new object[] { rev, f.Cls.Year1, 30000, 0 });
+                new object[] { 0, f.C, f.Y, feeType, new DateTime(2023, 9, 15), 2023 });
+            Ok(dal.ApplyStudentsFees(f.C, f.Y, 2023, dates, feeType.ToString(), 2023));
+            DataTable fees = Tbl("RevenueId:int,YearId:int,PayingAmount:double,FineAmount:double", new object[] { rev, f.Y, 30000, 0 });
             fees.TableName = "TblFees";
             string receipt;
-            Assert.Equal("", dal.InsertFeePaymentDetails(roll, date, payMethod, 0, ddNo, "Main Branch", date, "SBI", out receipt, fees, "", true, 1, 0, "first term"));
+            Ok(dal.InsertFeePaymentDetails(roll, date, payMethod, 0, ddNo, "Main Branch", date, "SBI", out receipt, fees, "", true, 1, 0, "first term"));
             return receipt;
         }
 
@@ -52,7 +52,7 @@ namespace CAP.Tests
             string receipt = ChargeAndPay(ft, rev, roll, "10-Oct-2023", "DD", dd);
 
             // defaulters: both owe the course fee past its due date (one in part)
-            DataSet def = dal.GetFeeDefaultersNew(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, 'A', ft);
+            DataSet def = dal.GetFeeDefaultersNew(f.C, f.B, f.S, 0, 'A', ft);
             Assert.Equal(new[] { 10000.0, 40000.0 }, new[] { roll, roll2 }.Select(r => Dbl(Row(def.Tables[0], "RollNo", r)["Balance"])).ToArray());
             Assert.Equal(2, Int(def.Tables[1].Rows[0]["NoOfStudents"]));
 
@@ -75,14 +75,14 @@ namespace CAP.Tests
             Assert.True(Dbl(Row(staff.Tables[0], "UserId", 1)["Amount"]) >= 30000 && Has(staff.Tables[1], "ReceiptNo", receipt));
 
             // last year's library fee entered for the class: "-" leaves a student out; saved again it takes the new amount
-            DataSet prev = dal.GetPreviousFeeDues(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, f.Cls.Year1);
+            DataSet prev = dal.GetPreviousFeeDues(f.C, f.B, f.S, 0, f.Y);
             Assert.True(Has(prev.Tables[0], "RollNo", roll2) && Has(prev.Tables[1], "FeeTypeId", libFt));
-            Assert.Equal("", dal.SavePreviousDues(new[] { sid, sid2 }, f.Cls.Year1, new[] { libFt }, new[] { "1500", "-" }));
-            Assert.Equal("", dal.SavePreviousDues(new[] { sid, 0 }, f.Cls.Year1, new[] { libFt }, new[] { "1800", "-" }));
-            DataTable dues = dal.GetPreviousFeeDues(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, f.Cls.Year1).Tables[2];
+            Ok(dal.SavePreviousDues(new[] { sid, sid2 }, f.Y, new[] { libFt }, new[] { "1500", "-" }));
+            Ok(dal.SavePreviousDues(new[] { sid, 0 }, f.Y, new[] { libFt }, new[] { "1800", "-" }));
+            DataTable dues = dal.GetPreviousFeeDues(f.C, f.B, f.S, 0, f.Y).Tables[2];
             Assert.Equal(1800.0, Dbl(dues.Select("StudentId=" + sid + " and RevenueId=" + lib)[0]["Amount"]));
             Assert.Empty(dues.Select("StudentId=" + sid2 + " and RevenueId=" + lib));
-            Assert.Contains("Index was outside", dal.SavePreviousDues(new[] { sid }, f.Cls.Year1, new[] { libFt, ft }, new[] { "100" }));
+            Assert.Contains("Index was outside", dal.SavePreviousDues(new[] { sid }, f.Y, new[] { libFt, ft }, new[] { "100" }));
         }
 
         [Fact]
@@ -93,29 +93,29 @@ namespace CAP.Tests
             string roll, ar = "AR" + f.Sfx, vr = "VR" + f.Sfx, today = DateTime.Today.ToString("dd-MMM-yyyy");
             int sid = f.Student("X1", out roll);
             string receipt = ChargeAndPay(ft, rev, roll, "12-Oct-2023", "CA", "");
-            Func<double> balance = () => Dbl(Part01Db.Scalar("select Amount - AmountPaid from tblFeesDues where StudentId=@p0 and RevenueId=@p1", sid, rev));
+            Func<double> balance = () => Dbl(Scalar("select Amount - AmountPaid from tblFeesDues where StudentId=@p0 and RevenueId=@p1", sid, rev));
             DataRow line = dal.GetAccountTransactions('R', "12-Oct-2023", "12-Oct-2023", roll, "").Select().Single();
             int slno = Int(line["SlNo"]);
             Assert.Equal("F", line["TransTableType"]);
-            Assert.Equal("", dal.UpdateAccountReceipt(slno, sid, 25000, "13-Oct-2023", "CH", 0, "CH1", "Main", "13-Oct-2023", "cheque", 1, "F", 1, "amount typed wrong"));
+            Ok(dal.UpdateAccountReceipt(slno, sid, 25000, "13-Oct-2023", "CH", 0, "CH1", "Main", "13-Oct-2023", "cheque", 1, "F", 1, "amount typed wrong"));
             Assert.Equal(15000.0, balance());
             Assert.Equal(25000.0, Dbl(dal.GetAccountTransactions('R', "13-Oct-2023", "13-Oct-2023", "", receipt).Select().Single()["Amount"]));
             Assert.Empty(dal.GetAccountTransactions('E', "13-Oct-2023", "13-Oct-2023", roll, "").Rows);
 
             // an account receipt and an expenditure, as the receipt and expenditure screens leave them
-            Part01Db.Exec("insert into tblAccReceipts (ReceiptNo, RevenueId, Amount, DOP, PayMethod, ReceivedFrom) values (@p0, @p1, 500, '2023-10-13', 'CA', 'Visitor')", ar, rev);
-            Part01Db.Exec("insert into tblAccExpenditures (VoucherNo, ExpenditureId, Amount, DOP, PayMethod, PaidTo) values (@p0, 1, 900, '2023-10-13', 'CA', 'Plumber')", vr);
+            Exec("insert into tblAccReceipts (ReceiptNo, RevenueId, Amount, DOP, PayMethod, ReceivedFrom) values (@p0, @p1, 500, '2023-10-13', 'CA', 'Visitor')", ar, rev);
+            Exec("insert into tblAccExpenditures (VoucherNo, ExpenditureId, Amount, DOP, PayMethod, PaidTo) values (@p0, 1, 900, '2023-10-13', 'CA', 'Plumber')", vr);
             f.Cleanup.Insert(0, "delete from tblAccReceipts where ReceiptNo='" + ar + "'");
             f.Cleanup.AddRange(new[] { "delete from tblAccExpenditures where VoucherNo='" + vr + "'", "delete from tblAccountsHistory where RefNo in ('" + receipt + "', '" + ar + "', '" + vr + "')" });
             int acc = Int(dal.GetAccountTransactions('R', "13-Oct-2023", "13-Oct-2023", "", ar).Rows[0]["SlNo"]);
             int exp = Int(dal.GetAccountTransactions('E', "13-Oct-2023", "13-Oct-2023", "", vr).Rows[0]["SlNo"]);
-            Assert.Equal("", dal.UpdateAccountReceipt(acc, rev, 600, "13-Oct-2023", "CA", 0, "", "", "", "hall rent", 0, "A", 1, "short by 100"));
-            Assert.Equal("", dal.UpdateAccountExpenditure(exp, 950, "14-Oct-2023", "CA", 0, "", "", "", "repairs", 'E', 0));
+            Ok(dal.UpdateAccountReceipt(acc, rev, 600, "13-Oct-2023", "CA", 0, "", "", "", "hall rent", 0, "A", 1, "short by 100"));
+            Ok(dal.UpdateAccountExpenditure(exp, 950, "14-Oct-2023", "CA", 0, "", "", "", "repairs", 'E', 0));
             Assert.Equal(950.0, Dbl(dal.GetAccountTransactions('E', "14-Oct-2023", "14-Oct-2023", "", vr).Rows[0]["Amount"]));
-            Assert.Equal("", dal.DeleteAccountReceipt(acc, "A", rev, 0, 1, "duplicate"));
-            Assert.Equal("", dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
+            Ok(dal.DeleteAccountReceipt(acc, "A", rev, 0, 1, "duplicate"));
+            Ok(dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
             Assert.StartsWith("No such expenditure", dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
-            Assert.Equal("", dal.DeleteAccountReceipt(slno, "F", sid, 0, 1, "paid by mistake"));
+            Ok(dal.DeleteAccountReceipt(slno, "F", sid, 0, 1, "paid by mistake"));
             Assert.Equal(40000.0, balance());
 
             DataTable hist = dal.GetAccountTransactionsHistory('R', today, today);

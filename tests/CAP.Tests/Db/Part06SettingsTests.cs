@@ -19,23 +19,23 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string roll;
             f.Student("W1", out roll);
-            int b = f.Cls.BranchId, s = f.Cls.Sem1;
+            int b = f.B, s = f.S;
             string del = "delete from tblfeedbacksettings where branchid=" + b + " and semesterid=" + s, today = DateTime.Today.ToString("dd-MMM-yyyy");
             f.Cleanup.Insert(0, del);
             DataTable win = Tbl("BranchId:int,SemesterId:int,Term:int,FromDate,ToDate", new object[] { b, s, 1, "01-Jan-2020", "31-Jan-2020" },
                 new object[] { b, s, 2, today, DateTime.Today.AddDays(10).ToString("dd-MMM-yyyy") });
-            Assert.Equal("", dal.SaveFeedbackSettings(del, win, s.ToString()));
-            Assert.Equal("31-Jan-2020", dal.GetFeedbackSettings(f.Cls.CourseId).Select("Term=1")[0]["ToDate"]);
+            Ok(dal.SaveFeedbackSettings(del, win, s.ToString()));
+            Assert.Equal("31-Jan-2020", dal.GetFeedbackSettings(f.C).Select("Term=1")[0]["ToDate"]);
             DataTable mine = dal.GetFeedbackSettings(roll);
             Assert.Equal(1, Int(mine.Select("Term=2")[0]["Open"]));
             // overlapping terms and a window ending before it starts are refused; the old windows stay
             win.Rows.Add(b, s, 3, "15-Jan-2020", "20-Feb-2020");
             Assert.Contains("overlap", dal.SaveFeedbackSettings(del, win, s.ToString()));
             Assert.Contains("must not be after", dal.UpdateFeedbackSetting(b, s, 1, "10-Feb-2020", "01-Feb-2020"));
-            Assert.Equal("", dal.UpdateFeedbackSetting(b, s, 1, "01-Feb-2020", "10-Feb-2020"));
-            Assert.Equal("10-Feb-2020", dal.GetFeedbackSettings(f.Cls.CourseId).Select("Term=1")[0]["ToDate"]);
-            Assert.Equal("", dal.DeleteFeedbackSetting(b, s, 1));
-            Assert.Single(dal.GetFeedbackSettings(f.Cls.CourseId).Rows);
+            Ok(dal.UpdateFeedbackSetting(b, s, 1, "01-Feb-2020", "10-Feb-2020"));
+            Assert.Equal("10-Feb-2020", dal.GetFeedbackSettings(f.C).Select("Term=1")[0]["ToDate"]);
+            Ok(dal.DeleteFeedbackSetting(b, s, 1));
+            Assert.Single(dal.GetFeedbackSettings(f.C).Rows);
         }
 
         [Fact]
@@ -45,27 +45,27 @@ namespace CAP.Tests
             string r1, r2, q = "Explains clearly " + f.Sfx;
             f.Student("B1", out r1); f.Student("B2", out r2);
             int emp = f.Employee("Lecturer"), posted;
-            Assert.Equal("", dal.InsertUpdateSubject(0, "FB" + f.Sfx, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, "Maths " + f.Sfx, 'T', 3, 4, "FM" + f.Sfx, 5, 0, "", 0,
+            Ok(dal.InsertUpdateSubject(0, "FB" + f.Sfx, f.C, f.B, f.S, "Maths " + f.Sfx, 'T', 3, 4, "FM" + f.Sfx, 5, 0, "", 0,
                 30, 12, 30, 12, 70, 28, 100, 40, 1));
-            int subject = Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0", "FB" + f.Sfx);
-            Part01Db.Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 1)", q);
-            int qid = Part01Db.Int("select QuestionId from tblFeedbackQuestions where Question=@p0", q), serial = Part01Db.Int("select ifnull(max(SerialNo), 0) + 1 from tblStudentFeedbackMaster");
+            int subject = Q("select SubjectId from tblSubjects where SubjectCode=@p0", "FB" + f.Sfx);
+            Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 1)", q);
+            int qid = Q("select QuestionId from tblFeedbackQuestions where Question=@p0", q), serial = Q("select ifnull(max(SerialNo), 0) + 1 from tblStudentFeedbackMaster");
             f.Cleanup.AddRange(new[] { "delete from tblSubjects where SubjectId=" + subject, "delete from tblStudentFeedback where QuestionId=" + qid,
                 "delete from tblStudentFeedbackMaster where EmployeeId=" + emp, "delete from tblFeedbackQuestions where QuestionId=" + qid });
-            Part01Db.Exec("insert into tblStudentFeedbackMaster values (@p0, @p1, @p2, @p3, 1, 1, now())", serial, r1, emp, subject);
-            Part01Db.Exec("insert into tblStudentFeedback values (@p0, @p1, 1)", serial, qid);
+            Exec("insert into tblStudentFeedbackMaster values (@p0, @p1, @p2, @p3, 1, 1, now())", serial, r1, emp, subject);
+            Exec("insert into tblStudentFeedback values (@p0, @p1, 1)", serial, qid);
 
-            DataSet cls = dal.GetClassFeedback(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1, 1);
+            DataSet cls = dal.GetClassFeedback(f.C, f.B, f.S, 1, 1);
             Assert.Equal(1, Int(Row(cls.Tables[0], "EmployeeId", emp)["NoOfStudents"]));
             Assert.Equal(1, Int(cls.Tables[3].Select("QuestionId=" + qid + " and GradeId=1")[0]["NoOfStudents"]));
-            Assert.Equal(100.0, Dbl(Row(dal.GetFeedbackByDepartment(f.Cls.DepartmentId, 1), "EmployeeId", emp)["Percentage"]));
-            DataTable list = dal.GetFeedbackStudentsList(f.Cls.BranchId, f.Cls.Sem1, 1, 1);
+            Assert.Equal(100.0, Dbl(Row(dal.GetFeedbackByDepartment(f.D, 1), "EmployeeId", emp)["Percentage"]));
+            DataTable list = dal.GetFeedbackStudentsList(f.B, f.S, 1, 1);
             Assert.Equal("Posted", Row(list, "RollNo", r1)["Status"]);
             Assert.True(Has(dal.GetFeedbackCategories(), "CategoryName", "Activities"));
-            Part01Db.Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 2)", "Sports " + f.Sfx);
-            int act = Part01Db.Int("select QuestionId from tblFeedbackQuestions where Question=@p0", "Sports " + f.Sfx);
+            Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 2)", "Sports " + f.Sfx);
+            int act = Q("select QuestionId from tblFeedbackQuestions where Question=@p0", "Sports " + f.Sfx);
             f.Cleanup.InsertRange(0, new[] { "delete from tblActivityFeedback where QuestionId=" + act, "delete from tblFeedbackQuestions where QuestionId=" + act });
-            Part01Db.Exec("insert into tblActivityFeedback values (@p0, @p1, 2, 1, now())", r1, act);
+            Exec("insert into tblActivityFeedback values (@p0, @p1, 2, 1, now())", r1, act);
             Assert.Equal(1, Int(dal.GetGeneralActivityFeedbackReport(1).Select("QuestionId=" + act + " and GradeId=2")[0]["NoOfStudents"]));
             Assert.True(Has(dal.GetFeedbackActivities(), "ActivityId", act));
             Assert.Equal(3, dal.GetStudentFeedback(emp, subject, 1, 1, out posted).Tables.Count);
@@ -81,15 +81,15 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string c = "Caste " + f.Sfx, like = "(select CasteId from (select CasteId from tblCastes where CasteName like '%" + f.Sfx + "') x)";
             f.Cleanup.InsertRange(0, new[] { "delete from tblCastes where ParentId in " + like, "delete from tblCastes where CasteId in " + like });
-            Assert.Equal("", dal.InsertUpdateCaste(0, c));
+            Ok(dal.InsertUpdateCaste(0, c));
             Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCaste(0, c));
             int id = Int(Row(dal.GetCastes(), "CasteName", c)["CasteId"]);
-            Assert.Equal("", dal.InsertUpdateCaste(0, "Sub " + f.Sfx, id));
+            Ok(dal.InsertUpdateCaste(0, "Sub " + f.Sfx, id));
             int sub = Int(Row(dal.GetCastes(id), "CasteName", "Sub " + f.Sfx)["CasteId"]);
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteCaste(id));
-            Assert.Equal("", dal.InsertUpdateCaste(sub, "Sub caste " + f.Sfx, id));
-            Assert.Equal("", dal.DeleteCaste(sub));
-            Assert.Equal("", dal.DeleteCaste(id));
+            Ok(dal.InsertUpdateCaste(sub, "Sub caste " + f.Sfx, id));
+            Ok(dal.DeleteCaste(sub));
+            Ok(dal.DeleteCaste(id));
             Assert.False(Has(dal.GetCastes(), "CasteId", id));
         }
 
@@ -98,28 +98,28 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             string roll;
-            int sid = f.Student("M1", out roll), b = f.Cls.BranchId, s = f.Cls.Sem1, c = f.Cls.CourseId;
+            int sid = f.Student("M1", out roll), b = f.B, s = f.S, c = f.C;
             Assert.True(Has(dal.GetMBAElectiveAreas(), "ElectiveArea", "Finance"));
             f.Cleanup.InsertRange(0, new[] { "delete from tblMBASpecializations where Specialization like '%" + f.Sfx + "'", "delete from tblMBABatchElectives where BranchId=" + b });
-            Assert.Equal("", dal.SaveMBASpecialization(0, "Banking " + f.Sfx, 1, 2));
+            Ok(dal.SaveMBASpecialization(0, "Banking " + f.Sfx, 1, 2));
             Assert.Equal("Duplicate data not allowed..", dal.SaveMBASpecialization(0, "Banking " + f.Sfx, 1, 3));
             int sp = Int(Row(dal.GetMBASpecializations(1), "Specialization", "Banking " + f.Sfx)["SerialNo"]);
-            Assert.Equal("", dal.SaveMBASpecialization(sp, "Banking and Insurance " + f.Sfx, 1, 2));
-            Assert.Equal("", dal.DeleteMBASpecialization(sp));
+            Ok(dal.SaveMBASpecialization(sp, "Banking and Insurance " + f.Sfx, 1, 2));
+            Ok(dal.DeleteMBASpecialization(sp));
             Assert.False(Has(dal.GetMBASpecializations(1), "SerialNo", sp));
 
             DataTable offered = Tbl("CourseId:int,Batch:int,BranchId:int,SemesterId:int,ElectiveId:int", new object[] { c, 2023, b, s, 1 }, new object[] { c, 2023, b, s, 2 });
             string del = "delete from tblMBABatchElectives where Batch=2023 and BranchId=" + b + " and SemesterId=" + s;
-            Assert.Equal("", dal.SaveBatchElectives(del, offered));
+            Ok(dal.SaveBatchElectives(del, offered));
             Assert.Equal(2, dal.GetBatchElectives(c, 2023, s, b).Rows.Count);
             Assert.Equal(2, dal.GetBatchElectives(c, s, b).Rows.Count);
             DataTable chosen = Tbl("StudentId:int,SemesterId:int,ElectiveId:int", new object[] { sid, s, 2 });
-            Assert.Equal("", dal.SaveStudentsElectives(b, s, chosen));
+            Ok(dal.SaveStudentsElectives(b, s, chosen));
             DataSet ds = dal.GetStudentsElectives(c, 2023, b, s);
             Assert.True(Has(ds.Tables[0], "RollNo", roll));
             Assert.Equal(2, ds.Tables[1].Rows.Count);
             Assert.Equal("Marketing", Row(ds.Tables[2], "StudentId", sid)["ElectiveArea"]);
-            Assert.Equal("", dal.SaveBatchElectives(del, offered.Clone()));
+            Ok(dal.SaveBatchElectives(del, offered.Clone()));
             Assert.Empty(dal.GetBatchElectives(c, 2023, s, b).Rows);
         }
 
@@ -129,13 +129,13 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string n = "Results out " + f.Sfx;
             f.Cleanup.Add("delete from tblNewsEvents where EventDesc like '%" + f.Sfx + "'");
-            Assert.Equal("", dal.InsertUpdateDeleteNewsEvent(0, n, "I"));
+            Ok(dal.InsertUpdateDeleteNewsEvent(0, n, "I"));
             int id = Int(Row(dal.GetNewsEvents(), "EventDesc", n)["SerialNo"]);
-            Assert.Equal("", dal.InsertUpdateDeleteNewsEvent(id, "Semester " + n, "U"));
+            Ok(dal.InsertUpdateDeleteNewsEvent(id, "Semester " + n, "U"));
             string html = General.getNewsAndEvents();
             Assert.StartsWith("<marquee", html);
             Assert.Contains("Semester " + n, html);
-            Assert.Equal("", dal.InsertUpdateDeleteNewsEvent(id, "", "D"));
+            Ok(dal.InsertUpdateDeleteNewsEvent(id, "", "D"));
             Assert.False(Has(dal.GetNewsEvents(), "SerialNo", id));
         }
 
@@ -144,10 +144,10 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             string roll;
-            int sid = f.Student("S1", out roll), id, other, c = f.Cls.CourseId, b = f.Cls.BranchId, s = f.Cls.Sem1;
+            int sid = f.Student("S1", out roll), id, other, c = f.C, b = f.B, s = f.S;
             f.Cleanup.Insert(0, "delete from tblResources where ResTitle like '%" + f.Sfx + "'");
-            Assert.Equal("", dal.saveResource("Unit 1 notes " + f.Sfx, 1, "7", c, b, "u1.pdf", out id, s));
-            Assert.Equal("", dal.saveResource("Old papers " + f.Sfx, 2, "8", c, 0, "qp.zip", out other, -1));
+            Ok(dal.saveResource("Unit 1 notes " + f.Sfx, 1, "7", c, b, "u1.pdf", out id, s));
+            Ok(dal.saveResource("Old papers " + f.Sfx, 2, "8", c, 0, "qp.zip", out other, -1));
             Assert.True(id > 0 && other > id);
             Assert.True(Has(dal.getResources(c, b, 1, s), "ResourceId", id));
             Assert.True(Has(dal.getResources(c, b, 2, s), "ResourceId", other));
@@ -157,7 +157,7 @@ namespace CAP.Tests
             var ddl = new System.Web.UI.WebControls.DropDownList();
             new General().FillResourceTypes(ddl, "0", "--Select--", "");
             Assert.Equal(new[] { "--Select--", "Lecture Notes" }, ddl.Items.Cast<System.Web.UI.WebControls.ListItem>().Take(2).Select(i => i.Text).ToArray());
-            Assert.Equal("", dal.DeleteResources(id));
+            Ok(dal.DeleteResources(id));
             Assert.False(Has(dal.getResources(sid, 0, ""), "ResourceId", id));
         }
 
@@ -167,15 +167,15 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string code = "AG" + f.Sfx, roll;
             f.Cleanup.Add("delete from tblAgents where AgentCode='" + code + "'");
-            Assert.Equal("", dal.InsertUpdateAgent(0, code, "Agent " + f.Sfx, "Guntur", "9000000011", ""));
+            Ok(dal.InsertUpdateAgent(0, code, "Agent " + f.Sfx, "Guntur", "9000000011", ""));
             Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateAgent(0, code, "Other", "", "", ""));
             int id = Int(Row(dal.GetAgents(), "AgentCode", code)["AgentId"]), sid = f.Student("G1", out roll);
-            Assert.Equal("", dal.InsertUpdateAgent(id, code, "Agent Rao " + f.Sfx, "Vijayawada", "9000000011", "9000000012"));
-            Part01Db.Exec("update tblStudents set AgentId=@p0 where StudentId=@p1", id, sid);
-            Assert.True(Has(dal.GetAgentStudents(f.Cls.CourseId, 0, 0, id), "RollNo", roll));
+            Ok(dal.InsertUpdateAgent(id, code, "Agent Rao " + f.Sfx, "Vijayawada", "9000000011", "9000000012"));
+            Exec("update tblStudents set AgentId=@p0 where StudentId=@p1", id, sid);
+            Assert.True(Has(dal.GetAgentStudents(f.C, 0, 0, id), "RollNo", roll));
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteAgent(id));
-            Part01Db.Exec("update tblStudents set AgentId=null where StudentId=@p0", sid);
-            Assert.Equal("", dal.DeleteAgent(id));
+            Exec("update tblStudents set AgentId=null where StudentId=@p0", sid);
+            Ok(dal.DeleteAgent(id));
             Assert.False(Has(dal.GetAgents(), "AgentId", id));
         }
 
@@ -188,26 +188,26 @@ namespace CAP.Tests
             try
             {
                 Assert.StartsWith("To year must be after", dal.SaveAcadamicYear(2024, 2024));
-                Assert.Equal("", dal.SaveAcadamicYear(2024, 2025));
+                Ok(dal.SaveAcadamicYear(2024, 2025));
                 dal.GetAcadamicYear(out a, out b);
                 Assert.Equal(new[] { 2024, 2025 }, new[] { a, b });
             }
             finally { if (from > 0) dal.SaveAcadamicYear(from, to); }
-            Assert.Equal("", dal.UpdateLicEndDate("31-Mar-2030"));
-            Assert.Equal("31-Mar-2030", Part01Db.Scalar("select LicenseEndDate from tblLicense"));
+            Ok(dal.UpdateLicEndDate("31-Mar-2030"));
+            Assert.Equal("31-Mar-2030", Scalar("select LicenseEndDate from tblLicense"));
 
-            int c = f.Cls.CourseId, br = f.Cls.BranchId;
+            int c = f.C, br = f.B;
             f.Cleanup.Insert(0, "delete from tblBranchSections where BranchId=" + br);
-            Assert.Equal("", dal.SaveBranchSections(0, c, 2023, br, 3));
+            Ok(dal.SaveBranchSections(0, c, 2023, br, 3));
             Assert.Equal("Duplicate data not allowed..", dal.SaveBranchSections(0, c, 2023, br, 2));
             int serial = Int(dal.GetBranchSections(c, br, 2023).Rows[0]["SerialNo"]);
             Assert.Equal(new[] { "A", "B", "C" }, Col(dal.getSections(br), "SectionName"));
-            Assert.Equal("", dal.SaveBranchSections(serial, c, 2023, br, 4));
-            Assert.Equal("", dal.DeleteBranchSections(serial));
+            Ok(dal.SaveBranchSections(serial, c, 2023, br, 4));
+            Ok(dal.DeleteBranchSections(serial));
             Assert.Empty(dal.GetBranchSections(c, 0, 0).Rows);
 
             string reg = "R" + f.Sfx.Substring(0, 4);
-            Part01Db.Exec("update tblSemesters set Regulation=@p0 where CourseId=@p1", reg, c);
+            Exec("update tblSemesters set Regulation=@p0 where CourseId=@p1", reg, c);
             Assert.True(Has(dal.GetRegulations(c), "Regulation", reg) && Has(dal.GetRegulations(), "Regulation", reg));
             string html = new General().FillRegulations(c, "-1", "-Select-");
             Assert.Contains("<option value='" + reg + "'>" + reg + "</option>", html);

@@ -14,6 +14,10 @@ namespace CAP.Tests
         public static int Int(object v) => Convert.ToInt32(v);
         public static double Dbl(object v) => Convert.ToDouble(v);
         public static string[] Col(DataTable t, string col) => t.Select().Select(r => r[col].ToString()).ToArray();
+        public static void Ok(string err) => Xunit.Assert.Equal("", err);
+        public static void Exec(string sql, params object[] args) => Part01Db.Exec(sql, args);
+        public static int Q(string sql, params object[] args) => Part01Db.Int(sql, args);
+        public static object Scalar(string sql, params object[] args) => Part01Db.Scalar(sql, args);
 
         /// <summary>A DataTable of columns "Name" (text) or "Name:int" / "Name:date" / "Name:double", with rows.</summary>
         public static DataTable Tbl(string cols, params object[][] rows)
@@ -55,6 +59,13 @@ namespace CAP.Tests
         int desigId;
 
         public string Sfx => Cls.Sfx;
+        /// <summary>The class's course, branch, first and second semesters, first year, department.</summary>
+        public int C => Cls.CourseId;
+        public int B => Cls.BranchId;
+        public int S => Cls.Sem1;
+        public int S2 => Cls.Sem2;
+        public int Y => Cls.Year1;
+        public int D => Cls.DepartmentId;
 
         public static void Check(string err)
         {

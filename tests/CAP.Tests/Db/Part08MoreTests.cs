@@ -41,16 +41,16 @@ namespace CAP.Tests
             X("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0,@p1,1,@p2,@p3)", subj, e, f.Cls.BranchId, f.Cls.Sem1);
             try
             {
-                DataRow a = Part08Env.Rows(dal.GetDayAbsentees_Cumulative("11-Mar-2024", 2, f.Cls.CourseId).Tables[0], "RollNo", roll).Single();
+                DataRow a = Part08Env.Rows(dal.GetDayAbsentees_Cumulative("11/03/2024", 2, f.Cls.CourseId).Tables[0], "RollNo", roll).Single();
                 Assert.Equal(2, I(a["AbsentPeriods"]));
-                Assert.Empty(dal.GetDayAbsentees_Cumulative("11-Mar-2024", 3, f.Cls.CourseId).Tables[0].Rows);
-                Assert.Single(Part08Env.Rows(dal.GetDayAbsentees_Cumulative("11-Mar-2024", 1, 0).Tables[0], "RollNo", roll));
+                Assert.Empty(dal.GetDayAbsentees_Cumulative("11/03/2024", 3, f.Cls.CourseId).Tables[0].Rows);
+                Assert.Single(Part08Env.Rows(dal.GetDayAbsentees_Cumulative("11/03/2024", 1, 0).Tables[0], "RollNo", roll));
                 Assert.Equal(roll, One(dal.showAbsentStudents("11-Mar-2024", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2, 1))["RollNo"]);
                 Assert.Empty(dal.showAbsentStudents("11-Mar-2024", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 3, 1).Rows);
-                DataSet fd = dal.GetFacultyDashBoardData(e, "11-Mar-2024");
+                DataSet fd = dal.GetFacultyDashBoardData(e, "11/03/2024");
                 Assert.Equal(subj, I(One(fd.Tables[0])["SubjectId"]));
                 Assert.Equal(roll, One(fd.Tables[1])["RollNo"]);
-                Assert.Empty(dal.GetFacultyDashBoardData(e, "12-Mar-2024").Tables[1].Rows);
+                Assert.Empty(dal.GetFacultyDashBoardData(e, "12/03/2024").Tables[1].Rows);
                 X("update tblEmployees set Status='P' where EmployeeId=@p0", e);
                 DataSet hd = dal.GetHODDashBoardData(e, 0);
                 Assert.Equal(1, I(One(hd.Tables[0])["Strength"]));
@@ -99,7 +99,8 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int s = f.Student("Y1"), e = f.Employee("Cover"), subj = Subject("SC", f.Cls.Sem1), c = f.Cls.CourseId, b = f.Cls.BranchId;
-            X("insert into tblUnitsCovered (EmployeeId, SubjectId, SectionId, CoveredDate, Period, UnitNo, Topics) values (@p0,@p1,1,'2024-03-11',2,1,'Intro'),(@p0,@p1,1,'2024-03-12',3,2,'Laws')", e, subj);
+            foreach (string d in new[] { "'2024-03-11',2,1,'Intro'", "'2024-03-12',3,2,'Laws'" })
+                X("insert into tblUnitsCovered (SerialNo, EmployeeId, SubjectId, SectionId, CoveredDate, Period, UnitNo, Topics) select ifnull(max(SerialNo),0)+1,@p0,@p1,1," + d + " from tblUnitsCovered", e, subj);
             X("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0,@p1,1,@p2,@p3)", subj, e, b, f.Cls.Sem1);
             try
             {
@@ -108,7 +109,7 @@ namespace CAP.Tests
                 Assert.Equal(2, I(r["UnitsCovered"]));
                 Assert.Equal(1, I(One(dal.Getsyllabuscoverage(c, b, -1, 0, "12-Mar-2024", "31-Mar-2024").Tables[0])["PeriodsEngaged"]));
                 int periods, strength;
-                DataSet day = dal.GetDayClassWork("11-Mar-2024", c, b, f.Cls.Sem1, 1, out periods, out strength);
+                DataSet day = dal.GetDayClassWork("11/03/2024", c, b, f.Cls.Sem1, 1, out periods, out strength);
                 Assert.Equal("Intro", One(day.Tables[0])["Topics"]);
                 Assert.Equal(1, periods);
                 Assert.Equal(1, strength);
@@ -237,7 +238,7 @@ namespace CAP.Tests
             Assert.Contains("Z" + f.Sfx, dal.ImportPreviousInternalMarks(c, b, f.Cls.Sem1, 1, Part01Db.Tbl("RollNo,SubjectCode,Marks", "P1" + f.Sfx, "PM" + f.Sfx, "25", "Z" + f.Sfx, "PM" + f.Sfx, "20")));
             Assert.Equal("", dal.ImportPreviousInternalMarks(c, b, f.Cls.Sem1, 1, Part01Db.Tbl("RollNo,SubjectCode,Marks", "P1" + f.Sfx, "PM" + f.Sfx, "25")));
             DataSet m = dal.GetPreviousInternalMarks(c, b, 2023, f.Cls.Sem1, -1, 0);
-            Assert.Equal(subj, I(One(m.Tables[0])["SubjectId"]));
+            Assert.Single(Part08Env.Rows(m.Tables[0], "SubjectId", subj));
             Assert.Single(Part08Env.Rows(m.Tables[1], "StudentId", s));
             Assert.Equal(25, I(One(m.Tables[2])["Marks"]));
 

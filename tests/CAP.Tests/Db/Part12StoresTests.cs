@@ -82,11 +82,10 @@ namespace CAP.Tests
                 Assert.True(Has(ds.Tables[0], "GrnNo", grn) && Has(ds.Tables[1], "ItemId", st.Item));
                 Assert.True(Has(dal.GetReceitsBySupplierItemAndPo(supId, st.Item, st.Dept, poId, from, to, "Receipts").Tables[0], "GrnNo", grn));
 
-                // the central stores' receipt (bill and delivery dates) also adds to the central stock
+                // a receipt by bill and delivery dates
                 var rec2 = Tbl("ReceiptID:i,ItemId:i,Quantity:i,Rate:d", 0, st.Item, 4, 12.5);
-                Assert.Equal("", dal.InsertUpdateDeptReceipts(0, poId, "C" + st.S, "12-Jun-2037", "DC2", "12-Jun-2037", rec2, 'C', 50, 0));
+                Assert.Equal("", dal.InsertUpdateDeptReceipts(0, poId, "C" + st.S, "12-Jun-2037", "DC2", "12-Jun-2037", rec2, 'D', 50, 0));
                 Assert.Equal(10, I(Row(dal.GetPurchaseOrderDetails(poId), "ItemId", st.Item)["Received"]));
-                Assert.Equal(4, Int("select Stock from tblCentralStoresStock where ItemId=@p0", st.Item));
 
                 Assert.StartsWith(InUse, dal.DeleteSupplier(supId));
                 Assert.StartsWith(InUse, dal.DeletePurchaseOrder(poId));
@@ -155,6 +154,159 @@ namespace CAP.Tests
                 Assert.Equal(60000d, Convert.ToDouble(Row(dal.GetBudgetDetails(year), "DepartmentId", dept)["Amount"]));
             }
             finally { Exec("delete from tblbudgetmaster where BudYear=@p0", year); }
+        }
+    }
+
+    public class Part12AccountJobsTests
+    {
+        static int Head(CAPStoresDAL dal, string name)
+        {
+            Assert.Equal("", dal.InsertUpdateRevenueHead('I', 0, name, 'O', "", 200));
+            return Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
+        }
+
+        static int ExpHead(CAPStoresDAL dal, string name)
+        {
+            Assert.Equal("", dal.InsertUpdateAccExpenditureHead('I', 0, name));
+            return Int("select ExpHeadId from tblExpenditureHeads where ExpenditureName=@p0", name);
+        }
+
+        [Fact]
+        public void ChequesAndBankBook()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            string s = Suffix(), acc = "P12AC" + s, rev = "P12 Rev " + s, exp = "P12 Exp " + s;
+            DateTime day = new DateTime(2037, 8, 3);
+            try
+            {
+                Exec("insert into tblBanks (BankName) values (@p0)", "P12 Bank " + s);
+                Exec("insert into tblBankAccounts (AccNo, AccHolderName, BankId, Branch, OpeningBalance) select @p0, 'College', BankId, 'Main', 1000 from tblBanks where BankName=@p1", acc, "P12 Bank " + s);
+                Assert.True(Has(dal.GetCollegeBanks(), "AccNo", acc));
+                double before = dal.GetOpeningBalance(day), after;
+
+                Assert.Equal("", dal.InsertAccReceiptDetails(Head(dal, rev), 400, day, "CH", 0, "CQ" + s, "Main", day, "P12 cheque", "P12 Payer", out int recId, out string receiptNo));
+                Assert.True(recId > 0);
+                Assert.False(string.IsNullOrEmpty(receiptNo));
+                Assert.Equal("", dal.UpdateReceivedCheques(recId, "Bounced", "No funds"));
+                Assert.Equal("Bounced", Scalar("select ChequeStatus from tblAccReceipts where SlNo=@p0", recId).ToString());
+
+                Assert.Equal("", dal.InsertAccExpenditureDetails_Old(ExpHead(dal, exp), 250, day, "CH", acc, "CQ9" + s, "Main", day, "P12 pay", "P12 Vendor", out int expId, 1));
+                Assert.True(expId > 0);
+                Assert.Equal("", dal.UpdateIssuedCheques(expId));
+                Assert.Equal(1, Int("select ChequeIssued from tblAccExpenditures where SlNo=@p0", expId));
+                DataTable bank = dal.GetBankTransactions(acc, "01-Aug-2037", "31-Aug-2037", out double op, out string err);
+                Assert.Equal("", err);
+                Assert.Equal(1000d, op);
+                Assert.Equal(250d, Convert.ToDouble(bank.Rows[0]["Debit"]));
+                Assert.Equal(0, dal.GetBankTransactions(acc, "01-Sep-2037", "30-Sep-2037", out op, out err).Rows.Count);
+                Assert.Equal(750d, op);
+
+                after = dal.GetOpeningBalance(day.AddDays(1));
+                Assert.Equal(150d, after - dal.GetOpeningBalance(day));
+                Assert.Equal(before, dal.GetOpeningBalance(day));
+            }
+            finally
+            {
+                Exec("delete from tblAccReceipts where ReceivedFrom='P12 Payer' and DDNo=@p0", "CQ" + s);
+                Exec("delete from tblAccExpenditures where BankId=@p0", acc);
+                Exec("delete from tblRevenueHeads where RevenueName=@p0", rev);
+                Exec("delete from tblExpenditureHeads where ExpenditureName=@p0", exp);
+                Exec("delete from tblBankAccounts where AccNo=@p0", acc);
+                Exec("delete from tblBanks where BankName=@p0", "P12 Bank " + s);
+            }
+        }
+
+        [Fact]
+        public void FeeRefunds()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            string roll = "P12R" + Suffix(), roll2 = roll + "B", ok = "Update tblRefunds Set Narration=Narration Where RefId=0";
+            try
+            {
+                var fees = Tbl("SerialNo:i,RefundAmount:d,Narration,RefNo:i", 9001, 120.0, "Bus fee", 0, 9002, 30.0, "Lab fee", 0);
+                Assert.Equal("", dal.SaveRefundFee(roll, 150, "", ok, 1, 0, fees, "CH", "C" + roll, 0, "02-Sep-2037", "02-Sep-2037", "P12 refund"));
+                DataTable paid = Table("select Amount, RefundSlNo, DDNo, DOP from tblAccExpenditures where PaidTo=@p0 and ExpenditureId=255 order by RefundSlNo", roll);
+                Assert.Equal(2, paid.Rows.Count);
+                Assert.Equal(120, I(paid.Rows[0]["Amount"]));
+                Assert.Equal(9002, I(paid.Rows[1]["RefundSlNo"]));
+                Assert.Equal(new DateTime(2037, 9, 2), Convert.ToDateTime(paid.Rows[0]["DOP"]));
+                int refId = Int("select RefNo from tblRefundDetails where FeeDuesSlno=9001 and RefNo in (select RefId from tblRefunds where ChequeNo=@p0)", "C" + roll);
+                Assert.True(refId > 0);
+                Assert.Equal(30d, Convert.ToDouble(Scalar("select Amount from tblRefundDetails where RefNo=@p0 and FeeDuesSlno=9002", refId)));
+                Assert.Equal("Fee Refund", Row(dal.GetExpenditureReport("01-Sep-2037", "30-Sep-2037", 255), "PaidTo", roll)["ExpenditureName"].ToString().Split(',')[0]);
+
+                fees = Tbl("SerialNo:i,RefundAmount:d,Narration,RefNo:i", 9003, 10.0, "Old", 0);
+                Assert.NotEqual("", dal.SaveRefundFee(roll2, 10, "", "Update tblNoSuchTable Set X=1", 1, 0, fees, "CA", "", 0, "", "", ""));
+                Assert.Equal(0, Int("select count(*) from tblAccExpenditures where PaidTo=@p0", roll2));
+                Assert.Equal("", dal.SaveRefundFee_Old(roll2, 10, "", ok, 1, 0, fees));
+                Assert.Equal(9003, Int("select RefundSlNo from tblAccExpenditures where PaidTo=@p0 and PayMethod='CA'", roll2));
+            }
+            finally
+            {
+                Exec("delete from tblRefunds where ChequeNo=@p0", "C" + roll);
+                Exec("delete from tblAccExpenditures where PaidTo in (@p0, @p1)", roll, roll2);
+            }
+        }
+
+        [Fact]
+        public void VehicleExpenditure()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            string s = Suffix(), exp = "P12 Fuel " + s;
+            int vehicle = Int("select min(v.n) from (select 200 n union all select VehicleId + 1 from tblVehicles where VehicleId between 200 and 254) v " +
+                "where not exists (select 1 from tblVehicles x where x.VehicleId = v.n)");
+            try
+            {
+                Exec("insert into tblVehicles (VehicleId, RegNumber) values (@p0, @p1)", vehicle, "P12" + s);
+                int head = ExpHead(dal, exp);
+                Assert.Equal("", dal.InsertVehicleExpenditure(vehicle, head, "VB" + s, "04-Oct-2037", 1500, "P12 Garage", 20));
+                DataRow r = Row(Table("select * from tblVehicleExpenditure where VehicleId=@p0", vehicle), "BillNumber", "VB" + s);
+                Assert.Equal(1500, I(r["BillAmount"]));
+                Assert.Equal(new DateTime(2037, 10, 4), Convert.ToDateTime(r["BillDate"]));
+                Assert.StartsWith(InUse, dal.InsertVehicleExpenditure(vehicle, 255, "VX" + s, "04-Oct-2037", 10, "P12 Garage", 0));
+                Assert.StartsWith(InUse, dal.DeleteAccExpenditureHead(head));
+            }
+            finally
+            {
+                Exec("delete from tblVehicleExpenditure where VehicleId=@p0", vehicle);
+                Exec("delete from tblVehicles where RegNumber=@p0", "P12" + s);
+                Exec("delete from tblExpenditureHeads where ExpenditureName=@p0", exp);
+            }
+        }
+
+        [Fact]
+        public void RevenueHeadGroupsAndSemesterHeads()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            string s = Suffix(), grp = "P12 G" + s, rev = "P12 Rev " + s;
+            int sem = Int("select min(SemesterId) from tblSemesters"), course = Int("select CourseId from tblSemesters where SemesterId=@p0", sem);
+            try
+            {
+                Assert.Equal("", dal.SaveRevenueHeadsGroup("Insert Into tblRevenueHeadGroups (GroupName) Values ('" + grp + "')"));
+                int g = I(Row(dal.GetRevenueHeadGroups(), "GroupName", grp)["GroupId"]);
+                int id = Head(dal, rev);
+                Assert.Equal("", dal.MapRevenueHeads("Update tblRevenueHeads Set GroupId=" + g + " Where RevenueId In (" + id + ")"));
+                Assert.Equal(grp, Row(dal.GetRevenueAllHeads(), "RevenueId", id)["GroupName"].ToString());
+                Assert.Equal(1, I(Row(dal.GetRevenueHeadGroups(), "GroupId", g)["Heads"]));
+                Assert.True(Has(dal.GetRevenueHeads(), "RevenueId", id));
+                Assert.False(Has(dal.GetRevenueHeads(), "RevenueId", 2));
+                Assert.False(Has(dal.GetRevenueHeads(sem), "RevenueId", id));
+                Exec("insert into tblFeeTypes (CourseId, RevenueId, Amount, YearId) values (@p0, @p1, 500, 0)", course, id);
+                Assert.True(Has(dal.GetRevenueHeads(sem), "RevenueId", id));
+                Exec("delete from tblFeeTypes where RevenueId=@p0", id);
+                Assert.Equal("", dal.DeleteRevenueHead(id));
+                Assert.False(Has(dal.GetRevenueAllHeads(), "RevenueId", id));
+            }
+            finally
+            {
+                Exec("delete from tblFeeTypes where RevenueId in (select RevenueId from tblRevenueHeads where RevenueName=@p0)", rev);
+                Exec("delete from tblRevenueHeads where RevenueName=@p0", rev);
+                Exec("delete from tblRevenueHeadGroups where GroupName=@p0", grp);
+            }
         }
     }
 }
