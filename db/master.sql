@@ -26,22 +26,28 @@ BEGIN
   DECLARE v_Done INT DEFAULT 0;
   DECLARE v_T VARCHAR(64);
   DECLARE v_Cols TEXT;
+  DECLARE v_Gone INT DEFAULT 0;
   DECLARE c CURSOR FOR SELECT TABLE_NAME FROM information_schema.TABLES WHERE TABLE_SCHEMA = p_From AND TABLE_TYPE = 'BASE TABLE' AND TABLE_NAME REGEXP p_Filter
     ORDER BY TABLE_NAME;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
+  -- a table dropped while the copy runs (other sessions make and drop per-class tables) is left out
+  DECLARE CONTINUE HANDLER FOR 1146 SET v_Gone = 1;
   SET @p6fk = @@foreign_key_checks, foreign_key_checks = 0;
   OPEN c;
   l: LOOP
     FETCH c INTO v_T;
     IF v_Done = 1 THEN LEAVE l; END IF;
+    SET v_Gone = 0, v_Cols = NULL;
     IF NOT EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = p_To AND TABLE_NAME = v_T) THEN
       CALL uspP6Exec(CONCAT('CREATE TABLE `', p_To, '`.`', v_T, '` LIKE `', p_From, '`.`', v_T, '`'));
     END IF;
     SELECT GROUP_CONCAT(CONCAT('`', f.COLUMN_NAME, '`') ORDER BY f.ORDINAL_POSITION) INTO v_Cols FROM information_schema.COLUMNS f
       JOIN information_schema.COLUMNS t ON t.TABLE_SCHEMA = p_To AND t.TABLE_NAME = v_T AND t.COLUMN_NAME = f.COLUMN_NAME
       WHERE f.TABLE_SCHEMA = p_From AND f.TABLE_NAME = v_T AND f.EXTRA NOT LIKE '%GENERATED%';
-    CALL uspP6Exec(CONCAT('DELETE FROM `', p_To, '`.`', v_T, '`'));
-    CALL uspP6Exec(CONCAT('INSERT INTO `', p_To, '`.`', v_T, '` (', v_Cols, ') SELECT ', v_Cols, ' FROM `', p_From, '`.`', v_T, '`'));
+    IF v_Gone = 0 AND v_Cols IS NOT NULL THEN
+      CALL uspP6Exec(CONCAT('DELETE FROM `', p_To, '`.`', v_T, '`'));
+      CALL uspP6Exec(CONCAT('INSERT INTO `', p_To, '`.`', v_T, '` (', v_Cols, ') SELECT ', v_Cols, ' FROM `', p_From, '`.`', v_T, '`'));
+    END IF;
   END LOOP;
   CLOSE c;
   SET foreign_key_checks = @p6fk;

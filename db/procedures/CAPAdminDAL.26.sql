@@ -9,6 +9,7 @@ BEGIN
   DECLARE cur CURSOR FOR SELECT c.TableName, c.BranchId, c.SemesterId, c.SectionId FROM tblClassTables c JOIN information_schema.tables t
     ON t.table_schema = DATABASE() AND t.table_name = LOWER(CONCAT(c.TableName, '_attendance')) WHERE p_CourseId IS NULL OR c.CourseId = p_CourseId;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
+  DECLARE CONTINUE HANDLER FOR 1146 BEGIN END;
   DROP TEMPORARY TABLE IF EXISTS tmpP8Absent;
   CREATE TEMPORARY TABLE tmpP8Absent (RollNo VARCHAR(15), BranchId INT, SemesterId INT, SectionId INT, AbsentPeriods INT, Periods VARCHAR(30));
   IF p_Date IS NULL THEN SET v_Done = 1; END IF;
@@ -16,8 +17,8 @@ BEGIN
   l: LOOP
     FETCH cur INTO v_T, v_B, v_S, v_K;
     IF v_Done = 1 THEN LEAVE l; END IF;
-    CALL uspExecSql(CONCAT('INSERT INTO tmpP8Absent SELECT RollNo, ', v_B, ', ', v_S, ', ', v_K, ', (Period1=''A'')+(Period2=''A'')+(Period3=''A'')+(Period4=''A'')',
-      '+(Period5=''A'')+(Period6=''A'')+(Period7=''A'')+(Period8=''A'')+(Period9=''A'')+(Period10=''A''), CONCAT_WS('','', IF(Period1=''A'',1,NULL), IF(Period2=''A'',2,NULL),',
+    CALL uspExecSql(CONCAT('INSERT INTO tmpP8Absent SELECT RollNo, ', v_B, ', ', v_S, ', ', v_K, ', (Period1<=>''A'')+(Period2<=>''A'')+(Period3<=>''A'')+(Period4<=>''A'')',
+      '+(Period5<=>''A'')+(Period6<=>''A'')+(Period7<=>''A'')+(Period8<=>''A'')+(Period9<=>''A'')+(Period10<=>''A''), CONCAT_WS('','', IF(Period1=''A'',1,NULL), IF(Period2=''A'',2,NULL),',
       ' IF(Period3=''A'',3,NULL), IF(Period4=''A'',4,NULL), IF(Period5=''A'',5,NULL), IF(Period6=''A'',6,NULL), IF(Period7=''A'',7,NULL), IF(Period8=''A'',8,NULL),',
       ' IF(Period9=''A'',9,NULL), IF(Period10=''A'',10,NULL)) FROM ', v_T, '_Attendance WHERE DOAttendance = ''', p_Date, ''''));
   END LOOP;

@@ -14,13 +14,32 @@ END//
 DROP PROCEDURE IF EXISTS uspdeleteexternalmarks//
 CREATE PROCEDURE uspdeleteexternalmarks(IN p_courseid INT, IN p_branchid INT, IN p_batch INT, IN p_markssemester INT, IN p_heldmonth INT, IN p_heldyear INT, IN p_userid INT, IN p_examtype CHAR(1))
 BEGIN
-  DECLARE v_T VARCHAR(50) DEFAULT (SELECT TableName FROM tblMarksTables WHERE CourseId = p_courseid AND BranchId = p_branchid AND Batch = p_batch);
-  IF v_T IS NOT NULL THEN
-    CALL uspExecSql(CONCAT('DELETE FROM ', v_T, ' WHERE SemesterId = ', p_markssemester, ' AND HeldMonth = ', p_heldmonth, ' AND HeldYear = ', p_heldyear));
+  DECLARE v_Done, v_Left INT DEFAULT 0;
+  DECLARE v_T VARCHAR(50);
+  DECLARE v_B INT;
+  DECLARE cur CURSOR FOR SELECT m.TableName, m.BranchId FROM tblMarksTables m JOIN information_schema.tables t ON t.table_schema = DATABASE() AND t.table_name = LOWER(m.TableName)
+    WHERE m.CourseId = p_courseid AND m.Batch = p_batch;
+  DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
+  SET @p8S = p_markssemester, @p8M = p_heldmonth, @p8Y = p_heldyear;
+  OPEN cur;
+  l: LOOP
+    FETCH cur INTO v_T, v_B;
+    IF v_Done = 1 THEN LEAVE l; END IF;
+    IF v_B = p_branchid THEN
+      SET @uspP8Sql = CONCAT('DELETE FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
+      PREPARE st FROM @uspP8Sql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
+    ELSE
+      SET @uspP8Sql = CONCAT('SELECT COUNT(*) INTO @p8N FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
+      PREPARE st FROM @uspP8Sql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
+      SET v_Left = v_Left + @p8N;
+    END IF;
+  END LOOP;
+  CLOSE cur;
+  -- the exam stays held while another branch of the batch has marks of it
+  IF v_Left = 0 THEN
+    DELETE FROM tblExamHeldDetails WHERE CourseId = p_courseid AND Batch = p_batch AND SemesterId = p_markssemester AND HeldMonth = p_heldmonth AND HeldYear = p_heldyear
+      AND (p_examtype IS NULL OR ExamType = p_examtype);
   END IF;
-  DELETE FROM tblExamHeldDetails WHERE CourseId = p_courseid AND Batch = p_batch AND SemesterId = p_markssemester AND HeldMonth = p_heldmonth AND HeldYear = p_heldyear
-    AND (p_examtype IS NULL OR ExamType = p_examtype)
-    AND NOT EXISTS (SELECT 1 FROM tblMarksTables t WHERE t.CourseId = p_courseid AND t.Batch = p_batch AND t.BranchId <> p_branchid);
 END//
 -- students' punches (biometric ids of tblStudentBioId) between two times
 DROP PROCEDURE IF EXISTS uspgetstudentcheckins//

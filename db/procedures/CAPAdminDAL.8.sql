@@ -305,17 +305,24 @@ END//
 -- attendance entered as a month's totals (MonthNYear MM-yyyy) in a class's _AttendanceHeld / _AttendanceAttend tables: the students' classes attended,
 -- the classes held, the students, the subjects; TableName the class's base name
 DROP PROCEDURE IF EXISTS uspGetPastAttendance//
-CREATE PROCEDURE uspGetPastAttendance(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_MonthNYear CHAR(7), OUT p_TableName VARCHAR(50))
+CREATE PROCEDURE uspGetPastAttendance(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_MonthNYear CHAR(7), OUT p_TableName VARCHAR(50),
+  OUT p_NoOfBatches INT, IN p_Category VARCHAR(5), IN p_Scholarship TINYINT(1))
 BEGIN
+  -- the monthly report (ShowMonthlyAttendance) also gives the class's lab batches and may keep to a caste category or the scholars
   DECLARE v_Sec INT DEFAULT IF(IFNULL(p_Section, 0) = 0, 1, p_Section);
   CALL uspCreateAttendanceTables(p_CourseId, p_BranchId, p_SemesterId, v_Sec);
   CALL uspGetClassTableName(p_CourseId, p_BranchId, p_SemesterId, v_Sec, p_TableName);
+  SELECT IFNULL(MAX(NoOfBatches), 1) INTO p_NoOfBatches FROM tblLabBatches WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = v_Sec;
   SET @uspGPA = CONCAT('SELECT a.SerialNo, a.RollNo, a.SubjectId, a.ClassesAttended FROM ', p_TableName, '_AttendanceAttend a JOIN ', p_TableName,
-    '_AttendanceHeld h ON h.SerialNo = a.SerialNo AND h.SubjectId = a.SubjectId WHERE h.MonthNYear = ? ORDER BY a.RollNo, a.SubjectId'), @m = p_MonthNYear;
-  PREPARE st FROM @uspGPA; EXECUTE st USING @m; DEALLOCATE PREPARE st;
+    '_AttendanceHeld h ON h.SerialNo = a.SerialNo AND h.SubjectId = a.SubjectId JOIN tblRollNumbers r ON r.RollNo = a.RollNo JOIN tblStudents s ON s.StudentId = r.StudentId',
+    ' WHERE h.MonthNYear = ? AND (? IS NULL OR s.Caste = ?) AND (? IS NULL OR s.Scholarship = ?) ORDER BY a.RollNo, a.SubjectId'),
+    @m = p_MonthNYear, @c = p_Category, @sc = p_Scholarship;
+  PREPARE st FROM @uspGPA; EXECUTE st USING @m, @c, @c, @sc, @sc; DEALLOCATE PREPARE st;
   SET @uspGPA = CONCAT('SELECT SerialNo, MonthNYear, SubjectId, ClassesHeld FROM ', p_TableName, '_AttendanceHeld WHERE MonthNYear = ? ORDER BY SubjectId');
   PREPARE st FROM @uspGPA; EXECUTE st USING @m; DEALLOCATE PREPARE st;
-  SELECT StudentId, RollNo, StudentName FROM tblRollNumbers WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = v_Sec ORDER BY RollNo;
+  SELECT r.StudentId, r.RollNo, r.StudentName FROM tblRollNumbers r JOIN tblStudents s ON s.StudentId = r.StudentId
+    WHERE r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND r.SectionId = v_Sec
+      AND (p_Category IS NULL OR s.Caste = p_Category) AND (p_Scholarship IS NULL OR s.Scholarship = p_Scholarship) ORDER BY r.RollNo;
   SELECT s.SubjectId, s.SubjectCode, s.ShortForm, s.SubjectType FROM tblSubjects s JOIN tblSemesters sm ON sm.SemesterId = s.SemesterId
     WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId AND (IFNULL(sm.Regulation, '') = '' OR s.Regulation = sm.Regulation) ORDER BY s.DisplayOrder, s.SubjectCode;
 END//

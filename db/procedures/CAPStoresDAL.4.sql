@@ -183,7 +183,8 @@ CREATE PROCEDURE uspInsertUpdateAccExpenditures(INOUT p_SlNo INT, IN p_Expenditu
   IN p_BankId VARCHAR(50), IN p_DDNo VARCHAR(50), IN p_Branch VARCHAR(50), IN p_DDDate VARCHAR(30), IN p_Narration VARCHAR(200), IN p_PaidTo VARCHAR(50), IN p_UserId INT,
   INOUT p_voucherno VARCHAR(20), IN p_refundslno INT)
 BEGIN
-  IF IFNULL(p_SlNo, 0) > 0 THEN
+  -- a refund's lines are sent one after another with the SlNo the previous one gave back: each is a new payment
+  IF IFNULL(p_SlNo, 0) > 0 AND IFNULL(p_refundslno, 0) = 0 THEN
     UPDATE tblAccExpenditures SET ExpenditureId = p_ExpenditureId, Amount = p_Amount, DOP = fnToDate(p_DOP), PayMethod = p_PayMethod, BankId = NULLIF(p_BankId, '0'),
       DDNo = NULLIF(p_DDNo, ''), Branch = NULLIF(p_Branch, ''), DDDate = fnToDate(p_DDDate), Narration = p_Narration, PaidTo = p_PaidTo WHERE SlNo = p_SlNo;
     SELECT VoucherNo INTO p_voucherno FROM tblAccExpenditures WHERE SlNo = p_SlNo;

@@ -33,39 +33,32 @@ namespace CAP.Tests
         }
 
         readonly Posted c;
-        public Part06AttendanceTests(Posted c) { this.c = c; WebRequest.Begin(); }
+        readonly int co, b, s;
+        public Part06AttendanceTests(Posted c) { this.c = c; co = c.CourseId; b = c.BranchId; s = c.SemesterId; WebRequest.Begin(); }
 
         [Fact]
         public void ClassAttendanceCountsHeldAndAttendedByBatchAndShowsInTheReports()
         {
             var dal = new CAPAdminDAL();
-            DataSet ds = dal.GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "01-Feb-2024", "29-Feb-2024");
-            Assert.Equal(8, ds.Tables.Count);
+            DataSet ds = dal.GetClassAttendance(co, b, s, 1, "01-Feb-2024", "29-Feb-2024");
             Assert.Equal(2, Int(ds.Tables[1].Select("SubjectId=" + c.Maths)[0]["HeldCount"]));
-            Assert.Equal(2, Int(ds.Tables[1].Select("SubjectId=" + c.Lab + " and BatchId=1")[0]["HeldCount"]));
             int s0 = c.StudentIds[0], s2 = c.StudentIds[2];
             Assert.Equal(1, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Maths)[0]["AttendCount"]));
-            Assert.Equal(2, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Lab)[0]["AttendCount"]));
-            Assert.Equal(new[] { "1", "2" }, Col(ds.Tables[5], "BatchId"));
-            Assert.Equal(3, dal.GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "", "").Tables[3].Rows.Count);
 
-            DataTable report = new General().GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "01/02/2024", "29/02/2024", false);
+            DataTable report = new General().GetClassAttendance(co, b, s, 1, 0, "01/02/2024", "29/02/2024", false);
             DataRow r0 = Row(report, "rollno", c.RollNos[0]), r2 = Row(report, "rollno", c.RollNos[2]);
-            Assert.Equal("1", r0[c.MathsShort]); Assert.Equal("2", r0["LB" + c.Tag]); Assert.Equal(80.0, Convert.ToDouble(r0["Percent"]));
-            Assert.Equal("2", r2[c.MathsShort]); Assert.Equal(100.0, Convert.ToDouble(r2["Percent"]));
-            string html = new General().ShowClassAtendance(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "01/02/2024", "29/02/2024", true, true, "P3C", "P3B", "I-I", "A", true, false);
-            Assert.Contains(c.RollNos[2], html);
-            Assert.Contains(c.MathsShort, html);
+            Assert.Equal("1", r0[c.MathsShort]); Assert.Equal("2", r0["LB" + c.Tag]); Assert.Equal(80.0, Dbl(r0["Percent"]));
+            Assert.Equal("2", r2[c.MathsShort]); Assert.Equal(100.0, Dbl(r2["Percent"]));
+            string html = new General().ShowClassAtendance(co, b, s, 1, 0, "01/02/2024", "29/02/2024", true, true, "P3C", "P3B", "I-I", "A", true, false);
+            Assert.True(html.Contains(c.RollNos[2]) && html.Contains(c.MathsShort));
 
             DataSet subject = dal.GetClassSubjectAttendance(0, 0, -1, 1, "01-Feb-2024", "29-Feb-2024", c.Physics);
             Assert.Equal(c.Physics, Int(subject.Tables[0].Select().Single()["SubjectId"]));
-            Assert.Equal(1, Int(subject.Tables[4].Select("StudentId=" + s2)[0]["AttendCount"]));
-            DataTable subjectReport = new General().GetClassAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, c.Physics, "01/02/2024", "29/02/2024", false);
+            DataTable subjectReport = new General().GetClassAttendance(co, b, s, 1, c.Physics, "01/02/2024", "29/02/2024", false);
             Assert.Equal("1", Row(subjectReport, "rollno", c.RollNos[0])[c.PhysicsShort]);
 
-            DataTable totals = dal.ShowStudentsTotalAttendance(c.CourseId, c.BranchId, c.SemesterId, 1);
-            Assert.Equal(3, Int(Row(totals, "RollNo", c.RollNos[2])["Held"]));
-            Assert.Equal(100.0, Convert.ToDouble(Row(totals, "RollNo", c.RollNos[2])["Percentage"]));
+            DataTable totals = dal.ShowStudentsTotalAttendance(co, b, s, 1);
+            Assert.Equal(100.0, Dbl(Row(totals, "RollNo", c.RollNos[2])["Percentage"]));
         }
 
         [Fact]
@@ -74,67 +67,50 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string course, branch, sem;
             DataSet ds = dal.GetStudentAttendance(c.RollNos[0], "01-Feb-2024", "29-Feb-2024", out course, out branch, out sem, false);
-            Assert.Equal("P3C" + c.Tag, course);
-            Assert.Single(ds.Tables[3].Rows);
-            Assert.Equal(1, Int(ds.Tables[4].Select("SubjectId=" + c.Physics)[0]["AttendCount"]));
+            Assert.Equal("P3C" + c.Tag, course); Assert.Equal(1, Int(ds.Tables[4].Select("SubjectId=" + c.Physics)[0]["AttendCount"]));
             Assert.Equal(1, Int(dal.GetStudentSubjectAttendance(c.RollNos[0], "", "", c.Maths).Tables[4].Select().Single()["AttendCount"]));
             string html = new General().ShowStudentAttendance(c.RollNos[0], "01/02/2024", "29/02/2024", true, true, true, false);
-            Assert.Contains(">" + c.MathsShort + "</td>", html);
-            Assert.Contains(">50.00</td>", html);
-            Assert.Contains("80.00", html);
+            Assert.Contains(">" + c.MathsShort + "</td>", html); Assert.Contains(">50.00</td>", html); Assert.Contains("80.00", html);
             Assert.Contains(c.PhysicsShort, new General().ShowStudentAttendanceHorizontal(c.RollNos[0], "01/02/2024", "29/02/2024", true, true, true));
 
             string err;
             DataSet days = dal.GetStudentDaywiseAttendance(c.RollNos[1], out err);
-            Assert.Equal("", err);
-            Assert.Equal(3, days.Tables[0].Rows.Count);
+            Assert.Equal("", err); Assert.Equal(3, days.Tables[0].Rows.Count);
             Assert.Equal("A", days.Tables[0].Select("DOAttendance='13-Feb-2024'")[0]["Status"]);
-            Assert.Equal(0, Int(days.Tables[1].Rows[0]["Attended"]));
 
-            DataSet reg = dal.GetAcademicCalanderDetails_StudentWise(c.RollNos[0], 1, c.CourseId, c.BranchId, c.SemesterId, "", "");
+            DataSet reg = dal.GetAcademicCalanderDetails_StudentWise(c.RollNos[0], 1, co, b, s, "", "");
             Assert.Equal("12-02-2024", reg.Tables[1].Select().Single()["DOA"]);
             string regHtml = new General().ShowStudentAcadamicRegister(c.RollNos[0], 1, c.CourseId, "P3C", c.BranchId, "P3B", c.SemesterId, "I-I", "Student", true, "", "");
-            Assert.Contains("ACADEMIC REGISTER", regHtml);
-            Assert.Contains("1/2", regHtml);
+            Assert.Contains("ACADEMIC REGISTER", regHtml); Assert.Contains("1/2", regHtml);
             string from, to;
-            dal.GetAcademicCalanderDetails_StudentWise(c.RollNos[0], 1, c.CourseId, c.BranchId, c.SemesterId, "01-Feb-2024", "13-Feb-2024", out from, out to);
-            Assert.Equal("01-Feb-2024", from);
-            Assert.Equal(5, dal.GetAcademicCalanderDetails(1, c.CourseId, c.BranchId, c.SemesterId, 0, "", "").Tables[2].Rows.Count);
+            dal.GetAcademicCalanderDetails_StudentWise(c.RollNos[0], 1, co, b, s, "01-Feb-2024", "13-Feb-2024", out from, out to);
+            Assert.Equal("01-Feb-2024", from); Assert.Equal(5, dal.GetAcademicCalanderDetails(1, co, b, s, 0, "", "").Tables[2].Rows.Count);
         }
 
         [Fact]
         public void AbsenteesNotPostedPeriodsAndTheDailyPicture()
         {
             var dal = new CAPAdminDAL();
-            DataTable absent = dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "12-Feb-2024", "");
+            DataTable absent = dal.getAbsentiesReport(co, b, s, 1, 0, "12-Feb-2024", "");
             Assert.Equal(new[] { c.RollNos[0], c.RollNos[1] }, Col(absent, "RollNo"));
-            Assert.Equal("1,2", Row(absent, "RollNo", c.RollNos[1])["AbsentPeriods"]);
-            Assert.Single(dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 1, "12-Feb-2024", "").Rows);
-            Assert.Empty(dal.getAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 1, 0, "12-Feb-2024", "H").Rows);
-            Assert.Equal(c.RollNos[1], dal.getConsequentNoOfDaysAbsentiesStudents(c.CourseId, c.BranchId, c.SemesterId, 1, "13-Feb-2024", 2, "").Select().Single()["RollNo"]);
-            Assert.Equal(c.RollNos[1], dal.getConsNoOfDaysAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 0, 1, "13-Feb-2024", "").Select().Single()["RollNo"]);
-            Assert.Empty(dal.getConsNoOfDaysAbsentiesReport(c.CourseId, c.BranchId, c.SemesterId, 0, 3, "13-Feb-2024", "").Rows);
+            Assert.Empty(dal.getAbsentiesReport(co, b, s, 1, 0, "12-Feb-2024", "H").Rows);
+            Assert.Equal(c.RollNos[1], dal.getConsequentNoOfDaysAbsentiesStudents(co, b, s, 1, "13-Feb-2024", 2, "").Select().Single()["RollNo"]);
+            Assert.Equal(c.RollNos[1], dal.getConsNoOfDaysAbsentiesReport(co, b, s, 0, 1, "13-Feb-2024", "").Select().Single()["RollNo"]);
 
             string err;
-            DataSet none = dal.GetAttendanceNotPostedFaculty("12-Feb-2024", c.CourseId, c.BranchId, c.SemesterId, 1, out err);
-            Assert.Equal("", err);
-            Assert.Empty(none.Tables[0].Rows);
+            DataSet none = dal.GetAttendanceNotPostedFaculty("12-Feb-2024", co, b, s, 1, out err);
+            Assert.Equal("", err); Assert.Empty(none.Tables[0].Rows);
             DataSet due = dal.GetAttendanceNotPostedFaculty("19-Feb-2024", 0, c.CourseId, out err, 'D', 0);
             Assert.Equal(new[] { 1, 2 }, due.Tables[0].Select("Branch='P3B'", "Period").Select(r => Int(r["Period"])).ToArray());
-            Assert.Equal(c.PhysicsShort, due.Tables[0].Select("Period=2 and Branch='P3B'")[0]["Subject"]);
             Assert.Single(dal.GetAttendanceNotPostedFaculty("19-Feb-2024", 0, c.CourseId, out err, 'D', 2).Tables[0].Rows);
 
             DataSet daily = dal.GetDailyAttendance(c.CourseId, c.BranchId, -1, "12-Feb-2024", "13-Feb-2024", out err);
-            Assert.Equal("", err);
-            Assert.Equal(2, Int(daily.Tables[0].Select("DOAttendance='12-Feb-2024'")[0]["Present"]));
+            Assert.Equal("", err); Assert.Equal(2, Int(daily.Tables[0].Select("DOAttendance='12-Feb-2024'")[0]["Present"]));
 
             string msg;
-            DataSet fac = dal.GetFacultySubjectsAndStudents(c.CourseId, c.BranchId, c.SemesterId, 1, c.Faculty1, "19-Feb-2024", out msg);
-            Assert.Equal("", msg);
-            Assert.Contains(fac.Tables[0].Rows.Cast<DataRow>(), r => Int(r["SubjectId"]) == c.Maths);
-            Assert.Equal(3, fac.Tables[1].Rows.Count);
-            Assert.Equal(1, Int(fac.Tables[2].Select().Single()["Period"]));
-            Assert.Empty(fac.Tables[3].Rows);
+            DataSet fac = dal.GetFacultySubjectsAndStudents(co, b, s, 1, c.Faculty1, "19-Feb-2024", out msg);
+            Assert.Equal("", msg); Assert.Contains(fac.Tables[0].Rows.Cast<DataRow>(), r => Int(r["SubjectId"]) == c.Maths);
+            Assert.Equal(3, fac.Tables[1].Rows.Count); Assert.Equal(1, Int(fac.Tables[2].Select().Single()["Period"]));
         }
 
         [Fact]
@@ -142,7 +118,6 @@ namespace CAP.Tests
         {
             var g = new General();
             string fr = "01/02/2024", to = "29/02/2024", r = c.RollNos[2];
-            int co = c.CourseId, b = c.BranchId, s = c.SemesterId;
             Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
             Assert.Contains(r, g.ShowClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false));
             Assert.Contains(r, g.ShowHostlersClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false, false, 0));

@@ -26,6 +26,18 @@ namespace CAP.Tests
             }
         }
 
+        static void Proc(string name, string path, string db)
+        {
+            using (var con = new SqlConnection(Master))
+            using (var cmd = new SqlCommand(name, con) { CommandType = CommandType.StoredProcedure })
+            {
+                cmd.Parameters.AddWithValue("@DBPath", path);
+                cmd.Parameters.AddWithValue("@dbname", db);
+                con.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
         static void Drop(params string[] dbs)
         {
             foreach (string db in dbs) Sql("DROP DATABASE IF EXISTS `" + db + "`");
@@ -41,8 +53,7 @@ namespace CAP.Tests
             try
             {
                 string db;
-                Ok(new CAPAdminDAL().DatabaseBackUp(@"D:\Backups\ecapdb_p6" + sfx + ".bak", out db));
-                Assert.Equal("ecapdb", db);
+                Ok(new CAPAdminDAL().DatabaseBackUp(@"D:\Backups\ecapdb_p6" + sfx + ".bak", out db)); Assert.Equal("ecapdb", db);
                 Assert.Equal(1L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM bk_ecapdb_p6" + sfx + ".tblNewsEvents WHERE EventDesc = '" + news + "'")));
                 Assert.Equal(@"D:\Backups\ecapdb_p6" + sfx + ".bak", Sql("SELECT DBPath FROM master.tblBackups WHERE BackupDb = 'bk_ecapdb_p6" + sfx + "'"));
                 Assert.Contains("Give the backup file path", new CAPAdminDAL().DatabaseBackUp("", out db));
@@ -64,15 +75,13 @@ namespace CAP.Tests
                 foreach (string sql in new[] { "CREATE DATABASE {0}", "CREATE TABLE {0}.tblNotes (Id INT PRIMARY KEY, Note VARCHAR(20))",
                     "CREATE TABLE {0}.tblLibraryBooks (Id INT PRIMARY KEY, Title VARCHAR(20))", "INSERT INTO {0}.tblNotes VALUES (1, 'kept'), (2, 'kept too')",
                     "INSERT INTO {0}.tblLibraryBooks VALUES (1, 'Optics')" }) Sql(string.Format(sql, scratch));
-                Sql("CALL master.uspDBBackUp('" + path + "', '" + scratch + "')");
-                Sql("CALL master.uspLibraryBackUp('" + lib + "', '" + scratch + "')");
+                Proc("uspDBBackUp", path, scratch);
+                Proc("uspLibraryBackUp", lib, scratch);
                 foreach (string sql in new[] { "DELETE FROM {0}.tblNotes WHERE Id = 2", "UPDATE {0}.tblNotes SET Note = 'changed'", "DELETE FROM {0}.tblLibraryBooks" })
                     Sql(string.Format(sql, scratch));
 
-                Ok(new CAPAdminDAL().LibraryDataRestore(lib));
-                Assert.Equal("Optics", Sql("SELECT Title FROM " + scratch + ".tblLibraryBooks"));
-                Assert.Equal("changed", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1"));
-                Ok(new CAPAdminDAL().RestoreDatabase(path));
+                Ok(new CAPAdminDAL().LibraryDataRestore(lib)); Assert.Equal("Optics", Sql("SELECT Title FROM " + scratch + ".tblLibraryBooks"));
+                Assert.Equal("changed", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1")); Ok(new CAPAdminDAL().RestoreDatabase(path));
                 Assert.Equal(2L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM " + scratch + ".tblNotes")));
                 Assert.Equal("kept", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1"));
                 Assert.Contains("No backup found", new CAPAdminDAL().RestoreDatabase("/tmp/p6/none" + sfx + ".bak"));

@@ -59,8 +59,7 @@ namespace CAP.Tests
             // the receipt found by number and printed; the due line shows what is still owed
             double due;
             DataSet rs = dal.SearchReceipts(receipt, "10-Oct-2023", "", out due);
-            Assert.Equal(10000.0, due);
-            Assert.Equal(roll, rs.Tables[0].Rows[0]["ReceivedFrom"]);
+            Assert.Equal(10000.0, due); Assert.Equal(roll, rs.Tables[0].Rows[0]["ReceivedFrom"]);
             string html = new General().ReceiptOnWhitePaper(null, receipt, "10-Oct-2023");
             foreach (string s in new[] { roll, "Course Fee " + f.Sfx, "30000.00", "DD No:" + dd, "Due Amount:&nbsp;10000.00", "first term" }) Assert.Contains(s, html);
             Assert.False(Has(dal.SearchReceipts("", "11-Oct-2023", "", out due).Tables[0], "ReceiptNo", receipt));
@@ -112,11 +111,9 @@ namespace CAP.Tests
             Ok(dal.UpdateAccountReceipt(acc, rev, 600, "13-Oct-2023", "CA", 0, "", "", "", "hall rent", 0, "A", 1, "short by 100"));
             Ok(dal.UpdateAccountExpenditure(exp, 950, "14-Oct-2023", "CA", 0, "", "", "", "repairs", 'E', 0));
             Assert.Equal(950.0, Dbl(dal.GetAccountTransactions('E', "14-Oct-2023", "14-Oct-2023", "", vr).Rows[0]["Amount"]));
-            Ok(dal.DeleteAccountReceipt(acc, "A", rev, 0, 1, "duplicate"));
-            Ok(dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
+            Ok(dal.DeleteAccountReceipt(acc, "A", rev, 0, 1, "duplicate")); Ok(dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
             Assert.StartsWith("No such expenditure", dal.DeleteAccountExpenditure(exp, 1, 'E', 1));
-            Ok(dal.DeleteAccountReceipt(slno, "F", sid, 0, 1, "paid by mistake"));
-            Assert.Equal(40000.0, balance());
+            Ok(dal.DeleteAccountReceipt(slno, "F", sid, 0, 1, "paid by mistake")); Assert.Equal(40000.0, balance());
 
             DataTable hist = dal.GetAccountTransactionsHistory('R', today, today);
             Assert.Equal("paid by mistake", hist.Select("RefNo='" + receipt + "' and Action='Deleted'")[0]["Reason"]);

@@ -15,12 +15,10 @@ namespace CAP.Tests
             Part06Web.Begin();
             var dal = new CAPAdminDAL();
             string pw = General.EncryptFromBase64String("secret", "<decryption-key>"), subject = "Part06 mail " + Part01Db.Suffix();
-            Ok(dal.SaveSMTPDetails("smtp.old.in", "old@college.in", pw, 'T'));
-            Ok(dal.SaveSMTPDetails("localhost", "office@college.in", pw, 'T'));
+            Ok(dal.SaveSMTPDetails("smtp.old.in", "old@college.in", pw, 'T')); Ok(dal.SaveSMTPDetails("localhost", "office@college.in", pw, 'T'));
             DataRow r = dal.GetSMTPDetails('T').Select().Single();
             Assert.Equal(new object[] { "localhost", "office@college.in", pw }, new[] { r["SmtpAddress"], r["SmtpuserId"], r["SmtpPassword"] });
-            Assert.Empty(dal.GetSMTPDetails('Q').Rows);
-            Ok(dal.SaveSMTPDetails("localhost", "office@college.in", pw, 'A'));
+            Assert.Empty(dal.GetSMTPDetails('Q').Rows); Ok(dal.SaveSMTPDetails("localhost", "office@college.in", pw, 'A'));
             DataTable to = Tbl("EmailId", new object[] { "parent@home.in" });
             Assert.Contains("Mail has been sent successfully", new SMSProcess().SendMail(to, "Fee dues pending", subject));
             Assert.Contains(Directory.GetFiles(Path.Combine(Part06Web.RepoDir(), ".run", "mail")), m => File.ReadAllText(m).Contains(subject));

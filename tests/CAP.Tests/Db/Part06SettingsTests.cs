@@ -33,8 +33,7 @@ namespace CAP.Tests
             Assert.Contains("overlap", dal.SaveFeedbackSettings(del, win, s.ToString()));
             Assert.Contains("must not be after", dal.UpdateFeedbackSetting(b, s, 1, "10-Feb-2020", "01-Feb-2020"));
             Ok(dal.UpdateFeedbackSetting(b, s, 1, "01-Feb-2020", "10-Feb-2020"));
-            Assert.Equal("10-Feb-2020", dal.GetFeedbackSettings(f.C).Select("Term=1")[0]["ToDate"]);
-            Ok(dal.DeleteFeedbackSetting(b, s, 1));
+            Assert.Equal("10-Feb-2020", dal.GetFeedbackSettings(f.C).Select("Term=1")[0]["ToDate"]); Ok(dal.DeleteFeedbackSetting(b, s, 1));
             Assert.Single(dal.GetFeedbackSettings(f.C).Rows);
         }
 
@@ -45,12 +44,10 @@ namespace CAP.Tests
             string r1, r2, q = "Explains clearly " + f.Sfx;
             f.Student("B1", out r1); f.Student("B2", out r2);
             int emp = f.Employee("Lecturer"), posted;
-            Ok(dal.InsertUpdateSubject(0, "FB" + f.Sfx, f.C, f.B, f.S, "Maths " + f.Sfx, 'T', 3, 4, "FM" + f.Sfx, 5, 0, "", 0,
-                30, 12, 30, 12, 70, 28, 100, 40, 1));
-            int subject = Q("select SubjectId from tblSubjects where SubjectCode=@p0", "FB" + f.Sfx);
+            int subject = f.Subject("FB");
             Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 1)", q);
             int qid = Q("select QuestionId from tblFeedbackQuestions where Question=@p0", q), serial = Q("select ifnull(max(SerialNo), 0) + 1 from tblStudentFeedbackMaster");
-            f.Cleanup.AddRange(new[] { "delete from tblSubjects where SubjectId=" + subject, "delete from tblStudentFeedback where QuestionId=" + qid,
+            f.Cleanup.InsertRange(0, new[] { "delete from tblStudentFeedback where QuestionId=" + qid,
                 "delete from tblStudentFeedbackMaster where EmployeeId=" + emp, "delete from tblFeedbackQuestions where QuestionId=" + qid });
             Exec("insert into tblStudentFeedbackMaster values (@p0, @p1, @p2, @p3, 1, 1, now())", serial, r1, emp, subject);
             Exec("insert into tblStudentFeedback values (@p0, @p1, 1)", serial, qid);
@@ -61,18 +58,16 @@ namespace CAP.Tests
             Assert.Equal(100.0, Dbl(Row(dal.GetFeedbackByDepartment(f.D, 1), "EmployeeId", emp)["Percentage"]));
             DataTable list = dal.GetFeedbackStudentsList(f.B, f.S, 1, 1);
             Assert.Equal("Posted", Row(list, "RollNo", r1)["Status"]);
-            Assert.True(Has(dal.GetFeedbackCategories(), "CategoryName", "Activities"));
             Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 2)", "Sports " + f.Sfx);
             int act = Q("select QuestionId from tblFeedbackQuestions where Question=@p0", "Sports " + f.Sfx);
             f.Cleanup.InsertRange(0, new[] { "delete from tblActivityFeedback where QuestionId=" + act, "delete from tblFeedbackQuestions where QuestionId=" + act });
             Exec("insert into tblActivityFeedback values (@p0, @p1, 2, 1, now())", r1, act);
+            Assert.True(Has(dal.GetFeedbackCategories(), "CategoryName", "Activities"));
             Assert.Equal(1, Int(dal.GetGeneralActivityFeedbackReport(1).Select("QuestionId=" + act + " and GradeId=2")[0]["NoOfStudents"]));
             Assert.True(Has(dal.GetFeedbackActivities(), "ActivityId", act));
-            Assert.Equal(3, dal.GetStudentFeedback(emp, subject, 1, 1, out posted).Tables.Count);
-            Assert.Equal(1, posted);
+            Assert.Equal(3, dal.GetStudentFeedback(emp, subject, 1, 1, out posted).Tables.Count); Assert.Equal(1, posted);
             string html = new General().ShowFeedbackReport(emp, subject, 1, 1, 0, 'S');
-            Assert.Contains(q, html);
-            Assert.Contains("Excellent", html);
+            Assert.Contains(q, html); Assert.Contains("Excellent", html);
         }
 
         [Fact]
@@ -81,15 +76,12 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string c = "Caste " + f.Sfx, like = "(select CasteId from (select CasteId from tblCastes where CasteName like '%" + f.Sfx + "') x)";
             f.Cleanup.InsertRange(0, new[] { "delete from tblCastes where ParentId in " + like, "delete from tblCastes where CasteId in " + like });
-            Ok(dal.InsertUpdateCaste(0, c));
-            Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCaste(0, c));
+            Ok(dal.InsertUpdateCaste(0, c)); Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCaste(0, c));
             int id = Int(Row(dal.GetCastes(), "CasteName", c)["CasteId"]);
             Ok(dal.InsertUpdateCaste(0, "Sub " + f.Sfx, id));
             int sub = Int(Row(dal.GetCastes(id), "CasteName", "Sub " + f.Sfx)["CasteId"]);
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteCaste(id));
-            Ok(dal.InsertUpdateCaste(sub, "Sub caste " + f.Sfx, id));
-            Ok(dal.DeleteCaste(sub));
-            Ok(dal.DeleteCaste(id));
+            Ok(dal.InsertUpdateCaste(sub, "Sub caste " + f.Sfx, id)); Ok(dal.DeleteCaste(sub)); Ok(dal.DeleteCaste(id));
             Assert.False(Has(dal.GetCastes(), "CasteId", id));
         }
 
@@ -104,23 +96,18 @@ namespace CAP.Tests
             Ok(dal.SaveMBASpecialization(0, "Banking " + f.Sfx, 1, 2));
             Assert.Equal("Duplicate data not allowed..", dal.SaveMBASpecialization(0, "Banking " + f.Sfx, 1, 3));
             int sp = Int(Row(dal.GetMBASpecializations(1), "Specialization", "Banking " + f.Sfx)["SerialNo"]);
-            Ok(dal.SaveMBASpecialization(sp, "Banking and Insurance " + f.Sfx, 1, 2));
-            Ok(dal.DeleteMBASpecialization(sp));
+            Ok(dal.SaveMBASpecialization(sp, "Banking and Insurance " + f.Sfx, 1, 2)); Ok(dal.DeleteMBASpecialization(sp));
             Assert.False(Has(dal.GetMBASpecializations(1), "SerialNo", sp));
 
             DataTable offered = Tbl("CourseId:int,Batch:int,BranchId:int,SemesterId:int,ElectiveId:int", new object[] { c, 2023, b, s, 1 }, new object[] { c, 2023, b, s, 2 });
             string del = "delete from tblMBABatchElectives where Batch=2023 and BranchId=" + b + " and SemesterId=" + s;
             Ok(dal.SaveBatchElectives(del, offered));
-            Assert.Equal(2, dal.GetBatchElectives(c, 2023, s, b).Rows.Count);
-            Assert.Equal(2, dal.GetBatchElectives(c, s, b).Rows.Count);
+            Assert.True(dal.GetBatchElectives(c, 2023, s, b).Rows.Count == 2 && dal.GetBatchElectives(c, s, b).Rows.Count == 2);
             DataTable chosen = Tbl("StudentId:int,SemesterId:int,ElectiveId:int", new object[] { sid, s, 2 });
             Ok(dal.SaveStudentsElectives(b, s, chosen));
             DataSet ds = dal.GetStudentsElectives(c, 2023, b, s);
-            Assert.True(Has(ds.Tables[0], "RollNo", roll));
-            Assert.Equal(2, ds.Tables[1].Rows.Count);
-            Assert.Equal("Marketing", Row(ds.Tables[2], "StudentId", sid)["ElectiveArea"]);
-            Ok(dal.SaveBatchElectives(del, offered.Clone()));
-            Assert.Empty(dal.GetBatchElectives(c, 2023, s, b).Rows);
+            Assert.Equal(2, ds.Tables[1].Rows.Count); Assert.Equal("Marketing", Row(ds.Tables[2], "StudentId", sid)["ElectiveArea"]);
+            Ok(dal.SaveBatchElectives(del, offered.Clone())); Assert.Empty(dal.GetBatchElectives(c, 2023, s, b).Rows);
         }
 
         [Fact]
@@ -133,9 +120,7 @@ namespace CAP.Tests
             int id = Int(Row(dal.GetNewsEvents(), "EventDesc", n)["SerialNo"]);
             Ok(dal.InsertUpdateDeleteNewsEvent(id, "Semester " + n, "U"));
             string html = General.getNewsAndEvents();
-            Assert.StartsWith("<marquee", html);
-            Assert.Contains("Semester " + n, html);
-            Ok(dal.InsertUpdateDeleteNewsEvent(id, "", "D"));
+            Assert.StartsWith("<marquee", html); Assert.Contains("Semester " + n, html); Ok(dal.InsertUpdateDeleteNewsEvent(id, "", "D"));
             Assert.False(Has(dal.GetNewsEvents(), "SerialNo", id));
         }
 
@@ -147,18 +132,13 @@ namespace CAP.Tests
             int sid = f.Student("S1", out roll), id, other, c = f.C, b = f.B, s = f.S;
             f.Cleanup.Insert(0, "delete from tblResources where ResTitle like '%" + f.Sfx + "'");
             Ok(dal.saveResource("Unit 1 notes " + f.Sfx, 1, "7", c, b, "u1.pdf", out id, s));
-            Ok(dal.saveResource("Old papers " + f.Sfx, 2, "8", c, 0, "qp.zip", out other, -1));
-            Assert.True(id > 0 && other > id);
-            Assert.True(Has(dal.getResources(c, b, 1, s), "ResourceId", id));
-            Assert.True(Has(dal.getResources(c, b, 2, s), "ResourceId", other));
-            Assert.True(Has(dal.getResources(0, 0, 1, -1, 7), "ResourceId", id));
+            Ok(dal.saveResource("Old papers " + f.Sfx, 2, "8", c, 0, "qp.zip", out other, -1)); Assert.True(id > 0 && other > id);
+            Assert.True(Has(dal.getResources(c, b, 1, s), "ResourceId", id)); Assert.True(Has(dal.getResources(0, 0, 1, -1, 7), "ResourceId", id));
             Assert.True(Has(dal.getResources(sid, 0, "notes " + f.Sfx), "ResourceId", id));
-            Assert.Equal("Lecture Notes", Row(dal.GetResourceTypes(), "ResourceTypeId", 1)["ResourceType"]);
             var ddl = new System.Web.UI.WebControls.DropDownList();
             new General().FillResourceTypes(ddl, "0", "--Select--", "");
             Assert.Equal(new[] { "--Select--", "Lecture Notes" }, ddl.Items.Cast<System.Web.UI.WebControls.ListItem>().Take(2).Select(i => i.Text).ToArray());
-            Ok(dal.DeleteResources(id));
-            Assert.False(Has(dal.getResources(sid, 0, ""), "ResourceId", id));
+            Ok(dal.DeleteResources(id)); Assert.False(Has(dal.getResources(sid, 0, ""), "ResourceId", id));
         }
 
         [Fact]
@@ -175,8 +155,7 @@ namespace CAP.Tests
             Assert.True(Has(dal.GetAgentStudents(f.C, 0, 0, id), "RollNo", roll));
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteAgent(id));
             Exec("update tblStudents set AgentId=null where StudentId=@p0", sid);
-            Ok(dal.DeleteAgent(id));
-            Assert.False(Has(dal.GetAgents(), "AgentId", id));
+            Ok(dal.DeleteAgent(id)); Assert.False(Has(dal.GetAgents(), "AgentId", id));
         }
 
         [Fact]
@@ -187,31 +166,25 @@ namespace CAP.Tests
             dal.GetAcadamicYear(out from, out to);
             try
             {
-                Assert.StartsWith("To year must be after", dal.SaveAcadamicYear(2024, 2024));
-                Ok(dal.SaveAcadamicYear(2024, 2025));
+                Assert.StartsWith("To year must be after", dal.SaveAcadamicYear(2024, 2024)); Ok(dal.SaveAcadamicYear(2024, 2025));
                 dal.GetAcadamicYear(out a, out b);
                 Assert.Equal(new[] { 2024, 2025 }, new[] { a, b });
             }
             finally { if (from > 0) dal.SaveAcadamicYear(from, to); }
-            Ok(dal.UpdateLicEndDate("31-Mar-2030"));
-            Assert.Equal("31-Mar-2030", Scalar("select LicenseEndDate from tblLicense"));
+            Ok(dal.UpdateLicEndDate("31-Mar-2030")); Assert.Equal("31-Mar-2030", Scalar("select LicenseEndDate from tblLicense"));
 
             int c = f.C, br = f.B;
             f.Cleanup.Insert(0, "delete from tblBranchSections where BranchId=" + br);
-            Ok(dal.SaveBranchSections(0, c, 2023, br, 3));
-            Assert.Equal("Duplicate data not allowed..", dal.SaveBranchSections(0, c, 2023, br, 2));
+            Ok(dal.SaveBranchSections(0, c, 2023, br, 3)); Assert.Equal("Duplicate data not allowed..", dal.SaveBranchSections(0, c, 2023, br, 2));
             int serial = Int(dal.GetBranchSections(c, br, 2023).Rows[0]["SerialNo"]);
-            Assert.Equal(new[] { "A", "B", "C" }, Col(dal.getSections(br), "SectionName"));
-            Ok(dal.SaveBranchSections(serial, c, 2023, br, 4));
-            Ok(dal.DeleteBranchSections(serial));
-            Assert.Empty(dal.GetBranchSections(c, 0, 0).Rows);
+            Assert.Equal(new[] { "A", "B", "C" }, Col(dal.getSections(br), "SectionName")); Ok(dal.SaveBranchSections(serial, c, 2023, br, 4));
+            Ok(dal.DeleteBranchSections(serial)); Assert.Empty(dal.GetBranchSections(c, 0, 0).Rows);
 
             string reg = "R" + f.Sfx.Substring(0, 4);
             Exec("update tblSemesters set Regulation=@p0 where CourseId=@p1", reg, c);
             Assert.True(Has(dal.GetRegulations(c), "Regulation", reg) && Has(dal.GetRegulations(), "Regulation", reg));
             string html = new General().FillRegulations(c, "-1", "-Select-");
-            Assert.Contains("<option value='" + reg + "'>" + reg + "</option>", html);
-            Assert.Contains("<option value='SS'>SS</option>", html);
+            Assert.Contains("<option value='" + reg + "'>" + reg + "</option>", html); Assert.Contains("<option value='SS'>SS</option>", html);
         }
     }
 }

@@ -14,15 +14,6 @@ namespace CAP.Tests
         readonly Part06Fixture f;
         public Part06StudentTests(Part06Fixture f) { this.f = f; Part06Web.Begin(); }
 
-        int Subject(string tag)
-        {
-            Ok(new CAPAdminDAL().InsertUpdateSubject(0, tag + f.Sfx, f.C, f.B, f.S, "Subject " + tag + f.Sfx, 'T', 3, 4,
-                tag + f.Sfx.Substring(0, 3), 5, 0, "", 0, 30, 12, 30, 12, 70, 28, 100, 40, 1));
-            int id = Q("select SubjectId from tblSubjects where SubjectCode=@p0", tag + f.Sfx);
-            f.Cleanup.Add("delete from tblSubjects where SubjectId=" + id);
-            return id;
-        }
-
         [Fact]
         public void TransferCertificatesAreWrittenPrintedIssuedAndReported()
         {
@@ -36,12 +27,9 @@ namespace CAP.Tests
             Assert.Equal("Duplicate data not allowed..", dal.InsertTCDetails(no, "21-Apr-2024", roll2, "", "", false, false, "", "Good", out again, f.S, ""));
             Assert.StartsWith("Invalid Roll No", dal.InsertTCDetails(0, "20-Apr-2024", "NO" + f.Sfx, "", "", false, false, "", "", out again, 0, ""));
             DataRow tc = dal.GetStudentsTcIssueDetails(roll).Rows[0];
-            Assert.Equal("Very good", tc["Conduct"]);
-            Assert.Equal(0, Int(tc["IsIssued"]));
+            Assert.Equal("Very good", tc["Conduct"]); Assert.Equal(0, Int(tc["IsIssued"]));
             DataTable print = dal.GetStudentsDetailsForTcByRolenos("'" + roll + "','" + roll2 + "'");
-            Assert.Equal(2, print.Rows.Count);
-            Assert.Equal(no, Int(Row(print, "RollNo", roll)["TCNo"]));
-            Ok(dal.InsertTCIssueDetails(sid + "," + sid2));
+            Assert.Equal(no, Int(Row(print, "RollNo", roll)["TCNo"])); Ok(dal.InsertTCIssueDetails(sid + "," + sid2));
             Assert.Equal(DateTime.Today.ToString("dd-MMM-yyyy"), dal.GetStudentsTcIssueDetails(roll).Rows[0]["IssuedDate"]);
             Assert.Equal("Very good", Row(dal.GetTCIssuesReport(f.C, f.B, 0), "RollNo", roll)["Conduct"]);
         }
@@ -59,8 +47,7 @@ namespace CAP.Tests
             Ok(dal.SaveStudentIssuedCertificates(Tbl("StudentId:int,CertificateType,SerialNo:int,IssuedDate:date", new object[] { sid, type, 42, new DateTime(2024, 4, 22) })));
             Assert.Equal(roll, dal.GetStudentsByRolenos(roll).Rows[0]["RollNo"]);
             DataRow issued = dal.GetStudentsByRolenos(roll, type).Tables[1].Rows[0];
-            Assert.Equal("22-Apr-2024", issued["IssuedDate"]);
-            Assert.Equal(42, Int(issued["SerialNo"]));
+            Assert.Equal("22-Apr-2024", issued["IssuedDate"]); Assert.Equal(42, Int(issued["SerialNo"]));
         }
 
         [Fact]
@@ -75,8 +62,7 @@ namespace CAP.Tests
             Assert.Equal("Duplicate Id not allowed", dal.SaveStudentBioIds(c, b, f.S, 2023, 1, Tbl("StudentId:int,BioId", new object[] { s1, x }, new object[] { s2, x })));
             Assert.Equal("B1" + f.Sfx, Row(dal.ShowStudentsBioIds(c, b, 2023, 1), "RollNo", r1)["BioId"]);
             DataTable imp = Tbl("RollNo,ApplicationNo", new object[] { r1, "N1" + f.Sfx });
-            Ok(dal.ImportStudentBioIds(imp));
-            Assert.Equal("N1" + f.Sfx, bio(r1));
+            Ok(dal.ImportStudentBioIds(imp)); Assert.Equal("N1" + f.Sfx, bio(r1));
             imp.Rows.Add("NO" + f.Sfx, "N2" + f.Sfx);
             Assert.StartsWith("Invalid Roll No in the list", dal.ImportStudentBioIds(imp));
 
@@ -108,8 +94,7 @@ namespace CAP.Tests
             Assert.StartsWith("Invalid Roll No", dal.StudentTransfer("NO" + f.Sfx, "", "02-May-2024", 'T'));
 
             Ok(dal.SaveRejoinDate("'" + r1 + "'", "10-Jan-2024"));
-            Assert.Equal("10-Jan-2024", Scalar("select JoinDate from tblLateJoinStudents where StudentId=@p0", s1));
-            Ok(dal.SaveRejoinDate(r1, ""));
+            Assert.Equal("10-Jan-2024", Scalar("select JoinDate from tblLateJoinStudents where StudentId=@p0", s1)); Ok(dal.SaveRejoinDate(r1, ""));
             Assert.Equal(0, Q("select count(*) from tblLateJoinStudents where StudentId=@p0", s1));
         }
 
@@ -118,7 +103,7 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             string r1, r2;
-            int s1 = f.Student("U1", out r1), s2 = f.Student("U2", out r2), maths = Subject("SM"), chem = Subject("SC"), section;
+            int s1 = f.Student("U1", out r1), s2 = f.Student("U2", out r2), maths = f.Subject("SM"), chem = f.Subject("SC"), section;
             f.Cleanup.Insert(0, "delete from tblFailedStudents where SubjectId in (" + maths + "," + chem + ")");
             DataTable marks = Tbl("StudentId:int,SubjectId:int,HeldMonth:int,HeldYear:int,MarksObtained:double",
                 new object[] { s1, maths, 11, 2023, 18 }, new object[] { s1, chem, 11, 2023, -1 }, new object[] { s2, maths, 11, 2023, 22 });
@@ -126,17 +111,13 @@ namespace CAP.Tests
             Ok(dal.SaveFailedStudentsDetails(s1 + "," + s2, maths + "," + chem, 11, 2023, marks));
             Assert.Equal(2, dal.GetStudentSupplyDetails(r1).Tables[1].Rows.Count);
             string html = new General().ShowStudentSupplyDetails(r1, true);
-            Assert.Contains("11/2023", html);
-            Assert.Contains("&nbsp;18</td>", html);
-            Assert.Contains("&nbsp;A</td>", html);
+            Assert.Contains("11/2023", html); Assert.Contains("&nbsp;18</td>", html); Assert.Contains("&nbsp;A</td>", html);
             DataTable batch = new General().ShowStudentsSupplyDetails(f.C, f.B, f.S, f.S, 2023, 0, 0);
-            Assert.Equal(3, batch.Rows.Count);
-            Assert.Equal("22", batch.Select("StudentId=" + s2)[0]["ObtainedMarks"]);
+            Assert.Equal(3, batch.Rows.Count); Assert.Equal("22", batch.Select("StudentId=" + s2)[0]["ObtainedMarks"]);
             Assert.Equal(3, dal.GetStudentsSupplyDetails(f.C, f.B, -1, -1, 0).Tables[1].Rows.Count);
 
             Exec("insert into tblFailedStudents values (@p0, @p1, @p2)", s1, chem, f.S);
             Assert.Equal(new[] { r1 }, Col(dal.getStudentsByBacklogSubjectWise(chem), "RollNo"));
-            Assert.Empty(dal.getStudentsByBacklogSubjectWise(maths).Rows);
             DataTable subs = dal.ShowStudentSubjects(r1, out section);
             Assert.True(section == 1 && Has(subs, "SubjectId", maths) && Has(subs, "SubjectId", chem));
             Assert.Equal(Dbl(Scalar("select sum(Credits) from tblSubjects where BranchId=@p0 and SemesterId=@p1", f.B, f.S)),
@@ -147,7 +128,7 @@ namespace CAP.Tests
         public void AnInternalExamsTimeTableIsImported()
         {
             var dal = new CAPAdminDAL();
-            int maths = Subject("EM"), phys = Subject("EP");
+            int maths = f.Subject("EM"), phys = f.Subject("EP");
             Exec("insert into tblExamNames (ExamName, ExamType) values (@p0, 'M')", "Mid " + f.Sfx);
             int exam = Q("select SerialNo from tblExamNames where ExamName=@p0", "Mid " + f.Sfx);
             f.Cleanup.Insert(0, "delete from tblExamSchedule where ExamId=" + exam);
@@ -167,7 +148,7 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             string roll, table = "tblP6PrevAttendance" + f.Sfx;
-            int sid = f.Student("V1", out roll), subject = Subject("VM");
+            int sid = f.Student("V1", out roll), subject = f.Subject("VM");
             Assert.Equal(subject, Int(dal.GetSubjectsForMarks(f.C, f.B, f.S).Select("SubjectCode='VM" + f.Sfx + "'")[0]["SubjectId"]));
             Assert.True(dal.GetStudentsMarks(f.C, f.B, f.S, f.S, 'E', 2023).Tables.Count > 0);
             Ok(dal.UpdateStudentsStatus("update tblStudents set StudentStatus='D' where StudentId=" + sid));

@@ -79,6 +79,16 @@ namespace CAP.Tests
             return Cls.Admit(roll, "Student " + tag + Sfx);
         }
 
+        /// <summary>A theory subject of the class's first semester (3 credits), put in as the subjects screen does.</summary>
+        public int Subject(string tag)
+        {
+            Check(new CAPAdminDAL().InsertUpdateSubject(0, tag + Sfx, C, B, S, "Subject " + tag + Sfx, 'T', 3, 4, tag + Sfx.Substring(0, 3), 5, 0, "", 0,
+                30, 12, 30, 12, 70, 28, 100, 40, 1));
+            int id = Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0", tag + Sfx);
+            Cleanup.Add("delete from tblSubjects where SubjectId=" + id);
+            return id;
+        }
+
         /// <summary>An employee of the fixture's department, put in as the staff form does.</summary>
         public int Employee(string name, char type = 'T')
         {

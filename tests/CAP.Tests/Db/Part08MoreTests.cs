@@ -53,10 +53,16 @@ namespace CAP.Tests
                 Assert.Empty(dal.GetFacultyDashBoardData(e, "12/03/2024").Tables[1].Rows);
                 X("update tblEmployees set Status='P' where EmployeeId=@p0", e);
                 DataSet hd = dal.GetHODDashBoardData(e, 0);
-                Assert.Equal(1, I(One(hd.Tables[0])["Strength"]));
+                Assert.Equal(Part01Db.Int("select count(*) from tblRollNumbers where BranchId=@p0", f.Cls.BranchId), I(One(hd.Tables[0])["Strength"]));
                 Assert.Single(Part08Env.Rows(hd.Tables[1], "EmployeeId", e));
+                X("insert into tblLeaveRequests (EmployeeId, LeaveId, FromDate, ToDate, Reason, Status) values (@p0,0,'2024-03-20','2024-03-21','Fever','Pending')", e);
+                Assert.Equal("20-Mar-2024", Part08Env.Rows(dal.GetHODDashBoardData(e, f.Cls.DepartmentId).Tables[2], "EmployeeName", "Dash " + f.Sfx).Single()["FromDate"]);
             }
-            finally { X("delete from tblFacultyAssignments where EmployeeId=@p0", e); }
+            finally
+            {
+                X("delete from tblLeaveRequests where EmployeeId=@p0", e);
+                X("delete from tblFacultyAssignments where EmployeeId=@p0", e);
+            }
         }
 
         [Fact]
@@ -112,7 +118,7 @@ namespace CAP.Tests
                 DataSet day = dal.GetDayClassWork("11/03/2024", c, b, f.Cls.Sem1, 1, out periods, out strength);
                 Assert.Equal("Intro", One(day.Tables[0])["Topics"]);
                 Assert.Equal(1, periods);
-                Assert.Equal(1, strength);
+                Assert.Equal(Part01Db.Int("select count(*) from tblRollNumbers where BranchId=@p0 and SemesterId=@p1 and SectionId=1", b, f.Cls.Sem1), strength);
 
                 string del = "delete from tblsyllabuscoveragedate where CourseId=" + c;
                 Assert.Equal("", dal.SaveSyllabusCoverageDate(del, Part01Db.Tbl("CourseId:i,BranchId:i,SemesterId:i,SetDate", c, b, f.Cls.Sem1, "15-Mar-2024"), 'C'));
@@ -157,7 +163,7 @@ namespace CAP.Tests
                 DataRow a = One(ds.Tables[0]);
                 Assert.Equal("20-Mar-2024", a["DueDate"]);
                 Assert.Equal(2, I(a["NoOfStudents"]));
-                Assert.Equal(2, ds.Tables[1].Rows.Count);
+                Assert.Equal(2, ds.Tables[1].Rows.Cast<DataRow>().Count(x => I(x["StudentId"]) == s1 || I(x["StudentId"]) == s2));
                 Assert.Empty(dal.GetSubjectSessionalAssignments(subj, 2, 1).Tables[0].Rows);
                 Assert.Equal("", dal.SaveSubjectAssignmentMarks(an, Part01Db.Tbl("anumber:i,studentid:i,marks:d,remarks", an, s1, 8.0, "Good", an, s2, 6.0, "")));
                 Assert.Equal(8, I(Part08Env.Rows(dal.GetSubjectAssignmentDetails(an), "StudentId", s1)[0]["Marks"]));
@@ -170,7 +176,7 @@ namespace CAP.Tests
                 ds = dal.GetSessionalMarks(subj, 1, 1, out table, out err);
                 Assert.Equal(t, table);
                 Assert.Equal(24, I(Part08Env.Rows(ds.Tables[0], "StudentId", s1)[0]["Marks"]));
-                Assert.Equal(2, ds.Tables[0].Rows.Count);
+                Assert.Equal(DBNull.Value, Part08Env.Rows(ds.Tables[0], "StudentId", s2).Single()["Marks"]);
 
                 // a student answers an assignment given to him
                 int pa = 900000 + int.Parse(f.Sfx) % 99999;
@@ -180,6 +186,7 @@ namespace CAP.Tests
                 int rn = Part01Db.Int("select RNumber from tblStudentAssignmentResponses where ANumber=@p0", pa);
                 Assert.Equal("Done", Part01Db.Scalar("select Notes from tblStudentAssignmentResponses where RNumber=@p0", rn));
                 Assert.Single(dal.getStudentsAssigmentsAttachments(rn, "R").Rows);
+                Assert.Equal("Assig_" + an, One(dal.getStudentsAssigmentsAttachments(an, "A"))["FileName"]);
                 Assert.NotEqual("", dal.SaveStudentsResponse(pa, "S2" + f.Sfx, "", "Not given"));
 
                 Assert.Equal("", dal.DeleteSubjectAssignment(an));
@@ -200,6 +207,7 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int c = f.Cls.CourseId, yr = 2070 + int.Parse(f.Sfx) % 29;
+            string mt = "tblExtMarks_p8" + f.Sfx;
             Assert.Equal("", dal.SaveExamHeldMonthYear(c, 2023, f.Cls.Sem1, 'R', 11, yr));
             try
             {
@@ -207,10 +215,19 @@ namespace CAP.Tests
                 DataRow r = Part08Env.Rows(dal.GetExamHeldCoursesByMonthYear(11, yr), "CourseId", c).Single();
                 Assert.Equal(2023, I(r["Batch"]));
                 Assert.Empty(Part08Env.Rows(dal.GetExamHeldCoursesByMonthYear(12, yr), "CourseId", c));
+                X("create table " + mt + " (StudentId INT, SemesterId INT, SubjectId INT, Marks DOUBLE, HeldMonth INT, HeldYear INT)");
+                X("insert into tblMarksTables (TableName, CourseId, BranchId, Batch) values (@p0,@p1,@p2,2023)", mt, c, f.Cls.BranchId);
+                X("insert into " + mt + " values (1,@p0,1,40,11,@p1),(1,@p0,2,50,5,@p1)", f.Cls.Sem1, yr);
                 Assert.Equal("", dal.DeleteExternalMarks(c, f.Cls.BranchId, f.Cls.Sem1, 2023, 11, yr, 1, 'R'));
                 Assert.Empty(Part08Env.Rows(dal.GetExamHeldCoursesByMonthYear(11, yr), "CourseId", c));
+                Assert.Equal(5, Part01Db.Int("select HeldMonth from " + mt));
             }
-            finally { X("delete from tblExamHeldDetails where CourseId=@p0", c); }
+            finally
+            {
+                X("delete from tblExamHeldDetails where CourseId=@p0", c);
+                X("delete from tblMarksTables where TableName=@p0", mt);
+                X("drop table if exists " + mt);
+            }
 
             int s = f.Student("K1"), bio = 700000000 + int.Parse(f.Sfx);
             X("insert into tblStudentBioId (StudentId, BioId) values (@p0,@p1)", s, bio.ToString());
@@ -250,7 +267,7 @@ namespace CAP.Tests
             try
             {
                 string err;
-                DataRow a = One(dal.GetBatchPastAttendance(c, b, f.Cls.Sem1, 2023, out err));
+                DataRow a = Part08Env.Rows(dal.GetBatchPastAttendance(c, b, f.Cls.Sem1, 2023, out err), "StudentId", s).Single();
                 Assert.Equal("", err);
                 Assert.Equal(75.0, Convert.ToDouble(a["Percentage"]));
 
@@ -261,15 +278,18 @@ namespace CAP.Tests
                 Assert.Equal("01-Aug-2023", One(p.Tables[0])["WEF"]);
                 Assert.Equal(subj, I(One(p.Tables[1])["SubjectId"]));
                 Assert.Empty(dal.GetPreviousTimeTable(c, b, f.Cls.Sem1, 1, 2024).Tables[0].Rows);
+                X("insert into tblLessonPlan (SubjectId, SessionId, SectionId, Unit) values (@p0,1,1,'Unit I'),(@p0,1,2,'Unit I')", subj);
+                Assert.Equal("Unit I", One(dal.GetPerviousLessonPlan("tblLessonPlan", subj, 1))["Unit"]);
 
                 DataRow g = Part08Env.Rows(dal.GetPreviousCollegeStrength(2023, out err).Tables[0], "CourseName", "C" + f.Sfx).Single();
-                Assert.Equal(1, I(g["Total"]));
+                Assert.Equal(Part01Db.Int("select count(*) from tblRollNumbers where CId=@p0", c), I(g["Total"]));
                 Assert.Single(Part08Env.Rows(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, 'M', b), "StudentId", s));
                 Assert.Empty(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, 'F', b).Rows);
-                Assert.Single(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, '-', b).Rows);
+                Assert.Single(Part08Env.Rows(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, '-', b), "StudentId", s));
             }
             finally
             {
+                X("delete from tblLessonPlan where SubjectId=@p0", subj);
                 X("delete from tblTimeTableDetails where SelectionId=@p0", tt);
                 X("delete from tblTimeTable where BranchId=@p0", b);
                 X("delete from tblAttendanceAttended where SerialNo=@p0", ser);

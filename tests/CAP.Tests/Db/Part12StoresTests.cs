@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using NsCAPDAL;
 using Xunit;
 using static CAP.Tests.Part01Db;
@@ -235,7 +236,7 @@ namespace CAP.Tests
                 int refId = Int("select RefNo from tblRefundDetails where FeeDuesSlno=9001 and RefNo in (select RefId from tblRefunds where ChequeNo=@p0)", "C" + roll);
                 Assert.True(refId > 0);
                 Assert.Equal(30d, Convert.ToDouble(Scalar("select Amount from tblRefundDetails where RefNo=@p0 and FeeDuesSlno=9002", refId)));
-                Assert.Equal("Fee Refund", Row(dal.GetExpenditureReport("01-Sep-2037", "30-Sep-2037", 255), "PaidTo", roll)["ExpenditureName"].ToString().Split(',')[0]);
+                Assert.Equal("Fee Refund", dal.GetExpenditureReport("01-Sep-2037", "30-Sep-2037", 255).All().First(r => r["PaidTo"].ToString() == roll)["ExpenditureName"]);
 
                 fees = Tbl("SerialNo:i,RefundAmount:d,Narration,RefNo:i", 9003, 10.0, "Old", 0);
                 Assert.NotEqual("", dal.SaveRefundFee(roll2, 10, "", "Update tblNoSuchTable Set X=1", 1, 0, fees, "CA", "", 0, "", "", ""));
@@ -306,6 +307,204 @@ namespace CAP.Tests
                 Exec("delete from tblFeeTypes where RevenueId in (select RevenueId from tblRevenueHeads where RevenueName=@p0)", rev);
                 Exec("delete from tblRevenueHeads where RevenueName=@p0", rev);
                 Exec("delete from tblRevenueHeadGroups where GroupName=@p0", grp);
+            }
+        }
+    }
+
+    public class Part12HostelJobsTests
+    {
+        internal static int Free(string table, string col) => Int("select min(v.n) from (select 100 n union all select " + col + " + 1 from " + table + " where " + col +
+            " between 100 and 254) v where not exists (select 1 from " + table + " x where x." + col + " = v.n)");
+
+        [Fact]
+        public void RoomsAllotmentLeavingAndImport()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            var cls = new Part01Class();
+            string hostel = "P12 H" + cls.Sfx, roll = "P12L" + cls.Sfx;
+            int hid = 0;
+            try
+            {
+                int student = cls.Admit(roll, "P12 Leaver");
+                WebRequest.Begin();
+                Assert.Equal("", dal.InsertUpdateHostel(0, hostel, "Boys"));
+                hid = Int("select HostelId from tblHostels where HostelName=@p0", hostel);
+                Assert.Equal("", dal.InsertUpdateHostelRoom('I', "A1", 1, 2, 2, 2, 1, true, "", hid, 0, 2, ""));
+                Assert.Equal("", dal.InsertUpdateHostelRoom('I', "A2", 1, 1, 1, 1, 1, false, "", hid, 0, 1, ""));
+                Assert.StartsWith("Data already existing", dal.InsertUpdateHostelRoom('I', "A2", 1, 1, 1, 1, 1, false, "", hid, 0, 1, ""));
+                Assert.Equal("", dal.InsertUpdateHostelRoom('U', "A2", 1, 1, 1, 1, 1, false, "Cupboard", hid, 0, 3, "A2"));
+                Assert.Equal(3, I(Row(dal.GetHostelRooms(hid), "RoomNo", "A2")["RoomCapacity"]));
+                Assert.Contains("<option value='A2'>A2</option>", new General().FillHostelRooms(hid, "Room", "", 0));
+
+                Exec("insert into tblHostelStudents (StudentId, HostelId, RoomNo, MenuType, JoinDate) values (@p0, @p1, 'A1', 'V', '2037-06-01')", student, hid);
+                Assert.Equal("", dal.UpdateRoomAllotment(student.ToString(), "A2", hid));
+                Assert.True(Has(dal.GetHostelersClassAttendance(hid, "A2"), "RollNo", roll));
+                Assert.False(Has(dal.GetHostelersClassAttendance(hid, "A1"), "RollNo", roll));
+                Assert.True(Has(dal.GetHostelStudents(cls.DepartmentId), "RollNo", roll));
+                Assert.StartsWith(InUse, dal.InsertUpdateHostelRoom('D', "A2", 0, 0, 0, 0, 0, false, "", hid, 0, 0, ""));
+                DataSet ex = dal.GetDataToExportHostelStudents();
+                DataTable reg = ex.Tables[0].Clone(), paid = ex.Tables[1].Clone();
+                reg.ImportRow(Row(ex.Tables[0], "StudentId", student));
+                paid.Rows.Add(student, "06-37", 3000, 3000, 0, new DateTime(2037, 6, 30));
+
+                Assert.Equal("", dal.DeRegisterFromHostel(roll, 500, "Course over", "10-Jul-2037"));
+                Assert.Equal(500d, Convert.ToDouble(Row(dal.GetHostelDeRegisteredStudentsList("01-Jul-2037", "31-Jul-2037").Tables[0], "RollNo", roll)["ReturnAmount"]));
+                Assert.False(Has(dal.GetHostelersClassAttendance(hid, "-"), "RollNo", roll));
+                Assert.StartsWith("The student is not staying", dal.DeRegisterFromHostel(roll, 0, "", "10-Jul-2037"));
+                Assert.StartsWith("The student is not staying", dal.BulkHostelDeSubscription(new[] { roll }, new[] { "11-Jul-2037" }, new[] { "again" }));
+
+                // the stay and its payment brought back from another database
+                Exec("delete from tblHostelStudents where StudentId=@p0", student);
+                Assert.Equal("", dal.ExportHostelData(reg, paid, "P12", 1));
+                Assert.True(Has(dal.GetHostelersClassAttendance(hid, "A2"), "RollNo", roll));
+                Assert.Equal(1, Int("select count(*) from tblHostelFeePayments where StudentId=@p0 and MonthName='06-37'", student));
+                Assert.Equal("", dal.BulkHostelDeSubscription(new[] { roll }, new[] { "12-Jul-2037" }, new[] { "bulk" }));
+                Assert.Equal(2, dal.GetHostelDeRegisteredStudentsList("01-Jul-2037", "31-Jul-2037").Tables[0].All().Count(r => r["RollNo"].ToString() == roll));
+                Assert.Equal("", dal.InsertUpdateHostelRoom('D', "A1", 0, 0, 0, 0, 0, false, "", hid, 0, 0, ""));
+                Assert.False(Has(dal.GetHostelRooms(hid), "RoomNo", "A1"));
+            }
+            finally
+            {
+                Exec("delete from tblHostelFeePayments where StudentId in (select StudentId from tblRollNumbers where RollNo=@p0)", roll);
+                Exec("delete from tblHostelStudents where HostelId=@p0", hid);
+                Exec("delete from tblHostelRooms where HostelId=@p0", hid);
+                Exec("delete from tblHostels where HostelId=@p0", hid);
+                cls.Dispose();
+            }
+        }
+
+        [Fact]
+        public void MessStoresReceiptsAndIssues()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            string s = Suffix(), from = "01-Nov-2037", to = "30-Nov-2037";
+            int sup = Free("tblHostelSuppliers", "SupplierId"), cat = Free("tblHostelItemCategories", "CategoryId"), item = Free("tblHostelGeneralItems", "ItemId"), rid = 0;
+            try
+            {
+                Exec("insert into tblHostelSuppliers (SupplierId, SupplierName) values (@p0, @p1)", sup, "P12 S" + s);
+                Exec("insert into tblHostelItemCategories (CategoryId, CategoryName) values (@p0, @p1)", cat, "P12C" + s);
+                Exec("insert into tblHostelGeneralItems (ItemId, ItemName, CategoryId, ItemRate, ItemUnits) values (@p0, @p1, @p2, 40, 'Kg')", item, "P12 Rice " + s, cat);
+
+                Assert.Equal("", dal.HostelItemsReceiving(0, "05-Nov-2037", sup, "HB" + s, 'G', Tbl("ReceiptId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 50.0, 40.0)));
+                DataRow r = Row(dal.GetHostelReceipts(from, to), "SupplierId", sup);
+                rid = I(r["ReceiptId"]);
+                Assert.Equal(2000d, Convert.ToDouble(r["Amount"]));
+                Assert.Equal(50d, Convert.ToDouble(Row(dal.GetHostelReceiptDetails(rid), "ItemId", item)["Quantity"]));
+                DataSet ds = dal.GetIngrediantReceipts((short)sup, from, to);
+                Assert.True(Has(ds.Tables[0], "ReceiptId", rid) && Has(ds.Tables[1], "ItemId", item));
+                Assert.Equal(50d, Convert.ToDouble(Row(dal.GetHostelStockRegister(cat.ToString()), "ItemId", item)["CurrentStock"]));
+
+                Assert.Equal("", dal.HostelItemsIssue(0, "06-Nov-2037", 'G', Tbl("IssueId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 20.0, 40.0)));
+                int iid = Int("select IssueId from tblHostelIssueDetails where ItemId=@p0", item);
+                Assert.True(Has(dal.GetHostelIssues(from, to), "IssueId", iid));
+                Assert.Equal(20d, Convert.ToDouble(Row(dal.GetHostelIssueDetails(iid), "ItemId", item)["Quantity"]));
+                ds = dal.GetIngrediantIssues((short)item, from, to);
+                Assert.True(Has(ds.Tables[0], "IssueId", iid));
+                Assert.Equal(800d, Convert.ToDouble(Row(ds.Tables[1], "ItemId", item)["Amount"]));
+                r = Row(dal.GetHostelGeneralItemsToIssue(cat), "ItemId", item);
+                Assert.Equal(new[] { 50d, 20d, 30d }, new[] { r["Received"], r["Issued"], r["CurrentStock"] }.Select(Convert.ToDouble));
+
+                Assert.StartsWith("Quantity not available", dal.DeleteHostelReceipt(rid, 0));
+                Assert.Equal("", dal.DeleteHostelIssue(iid, 0));
+                Assert.False(Has(dal.GetHostelIssues(from, to), "IssueId", iid));
+                Assert.Equal("", dal.DeleteHostelReceipt(rid, item));
+                Assert.False(Has(dal.GetHostelReceipts(from, to), "ReceiptId", rid));
+                Assert.Equal(0d, Convert.ToDouble(Row(dal.GetHostelStockRegister(""), "ItemId", item)["CurrentStock"]));
+            }
+            finally
+            {
+                Exec("delete from tblHostelIssues where IssueId in (select IssueId from tblHostelIssueDetails where ItemId=@p0)", item);
+                Exec("delete from tblHostelReceipts where SupplierId=@p0", sup);
+                Exec("delete from tblHostelGeneralItems where ItemId=@p0", item);
+                Exec("delete from tblHostelItemCategories where CategoryId=@p0", cat);
+                Exec("delete from tblHostelSuppliers where SupplierId=@p0", sup);
+            }
+        }
+
+        [Fact]
+        public void StaffHostelAndTransportSubscriptions()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            using (var office = new Part09Office())
+            {
+                string hostel = "P12 SH" + office.Sfx;
+                int emp = office.Employee("P12 Warden"), hid = 0, route = Free("tblRoutes", "RouteId");
+                WebRequest.Begin();
+                try
+                {
+                    Assert.Equal("", dal.InsertUpdateHostel(0, hostel, "Staff"));
+                    hid = Int("select HostelId from tblHostels where HostelName=@p0", hostel);
+                    Assert.Equal("", dal.InsertUpdateHostelRoom('I', "S1", 1, 1, 1, 1, 1, false, "", hid, 0, 2, ""));
+                    Exec("insert into tblEmpHostelRegistration (EmployeeId, HostelId, RoomNo, FromDate) values (@p0, @p1, 'S1', '2037-06-01')", emp, hid);
+                    Assert.True(Has(dal.GetEmployees_HostelSubscribed(hid, "S1"), "EmployeeId", emp));
+                    Assert.True(Has(dal.GetEmployees_HostelSubscribed(0, "-"), "EmployeeId", emp));
+                    Assert.Equal("", dal.checkRoomOccupancy(hid, "S1", out int act, out int cur));
+                    Assert.Equal(new[] { 2, 1 }, new[] { act, cur });
+
+                    Exec("insert into tblRoutes (RouteId, RouteNo) values (@p0, @p1)", route, "P12R" + office.Sfx);
+                    Exec("insert into tblEmployeeHalts (EmployeeId, Route, Halt, FromDate) values (@p0, @p1, 'P12 Gate', '2037-06-01')", emp, "P12R" + office.Sfx);
+                    Assert.True(Has(dal.GetEmployees_TransportSubscribed(route, 0), "EmployeeId", emp));
+                    Assert.False(Has(dal.GetEmployees_TransportSubscribed(route + 1, 0), "EmployeeId", emp));
+                    Assert.True(Has(dal.GetEmployees_TransportSubscribed(0, 0), "EmployeeId", emp));
+                }
+                finally
+                {
+                    Exec("delete from tblEmployeeHalts where EmployeeId=@p0", emp);
+                    Exec("delete from tblRoutes where RouteId=@p0 and RouteNo like 'P12R%'", route);
+                    Exec("delete from tblEmpHostelRegistration where EmployeeId=@p0", emp);
+                    Exec("delete from tblHostelRooms where HostelId=@p0", hid);
+                    Exec("delete from tblHostels where HostelId=@p0", hid);
+                }
+            }
+        }
+    }
+
+    public class Part12LabJobsTests
+    {
+        [Fact]
+        public void LabEquipmentAndItsConsumables()
+        {
+            WebRequest.Begin();
+            var dal = new CAPStoresDAL();
+            int dept = Int("select min(DepartmentId) from tblDepartments"), eq = Part12HostelJobsTests.Free("tblLabEquipment", "EquipmentId"), lab = 0;
+            string s = Suffix(), cons = "P12 Cons " + s;
+            try
+            {
+                Assert.Equal("", dal.InsertUpdateLab(0, dept, "P12 Lab " + s));
+                lab = I(Row(dal.GetLabsByDepartment(dept), "LabName", "P12 Lab " + s)["LabId"]);
+                Assert.Equal("", dal.InsertUpdateLab(lab, dept, "P12 Lab2 " + s));
+                Assert.True(Has(dal.GetLabsByDepartment(0), "LabName", "P12 Lab2 " + s));
+                Exec("insert into tblLabEquipment (EquipmentId, EquipmentType, LabId) values (@p0, @p1, @p2)", eq, "P12 Scope " + s, lab);
+                Exec("insert into tblDeptEquipment (EquipmentId, DepartmentId, LabId, Quantity) values (@p0, @p1, @p2, 3)", eq, dept, lab);
+                Assert.True(Has(dal.GetEquipmentListForAllDepartments(), "EquipmentId", eq));
+                Assert.Equal(3, I(Row(dal.GetEquipmentListByDepartment(dept), "EquipmentId", eq)["Quantity"]));
+                Assert.True(Has(dal.getEquipmentReportDetails(dept), "EquipmentId", eq));
+                Assert.True(Has(dal.getIndentReportDetails(0), "EquipmentId", eq));
+
+                Assert.Equal("", dal.InsertUpdateDeleteConsumables(0, cons, 0, new[] { eq.ToString() }, "I"));
+                int id = I(Row(dal.GetConsumables(eq), "ConsumableName", cons)["ConsumableId"]);
+                Assert.StartsWith("Duplicate entry", dal.InsertUpdateDeleteConsumables(0, cons, 0, new string[0], "I"));
+                DataSet ds = dal.GetConsumablesByDept(dept);
+                Assert.True(Has(ds.Tables[0], "ConsumableId", id));
+                Assert.Equal(eq, I(Row(ds.Tables[1], "ConsumableId", id)["EquipmentId"]));
+                Assert.Equal("", dal.InsertUpdateDeleteConsumables(id, cons, 0, new string[0], "U"));
+                Assert.False(Has(dal.GetConsumables(eq), "ConsumableId", id));
+
+                Assert.StartsWith(InUse, dal.DeleteLab(lab));
+                Exec("delete from tblDeptEquipment where EquipmentId=@p0", eq);
+                Exec("delete from tblLabEquipment where EquipmentId=@p0", eq);
+                Assert.Equal("", dal.DeleteConsumable(id));
+                Assert.Equal("", dal.DeleteLab(lab));
+            }
+            finally
+            {
+                Exec("delete from tblDeptEquipment where EquipmentId=@p0", eq);
+                Exec("delete from tblLabEquipment where EquipmentId=@p0", eq);
+                Exec("delete from tblConsumables where ConsumableName=@p0", cons);
+                Exec("delete from tblLabs where LabName like @p0", "P12 Lab%" + s);
             }
         }
     }
