@@ -1071,9 +1071,11 @@ CREATE TABLE IF NOT EXISTS tblTeachingPlan (EmployeeId INT NOT NULL, SubjectId I
   ProbableDates VARCHAR(150) NULL, CompletedDates VARCHAR(150) NULL, Remarks VARCHAR(2100) NULL, KEY ixTeachingPlan (EmployeeId, SubjectId, SectionId)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblDownloadDate (LastDownLoad DATETIME NULL) ENGINE=InnoDB;
 -- opening leaves granted a year (SqlBulkCopy: Year, EmployeeId, LId, NoOfLeaves) and the balances carried (SqlBulkCopy: AcademicYear, EmployeeId, LId, OpeningLeaves)
+-- (tblStaffLeaves is versioned by transaction, so uspsavestaffopeningleaves can tell the grants this transaction put in: RowStart not yet in mysql.transaction_registry)
 CREATE TABLE IF NOT EXISTS tblStaffLeaves (Year INT NOT NULL, EmployeeId INT NOT NULL, LId INT NOT NULL, NoOfLeaves DECIMAL(6,2) NOT NULL DEFAULT 0,
+  RowStart BIGINT UNSIGNED GENERATED ALWAYS AS ROW START INVISIBLE, RowEnd BIGINT UNSIGNED GENERATED ALWAYS AS ROW END INVISIBLE, PERIOD FOR SYSTEM_TIME (RowStart, RowEnd),
   PRIMARY KEY (Year, EmployeeId, LId), CONSTRAINT fkStaffLeavesEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
-  CONSTRAINT fkStaffLeavesType FOREIGN KEY (LId) REFERENCES tblLeaveTypes (LId)) ENGINE=InnoDB;
+  CONSTRAINT fkStaffLeavesType FOREIGN KEY (LId) REFERENCES tblLeaveTypes (LId)) ENGINE=InnoDB WITH SYSTEM VERSIONING;
 CREATE TABLE IF NOT EXISTS tblstaffopeningleaves (AcademicYear INT NOT NULL, EmployeeId INT NOT NULL, LId INT NOT NULL, OpeningLeaves DECIMAL(6,2) NOT NULL DEFAULT 0,
   PRIMARY KEY (AcademicYear, EmployeeId, LId), CONSTRAINT fkOpenLeavesEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
   CONSTRAINT fkOpenLeavesType FOREIGN KEY (LId) REFERENCES tblLeaveTypes (LId)) ENGINE=InnoDB;
@@ -1240,7 +1242,7 @@ CREATE TABLE IF NOT EXISTS tblReceipts (ReceiptId INT NOT NULL PRIMARY KEY, POId
   GrnNo INT NULL, GrnDate DATE NULL, Total INT NULL, MiscCharges INT NULL, CONSTRAINT fkReceiptPO FOREIGN KEY (POId) REFERENCES tblPurchaseOrders (POId)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblReceiptDetails (ReceiptID INT NOT NULL, ItemId INT NOT NULL, Quantity INT NOT NULL DEFAULT 0, Rate DOUBLE NOT NULL DEFAULT 0, PRIMARY KEY (ReceiptID, ItemId),
   CONSTRAINT fkReceiptDet FOREIGN KEY (ReceiptID) REFERENCES tblReceipts (ReceiptId) ON DELETE CASCADE) ENGINE=InnoDB;
-CREATE TABLE IF NOT EXISTS tblCentralStoresStock (Category CHAR(1) NOT NULL, ItemId INT NOT NULL, Stock INT NOT NULL DEFAULT 0, PRIMARY KEY (Category, ItemId)) ENGINE=InnoDB;
+CREATE TABLE IF NOT EXISTS tblCentralStoresStock (Category VARCHAR(10) NOT NULL, ItemId INT NOT NULL, Stock INT NOT NULL DEFAULT 0, PRIMARY KEY (Category, ItemId)) ENGINE=InnoDB;
 -- laboratory equipment and experiments
 CREATE TABLE IF NOT EXISTS tblLabEquipment (EquipmentId INT NOT NULL PRIMARY KEY, EquipmentType VARCHAR(100) NOT NULL, InstallDate DATE NULL, ContactName VARCHAR(75) NULL,
   Phone VARCHAR(20) NULL, Mobile VARCHAR(20) NULL, LastService DATE NULL, NextService DATE NULL, Remarks VARCHAR(200) NULL, LabId INT NOT NULL DEFAULT 0,

@@ -8,6 +8,8 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 top=$PWD
 mkdir -p site/bin .run
+# The folders that the code copies uploaded files into, beside the ajax entry that runs it
+(cd site/ajax && mkdir -p tempphotos Assignments responses workshopsih workshops conferencesih resourcevisits leaveattachments RPCertificats staffscannedfiles)
 cp src/bin/Debug/net48/*.dll site/bin/
 export MONO_IOMAP=all
 pkill -f "fastcgi-mono-server4.exe.*tcp:127.0.0.1:9001" 2>/dev/null || true

@@ -175,7 +175,7 @@ CREATE PROCEDURE uspUpdateCentralStoresStock(IN p_POId INT, IN p_TransType CHAR(
 BEGIN
   DECLARE i INT DEFAULT 1;
   DECLARE n INT DEFAULT ExtractValue(p_XMLData, 'count(/*/*)');
-  DECLARE v_Cat CHAR(1);
+  DECLARE v_Cat VARCHAR(10);
   SELECT IFNULL(Category, CAST(CategoryId AS CHAR)) INTO v_Cat FROM tblPurchaseOrders WHERE POId = p_POId;
   WHILE i <= n DO
     INSERT INTO tblCentralStoresStock (Category, ItemId, Stock)

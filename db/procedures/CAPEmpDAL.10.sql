@@ -8,23 +8,19 @@ BEGIN
     WHERE e.Status = 'P' AND (p_departmentid IS NULL OR p_departmentid = 0 OR e.DepartmentId = p_departmentid)
       AND (p_IsDeleteChd = 1 OR NOT EXISTS (SELECT 1 FROM tblStaffLeaves x WHERE x.EmployeeId = e.EmployeeId AND x.Year = p_Year)) ORDER BY e.EmployeeCode, s.LId;
 END//
--- a grant (tblStaffLeaves) opens its balance at once and marks the transaction that put it in (@p10_staffleaves_trx)
+-- a grant (tblStaffLeaves) opens its balance at once
 DROP TRIGGER IF EXISTS trgP10StaffLeavesIns//
 CREATE TRIGGER trgP10StaffLeavesIns AFTER INSERT ON tblStaffLeaves FOR EACH ROW
-BEGIN
-  SET @p10_staffleaves_trx = (SELECT trx_id FROM information_schema.innodb_trx WHERE trx_mysql_thread_id = CONNECTION_ID());
   INSERT INTO tblstaffopeningleaves (AcademicYear, EmployeeId, LId, OpeningLeaves) VALUES (NEW.Year, NEW.EmployeeId, NEW.LId, NEW.NoOfLeaves)
-    ON DUPLICATE KEY UPDATE OpeningLeaves = NEW.NoOfLeaves;
-END//
--- the year's grants and opening balances of the department / employee: run after this transaction put the new grants in (3-argument saveEmployeeLeaves),
--- it makes the balances those grants; run before (4-argument saveEmployeeLeaves), it takes out the old grants and balances for the new ones to go in
+    ON DUPLICATE KEY UPDATE OpeningLeaves = NEW.NoOfLeaves//
+-- the year's grants and opening balances of the department / employee: the grants put in before this transaction go (the 4-argument saveEmployeeLeaves
+-- calls this before it copies the new ones in), and the balances become the grants left (the 3-argument one calls it after its copy)
 DROP PROCEDURE IF EXISTS uspsavestaffopeningleaves//
 CREATE PROCEDURE uspsavestaffopeningleaves(IN p_departmentid INT, IN p_academicyear INT, IN p_employeeid INT)
 BEGIN
-  IF NOT (@p10_staffleaves_trx <=> (SELECT trx_id FROM information_schema.innodb_trx WHERE trx_mysql_thread_id = CONNECTION_ID())) OR @p10_staffleaves_trx IS NULL THEN
-    DELETE s FROM tblStaffLeaves s JOIN tblEmployees e ON e.EmployeeId = s.EmployeeId WHERE s.Year = p_academicyear
-      AND (p_departmentid IS NULL OR p_departmentid = 0 OR e.DepartmentId = p_departmentid) AND (p_employeeid IS NULL OR s.EmployeeId = p_employeeid);
-  END IF;
+  DELETE s FROM tblStaffLeaves s JOIN tblEmployees e ON e.EmployeeId = s.EmployeeId WHERE s.Year = p_academicyear
+    AND (p_departmentid IS NULL OR p_departmentid = 0 OR e.DepartmentId = p_departmentid) AND (p_employeeid IS NULL OR s.EmployeeId = p_employeeid)
+    AND EXISTS (SELECT 1 FROM mysql.transaction_registry r WHERE r.transaction_id = s.RowStart);
   DELETE o FROM tblstaffopeningleaves o JOIN tblEmployees e ON e.EmployeeId = o.EmployeeId WHERE o.AcademicYear = p_academicyear
     AND (p_departmentid IS NULL OR p_departmentid = 0 OR e.DepartmentId = p_departmentid) AND (p_employeeid IS NULL OR o.EmployeeId = p_employeeid);
   INSERT INTO tblstaffopeningleaves (AcademicYear, EmployeeId, LId, OpeningLeaves) SELECT s.Year, s.EmployeeId, s.LId, s.NoOfLeaves FROM tblStaffLeaves s JOIN tblEmployees e ON e.EmployeeId = s.EmployeeId

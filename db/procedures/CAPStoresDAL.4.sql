@@ -160,7 +160,7 @@ BEGIN
     SELECT ReceiptNo INTO p_ReceiptNo FROM tblAccReceipts WHERE SlNo = p_SlNo;
   ELSE
     IF IFNULL(p_IsCollegeReceipt, 1) = 1 THEN
-      SELECT CAST(IFNULL(MAX(CAST(ReceiptNo AS UNSIGNED)), 0) + 1 AS CHAR) INTO p_ReceiptNo FROM tblAccReceipts WHERE ReceiptNo REGEXP '^[0-9]+$';
+      SELECT CAST(IFNULL(MAX(CAST(ReceiptNo AS UNSIGNED)), 0) + 1 AS CHAR) INTO p_ReceiptNo FROM tblAccReceipts WHERE ReceiptNo REGEXP '^[0-9]+$' FOR UPDATE;
     END IF;
     INSERT INTO tblAccReceipts (ReceiptNo, RevenueId, Amount, DOP, PayMethod, BankId, DDNo, Branch, DDDate, Narration, ReceivedFrom, StudentId, IsCollegeReceipt, GroupId, ReceivedBy, UserId)
       VALUES (p_ReceiptNo, SUBSTRING_INDEX(v_Ids, ',', 1), IFNULL(p_Amount, 0), IFNULL(fnToDate(p_DOP), CURDATE()), p_PayMethod, NULLIF(p_BankId, 0), NULLIF(p_DDNo, ''), NULLIF(p_Branch, ''),
@@ -189,7 +189,7 @@ BEGIN
       DDNo = NULLIF(p_DDNo, ''), Branch = NULLIF(p_Branch, ''), DDDate = fnToDate(p_DDDate), Narration = p_Narration, PaidTo = p_PaidTo WHERE SlNo = p_SlNo;
     SELECT VoucherNo INTO p_voucherno FROM tblAccExpenditures WHERE SlNo = p_SlNo;
   ELSE
-    SELECT CAST(IFNULL(MAX(CAST(VoucherNo AS UNSIGNED)), 0) + 1 AS CHAR) INTO p_voucherno FROM tblAccExpenditures WHERE VoucherNo REGEXP '^[0-9]+$';
+    SELECT CAST(IFNULL(MAX(CAST(VoucherNo AS UNSIGNED)), 0) + 1 AS CHAR) INTO p_voucherno FROM tblAccExpenditures WHERE VoucherNo REGEXP '^[0-9]+$' FOR UPDATE;
     INSERT INTO tblAccExpenditures (VoucherNo, ExpenditureId, Amount, DOP, PayMethod, BankId, DDNo, Branch, DDDate, Narration, PaidTo, UserId, RefundSlNo)
       VALUES (p_voucherno, p_ExpenditureId, IFNULL(p_Amount, 0), IFNULL(fnToDate(p_DOP), CURDATE()), p_PayMethod, NULLIF(NULLIF(p_BankId, '0'), ''), NULLIF(p_DDNo, ''),
         NULLIF(p_Branch, ''), fnToDate(p_DDDate), p_Narration, p_PaidTo, p_UserId, NULLIF(p_refundslno, 0));

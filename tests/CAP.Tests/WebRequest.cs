@@ -48,12 +48,19 @@ namespace CAP.Tests
 
         private class Worker : SimpleWorkerRequest
         {
-            public Worker() : base("ajax/ajax.aspx", "", new StringWriter()) { }
+            public Worker() : base("ajax/call.ashx", "", new StringWriter()) { }
 
             public override string GetKnownRequestHeader(int index)
             {
                 return index == HeaderHost ? "127.0.0.1:8080" : base.GetKnownRequestHeader(index);
             }
+
+            // The site's ajax entry, so that MapPath of a bare file name is in site/ajax/ as there.
+            public override string GetFilePath() { return "/ajax/call.ashx"; }
+
+            public override string GetUriPath() { return GetFilePath(); }
+
+            public override string GetPathInfo() { return ""; }
         }
     }
 }

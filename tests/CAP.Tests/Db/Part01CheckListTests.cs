@@ -11,7 +11,7 @@ namespace CAP.Tests
     public class Part01CheckListTests
     {
         readonly Part01Class c;
-        public Part01CheckListTests(Part01Class c) { this.c = c; Part01Web.Begin(); }
+        public Part01CheckListTests(Part01Class c) { this.c = c; WebRequest.Begin(); }
 
         static int Certificate(string name, char type)
         {

@@ -12,7 +12,7 @@ namespace CAP.Tests
     {
         readonly Part01Class c;
         readonly System.Collections.Generic.List<string> heads = new System.Collections.Generic.List<string>();
-        public Part01FeeTests(Part01Class c) { this.c = c; Part01Web.Begin(); }
+        public Part01FeeTests(Part01Class c) { this.c = c; WebRequest.Begin(); }
 
         public void Dispose()
         {

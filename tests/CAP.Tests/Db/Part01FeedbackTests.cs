@@ -11,7 +11,7 @@ namespace CAP.Tests
     public class Part01FeedbackTests
     {
         readonly Part01Class c;
-        public Part01FeedbackTests(Part01Class c) { this.c = c; Part01Web.Begin(); }
+        public Part01FeedbackTests(Part01Class c) { this.c = c; WebRequest.Begin(); }
 
         static int Question(string text, int category = 1)
         {

@@ -15,7 +15,7 @@ namespace CAP.Tests
         [Fact]
         public void CourseDepartmentAndBranchArePutInListedChangedAndRemoved()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string sfx = Suffix();
             Assert.Equal("", dal.InsertCourses("S" + sfx + ", T" + sfx));
@@ -79,7 +79,7 @@ namespace CAP.Tests
         [Fact]
         public void DuplicatesAreRefused()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             {
                 var dal = new CAPAdminDAL();
                 Assert.Equal(Dup, dal.InsertCourses("C" + c.Sfx));
@@ -92,7 +92,7 @@ namespace CAP.Tests
         [Fact]
         public void SeatsOfABranchAreKept()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             {
                 var dal = new CAPAdminDAL();
                 Assert.Equal("", dal.InsertUpdateSeatDetails('I', 0, c.CourseId, c.BranchId, 60, 30, 'R'));
@@ -110,7 +110,7 @@ namespace CAP.Tests
         [Fact]
         public void DesignationsAreKept()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string name = "Desig " + Suffix();
             Assert.Equal("", dal.InsertUpdateDesignation('I', 0, name, 'N', 5, 'Y'));
@@ -130,7 +130,7 @@ namespace CAP.Tests
         [Fact]
         public void ListsOfNationalitiesAndSeatTypesAreShown()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             string seat = "Seat" + Suffix();
             Exec("insert into tblSeatTypes (SeatType) values (@p0)", seat);
             try
@@ -144,7 +144,7 @@ namespace CAP.Tests
         [Fact]
         public void ClassTablesAreMadeOnceForAClassAndGoWithTheBranch()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             Assert.Equal("", dal.InsertUpdateBranch(0, "Classes " + c.Sfx, "K" + c.Sfx, c.CourseId, 0));
             int branch = Int("select BranchId from tblBranches where BranchName=@p0", "Classes " + c.Sfx);

@@ -16,7 +16,7 @@ namespace CAP.Tests
         [Fact]
         public void AdmissionIsCompletedGivenARollNumberAndFound()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string adm = "A" + c.Sfx, name = "Asha " + c.Sfx;
             int id;
@@ -70,7 +70,7 @@ namespace CAP.Tests
         [Fact]
         public void ShortFormsAndImportPutStudentsInAndTheyAreDeleted()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             long a, b;
             int next = dal.GetAdmissionNo();
@@ -97,7 +97,7 @@ namespace CAP.Tests
         [Fact]
         public void ClassIsPromotedDetainedStudentRejoins()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             var p = new Part01Class();
             try
@@ -127,7 +127,7 @@ namespace CAP.Tests
         [Fact]
         public void ScholarsSectionsAndCounsellingListsShowTheStudents()
         {
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string roll = "H" + c.Sfx;
             int id = c.Admit(roll, "Scholar " + c.Sfx, true);

@@ -90,41 +90,6 @@ namespace CAP.Tests
         }
     }
 
-    /// <summary>WebRequest.Begin's request and session, on a worker hosted at "/" over site/ so that Server.MapPath works, with the tests'
-    /// App.config as the configuration: under Mono, the DAL can't read its connection string inside WebRequest.Begin's request.</summary>
-    public static class Part01Web
-    {
-        public static HttpContext Begin()
-        {
-            if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
-            {
-                AppDomain.CurrentDomain.SetData(".appVPath", "/");
-                AppDomain.CurrentDomain.SetData(".appPath", SiteDir());
-            }
-            var context = new HttpContext(new Worker());
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            context.Session["UserId"] = context.Session["LevelId"] = context.Session["DepartmentId"] = 1;
-            HttpContext.Current = context;
-            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            if (field?.GetValue(null)?.GetType().Name != "ClientConfigurationSystem")
-                field?.SetValue(null, Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
-            return context;
-        }
-
-        static string SiteDir([System.Runtime.CompilerServices.CallerFilePath] string here = "") =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "site")) + "/";
-
-        class Worker : SimpleWorkerRequest
-        {
-            public Worker() : base("ajax/call.ashx", "", new StringWriter()) { }
-            public override string GetKnownRequestHeader(int index) => index == HeaderHost ? "127.0.0.1:8080" : base.GetKnownRequestHeader(index);
-            public override string GetFilePath() => "/ajax/call.ashx";
-            public override string GetUriPath() => GetFilePath();
-            public override string GetPathInfo() => "";
-        }
-    }
-
     [Xunit.CollectionDefinition("Part01")]
     public class Part01Collection : Xunit.ICollectionFixture<Part01Class> { }
 
@@ -144,7 +109,7 @@ namespace CAP.Tests
         void Make(out int CourseId, out int DepartmentId, out int BranchId, out int Sem1, out int Sem2, out int Year1, out string BranchCode)
         {
             CourseId = DepartmentId = 0;
-            Part01Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             Check(dal.InsertCourses("C" + Sfx));
             CourseId = Part01Db.Int("select CourseId from tblCourses where CourseName=@p0", "C" + Sfx);

@@ -70,7 +70,7 @@ namespace CAP.Tests
                 try
                 {
                     var dal = new CAPAdminDAL();
-                    Part04Db.Begin();
+                    WebRequest.Begin();
                     DataSet now = dal.ShowStudentPresentPerformance(c.RollNos[0]);
                     Assert.Equal(8, now.Tables.Count);
                     string html = new General().StudentPresentPerformance(c.RollNos[0], false, true, false, false, true);

@@ -15,7 +15,7 @@ namespace CAP.Tests
         [Fact]
         public void Companies_PutIn_Listed_Changed_Removed()
         {
-            Part04Db.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string name = "Company " + Part04Db.Tag();
             Assert.Equal("", dal.InsertUpdateCompany(0, name, "R&D", "1 Road", "Hyderabad", "Ravi", "HR", "9000000002", "hr@x.in", "Software", "Written test", "4-6 L", "Bus", 'S'));
@@ -38,7 +38,7 @@ namespace CAP.Tests
         [Fact]
         public void Correspondence_PutIn_Listed_Changed()
         {
-            Part04Db.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string name = "Company " + Part04Db.Tag();
             dal.InsertUpdateCompany(0, name, "", "", "Pune", "", "", "", "", "", "", "", "", 'S');

@@ -43,7 +43,7 @@ namespace CAP.Tests
                 Assert.True(current);
                 Assert.Equal("Student B " + c.Tag, profile.Tables[0].Rows[0]["StudentName"]);
 
-                Part04Db.Begin();
+                WebRequest.Begin();
                 string html = new General().ShowStudentDetails(c.RollNos[1]);
                 Assert.Contains("Student B " + c.Tag, html);
                 Assert.Contains("Female", html);

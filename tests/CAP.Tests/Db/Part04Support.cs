@@ -34,41 +34,6 @@ namespace CAP.Tests
             DataTable dt = Table(sql, args);
             return dt.Rows.Count == 0 || dt.Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(dt.Rows[0][0]);
         }
-
-        /// <summary>WebRequest.Begin's request on a worker hosted over site/ (Server.MapPath of the photo path works), with the
-        /// tests' App.config put back as the configuration (under Mono, System.Web's own loses CAPCon inside a request).</summary>
-        public static void Begin()
-        {
-            if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
-            {
-                AppDomain.CurrentDomain.SetData(".appVPath", "/");
-                AppDomain.CurrentDomain.SetData(".appPath", SiteDir());
-            }
-            var context = new System.Web.HttpContext(new Worker());
-            var session = new System.Web.SessionState.HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
-                new System.Web.SessionState.SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true,
-                System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false);
-            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(context, session);
-            context.Session["UserId"] = 1;
-            context.Session["LevelId"] = 1;
-            context.Session["DepartmentId"] = 1;
-            System.Web.HttpContext.Current = context;
-            var field = typeof(ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            if (field != null && field.GetValue(null)?.GetType().Name != "ClientConfigurationSystem")
-                lock (Rnd)
-                    field.SetValue(null, Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
-        }
-
-        static string SiteDir([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-        {
-            return System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "..", "site")) + "/";
-        }
-
-        class Worker : System.Web.Hosting.SimpleWorkerRequest
-        {
-            public Worker() : base("ajax/ajax.aspx", "", new System.IO.StringWriter()) { }
-            public override string GetKnownRequestHeader(int index) => index == HeaderHost ? "127.0.0.1:8080" : base.GetKnownRequestHeader(index);
-        }
     }
 
     /// <summary>A course of two years (semesters 1, 2 in the first, 3 in the second), a branch, two subjects of the first semester
@@ -99,7 +64,7 @@ namespace CAP.Tests
 
         public Part04Class(int students = 2)
         {
-            Part04Db.Begin();
+            WebRequest.Begin();
             CourseId = Insert("tblCourses", "CourseId", "insert into tblCourses (CourseId, CourseName, Duration) values (@p0, @p1, 2)", Course);
             Year1 = Insert("tblYears", "YearId", "insert into tblYears (YearId, CourseId, YearNo, YearName) values (@p0, @p1, 1, 'I Year')", CourseId);
             Year2 = Insert("tblYears", "YearId", "insert into tblYears (YearId, CourseId, YearNo, YearName) values (@p0, @p1, 2, 'II Year')", CourseId);

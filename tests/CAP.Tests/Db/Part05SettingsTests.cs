@@ -14,7 +14,7 @@ namespace CAP.Tests
     [Collection("Part05Settings")]
     public class Part05SettingsTests
     {
-        public Part05SettingsTests() { Part01Web.Begin(); }
+        public Part05SettingsTests() { WebRequest.Begin(); }
 
         static DataTable Saved(string table) => Part01Db.Table("select * from " + table);
 

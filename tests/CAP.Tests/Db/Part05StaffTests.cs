@@ -11,7 +11,7 @@ namespace CAP.Tests
     public class Part05StaffTests : IClassFixture<Part05Class>
     {
         readonly Part05Class c;
-        public Part05StaffTests(Part05Class c) { this.c = c; Part01Web.Begin(); }
+        public Part05StaffTests(Part05Class c) { this.c = c; WebRequest.Begin(); }
 
         [Fact]
         public void AchievementsAndPapersFeedThePerformanceReport()

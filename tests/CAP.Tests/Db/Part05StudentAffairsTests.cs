@@ -10,7 +10,7 @@ namespace CAP.Tests
     public class Part05StudentAffairsTests : IClassFixture<Part05Class>
     {
         readonly Part05Class c;
-        public Part05StudentAffairsTests(Part05Class c) { this.c = c; Part01Web.Begin(); }
+        public Part05StudentAffairsTests(Part05Class c) { this.c = c; WebRequest.Begin(); }
 
         [Fact]
         public void EventsOfADayAreKept()

@@ -10,7 +10,7 @@ namespace CAP.Tests
     public class Part05SubjectsTests : IClassFixture<Part05Class>
     {
         readonly Part05Class c;
-        public Part05SubjectsTests(Part05Class c) { this.c = c; Part01Web.Begin(); }
+        public Part05SubjectsTests(Part05Class c) { this.c = c; WebRequest.Begin(); }
 
         [Fact]
         public void SubjectsAreKeptShownAndRemoved()

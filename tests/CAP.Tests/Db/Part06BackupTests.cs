@@ -47,7 +47,7 @@ namespace CAP.Tests
         [Fact]
         public void TheCollegeDatabaseIsBackedUpUnderTheFilesName()
         {
-            Part06Web.Begin();
+            WebRequest.Begin();
             string sfx = Part01Db.Suffix(), news = "Backed up " + sfx;
             new CAPAdminDAL().InsertUpdateDeleteNewsEvent(0, news, "I");
             try
@@ -68,7 +68,7 @@ namespace CAP.Tests
         [Fact]
         public void ADatabaseAndItsLibraryAreRestoredFromTheirBackups()
         {
-            Part06Web.Begin();
+            WebRequest.Begin();
             string sfx = Part01Db.Suffix(), scratch = "p6scratch" + sfx, path = "/tmp/p6/college" + sfx + ".bak", lib = "/tmp/p6/library" + sfx + ".bak";
             try
             {
@@ -93,7 +93,7 @@ namespace CAP.Tests
         [Fact]
         public void TheLibraryIsBackedUp()
         {
-            Part06Web.Begin();
+            WebRequest.Begin();
             string bk = "bk_library" + Part01Db.Suffix();
             try
             {

@@ -12,7 +12,7 @@ namespace CAP.Tests
     public class Part06FeeTests : IClassFixture<Part06Fixture>
     {
         readonly Part06Fixture f;
-        public Part06FeeTests(Part06Fixture f) { this.f = f; Part06Web.Begin(); }
+        public Part06FeeTests(Part06Fixture f) { this.f = f; WebRequest.Begin(); }
 
         /// <summary>A fee head with a fee type of the course's first year (the FeeTypeId comes out).</summary>
         int Head(string name, int amount, out int feeType)

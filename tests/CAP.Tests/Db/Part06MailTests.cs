@@ -7,12 +7,13 @@ using static CAP.Tests.P6;
 
 namespace CAP.Tests
 {
+    [Collection("SMTP details")]
     public class Part06MailTests
     {
         [Fact]
         public void SmtpDetailsAreKeptOnceAModuleAndMailGoesOutWithTheAdminModules()
         {
-            Part06Web.Begin();
+            WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string pw = General.EncryptFromBase64String("secret", "<decryption-key>"), subject = "Part06 mail " + Part01Db.Suffix();
             Ok(dal.SaveSMTPDetails("smtp.old.in", "old@college.in", pw, 'T')); Ok(dal.SaveSMTPDetails("localhost", "office@college.in", pw, 'T'));

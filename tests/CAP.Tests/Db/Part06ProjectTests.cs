@@ -11,7 +11,7 @@ namespace CAP.Tests
     public class Part06ProjectTests : IClassFixture<Part06Fixture>
     {
         readonly Part06Fixture f;
-        public Part06ProjectTests(Part06Fixture f) { this.f = f; Part06Web.Begin(); }
+        public Part06ProjectTests(Part06Fixture f) { this.f = f; WebRequest.Begin(); }
 
         [Fact]
         public void ProjectsAreKeptWithTheirStudentsReviewedAndFound()
@@ -119,9 +119,9 @@ namespace CAP.Tests
 
             Ok(dal.InsertUpdateCircular(0, "Sports day " + f.Sfx, "On Friday", "13-Mar-2024", 'P', f.B.ToString(), 'S', 0, out st, "", 'A'));
             Assert.True(Has(dal.GetCirculars(roll, 0), "SerialNo", st));
-            Part06Web.Begin(5, 2, dept);
+            WebRequest.Begin(5, 2, dept);
             Assert.True(Has(dal.GetCirculars(), "SerialNo", sl));
-            Part06Web.Begin();
+            WebRequest.Begin();
             Assert.True(Has(dal.GetCirculars("12/03/2024"), "SerialNo", st));
             Assert.StartsWith("Invalid circular date", dal.InsertUpdateCircular(0, "Bad " + f.Sfx, "", "", 'P', "", 'S', 0, out _, "", 'A'));
             Ok(dal.DeleteCircular(sl)); Assert.Empty(dal.GetCirculars(sl).Rows); Assert.False(Has(dal.GetEmployeeCirculars(t1), "SerialNo", sl));

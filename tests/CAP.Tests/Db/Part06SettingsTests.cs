@@ -11,7 +11,7 @@ namespace CAP.Tests
     public class Part06SettingsTests : IClassFixture<Part06Fixture>
     {
         readonly Part06Fixture f;
-        public Part06SettingsTests(Part06Fixture f) { this.f = f; Part06Web.Begin(); }
+        public Part06SettingsTests(Part06Fixture f) { this.f = f; WebRequest.Begin(); }
 
         [Fact]
         public void FeedbackWindowsAreReplacedCheckedAndOpenForTheClass()

@@ -12,7 +12,7 @@ namespace CAP.Tests
     public class Part06StudentTests : IClassFixture<Part06Fixture>
     {
         readonly Part06Fixture f;
-        public Part06StudentTests(Part06Fixture f) { this.f = f; Part06Web.Begin(); }
+        public Part06StudentTests(Part06Fixture f) { this.f = f; WebRequest.Begin(); }
 
         [Fact]
         public void TransferCertificatesAreWrittenPrintedIssuedAndReported()

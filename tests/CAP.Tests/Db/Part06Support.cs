@@ -35,9 +35,6 @@ namespace CAP.Tests
 
     public static class Part06Web
     {
-        /// <summary>A request with a session as the site gives it.</summary>
-        public static System.Web.HttpContext Begin(int userId = 1, int levelId = 1, int departmentId = 1) => WebRequest.Begin(userId, levelId, departmentId);
-
         /// <summary>The repository's folder.</summary>
         public static string RepoDir([System.Runtime.CompilerServices.CallerFilePath] string here = "") =>
             System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", ".."));
@@ -51,7 +48,7 @@ namespace CAP.Tests
 
         public Part06Fixture()
         {
-            Part06Web.Begin();
+            WebRequest.Begin();
             Cls = new Part01Class();
         }
         public readonly List<string> Cleanup = new List<string>();
@@ -108,10 +105,10 @@ namespace CAP.Tests
         {
             // what refers to the class's students goes first; what they refer to (heads, staff) once they are gone
             Try(Cleanup);
-            Cls.Dispose();
+            try { Cls.Dispose(); } catch (System.Data.SqlClient.SqlException) { }
             Try(Cleanup);
             foreach (int e in emps) Try(new[] { "delete from tblEmployees where EmployeeId=" + e });
-            if (desigId > 0) Try(new[] { "delete from tblDesignations where DesignationId=" + desigId });
+            Try(new[] { "delete from tblDesignations where DesignationId=" + desigId, "delete from tblDepartments where DepartmentId=" + D });
         }
 
         static void Try(IEnumerable<string> sqls)

@@ -173,7 +173,7 @@ public class Part10ReportsTests : Part09T
 
         Ok(dal.CopyLessonPlan(sub, sub, 1, 2));
         Eq("Lenses " + f.Sfx, One(dal.getLPDetails(sub, 1, 2, true))["Chapter"].ToString());
-        Eq(1, One(dal.getLPDetails(sub, 1, 1, true)).Table.Rows.Count);
+        One(dal.getLPDetails(sub, 1, 1, true));
         Assert.Contains("value=\"\"", g.ShowLessonPlan(sub, 2, 1));
     }
 

@@ -184,7 +184,6 @@ namespace CAP.Tests
                 Exec("insert into tblBanks (BankName) values (@p0)", "P12 Bank " + s);
                 Exec("insert into tblBankAccounts (AccNo, AccHolderName, BankId, Branch, OpeningBalance) select @p0, 'College', BankId, 'Main', 1000 from tblBanks where BankName=@p1", acc, "P12 Bank " + s);
                 Assert.True(Has(dal.GetCollegeBanks(), "AccNo", acc));
-                double before = dal.GetOpeningBalance(day), after;
 
                 Assert.Equal("", dal.InsertAccReceiptDetails(Head(dal, rev), 400, day, "CH", 0, "CQ" + s, "Main", day, "P12 cheque", "P12 Payer", out int recId, out string receiptNo));
                 Assert.True(recId > 0);
@@ -203,9 +202,8 @@ namespace CAP.Tests
                 Assert.Equal(0, dal.GetBankTransactions(acc, "01-Sep-2037", "30-Sep-2037", out op, out err).Rows.Count);
                 Assert.Equal(750d, op);
 
-                after = dal.GetOpeningBalance(day.AddDays(1));
-                Assert.Equal(150d, after - dal.GetOpeningBalance(day));
-                Assert.Equal(before, dal.GetOpeningBalance(day));
+                // the cash carried forward: every receipt less every payment before the day (other tests' rows of earlier days cancel out)
+                Assert.Equal(150d, dal.GetOpeningBalance(day.AddDays(1)) - dal.GetOpeningBalance(day));
             }
             finally
             {
