@@ -7,7 +7,8 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 mkdir -p .run
 if [ ! -f .run/smtp.crt ]; then
-    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost" \
+    # a subject of its own each time: Mono finds a certificate's issuer by name among all it trusts
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost/O=CAP SMTP stand-in $(date +%s%N)" \
         -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -keyout .run/smtp.key -out .run/smtp.crt 2>/dev/null
     cert-sync --quiet .run/smtp.crt
 fi
