@@ -86,6 +86,8 @@ CREATE TABLE IF NOT EXISTS tblAdmissionFee (StudentId INT NOT NULL PRIMARY KEY, 
 -- Fees. RevenueId: the head a fee is accounted under; its name is the fee's name.
 CREATE TABLE IF NOT EXISTS tblRevenueHeads (RevenueId INT AUTO_INCREMENT PRIMARY KEY, RevenueName VARCHAR(50) NOT NULL, HeadType CHAR(1) NULL,
   AccountNo VARCHAR(50) NULL, DisplayOrder INT NULL, GroupId INT NULL, UNIQUE KEY uqRevenueName (RevenueName)) ENGINE=InnoDB;
+-- heads 2 and 3 are fixed: the hall ticket and exam fees, paid without a college receipt number (InsertAccReceiptDetails) and left out of the heads' list
+INSERT IGNORE INTO tblRevenueHeads (RevenueId, RevenueName) VALUES (2,'Hall Ticket Fee'),(3,'Exam Fee');
 -- a fee to be charged: course, year (0 every year), seat type (0 all), admission type (A all), batch; ParentId maps a sub fee to its main fee type
 CREATE TABLE IF NOT EXISTS tblFeeTypes (FeeTypeId INT AUTO_INCREMENT PRIMARY KEY, CourseId INT NOT NULL, RevenueId INT NOT NULL, Amount INT NOT NULL DEFAULT 0,
   RAmount INT NOT NULL DEFAULT 0, FinePerDay INT NOT NULL DEFAULT 0, YearId INT NOT NULL DEFAULT 0, SeatTypeId INT NOT NULL DEFAULT 0, PaybleBy CHAR(1) NULL,

@@ -251,7 +251,7 @@ BEGIN
     AND (IFNULL(p_FeeTypeId, 0) = 0 OR d.FeeTypeId = p_FeeTypeId OR d.RevenueId = IFNULL((SELECT RevenueId FROM tblFeeTypes WHERE FeeTypeId = p_FeeTypeId), p_FeeTypeId))
     AND (IFNULL(p_strfeetypes, '') IN ('', '0') OR FIND_IN_SET(d.FeeTypeId, p_strfeetypes) OR FIND_IN_SET(d.RevenueId, p_strfeetypes)
       OR (p_IncludeTutionFee = 1 AND d.RevenueId = 10))
-    AND NOT (p_IsExceptTutionFee = 1 AND d.RevenueId = 10)
+    AND NOT (IFNULL(p_IsExceptTutionFee, 0) = 1 AND d.RevenueId = 10)
     AND (IFNULL(p_SeatType, '') IN ('', '0', 'A') OR s.SeatType = p_SeatType) AND (IFNULL(p_SeatTypeId, 0) = 0 OR s.SeatType = p_SeatTypeId)
     AND (p_Caste IS NULL OR s.Caste = p_Caste) AND NOT (IFNULL(p_Scholarship, 0) = 1 AND s.Scholarship = 0) AND NOT (IFNULL(p_excludescholars, 0) = 1 AND s.Scholarship = 1);
   IF IFNULL(p_istotalduestudents, 0) = 1 THEN

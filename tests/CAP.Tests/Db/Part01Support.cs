@@ -73,7 +73,10 @@ namespace CAP.Tests
             foreach (DataRow t in Table("select t.table_name from information_schema.tables t join tblClassTables c on left(t.table_name, length(c.TableName) + 1) = " +
                 "concat(lower(c.TableName), '_') where t.table_schema=database() and c.CourseId=@p0", courseId).Rows)
                 Exec("drop table " + t[0]);
+            foreach (DataRow t in Table("select TableName from tblMarksTables where CourseId=@p0", courseId).Rows)
+                Exec("drop table if exists " + t[0] + ", " + t[0].ToString().Replace("Marks", "Credits"));
             foreach (string sql in new[] {
+                "delete from tblMarksTables where CourseId=@p0",
                 "delete from tblFeesPayments where StudentId in (select StudentId from tblStudents where CourseId=@p0)",
                 "delete from tblDetainedStudents where CId=@p0",
                 "delete from tblRollNumbers_alumini where CId=@p0",

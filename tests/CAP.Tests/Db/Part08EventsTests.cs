@@ -160,7 +160,7 @@ namespace CAP.Tests
             Assert.Contains("Branch " + f.Sfx, all);
             Part01Db.Exec("insert into tblEmployeeAssignedCourses (SerialNo, EmployeeId, CourseId, BranchId, SemesterId) select ifnull(max(SerialNo),0)+1, @p0, @p1, null, @p2 from tblEmployeeAssignedCourses",
                 e, f.Cls.CourseId, f.Cls.Sem2);
-            string mine = new General().ShowEmployeeBranchAndYear(f.Cls.CourseId, "x", "", "", e).ToString();
+            string mine = new General().ShowEmployeeBranchAndYear(f.Cls.CourseId, "x", "", "", e).ToString().Split('~')[1]; // the semesters' list
             Assert.Contains("value='" + f.Cls.Sem2 + "'", mine);
             Assert.DoesNotContain("value='" + f.Cls.Sem1 + "'", mine);
             Assert.Single(new CAPAdminDAL().GetUserCourses(e).Rows);

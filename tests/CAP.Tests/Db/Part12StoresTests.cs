@@ -282,9 +282,10 @@ namespace CAP.Tests
             WebRequest.Begin();
             var dal = new CAPStoresDAL();
             string s = Suffix(), grp = "P12 G" + s, rev = "P12 Rev " + s;
-            int sem = Int("select min(SemesterId) from tblSemesters"), course = Int("select CourseId from tblSemesters where SemesterId=@p0", sem);
+            using (var cls = new Part01Class())
             try
             {
+                int sem = cls.Sem1, course = cls.CourseId;
                 Assert.Equal("", dal.SaveRevenueHeadsGroup("Insert Into tblRevenueHeadGroups (GroupName) Values ('" + grp + "')"));
                 int g = I(Row(dal.GetRevenueHeadGroups(), "GroupName", grp)["GroupId"]);
                 int id = Head(dal, rev);
@@ -292,7 +293,7 @@ namespace CAP.Tests
                 Assert.Equal(grp, Row(dal.GetRevenueAllHeads(), "RevenueId", id)["GroupName"].ToString());
                 Assert.Equal(1, I(Row(dal.GetRevenueHeadGroups(), "GroupId", g)["Heads"]));
                 Assert.True(Has(dal.GetRevenueHeads(), "RevenueId", id));
-                Assert.False(Has(dal.GetRevenueHeads(), "RevenueId", 2));
+                Assert.True(Has(dal.GetRevenueAllHeads(), "RevenueId", 2) && !Has(dal.GetRevenueHeads(), "RevenueId", 2));
                 Assert.False(Has(dal.GetRevenueHeads(sem), "RevenueId", id));
                 Exec("insert into tblFeeTypes (CourseId, RevenueId, Amount, YearId) values (@p0, @p1, 500, 0)", course, id);
                 Assert.True(Has(dal.GetRevenueHeads(sem), "RevenueId", id));
