@@ -39,6 +39,20 @@ namespace CAP.Tests
         public static int I(object v) => Convert.ToInt32(v);
         public static bool Has(DataTable t, string col, object val) => t.All().Any(r => r[col].ToString() == val.ToString());
         public static DataRow Row(DataTable t, string col, object val) => t.All().Single(r => r[col].ToString() == val.ToString());
+        public static DataRow[] Rows(DataTable t, string col, object val) => t.All().Where(r => r[col].ToString() == val.ToString()).ToArray();
+        public static void Ok(string err) => Xunit.Assert.Equal("", err);
+
+        /// <summary>Drops a table where there is one (the stand-in takes a batch's IF as T-SQL's, so through a procedure).</summary>
+        public static void Drop(string table)
+        {
+            using (var con = new SqlConnection(General.GetConnectionString()))
+            using (var cmd = new SqlCommand("uspExecSql", con) { CommandType = CommandType.StoredProcedure })
+            {
+                cmd.Parameters.AddWithValue("@Sql", "DROP TABLE IF EXISTS " + table);
+                con.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
 
         /// <summary>A table from "[TableName|]Col[:i|d|t],..." (int, double, DateTime, else string) and its rows' values one after another.</summary>
         public static DataTable Tbl(string spec, params object[] values)

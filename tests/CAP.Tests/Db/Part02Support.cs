@@ -1,80 +1,16 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using System.Linq;
 using NsCAPDAL;
-using Xunit;
 
 namespace CAP.Tests
 {
-    /// <summary>Part 2's test helpers: plain SQL through the stand-in.</summary>
-    public static class Part02Db
-    {
-        static readonly Random Rnd = new Random();
-        public static string Suffix() { lock (Rnd) return Rnd.Next(100000, 999999).ToString(); }
-
-        public static object Scalar(string sql, params object[] args)
-        {
-            using (var con = new SqlConnection(General.GetConnectionString()))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
-                con.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        public static int Int(string sql, params object[] args)
-        {
-            object v = Scalar(sql, args);
-            return v == null || v == DBNull.Value ? 0 : Convert.ToInt32(v);
-        }
-
-        public static void Exec(string sql, params object[] args) => Scalar(sql, args);
-
-        /// <summary>Drops a table where there is one (the stand-in takes a batch's IF as T-SQL's, so through a procedure).</summary>
-        public static void Drop(string table)
-        {
-            using (var con = new SqlConnection(General.GetConnectionString()))
-            using (var cmd = new SqlCommand("uspExecSql", con) { CommandType = CommandType.StoredProcedure })
-            {
-                cmd.Parameters.AddWithValue("@Sql", "DROP TABLE IF EXISTS " + table);
-                con.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        public static DataTable Table(string sql, params object[] args)
-        {
-            using (var con = new SqlConnection(General.GetConnectionString()))
-            using (var da = new SqlDataAdapter(sql, con))
-            {
-                for (int i = 0; i < args.Length; i++) da.SelectCommand.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
-                var dt = new DataTable();
-                da.Fill(dt);
-                return dt;
-            }
-        }
-
-        public static DataTable NewTable(params string[] columns)
-        {
-            var dt = new DataTable();
-            foreach (string c in columns) dt.Columns.Add(c);
-            return dt;
-        }
-
-        public static DataRow Row(DataTable t, string column, object value) =>
-            t.Rows.Cast<DataRow>().Single(r => r[column].ToString() == value.ToString());
-
-        public static void Ok(string err) => Assert.Equal("", err);
-    }
-
     /// <summary>A course whose first semester (regulation R+suffix) has a branch, three students of batch 2023 in section 1, a theory, a second
     /// theory, a lab and an elective subject (elective area 1, taken by the first student), and three internal exams (two mid exams, an
     /// assignment) with max marks 20 (lab 40) and 5.</summary>
     public class Part02Class : IDisposable
     {
-        public readonly string Sfx = Part02Db.Suffix();
+        public readonly string Sfx = Part01Db.Suffix();
         public int CourseId, BranchId, Sem1, Sem2, Year1, T1, T2, L1, Z1, Mid1, Mid2, Asg;
         public readonly int[] Students = new int[3];
         public readonly string[] Rolls = new string[3];
@@ -90,52 +26,52 @@ namespace CAP.Tests
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
             Course = "E" + Sfx;
-            Part02Db.Ok(dal.InsertCourses(Course));
-            CourseId = Part02Db.Int("select CourseId from tblCourses where CourseName=@p0", Course);
-            if (Part02Db.Int("select max(SemesterId) from tblSemesters where CourseId=@p0", CourseId) > 255)
+            Part01Db.Ok(dal.InsertCourses(Course));
+            CourseId = Part01Db.Int("select CourseId from tblCourses where CourseName=@p0", Course);
+            if (Part01Db.Int("select max(SemesterId) from tblSemesters where CourseId=@p0", CourseId) > 255)
                 throw new InvalidOperationException("semester ids past 255 (the DAL sends them as TinyInt): courses left by other tests fill the lower ids");
-            Sem1 = Part02Db.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=1", CourseId);
-            Sem2 = Part02Db.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=2", CourseId);
-            Year1 = Part02Db.Int("select YearId from tblSemesters where SemesterId=@p0", Sem1);
+            Sem1 = Part01Db.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=1", CourseId);
+            Sem2 = Part01Db.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=2", CourseId);
+            Year1 = Part01Db.Int("select YearId from tblSemesters where SemesterId=@p0", Sem1);
             Regulation = "R" + Sfx;
-            Part02Db.Exec("update tblSemesters set Regulation=@p0 where SemesterId=@p1", Regulation, Sem1);
+            Part01Db.Exec("update tblSemesters set Regulation=@p0 where SemesterId=@p1", Regulation, Sem1);
             Branch = "Q" + Sfx.Substring(0, 2);
             for (int i = 0; ; i++)   // the smallest free id (the DAL sends it as TinyInt); again when another test took it
                 try
                 {
-                    Part02Db.Exec("insert into tblBranches (BranchId, CourseId, BranchName, ShortName, BranchCode) select ifnull(min(t.BranchId + 1), 1), @p0, @p1, @p2, @p2 " +
+                    Part01Db.Exec("insert into tblBranches (BranchId, CourseId, BranchName, ShortName, BranchCode) select ifnull(min(t.BranchId + 1), 1), @p0, @p1, @p2, @p2 " +
                         "from (select 0 BranchId union all select BranchId from tblBranches) t where not exists (select 1 from tblBranches u where u.BranchId = t.BranchId + 1)",
                         CourseId, "Exams " + Sfx, Branch);
                     break;
                 }
                 catch (SqlException) when (i < 5) { }
-            BranchId = Part02Db.Int("select BranchId from tblBranches where BranchName=@p0", "Exams " + Sfx);
+            BranchId = Part01Db.Int("select BranchId from tblBranches where BranchName=@p0", "Exams " + Sfx);
             for (int i = 0; i < 3; i++)
             {
                 Rolls[i] = "X" + Sfx + (i + 1);
-                Part02Db.Exec("insert into tblStudents (FullName, StudentName, CourseId, BranchId, SemesterId, SectionId, Gender) values (@p0, @p0, @p1, @p2, @p3, 1, @p4)",
+                Part01Db.Exec("insert into tblStudents (FullName, StudentName, CourseId, BranchId, SemesterId, SectionId, Gender) values (@p0, @p0, @p1, @p2, @p3, 1, @p4)",
                     "Student " + Rolls[i], CourseId, BranchId, Sem1, i == 2 ? "F" : "M");
-                Students[i] = Part02Db.Int("select max(StudentId) from tblStudents where FullName=@p0", "Student " + Rolls[i]);
-                Part02Db.Exec("insert into tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) values (@p0, @p1, @p2, @p3, @p4, 1, 2023, @p5)",
+                Students[i] = Part01Db.Int("select max(StudentId) from tblStudents where FullName=@p0", "Student " + Rolls[i]);
+                Part01Db.Exec("insert into tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) values (@p0, @p1, @p2, @p3, @p4, 1, 2023, @p5)",
                     Students[i], Rolls[i], "Student " + Rolls[i], BranchId, Sem1, CourseId);
             }
             T1 = Subject("TA", 'T', 1, null); T2 = Subject("TB", 'T', 2, null); L1 = Subject("LA", 'L', 3, null); Z1 = Subject("ZA", 'Z', 4, 1);
-            Part02Db.Exec("insert into tblStudentElectives (StudentId, SemesterId, ElectiveId) values (@p0, @p1, 1)", Students[0], Sem1);
+            Part01Db.Exec("insert into tblStudentElectives (StudentId, SemesterId, ElectiveId) values (@p0, @p1, 1)", Students[0], Sem1);
             Mid1 = ExamName("Mid1 " + Sfx, 'M'); Mid2 = ExamName("Mid2 " + Sfx, 'M'); Asg = ExamName("Asg " + Sfx, 'A');
         }
 
         int Subject(string code, char type, int order, int? elective)
         {
-            Part02Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, SubjectType, ShortForm, Regulation, ElectiveId, IntMaxMarks, ExtMaxMarks, " +
+            Part01Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, SubjectType, ShortForm, Regulation, ElectiveId, IntMaxMarks, ExtMaxMarks, " +
                 "Credits, DisplayOrder) values (@p0, @p1, @p2, @p3, @p4, @p5, @p0, @p6, @p7, @p8, @p9, 3, @p10)", code + Sfx, CourseId, BranchId, Sem1, "Subject " + code,
                 type.ToString(), Regulation, elective, type == 'L' ? 50 : 25, type == 'L' ? 50 : 75, order);
-            return Part02Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0", code + Sfx);
+            return Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0", code + Sfx);
         }
 
         public int ExamName(string name, char type)
         {
-            Part02Db.Ok(new CAPAdminDAL().SaveExamName(0, name, type));
-            return Part02Db.Int("select SerialNo from tblExamNames where ExamName=@p0", name);
+            Part01Db.Ok(new CAPAdminDAL().SaveExamName(0, name, type));
+            return Part01Db.Int("select SerialNo from tblExamNames where ExamName=@p0", name);
         }
 
         /// <summary>The semester's internal exams, as the page saves them (then their max marks come with them).</summary>
@@ -151,13 +87,13 @@ namespace CAP.Tests
         public void Dispose()
         {
             if (CourseId == 0) return;
-            foreach (DataRow t in Part02Db.Table("select TableName from tblClassTables where CourseId=@p0", CourseId).Rows)
+            foreach (DataRow t in Part01Db.Table("select TableName from tblClassTables where CourseId=@p0", CourseId).Rows)
                 foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                    Part02Db.Drop(t[0] + x);
-            foreach (DataRow t in Part02Db.Table("select TableName from tblMarksTables where CourseId=@p0", CourseId).Rows)
+                    Part01Db.Drop(t[0] + x);
+            foreach (DataRow t in Part01Db.Table("select TableName from tblMarksTables where CourseId=@p0", CourseId).Rows)
             {
-                Part02Db.Drop(t[0].ToString());
-                Part02Db.Drop(t[0].ToString().Replace("Marks", "Credits"));
+                Part01Db.Drop(t[0].ToString());
+                Part01Db.Drop(t[0].ToString().Replace("Marks", "Credits"));
             }
             foreach (string sql in new[] {
                 "delete from tblMarksTables where CourseId=@p0",
@@ -174,7 +110,7 @@ namespace CAP.Tests
                 "delete from tblClassTables where CourseId=@p0",
                 "delete from tblBranches where CourseId=@p0",
                 "delete from tblCourses where CourseId=@p0" })
-                Part02Db.Exec(sql, CourseId, "% " + Sfx, Regulation);
+                Part01Db.Exec(sql, CourseId, "% " + Sfx, Regulation);
         }
     }
 }

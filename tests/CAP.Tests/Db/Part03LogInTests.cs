@@ -36,9 +36,9 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string tag = Part03Sql.Tag();
-            int emp = Part03Sql.Employee("P3 User " + c.Tag + tag), other = Part03Sql.Employee("P3 Other " + c.Tag + tag);
-            Assert.Contains(dal.GetUserLevels().Rows(), r => r["LevelName"].ToString() == "Faculty");
+            string tag = Part01Db.Suffix();
+            int emp = Part03Class.Employee("P3 User " + c.Tag + tag), other = Part03Class.Employee("P3 Other " + c.Tag + tag);
+            Assert.Contains(dal.GetUserLevels().All(), r => r["LevelName"].ToString() == "Faculty");
 
             Assert.Equal("", dal.UpdateUserPassword(emp, "pw" + tag, 4, "u" + tag));
             DataTable dt;
@@ -47,7 +47,7 @@ namespace CAP.Tests
             Assert.Equal(4, Convert.ToInt32(dt.Rows[0]["LevelId"]));
 
             var users = dal.GetEmployeesWithLevels(true, 'T', "P3 User " + c.Tag + tag, 0);
-            Assert.Equal("u" + tag, Assert.Single(users.Rows())["UserName"]);
+            Assert.Equal("u" + tag, Assert.Single(users.All())["UserName"]);
             Assert.Equal(2, dal.GetEmployeesWithLevels(false, 'T', tag, 0).Rows.Count);
             Assert.Equal("Duplicate data not allowed..", dal.UpdateUserPassword(other, "x", 4, "u" + tag));
 
@@ -67,7 +67,7 @@ namespace CAP.Tests
 
             Assert.Equal("", dal.DeleteUser(emp));
             Assert.NotEqual("", dal.CheckLogIn("u" + tag, "third" + tag, out dt));
-            Assert.Single(dal.GetEmployeesWithLevels(true, 'T', tag, 0).Rows());
+            Assert.Single(dal.GetEmployeesWithLevels(true, 'T', tag, 0).All());
         }
 
         [Fact]
@@ -76,7 +76,7 @@ namespace CAP.Tests
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
             int student = c.StudentIds[0];
-            string roll = c.RollNos[0], tag = Part03Sql.Tag();
+            string roll = c.RollNos[0], tag = Part01Db.Suffix();
             string err;
             Assert.Equal("", dal.ResetStudentPassword(student, "s" + tag));
             var dt = dal.CheckStudentLogIn(roll, "s" + tag, out err, 'S');
@@ -99,7 +99,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string tag = Part03Sql.Tag();
+            string tag = Part01Db.Suffix();
             Assert.Equal("", dal.UpdateChairmanCredentials("ch" + tag, "pw" + tag));
             Assert.Equal("ch" + tag, dal.GetChairmanCredentials().Rows[0]["LoginId"]);
             Assert.Equal("", dal.CheckChairmanCredentials("ch" + tag, "pw" + tag));
@@ -122,27 +122,27 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string tag = Part03Sql.Tag();
-            Part03Sql.Exec("INSERT INTO tblModules (ModuleName) VALUES (@p0)", "P3 Module " + tag);
-            int module = Convert.ToInt32(Part03Sql.Scalar("SELECT ModuleId FROM tblModules WHERE ModuleName = @p0", "P3 Module " + tag));
-            Part03Sql.Exec("INSERT INTO tblScreens (ModuleId, ScreenName, LinkPage) VALUES (@p0, 'Open', @p1), (@p0, 'Closed', @p2)", module, "open" + tag + ".aspx", "closed" + tag + ".aspx");
+            string tag = Part01Db.Suffix();
+            Part01Db.Exec("INSERT INTO tblModules (ModuleName) VALUES (@p0)", "P3 Module " + tag);
+            int module = Convert.ToInt32(Part01Db.Scalar("SELECT ModuleId FROM tblModules WHERE ModuleName = @p0", "P3 Module " + tag));
+            Part01Db.Exec("INSERT INTO tblScreens (ModuleId, ScreenName, LinkPage) VALUES (@p0, 'Open', @p1), (@p0, 'Closed', @p2)", module, "open" + tag + ".aspx", "closed" + tag + ".aspx");
             int open = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("open" + tag + ".aspx").Rows[0]["ScreenId"]);
-            Part03Sql.Exec("INSERT INTO tblUserLevelPermissions (LevelId, ScreenId, IsAdd, IsEdit, IsDelete) VALUES (4, @p0, 1, 0, 0)", open);
-            int emp = Part03Sql.Employee("P3 Screens " + c.Tag + tag);
+            Part01Db.Exec("INSERT INTO tblUserLevelPermissions (LevelId, ScreenId, IsAdd, IsEdit, IsDelete) VALUES (4, @p0, 1, 0, 0)", open);
+            int emp = Part03Class.Employee("P3 Screens " + c.Tag + tag);
             Assert.Equal("", dal.UpdateUserPassword(emp, "x", 4, "s" + tag));
 
-            Assert.Contains(dal.GetUserModules(emp).Rows(), r => Convert.ToInt32(r["ModuleId"]) == module);
-            Assert.Equal("Open", Assert.Single(dal.GetUserScreensByModule(emp, module).Rows())["ScreenName"]);
+            Assert.Contains(dal.GetUserModules(emp).All(), r => Convert.ToInt32(r["ModuleId"]) == module);
+            Assert.Equal("Open", Assert.Single(dal.GetUserScreensByModule(emp, module).All())["ScreenName"]);
             Assert.Equal(2, dal.GetUserScreensByModule(1, module).Rows.Count);
             var rights = dal.GetUserPermissions(emp, open).Rows[0];
             Assert.Equal(1, Convert.ToInt32(rights["IsAdd"]));
             Assert.Equal(0, Convert.ToInt32(rights["IsEdit"]));
             var levels = dal.GetPermissionsByModuleAndLevel(module, 4).Tables[0];
-            Assert.Equal(new[] { 1, 0 }, levels.Rows().Select(r => Convert.ToInt32(r["IsPermitted"])).ToArray());
+            Assert.Equal(new[] { 1, 0 }, levels.All().Select(r => Convert.ToInt32(r["IsPermitted"])).ToArray());
 
-            Part03Sql.Exec("INSERT IGNORE INTO tblStudentScreens (ScreenId, ScreenName, IsShow) VALUES (9301, 'P3 marks', 1)");
+            Part01Db.Exec("INSERT IGNORE INTO tblStudentScreens (ScreenId, ScreenName, IsShow) VALUES (9301, 'P3 marks', 1)");
             Assert.Equal("", dal.UpdateStudentScreenPermissions("Update tblStudentScreens Set IsShow=0 Where ScreenId=9301"));
-            Assert.Contains(dal.GetStudentScreens().Rows(), r => Convert.ToInt32(r["ScreenId"]) == 9301 && Convert.ToInt32(r["IsShow"]) == 0);
+            Assert.Contains(dal.GetStudentScreens().All(), r => Convert.ToInt32(r["ScreenId"]) == 9301 && Convert.ToInt32(r["IsShow"]) == 0);
         }
     }
 }

@@ -1,69 +1,15 @@
 using System;
-using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
-using System.Linq;
 using NsCAPDAL;
 
 namespace CAP.Tests
 {
-    /// <summary>Text SQL straight to the stand-in, for the rows a test stands on (parameters @p0, @p1, ...).</summary>
-    public static class Part03Sql
-    {
-        public static readonly Random Rnd = new Random();
-
-        public static string Tag() { lock (Rnd) return Rnd.Next(100000, 999999).ToString(); }
-
-        static SqlCommand Command(SqlConnection con, string sql, object[] args)
-        {
-            var cmd = new SqlCommand(sql, con);
-            for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
-            return cmd;
-        }
-
-        public static DataTable Table(string sql, params object[] args)
-        {
-            using (var con = new SqlConnection(ConfigurationManager.ConnectionStrings["CAPCon"].ConnectionString))
-            {
-                var dt = new DataTable();
-                new SqlDataAdapter(Command(con, sql, args)).Fill(dt);
-                return dt;
-            }
-        }
-
-        public static IEnumerable<DataRow> Rows(this DataTable dt) { return dt.Rows.Cast<DataRow>(); }
-
-        public static object Scalar(string sql, params object[] args)
-        {
-            var dt = Table(sql, args);
-            return dt.Rows.Count == 0 ? null : dt.Rows[0][0];
-        }
-
-        public static void Exec(string sql, params object[] args)
-        {
-            using (var con = new SqlConnection(ConfigurationManager.ConnectionStrings["CAPCon"].ConnectionString))
-            {
-                con.Open();
-                Command(con, sql, args).ExecuteNonQuery();
-            }
-        }
-
-        /// <summary>A working employee of the seed's department; returns his id.</summary>
-        public static int Employee(string name, char type = 'T')
-        {
-            Exec("INSERT INTO tblEmployees (EmployeeCode, EmployeeName, EmployeeType, DepartmentId) SELECT @p0, @p1, @p2, DepartmentId FROM tblDepartments WHERE DepartmentCode = 'ADMIN'",
-                "P3" + Tag(), name, type.ToString());
-            return Convert.ToInt32(Scalar("SELECT MAX(EmployeeId) FROM tblEmployees WHERE EmployeeName = @p0", name));
-        }
-    }
-
-
     /// <summary>A class of three students (a course, its branch, the first semester, section 1; two lab batches), two faculty,
     /// two theory subjects and a lab (taught by Faculty1, Faculty2, Faculty1), with unique names; removed at the end.</summary>
     public class Part03Class : IDisposable
     {
-        public readonly string Tag = Part03Sql.Tag();
+        public readonly string Tag = Part01Db.Suffix();
         public int CourseId, BranchId, SemesterId, Faculty1, Faculty2, Maths, Physics, Lab;
         public readonly int[] StudentIds = new int[3];
         public readonly string[] RollNos = new string[3];
@@ -82,21 +28,21 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             // course ids are taken lowest-free: another part's tests may take the same one at the same time
             for (int i = 0; i < 5 && dal.InsertCourses("P3C" + Tag) != ""; i++) System.Threading.Thread.Sleep(200);
-            CourseId = Int("SELECT CourseId FROM tblCourses WHERE CourseName = @p0", "P3C" + Tag);
+            CourseId = Part01Db.Int("SELECT CourseId FROM tblCourses WHERE CourseName = @p0", "P3C" + Tag);
             Check(dal.InsertUpdateBranch(0, "P3 Branch " + Tag, "P3B", CourseId, 0));
-            BranchId = Int("SELECT BranchId FROM tblBranches WHERE CourseId = @p0", CourseId);
-            SemesterId = Int("SELECT SemesterId FROM tblSemesters WHERE CourseId = @p0 AND SemesterNo = 1", CourseId);
+            BranchId = Part01Db.Int("SELECT BranchId FROM tblBranches WHERE CourseId = @p0", CourseId);
+            SemesterId = Part01Db.Int("SELECT SemesterId FROM tblSemesters WHERE CourseId = @p0 AND SemesterNo = 1", CourseId);
             for (int i = 0; i < 3; i++)
             {
                 RollNos[i] = "P3" + Tag + "0" + (i + 1);
-                Part03Sql.Exec("INSERT INTO tblStudents (FullName, StudentName, CourseId, BranchId, SemesterId, SectionId) VALUES (@p0, @p0, @p1, @p2, @p3, 1)",
+                Part01Db.Exec("INSERT INTO tblStudents (FullName, StudentName, CourseId, BranchId, SemesterId, SectionId) VALUES (@p0, @p0, @p1, @p2, @p3, 1)",
                     "P3 Student " + RollNos[i], CourseId, BranchId, SemesterId);
-                StudentIds[i] = Int("SELECT MAX(StudentId) FROM tblStudents WHERE FullName = @p0", "P3 Student " + RollNos[i]);
-                Part03Sql.Exec("INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, CId) VALUES (@p0, @p1, @p2, @p3, @p4, 1, @p5)",
+                StudentIds[i] = Part01Db.Int("SELECT MAX(StudentId) FROM tblStudents WHERE FullName = @p0", "P3 Student " + RollNos[i]);
+                Part01Db.Exec("INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, CId) VALUES (@p0, @p1, @p2, @p3, @p4, 1, @p5)",
                     StudentIds[i], RollNos[i], "P3 Student " + RollNos[i], BranchId, SemesterId, CourseId);
             }
-            Faculty1 = Part03Sql.Employee("P3 Faculty One " + Tag);
-            Faculty2 = Part03Sql.Employee("P3 Faculty Two " + Tag);
+            Faculty1 = Employee("P3 Faculty One " + Tag);
+            Faculty2 = Employee("P3 Faculty Two " + Tag);
             MathsShort = "MA" + Tag; PhysicsShort = "PH" + Tag;
             Maths = Subject("P3M" + Tag, "Maths " + Tag, 'T', MathsShort, 0);
             Physics = Subject("P3P" + Tag, "Physics " + Tag, 'T', PhysicsShort, 0);
@@ -109,22 +55,29 @@ namespace CAP.Tests
         {
             Check(new CAPAdminDAL().InsertUpdateSubject(0, code, CourseId, BranchId, SemesterId, name, type, 3, 4, shortForm, 5, labId, "R1", 0,
                 30, 12, 30, 12, 70, 28, 100, 40, 1));
-            return Int("SELECT SubjectId FROM tblSubjects WHERE SubjectCode = @p0", code);
+            return Part01Db.Int("SELECT SubjectId FROM tblSubjects WHERE SubjectCode = @p0", code);
         }
 
         static void Check(string error) { if (error != "") throw new InvalidOperationException(error); }
-        public static int Int(string sql, params object[] args) { return Convert.ToInt32(Part03Sql.Scalar(sql, args)); }
+
+        /// <summary>A working employee of the seed's department; returns his id.</summary>
+        public static int Employee(string name, char type = 'T')
+        {
+            Part01Db.Exec("INSERT INTO tblEmployees (EmployeeCode, EmployeeName, EmployeeType, DepartmentId) SELECT @p0, @p1, @p2, DepartmentId FROM tblDepartments WHERE DepartmentCode = 'ADMIN'",
+                "P3" + Part01Db.Suffix(), name, type.ToString());
+            return Convert.ToInt32(Part01Db.Scalar("SELECT MAX(EmployeeId) FROM tblEmployees WHERE EmployeeName = @p0", name));
+        }
 
         /// <summary>The class's attendance table base name.</summary>
-        public string AttendanceTable => Part03Sql.Scalar("SELECT TableName FROM tblClassTables WHERE BranchId = @p0 AND SemesterId = @p1 AND SectionId = 1", BranchId, SemesterId)?.ToString();
+        public string AttendanceTable => Part01Db.Scalar("SELECT TableName FROM tblClassTables WHERE BranchId = @p0 AND SemesterId = @p1 AND SectionId = 1", BranchId, SemesterId)?.ToString();
 
         public void Dispose()
         {
             try
             {
-                foreach (DataRow t in Part03Sql.Table("SELECT TableName FROM tblClassTables WHERE BranchId = @p0", BranchId).Rows)
+                foreach (DataRow t in Part01Db.Table("SELECT TableName FROM tblClassTables WHERE BranchId = @p0", BranchId).Rows)
                     foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                        Part03Sql.Exec("DROP TABLE IF EXISTS " + t[0] + x);
+                        Part01Db.Exec("DROP TABLE IF EXISTS " + t[0] + x);
             }
             catch (SqlException) { }
             string subjects = "(SELECT SubjectId FROM tblSubjects WHERE BranchId = " + BranchId + ")";
@@ -138,7 +91,7 @@ namespace CAP.Tests
                 "DELETE FROM tblBranches WHERE BranchId = @p0", "DELETE FROM tblCourses WHERE CourseId = @p1",
                 "DELETE FROM tblEmployees WHERE EmployeeName LIKE CONCAT('P3 %', @p2, '%')" })
             {
-                try { Part03Sql.Exec(sql, BranchId, CourseId, Tag); } catch (SqlException) { }
+                try { Part01Db.Exec(sql, BranchId, CourseId, Tag); } catch (SqlException) { }
             }
         }
     }

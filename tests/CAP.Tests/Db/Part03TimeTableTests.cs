@@ -68,7 +68,7 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertTimeTable(selection, c.CourseId, c.BranchId, c.SemesterId, 1, Slots(new[] { 3, 1, c.Maths, 0 }, new[] { 3, 2, c.Lab, 1 })));
             Assert.Equal(0, dal.GetTimeTable(c.CourseId, c.SemesterId, c.BranchId, 1, 4, "").Tables[0].Rows.Count);
             Assert.Equal("", dal.UpdateTimeTable(selection, c.MathsShort + ",LB" + c.Tag));
-            Assert.Equal(c.MathsShort + ",LB" + c.Tag, Part03Sql.Scalar("SELECT SubjectCodes FROM tblTimeTable WHERE SelectionId = @p0", selection));
+            Assert.Equal(c.MathsShort + ",LB" + c.Tag, Part01Db.Scalar("SELECT SubjectCodes FROM tblTimeTable WHERE SelectionId = @p0", selection));
 
             DataSet mine = dal.GetTimeTable(c.RollNos[0]);
             Assert.Equal(2, mine.Tables[2].Rows.Count);

@@ -13,20 +13,20 @@ namespace CAP.Tests
         static (int, string) Marks(Part04Class c)
         {
             Part04Class.Assert(new CAPAdminDAL().CreateMarksTables(c.CourseId, c.BranchId, c.Sem1, 1));
-            string t = Part04Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
+            string t = Part01Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
             int exam = Part04Class.Insert("tblExamNames", "SerialNo", "insert into tblExamNames (SerialNo, ExamName, ExamType) values (@p0, @p1, 'M')", "Mid " + c.Tag);
-            Part04Db.Exec("insert into tblInternalExams (SemesterId, ExamNameId, SequenceOrder, TheoryMaxMarks, LabMaxMarks) values (@p0, @p1, 1, 30, 50)", c.Sem1, exam);
+            Part01Db.Exec("insert into tblInternalExams (SemesterId, ExamNameId, SequenceOrder, TheoryMaxMarks, LabMaxMarks) values (@p0, @p1, 1, 30, 50)", c.Sem1, exam);
             int[,] m = { { 25, 40 }, { 28, 37 }, { 20, 30 } };
             for (int i = 0; i < 3; i++)
-                Part04Db.Exec("insert into " + t + "_Marks (RollNo, ExamId, SubjectId, Marks) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)",
+                Part01Db.Exec("insert into " + t + "_Marks (RollNo, ExamId, SubjectId, Marks) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)",
                     c.RollNos[i], exam, c.Sub1, m[i, 0], c.Sub2, m[i, 1]);
             return (exam, t);
         }
 
         static void Drop(int exam)
         {
-            Part04Db.Exec("delete from tblInternalExams where ExamNameId=@p0", exam);
-            Part04Db.Exec("delete from tblExamNames where SerialNo=@p0", exam);
+            Part01Db.Exec("delete from tblInternalExams where ExamNameId=@p0", exam);
+            Part01Db.Exec("delete from tblExamNames where SerialNo=@p0", exam);
         }
 
         [Fact]
@@ -81,13 +81,13 @@ namespace CAP.Tests
 
                     // attended one of the two Maths periods held on 06-Jan-2025
                     Part04Class.Assert(dal.CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
-                    string t = Part04Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
+                    string t = Part01Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
                     string m = "M" + c.Tag.Substring(0, 3);
-                    Part04Db.Exec("insert into " + t + "_AttendancePeriods (DOAttendance, Period1, Period2) values ('2025-01-06', @p0, @p0)", m);
-                    Part04Db.Exec("insert into " + t + "_Attendance (RollNo, DOAttendance, Period1, Period2) values (@p0, '2025-01-06', 'P', 'A')", c.RollNos[0]);
+                    Part01Db.Exec("insert into " + t + "_AttendancePeriods (DOAttendance, Period1, Period2) values ('2025-01-06', @p0, @p0)", m);
+                    Part01Db.Exec("insert into " + t + "_Attendance (RollNo, DOAttendance, Period1, Period2) values (@p0, '2025-01-06', 'P', 'A')", c.RollNos[0]);
 
                     // a semester on: the first semester's results (Part 7's SaveJNTUMarks: Maths 24 + 46 passed, the lab 20 + absent) and the lab a backlog
-                    Part04Db.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem2);
+                    Part01Db.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem2);
                     var ext = new DataTable();
                     foreach (var col in new[] { "StudentId", "SemesterId", "SubjectId" }) ext.Columns.Add(col, typeof(int));
                     ext.Columns.Add("MarksType"); ext.Columns.Add("Marks", typeof(double)); ext.Columns.Add("Grade"); ext.Columns.Add("Credits", typeof(double));
@@ -140,13 +140,13 @@ namespace CAP.Tests
                 }
                 finally
                 {
-                    Part04Db.Exec("delete from tblFailedStudents where StudentId=@p0", c.StudentIds[0]);
-                    foreach (DataRow m in Part04Db.Table("select TableName from tblMarksTables where BranchId=@p0", c.BranchId).Rows)
+                    Part01Db.Exec("delete from tblFailedStudents where StudentId=@p0", c.StudentIds[0]);
+                    foreach (DataRow m in Part01Db.Table("select TableName from tblMarksTables where BranchId=@p0", c.BranchId).Rows)
                     {
-                        Part04Db.Exec("drop table " + m[0]);
-                        Part04Db.Exec("drop table " + m[0].ToString().Replace("Marks", "Credits"));
+                        Part01Db.Exec("drop table " + m[0]);
+                        Part01Db.Exec("drop table " + m[0].ToString().Replace("Marks", "Credits"));
                     }
-                    Part04Db.Exec("delete from tblMarksTables where BranchId=@p0", c.BranchId);
+                    Part01Db.Exec("delete from tblMarksTables where BranchId=@p0", c.BranchId);
                     Drop(exam);
                 }
             }

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -7,41 +6,12 @@ using NsCAPDAL;
 
 namespace CAP.Tests
 {
-    /// <summary>Part 4's helpers: text SQL through the stand-in (parameters @p0, @p1, ...), a request with a session as the site
-    /// gives the code it calls, and a class (course, branch, two semesters, subjects, students) made with unique names for a test.</summary>
-    public static class Part04Db
-    {
-        static readonly Random Rnd = new Random();
-
-        public static string Tag() { lock (Rnd) return Rnd.Next(100000, 999999).ToString(); }
-
-        public static DataTable Table(string sql, params object[] args)
-        {
-            using (var con = new SqlConnection(ConfigurationManager.ConnectionStrings["CAPCon"].ConnectionString))
-            using (var da = new SqlDataAdapter(sql, con))
-            {
-                for (int i = 0; i < args.Length; i++) da.SelectCommand.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
-                var dt = new DataTable();
-                da.Fill(dt);
-                return dt;
-            }
-        }
-
-        public static void Exec(string sql, params object[] args) => Table(sql, args);
-
-        public static int Int(string sql, params object[] args)
-        {
-            DataTable dt = Table(sql, args);
-            return dt.Rows.Count == 0 || dt.Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(dt.Rows[0][0]);
-        }
-    }
-
     /// <summary>A course of two years (semesters 1, 2 in the first, 3 in the second), a branch, two subjects of the first semester
     /// (a theory and a lab), and the students asked for on the rolls of its first semester, section A (roll numbers T + tag + n).
     /// The ids are the smallest free ones: the DAL sends course, branch, year and semester ids as TinyInt.</summary>
     public class Part04Class : IDisposable
     {
-        public readonly string Tag = Part04Db.Tag();
+        public readonly string Tag = Part01Db.Suffix();
         public readonly int CourseId, BranchId, Sem1, Sem2, Sem3, Year1, Year2, Sub1, Sub2;
         public readonly int[] StudentIds;
         public readonly string[] RollNos;
@@ -52,10 +22,10 @@ namespace CAP.Tests
         {
             for (int i = 0; ; i++)
             {
-                int id = Part04Db.Int("select min(x) from (select 1 x union select " + idColumn + " + 1 from " + table + ") f where x not in (select " + idColumn + " from " + table + ")");
+                int id = Part01Db.Int("select min(x) from (select 1 x union select " + idColumn + " + 1 from " + table + ") f where x not in (select " + idColumn + " from " + table + ")");
                 try
                 {
-                    Part04Db.Exec(sql, new object[] { id }.Concat(args).ToArray());
+                    Part01Db.Exec(sql, new object[] { id }.Concat(args).ToArray());
                     return id;
                 }
                 catch (SqlException) when (i < 5) { }
@@ -75,9 +45,9 @@ namespace CAP.Tests
             BranchId = Insert("tblBranches", "BranchId", "insert into tblBranches (BranchId, CourseId, BranchName, ShortName) values (@p0, @p1, @p2, @p3)",
                 CourseId, "Branch " + Tag, "B" + Tag);
             // class tables left by an earlier class under these ids (the ids are reused) would count in this one's reports
-            foreach (DataRow t in Part04Db.Table("select TABLE_NAME from information_schema.TABLES where TABLE_SCHEMA = database() and TABLE_NAME regexp @p0",
+            foreach (DataRow t in Part01Db.Table("select TABLE_NAME from information_schema.TABLES where TABLE_SCHEMA = database() and TABLE_NAME regexp @p0",
                 "^tblclass[0-9]+_" + BranchId + "_(" + Sem1 + "|" + Sem2 + "|" + Sem3 + ")_").Rows)
-                Part04Db.Exec("drop table " + t[0]);
+                Part01Db.Exec("drop table " + t[0]);
             Sub1 = Subject("M" + Tag.Substring(0, 3), "Maths", 'T');
             Sub2 = Subject("L" + Tag.Substring(0, 3), "Physics Lab", 'L');
             StudentIds = new int[students];
@@ -91,17 +61,17 @@ namespace CAP.Tests
 
         public int Subject(string shortForm, string name, char type, int semesterId = 0)
         {
-            Part04Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, SubjectType, ShortForm, Credits, TotalMaxMarks) " +
+            Part01Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, SubjectType, ShortForm, Credits, TotalMaxMarks) " +
                 "values (@p0, @p1, @p2, @p3, @p4, @p5, @p0, 4, 100)", shortForm, CourseId, BranchId, semesterId == 0 ? Sem1 : semesterId, name, type.ToString());
-            return Part04Db.Int("select SubjectId from tblSubjects where BranchId=@p0 and SubjectCode=@p1", BranchId, shortForm);
+            return Part01Db.Int("select SubjectId from tblSubjects where BranchId=@p0 and SubjectCode=@p1", BranchId, shortForm);
         }
 
         public int Student(string rollNo, string name, char gender, int semesterId = 0)
         {
-            Part04Db.Exec("insert into tblStudents (FullName, CourseId, BranchId, SemesterId, SectionId, Gender, DOA, Caste, SeatType, MobileNo, FatherName, JoinedBatch) " +
+            Part01Db.Exec("insert into tblStudents (FullName, CourseId, BranchId, SemesterId, SectionId, Gender, DOA, Caste, SeatType, MobileNo, FatherName, JoinedBatch) " +
                 "values (@p0, @p1, @p2, @p3, 1, @p4, '2024-08-01', 'BC', NULL, '9000000001', 'Father', 2024)", name, CourseId, BranchId, semesterId == 0 ? Sem1 : semesterId, gender.ToString());
-            int id = Part04Db.Int("select max(StudentId) from tblStudents where FullName=@p0", name);
-            Part04Db.Exec("insert into tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) values (@p0, @p1, @p2, @p3, @p4, 1, 2024, @p5)",
+            int id = Part01Db.Int("select max(StudentId) from tblStudents where FullName=@p0", name);
+            Part01Db.Exec("insert into tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) values (@p0, @p1, @p2, @p3, @p4, 1, 2024, @p5)",
                 id, rollNo, name, BranchId, semesterId == 0 ? Sem1 : semesterId, CourseId);
             return id;
         }
@@ -113,9 +83,9 @@ namespace CAP.Tests
 
         public void Dispose()
         {
-            foreach (DataRow t in Part04Db.Table("select t.TABLE_NAME from information_schema.TABLES t join tblClassTables c on t.TABLE_NAME like concat(lower(c.TableName), '\\_%')" +
+            foreach (DataRow t in Part01Db.Table("select t.TABLE_NAME from information_schema.TABLES t join tblClassTables c on t.TABLE_NAME like concat(lower(c.TableName), '\\_%')" +
                 " where t.TABLE_SCHEMA = database() and c.CourseId=@p0", CourseId).Rows)
-                Part04Db.Exec("drop table " + t[0]);
+                Part01Db.Exec("drop table " + t[0]);
             foreach (string sql in new[] {
                 "delete from tblLateralAttendanceHeld where RollNo like concat('T', @p1, '%')",
                 "delete from tblCumulativeAttendance where BranchId=@p2",
@@ -132,7 +102,7 @@ namespace CAP.Tests
                 "delete from tblSemesters where CourseId=@p0",
                 "delete from tblYears where CourseId=@p0",
                 "delete from tblCourses where CourseId=@p0" })
-                Part04Db.Exec(sql, CourseId, Tag, BranchId);
+                Part01Db.Exec(sql, CourseId, Tag, BranchId);
         }
     }
 }

@@ -123,13 +123,13 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string name = "P5 Fine " + Part01Db.Suffix(), renamed = name + "X";
             Assert.Equal("", dal.SaveFine(0, name));
-            int id = Convert.ToInt32(Part05Class.Row(dal.GetFines(), "FineType", name)["FineId"]);
+            int id = Convert.ToInt32(Part01Db.Row(dal.GetFines(), "FineType", name)["FineId"]);
             Assert.True(id > 1);
             Assert.Equal("Duplicate data not allowed..", dal.SaveFine(0, name));
             Assert.Equal("", dal.SaveFine(id, renamed));
-            Assert.True(Part05Class.Has(dal.GetFines(), "FineType", renamed));
+            Assert.True(Part01Db.Has(dal.GetFines(), "FineType", renamed));
             Assert.Equal("", dal.DeleteFine(id));
-            Assert.False(Part05Class.Has(dal.GetFines(), "FineId", id));
+            Assert.False(Part01Db.Has(dal.GetFines(), "FineId", id));
         }
     }
 }

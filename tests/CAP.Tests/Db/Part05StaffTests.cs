@@ -100,15 +100,15 @@ namespace CAP.Tests
             Assert.Single(dal.GetEmployeeWorkOrder(c.Teacher1, "15-Jan-2024", "15-Jan-2024", 'F', out err).Select("Period=1"));
 
             DataSet free = dal.GetLeaserFaculty(c.C.DepartmentId, "15-Jan-2024", "09:10 AM", "09:40 AM");
-            Assert.True(Part05Class.Has(free.Tables[0], "EmployeeId", c.Teacher2));
-            Assert.False(Part05Class.Has(free.Tables[0], "EmployeeId", c.Teacher1));
-            Assert.True(Part05Class.Has(dal.GetLeaserFaculty(c.C.DepartmentId, "15-Jan-2024", "03:00 PM", "03:30 PM").Tables[0], "EmployeeId", c.Teacher1));
+            Assert.True(Part01Db.Has(free.Tables[0], "EmployeeId", c.Teacher2));
+            Assert.False(Part01Db.Has(free.Tables[0], "EmployeeId", c.Teacher1));
+            Assert.True(Part01Db.Has(dal.GetLeaserFaculty(c.C.DepartmentId, "15-Jan-2024", "03:00 PM", "03:30 PM").Tables[0], "EmployeeId", c.Teacher1));
 
-            Assert.Equal(3, Convert.ToInt32(Part05Class.Row(dal.TeachingDistributionLoad(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1), "SubjectId", sub)["PeriodsPerWeek"]));
+            Assert.Equal(3, Convert.ToInt32(Part01Db.Row(dal.TeachingDistributionLoad(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1), "SubjectId", sub)["PeriodsPerWeek"]));
             DataSet load = dal.TeachingDistributionLoad(c.C.DepartmentId);
-            Assert.Equal(3, Convert.ToInt32(Part05Class.Row(load.Tables[0], "EmployeeId", c.Teacher1)["TotalPeriods"]));
-            Assert.Equal(0, Convert.ToInt32(Part05Class.Row(load.Tables[0], "EmployeeId", c.Teacher2)["TotalPeriods"]));
-            Assert.Equal(3, Convert.ToInt32(Part05Class.Row(dal.TeachingDistributionLoadByEmployee(c.Teacher1).Tables[1], "SubjectId", sub)["Periods"]));
+            Assert.Equal(3, Convert.ToInt32(Part01Db.Row(load.Tables[0], "EmployeeId", c.Teacher1)["TotalPeriods"]));
+            Assert.Equal(0, Convert.ToInt32(Part01Db.Row(load.Tables[0], "EmployeeId", c.Teacher2)["TotalPeriods"]));
+            Assert.Equal(3, Convert.ToInt32(Part01Db.Row(dal.TeachingDistributionLoadByEmployee(c.Teacher1).Tables[1], "SubjectId", sub)["Periods"]));
         }
     }
 }

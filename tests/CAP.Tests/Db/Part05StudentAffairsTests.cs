@@ -20,14 +20,14 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertEvent(day, "10:00 AM", name, 0));
             Assert.Equal("", dal.InsertEvent(day, "02:00 PM", "Prizes " + c.Sfx, 0));
             Assert.Equal("Duplicate data not allowed..", dal.InsertEvent(day, "04:00 PM", name, 0));
-            DataRow r = Part05Class.Row(dal.GetEvents(day), "EventName", name);
+            DataRow r = Part01Db.Row(dal.GetEvents(day), "EventName", name);
             Assert.Equal(day, r["EventDate"]);
             int serial = Convert.ToInt32(r["SerialNo"]);
             Assert.Equal("", dal.InsertEvent(day, "11:00 AM", name, serial));
-            Assert.Equal("11:00 AM", Part05Class.Row(dal.GetEvents(day), "SerialNo", serial)["EventTime"]);
+            Assert.Equal("11:00 AM", Part01Db.Row(dal.GetEvents(day), "SerialNo", serial)["EventTime"]);
             foreach (DataRow e in dal.GetEvents(day).Select("EventName like '%" + c.Sfx + "'"))
                 Assert.Equal("", dal.DeleteEvent(day, Convert.ToInt32(e["SerialNo"])));
-            Assert.False(Part05Class.Has(dal.GetEvents(day), "EventName", name));
+            Assert.False(Part01Db.Has(dal.GetEvents(day), "EventName", name));
         }
 
         [Fact]
@@ -51,9 +51,9 @@ namespace CAP.Tests
             Assert.Equal("Late to the lab " + c.Sfx, dal.GetDesciplainaryActions(false, c.Code1).Tables[1].Rows[0]["Complaint"]);
 
             DataTable students = dal.GetDesciplainaryActions('S', c.C.CourseId, c.C.BranchId, c.C.Sem1, "01-Jan-2024", "31-Jan-2024", 0);
-            Assert.Equal(c.Rolls[0], Part05Class.Row(students, "ComplaintId", id)["RollNo"]);
+            Assert.Equal(c.Rolls[0], Part01Db.Row(students, "ComplaintId", id)["RollNo"]);
             Assert.Equal(0, dal.GetDesciplainaryActions('S', c.C.CourseId, c.C.BranchId, c.C.Sem1, "01-Feb-2024", "", 0).Rows.Count);
-            Assert.True(Part05Class.Has(dal.GetDesciplainaryActions('E', 0, 0, -1, "", "", c.C.DepartmentId), "EmployeeCode", c.Code1));
+            Assert.True(Part01Db.Has(dal.GetDesciplainaryActions('E', 0, 0, -1, "", "", c.C.DepartmentId), "EmployeeCode", c.Code1));
             Assert.Equal("", dal.DeleteDesciplinaryAction(id));
             Assert.Equal("<span>No complaints !</span>", new General().ShowStudentDisciplinaryAction(c.Rolls[0]));
         }
@@ -73,8 +73,8 @@ namespace CAP.Tests
             Assert.Equal(c.Code1, dal.GetEmployeeComplaintsAndSuggestions(c.Teacher1).Tables[1].Rows[0]["Code"]);
             string today = DateTime.Today.ToString("dd-MMM-yyyy");
             DataSet all = dal.GetAllCompalintsAndSuggestions(today, today);
-            Assert.True(Part05Class.Has(all.Tables[0], "Code", c.Rolls[0]) && Part05Class.Has(all.Tables[0], "Code", c.Code1));
-            Assert.False(Part05Class.Has(dal.GetAllCompalintsAndSuggestions("01-Jan-2020", "02-Jan-2020").Tables[0], "Code", c.Rolls[0]));
+            Assert.True(Part01Db.Has(all.Tables[0], "Code", c.Rolls[0]) && Part01Db.Has(all.Tables[0], "Code", c.Code1));
+            Assert.False(Part01Db.Has(dal.GetAllCompalintsAndSuggestions("01-Jan-2020", "02-Jan-2020").Tables[0], "Code", c.Rolls[0]));
             int id = Convert.ToInt32(mine.Tables[0].Rows[0]["TransId"]);
             Assert.Equal("", dal.DeleteComplaintOrSuggestion("Delete From tblComplaints Where TransId In(" + id + ")"));
             Assert.Equal(0, dal.GetStudentComplaintsAndSuggestions(c.Students[0]).Tables[0].Rows.Count);
@@ -124,24 +124,24 @@ namespace CAP.Tests
                 Assert.Contains("Invalid Roll No", new General().ShowStudentFeeCard("NOSUCH" + c.Sfx, true, true, true));
 
                 DataSet coll = dal.ShowFeeCollection(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, "10-Oct-2023", "10-Oct-2023");
-                Assert.Equal(30000, Convert.ToDouble(Part05Class.Row(coll.Tables[0], "ReceiptNo", receipt)["Amount"]));
-                Assert.Equal(30000, Convert.ToDouble(Part05Class.Row(coll.Tables[1], "RevenueId", rev)["Amount"]));
+                Assert.Equal(30000, Convert.ToDouble(Part01Db.Row(coll.Tables[0], "ReceiptNo", receipt)["Amount"]));
+                Assert.Equal(30000, Convert.ToDouble(Part01Db.Row(coll.Tables[1], "RevenueId", rev)["Amount"]));
                 Assert.Equal(0, dal.ShowFeeCollection(c.C.CourseId, c.C.BranchId, c.C.Sem1, rev2, "10-Oct-2023", "10-Oct-2023").Tables[0].Rows.Count);
-                Assert.True(Part05Class.Has(dal.ShowFeeCollection(rev + "," + rev2, "01-Oct-2023", "31-Oct-2023", "CA", c.C.CourseId.ToString()).Tables[0], "ReceiptNo", receipt));
-                Assert.False(Part05Class.Has(dal.ShowFeeCollection(rev.ToString(), "01-Oct-2023", "31-Oct-2023", "DD", "").Tables[0], "ReceiptNo", receipt));
+                Assert.True(Part01Db.Has(dal.ShowFeeCollection(rev + "," + rev2, "01-Oct-2023", "31-Oct-2023", "CA", c.C.CourseId.ToString()).Tables[0], "ReceiptNo", receipt));
+                Assert.False(Part01Db.Has(dal.ShowFeeCollection(rev.ToString(), "01-Oct-2023", "31-Oct-2023", "DD", "").Tables[0], "ReceiptNo", receipt));
 
                 string first, last;
                 DataSet day = dal.ShowDayReport("10-Oct-2023", "10-Oct-2023", out first, out last, c.C.CourseId);
                 Assert.Equal(receipt, first);
                 Assert.Equal(receipt, last);
-                Assert.Equal(30000, Convert.ToDouble(Part05Class.Row(day.Tables[0], "RevenueId", rev)["Amount"]));
+                Assert.Equal(30000, Convert.ToDouble(Part01Db.Row(day.Tables[0], "RevenueId", rev)["Amount"]));
                 Assert.True(dal.ShowDayReport("10-Oct-2023", "10-Oct-2023").Tables[1].Rows.Count > 0);
 
-                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev.ToString(), 0, 0, 0, 0, false, false, false).Tables[0], "RollNo", roll));
-                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 0, c.C.Year1, false).Tables[0], "RollNo", roll));
-                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "").Tables[0], "RollNo", roll));
-                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "", false).Tables[0], "RollNo", roll));
-                Assert.True(Part05Class.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, rev2, c.C.Year1, false, false).Tables[0], "RollNo", roll));
+                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev.ToString(), 0, 0, 0, 0, false, false, false).Tables[0], "RollNo", roll));
+                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 0, c.C.Year1, false).Tables[0], "RollNo", roll));
+                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "").Tables[0], "RollNo", roll));
+                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "", false).Tables[0], "RollNo", roll));
+                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, rev2, c.C.Year1, false, false).Tables[0], "RollNo", roll));
             }
             finally
             {

@@ -24,14 +24,14 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertUpdateSubject(id, code, c.C.CourseId, c.C.BranchId, c.C.Sem1, "Mathematics " + c.Sfx, 'T', 4, 45, code, 5, 0, "R20", 0,
                 30, 12, 30, 12, 70, 28, 100, 40, 1));
             DataTable subjects = dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1);
-            Assert.Equal("Mathematics " + c.Sfx, Part05Class.Row(subjects, "SubjectId", id)["SubjectName"]);
-            Assert.Equal(4m, Part05Class.Row(subjects, "SubjectId", id)["Credits"]);
-            Assert.True(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "R20"), "SubjectId", lab));
+            Assert.Equal("Mathematics " + c.Sfx, Part01Db.Row(subjects, "SubjectId", id)["SubjectName"]);
+            Assert.Equal(4m, Part01Db.Row(subjects, "SubjectId", id)["Credits"]);
+            Assert.True(Part01Db.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "R20"), "SubjectId", lab));
             Assert.Equal(0, dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "R99").Rows.Count);
-            Assert.True(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "0"), "SubjectId", lab));
-            Assert.True(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true), "SubjectId", id));
-            Assert.True(Part05Class.Has(dal.GetAllLabSubjects(), "SubjectId", lab));
-            Assert.False(Part05Class.Has(dal.GetAllLabSubjects(), "SubjectId", id));
+            Assert.True(Part01Db.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, "0"), "SubjectId", lab));
+            Assert.True(Part01Db.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true), "SubjectId", id));
+            Assert.True(Part01Db.Has(dal.GetAllLabSubjects(), "SubjectId", lab));
+            Assert.False(Part01Db.Has(dal.GetAllLabSubjects(), "SubjectId", id));
             string html = new General().ShowSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true, "go()", true, "R20");
             Assert.Contains("<option value='" + id + "' title='T'>Mathematics " + c.Sfx + "</option>", html);
             Assert.Contains("<option value='" + lab + "' title='L'>" + code.Replace("MA", "LB") + "</option>",
@@ -46,7 +46,7 @@ namespace CAP.Tests
             Assert.False(dal.TimeTableExistenceChecking(c.C.CourseId, c.C.BranchId, c.C.Sem2, 1));
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteSubject(lab));
             Assert.Equal("", dal.DeleteSubject(id));
-            Assert.False(Part05Class.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true), "SubjectId", id));
+            Assert.False(Part01Db.Has(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem1, true), "SubjectId", id));
         }
 
         [Fact]
@@ -64,7 +64,7 @@ namespace CAP.Tests
             Assert.Equal(0, Part01Db.Int("select count(*) from tblSubjectsTemp where SessionId=@p0", "s" + c.Sfx));
             dt.Rows.RemoveAt(1);
             Assert.Equal("", dal.ImportSubjectsData(c.C.CourseId, "R20", dt, "s" + c.Sfx));
-            DataRow r = Part05Class.Row(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem2, "R20"), "SubjectCode", "IM1" + c.Sfx);
+            DataRow r = Part01Db.Row(dal.GetSubjects(c.C.CourseId, c.C.BranchId, c.C.Sem2, "R20"), "SubjectCode", "IM1" + c.Sfx);
             Assert.Equal("Imported One", r["SubjectName"]);
             Assert.Equal(100, Convert.ToInt32(r["TotalMaxMarks"]));
         }
@@ -86,14 +86,14 @@ namespace CAP.Tests
             students.Rows[0]["StudentId"] = c.Students[1]; students.Rows[0]["BatchId"] = 2;
             Assert.Equal("", dal.SaveBatchStudents(students, c.Students[1] + ",x"));
             DataSet list = dal.GetBatchList((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, 1, 1);
-            Assert.Equal(1, Convert.ToInt32(Part05Class.Row(list.Tables[0], "RollNo", c.Rolls[0])["InBatch"]));
-            Assert.Equal(2, Convert.ToInt32(Part05Class.Row(list.Tables[0], "RollNo", c.Rolls[1])["BatchId"]));
+            Assert.Equal(1, Convert.ToInt32(Part01Db.Row(list.Tables[0], "RollNo", c.Rolls[0])["InBatch"]));
+            Assert.Equal(2, Convert.ToInt32(Part01Db.Row(list.Tables[0], "RollNo", c.Rolls[1])["BatchId"]));
             Assert.Equal(3, Convert.ToInt32(list.Tables[1].Rows[0]["NoOfBatches"]));
             // batches with students in them stay
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteLabBatch(batchId));
             foreach (int b in new[] { 1, 2 })
                 Assert.Equal("", dal.SaveBatchStudents((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, (byte)b, students.Clone(), 1));
-            Assert.False(Part05Class.Has(dal.GetBatchList((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, 1, 1).Tables[0], "InBatch", 1));
+            Assert.False(Part01Db.Has(dal.GetBatchList((byte)c.C.CourseId, (byte)c.C.BranchId, (byte)c.C.Sem1, 1, 1).Tables[0], "InBatch", 1));
             Assert.Equal("", dal.DeleteLabBatch(batchId));
             Assert.Equal(0, dal.GetLabBatches(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1).Rows.Count);
         }
@@ -122,8 +122,8 @@ namespace CAP.Tests
             Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2, 22, 'I'));
             Assert.Equal("", dal.InsertUpdateCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2, 24, 'U'));
             DataSet credits = dal.GetCredits(c.C.CourseId);
-            Assert.Equal(24, Convert.ToInt32(Part05Class.Row(credits.Tables[0], "FromSemester", c.C.Sem1)["NoOfCredits"]));
-            Assert.True(Part05Class.Has(credits.Tables[1], "SemesterId", c.C.Sem2));
+            Assert.Equal(24, Convert.ToInt32(Part01Db.Row(credits.Tables[0], "FromSemester", c.C.Sem1)["NoOfCredits"]));
+            Assert.True(Part01Db.Has(credits.Tables[1], "SemesterId", c.C.Sem2));
             Assert.Equal("", dal.DeleteCredits(c.C.CourseId, c.C.Sem1, c.C.Sem2));
             Assert.Equal(0, dal.GetCredits(c.C.CourseId).Tables[0].Rows.Count);
         }
@@ -135,22 +135,22 @@ namespace CAP.Tests
             string course = "C" + c.Sfx;
             DataTableCollection courses = dal.GetCourses(true);
             Assert.Equal("0", courses[0].Rows[0]["CourseId"].ToString());
-            Assert.True(Part05Class.Has(courses[0], "CourseName", course));
-            Assert.False(Part05Class.Has(dal.GetCourses(false)[0], "CourseId", 0));
-            Assert.True(Part05Class.Has(dal.getSemesters(c.C.CourseId), "SemesterId", c.C.Sem2));
-            Assert.True(Part05Class.Has(dal.GetBranchesByCourse(course), "BranchId", c.C.BranchId));
-            Assert.True(Part05Class.Has(dal.GetSelectedBranchesByCourseAndDept(c.C.DepartmentId, c.C.CourseId), "BranchId", c.C.BranchId));
+            Assert.True(Part01Db.Has(courses[0], "CourseName", course));
+            Assert.False(Part01Db.Has(dal.GetCourses(false)[0], "CourseId", 0));
+            Assert.True(Part01Db.Has(dal.getSemesters(c.C.CourseId), "SemesterId", c.C.Sem2));
+            Assert.True(Part01Db.Has(dal.GetBranchesByCourse(course), "BranchId", c.C.BranchId));
+            Assert.True(Part01Db.Has(dal.GetSelectedBranchesByCourseAndDept(c.C.DepartmentId, c.C.CourseId), "BranchId", c.C.BranchId));
             Assert.Equal(0, dal.GetSelectedBranchesByCourseAndDept(c.C.DepartmentId + 100000, c.C.CourseId).Rows.Count);
             Assert.Equal(2, dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1, 'R').Rows.Count);
             Assert.Equal(2, dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, '-').Rows.Count);
             Part01Db.Exec("update tblStudents set HostelId=1, RoomNo='12' where StudentId=@p0", c.Students[0]);
             Assert.Equal(c.Rolls[0], dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, 'H', 1, "12", 0, 0).Rows.Cast<DataRow>().Single()["RollNo"]);
             Assert.Equal(c.Rolls[1], dal.GetStudentsByCourseBranch(c.C.CourseId, c.C.BranchId, c.C.Sem1, 'T', 0, "0", 0, 0).Rows.Cast<DataRow>().Single()["RollNo"]);
-            Assert.Equal(2023, Convert.ToInt32(Part05Class.Row(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem1)["Batch"]));
-            Assert.False(Part05Class.Has(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem2));
-            Assert.True(Part05Class.Has(dal.GetBatchAndSemester(c.C.CourseId, true), "SemesterId", c.C.Sem2));
+            Assert.Equal(2023, Convert.ToInt32(Part01Db.Row(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem1)["Batch"]));
+            Assert.False(Part01Db.Has(dal.GetBatchAndSemester(c.C.CourseId), "SemesterId", c.C.Sem2));
+            Assert.True(Part01Db.Has(dal.GetBatchAndSemester(c.C.CourseId, true), "SemesterId", c.C.Sem2));
             Assert.Equal("2023-2024", dal.GetAcademicYear(c.C.CourseId, c.C.Sem1));
-            DataRow sem = Part05Class.Row(dal.BindAcademicInstuctionsToGridViewOnLoad(), "SemesterId", c.C.Sem1);
+            DataRow sem = Part01Db.Row(dal.BindAcademicInstuctionsToGridViewOnLoad(), "SemesterId", c.C.Sem1);
             Assert.Equal(2, Convert.ToInt32(sem["NoOfStudents"]));
             var branches = new System.Web.UI.WebControls.DropDownList();
             dal.FillBranchesToDropDown(c.C.CourseId, branches);
@@ -158,10 +158,10 @@ namespace CAP.Tests
             var years = new System.Web.UI.WebControls.DropDownList();
             dal.FillYearsToDropDown(c.C.CourseId, years);
             Assert.NotNull(years.Items.FindByValue(c.C.Year1.ToString()));
-            Assert.True(Part05Class.Has(dal.GetYearsByCourseId(c.C.CourseId), "YearId", c.C.Year1));
-            Assert.Equal(2023, Convert.ToInt32(Part05Class.Row(dal.GetYearsByCourseId(c.C.CourseId, true), "YearId", c.C.Year1)["Batch"]));
-            Assert.True(Part05Class.Has(dal.GetBranchesAndSemestersByCourseId(c.C.CourseId).Tables[1], "SemesterId", c.C.Sem1));
-            Assert.True(Part05Class.Has(dal.GetBranchesAndSemestersByCourseId(c.C.CourseId, true).Tables[2], "BranchId", c.C.BranchId));
+            Assert.True(Part01Db.Has(dal.GetYearsByCourseId(c.C.CourseId), "YearId", c.C.Year1));
+            Assert.Equal(2023, Convert.ToInt32(Part01Db.Row(dal.GetYearsByCourseId(c.C.CourseId, true), "YearId", c.C.Year1)["Batch"]));
+            Assert.True(Part01Db.Has(dal.GetBranchesAndSemestersByCourseId(c.C.CourseId).Tables[1], "SemesterId", c.C.Sem1));
+            Assert.True(Part01Db.Has(dal.GetBranchesAndSemestersByCourseId(c.C.CourseId, true).Tables[2], "BranchId", c.C.BranchId));
             string err;
             Assert.Equal(2, dal.GetAllStudentsForProjects(c.C.CourseId, c.C.BranchId, c.C.Year1, 1, true, out err).Rows.Count);
             Assert.Equal("", err);

@@ -1,6 +1,4 @@
 using System;
-using System.Data;
-using System.Linq;
 using NsCAPDAL;
 
 namespace CAP.Tests
@@ -58,10 +56,6 @@ namespace CAP.Tests
         {
             if (err != "") throw new InvalidOperationException(err);
         }
-
-        public static bool Has(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Any(r => r[col].ToString() == val.ToString());
-
-        public static DataRow Row(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Single(r => r[col].ToString() == val.ToString());
 
         public void Dispose()
         {

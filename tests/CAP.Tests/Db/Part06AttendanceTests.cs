@@ -46,7 +46,7 @@ namespace CAP.Tests
             Assert.Equal(1, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Maths)[0]["AttendCount"]));
 
             DataTable report = new General().GetClassAttendance(co, b, s, 1, 0, "01/02/2024", "29/02/2024", false);
-            DataRow r0 = Row(report, "rollno", c.RollNos[0]), r2 = Row(report, "rollno", c.RollNos[2]);
+            DataRow r0 = Part01Db.Row(report, "rollno", c.RollNos[0]), r2 = Part01Db.Row(report, "rollno", c.RollNos[2]);
             Assert.Equal("1", r0[c.MathsShort]); Assert.Equal("2", r0["LB" + c.Tag]); Assert.Equal(80.0, Dbl(r0["Percent"]));
             Assert.Equal("2", r2[c.MathsShort]); Assert.Equal(100.0, Dbl(r2["Percent"]));
             string html = new General().ShowClassAtendance(co, b, s, 1, 0, "01/02/2024", "29/02/2024", true, true, "P3C", "P3B", "I-I", "A", true, false);
@@ -55,10 +55,10 @@ namespace CAP.Tests
             DataSet subject = dal.GetClassSubjectAttendance(0, 0, -1, 1, "01-Feb-2024", "29-Feb-2024", c.Physics);
             Assert.Equal(c.Physics, Int(subject.Tables[0].Select().Single()["SubjectId"]));
             DataTable subjectReport = new General().GetClassAttendance(co, b, s, 1, c.Physics, "01/02/2024", "29/02/2024", false);
-            Assert.Equal("1", Row(subjectReport, "rollno", c.RollNos[0])[c.PhysicsShort]);
+            Assert.Equal("1", Part01Db.Row(subjectReport, "rollno", c.RollNos[0])[c.PhysicsShort]);
 
             DataTable totals = dal.ShowStudentsTotalAttendance(co, b, s, 1);
-            Assert.Equal(100.0, Dbl(Row(totals, "RollNo", c.RollNos[2])["Percentage"]));
+            Assert.Equal(100.0, Dbl(Part01Db.Row(totals, "RollNo", c.RollNos[2])["Percentage"]));
         }
 
         [Fact]
@@ -118,7 +118,7 @@ namespace CAP.Tests
         {
             var g = new General();
             string fr = "01/02/2024", to = "29/02/2024", r = c.RollNos[2];
-            Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
+            Part01Db.Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
             Assert.Contains(r, g.ShowClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false));
             Assert.Contains(r, g.ShowHostlersClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false, false, 0));
             Assert.Contains(r, g.ShowClassSubjectAtendance_Old(co, b, s, 1, c.Maths, fr, to, true, true, "C", "B", "S", "A", true));

@@ -60,7 +60,7 @@ namespace CAP.Tests
             }
             finally
             {
-                Exec("delete from tblNewsEvents where EventDesc=@p0", news);
+                Part01Db.Exec("delete from tblNewsEvents where EventDesc=@p0", news);
                 Drop("bk_ecapdb_p6" + sfx);
             }
         }

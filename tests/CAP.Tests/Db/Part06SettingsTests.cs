@@ -45,26 +45,26 @@ namespace CAP.Tests
             f.Student("B1", out r1); f.Student("B2", out r2);
             int emp = f.Employee("Lecturer"), posted;
             int subject = f.Subject("FB");
-            Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 1)", q);
-            int qid = Q("select QuestionId from tblFeedbackQuestions where Question=@p0", q), serial = Q("select ifnull(max(SerialNo), 0) + 1 from tblStudentFeedbackMaster");
+            Part01Db.Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 1)", q);
+            int qid = Part01Db.Int("select QuestionId from tblFeedbackQuestions where Question=@p0", q), serial = Part01Db.Int("select ifnull(max(SerialNo), 0) + 1 from tblStudentFeedbackMaster");
             f.Cleanup.InsertRange(0, new[] { "delete from tblStudentFeedback where QuestionId=" + qid,
                 "delete from tblStudentFeedbackMaster where EmployeeId=" + emp, "delete from tblFeedbackQuestions where QuestionId=" + qid });
-            Exec("insert into tblStudentFeedbackMaster values (@p0, @p1, @p2, @p3, 1, 1, now())", serial, r1, emp, subject);
-            Exec("insert into tblStudentFeedback values (@p0, @p1, 1)", serial, qid);
+            Part01Db.Exec("insert into tblStudentFeedbackMaster values (@p0, @p1, @p2, @p3, 1, 1, now())", serial, r1, emp, subject);
+            Part01Db.Exec("insert into tblStudentFeedback values (@p0, @p1, 1)", serial, qid);
 
             DataSet cls = dal.GetClassFeedback(f.C, f.B, f.S, 1, 1);
-            Assert.Equal(1, Int(Row(cls.Tables[0], "EmployeeId", emp)["NoOfStudents"]));
+            Assert.Equal(1, Int(Part01Db.Row(cls.Tables[0], "EmployeeId", emp)["NoOfStudents"]));
             Assert.Equal(1, Int(cls.Tables[3].Select("QuestionId=" + qid + " and GradeId=1")[0]["NoOfStudents"]));
-            Assert.Equal(100.0, Dbl(Row(dal.GetFeedbackByDepartment(f.D, 1), "EmployeeId", emp)["Percentage"]));
+            Assert.Equal(100.0, Dbl(Part01Db.Row(dal.GetFeedbackByDepartment(f.D, 1), "EmployeeId", emp)["Percentage"]));
             DataTable list = dal.GetFeedbackStudentsList(f.B, f.S, 1, 1);
-            Assert.Equal("Posted", Row(list, "RollNo", r1)["Status"]);
-            Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 2)", "Sports " + f.Sfx);
-            int act = Q("select QuestionId from tblFeedbackQuestions where Question=@p0", "Sports " + f.Sfx);
+            Assert.Equal("Posted", Part01Db.Row(list, "RollNo", r1)["Status"]);
+            Part01Db.Exec("insert into tblFeedbackQuestions (Question, CategoryId) values (@p0, 2)", "Sports " + f.Sfx);
+            int act = Part01Db.Int("select QuestionId from tblFeedbackQuestions where Question=@p0", "Sports " + f.Sfx);
             f.Cleanup.InsertRange(0, new[] { "delete from tblActivityFeedback where QuestionId=" + act, "delete from tblFeedbackQuestions where QuestionId=" + act });
-            Exec("insert into tblActivityFeedback values (@p0, @p1, 2, 1, now())", r1, act);
-            Assert.True(Has(dal.GetFeedbackCategories(), "CategoryName", "Activities"));
+            Part01Db.Exec("insert into tblActivityFeedback values (@p0, @p1, 2, 1, now())", r1, act);
+            Assert.True(Part01Db.Has(dal.GetFeedbackCategories(), "CategoryName", "Activities"));
             Assert.Equal(1, Int(dal.GetGeneralActivityFeedbackReport(1).Select("QuestionId=" + act + " and GradeId=2")[0]["NoOfStudents"]));
-            Assert.True(Has(dal.GetFeedbackActivities(), "ActivityId", act));
+            Assert.True(Part01Db.Has(dal.GetFeedbackActivities(), "ActivityId", act));
             Assert.Equal(3, dal.GetStudentFeedback(emp, subject, 1, 1, out posted).Tables.Count); Assert.Equal(1, posted);
             string html = new General().ShowFeedbackReport(emp, subject, 1, 1, 0, 'S');
             Assert.Contains(q, html); Assert.Contains("Excellent", html);
@@ -77,12 +77,12 @@ namespace CAP.Tests
             string c = "Caste " + f.Sfx, like = "(select CasteId from (select CasteId from tblCastes where CasteName like '%" + f.Sfx + "') x)";
             f.Cleanup.InsertRange(0, new[] { "delete from tblCastes where ParentId in " + like, "delete from tblCastes where CasteId in " + like });
             Ok(dal.InsertUpdateCaste(0, c)); Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateCaste(0, c));
-            int id = Int(Row(dal.GetCastes(), "CasteName", c)["CasteId"]);
+            int id = Int(Part01Db.Row(dal.GetCastes(), "CasteName", c)["CasteId"]);
             Ok(dal.InsertUpdateCaste(0, "Sub " + f.Sfx, id));
-            int sub = Int(Row(dal.GetCastes(id), "CasteName", "Sub " + f.Sfx)["CasteId"]);
+            int sub = Int(Part01Db.Row(dal.GetCastes(id), "CasteName", "Sub " + f.Sfx)["CasteId"]);
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteCaste(id));
             Ok(dal.InsertUpdateCaste(sub, "Sub caste " + f.Sfx, id)); Ok(dal.DeleteCaste(sub)); Ok(dal.DeleteCaste(id));
-            Assert.False(Has(dal.GetCastes(), "CasteId", id));
+            Assert.False(Part01Db.Has(dal.GetCastes(), "CasteId", id));
         }
 
         [Fact]
@@ -91,13 +91,13 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string roll;
             int sid = f.Student("M1", out roll), b = f.B, s = f.S, c = f.C;
-            Assert.True(Has(dal.GetMBAElectiveAreas(), "ElectiveArea", "Finance"));
+            Assert.True(Part01Db.Has(dal.GetMBAElectiveAreas(), "ElectiveArea", "Finance"));
             f.Cleanup.InsertRange(0, new[] { "delete from tblMBASpecializations where Specialization like '%" + f.Sfx + "'", "delete from tblMBABatchElectives where BranchId=" + b });
             Ok(dal.SaveMBASpecialization(0, "Banking " + f.Sfx, 1, 2));
             Assert.Equal("Duplicate data not allowed..", dal.SaveMBASpecialization(0, "Banking " + f.Sfx, 1, 3));
-            int sp = Int(Row(dal.GetMBASpecializations(1), "Specialization", "Banking " + f.Sfx)["SerialNo"]);
+            int sp = Int(Part01Db.Row(dal.GetMBASpecializations(1), "Specialization", "Banking " + f.Sfx)["SerialNo"]);
             Ok(dal.SaveMBASpecialization(sp, "Banking and Insurance " + f.Sfx, 1, 2)); Ok(dal.DeleteMBASpecialization(sp));
-            Assert.False(Has(dal.GetMBASpecializations(1), "SerialNo", sp));
+            Assert.False(Part01Db.Has(dal.GetMBASpecializations(1), "SerialNo", sp));
 
             DataTable offered = Tbl("CourseId:int,Batch:int,BranchId:int,SemesterId:int,ElectiveId:int", new object[] { c, 2023, b, s, 1 }, new object[] { c, 2023, b, s, 2 });
             string del = "delete from tblMBABatchElectives where Batch=2023 and BranchId=" + b + " and SemesterId=" + s;
@@ -106,7 +106,7 @@ namespace CAP.Tests
             DataTable chosen = Tbl("StudentId:int,SemesterId:int,ElectiveId:int", new object[] { sid, s, 2 });
             Ok(dal.SaveStudentsElectives(b, s, chosen));
             DataSet ds = dal.GetStudentsElectives(c, 2023, b, s);
-            Assert.Equal(2, ds.Tables[1].Rows.Count); Assert.Equal("Marketing", Row(ds.Tables[2], "StudentId", sid)["ElectiveArea"]);
+            Assert.Equal(2, ds.Tables[1].Rows.Count); Assert.Equal("Marketing", Part01Db.Row(ds.Tables[2], "StudentId", sid)["ElectiveArea"]);
             Ok(dal.SaveBatchElectives(del, offered.Clone())); Assert.Empty(dal.GetBatchElectives(c, 2023, s, b).Rows);
         }
 
@@ -117,11 +117,11 @@ namespace CAP.Tests
             string n = "Results out " + f.Sfx;
             f.Cleanup.Add("delete from tblNewsEvents where EventDesc like '%" + f.Sfx + "'");
             Ok(dal.InsertUpdateDeleteNewsEvent(0, n, "I"));
-            int id = Int(Row(dal.GetNewsEvents(), "EventDesc", n)["SerialNo"]);
+            int id = Int(Part01Db.Row(dal.GetNewsEvents(), "EventDesc", n)["SerialNo"]);
             Ok(dal.InsertUpdateDeleteNewsEvent(id, "Semester " + n, "U"));
             string html = General.getNewsAndEvents();
             Assert.StartsWith("<marquee", html); Assert.Contains("Semester " + n, html); Ok(dal.InsertUpdateDeleteNewsEvent(id, "", "D"));
-            Assert.False(Has(dal.GetNewsEvents(), "SerialNo", id));
+            Assert.False(Part01Db.Has(dal.GetNewsEvents(), "SerialNo", id));
         }
 
         [Fact]
@@ -133,12 +133,12 @@ namespace CAP.Tests
             f.Cleanup.Insert(0, "delete from tblResources where ResTitle like '%" + f.Sfx + "'");
             Ok(dal.saveResource("Unit 1 notes " + f.Sfx, 1, "7", c, b, "u1.pdf", out id, s));
             Ok(dal.saveResource("Old papers " + f.Sfx, 2, "8", c, 0, "qp.zip", out other, -1)); Assert.True(id > 0 && other > id);
-            Assert.True(Has(dal.getResources(c, b, 1, s), "ResourceId", id)); Assert.True(Has(dal.getResources(0, 0, 1, -1, 7), "ResourceId", id));
-            Assert.True(Has(dal.getResources(sid, 0, "notes " + f.Sfx), "ResourceId", id));
+            Assert.True(Part01Db.Has(dal.getResources(c, b, 1, s), "ResourceId", id)); Assert.True(Part01Db.Has(dal.getResources(0, 0, 1, -1, 7), "ResourceId", id));
+            Assert.True(Part01Db.Has(dal.getResources(sid, 0, "notes " + f.Sfx), "ResourceId", id));
             var ddl = new System.Web.UI.WebControls.DropDownList();
             new General().FillResourceTypes(ddl, "0", "--Select--", "");
             Assert.Equal(new[] { "--Select--", "Lecture Notes" }, ddl.Items.Cast<System.Web.UI.WebControls.ListItem>().Take(2).Select(i => i.Text).ToArray());
-            Ok(dal.DeleteResources(id)); Assert.False(Has(dal.getResources(sid, 0, ""), "ResourceId", id));
+            Ok(dal.DeleteResources(id)); Assert.False(Part01Db.Has(dal.getResources(sid, 0, ""), "ResourceId", id));
         }
 
         [Fact]
@@ -149,13 +149,13 @@ namespace CAP.Tests
             f.Cleanup.Add("delete from tblAgents where AgentCode='" + code + "'");
             Ok(dal.InsertUpdateAgent(0, code, "Agent " + f.Sfx, "Guntur", "9000000011", ""));
             Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateAgent(0, code, "Other", "", "", ""));
-            int id = Int(Row(dal.GetAgents(), "AgentCode", code)["AgentId"]), sid = f.Student("G1", out roll);
+            int id = Int(Part01Db.Row(dal.GetAgents(), "AgentCode", code)["AgentId"]), sid = f.Student("G1", out roll);
             Ok(dal.InsertUpdateAgent(id, code, "Agent Rao " + f.Sfx, "Vijayawada", "9000000011", "9000000012"));
-            Exec("update tblStudents set AgentId=@p0 where StudentId=@p1", id, sid);
-            Assert.True(Has(dal.GetAgentStudents(f.C, 0, 0, id), "RollNo", roll));
+            Part01Db.Exec("update tblStudents set AgentId=@p0 where StudentId=@p1", id, sid);
+            Assert.True(Part01Db.Has(dal.GetAgentStudents(f.C, 0, 0, id), "RollNo", roll));
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteAgent(id));
-            Exec("update tblStudents set AgentId=null where StudentId=@p0", sid);
-            Ok(dal.DeleteAgent(id)); Assert.False(Has(dal.GetAgents(), "AgentId", id));
+            Part01Db.Exec("update tblStudents set AgentId=null where StudentId=@p0", sid);
+            Ok(dal.DeleteAgent(id)); Assert.False(Part01Db.Has(dal.GetAgents(), "AgentId", id));
         }
 
         [Fact]
@@ -171,7 +171,7 @@ namespace CAP.Tests
                 Assert.Equal(new[] { 2024, 2025 }, new[] { a, b });
             }
             finally { if (from > 0) dal.SaveAcadamicYear(from, to); }
-            Ok(dal.UpdateLicEndDate("31-Mar-2030")); Assert.Equal("31-Mar-2030", Scalar("select LicenseEndDate from tblLicense"));
+            Ok(dal.UpdateLicEndDate("31-Mar-2030")); Assert.Equal("31-Mar-2030", Part01Db.Scalar("select LicenseEndDate from tblLicense"));
 
             int c = f.C, br = f.B;
             f.Cleanup.Insert(0, "delete from tblBranchSections where BranchId=" + br);
@@ -181,8 +181,8 @@ namespace CAP.Tests
             Ok(dal.DeleteBranchSections(serial)); Assert.Empty(dal.GetBranchSections(c, 0, 0).Rows);
 
             string reg = "R" + f.Sfx.Substring(0, 4);
-            Exec("update tblSemesters set Regulation=@p0 where CourseId=@p1", reg, c);
-            Assert.True(Has(dal.GetRegulations(c), "Regulation", reg) && Has(dal.GetRegulations(), "Regulation", reg));
+            Part01Db.Exec("update tblSemesters set Regulation=@p0 where CourseId=@p1", reg, c);
+            Assert.True(Part01Db.Has(dal.GetRegulations(c), "Regulation", reg) && Part01Db.Has(dal.GetRegulations(), "Regulation", reg));
             string html = new General().FillRegulations(c, "-1", "-Select-");
             Assert.Contains("<option value='" + reg + "'>" + reg + "</option>", html); Assert.Contains("<option value='SS'>SS</option>", html);
         }

@@ -9,15 +9,10 @@ namespace CAP.Tests
     /// <summary>Part 6's short helpers over result tables.</summary>
     public static class P6
     {
-        public static bool Has(DataTable t, string col, object val) => t.Select().Any(r => r[col].ToString() == val.ToString());
-        public static DataRow Row(DataTable t, string col, object val) => t.Select().Single(r => r[col].ToString() == val.ToString());
         public static int Int(object v) => Convert.ToInt32(v);
         public static double Dbl(object v) => Convert.ToDouble(v);
         public static string[] Col(DataTable t, string col) => t.Select().Select(r => r[col].ToString()).ToArray();
         public static void Ok(string err) => Xunit.Assert.Equal("", err);
-        public static void Exec(string sql, params object[] args) => Part01Db.Exec(sql, args);
-        public static int Q(string sql, params object[] args) => Part01Db.Int(sql, args);
-        public static object Scalar(string sql, params object[] args) => Part01Db.Scalar(sql, args);
 
         /// <summary>A DataTable of columns "Name" (text) or "Name:int" / "Name:date" / "Name:double", with rows.</summary>
         public static DataTable Tbl(string cols, params object[][] rows)

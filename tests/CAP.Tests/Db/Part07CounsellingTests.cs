@@ -28,16 +28,16 @@ namespace CAP.Tests
             DataTable dt = Assigned(s1);
             dt.Rows[0]["StaffId"] = staff;
             string err;
-            Assert.Contains(s2, Part07Env.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s2).Select(r => (int)r["StudentId"]));
+            Assert.Contains(s2, Part01Db.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s2).Select(r => (int)r["StudentId"]));
             Assert.Equal("", dal.SaveCounsAssignedStudents(dt, staff, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1));
-            Assert.Single(Part07Env.Rows(dal.getStudentsWithCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, staff), "StudentId", s1));
-            Assert.Single(Part07Env.Rows(dal.getCounsellingStudentsByEmployee(staff, out err), "StudentId", s1));
-            Assert.Empty(Part07Env.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s1));
+            Assert.Single(Part01Db.Rows(dal.getStudentsWithCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, staff), "StudentId", s1));
+            Assert.Single(Part01Db.Rows(dal.getCounsellingStudentsByEmployee(staff, out err), "StudentId", s1));
+            Assert.Empty(Part01Db.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s1));
 
             Assert.Equal("", dal.InsertUpdateComments(0, s1, staff, "Attendance is low <b>", "", "05-Feb-2024"));
             int id = Part01Db.Int("select CommentId from tblCounsellingComments where StudentId=@p0", s1);
             Assert.Equal("", dal.InsertUpdateComments(id, s1, staff, "Attendance is low <b>", "Will attend", "05-Feb-2024"));
-            DataRow c = Part07Env.Rows(dal.getCounsellingComments(staff, 0, out err), "CommentId", id)[0];
+            DataRow c = Part01Db.Rows(dal.getCounsellingComments(staff, 0, out err), "CommentId", id)[0];
             Assert.Equal("05-Feb-2024", c["CouDate"]);
             Assert.Equal("Will attend", c["StdComments"]);
 
@@ -52,7 +52,7 @@ namespace CAP.Tests
             Assert.Equal(staff, (int)byClass.Tables[0].Rows[0]["EmployeeId"]);
             Assert.Single(byClass.Tables[1].Rows);
             DataSet byStaff = dal.getCounsellingReportByEmployee(staff, out err);
-            Assert.Equal(1L, System.Convert.ToInt64(Part07Env.Rows(byStaff.Tables[0], "StudentId", s1)[0]["Counsellings"]));
+            Assert.Equal(1L, System.Convert.ToInt64(Part01Db.Rows(byStaff.Tables[0], "StudentId", s1)[0]["Counsellings"]));
 
             Assert.Equal("", dal.DeleteComments(id));
             Assert.Contains("No counseling data", new General().ShowStudentCounselings(s1));

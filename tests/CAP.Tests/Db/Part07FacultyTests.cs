@@ -23,16 +23,16 @@ namespace CAP.Tests
             if (desig > 0)
             {
                 Part01Db.Exec("update tblEmployees set DesignationId=@p0 where EmployeeId=@p1", desig, w1);
-                Assert.Single(Part07Env.Rows(dal.showStaff(desig.ToString()), "EmployeeId", w1));
+                Assert.Single(Part01Db.Rows(dal.showStaff(desig.ToString()), "EmployeeId", w1));
             }
             Assert.Equal("", dal.saveAssignments(c1 + "," + c2, "Prepare lab manual", boss, "manual.pdf"));
             int aid = Part01Db.Int("select max(AssignmentNo) from tblStaffAssignments where AssignedBy=@p0", boss);
             Assert.Equal(aid, Convert.ToInt32(dal.getmaxassignmentnumber().Rows[0][0]) >= aid ? aid : -1);
-            Assert.Equal(2, Part07Env.Rows(dal.showAssignments(null, boss), "AssignmentNo", aid).Length);
+            Assert.Equal(2, Part01Db.Rows(dal.showAssignments(null, boss), "AssignmentNo", aid).Length);
             Assert.Single(dal.showAssignments(c1, boss).Rows);
-            Assert.Single(Part07Env.Rows(dal.showSelfAssignments(w1), "AssignmentNo", aid));
+            Assert.Single(Part01Db.Rows(dal.showSelfAssignments(w1), "AssignmentNo", aid));
             Assert.Equal("manual.pdf", dal.getAttachments(aid).Rows[0]["Attachments"]);
-            Assert.Single(Part07Env.Rows(dal.getAssignments(w1, "01-Jan-2000", "31-Dec-2099"), "AssignmentNo", aid));
+            Assert.Single(Part01Db.Rows(dal.getAssignments(w1, "01-Jan-2000", "31-Dec-2099"), "AssignmentNo", aid));
 
             int rid = Convert.ToInt32(dal.getMaxResponseID().Rows[0][0]) + 1;
             Assert.Equal("", dal.saveResponse(rid, w1, aid, "Half done", "draft.doc"));
@@ -43,9 +43,9 @@ namespace CAP.Tests
             Assert.Equal("Half done", resp.Tables[0].Rows[0]["Response"]);
             Assert.Equal("Finish by Friday", resp.Tables[1].Rows[0]["Remarks"]);
             Assert.Equal("", dal.ModifyStatus(c1, aid));
-            Assert.Equal("Completed", Part07Env.Rows(dal.showAssignedStaff(aid), "EmployeeId", w1)[0]["StatusName"]);
+            Assert.Equal("Completed", Part01Db.Rows(dal.showAssignedStaff(aid), "EmployeeId", w1)[0]["StatusName"]);
             Assert.Equal("", dal.changeStatus(aid.ToString(), c2));
-            Assert.Equal(2, Part07Env.Rows(dal.getAssignmentsReport(boss, 0, f.Cls.DepartmentId), "Status", "Completed").Length);
+            Assert.Equal(2, Part01Db.Rows(dal.getAssignmentsReport(boss, 0, f.Cls.DepartmentId), "Status", "Completed").Length);
 
             Assert.Contains("Can't be deleted", dal.deleteAssignedStaff(c1, aid));
             Assert.Equal("", dal.deleteAssignedStaff(c2, aid));
@@ -88,18 +88,18 @@ namespace CAP.Tests
             dal.getLeaveDetails(fac, id, "S", out level);
             Assert.Equal('-', level);
             DataSet waiting = dal.getFacultyRequests(hod);
-            Assert.Single(Part07Env.Rows(waiting.Tables[0], "SlNo", id));
-            Assert.Equal(2, Part07Env.Rows(waiting.Tables[1], "SlNo", id).Length);
+            Assert.Single(Part01Db.Rows(waiting.Tables[0], "SlNo", id));
+            Assert.Equal(2, Part01Db.Rows(waiting.Tables[1], "SlNo", id).Length);
             Assert.Equal("", dal.saveHODRemarks(hod, id.ToString(), "Classes arranged", "Approved"));
             Assert.Equal("Recommended", Part01Db.Scalar("select Status from tblLeaveRequests where SlNo=@p0", id));
-            Assert.Empty(Part07Env.Rows(dal.getFacultyRequests(hod).Tables[0], "SlNo", id));
-            Assert.Single(Part07Env.Rows(dal.getFacultyRequests(princ).Tables[0], "SlNo", id));
+            Assert.Empty(Part01Db.Rows(dal.getFacultyRequests(hod).Tables[0], "SlNo", id));
+            Assert.Single(Part01Db.Rows(dal.getFacultyRequests(princ).Tables[0], "SlNo", id));
             Assert.Equal("", dal.approveFacultyRequest(id, 'P'));
             Assert.NotEqual("", dal.approveFacultyRequest(id, 'P'));
-            Assert.Single(Part07Env.Rows(dal.showApprovedLeaves(fac), "SlNo", id));
-            Assert.Equal("Approved", Part07Env.Rows(dal.showStaffLeaves(hod, "01-Jun-2031", "30-Jun-2031", f.Cls.DepartmentId, -1, 3).Tables[0], "SlNo", id)[0]["Status"]);
-            Assert.Single(Part07Env.Rows(dal.showEmployeeLeaves(fac, "01-Jun-2031", "30-Jun-2031"), "SlNo", id));
-            Assert.Single(Part07Env.Rows(dal.showLeaves(fac), "SlNo", id));
+            Assert.Single(Part01Db.Rows(dal.showApprovedLeaves(fac), "SlNo", id));
+            Assert.Equal("Approved", Part01Db.Rows(dal.showStaffLeaves(hod, "01-Jun-2031", "30-Jun-2031", f.Cls.DepartmentId, -1, 3).Tables[0], "SlNo", id)[0]["Status"]);
+            Assert.Single(Part01Db.Rows(dal.showEmployeeLeaves(fac, "01-Jun-2031", "30-Jun-2031"), "SlNo", id));
+            Assert.Single(Part01Db.Rows(dal.showLeaves(fac), "SlNo", id));
 
             Assert.Equal("", dal.cancelApprovedLeave(id));
             Assert.Equal("Cancelled", Part01Db.Scalar("select Status from tblLeaveRequests where SlNo=@p0", id));
@@ -124,15 +124,15 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int absent = f.Employee("Absent"), free = f.Employee("Free"), s1 = f.Subject("AD1", f.Cls.Sem1), s2 = f.Subject("AD2", f.Cls.Sem1);
-            Assert.Single(Part07Env.Rows(dal.fillSubjects(s1), "SubjectId", s2));
-            Assert.Single(Part07Env.Rows(dal.getSubjects(s2), "SubjectId", s1));
-            Assert.Single(Part07Env.Rows(dal.showStaff(0, 3, f.Cls.DepartmentId), "EmployeeId", free));
+            Assert.Single(Part01Db.Rows(dal.fillSubjects(s1), "SubjectId", s2));
+            Assert.Single(Part01Db.Rows(dal.getSubjects(s2), "SubjectId", s1));
+            Assert.Single(Part01Db.Rows(dal.showStaff(0, 3, f.Cls.DepartmentId), "EmployeeId", free));
             Assert.Equal("", dal.saveSubstituteFaculty(3, f.Code("Absent"), free, s1, s2, 0));
             Assert.Contains("Duplicate", dal.saveSubstituteFaculty(3, f.Code("Absent"), free, s1, s2, 0));
             DataTable adj = dal.showAdjustedStaff(s1, 3);
             Assert.Equal(free, Convert.ToInt32(adj.Rows[0]["EmployeeId"]));
-            Assert.Empty(Part07Env.Rows(dal.showStaff(0, 3, f.Cls.DepartmentId), "EmployeeId", free));
-            Assert.Single(Part07Env.Rows(dal.getFacultyAbsentees(free).Tables[1], "EmployeeId", free));
+            Assert.Empty(Part01Db.Rows(dal.showStaff(0, 3, f.Cls.DepartmentId), "EmployeeId", free));
+            Assert.Single(Part01Db.Rows(dal.getFacultyAbsentees(free).Tables[1], "EmployeeId", free));
             Assert.Equal("", dal.saveSubstituteFaculty(4, f.Code("Absent"), free, s1, s2, Convert.ToInt32(adj.Rows[0]["SNo"])));
             Assert.Empty(dal.showAdjustedStaff(s1, 3).Rows);
         }

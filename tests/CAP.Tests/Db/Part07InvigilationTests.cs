@@ -29,7 +29,7 @@ namespace CAP.Tests
             DataRow r = dal.GetInvDesignations(id).Rows[0];
             Assert.Equal("Chief Supdt" + f.Sfx, r["Designation"]);
             Assert.Equal(300.0, Convert.ToDouble(r["MinimumAmount"]));
-            Assert.Single(Part07Env.Rows(dal.GetInvDesignations(0), "DesigId", id));
+            Assert.Single(Part01Db.Rows(dal.GetInvDesignations(0), "DesigId", id));
             int sub = f.Subject("INV1", f.Cls.Sem1), emp = f.Employee("Invig0");
             Assert.Equal("", dal.postInvDuties("10/03/2031", sub, new[] { f.Code("Invig0") }, new[] { id }));
             Assert.Contains("Can't be deleted", dal.DeleteInvDesignation(id));
@@ -49,12 +49,12 @@ namespace CAP.Tests
             Assert.Equal(2, day.Rows.Count);
             Assert.Equal("12-Mar-2031", day.Rows[0]["InvDate"]);
             DataSet free = dal.GetFreeStaff("12/03/2031", "10:00", "13:00", "", sub);
-            Assert.Empty(Part07Env.Rows(free.Tables[0], "EmployeeId", e1));
-            Assert.Single(Part07Env.Rows(free.Tables[0], "EmployeeId", e3));
-            Assert.Equal(2, Part07Env.Rows(free.Tables[1], "DesigId", d).Length);
+            Assert.Empty(Part01Db.Rows(free.Tables[0], "EmployeeId", e1));
+            Assert.Single(Part01Db.Rows(free.Tables[0], "EmployeeId", e3));
+            Assert.Equal(2, Part01Db.Rows(free.Tables[1], "DesigId", d).Length);
             DataSet month = dal.getInvDuties(3, 2031);
-            Assert.Equal(300.0, Convert.ToDouble(Part07Env.Rows(month.Tables[1], "EmployeeId", e1)[0]["Amount"]));
-            Assert.Equal(200.0, Convert.ToDouble(Part07Env.Rows(month.Tables[1], "EmployeeId", e2)[0]["Amount"]));
+            Assert.Equal(300.0, Convert.ToDouble(Part01Db.Rows(month.Tables[1], "EmployeeId", e1)[0]["Amount"]));
+            Assert.Equal(200.0, Convert.ToDouble(Part01Db.Rows(month.Tables[1], "EmployeeId", e2)[0]["Amount"]));
             DataSet mine = dal.ShowInvDetails(0, e1, "01/03/2031", "31/03/2031");
             Assert.Equal(2, mine.Tables[0].Rows.Count);
 
@@ -83,9 +83,9 @@ namespace CAP.Tests
             int reg = Part01Db.Int("select max(SlNo) from tblExamRegistrations where BranchId=@p0", f.Cls.BranchId);
             foreach (string roll in new[] { "SP1", "SP2" }) Part01Db.Exec("insert into tblExamRegistrationsDetails (SlNo, RollNo, SubjectId) values (@p0, @p1, @p2)", reg, roll + f.Sfx, sub);
 
-            Assert.Single(Part07Env.Rows(dal.GetCourseBranches(f.Cls.CourseId), "BranchId", f.Cls.BranchId));
-            Assert.Equal("02-Apr-2031", Part07Env.Rows(dal.GetExamsDetails(f.Cls.CourseId, f.Cls.BranchId), "SubjectId", sub)[0]["ExamDate"]);
-            Assert.Single(Part07Env.Rows(dal.ShowSubjects("02-Apr-2031", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, ""), "SubjectId", sub));
+            Assert.Single(Part01Db.Rows(dal.GetCourseBranches(f.Cls.CourseId), "BranchId", f.Cls.BranchId));
+            Assert.Equal("02-Apr-2031", Part01Db.Rows(dal.GetExamsDetails(f.Cls.CourseId, f.Cls.BranchId), "SubjectId", sub)[0]["ExamDate"]);
+            Assert.Single(Part01Db.Rows(dal.ShowSubjects("02-Apr-2031", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, ""), "SubjectId", sub));
             Assert.Equal(2, dal.getRegistrations(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, "", sub, "02/04/2031").Rows.Count);
             Assert.Equal("", dal.insertSeatingPlan("02-Apr-2031", "R" + f.Sfx.Substring(0, 4), f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, "", sub, 1, "SP1" + f.Sfx, "SP2" + f.Sfx));
             Assert.Contains("Duplicate", dal.insertSeatingPlan("02-Apr-2031", "R" + f.Sfx.Substring(0, 4), f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, "", sub, 1, "SP1" + f.Sfx, "SP1" + f.Sfx), StringComparison.OrdinalIgnoreCase);

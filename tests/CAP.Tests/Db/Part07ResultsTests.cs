@@ -43,11 +43,11 @@ namespace CAP.Tests
 
             Assert.Equal(3, dal.GetAluminiMarks(c, b, s1, bt).Tables[2].Rows.Count);
             DataSet all = dal.GetAllYearsMarks(c, b, s1, bt);
-            Assert.Single(Part07Env.Rows(all.Tables[0], "SubjectId", sub));
-            Assert.Equal(3, Part07Env.Rows(all.Tables[2], "SubjectId", sub).Length);
+            Assert.Single(Part01Db.Rows(all.Tables[0], "SubjectId", sub));
+            Assert.Equal(3, Part01Db.Rows(all.Tables[2], "SubjectId", sub).Length);
             Assert.Equal(2, all.Tables[3].Rows.Count);
             string tn;
-            DataRow an = Part07Env.Rows(dal.GetFacultyAnalysis(c, b, s1, 0, 0, 'F', bt, out tn), "SubjectId", sub)[0];
+            DataRow an = Part01Db.Rows(dal.GetFacultyAnalysis(c, b, s1, 0, 0, 'F', bt, out tn), "SubjectId", sub)[0];
             Assert.Equal("tblFacultyAnalysis", tn);
             Assert.Equal(new[] { 2L, 1L }, new[] { Convert.ToInt64(an["Appeared"]), Convert.ToInt64(an["Passed"]) });
             DataTable fa = Table("SemesterId", "SectionId", "SubjectId", "EmployeeId", "Appeared", "Passed", "PassPercent");
@@ -57,7 +57,7 @@ namespace CAP.Tests
             Assert.Equal(50.0, Convert.ToDouble(Part01Db.Scalar("select PassPercent from tblFacultyAnalysis where SubjectId=@p0", sub)));
             DataTable top = dal.GetToppers(c, bt, b, s1, 0);
             Assert.Equal(a, Convert.ToInt32(top.Rows[0]["StudentId"]));
-            DataRow col = Part07Env.Rows(dal.GetCollegeResultAnalysis(c, 11, 2031), "BranchId", b)[0];
+            DataRow col = Part01Db.Rows(dal.GetCollegeResultAnalysis(c, 11, 2031), "BranchId", b)[0];
             Assert.Equal(new[] { 2L, 1L }, new[] { Convert.ToInt64(col["Appeared"]), Convert.ToInt64(col["Passed"]) });
 
             DataTable sup = Table("StudentId", "SubjectId", "HeldMonth", "HeldYear", "MarksObtained");

@@ -19,23 +19,23 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             int fac = f.Employee("Teacher"), sub = f.Subject("AS1", f.Cls.Sem1), s1 = f.Student("AS1"), s2 = f.Student("AS2");
             Part01Db.Exec("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0,@p1,1,@p2,@p3)", sub, fac, f.Cls.BranchId, f.Cls.Sem1);
-            Assert.Single(Part07Env.Rows(dal.GetEmployeeCourses(fac), "CourseId", f.Cls.CourseId));
+            Assert.Single(Part01Db.Rows(dal.GetEmployeeCourses(fac), "CourseId", f.Cls.CourseId));
             DataSet bss = dal.fillBranchSemesterSections(f.Cls.CourseId, fac);
             Assert.Equal(f.Cls.BranchId, Convert.ToInt32(bss.Tables[0].Rows[0]["BranchId"]));
             Assert.Equal(f.Cls.Sem1, Convert.ToInt32(bss.Tables[1].Rows[0]["SemesterId"]));
             Assert.Single(dal.getSections(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1).Rows);
             DataSet cls = dal.getStudents(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1, fac);
-            Assert.Single(Part07Env.Rows(cls.Tables[0], "StudentId", s2));
-            Assert.Single(Part07Env.Rows(cls.Tables[1], "SubjectId", sub));
-            Assert.Single(Part07Env.Rows(dal.getStudentsDetails(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1), "StudentId", s1));
-            Assert.Single(Part07Env.Rows(dal.showSubjects(s1), "SubjectId", sub));
+            Assert.Single(Part01Db.Rows(cls.Tables[0], "StudentId", s2));
+            Assert.Single(Part01Db.Rows(cls.Tables[1], "SubjectId", sub));
+            Assert.Single(Part01Db.Rows(dal.getStudentsDetails(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1), "StudentId", s1));
+            Assert.Single(Part01Db.Rows(dal.showSubjects(s1), "SubjectId", sub));
 
             int an = Convert.ToInt32(dal.getMaxStudentsAssignmentNumber().Rows[0][0]) + 1;
             Assert.Equal("", dal.saveStudentsAssignments(an, "q.pdf", s1 + "," + s2, "Solve unit 1", fac, sub, "20-Jan-2031"));
             Assert.Contains("Duplicate", dal.saveStudentsAssignments(an, "", s1.ToString(), "Again", fac, sub, "20-Jan-2031"));
             Assert.Equal("20-Jan-2031", dal.showAssignmentDetails(an).Rows[0]["DueDate"]);
-            Assert.Single(Part07Env.Rows(dal.getStudentsAssignments(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1, sub, fac).Tables[0], "ANumber", an));
-            Assert.Single(Part07Env.Rows(dal.showAssignmentsForStudent("AS1" + f.Sfx), "ANumber", an));
+            Assert.Single(Part01Db.Rows(dal.getStudentsAssignments(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1, sub, fac).Tables[0], "ANumber", an));
+            Assert.Single(Part01Db.Rows(dal.showAssignmentsForStudent("AS1" + f.Sfx), "ANumber", an));
 
             int rn = Convert.ToInt32(dal.getNextResponseNumber().Rows[0][0]);
             Assert.Equal("", dal.saveStudentsResponses(an, "AS1" + f.Sfx, rn, "a.pdf", "My answer"));
@@ -44,11 +44,11 @@ namespace CAP.Tests
             Assert.Equal("My answer", dal.showStudentAssignments(fac, s1).Tables[1].Rows[0]["Notes"]);
             Assert.Equal("", dal.SaveAssignmentRemarks(an, s1 + "," + s2, "Good, neat~Late", "9,4", "", ""));
             DataTable all = dal.showAssignedStudents(an, 0);
-            Assert.Equal("Good, neat", Part07Env.Rows(all, "StudentId", s1)[0]["Remarks"]);
-            Assert.Equal(4, Convert.ToInt32(Part07Env.Rows(all, "StudentId", s2)[0]["Marks"]));
+            Assert.Equal("Good, neat", Part01Db.Rows(all, "StudentId", s1)[0]["Remarks"]);
+            Assert.Equal(4, Convert.ToInt32(Part01Db.Rows(all, "StudentId", s2)[0]["Marks"]));
             Assert.Equal("", dal.SaveAssignmentRemarks(an, s2.ToString(), "", "", "Resubmit", "5"));
-            Assert.Equal("Resubmit", Part07Env.Rows(dal.getStudentAssignmentsReport("AS2" + f.Sfx), "ANumber", an)[0]["Remarks"]);
-            Assert.Equal(1L, Convert.ToInt64(Part07Env.Rows(dal.showSubjectAssignments(s1, sub), "ANumber", an)[0]["Responses"]));
+            Assert.Equal("Resubmit", Part01Db.Rows(dal.getStudentAssignmentsReport("AS2" + f.Sfx), "ANumber", an)[0]["Remarks"]);
+            Assert.Equal(1L, Convert.ToInt64(Part01Db.Rows(dal.showSubjectAssignments(s1, sub), "ANumber", an)[0]["Responses"]));
 
             Assert.Contains("Can't be deleted", dal.deleteStudentsAssigments(an.ToString()));
             Part01Db.Exec("delete from tblStudentAssignmentResponses where ANumber=@p0", an);
@@ -64,21 +64,21 @@ namespace CAP.Tests
             Assert.Contains("Duplicate", dal.insertSeatType("Spot " + f.Sfx, "SP"));
             int id = Part01Db.Int("select SeatTypeId from tblSeatTypes where SeatType=@p0", "Spot " + f.Sfx);
             Assert.Equal("", dal.updateSeatType(id, "Spot round " + f.Sfx, "SR"));
-            Assert.Equal("SR", Part07Env.Rows(dal.GetSeatTypes(), "SeatTypeId", id)[0]["ShortName"]);
+            Assert.Equal("SR", Part01Db.Rows(dal.GetSeatTypes(), "SeatTypeId", id)[0]["ShortName"]);
             int st = f.Student("ST1");
             Part01Db.Exec("update tblStudents set SeatType=@p0 where StudentId=@p1", id, st);
             Assert.Contains("Can't be deleted", dal.DeleteSeatType(id));
             Part01Db.Exec("update tblStudents set SeatType=null where StudentId=@p0", st);
             Assert.Equal("", dal.DeleteSeatType(id));
-            Assert.Empty(Part07Env.Rows(dal.GetSeatTypes(), "SeatTypeId", id));
+            Assert.Empty(Part01Db.Rows(dal.GetSeatTypes(), "SeatTypeId", id));
 
             Assert.Equal("", dal.InsertUpdateSpecialization('I', 0, "VLSI " + f.Sfx));
             Assert.Contains("Duplicate", dal.InsertUpdateSpecialization('I', 0, "VLSI " + f.Sfx));
-            int sn = Convert.ToInt32(Part07Env.Rows(dal.GetSpecializations(), "Specialization", "VLSI " + f.Sfx)[0]["SerialNo"]);
+            int sn = Convert.ToInt32(Part01Db.Rows(dal.GetSpecializations(), "Specialization", "VLSI " + f.Sfx)[0]["SerialNo"]);
             Assert.Equal("", dal.InsertUpdateSpecialization('U', sn, "Embedded " + f.Sfx));
-            Assert.Single(Part07Env.Rows(dal.GetSpecializations(), "Specialization", "Embedded " + f.Sfx));
+            Assert.Single(Part01Db.Rows(dal.GetSpecializations(), "Specialization", "Embedded " + f.Sfx));
             Assert.Equal("", dal.InsertUpdateSpecialization('D', sn, ""));
-            Assert.Empty(Part07Env.Rows(dal.GetSpecializations(), "SerialNo", sn));
+            Assert.Empty(Part01Db.Rows(dal.GetSpecializations(), "SerialNo", sn));
         }
 
         [Fact]
@@ -96,11 +96,11 @@ namespace CAP.Tests
                 Assert.Empty(dal.getFeeTypesByBatch(f.Cls.CourseId, 2031, f.Cls.Year1 + 1000, 0, 'A').Rows);
             }
             finally { Part01Db.Exec("delete from tblFeeTypes where RevenueId=@p0", rev); Part01Db.Exec("delete from tblRevenueHeads where RevenueId=@p0", rev); }
-            Assert.Single(Part07Env.Rows(dal.getCourseYears(f.Cls.CourseId), "YearId", f.Cls.Year1));
-            Assert.Single(Part07Env.Rows(dal.showDepartments(), "DepartmentId", f.Cls.DepartmentId));
+            Assert.Single(Part01Db.Rows(dal.getCourseYears(f.Cls.CourseId), "YearId", f.Cls.Year1));
+            Assert.Single(Part01Db.Rows(dal.showDepartments(), "DepartmentId", f.Cls.DepartmentId));
             foreach (DataTable t in new[] { dal.showAllStaff(f.Cls.DepartmentId), dal.showAllStaff(-1), dal.showDeptStaff(f.Cls.DepartmentId), dal.GetStaff(f.Cls.DepartmentId),
                 dal.getEmployees(f.Cls.DepartmentId) })
-                Assert.Single(Part07Env.Rows(t, "EmployeeId", emp));
+                Assert.Single(Part01Db.Rows(t, "EmployeeId", emp));
             Assert.True(dal.showDesignations(emp).Columns.Contains("Designation"));
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using Xunit;
 
 namespace CAP.Tests
@@ -40,8 +39,6 @@ namespace CAP.Tests
         }
 
         public int Student(string roll) => Cls.Admit(roll + Sfx, "Student " + roll);
-
-        public static DataRow[] Rows(DataTable t, string col, object val) => t.Rows.Cast<DataRow>().Where(r => r[col].ToString() == val.ToString()).ToArray();
 
         public void Dispose()
         {

@@ -23,14 +23,14 @@ namespace CAP.Tests
             DataRow r = dal.GetFacultyConferences(e).Rows.Cast<DataRow>().Single();
             Assert.Equal("IEEE " + f.Sfx, r["Organization"]);
             Assert.Equal("05-Jan-2024", r["FromDate"]);
-            Assert.Single(Part08Env.Rows(dal.GetVenues(), "VenueName", "Hall " + f.Sfx));
+            Assert.Single(Part01Db.Rows(dal.GetVenues(), "VenueName", "Hall " + f.Sfx));
             Assert.Contains("Duplicate", dal.InsertUpdateFacultyConference(0, e, "AI " + f.Sfx, "05-Jan-2024", "06-Jan-2024", 0, "", 0, "", "Paper", 'N', NoFiles, NoFiles));
-            int org = Convert.ToInt32(Part08Env.Rows(dal.GetOrganizations(), "OrganizationName", "IEEE " + f.Sfx)[0]["OrganizationId"]);
+            int org = Convert.ToInt32(Part01Db.Rows(dal.GetOrganizations(), "OrganizationName", "IEEE " + f.Sfx)[0]["OrganizationId"]);
             Assert.Equal("", dal.InsertUpdateFacultyWorkshop(0, e, "Cloud " + f.Sfx, "01-Feb-2024", "03-Feb-2024", org, "", 0, "", 'A', ""));
             Assert.Equal("IEEE " + f.Sfx, dal.GetFacultyWorkshops(e).Rows[0]["Organization"]);
             Assert.Equal("", dal.InsertUpdateFacultyResourceVisit(0, e, "Robotics " + f.Sfx, "Acme", "Pune", "10-Mar-2024", "", ""));
             int visit = Convert.ToInt32(dal.GetFacultyResourceVisits(e).Rows[0]["SerialNo"]);
-            Assert.Single(Part08Env.Rows(dal.GetResourceSpecializations(), "Specialization", "Robotics " + f.Sfx));
+            Assert.Single(Part01Db.Rows(dal.GetResourceSpecializations(), "Specialization", "Robotics " + f.Sfx));
             Assert.Equal("", dal.InsertUpdateFacultyResourceVisit(visit, e, "Robotics " + f.Sfx, "Acme", "Mumbai", "10-Mar-2024", "", ""));
             Assert.Equal("Mumbai", dal.GetFacultyResourceVisits(e).Rows[0]["Place"]);
             Assert.Equal("", dal.DeleteFacultyResourceVisit(visit));
@@ -101,8 +101,8 @@ namespace CAP.Tests
             {
                 Assert.Equal(Part01Db.Dup, dal.InsertUpdateHoliDay('I', 0, name + "2", day, 1));
                 Assert.Equal(2, dal.GetNoOfHolidays(DateTime.Parse(day).AddDays(1).ToString("dd-MMM-yyyy"), "31-Jan-2071"));
-                int id = Convert.ToInt32(Part08Env.Rows(dal.GetHolidaysList(), "HolidayName", name)[0]["HolidayId"]);
-                Assert.Single(Part08Env.Rows(dal.GetHolidaysList(day, day), "HolidayId", id));
+                int id = Convert.ToInt32(Part01Db.Rows(dal.GetHolidaysList(), "HolidayName", name)[0]["HolidayId"]);
+                Assert.Single(Part01Db.Rows(dal.GetHolidaysList(day, day), "HolidayId", id));
                 Assert.Equal("", dal.DeleteHoliDay(id));
             }
             finally { Part01Db.Exec("delete from tblHolidays where HolidayName like @p0", "Fest " + f.Sfx + "%"); }
@@ -117,8 +117,8 @@ namespace CAP.Tests
             try
             {
                 Assert.Equal(Part01Db.Dup, dal.InsertUpdateClassRoom(0, room, f.Cls.CourseId, f.Cls.Year1, 'L', "L1", 30, 5, 6, f.Cls.BranchId, "", 1));
-                int sno = Convert.ToInt32(Part08Env.Rows(dal.GetClassRooms('L'), "RoomNo", room)[0]["SNo"]);
-                Assert.Single(Part08Env.Rows(dal.GetLabRooms().Tables[0], "SNo", sno));
+                int sno = Convert.ToInt32(Part01Db.Rows(dal.GetClassRooms('L'), "RoomNo", room)[0]["SNo"]);
+                Assert.Single(Part01Db.Rows(dal.GetLabRooms().Tables[0], "SNo", sno));
                 Part01Db.Exec("insert into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF, RoomNo) values (@p0,@p1,@p2,1,'2091-01-01',@p3)", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, room);
                 string old;
                 Assert.Equal("", dal.CheckingBeforePeriodsUpdate(f.Cls.Year1 + ",0", out old));

@@ -41,10 +41,10 @@ namespace CAP.Tests
             X("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0,@p1,1,@p2,@p3)", subj, e, f.Cls.BranchId, f.Cls.Sem1);
             try
             {
-                DataRow a = Part08Env.Rows(dal.GetDayAbsentees_Cumulative("11/03/2024", 2, f.Cls.CourseId).Tables[0], "RollNo", roll).Single();
+                DataRow a = Part01Db.Rows(dal.GetDayAbsentees_Cumulative("11/03/2024", 2, f.Cls.CourseId).Tables[0], "RollNo", roll).Single();
                 Assert.Equal(2, I(a["AbsentPeriods"]));
                 Assert.Empty(dal.GetDayAbsentees_Cumulative("11/03/2024", 3, f.Cls.CourseId).Tables[0].Rows);
-                Assert.Single(Part08Env.Rows(dal.GetDayAbsentees_Cumulative("11/03/2024", 1, 0).Tables[0], "RollNo", roll));
+                Assert.Single(Part01Db.Rows(dal.GetDayAbsentees_Cumulative("11/03/2024", 1, 0).Tables[0], "RollNo", roll));
                 Assert.Equal(roll, One(dal.showAbsentStudents("11-Mar-2024", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2, 1))["RollNo"]);
                 Assert.Empty(dal.showAbsentStudents("11-Mar-2024", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 3, 1).Rows);
                 DataSet fd = dal.GetFacultyDashBoardData(e, "11/03/2024");
@@ -54,9 +54,9 @@ namespace CAP.Tests
                 X("update tblEmployees set Status='P' where EmployeeId=@p0", e);
                 DataSet hd = dal.GetHODDashBoardData(e, 0);
                 Assert.Equal(Part01Db.Int("select count(*) from tblRollNumbers where BranchId=@p0", f.Cls.BranchId), I(One(hd.Tables[0])["Strength"]));
-                Assert.Single(Part08Env.Rows(hd.Tables[1], "EmployeeId", e));
+                Assert.Single(Part01Db.Rows(hd.Tables[1], "EmployeeId", e));
                 X("insert into tblLeaveRequests (EmployeeId, LeaveId, FromDate, ToDate, Reason, Status) values (@p0,0,'2024-03-20','2024-03-21','Fever','Pending')", e);
-                Assert.Equal("20-Mar-2024", Part08Env.Rows(dal.GetHODDashBoardData(e, f.Cls.DepartmentId).Tables[2], "EmployeeName", "Dash " + f.Sfx).Single()["FromDate"]);
+                Assert.Equal("20-Mar-2024", Part01Db.Rows(dal.GetHODDashBoardData(e, f.Cls.DepartmentId).Tables[2], "EmployeeName", "Dash " + f.Sfx).Single()["FromDate"]);
             }
             finally
             {
@@ -74,11 +74,11 @@ namespace CAP.Tests
             try
             {
                 Assert.Equal(Part01Db.Dup, dal.InsertUpdateResourceTypes(0, n));
-                int id = I(Part08Env.Rows(dal.BindResouces(), "ResourceType", n).Single()["ResourceTypeId"]);
+                int id = I(Part01Db.Rows(dal.BindResouces(), "ResourceType", n).Single()["ResourceTypeId"]);
                 Assert.Equal("", dal.InsertUpdateResourceTypes(id, n + "X"));
-                Assert.Single(Part08Env.Rows(dal.BindResouces(), "ResourceType", n + "X"));
+                Assert.Single(Part01Db.Rows(dal.BindResouces(), "ResourceType", n + "X"));
                 Assert.Equal("", dal.DeleteExistingResouce(id));
-                Assert.Empty(Part08Env.Rows(dal.BindResouces(), "ResourceTypeId", id));
+                Assert.Empty(Part01Db.Rows(dal.BindResouces(), "ResourceTypeId", id));
             }
             finally { X("delete from tblResourceTypes where ResourceType like @p0", n + "%"); }
         }
@@ -94,8 +94,8 @@ namespace CAP.Tests
                 DataRow r = One(dal.GetStudentTakenNottakenList(2023, (short)f.Cls.CourseId, (short)f.Cls.BranchId, 1, 0).Tables[0]);
                 Assert.Equal("T1" + f.Sfx, r["RollNo"]);
                 Assert.Equal("02-Apr-2024", r["IssuedDate"]);
-                Assert.Single(Part08Env.Rows(dal.GetStudentTakenNottakenList(2023, (short)f.Cls.CourseId, 0, 0, 0).Tables[0], "StudentId", s2));
-                Assert.Empty(Part08Env.Rows(dal.GetStudentTakenNottakenList(2023, 0, (short)f.Cls.BranchId, 0, 0).Tables[0], "StudentId", s1));
+                Assert.Single(Part01Db.Rows(dal.GetStudentTakenNottakenList(2023, (short)f.Cls.CourseId, 0, 0, 0).Tables[0], "StudentId", s2));
+                Assert.Empty(Part01Db.Rows(dal.GetStudentTakenNottakenList(2023, 0, (short)f.Cls.BranchId, 0, 0).Tables[0], "StudentId", s1));
             }
             finally { X("delete from tblTCDetails where TCNo=@p0", tc); }
         }
@@ -166,7 +166,7 @@ namespace CAP.Tests
                 Assert.Equal(2, ds.Tables[1].Rows.Cast<DataRow>().Count(x => I(x["StudentId"]) == s1 || I(x["StudentId"]) == s2));
                 Assert.Empty(dal.GetSubjectSessionalAssignments(subj, 2, 1).Tables[0].Rows);
                 Assert.Equal("", dal.SaveSubjectAssignmentMarks(an, Part01Db.Tbl("anumber:i,studentid:i,marks:d,remarks", an, s1, 8.0, "Good", an, s2, 6.0, "")));
-                Assert.Equal(8, I(Part08Env.Rows(dal.GetSubjectAssignmentDetails(an), "StudentId", s1)[0]["Marks"]));
+                Assert.Equal(8, I(Part01Db.Rows(dal.GetSubjectAssignmentDetails(an), "StudentId", s1)[0]["Marks"]));
                 Assert.Equal("", dal.InsertUpdateSubjectSessionalAssignment(an, subj, e, 1, 1, "Essay two", "22-Mar-2024", "", Part01Db.Tbl("anumber:i,studentid:i,marks:d,remarks", an, s1, null, null)));
                 Assert.Equal("Essay two", One(dal.GetSubjectSessionalAssignments(subj, 1, 1).Tables[0])["Assignment"]);
                 Assert.Single(dal.GetSubjectAssignmentDetails(an).Rows);
@@ -175,8 +175,8 @@ namespace CAP.Tests
                 X("insert into " + t + "_Marks (RollNo, ExamId, SubjectId, Marks) values (@p0,1,@p1,24)", "S1" + f.Sfx, subj);
                 ds = dal.GetSessionalMarks(subj, 1, 1, out table, out err);
                 Assert.Equal(t, table);
-                Assert.Equal(24, I(Part08Env.Rows(ds.Tables[0], "StudentId", s1)[0]["Marks"]));
-                Assert.Equal(DBNull.Value, Part08Env.Rows(ds.Tables[0], "StudentId", s2).Single()["Marks"]);
+                Assert.Equal(24, I(Part01Db.Rows(ds.Tables[0], "StudentId", s1)[0]["Marks"]));
+                Assert.Equal(DBNull.Value, Part01Db.Rows(ds.Tables[0], "StudentId", s2).Single()["Marks"]);
 
                 // a student answers an assignment given to him
                 int pa = 900000 + int.Parse(f.Sfx) % 99999;
@@ -212,14 +212,14 @@ namespace CAP.Tests
             try
             {
                 Assert.Equal(Part01Db.Dup, dal.SaveExamHeldMonthYear(c, 2023, f.Cls.Sem1, 'R', 11, yr));
-                DataRow r = Part08Env.Rows(dal.GetExamHeldCoursesByMonthYear(11, yr), "CourseId", c).Single();
+                DataRow r = Part01Db.Rows(dal.GetExamHeldCoursesByMonthYear(11, yr), "CourseId", c).Single();
                 Assert.Equal(2023, I(r["Batch"]));
-                Assert.Empty(Part08Env.Rows(dal.GetExamHeldCoursesByMonthYear(12, yr), "CourseId", c));
+                Assert.Empty(Part01Db.Rows(dal.GetExamHeldCoursesByMonthYear(12, yr), "CourseId", c));
                 X("create table " + mt + " (StudentId INT, SemesterId INT, SubjectId INT, Marks DOUBLE, HeldMonth INT, HeldYear INT)");
                 X("insert into tblMarksTables (TableName, CourseId, BranchId, Batch) values (@p0,@p1,@p2,2023)", mt, c, f.Cls.BranchId);
                 X("insert into " + mt + " values (1,@p0,1,40,11,@p1),(1,@p0,2,50,5,@p1)", f.Cls.Sem1, yr);
                 Assert.Equal("", dal.DeleteExternalMarks(c, f.Cls.BranchId, f.Cls.Sem1, 2023, 11, yr, 1, 'R'));
-                Assert.Empty(Part08Env.Rows(dal.GetExamHeldCoursesByMonthYear(11, yr), "CourseId", c));
+                Assert.Empty(Part01Db.Rows(dal.GetExamHeldCoursesByMonthYear(11, yr), "CourseId", c));
                 Assert.Equal(5, Part01Db.Int("select HeldMonth from " + mt));
             }
             finally
@@ -255,8 +255,8 @@ namespace CAP.Tests
             Assert.Contains("Z" + f.Sfx, dal.ImportPreviousInternalMarks(c, b, f.Cls.Sem1, 1, Part01Db.Tbl("RollNo,SubjectCode,Marks", "P1" + f.Sfx, "PM" + f.Sfx, "25", "Z" + f.Sfx, "PM" + f.Sfx, "20")));
             Assert.Equal("", dal.ImportPreviousInternalMarks(c, b, f.Cls.Sem1, 1, Part01Db.Tbl("RollNo,SubjectCode,Marks", "P1" + f.Sfx, "PM" + f.Sfx, "25")));
             DataSet m = dal.GetPreviousInternalMarks(c, b, 2023, f.Cls.Sem1, -1, 0);
-            Assert.Single(Part08Env.Rows(m.Tables[0], "SubjectId", subj));
-            Assert.Single(Part08Env.Rows(m.Tables[1], "StudentId", s));
+            Assert.Single(Part01Db.Rows(m.Tables[0], "SubjectId", subj));
+            Assert.Single(Part01Db.Rows(m.Tables[1], "StudentId", s));
             Assert.Equal(25, I(One(m.Tables[2])["Marks"]));
 
             X("insert into tblCumulativeAttendance (CourseId, BranchId, SemesterId, SectionId, MonthNo, YearNo) values (@p0,@p1,@p2,1,3,2024)", c, b, f.Cls.Sem1);
@@ -267,7 +267,7 @@ namespace CAP.Tests
             try
             {
                 string err;
-                DataRow a = Part08Env.Rows(dal.GetBatchPastAttendance(c, b, f.Cls.Sem1, 2023, out err), "StudentId", s).Single();
+                DataRow a = Part01Db.Rows(dal.GetBatchPastAttendance(c, b, f.Cls.Sem1, 2023, out err), "StudentId", s).Single();
                 Assert.Equal("", err);
                 Assert.Equal(75.0, Convert.ToDouble(a["Percentage"]));
 
@@ -281,11 +281,11 @@ namespace CAP.Tests
                 X("insert into tblLessonPlan (SubjectId, SessionId, SectionId, Unit) values (@p0,1,1,'Unit I'),(@p0,1,2,'Unit I')", subj);
                 Assert.Equal("Unit I", One(dal.GetPerviousLessonPlan("tblLessonPlan", subj, 1))["Unit"]);
 
-                DataRow g = Part08Env.Rows(dal.GetPreviousCollegeStrength(2023, out err).Tables[0], "CourseName", "C" + f.Sfx).Single();
+                DataRow g = Part01Db.Rows(dal.GetPreviousCollegeStrength(2023, out err).Tables[0], "CourseName", "C" + f.Sfx).Single();
                 Assert.Equal(Part01Db.Int("select count(*) from tblRollNumbers where CId=@p0", c), I(g["Total"]));
-                Assert.Single(Part08Env.Rows(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, 'M', b), "StudentId", s));
+                Assert.Single(Part01Db.Rows(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, 'M', b), "StudentId", s));
                 Assert.Empty(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, 'F', b).Rows);
-                Assert.Single(Part08Env.Rows(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, '-', b), "StudentId", s));
+                Assert.Single(Part01Db.Rows(dal.GetPreviousCollegeStrength(2023, f.Cls.Sem1, '-', b), "StudentId", s));
             }
             finally
             {
@@ -323,13 +323,13 @@ namespace CAP.Tests
                 Assert.Contains("AP9" + f.Sfx, dal.ImportVidyaDeevenaAmount(2023, 1, rev, 1, "05-Mar-2024", Part01Db.Tbl("RollNo,ApplicationNo,Amount:d", "X", "AP9" + f.Sfx, 1.0)));
                 Assert.Contains("V2" + f.Sfx, dal.ImportVidyaDeevenaAmount(2023, 1, rev, 1, "05-Mar-2024", Part01Db.Tbl("RollNo,ApplicationNo,Amount:d", "V2" + f.Sfx, "AP2" + f.Sfx, 1.0)));
                 Assert.Equal("", dal.ImportVidyaDeevenaAmount(2023, 1, rev, 1, "05-Mar-2024", amounts));
-                DataRow v = Part08Env.Rows(dal.GetVidyaDeevenaDetails(2023, 1, "", "", false), "StudentId", s1).Single();
+                DataRow v = Part01Db.Rows(dal.GetVidyaDeevenaDetails(2023, 1, "", "", false), "StudentId", s1).Single();
                 Assert.Equal(17500, I(v["Amount"]));
                 Assert.Equal("05-Mar-2024", v["ReleasedOn"]);
-                Assert.Empty(Part08Env.Rows(dal.GetVidyaDeevenaDetails(2023, 1, "06-Mar-2024", "31-Mar-2024", false), "StudentId", s1));
+                Assert.Empty(Part01Db.Rows(dal.GetVidyaDeevenaDetails(2023, 1, "06-Mar-2024", "31-Mar-2024", false), "StudentId", s1));
                 DataTable np = dal.GetVidyaDeevenaDetails(2023, 1, "", "", true);
-                Assert.Single(Part08Env.Rows(np, "StudentId", s2));
-                Assert.Empty(Part08Env.Rows(np, "StudentId", s1));
+                Assert.Single(Part01Db.Rows(np, "StudentId", s2));
+                Assert.Empty(Part01Db.Rows(np, "StudentId", s1));
             }
             finally
             {
@@ -349,9 +349,9 @@ namespace CAP.Tests
             DataRow w = One(was);
             try
             {
-                Assert.Equal(w["uidparamvalue"], Part08Env.Rows(dal.getloginpwddetails().Tables[0], "rowid", 1)[0]["userid"]);
+                Assert.Equal(w["uidparamvalue"], Part01Db.Rows(dal.getloginpwddetails().Tables[0], "rowid", 1)[0]["userid"]);
                 Assert.Equal("", dal.updatesmsloginpwddetails(1, "u" + f.Sfx, "SND", "pw" + f.Sfx));
-                DataRow r = Part08Env.Rows(dal.getloginpwddetails().Tables[0], "rowid", 1)[0];
+                DataRow r = Part01Db.Rows(dal.getloginpwddetails().Tables[0], "rowid", 1)[0];
                 Assert.Equal("u" + f.Sfx, r["userid"]);
                 Assert.Equal("SND", r["senderid"]);
                 Assert.Equal("pw" + f.Sfx, r["password"]);

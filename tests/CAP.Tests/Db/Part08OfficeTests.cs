@@ -27,7 +27,7 @@ namespace CAP.Tests
                 DataRow r = dal.GetGovtReceipts(refNo, "").Rows.Cast<DataRow>().Single();
                 int serial = Convert.ToInt32(r["SerialNo"]);
                 Assert.Equal(2, Convert.ToInt32(r["NoOfStudents"]));
-                Assert.Single(Part08Env.Rows(dal.GetProceedingsList("05-Mar-2024", "05-Mar-2024"), "SerialNo", serial));
+                Assert.Single(Part01Db.Rows(dal.GetProceedingsList("05-Mar-2024", "05-Mar-2024"), "SerialNo", serial));
                 Assert.Equal(2, dal.GetGovtReceiptDetails(serial, true).Rows.Count);
                 Assert.Equal(2, dal.ShowGovtReceiptsReport(refNo).Rows.Count);
                 Assert.Equal("", dal.UpdateGovtReceipts(serial, "06-Mar-2024", 50000, refNo, "DD2", "01-Mar-2024", "SBI", "", rows.Clone(), 1));
@@ -68,7 +68,7 @@ namespace CAP.Tests
                 Assert.Equal(Part01Db.Dup, dal.InsertUserLevel(0, level));
                 Part01Db.Exec("insert into tblScreens (ModuleId, ScreenName, LinkPage) values (@p0, 'Screen', @p1)", mid, "p8" + f.Sfx + ".aspx");
                 int sid = Convert.ToInt32(dal.GetScreensByModule(mid).Rows[0]["ScreenId"]);
-                Assert.Single(Part08Env.Rows(dal.GetModules(), "ModuleId", mid));
+                Assert.Single(Part01Db.Rows(dal.GetModules(), "ModuleId", mid));
                 var perm = Part01Db.Tbl("LevelId:i,ScreenId:i,IsAdd:i,IsEdit:i,IsDelete:i", lv, sid, 1, 0, 0);
                 Assert.Equal("", dal.InsertUserLevelsAndPermissions(lv, level, mid, perm));
                 Assert.Equal("", dal.InsertUserLevelsAndPermissions(lv, level, mid, perm));

@@ -53,8 +53,8 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertUpdateAlumniHistory(0, s, 'W', 0, "Acme " + f.Sfx, 0, "Engineer " + f.Sfx, 2, 6.5, 0, "", 0, "", 0, "Pune " + f.Sfx, "01-Jul-2022", 1));
             Assert.Equal("", dal.InsertUpdateAlumniHistory(0, s, 'S', 0, "", 0, "", 0, 0, 0, "MTech " + f.Sfx, 0, "IIT " + f.Sfx, 0, "Pune " + f.Sfx, "01-Jul-2024", 1));
             DataTable m = dal.GetAlumniMasters();
-            int company = Convert.ToInt32(Part08Env.Rows(m, "MasterName", "Acme " + f.Sfx).Single()["MasterId"]);
-            Assert.Single(Part08Env.Rows(m, "MasterName", "Pune " + f.Sfx));
+            int company = Convert.ToInt32(Part01Db.Rows(m, "MasterName", "Acme " + f.Sfx).Single()["MasterId"]);
+            Assert.Single(Part01Db.Rows(m, "MasterName", "Pune " + f.Sfx));
             string err;
             DataSet ds = dal.GetAlumniHistory("A1" + f.Sfx, out err);
             Assert.Equal("", err);
@@ -77,8 +77,8 @@ namespace CAP.Tests
             Assert.Equal("", dal.SaveStudentInternship(0, "Summer " + f.Sfx, "Good", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023, rows, 0));
             int serial = Convert.ToInt32(rows.Rows[0]["SerialNo"]);
             Assert.Single(dal.ShowStudentsForInternship(serial).Rows);
-            Assert.Contains("Summer " + f.Sfx, Part08Env.Rows(dal.ShowStudentsForInternship(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023), "StudentId", s)[0]["Internships"].ToString());
-            Assert.Single(Part08Env.Rows(dal.SearchInternship(0, "Summer"), "SerialNo", serial));
+            Assert.Contains("Summer " + f.Sfx, Part01Db.Rows(dal.ShowStudentsForInternship(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023), "StudentId", s)[0]["Internships"].ToString());
+            Assert.Single(Part01Db.Rows(dal.SearchInternship(0, "Summer"), "SerialNo", serial));
             Assert.Single(dal.SearchInternshipByCourse(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023, 0, "").Rows);
             Assert.Empty(dal.SearchInternshipByCourse(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem2, 2023, 0, "").Rows);
             Assert.Single(dal.ShowInternshipReport(2023, f.Cls.CourseId, 0, -1, 0).Tables[1].Rows);
@@ -125,9 +125,9 @@ namespace CAP.Tests
             Assert.Contains("01-Jun-2024 To 30-Jun-2024", html);
             Assert.Contains("For the year 2024", html);
             Assert.Equal(2, dal.GetFacultyAdditionalWorkByDepartment(f.Cls.DepartmentId).Rows.Count);
-            int serial = Convert.ToInt32(Part08Env.Rows(dal.GetFacultyAdditionalWork(e), "NameOfWork", "Exam cell")[0]["SerialNo"]);
+            int serial = Convert.ToInt32(Part01Db.Rows(dal.GetFacultyAdditionalWork(e), "NameOfWork", "Exam cell")[0]["SerialNo"]);
             Assert.Equal("", dal.SaveFacultyAdditionalWork(serial, e, 'S', 'A', "", "", 2023, "Exam cell", "Chief"));
-            Assert.Equal("Chief", Part08Env.Rows(dal.GetFacultyAdditionalWork(), "SerialNo", serial)[0]["WorkDescription"]);
+            Assert.Equal("Chief", Part01Db.Rows(dal.GetFacultyAdditionalWork(), "SerialNo", serial)[0]["WorkDescription"]);
             Assert.Equal("", dal.DeleteFacultyAdditionalWork(serial));
             Assert.Single(dal.GetFacultyAdditionalWork(e).Rows);
         }
