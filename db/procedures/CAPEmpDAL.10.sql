@@ -122,7 +122,8 @@ DROP PROCEDURE IF EXISTS uspUnsubscribeEmployees_Hostel//
 CREATE PROCEDURE uspUnsubscribeEmployees_Hostel(IN p_EmpIds VARCHAR(200), IN p_Hostel VARCHAR(150), IN p_Room VARCHAR(150), IN p_Remarks VARCHAR(250))
 BEGIN
   UPDATE tblEmpHostelRegistration SET Status = 'U', ToDate = CURDATE(), Remarks = p_Remarks WHERE Status = 'A' AND FIND_IN_SET(EmployeeId, REPLACE(p_EmpIds, ' ', '')) > 0
-    AND (p_Room IS NULL OR p_Room = '' OR RoomNo = p_Room);
+    AND (p_Room IS NULL OR p_Room = '' OR RoomNo = p_Room)
+    AND (p_Hostel IS NULL OR p_Hostel IN ('', '0') OR CAST(HostelId AS CHAR) = p_Hostel OR HostelId IN (SELECT HostelId FROM tblHostels WHERE HostelName = p_Hostel));
 END//
 DROP PROCEDURE IF EXISTS uspGetBookCategories//
 CREATE PROCEDURE uspGetBookCategories()

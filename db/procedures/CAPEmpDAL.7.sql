@@ -22,7 +22,7 @@ BEGIN
   IF p_ReceiptType = 'F' THEN
     SELECT IFNULL(SUM(d.Amount), 0) INTO p_TotalAmount FROM tblFeesPayments p JOIN tblFeesPaymentDetails d ON d.SlNo = p.SlNo
       JOIN tblRollNumbers r ON r.StudentId = p.StudentId
-      WHERE MONTH(p.CreatedDate) = p_Month AND (p_CourseId IS NULL OR r.CId = p_CourseId) AND (p_BranchId IS NULL OR r.BranchId = p_BranchId)
+      WHERE MONTH(p.DOP) = p_Month AND (p_CourseId IS NULL OR r.CId = p_CourseId) AND (p_BranchId IS NULL OR r.BranchId = p_BranchId)
         AND (p_SemesterId IS NULL OR r.SemesterId = p_SemesterId)
         AND (p_FeeTypeId IS NULL OR d.RevenueId IN (SELECT RevenueId FROM tblFeeTypes WHERE FeeTypeId = p_FeeTypeId));
   ELSE

@@ -25,7 +25,8 @@ BEGIN
   ELSE
     IF p_ToAmt < p_FromAmt THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'To amount is less than from amount'; END IF;
     IF p_Mode = 'U' THEN UPDATE tblDeductionCriteria SET FromAmt = p_FromAmt, ToAmt = p_ToAmt, DedAmt = IFNULL(p_DedAmt, 0), DedPer = IFNULL(p_DedPer, 0), DeductionId = p_DeductionId WHERE Id = p_Id;
-    ELSE INSERT INTO tblDeductionCriteria (DeductionId, FromAmt, ToAmt, DedAmt, DedPer) VALUES (p_DeductionId, p_FromAmt, p_ToAmt, IFNULL(p_DedAmt, 0), IFNULL(p_DedPer, 0));
+    ELSE INSERT INTO tblDeductionCriteria (Id, DeductionId, FromAmt, ToAmt, DedAmt, DedPer) SELECT IFNULL(MIN(t.Id + 1), 1), p_DeductionId, p_FromAmt, p_ToAmt, IFNULL(p_DedAmt, 0), IFNULL(p_DedPer, 0)
+      FROM (SELECT 0 Id UNION ALL SELECT Id FROM tblDeductionCriteria) t WHERE NOT EXISTS (SELECT 1 FROM tblDeductionCriteria u WHERE u.Id = t.Id + 1);
     END IF;
   END IF;
 END//
