@@ -12,7 +12,7 @@ mkdir -p site/bin .run
 (cd site/ajax && mkdir -p tempphotos Assignments responses workshopsih workshops conferencesih resourcevisits leaveattachments RPCertificats staffscannedfiles)
 cp src/bin/Debug/net48/*.dll site/bin/
 export MONO_IOMAP=all
-pkill -f "fastcgi-mono-server4.exe.*tcp:127.0.0.1:9001" 2>/dev/null || true
+pkill -f "fastcgi-mono-server4.exe /applications=/:$top/site " 2>/dev/null || true
 [ -f .run/nginx.pid ] && kill "$(cat .run/nginx.pid)" 2>/dev/null || true
 sleep 1
 cat > .run/nginx.conf <<CONF
