@@ -188,30 +188,24 @@ BEGIN
   END IF;
 END//
 -- the stock of the hostel's items follows their issues and receipts (ItemType G general items, else special menu items)
+DROP PROCEDURE IF EXISTS uspP11MoveHostelStock//
+CREATE PROCEDURE uspP11MoveHostelStock(IN p_ItemType CHAR(1), IN p_ItemId INT, IN p_Quantity DOUBLE)
+BEGIN
+  IF p_ItemType = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock + p_Quantity WHERE ItemId = p_ItemId;
+  ELSE UPDATE tblHostelSpecialMenuItems SET CurrentStock = CurrentStock + p_Quantity WHERE ItemId = p_ItemId; END IF;
+END//
 DROP TRIGGER IF EXISTS trgP11HostelIssueIns//
 CREATE TRIGGER trgP11HostelIssueIns AFTER INSERT ON tblHostelIssueDetails FOR EACH ROW
-BEGIN
-  IF (SELECT ItemType FROM tblHostelIssues WHERE IssueId = NEW.IssueId) = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock - NEW.Quantity WHERE ItemId = NEW.ItemId;
-  ELSE UPDATE tblHostelSpecialMenuItems SET CurrentStock = CurrentStock - NEW.Quantity WHERE ItemId = NEW.ItemId; END IF;
-END//
+  CALL uspP11MoveHostelStock((SELECT ItemType FROM tblHostelIssues WHERE IssueId = NEW.IssueId), NEW.ItemId, -NEW.Quantity)//
 DROP TRIGGER IF EXISTS trgP11HostelIssueDel//
 CREATE TRIGGER trgP11HostelIssueDel AFTER DELETE ON tblHostelIssueDetails FOR EACH ROW
-BEGIN
-  IF (SELECT ItemType FROM tblHostelIssues WHERE IssueId = OLD.IssueId) = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock + OLD.Quantity WHERE ItemId = OLD.ItemId;
-  ELSE UPDATE tblHostelSpecialMenuItems SET CurrentStock = CurrentStock + OLD.Quantity WHERE ItemId = OLD.ItemId; END IF;
-END//
+  CALL uspP11MoveHostelStock((SELECT ItemType FROM tblHostelIssues WHERE IssueId = OLD.IssueId), OLD.ItemId, OLD.Quantity)//
 DROP TRIGGER IF EXISTS trgP11HostelReceiptIns//
 CREATE TRIGGER trgP11HostelReceiptIns AFTER INSERT ON tblHostelReceiptDetails FOR EACH ROW
-BEGIN
-  IF (SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = NEW.ReceiptId) = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock + NEW.Quantity WHERE ItemId = NEW.ItemId;
-  ELSE UPDATE tblHostelSpecialMenuItems SET CurrentStock = CurrentStock + NEW.Quantity WHERE ItemId = NEW.ItemId; END IF;
-END//
+  CALL uspP11MoveHostelStock((SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = NEW.ReceiptId), NEW.ItemId, NEW.Quantity)//
 DROP TRIGGER IF EXISTS trgP11HostelReceiptDel//
 CREATE TRIGGER trgP11HostelReceiptDel AFTER DELETE ON tblHostelReceiptDetails FOR EACH ROW
-BEGIN
-  IF (SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = OLD.ReceiptId) = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock - OLD.Quantity WHERE ItemId = OLD.ItemId;
-  ELSE UPDATE tblHostelSpecialMenuItems SET CurrentStock = CurrentStock - OLD.Quantity WHERE ItemId = OLD.ItemId; END IF;
-END//
+  CALL uspP11MoveHostelStock((SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = OLD.ReceiptId), OLD.ItemId, -OLD.Quantity)//
 -- each student staying in the hostel gets the month's bill (MonthName mm-yy): room charges (of the room's type, else the hostel's) and the charges given, each a student's share
 DROP PROCEDURE IF EXISTS uspGenerateHostelMonthlyBill//
 CREATE PROCEDURE uspGenerateHostelMonthlyBill(IN p_Month CHAR(2), IN p_Year INT, IN p_ElectricityCharges INT, IN p_WaterCharges INT, IN p_MiscCharges INT)
