@@ -12,3 +12,6 @@ INSERT IGNORE INTO tblUsers (EmployeeId, UserName, Password, LevelId)
 INSERT IGNORE INTO tblSMSLoginDetails (Id, smsurl, uidparamname, uidparamvalue, pwdparamname, pwdparamvalue, sidparamname, sidparamvalue,
   mobileparamname, msgparamname, otherparams, balancelink)
   VALUES (1, '127.0.0.1:8025/sendsms', 'user', 'cap', 'password', 'cap', 'sender', 'COLLEGE', 'mobile', 'message', '', 'http://127.0.0.1:8025/balance?user=cap&password=cap');
+-- The college's SMTP server for the admin module's mail (the SMTP stand-in on loopback, which scripts/outside.sh
+-- starts with this user and the password mail@123). The password is kept as General.EncryptFromBase64String gives it.
+INSERT IGNORE INTO tblSMTPDetails (Module, SMTPAddress, SMTPUserId, SMTPPassword) VALUES ('A', 'localhost', 'office@college.in', 'zALLa790NSWxnJFI8uoisg==');

@@ -30,6 +30,8 @@ http {
         location / {
             fastcgi_pass 127.0.0.1:9001;
             include /etc/nginx/fastcgi_params;
+            # the host with its port, which the report heads' picture links are built from
+            fastcgi_param HTTP_HOST \$http_host;
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
             fastcgi_param PATH_INFO "";
             fastcgi_read_timeout 300;

@@ -262,6 +262,7 @@ public partial class General
         dtAttendance.Columns.Add("hostelid", typeof(short));
         dtAttendance.Columns.Add("roomno", typeof(string));
         dtAttendance.Columns.Add("studenttype",typeof(byte));
+        attendancecolindex = dtAttendance.Columns.Count;
         string[] dates = CreateDates(FromDate, ToDate);
         DataSet ds = null;
         objDal = new CAPAdminDAL();

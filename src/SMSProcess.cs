@@ -696,7 +696,7 @@ public class SMSProcess
             String SmtpAddress = dr["SmtpAddress"].ToString();
             String Sender = dr["SmtpuserId"].ToString();
             string Password = dr["SmtpPassword"].ToString();
-            Password = General.DecryptFromBase64String(Password, "<decryption-key>");
+            Password = General.DecryptFromBase64String(Password);
 
 
             smtpClient = new SmtpClient();
@@ -764,7 +764,7 @@ public class SMSProcess
                 String SmtpAddress = dr["SmtpAddress"].ToString();
                 String Sender = dr["SmtpuserId"].ToString();
                 string Password = dr["SmtpPassword"].ToString();
-                Password = General.DecryptFromBase64String(Password, "<decryption-key>");
+                Password = General.DecryptFromBase64String(Password);
                 MailAddress fromAddress = new MailAddress(Sender, General.CollegeShortName);
 
                 mailMsg.BodyEncoding = System.Text.Encoding.UTF8;

@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Text;
 using System.Web;
 using System.Web.SessionState;
+using Newtonsoft.Json;
 
 public class AjaxCall : IHttpHandler, IRequiresSessionState
 {
@@ -22,15 +23,16 @@ public class AjaxCall : IHttpHandler, IRequiresSessionState
     public void ProcessRequest(HttpContext context)
     {
         context.Response.ContentType = "text/html";
-        string missing;
-        object result = Call(context.Request["class"] ?? "General", context.Request["method"], context.Request, out missing);
-        context.Response.Write(missing ?? Render(result));
+        string missing, outs;
+        object result = Call(context.Request["class"] ?? "General", context.Request["method"], context.Request, out missing, out outs);
+        context.Response.Write(missing ?? Render(result) + outs);
     }
 
     // Runs ClassName.Method with the request's values; the overload with the most parameters that
-    // the request fully gives is taken. Out values follow the result as "name: value" lines.
-    static object Call(string className, string methodName, HttpRequest request, out string missing)
+    // the request fully gives is taken. Its out values come back as "name: value" lines.
+    static object Call(string className, string methodName, HttpRequest request, out string missing, out string outs)
     {
+        outs = "";
         Type type = Classes.FirstOrDefault(t => t.Name.Equals(className, StringComparison.OrdinalIgnoreCase));
         MethodInfo[] methods = type == null ? new MethodInfo[0] : type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
             .Where(m => m.Name.Equals(methodName, StringComparison.OrdinalIgnoreCase)).OrderByDescending(m => m.GetParameters().Length).ToArray();
@@ -65,17 +67,17 @@ public class AjaxCall : IHttpHandler, IRequiresSessionState
                 throw new HttpException(500, ex.InnerException.Message, ex.InnerException);
             }
             missing = null;
-            StringBuilder outs = new StringBuilder();
             for (int i = 0; i < parameters.Length; i++)
                 if (parameters[i].ParameterType.IsByRef)
-                    outs.Append("<div>" + parameters[i].Name + ": " + Render(args[i]) + "</div>");
-            return outs.Length == 0 ? result : Render(result) + outs;
+                    outs += "<div>" + parameters[i].Name + ": " + Render(args[i]) + "</div>";
+            return result;
         }
         return null;
     }
 
     // Text to the parameter's type: numbers, bool, char, arrays as comma lists; a DataSet or
-    // DataTable takes what the method named in the value ("Method" or "Class.Method") returns.
+    // DataTable takes rows given as [{"Column":value,...},...], or a copy of what the method named
+    // in the value ("Method" or "Class.Method") returns.
     static object Convert(string value, Type type, Type owner, HttpRequest request)
     {
         if (type == typeof(string))
@@ -94,13 +96,26 @@ public class AjaxCall : IHttpHandler, IRequiresSessionState
         }
         if (type == typeof(DataSet) || type == typeof(DataTable))
         {
-            int dot = value.LastIndexOf('.');
-            string missing;
-            object source = Call(dot < 0 ? owner.Name : value.Substring(0, dot), value.Substring(dot + 1), request, out missing);
-            if (missing != null)
-                throw new HttpException(400, missing);
+            object source;
+            if (value.StartsWith("["))
+                source = JsonConvert.DeserializeObject<DataTable>(value);
+            else
+            {
+                int dot = value.LastIndexOf('.');
+                string missing, outs;
+                source = Call(dot < 0 ? owner.Name : value.Substring(0, dot), value.Substring(dot + 1), request, out missing, out outs);
+                if (missing != null)
+                    throw new HttpException(400, missing);
+            }
             DataSet ds = source as DataSet;
-            return type == typeof(DataTable) && ds != null ? ds.Tables[0] : source;
+            DataTable table = ds != null ? ds.Tables[0] : (DataTable)source;
+            if (type == typeof(DataTable))
+                return table.Copy();
+            if (ds != null)
+                return ds.Copy();
+            ds = new DataSet();
+            ds.Tables.Add(table.Copy());
+            return ds;
         }
         return System.Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
     }

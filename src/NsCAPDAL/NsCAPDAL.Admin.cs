@@ -809,6 +809,7 @@ namespace NsCAPDAL
             ErrorMessage = "";
             CmdCAP = new SqlCommand();
             AddParameter("@LevelId", SqlDbType.TinyInt, 0, LevelId);
+            AddParameter("@LevelName", SqlDbType.VarChar, 50, LevelName);
             AddParameter("@ModuleId", SqlDbType.TinyInt, 0, ModuleId);
             CmdCAP.Parameters["@LevelId"].Direction = ParameterDirection.InputOutput;
 

@@ -2,17 +2,18 @@
 """Stand-in for the college's SMTP server (none can be reached from here), for SMSProcess.SendMail.
 
 Listens on 127.0.0.1 (port 587, as the code uses), offers STARTTLS with the given certificate and
-AUTH LOGIN/PLAIN (any user and password), and keeps each message it receives as a file
+AUTH LOGIN/PLAIN, accepting only the user and password it is started with (535 for others), and keeps each message it receives as a file
 <n>.eml in the mail folder, with its envelope sender and recipients in the first lines.
-Usage: smtp_server.py PORT CERTFILE KEYFILE MAILDIR
+Usage: smtp_server.py PORT CERTFILE KEYFILE MAILDIR USER PASSWORD
 """
+import base64
 import os
 import socketserver
 import ssl
 import sys
 import threading
 
-port, cert, key, maildir = int(sys.argv[1]), sys.argv[2], sys.argv[3], sys.argv[4]
+port, cert, key, maildir, user, password = int(sys.argv[1]), sys.argv[2], sys.argv[3], sys.argv[4], sys.argv[5], sys.argv[6]
 os.makedirs(maildir, exist_ok=True)
 context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
 context.load_cert_chain(cert, key)
@@ -33,8 +34,29 @@ class Session(socketserver.StreamRequestHandler):
             raise ConnectionError
         return line.decode('utf-8', 'replace').rstrip('\r\n')
 
+    def decode(self, text):
+        try:
+            return base64.b64decode(text).decode('utf-8', 'replace')
+        except ValueError:
+            return None
+
+    def authenticate(self, line):
+        words = line.split()
+        if len(words) > 1 and words[1].upper() == 'LOGIN':
+            self.reply('334 VXNlcm5hbWU6')
+            given = self.decode(self.read())
+            self.reply('334 UGFzc3dvcmQ6')
+            return (given, self.decode(self.read()))
+        if len(words) > 1 and words[1].upper() == 'PLAIN':
+            if len(words) == 2:
+                self.reply('334 ')
+                words.append(self.read())
+            parts = (self.decode(words[2]) or '').split('\0')
+            return tuple(parts[1:]) if len(parts) == 3 else None
+        return None
+
     def handle(self):
-        tls, sender, recipients = False, None, []
+        tls, authed, sender, recipients = False, False, None, []
         self.reply('220 127.0.0.1 ESMTP stand-in')
         try:
             while True:
@@ -52,14 +74,13 @@ class Session(socketserver.StreamRequestHandler):
                 elif verb == 'AUTH':
                     if not tls:
                         self.reply('530 Must issue a STARTTLS command first')
-                    elif line.upper().startswith('AUTH LOGIN') and len(line.split()) == 2:
-                        self.reply('334 VXNlcm5hbWU6')
-                        self.read()
-                        self.reply('334 UGFzc3dvcmQ6')
-                        self.read()
+                    elif self.authenticate(line) == (user, password):
+                        authed = True
                         self.reply('235 Authentication successful')
                     else:
-                        self.reply('235 Authentication successful')
+                        self.reply('535 5.7.8 Authentication credentials invalid')
+                elif verb == 'MAIL' and not authed:
+                    self.reply('530 5.7.0 Authentication required')
                 elif verb == 'MAIL':
                     sender, recipients = line.split(':', 1)[1].strip(), []
                     self.reply('250 OK')

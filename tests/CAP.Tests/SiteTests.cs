@@ -64,6 +64,30 @@ namespace CAP.Tests
                 Assert.Contains("<td>Branch " + made.Sfx + "</td>", Get("ajax/call.ashx?class=CAPAdminDAL&method=GetBranches&CourseId=" + made.CourseId));
             }
             Assert.Contains("<div>dtDetails: <table border='1'>", Get("ajax/call.ashx?class=CAPAdminDAL&method=CheckLogIn&UserId=admin&Password=admin"));
+            // a report head's picture is linked with the host and its port, where the site answers
+            string picture = System.Text.RegularExpressions.Regex.Match(Get("ajax/call.ashx?method=ReportHead"), "<img src='([^']*)'").Groups[1].Value;
+            Assert.Equal("http://127.0.0.1:8080//collegeimages/reporthead.png", picture);
+            Assert.NotEmpty(new WebClient().DownloadData(picture));
+        }
+
+        [Fact]
+        public void TheAdmissionRegisterPdfHoldsTheRowsUnderTheRegistersPageHeading()
+        {
+            using (var made = new Part01Class())
+            {
+                Part01Db.Exec("insert into tblStudents (FullName, CourseId, BranchId, Gender, JoinedBatch) select concat('Student ', seq), @p0, @p1, 'M', 2024 from seq_1_to_70",
+                    made.CourseId, made.BranchId);
+                var reader = new iTextSharp.text.pdf.PdfReader(new WebClient().DownloadData("http://127.0.0.1:8080/admissionregister.ashx?CourseId=" + made.CourseId
+                    + "&BranchId=" + made.BranchId + "&Year=2024&EntryType=A"));
+                // the text each page shows, as its content stream draws it: (text)Tj
+                string first = System.Text.Encoding.ASCII.GetString(reader.GetPageContent(1)), second = System.Text.Encoding.ASCII.GetString(reader.GetPageContent(2));
+                Assert.Contains("(COLLEGE ADMISSION REGISTER FOR THE ACADEMIC YEAR 2024 - 25)", first);
+                Assert.Contains("(Student 1)", first);
+                Assert.Contains("(COLLEGE ADMISSION REGISTER FOR THE ACADEMIC YEAR 2024 - 25)", second);
+                Assert.Contains("(Page No.: 2)", second);
+                Assert.Contains("(" + Get("ajax/call.ashx?method=get_CollegeName") + ")", second);
+                Assert.Contains("(Branch " + made.Sfx + ")", second);
+            }
         }
     }
 }

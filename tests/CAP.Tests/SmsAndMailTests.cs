@@ -60,7 +60,7 @@ namespace CAP.Tests
     public class MailTests
     {
         [Fact]
-        public void NoSmtpDetailsGiveTheCodesMessageAndANonAddressIsLeftOut()
+        public void NoSmtpDetailsGiveTheCodesMessageAWrongPasswordIsRefusedAndANonAddressIsLeftOut()
         {
             WebRequest.Begin();
             var to = new System.Data.DataTable();
@@ -72,7 +72,10 @@ namespace CAP.Tests
             Part01Db.Exec("delete from tblSMTPDetails where Module='A'");
             Assert.Contains("Please set SMTP details in admin module", new SMSProcess().SendMail(to, "Dues", subject));
 
-            Assert.Equal("", new CAPAdminDAL().SaveSMTPDetails("localhost", "office@college.in", "", 'A'));
+            Assert.Equal("", new CAPAdminDAL().SaveSMTPDetails("localhost", "office@college.in", General.EncryptFromBase64String("mail@1234"), 'A'));
+            Assert.Contains("535 5.7.8 Authentication credentials invalid", new SMSProcess().SendMail(to, "Dues", subject));
+
+            Assert.Equal("", new CAPAdminDAL().SaveSMTPDetails("localhost", "office@college.in", General.EncryptFromBase64String("mail@123"), 'A'));
             Assert.Contains("Mail has been sent successfully", new SMSProcess().SendMail(to, "Dues", subject));
             string mail = Directory.GetFiles(Path.Combine(SmsTests.Run(), "mail")).Select(File.ReadAllText).Single(text => text.Contains(subject));
             Assert.Contains("X-Envelope-To: <parent@home.in>, <parent@home.in>", mail);

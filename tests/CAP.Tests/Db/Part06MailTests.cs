@@ -15,7 +15,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string pw = General.EncryptFromBase64String("secret", "<decryption-key>"), subject = "Part06 mail " + Part01Db.Suffix();
+            string pw = General.EncryptFromBase64String("mail@123"), subject = "Part06 mail " + Part01Db.Suffix();
             Ok(dal.SaveSMTPDetails("smtp.old.in", "old@college.in", pw, 'T')); Ok(dal.SaveSMTPDetails("localhost", "office@college.in", pw, 'T'));
             DataRow r = dal.GetSMTPDetails('T').Select().Single();
             Assert.Equal(new object[] { "localhost", "office@college.in", pw }, new[] { r["SmtpAddress"], r["SmtpuserId"], r["SmtpPassword"] });
