@@ -11,7 +11,7 @@ using System.Reflection;
 using System.Text;
 using System.Web;
 using System.Web.SessionState;
-using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 public class AjaxCall : IHttpHandler, IRequiresSessionState
 {
@@ -98,7 +98,7 @@ public class AjaxCall : IHttpHandler, IRequiresSessionState
         {
             object source;
             if (value.StartsWith("["))
-                source = JsonConvert.DeserializeObject<DataTable>(value);
+                source = Rows(value);
             else
             {
                 int dot = value.LastIndexOf('.');
@@ -118,6 +118,40 @@ public class AjaxCall : IHttpHandler, IRequiresSessionState
             return ds;
         }
         return System.Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
+    }
+
+    // [{"Column":value,...},...] as a table: columns in the order sent, each typed by all its values
+    // (whole numbers Int64, any fraction Double, true/false Boolean, else String), null as DBNull.
+    static DataTable Rows(string json)
+    {
+        JArray rows = JArray.Parse(json);
+        var types = new System.Collections.Generic.Dictionary<string, Type>();
+        var names = new System.Collections.Generic.List<string>();
+        foreach (JProperty cell in rows.Children<JObject>().SelectMany(row => row.Properties()))
+        {
+            JTokenType kind = cell.Value.Type;
+            Type type = kind == JTokenType.Null ? null : kind == JTokenType.Integer ? typeof(long) : kind == JTokenType.Float ? typeof(double)
+                : kind == JTokenType.Boolean ? typeof(bool) : typeof(string);
+            Type known;
+            if (!types.TryGetValue(cell.Name, out known))
+                names.Add(cell.Name);
+            else if (type == null || known == type || known == typeof(double) && type == typeof(long))
+                type = known;
+            else if (known != null)
+                type = known == typeof(long) && type == typeof(double) ? type : typeof(string);
+            types[cell.Name] = type;
+        }
+        DataTable table = new DataTable();
+        foreach (string name in names)
+            table.Columns.Add(name, types[name] ?? typeof(string));
+        foreach (JObject row in rows.Children<JObject>())
+        {
+            DataRow line = table.NewRow();
+            foreach (JProperty cell in row.Properties())
+                line[cell.Name] = cell.Value.Type == JTokenType.Null ? DBNull.Value : cell.Value.ToObject(table.Columns[cell.Name].DataType);
+            table.Rows.Add(line);
+        }
+        return table;
     }
 
     // A string as it is; a DataSet or DataTable as HTML tables; a list item by item.
