@@ -13,7 +13,7 @@ CREATE TABLE IF NOT EXISTS tblYears (YearId INT AUTO_INCREMENT PRIMARY KEY, Cour
   UNIQUE KEY uqCourseYear (CourseId, YearNo), CONSTRAINT fkYearCourse FOREIGN KEY (CourseId) REFERENCES tblCourses (CourseId) ON DELETE CASCADE) ENGINE=InnoDB;
 -- SemesterId: global id (0 is a real id); rows made by uspInsertCourses; Regulation: the regulation it runs under
 CREATE TABLE IF NOT EXISTS tblSemesters (SemesterId INT NOT NULL PRIMARY KEY, CourseId INT NOT NULL, YearId INT NOT NULL, SemesterNo INT NOT NULL,
-  SemesterName VARCHAR(50) NOT NULL, Regulation VARCHAR(10) NULL, UNIQUE KEY uqCourseSemester (CourseId, SemesterNo),
+  SemesterName VARCHAR(50) NOT NULL, Regulation VARCHAR(10) NULL DEFAULT '', UNIQUE KEY uqCourseSemester (CourseId, SemesterNo),
   CONSTRAINT fkSemesterCourse FOREIGN KEY (CourseId) REFERENCES tblCourses (CourseId) ON DELETE CASCADE,
   CONSTRAINT fkSemesterYear FOREIGN KEY (YearId) REFERENCES tblYears (YearId) ON DELETE CASCADE) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblSections (SectionId INT NOT NULL PRIMARY KEY, SectionName VARCHAR(5) NOT NULL, UNIQUE KEY uqSectionName (SectionName)) ENGINE=InnoDB;
@@ -153,7 +153,8 @@ CREATE TABLE IF NOT EXISTS tblFeedbackQuestions (QuestionId INT AUTO_INCREMENT P
   ActiveStatus TINYINT(1) NOT NULL DEFAULT 1, UNIQUE KEY uqQuestion (Question),
   CONSTRAINT fkQuestionCategory FOREIGN KEY (CategoryId) REFERENCES tblFeedbackCategories (CategoryId)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblGradeList (GradeId INT NOT NULL PRIMARY KEY, GradeDesc VARCHAR(20) NOT NULL, GradePoints INT NOT NULL) ENGINE=InnoDB;
-INSERT IGNORE INTO tblGradeList VALUES (1,'Excellent',5),(2,'Very Good',4),(3,'Good',3),(4,'Average',2),(5,'Poor',1);
+-- the feedback scale the code reads (General.GetGradesTable: Excellent 4, Good 3, Average 2, Poor 1)
+INSERT IGNORE INTO tblGradeList VALUES (1,'Excellent',4),(2,'Good',3),(3,'Average',2),(4,'Poor',1);
 -- one row a feedback a student posts (SqlBulkCopy: SerialNo, RollNo, EmployeeId, SubjectId, SectionId, TermId, PostedDate)
 CREATE TABLE IF NOT EXISTS tblStudentFeedbackMaster (SerialNo INT NOT NULL PRIMARY KEY, RollNo VARCHAR(15) NOT NULL, EmployeeId INT NOT NULL, SubjectId INT NOT NULL,
   SectionId INT NULL, TermId INT NULL, PostedDate DATETIME NULL) ENGINE=InnoDB;
@@ -901,11 +902,6 @@ CREATE TABLE IF NOT EXISTS tblLeaveRequests (SlNo INT AUTO_INCREMENT PRIMARY KEY
   FN CHAR(1) NULL, AN CHAR(1) NULL, Reason VARCHAR(1000) NULL, Attachments VARCHAR(500) NULL, Status VARCHAR(20) NOT NULL DEFAULT 'Pending', HODRemarks VARCHAR(1000) NULL,
   PrincipalRemarks VARCHAR(1000) NULL, CancelledBy CHAR(1) NULL, AppliedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixLeaveRequestEmp (EmployeeId, FromDate),
   CONSTRAINT fkLeaveRequestEmployee FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
-CREATE TABLE IF NOT EXISTS tblSubstituteRequests (Id INT AUTO_INCREMENT PRIMARY KEY, RequestedBy INT NOT NULL, EmployeeId INT NOT NULL, ClassDate DATE NOT NULL, Period INT NOT NULL,
-  SubjectId INT NOT NULL, SectionId INT NOT NULL DEFAULT 1, Status CHAR(1) NOT NULL DEFAULT 'P', SubstituteSubjectId INT NULL,
-  RequestedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, UNIQUE KEY uqSubstituteRequest (RequestedBy, ClassDate, Period),
-  CONSTRAINT fkSubstituteRequestBy FOREIGN KEY (RequestedBy) REFERENCES tblEmployees (EmployeeId),
-  CONSTRAINT fkSubstituteRequestTo FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
 -- assignments a faculty gives to students of a subject, the students', their remarks and marks, and the students' responses
 CREATE TABLE IF NOT EXISTS tblStudentAssignments (ANumber INT NOT NULL PRIMARY KEY, Assignment VARCHAR(300) NOT NULL, EmployeeId INT NOT NULL, SubjectId INT NOT NULL,
   DueDate DATE NULL, Attachments VARCHAR(200) NULL, PostedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
@@ -1044,8 +1040,9 @@ CREATE TABLE IF NOT EXISTS tblAcadamicCalender (SemesterId INT NOT NULL, StartDa
 -- class rooms and labs (SubjectType T class room / L lab; LabCodes the lab subjects' codes)
 CREATE TABLE IF NOT EXISTS tblClassRooms (SNo INT AUTO_INCREMENT PRIMARY KEY, RoomNo VARCHAR(10) NOT NULL, CourseId INT NULL, YearId INT NULL, SubjectType CHAR(1) NOT NULL DEFAULT 'T',
   LabCodes VARCHAR(200) NULL, Benches INT NOT NULL DEFAULT 0, BenchRows INT NULL, BenchColumns INT NULL, BranchId INT NULL, SectionId INT NULL, UNIQUE KEY uqRoomNo (RoomNo)) ENGINE=InnoDB;
--- period timings of a year's branch (SqlBulkCopy: PeriodId, YearId, BranchId, PeriodNo, StartTime, EndTime)
-CREATE TABLE IF NOT EXISTS tblPeriods (PeriodId INT AUTO_INCREMENT PRIMARY KEY, YearId INT NULL, BranchId INT NOT NULL, PeriodNo INT NOT NULL, StartTime TIME NULL, EndTime TIME NULL,
+-- period timings of a year's branch (SqlBulkCopy: PeriodId, YearId, BranchId, PeriodNo, StartTime, EndTime); times come as a grid writes them
+-- ('09:00 AM', '13:30') and are kept as HH:MM:SS text (trgP8Periods*)
+CREATE TABLE IF NOT EXISTS tblPeriods (PeriodId INT AUTO_INCREMENT PRIMARY KEY, YearId INT NULL, BranchId INT NOT NULL, PeriodNo INT NOT NULL, StartTime VARCHAR(11) NULL, EndTime VARCHAR(11) NULL,
   UNIQUE KEY uqPeriod (BranchId, YearId, PeriodNo)) ENGINE=InnoDB;
 -- the name SaveUserLevelsAndPermissions' SqlBulkCopy gives Part 3's tblUserLevelPermissions
 CREATE OR REPLACE VIEW tblUserLevelsPermissions AS SELECT * FROM tblUserLevelPermissions;
@@ -1084,9 +1081,17 @@ CREATE TABLE IF NOT EXISTS tblstaffopeningleaves (AcademicYear INT NOT NULL, Emp
 -- leaves a year by employee and leave type (SqlBulkCopy: EmployeeId, LId, NoOfLeaves)
 CREATE TABLE IF NOT EXISTS tblLeaveRulesNew (EmployeeId INT NOT NULL, LId INT NOT NULL, NoOfLeaves DECIMAL(6,2) NOT NULL DEFAULT 0, PRIMARY KEY (EmployeeId, LId),
   CONSTRAINT fkLeaveRulesNewEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId), CONSTRAINT fkLeaveRulesNewType FOREIGN KEY (LId) REFERENCES tblLeaveTypes (LId)) ENGINE=InnoDB;
--- classes of a faculty on leave taken by others (SqlBulkCopy: ID, LeaveSlno, ClassDate, Period, SubjectId, EmployeeId, Status)
-CREATE TABLE IF NOT EXISTS tblSubstituteFaculty (ID INT NOT NULL PRIMARY KEY, LeaveSlno INT NOT NULL, ClassDate DATE NULL, Period INT NULL, SubjectId INT NULL, EmployeeId INT NOT NULL,
-  Status CHAR(1) NOT NULL DEFAULT 'P', KEY ixSubstLeave (LeaveSlno), CONSTRAINT fkSubstFacEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- the one store of substitute requests: classes of a faculty (RequestedBy) taken by another (EmployeeId), Status P asked / A accepted;
+-- a leave's substitutes by SqlBulkCopy (ID, LeaveSlno, ClassDate, Period, SubjectId, EmployeeId, Status: the first seven columns, RequestedBy
+-- then taken from the leave by trigger trgSubstituteFacultyBy), or asked without a leave (uspSaveSubstituteRequest: no LeaveSlno)
+CREATE TABLE IF NOT EXISTS tblSubstituteFaculty (ID INT AUTO_INCREMENT PRIMARY KEY, LeaveSlno INT NULL, ClassDate DATE NULL, Period INT NULL, SubjectId INT NULL, EmployeeId INT NOT NULL,
+  Status CHAR(1) NOT NULL DEFAULT 'P', RequestedBy INT NULL, SectionId INT NOT NULL DEFAULT 1, SubstituteSubjectId INT NULL, RequestedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  KEY ixSubstLeave (LeaveSlno), UNIQUE KEY uqSubstituteRequest (RequestedBy, ClassDate, Period),
+  CONSTRAINT fkSubstFacEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId),
+  CONSTRAINT fkSubstituteRequestBy FOREIGN KEY (RequestedBy) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
+-- the same requests under their other name
+CREATE OR REPLACE VIEW tblSubstituteRequests AS SELECT ID Id, RequestedBy, EmployeeId, ClassDate, Period, SubjectId, SectionId, Status, SubstituteSubjectId, RequestedOn,
+  LeaveSlno FROM tblSubstituteFaculty;
 -- loss of pay days (SqlBulkCopy: EmployeeId, LOPDate, NoOfDays)
 CREATE TABLE IF NOT EXISTS tblLOPStaff (EmployeeId INT NOT NULL, LOPDate DATE NOT NULL, NoOfDays DECIMAL(4,2) NOT NULL DEFAULT 1, PRIMARY KEY (EmployeeId, LOPDate),
   CONSTRAINT fkLOPStaffEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;

@@ -15,3 +15,18 @@ INSERT IGNORE INTO tblSMSLoginDetails (Id, smsurl, uidparamname, uidparamvalue, 
 -- The college's SMTP server for the admin module's mail (the SMTP stand-in on loopback, which scripts/outside.sh
 -- starts with this user and the password mail@123). The password is kept as General.EncryptFromBase64String gives it.
 INSERT IGNORE INTO tblSMTPDetails (Module, SMTPAddress, SMTPUserId, SMTPPassword) VALUES ('A', 'localhost', 'office@college.in', 'zALLa790NSWxnJFI8uoisg==');
+-- Screen permissions: the modules and the screens (pages) that the code names, so a level can be given them
+-- (InsertUserLevelsAndPermissions) and a user's menu lists them (GetModulesByUser, GetUserScreens).
+INSERT IGNORE INTO tblModules (ModuleName, DisplayOrder) VALUES ('Administration', 1), ('Academics', 2), ('Staff', 3);
+INSERT IGNORE INTO tblScreens (ModuleId, ScreenName, LinkPage, DisplayOrder)
+  SELECT m.ModuleId, s.ScreenName, s.LinkPage, s.DisplayOrder FROM tblModules m JOIN (
+    SELECT 'Administration' ModuleName, 'Periods' ScreenName, 'Admin/periodmaster.aspx' LinkPage, 1 DisplayOrder
+    UNION ALL SELECT 'Administration', 'Subjects', 'Admin/subjects.aspx', 2
+    UNION ALL SELECT 'Academics', 'Student Profile', 'Academics/studentprofile.aspx', 1
+    UNION ALL SELECT 'Academics', 'Student Fee Card', 'studentfeecard.aspx', 2
+    UNION ALL SELECT 'Staff', 'Employees', 'EmployeePage.aspx', 1
+    UNION ALL SELECT 'Staff', 'Increments', 'EmployeesIncrement.aspx', 2
+    UNION ALL SELECT 'Staff', 'Promotions', 'EmployeePromotion.aspx', 3
+    UNION ALL SELECT 'Staff', 'Leave Request', 'LeaveRequest.aspx', 4
+    UNION ALL SELECT 'Staff', 'Pending Leaves', 'ViewPendingLeaves.aspx', 5
+    UNION ALL SELECT 'Staff', 'Staff Work Duration', 'Admin/StaffWorkDurationReport.aspx', 6) s ON s.ModuleName = m.ModuleName;

@@ -63,8 +63,13 @@ DROP PROCEDURE IF EXISTS uspGetIndentsDetails//
 CREATE PROCEDURE uspGetIndentsDetails(IN p_IndentId INT, IN p_ItemType CHAR(1))
 BEGIN
   DECLARE v_Type CHAR(1);
-  SELECT IFNULL(p_ItemType, IndentType) INTO v_Type FROM tblIndents WHERE IndentId = p_IndentId;
-  IF v_Type = 'C' THEN
+  DECLARE v_Stores INT;
+  -- the stores' indents (CAPStoresDAL.6: a category, no item type asked) name tblStoresItems' items
+  SELECT IFNULL(p_ItemType, IndentType), p_ItemType IS NULL AND CatId IS NOT NULL INTO v_Type, v_Stores FROM tblIndents WHERE IndentId = p_IndentId;
+  IF v_Stores THEN
+    SELECT d.IndentId, d.ItemId, i.ItemName, d.Quantity, d.IssuedQuantity, d.Quantity - d.IssuedQuantity AS Pending, d.Remarks
+    FROM tblIndentsDetails d LEFT JOIN tblStoresItems i ON i.ItemId = d.ItemId WHERE d.IndentId = p_IndentId ORDER BY ItemName;
+  ELSEIF v_Type = 'C' THEN
     SELECT d.IndentId, d.HardwareId AS ItemId, h.Name AS ItemName, d.Quantity, d.IssuedQuantity, d.Quantity - d.IssuedQuantity AS Pending, d.Specification AS Remarks
     FROM tblSystemsIndentsDetails d LEFT JOIN tblHardwareItems h ON h.HardwareId = d.HardwareId WHERE d.IndentId = p_IndentId ORDER BY ItemName;
   ELSE

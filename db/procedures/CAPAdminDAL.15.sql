@@ -16,8 +16,7 @@ BEGIN
   SELECT d.YearId, IFNULL(y.YearName, 'General') YearName, SUM(d.Amount) Amount, SUM(d.AmountPaid) AmountPaid, SUM(d.Amount - d.AmountPaid) BalanceAmount
   FROM tblFeesDues d LEFT JOIN tblYears y ON y.YearId = d.YearId WHERE d.StudentId = v_Id GROUP BY d.YearId, y.YearName, y.YearNo ORDER BY IFNULL(y.YearNo, 0);
   SELECT d.YearId, d.RevenueId, h.RevenueName, d.Amount, IFNULL(d.ActualAmount, d.Amount) actualamount,
-    (SELECT NULLIF(SUM(x.RefundAmount), 0) FROM tblFeesPaymentDetails x JOIN tblFeesPayments p ON p.SlNo = x.SlNo
-      WHERE p.StudentId = v_Id AND x.RevenueId = d.RevenueId AND x.YearId = d.YearId) refundamount
+    (SELECT NULLIF(SUM(rd.Amount), 0) FROM tblRefundDetails rd WHERE rd.FeeDuesSlno = d.SlNo) refundamount
   FROM tblFeesDues d JOIN tblRevenueHeads h ON h.RevenueId = d.RevenueId WHERE d.StudentId = v_Id ORDER BY d.YearId, h.RevenueName;
   SELECT SlNo, ReceiptNo receiptno, DOP PaidDate, PayMethod FROM tblFeesPayments WHERE StudentId = v_Id ORDER BY DOP, SlNo;
   SELECT x.RevenueId, x.YearId, x.SlNo RefNo, SUM(x.Amount) Amount FROM tblFeesPaymentDetails x JOIN tblFeesPayments p ON p.SlNo = x.SlNo

@@ -45,7 +45,9 @@ CREATE PROCEDURE uspGetFeedbackCategories()
 BEGIN
   SELECT CategoryId, CategoryName FROM tblFeedbackCategories ORDER BY CategoryId;
 END//
--- a class's feedback in a term (ExamId, 0 all): the faculty and subjects, the questions, the grades, and a row a faculty, subject, question and grade with its count
+-- a class's feedback in a term (ExamId, 0 all), as General's detailed and group feedback reports read it: the faculty and subjects with how many
+-- posted (NoOfPosted), the faculty question categories, the faculty questions the class answered in the term (one asked later would count 0 for
+-- all), and a row a faculty, subject and question with its points (NoOfPoints)
 DROP PROCEDURE IF EXISTS uspGetClassFeedback//
 CREATE PROCEDURE uspGetClassFeedback(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, IN p_ExamId INT)
 BEGIN
@@ -54,14 +56,20 @@ BEGIN
     SELECT m.SerialNo, m.EmployeeId, m.SubjectId FROM tblStudentFeedbackMaster m JOIN tblRollNumbers r ON r.RollNo = m.RollNo
     WHERE r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND (IFNULL(p_SectionId, 0) = 0 OR IFNULL(m.SectionId, r.SectionId) = p_SectionId)
       AND (IFNULL(p_ExamId, 0) = 0 OR m.TermId = p_ExamId);
-  SELECT t.EmployeeId, e.EmployeeName, t.SubjectId, s.SubjectName, s.ShortForm, COUNT(*) NoOfStudents
+  DROP TEMPORARY TABLE IF EXISTS tmpP6Questions;
+  CREATE TEMPORARY TABLE tmpP6Questions ENGINE=MEMORY
+    SELECT QuestionId, Question, CategoryId FROM tblFeedbackQuestions WHERE CategoryId <> 2 AND QuestionId IN (SELECT f.QuestionId
+      FROM tblStudentFeedback f JOIN tmpP6Feedback t ON t.SerialNo = f.SerialNo);
+  SELECT t.EmployeeId, e.EmployeeName EmpName, t.SubjectId, s.SubjectName, s.ShortForm, d.DepartmentName Department, COUNT(*) NoOfPosted
     FROM tmpP6Feedback t JOIN tblEmployees e ON e.EmployeeId = t.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = t.SubjectId
+    LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
     GROUP BY t.EmployeeId, t.SubjectId ORDER BY s.DisplayOrder, s.SubjectName, e.EmployeeName;
-  SELECT QuestionId, Question FROM tblFeedbackQuestions WHERE CategoryId <> 2 AND (ActiveStatus = 1 OR QuestionId IN (SELECT f.QuestionId FROM tblStudentFeedback f
-      JOIN tmpP6Feedback t ON t.SerialNo = f.SerialNo)) ORDER BY QuestionId;
-  SELECT GradeId, GradeDesc, GradePoints FROM tblGradeList ORDER BY GradePoints DESC;
-  SELECT t.EmployeeId, t.SubjectId, f.QuestionId, f.GradeId, COUNT(*) NoOfStudents FROM tmpP6Feedback t JOIN tblStudentFeedback f ON f.SerialNo = t.SerialNo
-    GROUP BY t.EmployeeId, t.SubjectId, f.QuestionId, f.GradeId;
+  SELECT c.CategoryId, c.CategoryName FROM tblFeedbackCategories c WHERE c.CategoryId IN (SELECT CategoryId FROM tmpP6Questions) ORDER BY c.CategoryId;
+  SELECT QuestionId, Question, CategoryId FROM tmpP6Questions ORDER BY CategoryId, QuestionId;
+  SELECT t.EmployeeId, t.SubjectId, f.QuestionId, SUM(g.GradePoints) NoOfPoints FROM tmpP6Feedback t JOIN tblStudentFeedback f ON f.SerialNo = t.SerialNo
+    JOIN tblGradeList g ON g.GradeId = f.GradeId WHERE f.QuestionId IN (SELECT QuestionId FROM tmpP6Questions)
+    GROUP BY t.EmployeeId, t.SubjectId, f.QuestionId;
+  DROP TEMPORARY TABLE tmpP6Questions;
   DROP TEMPORARY TABLE tmpP6Feedback;
 END//
 -- the staff of a department with their feedback in a term (ExamId, 0 all): points scored against the most possible, as a percentage
@@ -200,10 +208,12 @@ BEGIN
   SELECT p.SlNo, p.ReceiptNo, DATE_FORMAT(p.DOP, '%d-%b-%Y') ReceiptDate, p.RollNo ReceivedFrom, p.StudentId, p.PayMethod, IFNULL(p.ReceiptRemarks, '') receiptremarks,
       (SELECT SUM(d.Amount + d.FineAmount) FROM tblFeesPaymentDetails d WHERE d.SlNo = p.SlNo) Amount
     FROM tblFeesPayments p JOIN tmpP6Receipts t ON t.SlNo = p.SlNo ORDER BY p.SlNo;
-  SELECT s.StudentId, r.RollNo, IFNULL(r.StudentName, s.FullName) StudentName, sm.SemesterName, b.ShortName Branch, IFNULL(s.FatherName, '') ParentName,
-      '-' routeno, '-' haltname
-    FROM tblStudents s LEFT JOIN tblRollNumbers r ON r.StudentId = s.StudentId LEFT JOIN tblSemesters sm ON sm.SemesterId = r.SemesterId
-    LEFT JOIN tblBranches b ON b.BranchId = r.BranchId WHERE s.StudentId = v_Student;
+  -- a student off the rolls (detained) keeps the receipt's roll number and his last class
+  SELECT s.StudentId, IFNULL(r.RollNo, (SELECT RollNo FROM tblFeesPayments WHERE SlNo = v_SlNo)) RollNo, IFNULL(r.StudentName, s.FullName) StudentName,
+      sm.SemesterName, b.ShortName Branch, IFNULL(s.FatherName, '') ParentName, '-' routeno, '-' haltname
+    FROM tblStudents s LEFT JOIN tblRollNumbers r ON r.StudentId = s.StudentId
+    LEFT JOIN tblSemesters sm ON sm.SemesterId = COALESCE(r.SemesterId, (SELECT MAX(x.SemesterId) FROM tblDetainedStudents x WHERE x.StudentId = s.StudentId), s.SemesterId)
+    LEFT JOIN tblBranches b ON b.BranchId = IFNULL(r.BranchId, s.BranchId) WHERE s.StudentId = v_Student;
   SELECT d.RevenueId, CONCAT(h.RevenueName, IF(y.YearName IS NULL, '', CONCAT(' (', y.YearName, ')'))) FeeName, d.Amount + d.FineAmount Amount,
       IFNULL(NULLIF(p.DDNo, ''), '-') DDNo, IFNULL(DATE_FORMAT(p.DDDate, '%d-%b-%Y'), '') DDDate, IFNULL(p.Branch, '') Branch, IFNULL(p.PayMethod, 'CA') PaymentMode
     FROM tblFeesPaymentDetails d JOIN tblFeesPayments p ON p.SlNo = d.SlNo JOIN tblRevenueHeads h ON h.RevenueId = d.RevenueId
@@ -292,7 +302,8 @@ END//
 DROP PROCEDURE IF EXISTS uspP6ApplyToDue//
 CREATE PROCEDURE uspP6ApplyToDue(IN p_Delta DOUBLE)
 BEGIN
-  UPDATE tblFeesDues SET AmountPaid = AmountPaid + p_Delta, BalanceAmount = Amount - (AmountPaid + p_Delta)
+  -- MariaDB applies SET left to right: BalanceAmount reads the AmountPaid already raised
+  UPDATE tblFeesDues SET AmountPaid = AmountPaid + p_Delta, BalanceAmount = Amount - AmountPaid
     WHERE IF(@p6Due IS NOT NULL, SlNo = @p6Due, StudentId = @p6Stu AND RevenueId = @p6Rev AND YearId = @p6Year AND IsDetainedYearFee = 0);
 END//
 -- a receipt changed: a fee receipt (F: its date, payment, remarks, and the amount of line FeeSerialNo, the due following) or an account receipt (A)

@@ -4,13 +4,16 @@ DROP FUNCTION IF EXISTS ufnP7Date//
 CREATE FUNCTION ufnP7Date(p_Text VARCHAR(30)) RETURNS DATE DETERMINISTIC
 BEGIN
   DECLARE v VARCHAR(30) DEFAULT TRIM(p_Text);
+  DECLARE d DATE;
   DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL;
   IF v IS NULL OR v = '' THEN RETURN NULL; END IF;
-  IF v REGEXP '^[0-9]{1,2}-[A-Za-z]{3}-[0-9]{4}' THEN RETURN STR_TO_DATE(LEFT(v, 11), '%d-%b-%Y'); END IF;
-  IF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN RETURN DATE(v); END IF;
-  IF v REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN RETURN STR_TO_DATE(LEFT(v, 10), '%d/%m/%Y'); END IF;
-  IF v REGEXP '^[0-9]{1,2}-[0-9]{1,2}-[0-9]{4}' THEN RETURN STR_TO_DATE(LEFT(v, 10), '%d-%m-%Y'); END IF;
-  RETURN NULL;
+  IF v REGEXP '^[0-9]{1,2}-[A-Za-z]{3}-[0-9]{4}' THEN SET d = STR_TO_DATE(LEFT(v, 11), '%d-%b-%Y');
+  ELSEIF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN SET d = DATE(v);
+  ELSEIF v REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN SET d = STR_TO_DATE(LEFT(v, 10), '%d/%m/%Y');
+  ELSEIF v REGEXP '^[0-9]{1,2}-[0-9]{1,2}-[0-9]{4}' THEN SET d = STR_TO_DATE(LEFT(v, 10), '%d-%m-%Y');
+  END IF;
+  -- an impossible day (00-Feb-2024) is no date
+  RETURN IF(DAY(d) = 0 OR MONTH(d) = 0, NULL, d);
 END//
 -- the marks table of a course's branch and batch (made with its credits table when missing)
 DROP PROCEDURE IF EXISTS uspP7MarksTable//
@@ -25,11 +28,16 @@ BEGIN
   END IF;
   IF p_Out IS NOT NULL THEN
     IF p_Out NOT REGEXP '^[A-Za-z0-9_]+$' THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid marks table name'; END IF;
+    -- CREATE TABLE commits an open transaction in MariaDB: only when a table is missing
+    IF NOT EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(p_Out)) THEN
     CALL uspExecSql(CONCAT('CREATE TABLE IF NOT EXISTS ', p_Out, ' (StudentId INT NOT NULL, SemesterId INT NOT NULL, SubjectId INT NOT NULL, MarksType CHAR(1) NOT NULL DEFAULT ''E'',',
       ' Marks DOUBLE NULL, Grade VARCHAR(3) NULL, Credits DOUBLE NULL, Result CHAR(1) NULL, HeldMonth INT NULL, HeldYear INT NULL, PRIMARY KEY (StudentId, SubjectId, MarksType),',
       ' KEY ixSemester (SemesterId)) ENGINE=InnoDB'));
+    END IF;
+    IF NOT EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(REPLACE(p_Out, 'Marks', 'Credits'))) THEN
     CALL uspExecSql(CONCAT('CREATE TABLE IF NOT EXISTS ', REPLACE(p_Out, 'Marks', 'Credits'), ' (StudentId INT NOT NULL, SemesterId INT NOT NULL, Credits DOUBLE NOT NULL DEFAULT 0,',
       ' SGPA DOUBLE NULL, PRIMARY KEY (StudentId, SemesterId)) ENGINE=InnoDB'));
+    END IF;
     IF p_CourseId IS NOT NULL AND p_BranchId IS NOT NULL AND p_Batch IS NOT NULL THEN
       INSERT INTO tblMarksTables (TableName, CourseId, BranchId, Batch, ShortNames) VALUES (p_Out, p_CourseId, p_BranchId, p_Batch, p_ShortNames)
         ON DUPLICATE KEY UPDATE ShortNames = IFNULL(p_ShortNames, ShortNames);
@@ -85,7 +93,7 @@ BEGIN
   SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.ShortForm, s.SubjectType, s.Credits, s.IntMaxMarks, s.ExtMaxMarks, s.ExtPassMarks, s.TotalPassMarks, s.SemesterId
     FROM tblSubjects s JOIN tblSemesters m ON m.SemesterId = s.SemesterId
     WHERE s.BranchId = p_BranchId AND (p_MarksSemester IS NULL OR s.SemesterId = p_MarksSemester) AND (p_SubjectId IS NULL OR s.SubjectId = p_SubjectId)
-      AND (m.Regulation IS NULL OR s.Regulation = '' OR s.Regulation = m.Regulation)
+      AND (IFNULL(m.Regulation, '') = '' OR s.Regulation = '' OR s.Regulation = m.Regulation)
     ORDER BY s.SemesterId, s.DisplayOrder, s.SubjectId;
   SELECT StudentId, RollNo, StudentName, SectionId, Batch FROM tmpP7Students ORDER BY RollNo;
   IF p_TName IS NULL THEN

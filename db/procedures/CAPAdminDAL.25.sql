@@ -24,15 +24,15 @@ END//
 DROP PROCEDURE IF EXISTS uspShowSubstituteRequests//
 CREATE PROCEDURE uspShowSubstituteRequests(IN p_EID INT)
 BEGIN
-  SELECT q.Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, q.SubjectId, s.SubjectName, b.ShortName Branch, m.SemesterName, q.SectionId,
-    e.EmployeeCode, e.EmployeeName RequestedBy FROM tblSubstituteRequests q JOIN tblEmployees e ON e.EmployeeId = q.RequestedBy JOIN tblSubjects s ON s.SubjectId = q.SubjectId
-    JOIN tblBranches b ON b.BranchId = s.BranchId JOIN tblSemesters m ON m.SemesterId = s.SemesterId
+  SELECT q.ID Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, q.SubjectId, s.SubjectName, b.ShortName Branch, m.SemesterName, q.SectionId,
+    e.EmployeeCode, e.EmployeeName RequestedBy FROM tblSubstituteFaculty q JOIN tblEmployees e ON e.EmployeeId = q.RequestedBy LEFT JOIN tblSubjects s ON s.SubjectId = q.SubjectId
+    LEFT JOIN tblBranches b ON b.BranchId = s.BranchId LEFT JOIN tblSemesters m ON m.SemesterId = s.SemesterId
     WHERE q.EmployeeId = p_EID AND q.Status = 'P' ORDER BY q.ClassDate, q.Period;
 END//
 DROP PROCEDURE IF EXISTS uspAcceptRequest//
 CREATE PROCEDURE uspAcceptRequest(IN p_ID INT, IN p_SubjectId INT)
 BEGIN
-  UPDATE tblSubstituteRequests SET Status = 'A', SubstituteSubjectId = NULLIF(p_SubjectId, 0) WHERE Id = p_ID;
+  UPDATE tblSubstituteFaculty SET Status = 'A', SubstituteSubjectId = NULLIF(p_SubjectId, 0) WHERE ID = p_ID;
 END//
 DROP PROCEDURE IF EXISTS uspShowEmployeeLeaves//
 CREATE PROCEDURE uspShowEmployeeLeaves(IN p_EID INT, IN p_fromdate DATETIME, IN p_todate DATETIME)
@@ -47,10 +47,10 @@ CREATE PROCEDURE uspGetClassAdjustments(IN p_Slno INT)
 BEGIN
   SELECT l.SlNo, e.EmployeeCode, e.EmployeeName, DATE_FORMAT(l.FromDate, '%d-%b-%Y') FromDate, DATE_FORMAT(l.ToDate, '%d-%b-%Y') ToDate, l.Reason, l.Status
     FROM tblLeaveRequests l JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId WHERE l.SlNo = p_Slno;
-  SELECT q.Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, s.SubjectName, q.SectionId, e.EmployeeCode, e.EmployeeName Substitute,
+  SELECT q.ID Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, s.SubjectName, q.SectionId, e.EmployeeCode, e.EmployeeName Substitute,
     CASE q.Status WHEN 'A' THEN 'Accepted' ELSE 'Pending' END Status
-    FROM tblLeaveRequests l JOIN tblSubstituteRequests q ON q.RequestedBy = l.EmployeeId AND q.ClassDate BETWEEN l.FromDate AND l.ToDate
-    JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId JOIN tblSubjects s ON s.SubjectId = q.SubjectId WHERE l.SlNo = p_Slno ORDER BY q.ClassDate, q.Period;
+    FROM tblLeaveRequests l JOIN tblSubstituteFaculty q ON q.LeaveSlno = l.SlNo OR (q.LeaveSlno IS NULL AND q.RequestedBy = l.EmployeeId AND q.ClassDate BETWEEN l.FromDate AND l.ToDate)
+    JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = q.SubjectId WHERE l.SlNo = p_Slno ORDER BY q.ClassDate, q.Period;
 END//
 -- a HOD's remarks and decision on leave requests (LIDs a comma list; Status one for all, or a comma list matching LIDs)
 DROP PROCEDURE IF EXISTS uspSaveHODRemarks//
@@ -86,7 +86,7 @@ BEGIN
   DECLARE i INT DEFAULT 1;
   DECLARE n INT DEFAULT IF(IFNULL(TRIM(p_Employees), '') = '', 0, LENGTH(p_Employees) - LENGTH(REPLACE(p_Employees, ',', '')) + 1);
   WHILE i <= n DO
-    INSERT INTO tblSubstituteRequests (RequestedBy, EmployeeId, ClassDate, Period, SubjectId, SectionId)
+    INSERT INTO tblSubstituteFaculty (RequestedBy, EmployeeId, ClassDate, Period, SubjectId, SectionId)
       VALUES (p_EID, TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Employees, ',', i), ',', -1)),
         IFNULL(ufnP7Date(p_Date), ufnP7Date(TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Dates, ',', i), ',', -1)))),
         TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Periods, ',', i), ',', -1)), TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Subjects, ',', i), ',', -1)),
@@ -105,9 +105,9 @@ BEGIN
   SELECT l.SlNo, e.EmployeeId, e.EmployeeCode, e.EmployeeName, p.DepartmentCode, l.LeaveId, DATE_FORMAT(l.FromDate, '%d-%b-%Y') FromDate, DATE_FORMAT(l.ToDate, '%d-%b-%Y') ToDate,
     l.FN, l.AN, l.Reason, l.Attachments, l.Status, l.HODRemarks FROM tmpP7Requests t JOIN tblLeaveRequests l ON l.SlNo = t.SlNo JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
     LEFT JOIN tblDepartments p ON p.DepartmentId = e.DepartmentId ORDER BY l.FromDate, e.EmployeeName;
-  SELECT t.SlNo, q.Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, q.SubjectId, s.SubjectName, e.EmployeeName Substitute, q.Status
-    FROM tmpP7Requests t JOIN tblSubstituteRequests q ON q.RequestedBy = t.EmployeeId AND q.ClassDate BETWEEN t.FromDate AND t.ToDate
-    JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId JOIN tblSubjects s ON s.SubjectId = q.SubjectId ORDER BY t.SlNo, q.ClassDate, q.Period;
+  SELECT t.SlNo, q.ID Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, q.SubjectId, s.SubjectName, e.EmployeeName Substitute, q.Status
+    FROM tmpP7Requests t JOIN tblSubstituteFaculty q ON q.LeaveSlno = t.SlNo OR (q.LeaveSlno IS NULL AND q.RequestedBy = t.EmployeeId AND q.ClassDate BETWEEN t.FromDate AND t.ToDate)
+    JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = q.SubjectId ORDER BY t.SlNo, q.ClassDate, q.Period;
   DROP TEMPORARY TABLE IF EXISTS tmpP7Requests;
 END//
 -- a leave request approved: by the HOD (H: Recommended) or the principal (Approved)
@@ -310,12 +310,12 @@ END//
 DROP PROCEDURE IF EXISTS uspSubstituteRequestsReport//
 CREATE PROCEDURE uspSubstituteRequestsReport(IN p_EID INT, IN p_FDate VARCHAR(11), IN p_TDate VARCHAR(11), IN p_DID INT, IN p_StaffId INT)
 BEGIN
-  SELECT q.Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, s.SubjectName, q.SectionId, a.EmployeeCode RequestedByCode, a.EmployeeName RequestedBy,
+  SELECT q.ID Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, s.SubjectName, q.SectionId, a.EmployeeCode RequestedByCode, a.EmployeeName RequestedBy,
     e.EmployeeCode, e.EmployeeName Substitute, CASE q.Status WHEN 'A' THEN 'Accepted' ELSE 'Pending' END Status
-    FROM tblSubstituteRequests q JOIN tblEmployees a ON a.EmployeeId = q.RequestedBy JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId JOIN tblSubjects s ON s.SubjectId = q.SubjectId
+    FROM tblSubstituteFaculty q JOIN tblEmployees a ON a.EmployeeId = q.RequestedBy JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = q.SubjectId
     WHERE q.ClassDate BETWEEN IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND IFNULL(ufnP7Date(p_TDate), '2999-12-31')
       AND (p_DID IS NULL OR a.DepartmentId = p_DID) AND (p_StaffId IS NULL OR q.RequestedBy = p_StaffId OR q.EmployeeId = p_StaffId) ORDER BY q.ClassDate, q.Period;
-  SELECT e.EmployeeCode, e.EmployeeName, COUNT(*) Classes, SUM(q.Status = 'A') Accepted FROM tblSubstituteRequests q JOIN tblEmployees a ON a.EmployeeId = q.RequestedBy
+  SELECT e.EmployeeCode, e.EmployeeName, COUNT(*) Classes, SUM(q.Status = 'A') Accepted FROM tblSubstituteFaculty q JOIN tblEmployees a ON a.EmployeeId = q.RequestedBy
     JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId
     WHERE q.ClassDate BETWEEN IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND IFNULL(ufnP7Date(p_TDate), '2999-12-31')
       AND (p_DID IS NULL OR a.DepartmentId = p_DID) AND (p_StaffId IS NULL OR q.RequestedBy = p_StaffId OR q.EmployeeId = p_StaffId)

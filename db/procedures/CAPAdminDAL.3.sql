@@ -55,11 +55,16 @@ BEGIN
       WHERE StudentId = p_StudentId;
     UPDATE tblRollNumbers SET StudentName = p_FullName, AdmissionNo = NULLIF(TRIM(p_AdmissionNo), '') WHERE StudentId = p_StudentId;
   END IF;
+  -- a roll number held by another student is refused (duplicate key, 2627); the student's own row is changed in place
   IF p_IsOldStudent = 'N' AND IFNULL(TRIM(p_RollNo), '') <> '' THEN
-    INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, StudentType, AdmissionNo, CId, AcadamicBatch)
-      VALUES (p_StudentId, TRIM(p_RollNo), p_FullName, p_BranchId, p_SemesterId, v_Section, v_Batch, v_AdmType, NULLIF(TRIM(p_AdmissionNo), ''), p_CourseId,
-        IF(v_AdmType = 'L', v_Batch - 1, v_Batch))
-      ON DUPLICATE KEY UPDATE RollNo = VALUES(RollNo), BranchId = VALUES(BranchId), SemesterId = VALUES(SemesterId), SectionId = VALUES(SectionId), CId = VALUES(CId);
+    IF EXISTS (SELECT 1 FROM tblRollNumbers WHERE StudentId = p_StudentId) THEN
+      UPDATE tblRollNumbers SET RollNo = TRIM(p_RollNo), BranchId = p_BranchId, SemesterId = p_SemesterId, SectionId = v_Section, CId = p_CourseId
+        WHERE StudentId = p_StudentId;
+    ELSE
+      INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, StudentType, AdmissionNo, CId, AcadamicBatch)
+        VALUES (p_StudentId, TRIM(p_RollNo), p_FullName, p_BranchId, p_SemesterId, v_Section, v_Batch, v_AdmType, NULLIF(TRIM(p_AdmissionNo), ''), p_CourseId,
+          IF(v_AdmType = 'L', v_Batch - 1, v_Batch));
+    END IF;
   END IF;
   IF IFNULL(p_studentpassword, '') <> '' THEN
     INSERT INTO tblStudentLogId (StudentId, StudentPassword, ParentPassword) VALUES (p_StudentId, p_studentpassword, p_studentpassword)

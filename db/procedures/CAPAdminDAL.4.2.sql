@@ -50,17 +50,21 @@ BEGIN
     WHERE r.RollNo = p_RollNo ORDER BY s.SubjectName;
 END//
 -- the serial number of a feedback about to be posted: with a roll number, employee and subject the feedback's master row is put in
--- (refused when he has posted it already); without, the next free number (the caller posts the master rows)
+-- (in the term whose feedback window of his class is open today; refused when he has posted it in that term already); without, the next free
+-- number (the caller posts the master rows)
 DROP PROCEDURE IF EXISTS uspCheckStudentFeedBack//
 CREATE PROCEDURE uspCheckStudentFeedBack(IN p_EmployeeId INT, IN p_SubjectId INT, IN p_RollNo VARCHAR(15), OUT p_SerialNo INT)
 BEGIN
+  DECLARE v_Term INT;
   SELECT IFNULL(MAX(SerialNo), 0) + 1 INTO p_SerialNo FROM tblStudentFeedbackMaster;
   IF p_RollNo IS NOT NULL THEN
-    IF EXISTS (SELECT 1 FROM tblStudentFeedbackMaster WHERE RollNo = p_RollNo AND EmployeeId = p_EmployeeId AND SubjectId = p_SubjectId) THEN
+    SELECT MIN(f.Term) INTO v_Term FROM tblFeedbackSettings f JOIN tblRollNumbers r ON r.BranchId = f.BranchId AND r.SemesterId = f.SemesterId
+      WHERE r.RollNo = p_RollNo AND CURDATE() BETWEEN fnToDate(f.FromDate) AND fnToDate(f.ToDate);
+    IF EXISTS (SELECT 1 FROM tblStudentFeedbackMaster WHERE RollNo = p_RollNo AND EmployeeId = p_EmployeeId AND SubjectId = p_SubjectId AND TermId <=> v_Term) THEN
       SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Feedback already given';
     END IF;
-    INSERT INTO tblStudentFeedbackMaster (SerialNo, RollNo, EmployeeId, SubjectId, SectionId, PostedDate)
-      SELECT p_SerialNo, p_RollNo, p_EmployeeId, p_SubjectId, SectionId, NOW() FROM tblRollNumbers WHERE RollNo = p_RollNo;
+    INSERT INTO tblStudentFeedbackMaster (SerialNo, RollNo, EmployeeId, SubjectId, SectionId, TermId, PostedDate)
+      SELECT p_SerialNo, p_RollNo, p_EmployeeId, p_SubjectId, SectionId, v_Term, NOW() FROM tblRollNumbers WHERE RollNo = p_RollNo;
   END IF;
 END//
 -- feedback on an employee's subject, a section (0 all) and term (not given: all): the questions, the grades, and one row an answer
@@ -70,8 +74,9 @@ CREATE PROCEDURE uspGetStudentFeedback(IN p_EmployeeId INT, IN p_SubjectId INT, 
 BEGIN
   SELECT COUNT(*) INTO p_noofposted FROM tblStudentFeedbackMaster m WHERE m.EmployeeId = p_EmployeeId AND m.SubjectId = p_SubjectId
     AND (IFNULL(p_SectionId, 0) = 0 OR m.SectionId = p_SectionId) AND (p_TermId IS NULL OR m.TermId = p_TermId);
-  SELECT QuestionId, Question FROM tblFeedbackQuestions WHERE ActiveStatus = 1 OR QuestionId IN (SELECT f.QuestionId FROM tblStudentFeedback f
-      JOIN tblStudentFeedbackMaster m ON m.SerialNo = f.SerialNo WHERE m.EmployeeId = p_EmployeeId AND m.SubjectId = p_SubjectId)
+  -- the faculty questions only (category 2 is the activities')
+  SELECT QuestionId, Question FROM tblFeedbackQuestions WHERE CategoryId <> 2 AND (ActiveStatus = 1 OR QuestionId IN (SELECT f.QuestionId FROM tblStudentFeedback f
+      JOIN tblStudentFeedbackMaster m ON m.SerialNo = f.SerialNo WHERE m.EmployeeId = p_EmployeeId AND m.SubjectId = p_SubjectId))
     ORDER BY CategoryId, QuestionId;
   SELECT GradeId, GradeDesc, GradePoints FROM tblGradeList ORDER BY GradePoints DESC;
   SELECT f.QuestionId, f.GradeId, IFNULL(m.TermId, 1) TermId, m.SectionId FROM tblStudentFeedback f JOIN tblStudentFeedbackMaster m ON m.SerialNo = f.SerialNo

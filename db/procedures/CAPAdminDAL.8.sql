@@ -17,7 +17,7 @@ BEGIN
   IF v_Reg IS NULL AND p_batch IS NOT NULL THEN
     SELECT Regulation INTO v_Reg FROM tblBatchRegulation WHERE CourseId = p_courseid AND Batch = p_batch;
     IF v_Reg IS NULL THEN
-      SELECT MAX(sm.Regulation) INTO v_Reg FROM tblRollNumbers r JOIN tblSemesters sm ON sm.SemesterId = r.SemesterId WHERE r.CId = p_courseid AND r.Batch = p_batch;
+      SELECT MAX(NULLIF(sm.Regulation, '')) INTO v_Reg FROM tblRollNumbers r JOIN tblSemesters sm ON sm.SemesterId = r.SemesterId WHERE r.CId = p_courseid AND r.Batch = p_batch;
     END IF;
   END IF;
   SELECT GradeId, CourseId, FromPercent, ToPercent, GradePoints, GradeLetter, GradeDescription, Regulation FROM tblExternalGrades

@@ -8,15 +8,22 @@ BEGIN
     AND SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId) AND (p_On IS NULL OR WEF IS NULL OR WEF <= p_On)
     ORDER BY WEF IS NULL, WEF DESC, SelectionId DESC LIMIT 1), 0);
 END//
--- a class's periods a day (temporary tmpP3Periods: Period, StartTime, EndTime): as many as its timetable or the period master has
+-- a class's periods a day (temporary tmpP3Periods: Period, StartTime, EndTime): as many as its timetable or the period master has;
+-- the timings are the branch's periods (InsertPeriods) of the semester's year, those kept for no year when the year has none
 DROP PROCEDURE IF EXISTS uspP3Periods//
 CREATE PROCEDURE uspP3Periods(IN p_BranchId INT, IN p_SemesterId INT, IN p_SelectionId INT)
 BEGIN
   DECLARE v_Max INT;
-  SELECT IFNULL(MAX(Period), 0) INTO v_Max FROM tblTimeTableDetails WHERE SelectionId = p_SelectionId;
+  DECLARE v_Year INT DEFAULT (SELECT YearId FROM tblSemesters WHERE SemesterId = p_SemesterId);
+  SELECT GREATEST(IFNULL((SELECT MAX(Period) FROM tblTimeTableDetails WHERE SelectionId = p_SelectionId), 0),
+    IFNULL((SELECT MAX(PeriodNo) FROM tblPeriods WHERE BranchId = p_BranchId AND (YearId = v_Year OR YearId IS NULL)), 0)) INTO v_Max;
   DROP TEMPORARY TABLE IF EXISTS tmpP3Periods;
   CREATE TEMPORARY TABLE tmpP3Periods (Period INT PRIMARY KEY, StartTime VARCHAR(10) NOT NULL DEFAULT '', EndTime VARCHAR(10) NOT NULL DEFAULT '') ENGINE=MEMORY;
   INSERT INTO tmpP3Periods (Period) WITH RECURSIVE n (p) AS (SELECT 1 UNION ALL SELECT p + 1 FROM n WHERE p < v_Max) SELECT p FROM n WHERE v_Max > 0;
+  UPDATE tmpP3Periods t JOIN tblPeriods p ON p.PeriodNo = t.Period AND p.BranchId = p_BranchId AND p.YearId IS NULL
+    SET t.StartTime = IFNULL(TIME_FORMAT(p.StartTime, '%h:%i %p'), ''), t.EndTime = IFNULL(TIME_FORMAT(p.EndTime, '%h:%i %p'), '');
+  UPDATE tmpP3Periods t JOIN tblPeriods p ON p.PeriodNo = t.Period AND p.BranchId = p_BranchId AND p.YearId = v_Year
+    SET t.StartTime = IFNULL(TIME_FORMAT(p.StartTime, '%h:%i %p'), ''), t.EndTime = IFNULL(TIME_FORMAT(p.EndTime, '%h:%i %p'), '');
 END//
 -- the four tables ShowTimeTable draws: periods (Period, StartTime, EndTime), subjects of the class, the timetable's slots, faculty per subject
 DROP PROCEDURE IF EXISTS uspP3ShowTimeTable//

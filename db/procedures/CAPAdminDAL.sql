@@ -63,28 +63,33 @@ BEGIN
   CLOSE cur;
   DELETE FROM tblClassTables WHERE BranchId = p_BranchId;
 END//
--- a date as the code writes it (dd-MMM-yyyy, dd/MM/yyyy, dd-MM-yyyy, yyyy-MM-dd, dd MMM yyyy); NULL when empty
+-- a date as the code writes it (dd-MMM-yyyy, dd/MM/yyyy, dd-MM-yyyy, yyyy-MM-dd, dd MMM yyyy); NULL when empty or impossible (31-Feb, day 0)
 DROP FUNCTION IF EXISTS fnToDate//
 CREATE FUNCTION fnToDate(p_Date VARCHAR(30)) RETURNS DATE DETERMINISTIC
 BEGIN
   DECLARE v VARCHAR(30) DEFAULT TRIM(p_Date);
+  DECLARE d DATE;
+  DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL;
   IF v IS NULL OR v = '' THEN RETURN NULL; END IF;
-  IF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN RETURN STR_TO_DATE(LEFT(v, 10), '%Y-%m-%d'); END IF;
-  IF v REGEXP '^[0-9]{1,2}[-/. ][A-Za-z]{3}[-/. ][0-9]{4}' THEN RETURN STR_TO_DATE(REGEXP_REPLACE(v, '[/. ]', '-'), '%d-%b-%Y'); END IF;
-  IF v REGEXP '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}' THEN RETURN STR_TO_DATE(REGEXP_REPLACE(REGEXP_SUBSTR(v, '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}'), '[/.]', '-'), '%d-%m-%Y'); END IF;
-  RETURN NULL;
+  IF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN SET d = STR_TO_DATE(REGEXP_SUBSTR(v, '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}'), '%Y-%m-%d');
+  ELSEIF v REGEXP '^[0-9]{1,2}[-/. ][A-Za-z]{3}[-/. ][0-9]{4}' THEN SET d = STR_TO_DATE(REGEXP_REPLACE(REGEXP_SUBSTR(v, '^[0-9]{1,2}[-/. ][A-Za-z]{3}[-/. ][0-9]{4}'), '[/. ]', '-'), '%d-%b-%Y');
+  ELSEIF v REGEXP '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}' THEN SET d = STR_TO_DATE(REGEXP_REPLACE(REGEXP_SUBSTR(v, '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}'), '[/.]', '-'), '%d-%m-%Y');
+  END IF;
+  RETURN IF(DAY(d) = 0 OR MONTH(d) = 0, NULL, d);
 END//
 -- due dates of tblFeesDues kept as yyyy-mm-dd text whatever form they are written in; when one SET moves DueDate and sets Permission=DueDate
 -- (UpdateStudentFees), Permission keeps the earlier due date, as SQL Server's SET reads the row as it was
 DROP TRIGGER IF EXISTS trgP1FeesDuesInsert//
 CREATE TRIGGER trgP1FeesDuesInsert BEFORE INSERT ON tblFeesDues FOR EACH ROW
-BEGIN
+b: BEGIN
+  IF @capRestoring IS NOT NULL THEN LEAVE b; END IF;
   SET NEW.DueDate = IFNULL(DATE_FORMAT(fnToDate(NEW.DueDate), '%Y-%m-%d'), NULLIF(NEW.DueDate, '')),
     NEW.Permission = IFNULL(DATE_FORMAT(fnToDate(NEW.Permission), '%Y-%m-%d'), NULLIF(NEW.Permission, ''));
 END//
 DROP TRIGGER IF EXISTS trgP1FeesDuesUpdate//
 CREATE TRIGGER trgP1FeesDuesUpdate BEFORE UPDATE ON tblFeesDues FOR EACH ROW
-BEGIN
+b: BEGIN
+  IF @capRestoring IS NOT NULL THEN LEAVE b; END IF;
   SET NEW.DueDate = IFNULL(DATE_FORMAT(fnToDate(NEW.DueDate), '%Y-%m-%d'), NULLIF(NEW.DueDate, '')),
     NEW.Permission = IFNULL(DATE_FORMAT(fnToDate(NEW.Permission), '%Y-%m-%d'), NULLIF(NEW.Permission, ''));
   IF NOT (NEW.DueDate <=> OLD.DueDate) AND NEW.Permission <=> NEW.DueDate AND NOT (NEW.Permission <=> OLD.Permission) THEN
@@ -192,6 +197,13 @@ BEGIN
       SELECT MIN(SlNo) INTO v_Due FROM tblFeesDues WHERE StudentId = p_StudentId AND RevenueId = v_Rev AND YearId = v_Year AND Amount > AmountPaid;
     END IF;
     IF v_Due IS NULL THEN SELECT MIN(SlNo) INTO v_Due FROM tblFeesDues WHERE StudentId = p_StudentId AND RevenueId = v_Rev AND YearId = v_Year; END IF;
+    -- a fee type of every year (YearId 0, as the fee types list gives it) pays the student's due of that fee type or head, the earliest unpaid first
+    IF v_Due IS NULL AND v_Year = 0 THEN
+      SELECT SlNo INTO v_Due FROM tblFeesDues WHERE StudentId = p_StudentId
+        AND (FeeTypeId = NULLIF(ExtractValue(p_XML, CONCAT('/*/*[', i, ']/FeeTypeId')), '') OR RevenueId = v_Rev)
+        ORDER BY Amount <= AmountPaid, YearId, SlNo LIMIT 1;
+      IF v_Due IS NOT NULL THEN SELECT RevenueId, YearId INTO v_Rev, v_Year FROM tblFeesDues WHERE SlNo = v_Due; END IF;
+    END IF;
     IF IFNULL(v_Amt, 0) > 0 OR v_Fine > 0 THEN
       INSERT INTO tblFeesPaymentDetails (SlNo, RevenueId, YearId, DueSlNo, Amount, FineAmount) VALUES (p_SlNo, v_Rev, v_Year, v_Due, IFNULL(v_Amt, 0), v_Fine);
       UPDATE tblFeesDues SET BalanceAmount = Amount - AmountPaid - IFNULL(v_Amt, 0), AmountPaid = AmountPaid + IFNULL(v_Amt, 0) WHERE SlNo = v_Due;

@@ -11,7 +11,7 @@ END//
 -- a grant (tblStaffLeaves) opens its balance at once
 DROP TRIGGER IF EXISTS trgP10StaffLeavesIns//
 CREATE TRIGGER trgP10StaffLeavesIns AFTER INSERT ON tblStaffLeaves FOR EACH ROW
-  INSERT INTO tblstaffopeningleaves (AcademicYear, EmployeeId, LId, OpeningLeaves) VALUES (NEW.Year, NEW.EmployeeId, NEW.LId, NEW.NoOfLeaves)
+  INSERT INTO tblstaffopeningleaves (AcademicYear, EmployeeId, LId, OpeningLeaves) SELECT NEW.Year, NEW.EmployeeId, NEW.LId, NEW.NoOfLeaves FROM DUAL WHERE @capRestoring IS NULL
     ON DUPLICATE KEY UPDATE OpeningLeaves = NEW.NoOfLeaves//
 -- the year's grants and opening balances of the department / employee: the grants put in before this transaction go (the 4-argument saveEmployeeLeaves
 -- calls this before it copies the new ones in), and the balances become the grants left (the 3-argument one calls it after its copy)

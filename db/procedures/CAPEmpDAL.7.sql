@@ -165,7 +165,9 @@ CREATE PROCEDURE uspGetStaffReport(IN p_EmployeeId INT, IN p_DepartmentId INT, I
 BEGIN
   DECLARE v_f DATE DEFAULT STR_TO_DATE(p_FromDate, '%d-%b-%Y');
   DECLARE v_t DATE DEFAULT STR_TO_DATE(p_ToDate, '%d-%b-%Y');
-  SELECT ShiftId, DayId, CAST(CONCAT('2000-01-01 ', OnDutyTime) AS DATETIME) OnDutyTime, CAST(CONCAT('2000-01-01 ', OffDutyTime) AS DATETIME) OffDutyTime, LateInAllowance, Duration FROM tblStaffWorkingHours;
+  -- shift times are kept as the shift page saves them, '04:00 PM'
+  SELECT ShiftId, DayId, TIMESTAMP('2000-01-01', STR_TO_DATE(OnDutyTime, '%h:%i %p')) OnDutyTime, TIMESTAMP('2000-01-01', STR_TO_DATE(OffDutyTime, '%h:%i %p')) OffDutyTime,
+    LateInAllowance, Duration FROM tblStaffWorkingHours;
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, e.DepartmentId, IFNULL(e.ShiftId, 1) ShiftId FROM tblEmployees e
     WHERE e.Status = 'P' AND (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId) ORDER BY e.EmployeeCode;
   SELECT e.EmployeeCode UserId, DATE_FORMAT(c.CHECKTIME, '%d/%m/%Y') CheckDate, DATE_FORMAT(c.CHECKTIME, '%H:%i:%s') CheckTime FROM Checkinout c JOIN tblEmployees e ON e.EmployeeId = c.USERID

@@ -4,15 +4,17 @@ DROP FUNCTION IF EXISTS ufnP9Date//
 CREATE FUNCTION ufnP9Date(p_Text VARCHAR(40)) RETURNS DATE DETERMINISTIC
 BEGIN
   DECLARE s VARCHAR(40) DEFAULT TRIM(IFNULL(p_Text, ''));
+  DECLARE d DATE;
+  DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL; -- an impossible day (31-Feb) is NULL, not MariaDB's error
   IF s REGEXP '^[0-9]{1,2}[-/ ][A-Za-z]{3}[-/ ][0-9]{4}' THEN
-    RETURN STR_TO_DATE(REPLACE(REPLACE(SUBSTRING_INDEX(REPLACE(s, ' ', '-'), '-', 3), '/', '-'), ' ', '-'), '%d-%b-%Y');
-  ELSEIF s REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN RETURN STR_TO_DATE(LEFT(s, 10), '%Y-%m-%d');
+    SET d = STR_TO_DATE(REPLACE(REPLACE(SUBSTRING_INDEX(REPLACE(s, ' ', '-'), '-', 3), '/', '-'), ' ', '-'), '%d-%b-%Y');
+  ELSEIF s REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN SET d = STR_TO_DATE(REGEXP_SUBSTR(s, '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}'), '%Y-%m-%d');
   ELSEIF s REGEXP '^[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4}' THEN
-    RETURN STR_TO_DATE(REPLACE(REPLACE(SUBSTRING_INDEX(s, ' ', 1), '/', '-'), '.', '-'), '%d-%m-%Y');
+    SET d = STR_TO_DATE(REPLACE(REPLACE(SUBSTRING_INDEX(s, ' ', 1), '/', '-'), '.', '-'), '%d-%m-%Y');
   ELSEIF s REGEXP '^[A-Za-z]{3} +[0-9]{1,2},? +[0-9]{4}' THEN
-    RETURN STR_TO_DATE(REPLACE(REGEXP_REPLACE(s, ' +', ' '), ',', ''), '%b %e %Y');
+    SET d = STR_TO_DATE(REPLACE(REGEXP_REPLACE(REGEXP_SUBSTR(s, '^[A-Za-z]{3} +[0-9]{1,2},? +[0-9]{4}'), ' +', ' '), ',', ''), '%b %e %Y');
   END IF;
-  RETURN NULL;
+  RETURN IF(DAY(d) = 0 OR MONTH(d) = 0, NULL, d); -- nor is a day 0 (00-Feb)
 END//
 -- a date with an optional time after it (hh:mm[:ss] [AM|PM])
 DROP FUNCTION IF EXISTS ufnP9DateTime//

@@ -63,6 +63,10 @@ CREATE PROCEDURE uspsavefacultyadjustment_onleave(IN p_leaveslno INT)
 BEGIN
   UPDATE tblSubstituteFaculty SET Status = 'A' WHERE LeaveSlno = p_leaveslno AND EXISTS (SELECT 1 FROM tblLeaveRequests WHERE SlNo = p_leaveslno AND Status = 'Approved');
 END//
+-- a leave's substitutes (bulk-copied without RequestedBy) are asked by the faculty on leave
+DROP TRIGGER IF EXISTS trgSubstituteFacultyBy//
+CREATE TRIGGER trgSubstituteFacultyBy BEFORE INSERT ON tblSubstituteFaculty FOR EACH ROW
+  SET NEW.RequestedBy = IFNULL(NEW.RequestedBy, IF(@capRestoring IS NULL, (SELECT EmployeeId FROM tblLeaveRequests WHERE SlNo = NEW.LeaveSlno), NULL))//
 DROP PROCEDURE IF EXISTS uspgetsubstitutedetails//
 CREATE PROCEDURE uspgetsubstitutedetails(IN p_leaveslno INT)
 BEGIN

@@ -187,16 +187,26 @@ BEGIN
     SET p_ReceiptId = LAST_INSERT_ID();
   END IF;
 END//
--- the stock of the hostel's items follows their issues and receipts (ItemType G general items, else special menu items)
+-- the stock of the hostel's items follows their issues and receipts (ItemType G general items, else special menu items);
+-- not while a restore copies the tables back (@capRestoring, db/master.sql): the stock is copied as it was
 DROP PROCEDURE IF EXISTS uspP11MoveHostelStock//
 CREATE PROCEDURE uspP11MoveHostelStock(IN p_ItemType CHAR(1), IN p_ItemId INT, IN p_Quantity DOUBLE)
 BEGIN
-  IF p_ItemType = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock + p_Quantity WHERE ItemId = p_ItemId;
+  IF @capRestoring IS NOT NULL THEN DO 0;
+  ELSEIF p_ItemType = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock + p_Quantity WHERE ItemId = p_ItemId;
   ELSE UPDATE tblHostelSpecialMenuItems SET CurrentStock = CurrentStock + p_Quantity WHERE ItemId = p_ItemId; END IF;
 END//
+-- an issue takes no more than the stock holds (the issue's lines are copied in one transaction, so a short line refuses the whole issue)
 DROP TRIGGER IF EXISTS trgP11HostelIssueIns//
 CREATE TRIGGER trgP11HostelIssueIns AFTER INSERT ON tblHostelIssueDetails FOR EACH ROW
-  CALL uspP11MoveHostelStock((SELECT ItemType FROM tblHostelIssues WHERE IssueId = NEW.IssueId), NEW.ItemId, -NEW.Quantity)//
+BEGIN
+  DECLARE v_Type CHAR(1) DEFAULT (SELECT ItemType FROM tblHostelIssues WHERE IssueId = NEW.IssueId);
+  CALL uspP11MoveHostelStock(v_Type, NEW.ItemId, -NEW.Quantity);
+  IF @capRestoring IS NULL AND IF(v_Type = 'G', (SELECT CurrentStock FROM tblHostelGeneralItems WHERE ItemId = NEW.ItemId),
+      (SELECT CurrentStock FROM tblHostelSpecialMenuItems WHERE ItemId = NEW.ItemId)) < 0 THEN
+    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Quantity not available in the stock';
+  END IF;
+END//
 DROP TRIGGER IF EXISTS trgP11HostelIssueDel//
 CREATE TRIGGER trgP11HostelIssueDel AFTER DELETE ON tblHostelIssueDetails FOR EACH ROW
   CALL uspP11MoveHostelStock((SELECT ItemType FROM tblHostelIssues WHERE IssueId = OLD.IssueId), OLD.ItemId, OLD.Quantity)//

@@ -5,6 +5,7 @@ CREATE FUNCTION fnP12DateTime(p VARCHAR(40)) RETURNS DATETIME DETERMINISTIC
 BEGIN
   DECLARE v VARCHAR(40) DEFAULT TRIM(p);
   DECLARE d DATE; DECLARE t VARCHAR(20);
+  DECLARE EXIT HANDLER FOR SQLEXCEPTION RETURN NULL; -- an impossible day (31-Feb) is NULL, not MariaDB's error
   IF v IS NULL OR v = '' THEN RETURN NULL; END IF;
   IF v REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN RETURN CAST(LEFT(v, 19) AS DATETIME); END IF;
   SET d = fnToDate(REGEXP_SUBSTR(v, '^([0-9]{1,2}[-/. ][A-Za-z]{3}[-/. ][0-9]{4}|[0-9]{1,2}[-/.][0-9]{1,2}[-/.][0-9]{4})'));
@@ -16,10 +17,10 @@ BEGIN
 END//
 DROP TRIGGER IF EXISTS trgP12OutingInsert//
 CREATE TRIGGER trgP12OutingInsert BEFORE INSERT ON tblHostelOuting FOR EACH ROW
-  SET NEW.ReturnDate = IFNULL(DATE_FORMAT(fnP12DateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, ''))//
+  SET NEW.ReturnDate = IF(@capRestoring IS NULL, IFNULL(DATE_FORMAT(fnP12DateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, '')), NEW.ReturnDate)//
 DROP TRIGGER IF EXISTS trgP12OutingUpdate//
 CREATE TRIGGER trgP12OutingUpdate BEFORE UPDATE ON tblHostelOuting FOR EACH ROW
-  SET NEW.ReturnDate = IFNULL(DATE_FORMAT(fnP12DateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, ''))//
+  SET NEW.ReturnDate = IF(@capRestoring IS NULL, IFNULL(DATE_FORMAT(fnP12DateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, '')), NEW.ReturnDate)//
 
 DROP PROCEDURE IF EXISTS uspDeRegisterFromHostel//
 CREATE PROCEDURE uspDeRegisterFromHostel(IN p_RollNo VARCHAR(15), IN p_ReturnAmount DOUBLE, IN p_Remarks VARCHAR(200), IN p_deregdate VARCHAR(30))

@@ -48,27 +48,55 @@ BEGIN
   WHERE (p_DeptId IS NULL OR n.DepartmentId = p_DeptId) AND (p_Year IS NULL OR YEAR(n.IndentDate) = p_Year) GROUP BY n.DepartmentId, d.DepartmentName, YEAR(n.IndentDate);
   SELECT BudYear, DepartmentId, Amount FROM tblbudgetmaster WHERE (p_DeptId IS NULL OR DepartmentId = p_DeptId) AND (p_Year IS NULL OR BudYear LIKE CONCAT(p_Year, '%'));
 END//
+-- every line is checked against the stock (an item on several lines by their sum) before any is written: an issue is booked whole or not at all
 DROP PROCEDURE IF EXISTS uspSaveIssuesDetails//
 CREATE PROCEDURE uspSaveIssuesDetails(IN p_IndentId INT, IN p_StrItemIds VARCHAR(50), IN p_StrQtys VARCHAR(75), IN p_StrRemarks VARCHAR(1000))
 BEGIN
-  DECLARE i INT DEFAULT 1; DECLARE n INT; DECLARE v_Item INT; DECLARE v_Qty DOUBLE; DECLARE v_Rem VARCHAR(200);
+  DECLARE i, j, n, v_Item INT DEFAULT 1; DECLARE v_Qty, v_Need DOUBLE; DECLARE v_Rem VARCHAR(200); DECLARE v_Pass INT DEFAULT 1;
   DECLARE v_Ids VARCHAR(50) DEFAULT TRIM(BOTH ',' FROM REPLACE(p_StrItemIds, ' ', ''));
   IF v_Ids <> '' THEN
     SET n = LENGTH(v_Ids) - LENGTH(REPLACE(v_Ids, ',', '')) + 1;
-    WHILE i <= n DO
-      SET v_Item = SUBSTRING_INDEX(SUBSTRING_INDEX(v_Ids, ',', i), ',', -1), v_Qty = IFNULL(NULLIF(SUBSTRING_INDEX(SUBSTRING_INDEX(p_StrQtys, ',', i), ',', -1), ''), 0),
-        v_Rem = NULLIF(SUBSTRING_INDEX(SUBSTRING_INDEX(IFNULL(p_StrRemarks, ''), ',', i), ',', -1), '');
-      IF IFNULL((SELECT Quantity FROM tblStoresStock WHERE ItemId = v_Item), 0) < v_Qty THEN
-        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Quantity not available in the stock';
-      END IF;
-      INSERT INTO tblStoresIssues (IndentId, ItemId, Quantity, IssueDate, Remarks) VALUES (p_IndentId, v_Item, v_Qty, CURDATE(), v_Rem);
-      UPDATE tblIndentsDetails SET IssuedQuantity = IssuedQuantity + v_Qty, Remarks = IFNULL(v_Rem, Remarks) WHERE IndentId = p_IndentId AND ItemId = v_Item;
-      UPDATE tblStoresStock SET Quantity = Quantity - v_Qty WHERE ItemId = v_Item;
-      SET i = i + 1;
+    WHILE v_Pass <= 2 DO
+      SET i = 1;
+      WHILE i <= n DO
+        SET v_Item = SUBSTRING_INDEX(SUBSTRING_INDEX(v_Ids, ',', i), ',', -1), v_Qty = IFNULL(NULLIF(SUBSTRING_INDEX(SUBSTRING_INDEX(p_StrQtys, ',', i), ',', -1), ''), 0),
+          v_Rem = NULLIF(SUBSTRING_INDEX(SUBSTRING_INDEX(IFNULL(p_StrRemarks, ''), ',', i), ',', -1), '');
+        IF v_Pass = 1 THEN
+          SET j = 1, v_Need = 0;
+          WHILE j <= n DO
+            IF SUBSTRING_INDEX(SUBSTRING_INDEX(v_Ids, ',', j), ',', -1) = v_Item THEN
+              SET v_Need = v_Need + IFNULL(NULLIF(SUBSTRING_INDEX(SUBSTRING_INDEX(p_StrQtys, ',', j), ',', -1), ''), 0);
+            END IF;
+            SET j = j + 1;
+          END WHILE;
+          IF IFNULL((SELECT Quantity FROM tblStoresStock WHERE ItemId = v_Item), 0) < v_Need THEN
+            SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Quantity not available in the stock';
+          END IF;
+        ELSE
+          INSERT INTO tblStoresIssues (IndentId, ItemId, Quantity, IssueDate, Remarks) VALUES (p_IndentId, v_Item, v_Qty, CURDATE(), v_Rem);
+          UPDATE tblIndentsDetails SET IssuedQuantity = IssuedQuantity + v_Qty, Remarks = IFNULL(v_Rem, Remarks) WHERE IndentId = p_IndentId AND ItemId = v_Item;
+          UPDATE tblStoresStock SET Quantity = Quantity - v_Qty WHERE ItemId = v_Item;
+        END IF;
+        SET i = i + 1;
+      END WHILE;
+      SET v_Pass = v_Pass + 1;
     END WHILE;
   END IF;
   UPDATE tblIndents SET Status = 'I' WHERE IndentId = p_IndentId AND NOT EXISTS (SELECT 1 FROM tblIndentsDetails WHERE IndentId = p_IndentId AND IssuedQuantity < Quantity);
 END//
+-- goods received against a stores purchase order (no central Category) add to the stock issues take from; a receipt's lines taken away take it off again
+-- (@capRestoring: set by a restore's copy, db/master.sql, which gives back the stock as it was)
+DROP TRIGGER IF EXISTS trgP12ReceiptDetailIns//
+CREATE TRIGGER trgP12ReceiptDetailIns AFTER INSERT ON tblReceiptDetails FOR EACH ROW
+  IF @capRestoring IS NULL AND EXISTS (SELECT 1 FROM tblReceipts r JOIN tblPurchaseOrders p ON p.POId = r.POId WHERE r.ReceiptId = NEW.ReceiptID AND p.Category IS NULL)
+    AND EXISTS (SELECT 1 FROM tblStoresItems WHERE ItemId = NEW.ItemId) THEN
+    INSERT INTO tblStoresStock (ItemId, Quantity) VALUES (NEW.ItemId, NEW.Quantity) ON DUPLICATE KEY UPDATE Quantity = Quantity + VALUES(Quantity);
+  END IF//
+DROP TRIGGER IF EXISTS trgP12ReceiptDetailDel//
+CREATE TRIGGER trgP12ReceiptDetailDel AFTER DELETE ON tblReceiptDetails FOR EACH ROW
+  IF @capRestoring IS NULL AND EXISTS (SELECT 1 FROM tblReceipts r JOIN tblPurchaseOrders p ON p.POId = r.POId WHERE r.ReceiptId = OLD.ReceiptID AND p.Category IS NULL) THEN
+    UPDATE tblStoresStock SET Quantity = Quantity - OLD.Quantity WHERE ItemId = OLD.ItemId;
+  END IF//
 DROP PROCEDURE IF EXISTS uspGetIssuesByDeptAndItem//
 CREATE PROCEDURE uspGetIssuesByDeptAndItem(IN p_DeptId INT, IN p_CatID INT, IN p_SubCatId INT, IN p_ItemId INT, IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11))
 BEGIN

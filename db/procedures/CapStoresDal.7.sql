@@ -67,9 +67,15 @@ BEGIN
   SELECT e.ExpenditureId HeadId, x.ExpenditureName HeadName, e.DOP, e.VoucherNo, CONCAT(IFNULL(NULLIF(e.PaidTo, ''), '-'), IFNULL(CONCAT(' (', NULLIF(e.Narration, ''), ')'), '')) Person, e.Amount
   FROM tblAccExpenditures e LEFT JOIN tblExpenditureHeads x ON x.ExpHeadId = e.ExpenditureId
   WHERE e.DOP BETWEEN v_From AND v_To AND (p_HeadId IS NULL OR e.ExpenditureId = p_HeadId) ORDER BY e.DOP, e.SlNo;
+  -- revenue heads (credits) and expenditure heads (debits) are numbered apart, so a head's number names one of each: its opening takes only the
+  -- side(s) whose rows the report lists for it (an expenditure head's ledger of payments is not opened with an earlier receipt of the revenue head of that number)
   SELECT t.HeadId, SUM(t.Amount) OPBalAmount FROM (
     SELECT d.RevenueId HeadId, d.Amount FROM tblAccReceipts a JOIN tblAccReceiptDetails d ON d.SlNo = a.SlNo WHERE a.DOP < v_From
+      AND (EXISTS (SELECT 1 FROM tblAccReceipts a2 JOIN tblAccReceiptDetails d2 ON d2.SlNo = a2.SlNo WHERE d2.RevenueId = d.RevenueId AND a2.DOP BETWEEN v_From AND v_To)
+        OR NOT EXISTS (SELECT 1 FROM tblAccExpenditures e2 WHERE e2.ExpenditureId = d.RevenueId AND e2.DOP BETWEEN v_From AND v_To))
     UNION ALL SELECT e.ExpenditureId, -e.Amount FROM tblAccExpenditures e WHERE e.DOP < v_From
+      AND (EXISTS (SELECT 1 FROM tblAccExpenditures e2 WHERE e2.ExpenditureId = e.ExpenditureId AND e2.DOP BETWEEN v_From AND v_To)
+        OR NOT EXISTS (SELECT 1 FROM tblAccReceipts a2 JOIN tblAccReceiptDetails d2 ON d2.SlNo = a2.SlNo WHERE d2.RevenueId = e.ExpenditureId AND a2.DOP BETWEEN v_From AND v_To))
     UNION ALL SELECT p_HeadId, 0 FROM DUAL WHERE p_HeadId IS NOT NULL) t
   WHERE p_HeadId IS NULL OR t.HeadId = p_HeadId GROUP BY t.HeadId ORDER BY t.HeadId;
 END//

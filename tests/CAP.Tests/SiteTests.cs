@@ -71,6 +71,28 @@ namespace CAP.Tests
         }
 
         [Fact]
+        public void TheAjaxEntryTakesRowsAsAPageBuildsThem()
+        {
+            string level = "Site level " + Part01Db.Suffix();
+            int module = Part01Db.Int("select ModuleId from tblScreens where LinkPage='LeaveRequest.aspx'");
+            int leave = Part01Db.Int("select ScreenId from tblScreens where LinkPage='LeaveRequest.aspx'"), pending = Part01Db.Int("select ScreenId from tblScreens where LinkPage='ViewPendingLeaves.aspx'");
+            string rows = "[{\"@LevelId\":0,\"ScreenId\":" + leave + ",\"IsAdd\":1,\"IsEdit\":0,\"IsDelete\":0},{\"@LevelId\":0,\"ScreenId\":" + pending + ",\"IsAdd\":0,\"IsEdit\":1,\"IsDelete\":0}]";
+            Assert.Equal("", Get("ajax/call.ashx?class=CAPAdminDAL&method=InsertUserLevelsAndPermissions&LevelId=0&LevelName=" + level + "&ModuleId=" + module
+                + "&dtPermissions=" + Uri.EscapeDataString(rows)));
+            int id = Part01Db.Int("select LevelId from tblUserLevels where LevelName=@p0", level);
+            try
+            {
+                string permissions = Get("ajax/call.ashx?class=CAPAdminDAL&method=GetPermissionsByModuleAndLevel&ModuleId=" + module + "&LevelId=" + id);
+                Assert.Contains("<td>" + leave + "</td><td>Leave Request</td><td>LeaveRequest.aspx</td><td>1</td><td>1</td><td>0</td><td>0</td>", permissions);
+                Assert.Contains("<td>" + pending + "</td><td>Pending Leaves</td><td>ViewPendingLeaves.aspx</td><td>1</td><td>0</td><td>1</td><td>0</td>", permissions);
+            }
+            finally
+            {
+                Part01Db.Exec("delete from tblUserLevels where LevelId=@p0", id);
+            }
+        }
+
+        [Fact]
         public void TheAdmissionRegisterPdfHoldsTheRowsUnderTheRegistersPageHeading()
         {
             using (var made = new Part01Class())

@@ -78,7 +78,7 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int rev = Head("Course Fee"), bus = Head("Bus");
-            int ft = FeeType(rev, 40000), busFt = FeeType(bus, 8000);
+            int ft = FeeType(rev, 40000), busFt = FeeType(bus, 8000, 0);   // the bus fee: every year
             string roll = "F" + c.Sfx;
             c.Admit(roll, "Payer " + c.Sfx);
             Assert.Equal("", dal.InsertUpdateFeeDueDate(0, c.CourseId, c.Year1, ft, "15-Sep-2023"));
@@ -93,10 +93,12 @@ namespace CAP.Tests
             Assert.Equal("01-Oct-2023", Row(dues, "RevenueId", bus)["DueDate"]);
             Assert.Equal(2, dal.getFeePaymentDeatails(roll).Tables[1].Rows.Count);
 
-            var fees = Tbl("TblFees|RevenueId:i,YearId:i,PayingAmount:d,FineAmount:d", rev, c.Year1, 30000, 0, bus, c.Year1, 9000, 0);
+            // the bus line as the fee types list gives it (YearId 0) pays the year's bus due
+            var fees = Tbl("TblFees|RevenueId:i,YearId:i,PayingAmount:d,FineAmount:d", rev, c.Year1, 30000, 0, bus, 0, 9000, 0);
             string receipt;
             Assert.Equal("", dal.InsertFeePaymentDetails(roll, "10-Oct-2023", "CA", 0, "", "", "", "", out receipt, fees, "", true, 1, 0, "first term"));
             Assert.NotEqual("", receipt);
+            Assert.Equal(9000, Int("select AmountPaid from tblFeesDues where RollNo=@p0 and RevenueId=@p1 and YearId=@p2", roll, bus, c.Year1));
 
             string html = new General().StudentPaymentsAndDues(roll, true);
             Assert.Contains("Course Fee " + c.Sfx, html);

@@ -36,7 +36,7 @@ namespace CAP.Tests
                 Assert.True(Has(dal.GetFeedbackQuestions(2), "QuestionId", q));
                 Assert.Equal("", dal.DeleteFeedbackQuestion(q));
                 Assert.False(Has(dal.GetFeedbackQuestions(), "QuestionId", q));
-                Assert.Equal(5, dal.GetGradeList().Rows.Count);
+                Assert.Equal(4, dal.GetGradeList().Rows.Count);
             }
             finally { Exec("delete from tblFeedbackQuestions where QuestionId=@p0", q); }
         }
@@ -118,7 +118,7 @@ namespace CAP.Tests
                 string html = new General().ShowFeedbackReport(emp, subject, 0, 0, 0, 'S');
                 Assert.Contains("Explains clearly " + c.Sfx, html);
                 Assert.Contains("No.Of Students Posted</b></td><td align='center' class='fbcellBorder'><b>2</b>", html);
-                Assert.Contains("Excellent:5", html);
+                Assert.Contains("Excellent:4", html);
             }
             finally
             {

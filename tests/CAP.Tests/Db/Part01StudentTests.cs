@@ -68,6 +68,17 @@ namespace CAP.Tests
         }
 
         [Fact]
+        public void AdmissionWithAHeldRollNumberIsRefused()
+        {
+            WebRequest.Begin();
+            string roll = "HR" + c.Sfx;
+            int holder = c.Admit(roll, "Holder " + c.Sfx);
+            Assert.StartsWith("Duplicate entry", c.Form(0, roll, "Second " + c.Sfx, "", false, "", out int _));
+            Assert.Equal(0, Int("select count(*) from tblStudents where FullName=@p0", "Second " + c.Sfx));
+            Assert.Equal(holder, Int("select StudentId from tblRollNumbers where RollNo=@p0", roll));
+        }
+
+        [Fact]
         public void ShortFormsAndImportPutStudentsInAndTheyAreDeleted()
         {
             WebRequest.Begin();

@@ -88,6 +88,8 @@ namespace CAP.Tests
             // the lab of batch 1 in periods 3 and 4 of the same day: the day's row is changed; 'E' leaves a student's mark as it is
             Assert.Equal("", dal.SaveAttendanceByFaculty(c.CourseId, c.BranchId, c.SemesterId, 1, "12-Feb-2024", "Period3,Period4,", "LB,LB,",
                 rolls, new[] { "P,P,", "E,E,", "E,E," }, ids, "L,L,", "1,1,", c.Lab + "," + c.Lab + ",", none, none, none, none, none, none));
+            Assert.StartsWith("Invalid date of attendance", dal.SaveAttendanceByFaculty(c.CourseId, c.BranchId, c.SemesterId, 1, "31-Feb-2024",
+                "Period1,", c.PhysicsShort + ",", rolls, new[] { "P,", "P,", "P," }, ids, "T,", "0,", c.Physics + ",", none, none, none, none, none, none));
             Assert.Equal("Already attendance posted to Period1 on 12 Feb 2024", dal.SaveAttendanceByFaculty(c.CourseId, c.BranchId, c.SemesterId, 1, "12-Feb-2024",
                 "Period1,", c.PhysicsShort + ",", rolls, new[] { "P,", "P,", "P," }, ids, "T,", "0,", c.Physics + ",", none, none, none, none, none, none));
             DataSet day = dal.GetStudentsDayAttendance(c.CourseId, c.BranchId, c.SemesterId, 1, "12/02/2024", out string table);

@@ -123,22 +123,34 @@ namespace CAP.Tests
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
             string tag = Part01Db.Suffix();
-            Part01Db.Exec("INSERT INTO tblModules (ModuleName) VALUES (@p0)", "P3 Module " + tag);
-            int module = Convert.ToInt32(Part01Db.Scalar("SELECT ModuleId FROM tblModules WHERE ModuleName = @p0", "P3 Module " + tag));
-            Part01Db.Exec("INSERT INTO tblScreens (ModuleId, ScreenName, LinkPage) VALUES (@p0, 'Open', @p1), (@p0, 'Closed', @p2)", module, "open" + tag + ".aspx", "closed" + tag + ".aspx");
-            int open = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("open" + tag + ".aspx").Rows[0]["ScreenId"]);
-            Part01Db.Exec("INSERT INTO tblUserLevelPermissions (LevelId, ScreenId, IsAdd, IsEdit, IsDelete) VALUES (4, @p0, 1, 0, 0)", open);
+            // the seeded Staff module and its screens; a new level is given two of them as the permissions screen hands them over
+            int module = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("LeaveRequest.aspx").Rows[0]["ModuleId"]);
+            int open = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("LeaveRequest.aspx").Rows[0]["ScreenId"]);
+            int view = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("ViewPendingLeaves.aspx").Rows[0]["ScreenId"]);
+            int all = dal.GetUserScreensByModule(1, module).Rows.Count;
+            Assert.True(all >= 6);
+            var perm = Part01Db.Tbl("@LevelId:i,ScreenId:i,IsAdd:i,IsEdit:i,IsDelete:i", 0, open, 1, 0, 0, 0, view, 0, 1, 0);
+            Assert.Equal("", dal.InsertUserLevelsAndPermissions(0, "P3 Level " + tag, module, perm));
+            int level = Part01Db.Int("SELECT LevelId FROM tblUserLevels WHERE LevelName = @p0", "P3 Level " + tag);
             int emp = Part03Class.Employee("P3 Screens " + c.Tag + tag);
-            Assert.Equal("", dal.UpdateUserPassword(emp, "x", 4, "s" + tag));
-
-            Assert.Contains(dal.GetUserModules(emp).All(), r => Convert.ToInt32(r["ModuleId"]) == module);
-            Assert.Equal("Open", Assert.Single(dal.GetUserScreensByModule(emp, module).All())["ScreenName"]);
-            Assert.Equal(2, dal.GetUserScreensByModule(1, module).Rows.Count);
-            var rights = dal.GetUserPermissions(emp, open).Rows[0];
-            Assert.Equal(1, Convert.ToInt32(rights["IsAdd"]));
-            Assert.Equal(0, Convert.ToInt32(rights["IsEdit"]));
-            var levels = dal.GetPermissionsByModuleAndLevel(module, 4).Tables[0];
-            Assert.Equal(new[] { 1, 0 }, levels.All().Select(r => Convert.ToInt32(r["IsPermitted"])).ToArray());
+            try
+            {
+                Assert.Equal("", dal.UpdateUserPassword(emp, "x", level, "s" + tag));
+                Assert.Contains(dal.GetUserModules(emp).All(), r => Convert.ToInt32(r["ModuleId"]) == module);
+                Assert.Equal(new[] { "Leave Request", "Pending Leaves" }, dal.GetUserScreensByModule(emp, module).All().Select(r => r["ScreenName"].ToString()).ToArray());
+                var rights = dal.GetUserPermissions(emp, open).Rows[0];
+                Assert.Equal(1, Convert.ToInt32(rights["IsAdd"]));
+                Assert.Equal(0, Convert.ToInt32(rights["IsEdit"]));
+                var levels = dal.GetPermissionsByModuleAndLevel(module, level).Tables[0];
+                Assert.Equal(2, levels.All().Count(r => Convert.ToInt32(r["IsPermitted"]) == 1));
+                Assert.Equal(all, levels.Rows.Count);
+            }
+            finally
+            {
+                Part01Db.Exec("DELETE FROM tblUsers WHERE EmployeeId = @p0", emp);
+                Part01Db.Exec("DELETE FROM tblUserLevelPermissions WHERE LevelId = @p0", level);
+                Part01Db.Exec("DELETE FROM tblUserLevels WHERE LevelId = @p0", level);
+            }
 
             Part01Db.Exec("INSERT IGNORE INTO tblStudentScreens (ScreenId, ScreenName, IsShow) VALUES (9301, 'P3 marks', 1)");
             Assert.Equal("", dal.UpdateStudentScreenPermissions("Update tblStudentScreens Set IsShow=0 Where ScreenId=9301"));

@@ -84,7 +84,7 @@ namespace CAP.Tests
             foreach (string sql in new[] {
                 "DELETE FROM tblLabsHeld WHERE SubjectId IN " + subjects, "DELETE FROM tblElectiveHeld WHERE SubjectId IN " + subjects,
                 "DELETE FROM tblExtraClassWork WHERE SubjectId IN " + subjects, "DELETE FROM tblUnitsCovered WHERE SubjectId IN " + subjects,
-                "DELETE FROM tblFacultyAdjustments WHERE BranchId = @p0", "DELETE FROM tblTimeTable WHERE BranchId = @p0",
+                "DELETE FROM tblFacultyAdjustments WHERE BranchId = @p0", "DELETE FROM tblTimeTable WHERE BranchId = @p0", "DELETE FROM tblPeriods WHERE BranchId = @p0",
                 "DELETE FROM tblFacultyAssignments WHERE BranchId = @p0", "DELETE FROM tblLabBatches WHERE BranchId = @p0",
                 "DELETE FROM tblAttendanceFineReceipts WHERE StudentId IN (SELECT StudentId FROM tblStudents WHERE BranchId = @p0)",
                 "DELETE FROM tblStudents WHERE BranchId = @p0", "DELETE FROM tblSubjects WHERE BranchId = @p0", "DELETE FROM tblClassTables WHERE BranchId = @p0",

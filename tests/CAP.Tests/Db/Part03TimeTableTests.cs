@@ -38,6 +38,13 @@ namespace CAP.Tests
             Assert.Contains(">" + c.MathsShort + "</td>", html);
             Assert.Contains("LB" + c.Tag + "\\LB" + c.Tag, html);
             Assert.Contains("P3 Faculty Two " + c.Tag, html);
+            // the branch's period timings head the periods, a gap between two is a break
+            int year = Part01Db.Int("SELECT YearId FROM tblSemesters WHERE SemesterId = @p0", c.SemesterId);
+            Assert.Equal("", dal.InsertPeriods(c.CourseId, year.ToString(), Part01Db.Tbl("PeriodId:i,YearId:i,BranchId:i,PeriodNo:i,StartTime,EndTime",
+                0, year, c.BranchId, 1, "09:00 AM", "09:50 AM", 0, year, c.BranchId, 2, "10:00 AM", "10:50 AM", 0, year, c.BranchId, 3, "13:30", "14:20"), 3, c.BranchId));
+            html = new General().ShowTimeTable(dal.GetTimeTableDetails(c.CourseId, c.BranchId, c.SemesterId, 2, out wef, out room), "", "", "", 2, wef);
+            Assert.Contains("Period 1<br/>09:00 AM<br/>09:50 AM</td><td style='width:8%' class='cellBorder'>09:50 AM<br/>10:00 AM</td>", html);
+            Assert.Contains("Period 3<br/>01:30 PM<br/>02:20 PM", html);
             var dates = dal.GetTimeTableWEFDates(c.CourseId, c.BranchId, c.SemesterId, 2, out string err);
             Assert.Equal("03-Jun-2024", dates.Rows[0]["WEF"]);
 

@@ -20,6 +20,7 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertEvent(day, "10:00 AM", name, 0));
             Assert.Equal("", dal.InsertEvent(day, "02:00 PM", "Prizes " + c.Sfx, 0));
             Assert.Equal("Duplicate data not allowed..", dal.InsertEvent(day, "04:00 PM", name, 0));
+            Assert.StartsWith("Invalid event date", dal.InsertEvent("31-Feb-2031", "04:00 PM", name, 0));
             DataRow r = Part01Db.Row(dal.GetEvents(day), "EventName", name);
             Assert.Equal(day, r["EventDate"]);
             int serial = Convert.ToInt32(r["SerialNo"]);
@@ -119,6 +120,12 @@ namespace CAP.Tests
                 Assert.Contains(">" + receipt + "</td>", html);
                 Assert.Contains(">10/10/2023</td>", html);
                 Assert.Contains(">18,000.00</td>", html);   // due: 10,000 tuition and 8,000 bus
+                // a refund of tuition, kept by the refund screen in tblRefundDetails, shows in the card's Refund column
+                int due = Part01Db.Int("select SlNo from tblFeesDues where StudentId=@p0 and RevenueId=@p1", c.Students[1], rev);
+                Assert.Equal("", new CAPStoresDAL().SaveRefundFee(roll, 1500, "", "Update tblRefunds Set Narration=Narration Where RefId=0", 1, c.Students[1],
+                    Part01Db.Tbl("SerialNo:i,RefundAmount:d,Narration,RefNo:i", due, 1500.0, "Tuition", 0), "CH", "Q" + roll, 0, "11-Oct-2023", "11-Oct-2023", "P5 refund"));
+                Assert.Equal(1500.0, Convert.ToDouble(Part01Db.Row(dal.ShowStudentFeeCard(roll, out err).Tables[2], "RevenueId", rev)["refundamount"]));
+                Assert.Contains(">1,500.00</td>", new General().ShowStudentFeeCard(roll, true, true, true));
                 dal.ShowStudentFeeCard("NOSUCH" + c.Sfx, out err);
                 Assert.StartsWith("Invalid Roll No", err);
                 Assert.Contains("Invalid Roll No", new General().ShowStudentFeeCard("NOSUCH" + c.Sfx, true, true, true));
@@ -145,6 +152,8 @@ namespace CAP.Tests
             }
             finally
             {
+                Part01Db.Exec("delete from tblRefunds where ChequeNo=@p0", "Q" + roll);
+                Part01Db.Exec("delete from tblAccExpenditures where PaidTo=@p0 and ExpenditureId=255", roll);
                 Part01Db.Exec("delete from tblFeesPayments where StudentId=@p0", c.Students[1]);
                 Part01Db.Exec("delete from tblFeesDues where StudentId=@p0", c.Students[1]);
                 Part01Db.Exec("delete from tblRevenueHeads where RevenueId in (@p0, @p1)", rev, rev2);

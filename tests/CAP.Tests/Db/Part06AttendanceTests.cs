@@ -51,6 +51,14 @@ namespace CAP.Tests
             Assert.Equal("2", r2[c.MathsShort]); Assert.Equal(100.0, Dbl(r2["Percent"]));
             string html = new General().ShowClassAtendance(co, b, s, 1, 0, "01/02/2024", "29/02/2024", true, true, "P3C", "P3B", "I-I", "A", true, false);
             Assert.True(html.Contains(c.RollNos[2]) && html.Contains(c.MathsShort));
+            // the columns after the name are the subjects, Total and Percent (not the fixed rollno .. studenttype ones again)
+            Assert.DoesNotContain(">hostelid<", html);
+            Assert.Contains(">Total</td><td class='cellBorder' align='center'>Percent</td></tr>", html);
+            string one = new General().ShowClassSubjectAtendance(co, b, s, 1, c.Physics, "01/02/2024", "29/02/2024", false, false, "", "", "", "", false, out int below);
+            Assert.Contains("Student Name</td><td class='cellBorder'>" + c.PhysicsShort + "</td><td class='cellBorder'>Percent</td></tr>", one);
+            string cell = "<td class='cellBorder' align='center'>";
+            Assert.Contains(cell + "1</td>" + cell + "100</td></tr>", one); // present at Physics' one class
+            Assert.Contains(cell + "0</td>" + cell + "0</td></tr>", one);
 
             DataSet subject = dal.GetClassSubjectAttendance(0, 0, -1, 1, "01-Feb-2024", "29-Feb-2024", c.Physics);
             Assert.Equal(c.Physics, Int(subject.Tables[0].Select().Single()["SubjectId"]));

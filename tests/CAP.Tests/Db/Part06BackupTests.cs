@@ -10,6 +10,7 @@ namespace CAP.Tests
 {
     /// <summary>Backup and restore through the master database's procedures (db/master.sql). Restores are tried on scratch databases,
     /// so the shared college database is only read.</summary>
+    [Collection("Part11")] // a restore of the hostel's stock tables runs apart from the other tests of those tables
     public class Part06BackupTests
     {
         static string Master => General.DecryptFromBase64String(ConfigurationManager.ConnectionStrings["ConMaster"].ToString(), "KEY_HERE");
@@ -26,13 +27,14 @@ namespace CAP.Tests
             }
         }
 
-        static void Proc(string name, string path, string db)
+        static void Proc(string name, string path, string db, string filter = null)
         {
             using (var con = new SqlConnection(Master))
             using (var cmd = new SqlCommand(name, con) { CommandType = CommandType.StoredProcedure })
             {
-                cmd.Parameters.AddWithValue("@DBPath", path);
-                cmd.Parameters.AddWithValue("@dbname", db);
+                cmd.Parameters.AddWithValue(filter == null ? "@DBPath" : "@From", path);
+                cmd.Parameters.AddWithValue(filter == null ? "@dbname" : "@To", db);
+                if (filter != null) cmd.Parameters.AddWithValue("@Filter", filter);
                 con.Open();
                 cmd.ExecuteNonQuery();
             }
@@ -70,6 +72,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             string sfx = Part01Db.Suffix(), scratch = "p6scratch" + sfx, path = "/tmp/p6/college" + sfx + ".bak", lib = "/tmp/p6/library" + sfx + ".bak";
+            int cat = Part12HostelJobsTests.Free("tblHostelItemCategories", "CategoryId"), item = Part12HostelJobsTests.Free("tblHostelGeneralItems", "ItemId");
             try
             {
                 foreach (string sql in new[] { "CREATE DATABASE {0}", "CREATE TABLE {0}.tblNotes (Id INT PRIMARY KEY, Note VARCHAR(20))",
@@ -86,8 +89,27 @@ namespace CAP.Tests
                 Assert.Equal("kept", Sql("SELECT Note FROM " + scratch + ".tblNotes WHERE Id = 1"));
                 Assert.Contains("No backup found", new CAPAdminDAL().RestoreDatabase("/tmp/p6/none" + sfx + ".bak"));
                 Assert.Contains("No backup found", new CAPAdminDAL().LibraryDataRestore(path));
+
+                // the college database's mess stock as backed up (its stock tables only), a mess issue after the backup, a restore: the
+                // stock is the backed-up stock (ecapdb's triggers do not move it again while the rows are copied back)
+                Part01Db.Exec("insert into tblHostelItemCategories (CategoryId, CategoryName) values (@p0, @p1)", cat, "P6C" + sfx);
+                Part01Db.Exec("insert into tblHostelGeneralItems (ItemId, ItemName, CategoryId, CurrentStock) values (@p0, @p1, @p2, 30)", item, "P6 Rice " + sfx, cat);
+                Sql("CREATE DATABASE bk_hostel" + sfx);
+                Proc("uspP6CopyTables", "ecapdb", "bk_hostel" + sfx, "^tblhostel(generalitems|issues|issuedetails)$");
+                Sql("INSERT INTO master.tblBackups (BackupDb, SourceDb, DBPath) VALUES ('bk_hostel" + sfx + "', 'ecapdb', '/tmp/p6/hostel" + sfx + ".bak')");
+                Ok(new CAPStoresDAL().HostelItemsIssue(0, "06-Nov-2037", 'G', Part01Db.Tbl("IssueId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 20.0, 40.0)));
+                Assert.Equal(10, Part01Db.Int("select CurrentStock from tblHostelGeneralItems where ItemId=@p0", item));
+                Ok(new CAPAdminDAL().RestoreDatabase("/tmp/p6/hostel" + sfx + ".bak"));
+                Assert.Equal(30, Part01Db.Int("select CurrentStock from tblHostelGeneralItems where ItemId=@p0", item));
+                Assert.Equal(0, Part01Db.Int("select count(*) from tblHostelIssueDetails where ItemId=@p0", item));
             }
-            finally { Drop(scratch, "bk_college" + sfx, "bk_library" + sfx); }
+            finally
+            {
+                Part01Db.Exec("delete from tblHostelIssues where IssueId in (select IssueId from tblHostelIssueDetails where ItemId=@p0)", item);
+                Part01Db.Exec("delete from tblHostelGeneralItems where ItemId=@p0", item);
+                Part01Db.Exec("delete from tblHostelItemCategories where CategoryId=@p0", cat);
+                Drop(scratch, "bk_college" + sfx, "bk_library" + sfx, "bk_hostel" + sfx);
+            }
         }
 
         [Fact]

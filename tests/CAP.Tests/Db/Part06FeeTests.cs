@@ -62,6 +62,10 @@ namespace CAP.Tests
             Assert.Equal(10000.0, due); Assert.Equal(roll, rs.Tables[0].Rows[0]["ReceivedFrom"]);
             string html = new General().ReceiptOnWhitePaper(null, receipt, "10-Oct-2023");
             foreach (string s in new[] { roll, "Course Fee " + f.Sfx, "30000.00", "DD No:" + dd, "Due Amount:&nbsp;10000.00", "first term" }) Assert.Contains(s, html);
+            // printed from the site with the search's own result handed over, as the receipts screen does
+            html = new System.Net.WebClient().DownloadString("http://127.0.0.1:8080/ajax/call.ashx?method=ReceiptOnWhitePaper&DsReceiptDetails=CAPAdminDAL.SearchReceipts&ReceiptNo="
+                + receipt + "&ReceiptDate=10-Oct-2023&FromDate=10-Oct-2023&ToDate=");
+            foreach (string s in new[] { roll, "Course Fee " + f.Sfx, "30000.00", "DD No:" + dd, "first term" }) Assert.Contains(s, html);
             Assert.False(Part01Db.Has(dal.SearchReceipts("", "11-Oct-2023", "", out due).Tables[0], "ReceiptNo", receipt));
             Assert.True(Part01Db.Has(dal.SearchReceipts("", "01-Oct-2023", "31-Oct-2023", out due).Tables[0], "ReceiptNo", receipt));
 
@@ -92,7 +96,7 @@ namespace CAP.Tests
             string roll, ar = "AR" + f.Sfx, vr = "VR" + f.Sfx, today = DateTime.Today.ToString("dd-MMM-yyyy");
             int sid = f.Student("X1", out roll);
             string receipt = ChargeAndPay(ft, rev, roll, "12-Oct-2023", "CA", "");
-            Func<double> balance = () => Dbl(Part01Db.Scalar("select Amount - AmountPaid from tblFeesDues where StudentId=@p0 and RevenueId=@p1", sid, rev));
+            Func<double> balance = () => Dbl(Part01Db.Scalar("select BalanceAmount from tblFeesDues where StudentId=@p0 and RevenueId=@p1", sid, rev));
             DataRow line = dal.GetAccountTransactions('R', "12-Oct-2023", "12-Oct-2023", roll, "").Select().Single();
             int slno = Int(line["SlNo"]);
             Assert.Equal("F", line["TransTableType"]);

@@ -53,8 +53,8 @@ namespace CAP.Tests
             Part01Db.Exec("insert into tblStudentFeedback values (@p0, @p1, 1)", serial, qid);
 
             DataSet cls = dal.GetClassFeedback(f.C, f.B, f.S, 1, 1);
-            Assert.Equal(1, Int(Part01Db.Row(cls.Tables[0], "EmployeeId", emp)["NoOfStudents"]));
-            Assert.Equal(1, Int(cls.Tables[3].Select("QuestionId=" + qid + " and GradeId=1")[0]["NoOfStudents"]));
+            Assert.Equal(1, Int(Part01Db.Row(cls.Tables[0], "EmployeeId", emp)["NoOfPosted"]));
+            Assert.Equal(4, Int(cls.Tables[3].Select("EmployeeId=" + emp + " and QuestionId=" + qid)[0]["NoOfPoints"]));
             Assert.Equal(100.0, Dbl(Part01Db.Row(dal.GetFeedbackByDepartment(f.D, 1), "EmployeeId", emp)["Percentage"]));
             DataTable list = dal.GetFeedbackStudentsList(f.B, f.S, 1, 1);
             Assert.Equal("Posted", Part01Db.Row(list, "RollNo", r1)["Status"]);
@@ -67,7 +67,23 @@ namespace CAP.Tests
             Assert.True(Part01Db.Has(dal.GetFeedbackActivities(), "ActivityId", act));
             Assert.Equal(3, dal.GetStudentFeedback(emp, subject, 1, 1, out posted).Tables.Count); Assert.Equal(1, posted);
             string html = new General().ShowFeedbackReport(emp, subject, 1, 1, 0, 'S');
-            Assert.Contains(q, html); Assert.Contains("Excellent", html);
+            Assert.Contains(q, html); Assert.Contains("Excellent:4", html); Assert.DoesNotContain("Sports " + f.Sfx, html);
+            // the class's feedback as the detailed and group reports read it (an Excellent is 100%; the activity is not a faculty question)
+            cls = dal.GetClassFeedback(f.C, f.B, f.S, 1, 1);
+            General.FeedbackMaxPoints = Convert.ToInt32(dal.GetGradeList().Compute("MAX(GradePoints)", ""));   // as site/Global.asax sets it
+            html = new General().GenerateDetailedFeedbackReport(cls, "") + new General().GenerateGroupFeedbackReport(cls, "");
+            Assert.Contains(q, html); Assert.DoesNotContain("Sports " + f.Sfx, html); Assert.DoesNotContain("style24", html);
+            Assert.Contains("100</td><td class='cellBorder'>Excellent</td>", html);
+            Assert.Contains(Part01Db.Scalar("select DepartmentName from tblDepartments where DepartmentId=@p0", f.D) + "</td><td class='cellBorder' align='right'>100</td>", html);
+            // a feedback posted by roll number goes into the term whose window is open today, once a term
+            string del = "delete from tblfeedbacksettings where branchid=" + f.B + " and semesterid=" + f.S;
+            f.Cleanup.Insert(0, del);
+            Ok(dal.SaveFeedbackSettings(del, Tbl("BranchId:int,SemesterId:int,Term:int,FromDate,ToDate", new object[] { f.B, f.S, 1, "01-Jan-2020",
+                DateTime.Today.AddDays(1).ToString("dd-MMM-yyyy") }), f.S.ToString()));
+            DataTable answers = Tbl("SerialNo:int,QuestionId:int,GradeId:int", new object[] { 0, qid, 2 });
+            Ok(dal.InsertStudentFeedback(r2, emp, subject, answers));
+            Assert.Contains("already given", dal.InsertStudentFeedback(r2, emp, subject, answers));
+            Assert.Equal(1, Int(Part01Db.Scalar("select TermId from tblStudentFeedbackMaster where RollNo=@p0", r2)));
         }
 
         [Fact]

@@ -70,7 +70,9 @@ namespace CAP.Tests
             Assert.Equal("", dal.SaveStudentMarks(a, 11, 2031, 'M', 'R', table, new[] { sub }, new[] { 22 }, new[] { 55 }, new[] { "3" }, new string[1], new[] { "P" }));
             Assert.Equal(55.0, Convert.ToDouble(Part01Db.Scalar("select Marks from " + table + " where StudentId=@p0 and MarksType='E'", a)));
             Assert.Equal(22.0, Convert.ToDouble(Part01Db.Scalar("select Marks from " + table + " where StudentId=@p0 and MarksType='I'", a)));
-            Assert.NotEqual("", dal.SaveStudentMarks(a, 11, 2031, 'M', 'R', table, new[] { 0 }, new[] { 1 }, new[] { 1 }, new[] { "3" }, new string[1], new[] { "P" }));
+            int w = f.Student("EX3");   // a save that fails on its second subject keeps none of its rows
+            Assert.Contains("No such subject", dal.SaveStudentMarks(w, 11, 2031, 'M', 'R', table, new[] { sub, 0 }, new[] { 1, 1 }, new[] { 60, 1 }, new[] { "3", "3" }, new string[2], new[] { "P", "P" }));
+            Assert.Equal(0, Part01Db.Int("select count(*) from " + table + " where StudentId=@p0", w));
             DataTable cr2 = Credits();
             cr2.Rows.Add(a, s1, 3, 9.5);
             Assert.Equal("", dal.UpdateCredits(table, cr2));

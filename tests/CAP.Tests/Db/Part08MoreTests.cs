@@ -229,7 +229,7 @@ namespace CAP.Tests
                 X("drop table if exists " + mt);
             }
 
-            int s = f.Student("K1"), bio = 700000000 + int.Parse(f.Sfx);
+            int s = f.Student("K2"), bio = 700000000 + int.Parse(f.Sfx);
             X("insert into tblStudentBioId (StudentId, BioId) values (@p0,@p1)", s, bio.ToString());
             X("insert into Checkinout (USERID, CHECKTIME, CHECKTYPE) values (@p0,'2024-03-11 09:05','I'),(@p0,'2024-03-11 16:30','O'),(@p0,'2024-03-13 09:00','I')", bio);
             try

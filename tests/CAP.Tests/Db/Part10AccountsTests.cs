@@ -322,19 +322,25 @@ public class Part10AccountsTests : Part09T
         var dal = new CAPEmpDAL();
         try
         {
-            DataTable subs = Part01Db.Tbl("ID:i,LeaveSlno:i,ClassDate:t,Period:i,SubjectId:i,EmployeeId:i,Status", 0, 0, new DateTime(2024, 3, 4), 2, DBNull.Value, b, "P");
+            DataTable subs = Part01Db.Tbl("ID:i,LeaveSlno:i,ClassDate:t,Period:i,SubjectId:i,EmployeeId:i,Status", 0, 0, new DateTime(2024, 3, 4), 2, DBNull.Value, b, "P",
+                0, 0, new DateTime(2024, 3, 5), 3, DBNull.Value, b, "P");
             Ok(dal.InsertUpdateStaffLeave(0, a, lid, "04-Mar-2024", "05-Mar-2024", "", 'P', subs, "Fever " + o.Sfx, ""));
             int slno = Part01Db.Int("select SlNo from tblLeaveRequests where EmployeeId=@p0", a);
-            DataRow sub = One(dal.GetSubstituteFaculty(slno));
+            DataRow sub = Row(dal.GetSubstituteFaculty(slno), "Period", 2);
             Eq("Gopi " + o.Sfx, sub["EmployeeName"].ToString());
             Eq("04-Mar-2024", sub["ClassDate"].ToString());
+            // the substitute accepts one class: the substitute's requests and the requests report see the same store
+            var admin = new CAPAdminDAL();
+            Ok(dal.LeaveRequestAccept(new[] { I(sub["ID"]) }, new[] { 0 }));
+            Eq("05-Mar-2024", One(admin.showSubstituteRequests(b))["ClassDate"].ToString());
+            Eq("Accepted,Pending", string.Join(",", admin.showSubstituteRequests(0, "01-Mar-2024", "31-Mar-2024", -1, a).Tables[0].Rows.Cast<DataRow>().Select(r => r["Status"])));
             char by; string err;
             DataRow p = Row(dal.ShowPendingLeavesToApprove(b, out by, out err), "SlNo", slno);
             Eq("", err);
             Eq(2.0, Convert.ToDouble(p["NoOfDays"]));
             Ok(dal.SavePendingLeaveStatus(new[] { "update tblLeaveRequests set Status='Approved' where SlNo=" + slno }, new[] { slno }));
             Assert.False(Has(dal.ShowPendingLeavesToApprove(b, out by, out err), "SlNo", slno));
-            Eq("A", One(dal.GetSubstituteFaculty(slno))["Status"].ToString());
+            Eq("A,A", string.Join(",", dal.GetSubstituteFaculty(slno).Rows.Cast<DataRow>().Select(r => r["Status"])));
         }
         finally { CleanLeaves(lid, a, b); }
     }

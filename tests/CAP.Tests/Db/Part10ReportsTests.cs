@@ -95,21 +95,22 @@ public class Part10ReportsTests : Part09T
         using var f = new Part10Staff();
         int emp = f.O.Employee("Mohan " + f.Sfx), shift = int.Parse(f.Sfx), cl = f.LeaveType("Casual");
         Part01Db.Exec("update tblEmployees set ShiftId=@p0 where EmployeeId=@p1", shift, emp);
-        for (int d = 0; d < 7; d++)
-            Part01Db.Exec("insert into tblStaffWorkingHours values (@p0, @p1, '09:00', '17:00', 10, 6)", shift, d);
-        foreach (string t in new[] { "2024-03-04 09:30:00", "2024-03-05 09:05:00", "2024-03-05 13:00:00", "2024-03-05 17:10:00" })
+        DataTable hours = Part01Db.Tbl("ShiftId:i,DayId:i,OnDutyTime,OffDutyTime,LateInAllowance:i,Duration:i");
+        for (int d = 0; d < 7; d++) hours.Rows.Add(shift, d, "09:00 AM", "05:00 PM", 10, 6);
+        Ok(new CAPAdminDAL().SaveStaffWorkingHours("delete from tblStaffWorkingHours where ShiftId=" + shift, hours));
+        foreach (string t in new[] { "2024-03-04 09:30:00", "2024-03-05 09:05:00", "2024-03-05 13:00:00", "2024-03-05 17:10:00", "2024-03-07 09:00:00", "2024-03-07 16:00:00" })
             Part01Db.Exec("insert into Checkinout (USERID, CHECKTIME) values (@p0, @p1)", emp, t);
         Ok(new CAPEmpDAL().InsertUpdateStaffLeave(0, emp, cl, "06-Mar-2024", "06-Mar-2024", "", 'A', null, "Errand", ""));
 
-        string html = new General().GenerateStaffAttendanceRegistr(emp, 0, "Mohan " + f.Sfx, "04/03/2024", "07/03/2024");
-        Assert.Contains("STAFF REGISTER (04/03/2024 To 07/03/2024 )", html);
+        string html = new General().GenerateStaffAttendanceRegistr(emp, 0, "Mohan " + f.Sfx, "04/03/2024", "08/03/2024");
+        Assert.Contains("STAFF REGISTER (04/03/2024 To 08/03/2024 )", html);
         Assert.Contains("05/03/2024 Tuesday</td><td class='cellBorder' align='center'>09:00 AM to 05:00 PM</td><td  class='cellBorder'>09:05:00</td>" +
             "<td  class='cellBorder'>05:10:00</td><td class='cellBorder'>08:05</td><td class='cellBorder'>09:05:00 AM, 01:00:00 PM, 05:10:00 PM&nbsp;</td>" +
             "<td  align='center' class='cellBorder'>Present (P)</td>", html);
         Assert.Contains("<td style='color:Red' class='cellBorder'>09:30:00</td>", html);
         Assert.Contains("Single Mark", html);
         Assert.Contains("bgcolor='lightblue'>C" + f.Sfx, html);
-        Assert.Contains("07/03/2024 Thursday", html);
+        Assert.Contains("<td style='color:Blue' class='cellBorder'>04:00:00</td>", html);
         Assert.Contains("Absent (A)", html);
         Assert.DoesNotContain("Please set shift", html);
     }

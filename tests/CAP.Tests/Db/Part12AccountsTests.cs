@@ -78,8 +78,12 @@ namespace CAP.Tests
                 Assert.Equal("P12 Shop", r["PaidTo"].ToString());
                 Assert.Equal("", dal.UpdateIssuedCheques(slNo));
 
+                // an earlier receipt of the revenue head of the same number is no part of this head's opening
+                Exec("insert into tblAccReceipts (RevenueId, Amount, DOP, Narration) values (@p0, 750, '2031-02-01', @p1)", id, name);
+                Exec("insert into tblAccReceiptDetails (SlNo, RevenueId, Amount) select SlNo, RevenueId, 750 from tblAccReceipts where Narration=@p0", name);
                 DataSet ds = dal.GetProfitAndLoss(id, "01-Mar-2031", "31-Mar-2031");
                 Assert.True(Has(ds.Tables[1], "Amount", 75));
+                Assert.Equal(0d, Convert.ToDouble(Row(ds.Tables[2], "HeadId", id)["OPBalAmount"]));
                 Assert.StartsWith("Can't be deleted as it is using by other tables", dal.DeleteAccExpenditureHead(id));
                 Exec("delete from tblAccExpenditures where SlNo=@p0", slNo);
                 Assert.Equal("", dal.DeleteAccExpenditureHead(id));
@@ -87,6 +91,7 @@ namespace CAP.Tests
             finally
             {
                 Exec("delete from tblAccExpenditures where SlNo=@p0", slNo);
+                Exec("delete from tblAccReceipts where Narration=@p0", name);
                 Exec("delete from tblExpenditureHeads where ExpenditureName=@p0", name);
             }
         }

@@ -87,6 +87,12 @@ namespace CAP.Tests
                 var rec2 = Tbl("ReceiptID:i,ItemId:i,Quantity:i,Rate:d", 0, st.Item, 4, 12.5);
                 Assert.Equal("", dal.InsertUpdateDeptReceipts(0, poId, "C" + st.S, "12-Jun-2037", "DC2", "12-Jun-2037", rec2, 'D', 50, 0));
                 Assert.Equal(10, I(Row(dal.GetPurchaseOrderDetails(poId), "ItemId", st.Item)["Received"]));
+                // the goods received are in the stock an indent's issue takes from; the indent names the stores item
+                Assert.Equal("", dal.InsertUpdateIndent(0, st.Cat, st.Sub, 'G', st.Dept, "15-Jun-2037", Tbl("IndentId:i,ItemId:i,Quantity:i,IssuedQuantity:i,Remarks", 0, st.Item, 8, 0, "")));
+                int indent = Int("select IndentId from tblIndentsDetails where ItemId=@p0", st.Item);
+                Assert.Equal("P12 Item " + st.S, Row(dal.GetIndentDetails(indent), "ItemId", st.Item)["ItemName"]);
+                Assert.Equal("", dal.IssuesToDepartment(indent, st.Item.ToString(), "8", ""));
+                Assert.Equal(2d, Convert.ToDouble(Row(dal.getItemWiseStock(st.Item), "ItemId", st.Item)["Stock"]));
 
                 Assert.StartsWith(InUse, dal.DeleteSupplier(supId));
                 Assert.StartsWith(InUse, dal.DeletePurchaseOrder(poId));
@@ -121,6 +127,9 @@ namespace CAP.Tests
 
                 Assert.StartsWith("Quantity not available", dal.IssuesToDepartment(indent, st.Item + ",", "3,", "first,"));
                 Assert.Equal("", dal.SaveStocks(st.Item, 10));
+                // all lines or none: 3 and 9 of a stock of 10 books nothing
+                Assert.StartsWith("Quantity not available", dal.IssuesToDepartment(indent, st.Item + "," + st.Item, "3,9", "a,b"));
+                Assert.Equal(0, Int("select count(*) from tblStoresIssues where ItemId=@p0", st.Item));
                 Assert.Equal("", dal.IssuesToDepartment(indent, st.Item + ",", "3,", "first,"));
                 Assert.Equal(7d, Convert.ToDouble(Row(dal.getItemWiseStock(st.Item), "ItemId", st.Item)["Stock"]));
                 Assert.True(Has(dal.GetIssuesByDeptAndItem(st.Dept, st.Cat, 0, st.Item, today, today), "IndentId", indent));
@@ -310,6 +319,7 @@ namespace CAP.Tests
         }
     }
 
+    [Collection("Part11")]
     public class Part12HostelJobsTests
     {
         internal static int Free(string table, string col) => Int("select min(v.n) from (select 100 n union all select " + col + " + 1 from " + table + " where " + col +
@@ -402,6 +412,7 @@ namespace CAP.Tests
                 ds = dal.GetIngrediantIssues((short)item, from, to);
                 Assert.True(Has(ds.Tables[0], "IssueId", iid));
                 Assert.Equal(800d, Convert.ToDouble(Row(ds.Tables[1], "ItemId", item)["Amount"]));
+                Assert.StartsWith("Quantity not available", dal.HostelItemsIssue(0, "07-Nov-2037", 'G', Tbl("IssueId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 31.0, 40.0)));
                 r = Row(dal.GetHostelGeneralItemsToIssue(cat), "ItemId", item);
                 Assert.Equal(new[] { 50d, 20d, 30d }, new[] { r["Received"], r["Issued"], r["CurrentStock"] }.Select(Convert.ToDouble));
 
