@@ -23,7 +23,7 @@ public class AdmissionRegister : IHttpHandler, IRequiresSessionState
         int year = int.Parse(request["Year"]);
         DataTable register = new NsCAPDAL.CAPAdminDAL().GetAdmissionRegister(int.Parse(request["CourseId"] ?? "0"),
             int.Parse(request["BranchId"] ?? "0"), year, request["EntryType"] ?? "").Tables[0];
-        context.Session["arreporthead"] = General.CollegeName;
+        context.Session["arreporthead"] = General.CollegeName ?? "";
 
         context.Response.ContentType = "application/pdf";
         Document document = new Document(PageSize.A3.Rotate(), 29.2F, 29.2F, 70, 30);

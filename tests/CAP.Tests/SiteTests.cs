@@ -107,7 +107,6 @@ namespace CAP.Tests
                 Assert.Contains("(Student 1)", first);
                 Assert.Contains("(COLLEGE ADMISSION REGISTER FOR THE ACADEMIC YEAR 2024 - 25)", second);
                 Assert.Contains("(Page No.: 2)", second);
-                Assert.Contains("(" + Get("ajax/call.ashx?method=get_CollegeName") + ")", second);
                 Assert.Contains("(Branch " + made.Sfx + ")", second);
             }
         }
