@@ -182,10 +182,10 @@ BEGIN
 END//
 DROP TRIGGER IF EXISTS trgP8PeriodsInsert//
 CREATE TRIGGER trgP8PeriodsInsert BEFORE INSERT ON tblPeriods FOR EACH ROW
-  SET NEW.StartTime = fnP8Time(NEW.StartTime), NEW.EndTime = fnP8Time(NEW.EndTime)//
+  SET NEW.StartTime = IF(@capRestoring IS NULL, fnP8Time(NEW.StartTime), NEW.StartTime), NEW.EndTime = IF(@capRestoring IS NULL, fnP8Time(NEW.EndTime), NEW.EndTime)//
 DROP TRIGGER IF EXISTS trgP8PeriodsUpdate//
 CREATE TRIGGER trgP8PeriodsUpdate BEFORE UPDATE ON tblPeriods FOR EACH ROW
-  SET NEW.StartTime = fnP8Time(NEW.StartTime), NEW.EndTime = fnP8Time(NEW.EndTime)//
+  SET NEW.StartTime = IF(@capRestoring IS NULL, fnP8Time(NEW.StartTime), NEW.StartTime), NEW.EndTime = IF(@capRestoring IS NULL, fnP8Time(NEW.EndTime), NEW.EndTime)//
 -- clears the periods of the years (comma list) of a branch (all the course's branches when 0) before the DAL writes them again; PeriodID: the next id
 DROP PROCEDURE IF EXISTS uspDeletePeriods//
 CREATE PROCEDURE uspDeletePeriods(IN p_CourseId INT, IN p_YearIds VARCHAR(50), OUT p_PeriodID INT, IN p_NoOfPeriods INT, IN p_BranchId INT)
