@@ -124,7 +124,8 @@ public class AjaxCall : IHttpHandler, IRequiresSessionState
     // (whole numbers Int64, any fraction Double, true/false Boolean, else String), null as DBNull.
     static DataTable Rows(string json)
     {
-        JArray rows = JArray.Parse(json);
+        // dates stay text as sent (the procedures read the forms the pages write)
+        JArray rows = JArray.Load(new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None });
         var types = new System.Collections.Generic.Dictionary<string, Type>();
         var names = new System.Collections.Generic.List<string>();
         foreach (JProperty cell in rows.Children<JObject>().SelectMany(row => row.Properties()))
