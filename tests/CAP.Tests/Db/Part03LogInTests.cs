@@ -124,8 +124,8 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string tag = Part01Db.Suffix();
             // the seeded Staff module and its screens; a new level is given two of them as the permissions screen hands them over
-            int module = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("LeaveRequest.aspx").Rows[0]["ModuleId"]);
-            int open = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("LeaveRequest.aspx").Rows[0]["ScreenId"]);
+            DataRow leave = dal.GetScreenDetailsByLinkPage("LeaveRequest.aspx").Rows[0];
+            int module = Convert.ToInt32(leave["ModuleId"]), open = Convert.ToInt32(leave["ScreenId"]);
             int view = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("ViewPendingLeaves.aspx").Rows[0]["ScreenId"]);
             int all = dal.GetUserScreensByModule(1, module).Rows.Count;
             Assert.True(all >= 6);
