@@ -208,7 +208,7 @@ public partial class General
 
                                 double np1 = 0;
 
-                                if (noOfDaysPaid > 0)
+                                if (noOfDaysPaid > 0 || dtDeductions.Rows[j][1].ToString() == "LOP")
                                 {
                                    np1 = Convert.ToDouble(dtDeductions.Rows[j][2].ToString());
                                 }
