@@ -133,9 +133,9 @@ public partial class General
                                         string disSub = drSub[0]["ShortForm"].ToString();
                                         // Lab subjects ("L") show one entry per batch that has a
                                         // slot in this period, separated by a backslash. The short
-                                        // form is always looked up from the first slot's
-                                        // SubjectId, not from the matching batch's own row, so
-                                        // every batch shows the same short form. When the last
+                                        // form is looked up from the SubjectId of the matching
+                                        // batch's own slot, so each batch shows its own short
+                                        // form. When the last
                                         // batch has no slot, the text ends with a trailing
                                         // separator.
                                         if (drSub[0]["SubjectType"].ToString() == "L")
@@ -151,7 +151,7 @@ public partial class General
                                                     // This filter has no quotes around the value, unlike
                                                     // the lookup above, so it matches only when
                                                     // SubjectId can be compared as a number.
-                                                    drSub = dtSubjects.Select("SubjectId=" + drArr[0]["SubjectId"].ToString());
+                                                    drSub = dtSubjects.Select("SubjectId=" + drSub[0]["SubjectId"].ToString());
                                                     if (drSub.Length > 0)
                                                     {
                                                         disSub += drSub[0]["ShortForm"].ToString();
