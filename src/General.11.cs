@@ -477,7 +477,7 @@ public partial class General
                                             studentHeldRows = dtHeldCounts.Select("subjectid=" + sRow1["subjectid"].ToString() + " and (batchid=0 or batchid=" + sRow["batchid"].ToString() + ")");
                                             foreach (DataRow heldrow in studentHeldRows)
                                             {
-                                                heldcount = Convert.ToDouble(heldrow["HeldCount"]);
+                                                heldcount += Convert.ToDouble(heldrow["HeldCount"]);
                                             }
                                         }
 
