@@ -568,7 +568,7 @@ public partial class General
 
                                             foreach (DataRow drRow2 in drStudClassHelds)
                                             {
-                                                regSubjectHelds = Convert.ToDouble(drRow2["HeldCount"]);
+                                                regSubjectHelds += Convert.ToDouble(drRow2["HeldCount"]);
                                             }
                                         }
                                         StudentsubjectHelds += regSubjectHelds;
