@@ -318,9 +318,8 @@ public partial class General
                             if (drTemp.Length > 0)
                             {
 
-                                // Only the first matching row's HeldCount is shown here, with no
-                                // summing across rows.
-                                str.Append("<td class='cellBorder'>" + drTemp[0]["HeldCount"].ToString() + "</td>");
+                                // The HeldCount of all matching rows is summed and shown here.
+                                str.Append("<td class='cellBorder'>" + drTemp.Sum(r => Convert.ToDouble(r["HeldCount"])) + "</td>");
                                 // A missing attendance row is shown as 0 present whenever held
                                 // rows exist.
                                 if (drTemp1.Length > 0)
@@ -441,7 +440,7 @@ public partial class General
                             if (drTemp.Length > 0)
                             {
 
-                                str.Append("<td class='cellBorder'>" + drTemp[0]["HeldCount"].ToString() + "</td>");
+                                str.Append("<td class='cellBorder'>" + drTemp.Sum(r => Convert.ToDouble(r["HeldCount"])) + "</td>");
                                 if (drTemp1.Length > 0)
                                 {
                                     str.Append("<td class='cellBorder'>" + drTemp1[0]["AttendCount"].ToString() + "</td>");
@@ -490,7 +489,7 @@ public partial class General
     }
     /// <summary>
     /// Builds the monthly report. A first query over the given range yields each student's month
-    /// figures. A second query with empty dates yields the cumulative percentage, and the two are
+    /// figures. A second query from the earliest date to the month's end yields the cumulative percentage, and the two are
     /// joined by roll number.
     /// </summary>
     public string ShowJNTUAClassAttendance(int CourseId, int BranchId, int SemesterId, int SectionId,
@@ -591,11 +590,11 @@ public partial class General
 
                     }
 
-                    // Clearing both bounds before the second query gives the cumulative figures.
-                    // This overwrites the Dates array, so the month range is no longer available
-                    // after this point.
-                    Dates[0] = string.Empty;
-                    Dates[1] = string.Empty;
+                    // Moving the start bound back to the earliest date before the second query gives
+                    // the cumulative figures up to the end of the reporting month (GetClassAttendance
+                    // sends the end bound only with a start bound). This overwrites Dates[0], so the
+                    // month start is no longer available after this point.
+                    Dates[0] = "01-Jan-1900";
                     ds = objDal.GetClassAttendance(CourseId, BranchId, SemesterId, SectionId, Dates[0], Dates[1]);
                     if (ds != null)
                     {
