@@ -271,7 +271,7 @@ public partial class General
         DataTable dtStudAttenDet = DsTables.Tables[4];
         // If the first subject row has a null ElectiveId, the conversion yields 0 and the student
         // filter below matches ElectiveId=0.
-        int electiveId = Convert.ToInt16( dtClassSub.Rows[0]["ElectiveId"]);
+        int electiveId = (dtClassSub.Rows[0]["ElectiveId"] == DBNull.Value) ? 0 : Convert.ToInt16( dtClassSub.Rows[0]["ElectiveId"]);
         if (dtStudent.Rows.Count > 0)
         {
             sb.Append("<center><div  style='width:800px;background-color:White' " + ((IncludeReportId) ? "id='tblReport'" : "") + ">");
@@ -313,15 +313,16 @@ public partial class General
             {
                 sb.Append("<td class='cellBorder'>" + HttpUtility.HtmlEncode(dr["ShortName"].ToString()) + "</td>");
             }
-            sb.Append("<td class='cellBorder'>%</td>");
+            sb.Append("<td class='cellBorder'>TOTAL</td><td class='cellBorder'>%</td>");
             sb.Append("</tr>");
             int k = 1;
             // tot sums class-held counts over all subject columns. It is the denominator for
             // students without personal held rows. Example: 20 + 30 + 10 gives 60.
             int tot = 0;
             DataRow[] drCTK=null;
-            // This row of class-held counts has no label cells and is not wrapped in its own
-            // opening row tag. It follows straight after the header row.
+            // This row of class-held counts has one blank label cell spanning the first three
+            // columns. It follows straight after the header row.
+            sb.Append("<tr class='reportHeading2WithBackground'><td align='left' colspan='3' class='cellBorder'>&nbsp;</td>");
             foreach (DataRow dr in dtClassSub.Rows)
             {
                 drCTK = dtClassTotal.Select("SubjectId=" + dr["SubjectId"].ToString());
@@ -335,7 +336,7 @@ public partial class General
                     sb.Append("<td class='cellBorder'>0</td>");
                 }
             }
-            sb.Append("<td class='cellBorder'>&nbsp;</td>");
+            sb.Append("<td class='cellBorder'>" + tot + "</td><td class='cellBorder'>&nbsp;</td>");
             sb.Append("</tr>");
             DataRow[] drStu = dtStudent.Select("ElectiveId=" + electiveId);
             foreach (DataRow dr in drStu)
@@ -351,8 +352,8 @@ public partial class General
                 double totalpresent = 0;
                 DataRow[] drClAttnd = null;
                 double classheld = 0; int attend = 0;
-                // Per-subject attendance is summed only. Unlike the area report, no per-subject
-                // cells are written for students, only the total and the %.
+                // Per-subject attendance is written to its own cell, as in the area report, and
+                // summed for the total and the %.
                 foreach (DataRow drSub in dtClassSub.Rows)
                 {
                     if (isChange)
@@ -374,6 +375,14 @@ public partial class General
                         attend = Convert.ToInt16(drClAttnd[0]["AttendCount"]);
                     }
                     totalpresent += Convert.ToDouble(attend);
+                    if (!isChange)
+                    {
+                        sb.Append("<td class='cellBorder'>" + attend + "</td>");
+                    }
+                    else
+                    {
+                        sb.Append("<td class='cellBorder' nowrap='nowrap'>" + attend + "\\" + classheld + "</td>");
+                    }
                 }
                 // In personal-held mode the total shows attended\held. Otherwise it shows attended
                 // only, against the class total.
@@ -441,7 +450,7 @@ public partial class General
         studentid = Convert.ToInt32(dr["StudentId"]);
         // The student's ElectiveId selects the elective subjects listed after the common ones. A
         // null value becomes 0.
-        int electiveId = Convert.ToInt16( dr["ElectiveId"]);
+        int electiveId = (dr["ElectiveId"] == DBNull.Value) ? 0 : Convert.ToInt16( dr["ElectiveId"]);
         if (IsShowStudentDetails)
         {
             sb.Append("<tr><td>");
@@ -613,7 +622,7 @@ public partial class General
         int electiveId = 0;
         DataRow dr = dtStudent.Rows[0];
         studentid = Convert.ToInt32(dr["StudentId"]);
-        electiveId = Convert.ToInt16(dr["ElectiveId"]);
+        electiveId = (dr["ElectiveId"] == DBNull.Value) ? 0 : Convert.ToInt16(dr["ElectiveId"]);
         if (IsShowStudentDetails)
         {
             sb.Append("<tr><td>");
