@@ -67,7 +67,7 @@ public partial class General
                 noOfDaysHeld = 0;
                 if (dr["JoinDate"] != DBNull.Value)
                 {
-                    studentDRs = objAttendanceDetailDT.Select("DOAttendance>=" + dr["JoinDate"].ToString());
+                    studentDRs = objAttendanceDetailDT.Select("DOAttendance>=#" + Convert.ToDateTime(dr["JoinDate"]).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "#");
                     noOfDaysHeld = studentDRs.Length;
                 }
                 else
