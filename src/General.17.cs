@@ -36,7 +36,7 @@ public partial class General
 		}
 
 		DataSet DsTables = objDal.GetInternalMarks(CourseId, BranchId, SemesterId, Section, ExamIds,teacherid);
-		if (DsTables != null && DsTables.Tables.Count >= 4)
+		if (DsTables != null && DsTables.Tables.Count >= 5)
 		{
 			string[] ArrExamIds = (ExamIds).Split(',');
 			string[] ArrExamNames = (ExamNames).Split('|');
