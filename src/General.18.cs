@@ -444,6 +444,22 @@ public partial class General
                         }
                         sbReport.Append("</tr>");
                     }
+                    foreach (DataRow drStu in dtStudents.Rows)
+                    {
+                        double stuTotal = 0;
+                        foreach (DataRow drSub in dr_Theory)
+                        {
+                            for (int k = 0; k < ExamCount; k++)
+                            {
+                                DataRow[] drMk = dtLabExamMarks.Select("RollNo='" + drStu["RollNo"].ToString() + "' And ExamId=" + strExamIds[k] + " And SubjectId=" + drSub["SubjectId"].ToString());
+                                if (drMk.Length > 0 && drMk[0]["Marks"] != DBNull.Value && Convert.ToInt16(drMk[0]["Marks"]) > 0)
+                                {
+                                    stuTotal += Convert.ToInt16(drMk[0]["Marks"]);
+                                }
+                            }
+                        }
+                        drStu["TotalMarks"] = stuTotal;
+                    }
                     DataRow[] drStudents = null;
                     // SortingOrder is appended directly as the sort direction after TotalMarks.
                     // With an empty string, the order from the dataset is kept. Only students with
@@ -498,14 +514,14 @@ public partial class General
                                         else sbReport.Append("<td class='cellBorder'>&nbsp;</td>");
                                     }
                                     // The final column comes from dtInternalExamMarks, where -1
-                                    // means absent. If no row is found, no cell is written, so
-                                    // later cells in that student's row shift left.
+                                    // means absent. If no row is found, a blank cell is written.
                                     DataRow[] drTotal = dtInternalExamMarks.Select("RollNo='" + dr["RollNo"].ToString() + "' And SubjectId=" + dr1["SubjectId"].ToString());
                                     if (drTotal != null && drTotal.Length > 0)
                                     {
                                         sbReport.Append("<td class='cellBorder'>" + (drTotal[0]["Marks"].ToString() == "-1" ? "A" : drTotal[0]["Marks"].ToString()) + "</td>");
 
                                     }
+                                    else sbReport.Append("<td class='cellBorder'>&nbsp;</td>");
                                 }
                                 else//lab
                                 {
