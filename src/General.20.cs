@@ -516,7 +516,7 @@ public partial class General
                         sb.Append("<td align='center' class='cellBorder'>");
                         if (drMarks.Length > 0)
                         {
-                            if(Convert.ToDouble(drMarks[0]["marks"])<0)
+                            if(drMarks[0]["marks"] != DBNull.Value && Convert.ToDouble(drMarks[0]["marks"])<0)
                             {
                                 sb.Append("<span style='color:Red'>A</span>");
                             }
