@@ -585,7 +585,7 @@ public partial class General
                     }
                     //see best marks for exams at this pt
                     if (dsAcadamicCalander.Tables[4].Rows.Count > 0)                    
-                        sb.Append("<td class='cellBorder'>" + Math.Round(Convert.ToDouble(ValidExamMarks / dsAcadamicCalander.Tables[4].Rows.Count), 0) + "</td>");
+                        sb.Append("<td class='cellBorder'>" + Math.Round(Convert.ToDouble(ValidExamMarks) / dsAcadamicCalander.Tables[4].Rows.Count, 0) + "</td>");
                     else
                         sb.Append("<td class='cellBorder'>&nbsp;</td>");
                 }
