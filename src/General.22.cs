@@ -213,15 +213,12 @@ using NsCAPDAL;
                                 {
                                     TotalAttend += 1;
                                     // A row in dtAttend for this date and period colours the cell
-                                    // yellow and is not added to TotalAbsent. Having no dtAttend
-                                    // row leaves the cell uncoloured and adds one to TotalAbsent.
+                                    // yellow and adds one to TotalAbsent. Having no dtAttend
+                                    // row leaves the cell uncoloured and is not added to TotalAbsent.
                                     selrows = dtAttend.Select("doa='" + CurrentDate + "' and period=" + i);
                                     if (selrows.Length > 0)
                                     {
                                         BgColor = "Yellow";
-                                    }
-                                    else
-                                    {
                                         TotalAbsent += 1;
                                     }
                                 }
@@ -230,7 +227,7 @@ using NsCAPDAL;
                             {
                                 BgColor = "Purple";
                             }
-                            mstr.Append("<td class='cellBorder' style='background-color:" + BgColor + "' align='center'>" + PeriodData + "</td>");
+                            mstr.Append("<td class='cellBorder' style='background-color:" + BgColor + "' align='center'>" + HttpUtility.HtmlEncode(PeriodData) + "</td>");
                         }
                     }
                     else
