@@ -407,7 +407,7 @@ public partial class General
                         stb.Append("<td>" + HttpUtility.HtmlEncode(dr["PreparedBy"].ToString()) + "</td>");
                         stb.Append("<td>" + HttpUtility.HtmlEncode(dr["UpdatedBy"].ToString()) + "</td>");
                         stb.Append("<td align='center'>");
-                        stb.Append("<span class='spanLink' onclick=\"_onViewClick(" + SubjectId + "," + dr["SessionId"].ToString() + ",'" + SubjectName + "')\">View</span>");
+                        stb.Append("<span class='spanLink' onclick=\"_onViewClick(" + SubjectId + "," + dr["SessionId"].ToString() + ",'" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(SubjectName)) + "')\">View</span>");
                         stb.Append("</td>");
                     }
                     else
