@@ -217,7 +217,7 @@ public partial class General
                         DataRow[] DRResult = DTResult.Select("EmployeeId=" + drEmp["EmployeeId"].ToString()
                         + " And SubjectId=" + drEmp["SubjectId"].ToString() + " And QuestionId=" + CategoryQuestionRow["QuestionId"].ToString());
                         double NoOfPoints = 0;
-                        if(DRResult.Length>0)
+                        if(DRResult.Length>0 && DRResult[0]["NoOfPoints"] != DBNull.Value)
                             NoOfPoints = Convert.ToDouble(DRResult[0]["NoOfPoints"]);
                         if (TotalNoOfStudents > 0)
                         {
