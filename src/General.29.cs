@@ -253,7 +253,7 @@ public partial class General
                         totalnetearnings = 0;
                         foreach (DataRow drearning in drearnings)
                         {
-                            DataRow[] drre = dtEarnings.Select("PayslipId=" + drpayslip["PayslipId"].ToString() + " And HeadName='" + drearning["HeadName"].ToString() + "'");
+                            DataRow[] drre = dtEarnings.Select("PayslipId=" + drpayslip["PayslipId"].ToString() + " And HeadName='" + drearning["HeadName"].ToString().Replace("'", "''") + "'");
 
                             outStr.Append("<td class='cellBorder' align='right'>&nbsp;");
                             if (drre.Length > 0)
@@ -274,7 +274,7 @@ public partial class General
                         totalnetdeductions = 0;
                         foreach (DataRow drdeduction in drdeductions)
                         {
-                            DataRow[] drre = dtEarnings.Select("PayslipId=" + drpayslip["PayslipId"].ToString() + " And HeadName='" + drdeduction["HeadName"].ToString() + "'");
+                            DataRow[] drre = dtEarnings.Select("PayslipId=" + drpayslip["PayslipId"].ToString() + " And HeadName='" + drdeduction["HeadName"].ToString().Replace("'", "''") + "'");
 
                             outStr.Append("<td class='cellBorder' align='right'>&nbsp;");
                             if (drre.Length > 0)
@@ -296,6 +296,7 @@ public partial class General
                         else
                         {
                             lopamount = totalnetearnings;
+                            totallopamount += lopamount;
                             totalnetdeductions = lopamount;
                         }
                         dblnetsalary += totalnetdeductions;
@@ -468,8 +469,8 @@ public partial class General
                         {
                             outStr.Append("<tr>");
                             outStr.Append("<td class='cellBorder'>" + k + "</td>");
-                            outStr.Append("<td align='left' class='cellBorder'>" + dra["achievedate"].ToString() + "</td>");
-                            outStr.Append("<td align='left' class='cellBorder'>" + dra["achievementdescription"].ToString() + "</td>");
+                            outStr.Append("<td align='left' class='cellBorder'>" + HttpUtility.HtmlEncode(dra["achievedate"].ToString()) + "</td>");
+                            outStr.Append("<td align='left' class='cellBorder'>" + HttpUtility.HtmlEncode(dra["achievementdescription"].ToString()) + "</td>");
                             outStr.Append("</tr>");
                             k++;
                         }
@@ -506,7 +507,7 @@ public partial class General
                             outStr.Append("<td class='cellBorder'>" + l + "</td>");
                             outStr.Append("<td align='left' class='cellBorder'>" + drb["researchtype"].ToString() + "</td>");
                             outStr.Append("<td align='left' class='cellBorder'>" + drb["researchdate"].ToString() + "</td>");
-                            outStr.Append("<td align='left' class='cellBorder'>" + drb["researchdescription"].ToString() + "</td>");
+                            outStr.Append("<td align='left' class='cellBorder'>" + HttpUtility.HtmlEncode(drb["researchdescription"].ToString()) + "</td>");
                             outStr.Append("</tr>");
                             l++;
                         }
