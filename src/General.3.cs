@@ -44,12 +44,11 @@ public partial class General
 
         if (drs != null && drs.Length > 0)
         {
-            // The credit total is replaced here, not added to. Once a type-"Z" subject exists,
-            // credits from ordinary subjects are discarded. Max marks, on the other hand, are
+            // The elective credits are added to the credit total, just as the max marks are
             // added. For example, with 2 electives at 3 credits and 40+60 marks each, credits
-            // become 6 and max marks grow by 200.
+            // grow by 6 and max marks grow by 200.
             int NOSubs = Convert.ToInt16(drs[0]["noofelectivesubjects"]);
-            Tottcredits = NOSubs * Convert.ToInt16(drs[0]["credits"]);
+            Tottcredits += NOSubs * Convert.ToInt16(drs[0]["credits"]);
 
             if (NOSubs > 0)
                 TotMMarks += NOSubs * (Convert.ToDouble(drs[0]["intmaxmarks"]) + Convert.ToDouble(drs[0]["extmaxmarks"]));
