@@ -145,7 +145,7 @@ public partial class General
                                         DateTime OffdutyTime = Convert.ToDateTime(drshift[0]["OffDutyTime"]);
                                         sDptPunch.Append(OffdutyTime.ToString("hh:mm tt") + "</td>");
                                         DataRow[] drEmpPunch = dtEmyCheckIn.Select("UserId='" + drEmployee1["Employeecode"].ToString() + "' And CheckDate='" + IndianDateFormat(dt) + "'", "CheckTime Asc");
-                                        DateTime datetoday = Convert.ToDateTime(dt.ToString("dd-MMM-yyyy ") + OndutyTime.ToString("hh:mm"));
+                                        DateTime datetoday = Convert.ToDateTime(dt.ToString("dd-MMM-yyyy ") + OndutyTime.ToString("HH:mm"));
                                         sDptPunch.Append(AttendanceRegisterProcess(drEmpPunch, datetoday, OffdutyTime));
 
                                     }
@@ -172,7 +172,7 @@ public partial class General
                                             DataRow[] drEmpCheckin = dtEmyCheckIn.Select("Userid='" + drEmployee1["Employeecode"].ToString() + "' And CheckDate='" + IndianDateFormat(dt) + "'");
                                             if (drEmpCheckin.Length > 1)
                                             {
-                                                int duration = (int)dtShift.Select("dayid=" + ((int)dt.DayOfWeek) + " and shiftid=" + drEmployee1["shiftid"].ToString())[0]["duration"];
+                                                int duration = drshift.Length > 0 ? (int)drshift[0]["duration"] : 0;
                                                 DateTime fpunch = DateTime.Parse(drEmpCheckin[0]["CheckTime"].ToString());
                                                 TimeSpan ts = DateTime.Parse(drEmpCheckin[(drEmpCheckin.Length - 1)]["CheckTime"].ToString()) - fpunch;
 
@@ -202,7 +202,7 @@ public partial class General
                                         DataRow[] drEmpCheckin = dtEmyCheckIn.Select("Userid='" + drEmployee1["Employeecode"].ToString() + "' And CheckDate='" + IndianDateFormat(dt) + "'");
                                         if (drEmpCheckin.Length > 1)
                                         {
-                                            int duration = (int)dtShift.Select("dayid=" + ((int)dt.DayOfWeek) + " and shiftid=" + drEmployee1["shiftid"].ToString())[0]["duration"];
+                                            int duration = drshift.Length > 0 ? (int)drshift[0]["duration"] : 0;
                                             DateTime fpunch = DateTime.Parse(drEmpCheckin[0]["CheckTime"].ToString());
                                             TimeSpan ts = DateTime.Parse(drEmpCheckin[(drEmpCheckin.Length - 1)]["CheckTime"].ToString()) - fpunch;
 
@@ -256,7 +256,10 @@ public partial class General
                                 else
                                 {
                                     if (IsAttendRegister[IsAttendRegisterI] == 'A')
-                                        break;
+                                    {
+                                        IsAttendRegisterI += 1;
+                                        continue;
+                                    }
 
                                     sDptPunch.Append("<tr>");
                                     sDptPunch.Append("<td class='cellBorder'>" + SlNo + "</td>");
@@ -270,7 +273,7 @@ public partial class General
                                     sDptPunch.Append("</tr>");
 
                                     IsAttendRegister[IsAttendRegisterI] = 'A';
-                                    break;
+                                    IsAttendRegisterI += 1;
                                 }
 
 
