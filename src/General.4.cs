@@ -572,8 +572,8 @@ public partial class General
             if (ShowAttendance)
             {
                 DataView dv1 = dtPerformance.DefaultView;
-                DataTable dtExams1 = dv1.ToTable(true, new string[] { "examid", "examname", "semesterid" });
-                DataTable dtSubjects1 = dv1.ToTable(true, new string[] { "semesterid", "subjectid", "shortform" });
+                DataTable dtExams1 = hasInternalData ? dv1.ToTable(true, new string[] { "examid", "examname", "semesterid" }) : null;
+                DataTable dtSubjects1 = hasInternalData ? dv1.ToTable(true, new string[] { "semesterid", "subjectid", "shortform" }) : null;
                 sb.Append("<br/>");
                 sb.Append("<table width='100%' border='0' cellpadding='2' cellspacing='0'>");
                 sb.Append("<tr class='reportHeading2'><td llign='left'>ATTENDANCE</td></tr>");
