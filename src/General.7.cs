@@ -545,9 +545,8 @@ public partial class General
             foreach (DataRow dr in dt.Rows)
             {
                 LocationName = dr["LocationName"].ToString();
-                // The id is converted to a 16-bit integer, so an id above 32767 throws an
-                // OverflowException here.
-                LocationId = Convert.ToInt16(dr["LocationId"]);
+                // The id is converted to a 32-bit integer, matching the int it is stored in.
+                LocationId = Convert.ToInt32(dr["LocationId"]);
                 sb.Append("<tr align='left'>");
                 sb.Append("<td>" + i + "</td>");
                 sb.Append("<td>" + HttpUtility.HtmlEncode(LocationName) + "</td>");
