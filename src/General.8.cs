@@ -151,23 +151,23 @@ public partial class General
                                 }
                             }
                             // yrTotal runs across heads, so the excess test compares this head's
-                            // payment with the year's payable so far, not with this head alone.
+                            // payment with this head's payable alone.
                             yrTotal = yrTotal + feeheadAmount;
-                            if (totalpaid > yrTotal)
+                            if (totalpaid > feeheadAmount)
                             {
-                                yrbal = yrbal + (totalpaid - yrTotal);
+                                yrbal = yrbal + (totalpaid - feeheadAmount);
                             }
                             sb.Append("<tr align='left'>");
                             sb.Append("<td class='cellBorder'>" + count + "</td>");
                             sb.Append("<td class='cellBorder'>" + HttpUtility.HtmlEncode(feeHeadName) + "</td>");
                             sb.Append("<td align='right' class='cellBorder'>" + string.Format("{0:0,0.00}", feeheadAmount) + "</td>");
-                            // These Substring calls assume at least one receipt line was added. If
-                            // every RefNo was already in the ledger, Paidamount is empty and
-                            // Substring throws. If a receipt has no match in dtReceiptsInfo, recNo
-                            // and recDate can also be empty.
-                            sb.Append("<td align='right' class='cellBorder'>" + Paidamount.Substring(0, Paidamount.Length - 2) + "</td>");
-                            sb.Append("<td class='cellBorder'>" + recNo.Substring(0, recNo.Length - 2) + "</td>");
-                            sb.Append("<td class='cellBorder'>" + recDate.Substring(0, recDate.Length - 2) + "</td>");
+                            // These Substring calls run only when a value was added. If every
+                            // RefNo was already in the ledger, Paidamount is empty and the cell is
+                            // left blank. If a receipt has no match in dtReceiptsInfo, recNo and
+                            // recDate can also be empty.
+                            sb.Append("<td align='right' class='cellBorder'>" + (Paidamount.Length >= 2 ? Paidamount.Substring(0, Paidamount.Length - 2) : "") + "</td>");
+                            sb.Append("<td class='cellBorder'>" + (recNo.Length >= 2 ? recNo.Substring(0, recNo.Length - 2) : "") + "</td>");
+                            sb.Append("<td class='cellBorder'>" + (recDate.Length >= 2 ? recDate.Substring(0, recDate.Length - 2) : "") + "</td>");
                             sb.Append("<td align='right' class='cellBorder'>" + (totalpaid < feeheadAmount ? string.Format("{0:0,0.00}", (feeheadAmount - totalpaid)) : "&nbsp;") + "</td>");
                             sb.Append("</tr>");
                         }
