@@ -574,10 +574,7 @@ public partial class General
                             drTmp["RollNo"] = dtMarks.Rows[0]["RollNo"];
                             dtTempRank.Rows.Add(drTmp);
                         }
-                        if (dtMarks.Rows.Count == 1)
-                        {
-                            return "";
-                        }
+                        return "";
                     }
                     else if (intCgpa < intStdCgpa)
                     {
@@ -595,10 +592,7 @@ public partial class General
                             drTmp["RollNo"] = dtMarks.Rows[0]["RollNo"];
                             dtTempRank.Rows.Add(drTmp);
                         }
-                        if (dtMarks.Rows.Count == 1)
-                        {
-                            return "";
-                        }
+                        return "";
                     }
 
                 }
@@ -606,6 +600,12 @@ public partial class General
                 intCgpa = intStdCgpa;
                 drMarkRank = drMarks;
             }
+        }
+        foreach (DataRow drLeft in dtMarks.Rows)
+        {
+            DataRow drTmp = dtTempRank.NewRow();
+            drTmp["RollNo"] = drLeft["RollNo"];
+            dtTempRank.Rows.Add(drTmp);
         }
         return "";
     }
