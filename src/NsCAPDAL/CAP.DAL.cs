@@ -149,7 +149,10 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     // The rollback undoes both the issue header and any copied detail rows.
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null)
+                    {
+                        tranCAP.Rollback();
+                    }
                     ErrorMessage = ex.Message;
                 }
             }
@@ -280,9 +283,8 @@ namespace NsCAPDAL
         {
             CmdCAP = new SqlCommand();
             AddParameter("@Mode", SqlDbType.Char, 1, 'D');
-            // The id is declared TinyInt here, but SmallInt in the insert/update call. That limits
-            // deletes to ids 0 to 255.
-            AddParameter("@EquipmentId", SqlDbType.TinyInt, 0, EquipmentId);
+            // The id is declared SmallInt here, as in the insert/update call.
+            AddParameter("@EquipmentId", SqlDbType.SmallInt, 0, EquipmentId);
             // The same procedure handles insert, update and delete, chosen by @Mode.
             SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateLabEquipment");
             return ErrorMessage;
@@ -404,7 +406,7 @@ namespace NsCAPDAL
         public string DeleteExperiment(int ExperimentId)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@ExperimentId", SqlDbType.TinyInt, 0, ExperimentId);
+            AddParameter("@ExperimentId", SqlDbType.SmallInt, 0, ExperimentId);
             SqlCommandExecution(CommandType.StoredProcedure, "uspDeleteExperiment");
             return ErrorMessage;
         }
