@@ -62,7 +62,10 @@ namespace NsCAPDAL
             catch (Exception Ex)
             {
                 ErrorMessage = Ex.Message;
-                tranCAP.Rollback();
+                if (tranCAP != null && tranCAP.Connection != null)
+                {
+                    tranCAP.Rollback();
+                }
             }
             finally
             {
@@ -169,7 +172,10 @@ namespace NsCAPDAL
             }
             catch(Exception Ex)
             {
-                tranCAP.Rollback();
+                if (tranCAP != null && tranCAP.Connection != null)
+                {
+                    tranCAP.Rollback();
+                }
                 ErrorMessage = Ex.Message;
             }
             finally
@@ -244,7 +250,7 @@ namespace NsCAPDAL
                 CmdCAP.ExecuteNonQuery();
                 if (CmdCAP.Parameters["@SerialNo"].Value != DBNull.Value)
                 {
-                    SerialNo = Convert.ToInt16(CmdCAP.Parameters["@SerialNo"].Value);
+                    SerialNo = Convert.ToInt32(CmdCAP.Parameters["@SerialNo"].Value);
                 }
                 foreach (DataRow DrSubjects in dtSubjects.Rows)
                 {
@@ -258,7 +264,10 @@ namespace NsCAPDAL
             }
             catch(Exception Ex)
             {
-                tranCAP.Rollback();
+                if (tranCAP != null && tranCAP.Connection != null)
+                {
+                    tranCAP.Rollback();
+                }
                 ErrorMessage = Ex.Message;
             }
             finally
