@@ -339,6 +339,8 @@ namespace NsCAPDAL
                     {
                         try
                         {
+                            tranCAP = null;
+
                             ConCAP.Open();
 
                             tranCAP = ConCAP.BeginTransaction();
@@ -438,7 +440,10 @@ namespace NsCAPDAL
                         }
                         catch (Exception Ex)
                         {
-                            tranCAP.Rollback();
+                            if (tranCAP != null)
+                            {
+                                tranCAP.Rollback();
+                            }
                             ErrorMessage = Ex.Message;
                         }
                     }
