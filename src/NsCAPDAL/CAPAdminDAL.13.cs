@@ -391,9 +391,11 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    // Rollback runs even when the failure came from Open, before BeginTransaction
-                    // assigned this call's transaction.
-                    tranCAP.Rollback();
+                    // Rollback runs only when this call's connection began the transaction.
+                    if (tranCAP != null && tranCAP.Connection == ConCAP)
+                    {
+                        tranCAP.Rollback();
+                    }
                     ErrorMessage = ex.Message;
                 }
             }
@@ -481,7 +483,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection == ConCAP)
+                    {
+                        tranCAP.Rollback();
+                    }
                     ErrorMessage = ex.Message;
                 }
             }
