@@ -370,6 +370,7 @@ namespace NsCAPDAL
         public string InsertFacultySpecialAssignments(int EmployeeId, string AssignmentDate, DataTable dtAssignments)
         {
             ErrorMessage = "";
+            tranCAP = null;
             using (ConCAP = new SqlConnection(this.ConStrng))
             {
                 try
@@ -394,7 +395,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = Ex.Message;
                 }
             }
