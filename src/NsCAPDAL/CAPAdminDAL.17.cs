@@ -83,7 +83,8 @@ namespace NsCAPDAL
             CmdCAP.Parameters["@EndPeriod"].Direction = ParameterDirection.Output;
             CmdCAP.CommandText = "uspGetEmployeeWorkOrder";
             SetToDataTable();
-            EndPeriod = int.Parse(CmdCAP.Parameters["@EndPeriod"].Value.ToString());
+            if (CmdCAP.Parameters["@EndPeriod"].Value != DBNull.Value)
+                EndPeriod = int.Parse(CmdCAP.Parameters["@EndPeriod"].Value.ToString());
             return dt;
         }
 
@@ -546,7 +547,7 @@ namespace NsCAPDAL
             }
             catch (Exception ex)
             {
-                if (tranCAP != null)
+                if (tranCAP != null && tranCAP.Connection != null)
                     tranCAP.Rollback();
                 ErrorMessage = ex.Message;
             }
