@@ -30,8 +30,8 @@ namespace NsCAPDAL
         {
             ErrMsg = "";
             CmdCAP = new SqlCommand();
-            // The id is sent as TinyInt, so it must fit in 0 to 255 or the call fails.
-            AddParameter("@ProjectId", SqlDbType.TinyInt, 0, projectId);
+            // The id is sent as Int, the same type used for project ids elsewhere.
+            AddParameter("@ProjectId", SqlDbType.Int, 0, projectId);
             AddParameter("@Mode", SqlDbType.Char, 1, 'D');
             CmdCAP.CommandText = "uspGetAcademicProjects";
             SetToDataTable();
@@ -43,6 +43,7 @@ namespace NsCAPDAL
         {
             ErrorMessage = string.Empty;
             CmdCAP = new SqlCommand();
+            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -97,7 +98,10 @@ namespace NsCAPDAL
                 {
                     // Any failure after BeginTransaction undoes the project row too; the message
                     // goes back to the caller instead of being thrown.
-                    tranCAP.Rollback();
+                    if (tranCAP != null)
+                    {
+                        tranCAP.Rollback();
+                    }
                     ErrorMessage = ex.Message;
                 }
             }
@@ -113,6 +117,7 @@ namespace NsCAPDAL
             ErrorMessage = string.Empty;
             ReturnId = 0;
             CmdCAP = new SqlCommand();
+            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -126,6 +131,7 @@ namespace NsCAPDAL
                     AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
                     AddParameter("@BranchId", SqlDbType.TinyInt, 0, BranchId);
                     AddParameter("@SemesterId", SqlDbType.TinyInt, 0, SemesterId);
+                    AddParameter("@SectionId", SqlDbType.TinyInt, 0, SectionId);
                     AddParameter("@GuideId", SqlDbType.SmallInt, 0, GuideId);
                     AddParameter("@Batch", SqlDbType.SmallInt, 0, BatchId);
                     AddParameter("@SubmitInLibrary", SqlDbType.Bit, 0, true);
@@ -162,7 +168,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null)
+                    {
+                        tranCAP.Rollback();
+                    }
                     ErrorMessage = ex.Message;
                 }
             }
@@ -682,6 +691,7 @@ namespace NsCAPDAL
             DataTable dtStudents, string RefNo)
         {
             ErrorMessage = "";
+            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -737,7 +747,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null)
+                    {
+                        tranCAP.Rollback();
+                    }
                     ErrorMessage = ex.Message;
                 }
             }
