@@ -432,6 +432,7 @@ namespace NsCAPDAL
         }
         public String ImportCommittedFees(DataTable DtFees)
         {
+            ErrorMessage = String.Empty;
             CmdCAP = new SqlCommand();
             CmdCAP.CommandType = CommandType.Text;
             using (ConCAP = new SqlConnection(ConStrng))
