@@ -353,8 +353,8 @@ namespace NsCAPDAL
         {
             ErrorMessage = "";
             // This local variable hides the ConStrng field, so library backup and restore use
-            // their own master connection instead of the class one.
-            string ConStrng = "Data Source=localhost;DataBase=master;uid=sa;pwd=secret";
+            // the master connection instead of the class one.
+            string ConStrng = conMaster;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 CmdCAP = new SqlCommand();
@@ -378,7 +378,7 @@ namespace NsCAPDAL
         public string LibraryDataRestore(string FilePath)
         {
             ErrorMessage = "";
-            string ConStrng = "Data Source=localhost;DataBase=master;uid=sa;pwd=secret";
+            string ConStrng = conMaster;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 CmdCAP = new SqlCommand();
