@@ -253,8 +253,12 @@ namespace NsCAPDAL
             {
                 AddParameter("@enddate", SqlDbType.VarChar, 11, ToDate);
             }
-            // Both dates must have been added above: indexing a parameter that is not in the
-            // collection throws, so an empty FromDate or ToDate fails here before any query runs.
+            // A date that was left out above is sent as null, so the procedure can still return
+            // the range it used.
+            if (!CmdCAP.Parameters.Contains("@startdate"))
+                CmdCAP.Parameters.Add("@startdate", SqlDbType.VarChar, 11).Value = DBNull.Value;
+            if (!CmdCAP.Parameters.Contains("@enddate"))
+                CmdCAP.Parameters.Add("@enddate", SqlDbType.VarChar, 11).Value = DBNull.Value;
             CmdCAP.Parameters["@startdate"].Direction = ParameterDirection.InputOutput;
             CmdCAP.Parameters["@enddate"].Direction = ParameterDirection.InputOutput;
             FillDataSet("uspGetAcademicRegisterTables_StudentWise");
@@ -382,9 +386,10 @@ namespace NsCAPDAL
             CmdCAP.Parameters["@ResId"].Direction = ParameterDirection.Output;
 
             SqlCommandExecution(CommandType.StoredProcedure, "uspSaveResources");
-            // Convert.ToInt16 throws OverflowException once the new id passes 32767, even though
-            // @ResId is an Int parameter.
-            ResId = Convert.ToInt16(CmdCAP.Parameters["@ResId"].Value);
+            // ResId stays 0 if the procedure leaves @ResId null, for example when the command
+            // fails.
+            if (CmdCAP.Parameters["@ResId"].Value != null && CmdCAP.Parameters["@ResId"].Value != DBNull.Value)
+                ResId = Convert.ToInt32(CmdCAP.Parameters["@ResId"].Value);
             return ErrorMessage;
         }
         /// <summary>
