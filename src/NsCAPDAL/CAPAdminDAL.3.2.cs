@@ -132,7 +132,8 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null)
+                        tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -239,7 +240,8 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null)
+                        tranCAP.Rollback();
                     ErrorMessage = e.Message;
                 }
             }
