@@ -124,7 +124,7 @@ namespace NsCAPDAL
                     int Sno = 0;
                     if (CmdCAP.Parameters["@SerialNo"].Value != DBNull.Value)
                     {
-                        Sno = Convert.ToInt16(CmdCAP.Parameters["@SerialNo"].Value);
+                        Sno = Convert.ToInt32(CmdCAP.Parameters["@SerialNo"].Value);
                     }
 
                     foreach (DataRow drFeedback in dtFeedback.Rows)
@@ -145,7 +145,8 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null)
+                        tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -228,7 +229,8 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null)
+                        tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
