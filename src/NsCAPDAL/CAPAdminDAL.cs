@@ -305,7 +305,8 @@ namespace NsCAPDAL {
                     tranCAP.Commit();
                 }
                 catch (Exception ex) {
-                    tranCAP.Rollback();
+                    if (tranCAP != null)
+                        tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
