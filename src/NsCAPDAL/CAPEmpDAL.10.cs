@@ -883,7 +883,7 @@ namespace NsCAPDAL
             AddParameter("@EID", SqlDbType.SmallInt, 0, employeeid);
             AddParameter("@UserLevel", SqlDbType.VarChar, 20, null);
             CmdEmp.Parameters["@UserLevel"].Direction = ParameterDirection.Output;
-            FillDataTable("uspGetEmployeesList");
+            FillDataSet("uspGetEmployeesList");
             userlevel = CmdEmp.Parameters["@UserLevel"].Value.ToString();
             return dsEmp;
         }
