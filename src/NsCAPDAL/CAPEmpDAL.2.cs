@@ -154,6 +154,7 @@ namespace NsCAPDAL
         {
             ErrorMessage = string.Empty;
             int EmployeeId;
+            tranEmp = null;
             using (ConEmp = new SqlConnection(ConStrng))
             {
                 try
@@ -178,7 +179,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    tranEmp.Rollback();
+                    if (tranEmp != null && tranEmp.Connection != null)
+                    {
+                        tranEmp.Rollback();
+                    }
                     ErrorMessage = Ex.Message;
                 }
             }
