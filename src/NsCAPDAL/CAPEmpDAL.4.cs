@@ -478,8 +478,8 @@ namespace NsCAPDAL
             else
                 AddParameter("@EmployeeId", SqlDbType.SmallInt, 0, Id);
            
-            // IssueId is sent as SmallInt, so it must not exceed 32767.
-            AddParameter("@IssueId", SqlDbType.SmallInt, 0, IssueId);
+            // IssueId is sent as Int, the same as in the other issue methods.
+            AddParameter("@IssueId", SqlDbType.Int, 0, IssueId);
             AddParameter("@AccNo", SqlDbType.VarChar, 10, AccNo);
             AddParameter("@ReplacementStatus", SqlDbType.Bit, 0, ReplacementStatus);
             AddParameter("@FineAmount", SqlDbType.SmallInt, 0, FineAmount);
