@@ -35,6 +35,8 @@ namespace NsCAPDAL
                 try
                 {
 
+                    tranEmp = null;
+
                     ConEmp.Open();
 
                     // The header insert and the detail bulk copy share one transaction, so an
@@ -80,7 +82,10 @@ namespace NsCAPDAL
                 {
                     // On any failure the message is returned instead of thrown; an empty string
                     // means success.
-                    tranEmp.Rollback();
+                    if (tranEmp != null)
+                    {
+                        tranEmp.Rollback();
+                    }
                     ErrorMessage = e.Message;
                 }
 
@@ -144,6 +149,8 @@ namespace NsCAPDAL
             {
                 try
                 {
+                    tranEmp = null;
+
                     ConEmp.Open();
 
                     tranEmp = ConEmp.BeginTransaction();
@@ -216,7 +223,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    tranEmp.Rollback();
+                    if (tranEmp != null)
+                    {
+                        tranEmp.Rollback();
+                    }
                     ErrorMessage = e.Message;
                 }
 
