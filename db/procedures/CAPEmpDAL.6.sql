@@ -398,7 +398,7 @@ END//
 -- a department's request for books (SerialNo 0: new; Mode D removes it); the books come as the DataSet's XML
 -- (<ReqDs><ReqTable><Title/><Author/><Publisher/><Edition/><NoOfCopies/></ReqTable>...)
 DROP PROCEDURE IF EXISTS uspSaveLibrayrRequisition//
-CREATE PROCEDURE uspSaveLibrayrRequisition(IN p_SerialNo INT, IN p_DeptId INT, IN p_EmployeeId INT, IN p_StrDetailsData VARCHAR(4000), IN p_Mode CHAR(1))
+CREATE PROCEDURE uspSaveLibrayrRequisition(IN p_SerialNo INT, IN p_DeptId INT, IN p_EmployeeId INT, IN p_StrDetailsData MEDIUMTEXT, IN p_Mode CHAR(1))
 BEGIN
   DECLARE v_Id INT DEFAULT IFNULL(p_SerialNo, 0);
   DECLARE n INT DEFAULT 1;

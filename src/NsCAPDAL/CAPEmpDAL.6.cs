@@ -435,7 +435,7 @@ namespace NsCAPDAL
                 AddParameter("@Coverage", SqlDbType.Char, 1, Coverage);
 
             CmdEmp.Parameters["@OpeningBalance"].Direction = ParameterDirection.Output;
-            FillDataTable("uspGetLibraryBudgetAndExpense");
+            FillDataSet("uspGetLibraryBudgetAndExpense");
             if (CmdEmp.Parameters["@OpeningBalance"].Value != DBNull.Value)
                 OpeningBalance = Convert.ToDouble(CmdEmp.Parameters["@OpeningBalance"].Value);
             return dsEmp;
@@ -630,9 +630,9 @@ namespace NsCAPDAL
             AddParameter("@SerialNo", SqlDbType.Int, 0, SerialNo);
             AddParameter("@DeptId", SqlDbType.TinyInt, 0, DepartmentId);
             AddParameter("@EmployeeId", SqlDbType.SmallInt, 0, EmployeeId);
-            // The whole requisition goes as one XML string. The parameter size is 4000, so larger
-            // detail tables need a larger size here.
-            AddParameter("@StrDetailsData", SqlDbType.VarChar, 4000, ds.GetXml());
+            // The whole requisition goes as one XML string. A size of -1 leaves the size to the
+            // value, so large detail tables are not cut short.
+            AddParameter("@StrDetailsData", SqlDbType.VarChar, -1, ds.GetXml());
             CmdEmp.CommandType = CommandType.StoredProcedure;
             CmdEmp.CommandText = "uspSaveLibrayrRequisition";            
             // The using block disposes the connection whether the commit succeeds or the catch
