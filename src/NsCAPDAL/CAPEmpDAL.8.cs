@@ -562,7 +562,7 @@ public partial class CAPEmpDAL
         public string DeleteEmployeeLeave(int LeaveId)
         {
             CmdEmp = new SqlCommand();
-            AddParameter("@LeaveId", SqlDbType.TinyInt, 0, LeaveId);
+            AddParameter("@LeaveId", SqlDbType.SmallInt, 0, LeaveId);
             SqlCommandExecution(CommandType.StoredProcedure, "uspDeleteStaffLeave");
             return ErrorMessage;
         }
