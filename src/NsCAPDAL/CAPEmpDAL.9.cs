@@ -22,6 +22,7 @@ namespace NsCAPDAL
 
             ErrorMessage = "";
             int PayslipID = 0;
+            tranEmp = null;
             // The command is created before the connection exists. It is bound to the connection
             // and the transaction once they open, so that the delete, every save and every bulk
             // copy take part in the same transaction.
@@ -153,7 +154,10 @@ namespace NsCAPDAL
 
                     // Any exception from the delete, a save or a copy rolls back all employees,
                     // not only the one being processed.
-                    tranEmp.Rollback();
+                    if (tranEmp != null)
+                    {
+                        tranEmp.Rollback();
+                    }
                     ErrorMessage = Ex.Message;
                 }
 
@@ -606,6 +610,7 @@ namespace NsCAPDAL
       public string saveLPDetails(int SubjectId, int SessionId, DataTable _dtLP, int SectionId)
       {
           ErrorMessage = "";
+          tranEmp = null;
           using (ConEmp = new SqlConnection(ConStrng))
           {
               try
@@ -631,7 +636,10 @@ namespace NsCAPDAL
               }
               catch (Exception Ex)
               {
-                  tranEmp.Rollback();
+                  if (tranEmp != null)
+                  {
+                      tranEmp.Rollback();
+                  }
                   ErrorMessage = Ex.Message;
               }
           }
