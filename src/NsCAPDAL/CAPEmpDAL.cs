@@ -163,6 +163,7 @@ namespace NsCAPDAL
             {
                 // Each query is allowed 60 seconds rather than the default command timeout.
                 CmdEmp.CommandTimeout = 60;
+                tranEmp = null;
                 try
                 {
                     ConEmp.Open();
@@ -194,6 +195,8 @@ namespace NsCAPDAL
                 CmdEmp.CommandText = CommandText;
                 CmdEmp.CommandTimeout = 60;
                 daEmp = new SqlDataAdapter(CmdEmp);
+                dtEmp = new DataTable();
+                tranEmp = null;
                 try
                 {
                     ConEmp.Open();
@@ -418,6 +421,7 @@ namespace NsCAPDAL
             {
                 try
                 {
+                    tranEmp = null;
                     ConEmp.Open();
                     tranEmp = ConEmp.BeginTransaction();
                     CmdEmp.Connection = ConEmp;
@@ -466,7 +470,8 @@ namespace NsCAPDAL
                 {
                     // Any failure in the delete, serial lookup, upload or recalculation undoes all
                     // of them.
-                    tranEmp.Rollback();
+                    if (tranEmp != null)
+                        tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -512,6 +517,7 @@ namespace NsCAPDAL
             {
                 try
                 {
+                    tranEmp = null;
                     ConEmp.Open();
                     tranEmp = ConEmp.BeginTransaction();
                     CmdEmp.Connection = ConEmp;
@@ -542,7 +548,8 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranEmp.Rollback();
+                    if (tranEmp != null)
+                        tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
