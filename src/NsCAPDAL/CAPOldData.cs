@@ -260,6 +260,7 @@ namespace NsCAPDAL
             DataTable dtFailedStudents,int MarksSemester,string ColumnNames, char EntryType,int Batch)
         {
             string StrResult = "";
+            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -301,7 +302,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null)
+                    {
+                        tranCAP.Rollback();
+                    }
                     StrResult = Ex.Message;
                 }
             }
@@ -441,6 +445,7 @@ namespace NsCAPDAL
             string ShortNames, char ExamType, DataTable dtCredits, DataTable dtInternalMarks, DataTable dtFailed,int Batch)
         {
             string Result = "";
+            tranCAP = null;
             CmdCAP = new SqlCommand();
             CmdCAP.CommandType = CommandType.StoredProcedure;
             AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
@@ -501,7 +506,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null)
+                    {
+                        tranCAP.Rollback();
+                    }
                     Result= ex.Message;
                 }
             }
@@ -535,6 +543,7 @@ namespace NsCAPDAL
         public string ImportJNTUSupplyMarks(string TableName, DataTable dtMarks, DataTable dtCredits,string StrDeleteQuery, int Batch)
         {
             string StrResult = "";
+            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -571,7 +580,10 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null)
+                    {
+                        tranCAP.Rollback();
+                    }
                     StrResult = Ex.Message;
                 }
             }
