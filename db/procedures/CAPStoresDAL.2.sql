@@ -229,7 +229,7 @@ BEGIN
 END//
 -- XMLData: <DsItems><TblItems><HardwareId/><Quantity/><Rate/></TblItems>...</DsItems>
 DROP PROCEDURE IF EXISTS uspInsertSystemsPO//
-CREATE PROCEDURE uspInsertSystemsPO(IN p_POId INT, IN p_PONumber VARCHAR(20), IN p_DepartmentId INT, IN p_ProductType CHAR(1), IN p_SupplierId INT, IN p_PODate VARCHAR(11), IN p_XMLData VARCHAR(4000))
+CREATE PROCEDURE uspInsertSystemsPO(IN p_POId INT, IN p_PONumber VARCHAR(20), IN p_DepartmentId INT, IN p_ProductType CHAR(1), IN p_SupplierId INT, IN p_PODate VARCHAR(11), IN p_XMLData MEDIUMTEXT)
 BEGIN
   DECLARE i INT DEFAULT 1;
   DECLARE n INT DEFAULT ExtractValue(p_XMLData, 'count(/*/*)');
@@ -263,7 +263,7 @@ BEGIN
 END//
 -- XMLData: <DsItems><TblItems><HardwareId/><ComponentSerialNo/><WarrantyUpto/></TblItems>...</DsItems>, one row a component received
 DROP PROCEDURE IF EXISTS uspInsertSystemsReceipts//
-CREATE PROCEDURE uspInsertSystemsReceipts(IN p_POId INT, IN p_BillNumber VARCHAR(10), IN p_BillDate VARCHAR(11), IN p_TotalValue DOUBLE, IN p_XMLData VARCHAR(4000), IN p_MisCharges INT)
+CREATE PROCEDURE uspInsertSystemsReceipts(IN p_POId INT, IN p_BillNumber VARCHAR(10), IN p_BillDate VARCHAR(11), IN p_TotalValue DOUBLE, IN p_XMLData MEDIUMTEXT, IN p_MisCharges INT)
 BEGIN
   DECLARE i INT DEFAULT 1;
   DECLARE n INT DEFAULT ExtractValue(p_XMLData, 'count(/*/*)');
@@ -288,7 +288,7 @@ BEGIN
 END//
 -- XMLData: <DsItems><TblItems><ComponentSerialNo/></TblItems>...</DsItems>: the components installed for the indent
 DROP PROCEDURE IF EXISTS uspInsertInstallingComponents//
-CREATE PROCEDURE uspInsertInstallingComponents(IN p_IndentId INT, IN p_XMLData VARCHAR(4000))
+CREATE PROCEDURE uspInsertInstallingComponents(IN p_IndentId INT, IN p_XMLData MEDIUMTEXT)
 BEGIN
   DECLARE i INT DEFAULT 1;
   DECLARE n INT DEFAULT ExtractValue(p_XMLData, 'count(/*/*)');
@@ -360,7 +360,7 @@ BEGIN
 END//
 -- XMLData: <DsNos><TblNos><ComponentSerialNo/></TblNos>...</DsNos>: the components put under the AMC
 DROP PROCEDURE IF EXISTS uspUpdateAMCDetails//
-CREATE PROCEDURE uspUpdateAMCDetails(IN p_ServiceProvider VARCHAR(50), IN p_ContactNumber VARCHAR(15), IN p_WarrantyDate VARCHAR(15), IN p_XMLData VARCHAR(1000))
+CREATE PROCEDURE uspUpdateAMCDetails(IN p_ServiceProvider VARCHAR(50), IN p_ContactNumber VARCHAR(15), IN p_WarrantyDate VARCHAR(15), IN p_XMLData MEDIUMTEXT)
 BEGIN
   DECLARE i INT DEFAULT 1;
   DECLARE n INT DEFAULT ExtractValue(p_XMLData, 'count(/*/*)');

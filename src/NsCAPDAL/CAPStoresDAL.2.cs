@@ -470,7 +470,7 @@ namespace NsCAPDAL
             AddParameter("@ProductType", SqlDbType.Char, 1, ProductType);
             AddParameter("@SupplierId", SqlDbType.TinyInt, 0, SupplierId);
             AddParameter("@PODate", SqlDbType.VarChar, 11, PODate);
-            AddParameter("@XMLData", SqlDbType.VarChar, 4000, ds.GetXml());
+            AddParameter("@XMLData", SqlDbType.VarChar, -1, ds.GetXml());
             SqlCommandExecution(System.Data.CommandType.StoredProcedure, "uspInsertSystemsPO");
             return ErrorMessage;
         }
@@ -515,7 +515,7 @@ namespace NsCAPDAL
             ds.Tables.Add(dtItems);
             CmdCAP = new SqlCommand();
             AddParameter("@IndentId", SqlDbType.SmallInt, 0, IndentId);
-            AddParameter("@XMLData", SqlDbType.VarChar, 4000, ds.GetXml());
+            AddParameter("@XMLData", SqlDbType.VarChar, -1, ds.GetXml());
             SqlCommandExecution(System.Data.CommandType.StoredProcedure, "uspInsertInstallingComponents");
             return ErrorMessage;
         }
@@ -573,7 +573,7 @@ namespace NsCAPDAL
             AddParameter("@BillNumber", SqlDbType.VarChar, 10, BillNumber);
             AddParameter("@BillDate", SqlDbType.VarChar, 11, BillDate);
             AddParameter("@TotalValue", SqlDbType.Real, 0, TotalValue);
-            AddParameter("@XMLData", SqlDbType.VarChar, 4000, ds.GetXml());
+            AddParameter("@XMLData", SqlDbType.VarChar, -1, ds.GetXml());
             SqlCommandExecution(System.Data.CommandType.StoredProcedure, "uspInsertSystemsReceipts");
             return ErrorMessage;
         }
@@ -602,7 +602,7 @@ namespace NsCAPDAL
             AddParameter("@ServiceProvider", SqlDbType.VarChar, 50, ServiceProviderName);
             AddParameter("@ContactNumber", SqlDbType.VarChar, 15, ContactNumber);
             AddParameter("@WarrantyDate", SqlDbType.VarChar, 15, WarrantyDate);
-            AddParameter("@XMLData", SqlDbType.VarChar, 1000, ds.GetXml());
+            AddParameter("@XMLData", SqlDbType.VarChar, -1, ds.GetXml());
             SqlCommandExecution(System.Data.CommandType.StoredProcedure, "uspUpdateAMCDetails");
             return ErrorMessage;
         }
