@@ -286,7 +286,7 @@ BEGIN
 END//
 -- ReceiptIds: comma-separated
 DROP PROCEDURE IF EXISTS uspHostelBillsClearing//
-CREATE PROCEDURE uspHostelBillsClearing(IN p_ReceiptIds VARCHAR(100))
+CREATE PROCEDURE uspHostelBillsClearing(IN p_ReceiptIds TEXT)
 BEGIN
   UPDATE tblHostelFeePayments SET Cleared = 1 WHERE FIND_IN_SET(ReceiptId, REPLACE(p_ReceiptIds, ' ', '')) > 0;
 END//

@@ -266,7 +266,7 @@ namespace NsCAPDAL
             AddParameter("@ItemId", SqlDbType.Int, 0, ItemId);
             AddParameter("@ItemName", SqlDbType.VarChar, 30, ItemName);
             AddParameter("@ItemType", SqlDbType.Char, 1, ItemType);
-            AddParameter("@ItemRate", SqlDbType.SmallInt, 0, ItemRate);
+            AddParameter("@ItemRate", SqlDbType.Real, 0, ItemRate);
             AddParameter("@ItemUnits", SqlDbType.VarChar, 10, ItemUnits);
             AddParameter("@CurrentStock", SqlDbType.Real, 0, CurrentStock);
             AddParameter("@ReOrderLevel", SqlDbType.SmallInt, 0, ReOrderLevel);
@@ -522,9 +522,9 @@ namespace NsCAPDAL
         public string ClearHostelBills(string ReceiptIds)
         {
             CmdCAP = new SqlCommand();
-            // The ids go as one delimited string. The parameter size is 100, so a longer list is
-            // cut at 100 characters.
-            AddParameter("@ReceiptIds", SqlDbType.VarChar, 100, ReceiptIds);
+            // The ids go as one delimited string. The parameter size follows the length of the
+            // list.
+            AddParameter("@ReceiptIds", SqlDbType.VarChar, 0, ReceiptIds);
             SqlCommandExecution(CommandType.StoredProcedure, "uspHostelBillsClearing");
             return ErrorMessage;
         }
