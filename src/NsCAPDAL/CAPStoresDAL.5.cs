@@ -153,7 +153,7 @@ namespace NsCAPDAL
                            AddParameter("@BankId", SqlDbType.TinyInt, 0, BankId);
                        }
                    }
-                   AddParameter("@RefundDate", SqlDbType.VarChar, 50, RefundDate);
+                   AddParameter("@RefundDate", SqlDbType.VarChar, 50, doq);
                    AddParameter("@Narration", SqlDbType.VarChar, 150, Narration);
                    
                    CmdCAP.CommandType = CommandType.StoredProcedure;
