@@ -359,7 +359,7 @@ namespace NsCAPDAL
             AddParameter("@SupplierId", SqlDbType.TinyInt, 0, SupplierId);
             AddParameter("@BillNumber", SqlDbType.VarChar, 10, BillNumber);
             AddParameter("@ItemsType", SqlDbType.Char, 1, Itemtype);
-            AddParameter("@mode", SqlDbType.Char, 1, 'I');
+            AddParameter("@mode", SqlDbType.Char, 1, Mode);
             CmdCAP.Parameters["@ReceiptId"].Direction = ParameterDirection.InputOutput;
             CmdCAP.CommandType = CommandType.StoredProcedure;
             CmdCAP.CommandText = "uspInsertHostelItemReceipt";
