@@ -106,7 +106,8 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null)
+                        tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -442,7 +443,8 @@ namespace NsCAPDAL
             }
             catch (Exception ex)
             {
-                tranCAP.Rollback();
+                if (tranCAP != null && tranCAP.Connection != null)
+                    tranCAP.Rollback();
                 ErrorMessage = ex.Message;
             }
             return ErrorMessage;
