@@ -591,10 +591,13 @@ public partial class General
 
                         if ((drStudAttendedScount != null) && (drStudAttendedScount.Length > 0))
                         {
-                            // Only the first matching row counts; with both a batch 0 row and a
-                            // batch-specific row, whichever Select returns first wins.
-                            strHtml.Append("<td class='cellBorder' align='center'>" + drStudAttendedScount[0]["HeldCount"].ToString() + "</td>");
-                            nHelds = Convert.ToDouble(drStudAttendedScount[0]["HeldCount"]);
+                            // All matching rows count: the batch 0 row and the student's batch row.
+                            nHelds = 0;
+                            foreach (DataRow drHeld in drStudAttendedScount)
+                            {
+                                nHelds += Convert.ToDouble(drHeld["HeldCount"]);
+                            }
+                            strHtml.Append("<td class='cellBorder' align='center'>" + nHelds + "</td>");
                             TotalHelds += nHelds;
                         }
                         else
