@@ -699,8 +699,8 @@ public partial class General
                 // Distinct exam rows and distinct subject rows for each semester, taken from the
                 // internal marks. They are built only here because they are used only inside this
                 // block.
-                examSemTable=dataView.ToTable(true,"examid", "examname", "semesterid");
-                examSubjTable=dataView.ToTable(true,"semesterid", "subjectid", "shortform");
+                examSemTable=flag2?dataView.ToTable(true,"examid", "examname", "semesterid"):null;
+                examSubjTable=flag2?dataView.ToTable(true,"semesterid", "subjectid", "shortform"):null;
                 tmpStr.Append("<br/><br/>");
                 tmpStr.Append("<table width='100%' border='0' cellpadding='2' cellspacing='0'>");
                 tmpStr.Append("<tr><td align='center'><b>PREVIOUS SEMESTERS ATTENDANCE</b></td></tr>");
