@@ -50,6 +50,11 @@ public partial class General
         if (dtMarks.Rows.Count > 0)
         {
             dtStudents.Columns.Add("TotalMarks", typeof(double));
+            foreach (DataRow drStu in dtStudents.Rows)
+            {
+                object objTotal = dtAtt.Compute("Sum(Marks)", "RollNo='" + drStu["RollNo"].ToString() + "' And Marks>0");
+                drStu["TotalMarks"] = objTotal == DBNull.Value ? 0 : Convert.ToDouble(objTotal);
+            }
             DataRow[] drSubjects=dt.Select("SubjectType<>'L' and subjecttype<>'O'");
             DataRow[] drLabs = dt.Select("SubjectType='L'");
 
