@@ -362,7 +362,7 @@ public partial class General
                     foreach (DataRow dr in drsTheory)
                     {
                         strHTML.Append("<td colspan='" + noOfExams +
-                            "' align='center' class='cellBorder'>" + dr["ShortForm"].ToString() + "</td>");
+                            "' align='center' class='cellBorder'>" + HttpUtility.HtmlEncode(dr["ShortForm"].ToString()) + "</td>");
                     }
                     foreach (DataRow dr in drsLab)
                     {
@@ -382,7 +382,7 @@ public partial class General
                             }
                             subExams = (subExams == 0) ? 1 : subExams;
                             strHTML.Append("<td colspan='" + subExams +
-                                "' align='center' class='cellBorder'>" + dr["ShortForm"].ToString() + "</td>");
+                                "' align='center' class='cellBorder'>" + HttpUtility.HtmlEncode(dr["ShortForm"].ToString()) + "</td>");
                         }
                     }
 
@@ -719,12 +719,12 @@ public partial class General
                 foreach (DataRow dr in theorySubjects)
                 {
                     strHTML.Append("<td colspan='" + noOfExams +
-                        "' align='center' class='cellBorder'>" + dr["ShortForm"].ToString() + "</td>");
+                        "' align='center' class='cellBorder'>" + HttpUtility.HtmlEncode(dr["ShortForm"].ToString()) + "</td>");
                 }
                 foreach (DataRow dr in electiveSubjects)
                 {
                     strHTML.Append("<td colspan='" + noOfExams +
-                        "' align='center' class='cellBorder'>" + dr["ShortForm"].ToString() + "</td>");
+                        "' align='center' class='cellBorder'>" + HttpUtility.HtmlEncode(dr["ShortForm"].ToString()) + "</td>");
                 }
                 foreach (DataRow dr in labSubjects)
                 {
@@ -744,7 +744,7 @@ public partial class General
                         }
                         subExams = (subExams == 0) ? 1 : subExams;
                         strHTML.Append("<td colspan='" + subExams +
-                            "' align='center' class='cellBorder'>" + dr["ShortForm"].ToString() + "</td>");
+                            "' align='center' class='cellBorder'>" + HttpUtility.HtmlEncode(dr["ShortForm"].ToString()) + "</td>");
                     }
                 }
 

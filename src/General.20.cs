@@ -254,7 +254,7 @@ public partial class General
                     foreach (DataRow dr in dtSubjects.Rows)
                     {
                         sb.Append("<td align='center' >");
-                        sb.Append(dr["ShortForm"].ToString());
+                        sb.Append(HttpUtility.HtmlEncode(dr["ShortForm"].ToString()));
                         sb.Append("</td>");
                     }
                     sb.Append("</tr>");
@@ -646,7 +646,7 @@ public partial class General
                             {
                                 sb.Append("<tr>");
                                 sb.Append("<td class='cellBorder'>" + i + "</td>");
-                                sb.Append("<td align='left' class='cellBorder'>" + dr["ShortForm"].ToString() + "</td>");
+                                sb.Append("<td align='left' class='cellBorder'>" + HttpUtility.HtmlEncode(dr["ShortForm"].ToString()) + "</td>");
                                 index = 0;
                                 for (; index < Columns; index++)
                                 {
