@@ -380,7 +380,7 @@ namespace NsCAPDAL
             AddParameter("@BillNumber", SqlDbType.VarChar, 10, BillNumber);
             AddParameter("@BillDate", SqlDbType.VarChar, 11, BillDate);
             AddParameter("@TotalValue", SqlDbType.Real, 0, TotalValue);
-            AddParameter("@XMLData", SqlDbType.VarChar, 4000, ds.GetXml());
+            AddParameter("@XMLData", SqlDbType.VarChar, -1, ds.GetXml());
             AddParameter("@MisCharges", SqlDbType.Int, 0, MisCharges);
             SqlCommandExecution(CommandType.StoredProcedure, "uspInsertSystemsReceipts");
             return ErrorMessage;
