@@ -440,7 +440,7 @@ namespace NsCAPDAL
                         }
                         catch (Exception Ex)
                         {
-                            if (tranCAP != null)
+                            if (tranCAP != null && tranCAP.Connection != null)
                             {
                                 tranCAP.Rollback();
                             }
@@ -546,7 +546,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -658,7 +658,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -715,7 +715,7 @@ namespace NsCAPDAL
                 {
                     ErrorMessage = E.Message;
 
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -761,7 +761,7 @@ namespace NsCAPDAL
                 {
                     ErrorMessage = E.Message;
 
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -273,7 +273,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     // tranCAP can still hold null if Open or BeginTransaction throws.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -105,13 +105,13 @@ namespace NsCAPDAL
                 }
                 catch (SqlException ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     DisplayCustomError(ex);
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -140,13 +140,13 @@ namespace NsCAPDAL
                 }
                 catch (SqlException ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     DisplayCustomError(ex);
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -209,7 +209,7 @@ namespace NsCAPDAL
                     catch (Exception ex)
                     {
                         ErrorMessage = ex.Message;
-                        if (tranCAP != null)
+                        if (tranCAP != null && tranCAP.Connection != null)
                             tranCAP.Rollback();
                     }
                 }
@@ -241,13 +241,13 @@ namespace NsCAPDAL
                 }
                 catch (SqlException ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     DisplayCustomError(ex);
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -276,13 +276,13 @@ namespace NsCAPDAL
                 }
                 catch (SqlException ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     DisplayCustomError(ex);
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }

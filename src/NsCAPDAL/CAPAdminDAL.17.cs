@@ -51,7 +51,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -507,7 +507,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }

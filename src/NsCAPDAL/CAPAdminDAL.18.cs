@@ -98,7 +98,7 @@ namespace NsCAPDAL
                 {
                     // Any failure after BeginTransaction undoes the project row too; the message
                     // goes back to the caller instead of being thrown.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -168,7 +168,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -458,7 +458,7 @@ namespace NsCAPDAL
                 {
                     // tranCAP may still be unset if the connection failed to open, so rollback is
                     // attempted only when a transaction exists.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -747,7 +747,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

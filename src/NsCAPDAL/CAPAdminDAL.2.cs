@@ -71,7 +71,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage += ex.Message;
                 }
@@ -396,7 +396,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = Ex.Message;
                 }
@@ -459,7 +459,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = Ex.Message;
                 }
@@ -504,7 +504,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = Ex.Message;
                 }
@@ -592,7 +592,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = Ex.Message;
                 }

@@ -77,7 +77,7 @@ namespace NsCAPDAL
                 {
                     // tranCAP is a field, so it is checked before rolling back in case Open or
                     // BeginTransaction failed.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -154,7 +154,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

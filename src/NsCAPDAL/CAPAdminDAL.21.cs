@@ -53,8 +53,8 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     // tranCAP is a field and is never reset. If Open throws, it may still hold a
-                    // transaction from an earlier call, and Rollback is called on that one.
-                    if (tranCAP != null)
+                    // finished transaction from an earlier call, whose Connection is null.
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -129,7 +129,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -649,7 +649,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -691,7 +691,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                 }
             }

@@ -83,7 +83,7 @@ namespace NsCAPDAL
                 {
                     // tranCAP stays null only if Open or BeginTransaction failed, in which case
                     // there is nothing to roll back.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -202,7 +202,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

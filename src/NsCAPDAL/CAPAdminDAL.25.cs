@@ -94,7 +94,7 @@ namespace NsCAPDAL
                 {
                     // The check covers a failure in Open, which happens before any transaction is
                     // started.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -301,7 +301,7 @@ namespace NsCAPDAL
                 {
                     // The check covers a failure in Open, which happens before any transaction is
                     // started.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -181,7 +181,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -246,7 +246,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -472,7 +472,7 @@ namespace NsCAPDAL
                 catch (Exception e)
                 {
                     ErrorMessage = e.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -607,7 +607,7 @@ namespace NsCAPDAL
                 catch (Exception e)
                 {
                     ErrorMessage = e.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -664,7 +664,7 @@ namespace NsCAPDAL
                 catch (Exception e)
                 {
                     ErrorMessage = e.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -740,7 +740,7 @@ namespace NsCAPDAL
                 catch (Exception e)
                 {
                     ErrorMessage = e.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

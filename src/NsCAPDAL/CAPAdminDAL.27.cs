@@ -237,7 +237,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -570,7 +570,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     this.ErrorMessage = ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -315,7 +315,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -377,7 +377,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

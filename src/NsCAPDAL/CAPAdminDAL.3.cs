@@ -180,7 +180,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    if (tranCAP != null) tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                 }
             }
             return ErrorMessage;
@@ -520,7 +520,7 @@ namespace NsCAPDAL
                 }
                 catch(Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                    ErrorMessage= ex.Message;
                 }
             }

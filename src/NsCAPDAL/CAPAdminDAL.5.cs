@@ -74,7 +74,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null) 
+                    if (tranCAP != null && tranCAP.Connection != null) 
                         tranCAP.Rollback();
 
                     ErrorMessage = ex.Message;
@@ -176,7 +176,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -376,7 +376,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -437,7 +437,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
 
                     ErrorMessage = ex.Message;
@@ -611,7 +611,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
 
                     ErrorMessage = ex.Message;

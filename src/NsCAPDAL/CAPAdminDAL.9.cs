@@ -59,7 +59,7 @@ namespace NsCAPDAL
                 }
                 catch (System.Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -237,7 +237,7 @@ namespace NsCAPDAL
                 }
                 catch (System.Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -605,7 +605,7 @@ namespace NsCAPDAL
 
                 catch (System.Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -671,7 +671,7 @@ namespace NsCAPDAL
 
                 catch (System.Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }

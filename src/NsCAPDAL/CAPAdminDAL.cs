@@ -184,7 +184,7 @@ namespace NsCAPDAL {
                     ErrorMessage = Ex.Message;
                     // tranCAP is a field, so a failure at Open can leave it holding a transaction
                     // from an earlier call.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -305,7 +305,7 @@ namespace NsCAPDAL {
                     tranCAP.Commit();
                 }
                 catch (Exception ex) {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -349,7 +349,7 @@ namespace NsCAPDAL {
                     tranCAP.Commit();
                 }
                 catch (Exception ex) {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -603,7 +603,7 @@ namespace NsCAPDAL {
                     tranCAP.Commit();
                 }
                 catch (Exception ex) {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }

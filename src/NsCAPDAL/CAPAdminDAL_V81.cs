@@ -86,7 +86,7 @@ namespace NsCAPDAL
                     ErrorMessage = ex.Message;
                     // The check covers a failure in Open, which happens before any transaction
                     // exists.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -493,7 +493,7 @@ namespace NsCAPDAL
                 {
                     // The rollback runs before the message is taken, so nothing from this save
                     // stays in the database when an error string is returned.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -98,7 +98,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
 
                     //Set the Error Message
@@ -185,7 +185,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
 
                     //Set the Error Message
@@ -401,7 +401,7 @@ namespace NsCAPDAL
                     //Set the Error Message
                     ErrorMessage = Ex.Message;
 
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                 }
             }
@@ -518,7 +518,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }

@@ -41,7 +41,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranEmp.Rollback();
+                    if (tranEmp != null && tranEmp.Connection != null) tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -483,7 +483,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }

@@ -130,7 +130,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                 }
             }
@@ -315,7 +315,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -401,7 +401,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }

@@ -393,7 +393,7 @@ namespace NsCAPDAL
                 {
                     // Rollback is called only when a transaction object is present. The exception
                     // text is returned, not thrown, so callers must check for a non-empty result.
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
 
                     ErrorMessage = ex.Message;
@@ -458,7 +458,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
 
                     ErrorMessage = ex.Message;

@@ -82,7 +82,7 @@ namespace NsCAPDAL
                 {
                     // On any failure the message is returned instead of thrown; an empty string
                     // means success.
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }
@@ -223,7 +223,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }
@@ -339,7 +339,7 @@ namespace NsCAPDAL
                 }
                 catch (SqlException sqlexc)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }
@@ -358,7 +358,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }

@@ -653,7 +653,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }

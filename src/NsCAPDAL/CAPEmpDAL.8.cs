@@ -330,7 +330,7 @@ public partial class CAPEmpDAL
                 {
                     // Open can throw before BeginTransaction runs, so the rollback happens only
                     // when a transaction object exists.
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }
@@ -454,7 +454,7 @@ public partial class CAPEmpDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }
@@ -526,7 +526,7 @@ public partial class CAPEmpDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }

@@ -154,7 +154,7 @@ namespace NsCAPDAL
 
                     // Any exception from the delete, a save or a copy rolls back all employees,
                     // not only the one being processed.
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                     {
                         tranEmp.Rollback();
                     }
@@ -304,7 +304,7 @@ namespace NsCAPDAL
               { 
               // tranEmp is null-checked before rollback, because Open or BeginTransaction may
               // throw before it is assigned.
-              if (tranEmp !=null) 
+              if (tranEmp != null && tranEmp.Connection != null) 
               { 
               tranEmp.Rollback(); 
               } 
@@ -401,7 +401,7 @@ namespace NsCAPDAL
               }
               catch (Exception Ex)
               {
-                  if (tranEmp != null)
+                  if (tranEmp != null && tranEmp.Connection != null)
                   {
                       tranEmp.Rollback();
                   }
@@ -636,7 +636,7 @@ namespace NsCAPDAL
               }
               catch (Exception Ex)
               {
-                  if (tranEmp != null)
+                  if (tranEmp != null && tranEmp.Connection != null)
                   {
                       tranEmp.Rollback();
                   }
@@ -765,7 +765,7 @@ namespace NsCAPDAL
               }
               catch (Exception Ex)
               {
-                  if (tranEmp != null)
+                  if (tranEmp != null && tranEmp.Connection != null)
                   {
                       tranEmp.Rollback();
                   }

@@ -133,8 +133,8 @@ namespace NsCAPDAL
                     {
                         ErrorMessage = ex1.Message;
                         // tranEmp is still set from an earlier call if Open or BeginTransaction
-                        // failed here, so this check only rules out a null field.
-                        if (tranEmp != null)
+                        // failed here; that finished transaction has no Connection.
+                        if (tranEmp != null && tranEmp.Connection != null)
                         {
                             tranEmp.Rollback();
                         }
@@ -177,7 +177,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -212,7 +212,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -245,7 +245,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -470,7 +470,7 @@ namespace NsCAPDAL
                 {
                     // Any failure in the delete, serial lookup, upload or recalculation undoes all
                     // of them.
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -548,7 +548,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranEmp != null)
+                    if (tranEmp != null && tranEmp.Connection != null)
                         tranEmp.Rollback();
                     ErrorMessage = ex.Message;
                 }

@@ -75,7 +75,7 @@ namespace NsCAPDAL
 				}
 				catch (Exception e)
 				{
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 					ErrorMessage = e.Message;
 				}
 			}
@@ -144,7 +144,7 @@ namespace NsCAPDAL
 				}
 				catch (Exception e)
 				{
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 					ErrorMessage = e.Message;
 				}
 			}
@@ -183,7 +183,7 @@ namespace NsCAPDAL
 				catch (Exception e)
 				{
 					ErrorMessage = e.Message;
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 				}
 			}
 			return ErrorMessage;
@@ -289,7 +289,7 @@ namespace NsCAPDAL
 				catch (Exception e)
 				{
 					ErrorMessage = e.Message;
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 				}
 			}
 			return ErrorMessage;
@@ -323,7 +323,7 @@ namespace NsCAPDAL
 				catch (Exception e)
 				{
 					ErrorMessage = e.Message;
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 				}
 			}
 			return ErrorMessage;
@@ -369,7 +369,7 @@ namespace NsCAPDAL
 				catch (Exception e)
 				{
 					ErrorMessage = e.Message;
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 				}
 			}
 			return ErrorMessage;
@@ -407,7 +407,7 @@ namespace NsCAPDAL
 				catch (Exception e)
 				{
 					ErrorMessage = e.Message;
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 				}
 			}
 			return ErrorMessage;
@@ -492,7 +492,7 @@ namespace NsCAPDAL
 				}
 				catch (Exception e)
 				{
-					if (tranEmp != null) { tranEmp.Rollback(); }
+					if (tranEmp != null && tranEmp.Connection != null) { tranEmp.Rollback(); }
 					ErrorMessage = e.Message;
 				}
 			}

@@ -302,7 +302,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -385,7 +385,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -506,7 +506,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -580,7 +580,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception Ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -615,7 +615,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -37,7 +37,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if ((tranCAP != null))
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -153,7 +153,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if ((tranCAP != null))
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -273,7 +273,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if ((tranCAP != null))
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -317,7 +317,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if ((tranCAP != null))
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -349,7 +349,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if ((tranCAP != null))
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -36,7 +36,7 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -83,7 +83,7 @@ namespace NsCAPDAL
                 catch (Exception Ex)
                 {
                     ErrorMessage = Ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -289,7 +289,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -562,7 +562,7 @@ namespace NsCAPDAL
                 catch (Exception ex1)
                 {
                     ErrorMessage = ex1.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -657,7 +657,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -105,7 +105,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = e.Message;
                     
                 }
@@ -209,7 +209,7 @@ namespace NsCAPDAL
                }
                catch (Exception e)
                {
-                   tranCAP.Rollback();
+                   if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                    ErrorMessage = e.Message;
 
                }
@@ -358,7 +358,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = e.Message;
                 }
             }
@@ -468,7 +468,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception e)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = e.Message;
 
                 }

@@ -191,7 +191,7 @@ namespace NsCAPDAL
             this.AddParameter("@Total", SqlDbType.Int, 0, total);
             this.AddParameter("@MiscCharges", SqlDbType.Int, 0, miscCharges);
             // Parameters are built before the connection opens. If Open throws, tranCAP still
-            // holds whatever the field held before, so the Rollback in the catch acts on that.
+            // holds whatever the field held before, so the catch rolls back only an open one.
             CmdCAP.Parameters["@ReceiptId"].Direction = ParameterDirection.InputOutput;
             CmdCAP.CommandType = CommandType.StoredProcedure;
             CmdCAP.CommandText = "uspInsertUpdateReceipts";
@@ -225,7 +225,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -362,7 +362,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -630,7 +630,7 @@ namespace NsCAPDAL
                 {
                     // The transaction is null only if nothing has assigned it yet, for example
                     // when Open fails on an instance's first save.
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
@@ -680,7 +680,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                         tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }

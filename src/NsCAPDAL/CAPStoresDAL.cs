@@ -432,7 +432,7 @@ namespace NsCAPDAL
                 catch (Exception exception)
                 {
                     ErrorMessage = exception.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -470,7 +470,7 @@ namespace NsCAPDAL
                 catch (Exception exception)
                 {
                     ErrorMessage = exception.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -521,7 +521,7 @@ namespace NsCAPDAL
                 catch (Exception exception)
                 {
                     ErrorMessage = exception.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

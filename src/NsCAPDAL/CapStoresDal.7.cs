@@ -399,7 +399,7 @@ namespace NsCAPDAL
                 catch (Exception Ex)
                 {
                     ErrorMessage = Ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -492,7 +492,7 @@ namespace NsCAPDAL
                 catch (Exception Ex)
                 {
                     ErrorMessage = Ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -549,7 +549,7 @@ namespace NsCAPDAL
                 catch (Exception Ex)
                 {
                     ErrorMessage = Ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -589,7 +589,7 @@ namespace NsCAPDAL
                 catch (Exception Ex)
                 {
                     ErrorMessage = Ex.Message;
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -175,7 +175,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
@@ -788,7 +788,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -846,7 +846,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    tranCAP.Rollback();
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
                     ErrorMessage = ex.Message;
                 }
             }
