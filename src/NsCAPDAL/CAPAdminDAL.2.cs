@@ -468,6 +468,7 @@ namespace NsCAPDAL
         }
         public string ImportCommittedFees(DataTable DtFees, DataTable DtAdvances)
         {
+            ErrorMessage = String.Empty;
             CmdCAP = new SqlCommand();
             CmdCAP.CommandType = CommandType.Text;
             using (ConCAP = new SqlConnection(ConStrng))

@@ -230,6 +230,7 @@ namespace NsCAPDAL
                 CmdEmp.CommandText = CommandText;
                 CmdEmp.CommandTimeout = CmdTimeOut;
                 daEmp = new SqlDataAdapter(CmdEmp);
+                dtEmp = new DataTable();
                 try
                 {
                     ConEmp.Open();
