@@ -360,7 +360,7 @@ namespace NsCAPDAL
                     CmdCAP.ExecuteNonQuery();
                     if (CmdCAP.Parameters["@SerialNo"].Value != DBNull.Value)
                     {
-                        SerialNo = Convert.ToInt16(CmdCAP.Parameters["@SerialNo"].Value);
+                        SerialNo = Convert.ToInt32(CmdCAP.Parameters["@SerialNo"].Value);
                     }
                     foreach (DataRow dr in dtSubjects.Rows)
                     {
