@@ -118,6 +118,8 @@ namespace CAP.Tests
             Assert.Equal("Optics and lenses", Part01Db.Scalar("SELECT Topics FROM tblUnitsCovered WHERE SubjectId = @p0", c.Physics));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblecaphistory WHERE HistoryType = 'A' AND HistoryMode = 'U' AND UserId = @p0", c.Faculty2));
             Assert.Equal(c.PhysicsShort, dal.GetDayAttendanceHeld(c.CourseId, c.BranchId, c.SemesterId, 1, "11/03/2024", out string same).Tables[0].Rows[0]["Period2"]);
+            // a date that does not parse, on this instance after a read: the message comes back
+            Assert.NotEqual("", dal.UpdateStudentDayAttendance(table, "not a date", day[1], c.CourseId, c.BranchId, c.SemesterId, 1, 2));
 
             // the held periods entered again (one now Maths), then the marks
             Assert.Equal("", dal.UpdateDayAttendanceHeld(table, "11-Mar-2024", "Insert Into " + table + "_AttendancePeriods (DOAttendance, Period1, Period2) Values ('2024-03-11', '"

@@ -34,7 +34,7 @@ namespace CAP.Tests
         {
             using (var c = new Part04Class(3))
             {
-                var (exam, _) = Marks(c);
+                var (exam, t) = Marks(c);
                 try
                 {
                     var dal = new CAPAdminDAL();
@@ -46,6 +46,11 @@ namespace CAP.Tests
                     DataTable rank = new General().ShowStudentsRank(c.CourseId, c.BranchId, c.Sem1, 1, exam);
                     Assert.Equal(new[] { c.RollNos[1], c.RollNos[0], c.RollNos[2] }, rank.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).ToArray());
                     Assert.Equal(new[] { 65, 65, 50 }, rank.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["TotalMarks"])).ToArray());
+                    // student 3 now ties student 1 on every subject: the three-way tie is ranked, the full tie in roll order
+                    Part01Db.Exec("update " + t + "_Marks set Marks = case SubjectId when @p1 then 25 else 40 end where RollNo = @p0", c.RollNos[2], c.Sub1);
+                    rank = new General().ShowStudentsRank(c.CourseId, c.BranchId, c.Sem1, 1, exam);
+                    Assert.Equal(new[] { c.RollNos[1], c.RollNos[0], c.RollNos[2] }, rank.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).ToArray());
+                    Assert.Equal(new[] { 65, 65, 65 }, rank.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["TotalMarks"])).ToArray());
 
                     DataSet pr = dal.GenerateProgressReport(c.CourseId, c.BranchId, c.Sem1, 1, exam);
                     Assert.Equal(3, pr.Tables[0].Rows.Count);

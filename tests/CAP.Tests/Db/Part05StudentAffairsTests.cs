@@ -149,6 +149,12 @@ namespace CAP.Tests
                 Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "").Tables[0], "RollNo", roll));
                 Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "", false).Tables[0], "RollNo", roll));
                 Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, rev2, c.C.Year1, false, false).Tables[0], "RollNo", roll));
+
+                // the older card: tuition (the later head) overpaid by 5,000 keeps that excess in the year's due, beside bus's 8,000 unpaid
+                fees = fees.Copy();
+                fees.Rows[0]["PayingAmount"] = 15000;
+                Assert.Equal("", dal.InsertFeePaymentDetails(roll, "12-Oct-2023", "CA", 0, "", "", "", "", out receipt, fees, "", true, 1, 0, ""));
+                Assert.Contains("<td align='right'>8,000.00</td></tr>", new General().ShowStudentFeeCard_Old_Old(roll, false, false, false));
             }
             finally
             {

@@ -134,6 +134,26 @@ namespace CAP.Tests
             Assert.Contains(r, g.ShowJNTUClassAttendance(co, b, s, 1, fr, to, "C", "B", "S"));
             Assert.Contains(r, g.ShowJNTUAClassAttendance(co, b, s, 1, fr, to, "C", "B", "S"));
             Assert.Contains(r, g.ShowHostelersJNTUClassAttendance(co, b, s, 1, fr, to, "C", "B", "S"));
+
+            // the lab again on Monday 4 Mar, for the whole class (batch 100): student 1 present, student 3 absent
+            var dal = new CAPAdminDAL();
+            string[] none = new string[0];
+            Ok(dal.SaveAttendanceByFaculty(co, b, s, 1, "04-Mar-2024", "Period3,Period4,", "LB,LB,", string.Join(",", c.RollNos) + ",", new[] { "P,P,", "A,A,", "A,A," },
+                string.Join(",", c.StudentIds) + ",", "L,L,", "100,100,", c.Lab + "," + c.Lab + ",", none, none, none, none, none, none));
+            try
+            {
+                // student 1's lab held: batch 1's two periods in February and the whole class's two in March
+                Assert.Contains(c.RollNos[0] + "</td><td class='cellBorder'>LB" + c.Tag + "</td><td class='cellBorder'>4</td>", g.ShowJNTUClassAttendance(co, b, s, 1, fr, "31/03/2024", "C", "B", "S"));
+                Assert.Contains(">LB" + c.Tag + "</td><td class='cellBorder' align='center'>4</td>", g.ShowStudentAttendance(c.RollNos[0], fr, "31/03/2024", true, true, true, false));
+                // February's cumulative % counts up to the end of February, not March's absence
+                Assert.Contains(r + "</td><td class='cellBorder'>3</td><td class='cellBorder'>3</td><td class='cellBorder'>100.00</td><td class='cellBorder'>100.00</td>",
+                    g.ShowJNTUAClassAttendance(co, b, s, 1, fr, to, "C", "B", "S"));
+            }
+            finally
+            {
+                Ok(dal.DeleteClassAttendance(co, b, s, 1, "04-Mar-2024", "04-Mar-2024", 0, 0, c.Faculty1));
+                Part01Db.Exec("delete from tblLabsHeld where SubjectId=@p0 and DOL='2024-03-04'", c.Lab);
+            }
         }
     }
 }

@@ -23,11 +23,12 @@ namespace CAP.Tests
             f.Cleanup.Insert(0, "delete from tblProjectReviews where ProjectId in (select ProjectId from tblProjects where BranchId=" + b + ")");
             DataTable det = Tbl("ProjectId:int,StudentId:int", new object[] { 0, s1 }, new object[] { 0, s2 });
             string title = "Solar dryer " + f.Sfx;
-            Ok(dal.InsertUpdateAcademicProject(0, title, f.C, b, sem, 1, guide, det, 2023, "pdf", out id, 'I', ""));
+            Ok(dal.InsertUpdateAcademicProject(0, title, f.C, b, sem, 2, guide, det, 2023, "pdf", out id, 'I', ""));
             DataRow p = Part01Db.Row(dal.GetProjects(f.C, b, sem, 0, out err), "ProjectId", id);
             Assert.Equal(2, Int(p["NoOfStudents"]));
+            Assert.Equal(2, Int(p["SectionId"]));   // saved in section 2 (B), as given
             // the same title again in the class is refused; a change keeps only the students now given
-            Assert.Contains("Duplicate", dal.InsertUpdateAcademicProject(0, title, f.C, b, sem, 1, guide, det, 2023, "", out _, 'I', ""));
+            Assert.Contains("Duplicate", dal.InsertUpdateAcademicProject(0, title, f.C, b, sem, 2, guide, det, 2023, "", out _, 'I', ""));
             Ok(dal.InsertUpdateAcademicProject(id, title + " v2", f.C, b, sem, 1, guide, Tbl("ProjectId:int,StudentId:int", new object[] { 0, s1 }), "", 'O', "AC" + f.Sfx));
             DataTable d = dal.GetProjectDetails(id, out err);
             Assert.Equal(r1, d.Select().Single()["RollNo"]); Ok(dal.UpdateProjectFileExtension(id, "docx", 'A'));

@@ -96,9 +96,9 @@ public class Part10ReportsTests : Part09T
         int emp = f.O.Employee("Mohan " + f.Sfx), shift = int.Parse(f.Sfx), cl = f.LeaveType("Casual");
         Part01Db.Exec("update tblEmployees set ShiftId=@p0 where EmployeeId=@p1", shift, emp);
         DataTable hours = Part01Db.Tbl("ShiftId:i,DayId:i,OnDutyTime,OffDutyTime,LateInAllowance:i,Duration:i");
-        for (int d = 0; d < 7; d++) hours.Rows.Add(shift, d, "09:00 AM", "05:00 PM", 10, 6);
+        for (int d = 0; d < 7; d++) hours.Rows.Add(shift, d, d == 6 ? "01:00 PM" : "09:00 AM", d == 6 ? "09:00 PM" : "05:00 PM", 10, 6);
         Ok(new CAPAdminDAL().SaveStaffWorkingHours("delete from tblStaffWorkingHours where ShiftId=" + shift, hours));
-        foreach (string t in new[] { "2024-03-04 09:30:00", "2024-03-05 09:05:00", "2024-03-05 13:00:00", "2024-03-05 17:10:00", "2024-03-07 09:00:00", "2024-03-07 16:00:00" })
+        foreach (string t in new[] { "2024-03-04 09:30:00", "2024-03-05 09:05:00", "2024-03-05 13:00:00", "2024-03-05 17:10:00", "2024-03-07 09:00:00", "2024-03-07 16:00:00", "2024-03-09 13:05:00", "2024-03-09 20:00:00" })
             Part01Db.Exec("insert into Checkinout (USERID, CHECKTIME) values (@p0, @p1)", emp, t);
         Ok(new CAPEmpDAL().InsertUpdateStaffLeave(0, emp, cl, "06-Mar-2024", "06-Mar-2024", "", 'A', null, "Errand", ""));
 
@@ -113,6 +113,11 @@ public class Part10ReportsTests : Part09T
         Assert.Contains("<td style='color:Blue' class='cellBorder'>04:00:00</td>", html);
         Assert.Contains("Absent (A)", html);
         Assert.DoesNotContain("Please set shift", html);
+        // department report: an unshifted employee listed first, then Mohan on his Saturday afternoon shift
+        Part01Db.Exec("update tblEmployees set EmployeeCode=@p0 where EmployeeId=@p1", "A" + f.Sfx, f.O.Employee("Anil " + f.Sfx));
+        html = new General().GenerateStaffAttendanceRegistr(0, f.Dept, "", "09/03/2024", "09/03/2024");
+        Assert.Contains("Mohan " + f.Sfx, html);
+        Assert.Contains("<td  class='cellBorder'>01:05:00</td>", html);
     }
 
     [Fact]
@@ -126,7 +131,7 @@ public class Part10ReportsTests : Part09T
         var dal = new CAPEmpDAL();
         foreach (string ym in new[] { "4/2024", "5/2024" })
         {
-            DataTable master = Part01Db.Tbl("EmpCode,EmpName,EmpType,Department,DOJ,Designation,LOPDays,NoOfDaysPaid", code, name, "Teaching", "D" + f.Sfx, "01-Jun-2010", "Desig" + f.Sfx, "0", "30");
+            DataTable master = Part01Db.Tbl("EmpCode,EmpName,EmpType,Department,DOJ,Designation,LOPDays,NoOfDaysPaid", code, name, "Teaching", "D" + f.Sfx, "01-Jun-2010", "Desig" + f.Sfx, "0", ym == "5/2024" ? "0" : "30");
             DataTable lines = Part01Db.Tbl("EmpCode,HeadName,Amount,Type,SeqNo", code, "Basic", "30000", "E", "1", code, "HRA", "6000", "E", "2", code, "PF", "1800", "D", "1");
             Ok(dal.SavePaySlipDetails(master, lines, ym, f.Dept.ToString()));
         }
@@ -137,7 +142,8 @@ public class Part10ReportsTests : Part09T
         Assert.Contains(">May<", html);
         Assert.Contains(">Basic<", html);
         Assert.Contains("<td align='right' class='cellBorder'>72000.00</td>", html);
-        Assert.Contains("<td align='right' class='cellBorder'>68400.00</td>", html);
+        Assert.Contains("<td align='right' class='cellBorder'>34200.00</td>", html);
+        Assert.Contains("<td align='right' class='cellBorder'>3600.00</td><td align='right' class='cellBorder'>36000.00</td>", html);
         Assert.DoesNotContain(name, new General().ShowSalarySummary(f.Dept, 0, code, "01/04/2025", "31/03/2026", true));
     }
 

@@ -112,6 +112,10 @@ public class Part10StaffPayTests : Part09T
             Assert.Contains("<b>36000</b>", html);
             Assert.Contains("<b>34200</b>", html);
             Eq(0, dal.getPaySlipDetails("4/2024", o.DeptId.ToString(), emp.ToString(), 'A').Tables[0].Rows.Count);
+            master.Rows[0]["NoOfDaysPaid"] = "0";
+            Ok(dal.SavePaySlipDetails(master, lines, "2/2024", o.DeptId.ToString()));
+            Assert.Contains("<b>36000</b></td><td align='right' class='bottomBorderPayslip'><b>Net</b></td><td class='rightbottomBorderPayslip' align='right'><b>0</b>",
+                new General().GenerateStaffPayslip(2024, 2, o.DeptId.ToString(), "Dept", emp.ToString(), false, "A"));
         }
         finally
         {

@@ -138,8 +138,14 @@ namespace CAP.Tests
                 Assert.True(dal.CheckWarranty(sn));
                 Assert.False(dal.CheckWarranty(sn + "b"));
                 Assert.True(Has(dal.GetWarrantyItems('W').Tables[1], "ComponentSerialNo", sn + "b"));
-                Assert.Equal("", dal.UpdateAMCDetails("Care", "98", until, Tbl("ComponentSerialNo", sn + "b")));
+                // 20 components under one AMC: their list is longer than 1000 characters
+                for (int i = 0; i < 19; i++)
+                    Exec("insert into tblSystemComponents (ComponentSerialNo, HardwareId, ReceiptId) select @p0, HardwareId, ReceiptId from tblSystemComponents where ComponentSerialNo=@p1", sn + "c" + i, sn + "b");
+                var nos = Enumerable.Range(0, 19).Select(i => (object)(sn + "c" + i)).Append(sn + "b").ToArray();
+                Assert.Equal("", dal.UpdateAMCDetails("Care", "98", until, Tbl("ComponentSerialNo", nos)));
                 Assert.True(Has(dal.GetWarrantyItems('A').Tables[0], "ComponentSerialNo", sn + "b"));
+                Assert.Equal(20, Id("select count(*) from tblSystemComponents where WarrantyType='A' and ComponentSerialNo like @p0", sn + "%"));
+                Exec("delete from tblSystemComponents where ComponentSerialNo like @p0", sn + "c%");
 
                 Assert.Equal("", dal.InsertUpdateIndent(0, 'C', dept, "06-Mar-2024", Tbl("IndentId:i,HardwareId:i,Quantity:i", 0, hw, 1)));
                 int ind = I(dal.GetIndentsForInstallation(dept).Rows[0]["IndentId"]);

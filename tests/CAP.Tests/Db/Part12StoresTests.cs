@@ -404,6 +404,11 @@ namespace CAP.Tests
                 DataSet ds = dal.GetIngrediantReceipts((short)sup, from, to);
                 Assert.True(Has(ds.Tables[0], "ReceiptId", rid) && Has(ds.Tables[1], "ItemId", item));
                 Assert.Equal(50d, Convert.ToDouble(Row(dal.GetHostelStockRegister(cat.ToString()), "ItemId", item)["CurrentStock"]));
+                // the receipt changed (its rate): its line is replaced, not added to
+                Assert.Equal("", dal.HostelItemsReceiving(rid, "05-Nov-2037", sup, "HB" + s, 'G', Tbl("ReceiptId:i,ItemId:i,Quantity:d,Rate:d", rid, item, 50.0, 45.0)));
+                Assert.Equal(45d, Convert.ToDouble(Row(dal.GetHostelReceiptDetails(rid), "ItemId", item)["Rate"]));
+                Assert.Equal(1, Int("select count(*) from tblHostelReceipts where SupplierId=@p0", sup));
+                Assert.Equal(50d, Convert.ToDouble(Row(dal.GetHostelStockRegister(cat.ToString()), "ItemId", item)["CurrentStock"]));
 
                 Assert.Equal("", dal.HostelItemsIssue(0, "06-Nov-2037", 'G', Tbl("IssueId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 20.0, 40.0)));
                 int iid = Int("select IssueId from tblHostelIssueDetails where ItemId=@p0", item);
