@@ -1,3 +1,3 @@
 -- CAPOldData reads the previous years' database (SaveRemoteDetails: another database behind the same stand-in, made from these same db/ files).
 -- Its procedures stand in the files of the CAPAdminDAL methods that call them first: uspGetExternalMarks, uspSaveMarks, uspGetAnalysis and
--- uspGetAllExternalMarks in CAPAdminDAL.23.sql, uspGetStudentsList in CAPAdminDAL.22.sql.
+-- uspGetAllExternalMarks in CAPAdminDAL.ExternalMarksAndResults.sql, uspGetStudentsList in CAPAdminDAL.AttendanceAndStudentLists.sql.

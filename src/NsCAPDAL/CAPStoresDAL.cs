@@ -1,696 +1,846 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Data;
+using System.Data.SqlClient;
+
 namespace NsCAPDAL
 {
-    using System;
-    using System.Data;
-    using System.Data.SqlClient;
-
     public partial class CAPStoresDAL : IDisposable
     {
+        #region Variables
+        SqlConnection ConCAP;
+        SqlCommand CmdCAP;
+        SqlDataReader DrCAP;
+        SqlDataAdapter DaCAP;
+        DataSet DsCAP;
+        DataTable dt;
+        SqlTransaction tranCAP;
+        String ErrorMessage;
         /// <summary>
-        /// Creating a new SqlCommand on every call keeps parameters from an earlier call off this
-        /// one. AddParameter, FillDataTable and SqlCommandExecution all work on CmdCAP, so this
-        /// line must run first.
+        /// The connection string is read once, when the instance is created.
         /// </summary>
-        public string DeleteExpenditureHead(int ExpHeadId)
+        private string ConStrng = General.GetConnectionString();
+        #endregion Variables   
+        public void Dispose()
+        {
+            // This does not close or dispose an open connection. It only drops the reference once
+            // the connection is already closed or absent.
+            if (ConCAP == null || ConCAP.State == ConnectionState.Closed)
+            {
+                ConCAP = null;
+            }
+        }
+        #region Constructor
+        public CAPStoresDAL()
+        {
+
+        }
+        #endregion Constructor
+
+        #region Maintenance
+        public string InsertUpdateStationery(int StationeryId, string StationeryType)
         {
             CmdCAP = new SqlCommand();
-            // TinyInt holds only 0 to 255, so head ids outside that range cannot be sent.
-            AddParameter("@ExpHeadId", SqlDbType.TinyInt, 0, ExpHeadId);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspDeleteExpenditureHead");
-            // An empty ErrorMessage means success; otherwise it holds the failure text.
+            AddParameter("@StationeryId", SqlDbType.TinyInt, 0, StationeryId);
+            AddParameter("@StationeryType", SqlDbType.VarChar, 100, StationeryType);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateStationery");
             return ErrorMessage;
         }
-
-        /// <summary>
-        /// SmallInt holds -32768 to 32767.
-        /// </summary>
-        public DataTable GetHaltsByRoute(int RouteId)
+        public DataTable GetStationeryItems()
         {
-            CmdCAP = new SqlCommand();
-            AddParameter("@RouteId", SqlDbType.SmallInt, 0, RouteId);
-            FillDataTable("uspGetHaltsByRouteId");
-            return dt;
-        }
-
-        public DataTable GetRoutesList()
-        {
-            CmdCAP = new SqlCommand();
-            FillDataTable("uspGetRoutesList");
-            return dt;
-        }
-
-        public DataTable GetRoutesByHalt(int HaltId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@haltid", SqlDbType.SmallInt, 0, HaltId);
-            FillDataTable("uspGetRoutesList");
-            return dt;
-        }
-
-        /// <summary>
-        /// Each optional filter is left out when unset, so the procedure's own default applies to
-        /// it.
-        /// </summary>
-        public DataTable GetStudents(int CourseId, int SemesterId, int BranchId, int Section)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
-            // The test is >= 0 rather than > 0, so semester 0 is still sent as a filter and only a
-            // negative value leaves it out.
-            if (SemesterId >= 0)
+            int DepartmentId = 0;
+            // A missing session value sends DepartmentId 0. A present value must be a boxed int,
+            // or the cast throws.
+            if (HttpContext.Current.Session["DepartmentID"] != null)
             {
-                AddParameter("@SemesterId", SqlDbType.TinyInt, 0, SemesterId);
+                DepartmentId = (int)HttpContext.Current.Session["DepartmentID"];
             }
-            if (BranchId > 0)
-            {
-                AddParameter("@BranchId", SqlDbType.SmallInt, 0, BranchId);
-            }
-            if (Section > 0)
-            {
-                AddParameter("@Section", SqlDbType.TinyInt, 0, Section);
-            }
-            FillDataTable("uspGetStudentsByHalt");
-            return dt;
+            CmdCAP = new SqlCommand();
+            // TinyInt holds 0 to 255, so any larger department id fails when the command executes.
+            AddParameter("@DepartmentId", SqlDbType.TinyInt, 0, DepartmentId);
+            return FillDataTable("uspGetStationeryTypes");
         }
-
-        public DataTable GetTransportSubscribeStudents(int CourseId, int BranchId, int SemesterId, int Section)
+        public DataTable GetStationeryItems(int StationeryId)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
-            AddParameter("@SemesterId", SqlDbType.TinyInt, 0, SemesterId);
-            AddParameter("@BranchId", SqlDbType.TinyInt, 0, BranchId);
-            AddParameter("@Section", SqlDbType.TinyInt, 0, Section);
-            AddParameter("@IsSubscribeStudents", SqlDbType.Bit, 0, true);
-            FillDataTable("uspGetStudentsByHalt");
-            return dt;
+            AddParameter("@StationeryId", SqlDbType.TinyInt, 0, StationeryId);
+            return FillDataTable("uspGetStationeryTypes");
         }
-
-        public DataSet GetVehicleDetails(int VehicleId)
+        public string InsertUpdateSupplier(int SupplierId, string SupplierName, string Location, string Address, string ContactPerson, string Phone, string EmailId, string Website, char Category)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            FillDataSet("uspGetVehiclDetails");
-            return DsCAP;
+            AddParameter("@SupplierId", SqlDbType.TinyInt, 0, SupplierId);
+            AddParameter("@SupplierName", SqlDbType.VarChar, 100, SupplierName);
+            AddParameter("@Location", SqlDbType.VarChar, 50, Location);
+            AddParameter("@Address", SqlDbType.VarChar, 200, Address);
+            AddParameter("@ContactPerson", SqlDbType.VarChar, 100, ContactPerson);
+            AddParameter("@Phone", SqlDbType.VarChar, 15, Phone);
+            AddParameter("@EmailID", SqlDbType.VarChar, 50, EmailId);
+            AddParameter("@Website", SqlDbType.VarChar, 50, Website);
+            AddParameter("@Category", SqlDbType.Char, 1, Category);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateSupplier");
+            return ErrorMessage;
         }
-
-        public DataTable GetVehiclesList()
+        public DataTable GetSuppliers(char Category)
         {
             CmdCAP = new SqlCommand();
-            FillDataTable("uspGetVehiclesList");
+            AddParameter("@Category", SqlDbType.Char, 1, Category);
+            // The result is read from the dt field, which FillDataTable also sets.
+            FillDataTable("uspGetSuppliersList");
             return dt;
         }
-
+        #endregion Maintenance
+        #region Stationery
         /// <summary>
-        /// Mode is passed straight to the procedure as a single character and selects insert or
-        /// update there.
+        /// The header row and the detail rows go in under one transaction. A failure at any step
+        /// rolls back the header too, so no issue is left without its details.
         /// </summary>
-        public string InsertUpdateExpenditureHead(char Mode, int ExpHeadId, string ExpName, int ModuleId)
+        public string InsertStationeryIssues(string IssueDate, DataTable dtItems, int DepartmentId)
         {
+            ErrorMessage = string.Empty;
+            CmdCAP = new SqlCommand();
+            AddParameter("@DepartmentId", SqlDbType.TinyInt, 0, DepartmentId);
+            AddParameter("@IssueDate", SqlDbType.VarChar, 11, IssueDate);
+            // This is filled by the procedure with the new header id, which is then stamped on
+            // every detail row.
+            AddParameter("@IssueId", SqlDbType.SmallInt, 0, null);
+            CmdCAP.Parameters["@IssueId"].Direction = ParameterDirection.Output;
+            CmdCAP.CommandText = "uspInsertStationeryIssues";
+            CmdCAP.CommandType = CommandType.StoredProcedure;
+            int IssueId = 0;
+            using (ConCAP = new SqlConnection(ConStrng))
+            {
+                try
+                {
+                    ConCAP.Open();
+                    tranCAP = ConCAP.BeginTransaction();
+                    CmdCAP.Transaction = tranCAP;
+                    CmdCAP.Connection = ConCAP;
+                    CmdCAP.ExecuteNonQuery();
+                    // The output value comes back as an object. If the procedure leaves it as
+                    // DBNull, int.Parse throws, and the catch rolls back.
+                    IssueId = int.Parse(CmdCAP.Parameters["@IssueId"].Value.ToString());
+                    // dtItems must have an IssueId column. A missing column throws, which rolls
+                    // back the header insert.
+                    foreach (DataRow dr in dtItems.Rows)
+                    {
+                        dr["IssueId"] = IssueId;
+                    }
+                    dtItems.AcceptChanges();
+
+                    // With no column mappings, SqlBulkCopy matches columns by position, so dtItems
+                    // must list its columns in the order of tblDeptStationeryIssueDetails.
+                    // FireTriggers makes that table's insert triggers run, which a plain bulk copy
+                    // skips.
+                    SqlBulkCopy bulkCopy = new SqlBulkCopy(ConCAP, SqlBulkCopyOptions.FireTriggers, tranCAP);
+                    // All batches run inside tranCAP, so a rollback also undoes batches already
+                    // sent.
+                    bulkCopy.BatchSize = 20;
+                    bulkCopy.BulkCopyTimeout = 30;
+                    //The name of the destination table on the server. 
+                    bulkCopy.DestinationTableName = "tblDeptStationeryIssueDetails";
+
+                    //write the data in the "dataTable"
+                    bulkCopy.WriteToServer(dtItems);
+                    tranCAP.Commit();
+                    bulkCopy.Close();
+                }
+                catch (Exception ex)
+                {
+                    // The rollback undoes both the issue header and any copied detail rows.
+                    if (tranCAP != null && tranCAP.Connection != null)
+                    {
+                        tranCAP.Rollback();
+                    }
+                    ErrorMessage = ex.Message;
+                }
+            }
+            return ErrorMessage;
+        }
+        public DataTable GetIndentsForIssue(int DepartmentId, char ItemType)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@DepartmentId", SqlDbType.TinyInt, 0, DepartmentId);
+            AddParameter("@ItemType", SqlDbType.Char, 1, ItemType);
+            FillDataTable("uspGetIndentsForIssue");
+            return dt;
+        }
+        public DataTable GetIndentDetails(int IndentId, char ItemType)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@IndentId", SqlDbType.SmallInt, 0, IndentId);
+            AddParameter("@ItemType", SqlDbType.Char, 1, ItemType);
+            FillDataTable("uspGetIndentsDetails");
+            return dt;
+        }
+        public string IssuesToDepartment(int IndentId, char ItemType, string StrItemIds, string StrQtys, string StrRemarks)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@IndentId", SqlDbType.SmallInt, 0, IndentId);
+            AddParameter("@ItemType", SqlDbType.Char, 1, ItemType);
+            // Ids, quantities and remarks go in as single delimited strings and are split by the
+            // procedure. With one separator between ids, ten four-digit ids take 49 characters,
+            // just inside the 50 allowed here.
+            AddParameter("@StrItemIds", SqlDbType.VarChar, 50, StrItemIds);
+            AddParameter("@StrQtys", SqlDbType.VarChar, 75, StrQtys);
+            AddParameter("@StrRemarks", SqlDbType.VarChar, 1000, StrRemarks);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspUpdateIndentDetails");
+            return ErrorMessage;
+        }
+        #endregion Stationery
+        #region Central Stores
+        public string InsertUpdatePurchaseOrder(int POId, int DepartmentId, string PONo, char Category, int SupplierId, string PODate, DataTable DtPOItems)
+        {
+            ErrorMessage = string.Empty;
+            CmdCAP = new SqlCommand();
+            AddParameter("@POId", SqlDbType.SmallInt, 0, POId);
+            AddParameter("@DepartmentId", SqlDbType.TinyInt, 0, DepartmentId);
+            AddParameter("@PONo", SqlDbType.VarChar, 10, PONo);
+            AddParameter("@Category", SqlDbType.Char, 1, Category);
+            AddParameter("@SupplierId", SqlDbType.TinyInt, 0, SupplierId);
+            AddParameter("@PODate", SqlDbType.VarChar, 11, PODate);
+            CmdCAP.Parameters["@POId"].Direction = ParameterDirection.InputOutput;
+            CmdCAP.CommandText = "uspInsertUpdatePurchaseOrder";
+            CmdCAP.CommandType = CommandType.StoredProcedure;
+            using (ConCAP = new SqlConnection(ConStrng))
+            {
+                try
+                {
+                    ConCAP.Open();
+                    tranCAP = ConCAP.BeginTransaction();
+                    CmdCAP.Transaction = tranCAP;
+                    CmdCAP.Connection = ConCAP;
+                    CmdCAP.ExecuteNonQuery();
+                    POId = int.Parse(CmdCAP.Parameters["@POId"].Value.ToString());
+                    foreach (DataRow dr in DtPOItems.Rows)
+                    {
+                        dr["PurchaseOrderId"] = POId;
+                    }
+                    DtPOItems.AcceptChanges();
+                    // Default options mean that, unlike the issue inserts, no insert triggers fire
+                    // on tblPurchaseOrderDetails. DtPOItems columns must be in the destination's
+                    // order, since mapping is by position.
+                    SqlBulkCopy bulkCopy = new SqlBulkCopy(ConCAP, SqlBulkCopyOptions.Default, tranCAP);
+                    bulkCopy.BatchSize = 10;
+                    bulkCopy.BulkCopyTimeout = 30;
+                    bulkCopy.DestinationTableName = "tblPurchaseOrderDetails";
+                    bulkCopy.WriteToServer(DtPOItems);
+                    tranCAP.Commit();
+                }
+                catch (Exception ex)
+                {
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
+                    ErrorMessage = ex.Message;
+                }
+            }
+            return ErrorMessage;
+        }
+        public DataTable GetPOListByCategory(char Category, int DepartmentId)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@Category", SqlDbType.Char, 1, Category);
+            AddParameter("@DepartmentId", SqlDbType.TinyInt, 0, DepartmentId);
+            FillDataTable("uspGetPOListByCategory");
+            return dt;
+        }
+        #endregion Central Stores
+
+        #region EquipmentType
+        public string InsertUpdateEquipmentType(int EquipmentId, string EquipmentType, string InstallDate,
+            string ContactName, string ContactPhone, string MobileNo, string LastService, string NextService, string Remarks, int LabId)
+        {
+            // An EquipmentId of 0 means a new record ('I'). Any other value updates that record
+            // ('U').
+            char Mode = EquipmentId == 0 ? 'I' : 'U';
             CmdCAP = new SqlCommand();
             AddParameter("@Mode", SqlDbType.Char, 1, Mode);
-            AddParameter("@ExpHeadId", SqlDbType.TinyInt, 0, ExpHeadId);
-            AddParameter("@ExpenditureName", SqlDbType.VarChar, 50, ExpName);
-            AddParameter("@ModuleId", SqlDbType.TinyInt, 0, ModuleId);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateExpenditureType");
+            AddParameter("@EquipmentId", SqlDbType.SmallInt, 0, EquipmentId);
+            AddParameter("@EquipmentType", SqlDbType.VarChar, 100, EquipmentType);
+            // An empty date is not sent at all, which leaves the value to the procedure's own
+            // default for that parameter.
+            if (InstallDate != "")
+            {
+                AddParameter("@InstallDate", SqlDbType.VarChar, 11, InstallDate);
+            }
+            AddParameter("@ContactName", SqlDbType.VarChar, 75, ContactName);
+            AddParameter("@Phone", SqlDbType.VarChar, 20, ContactPhone);
+            AddParameter("@Mobile", SqlDbType.VarChar, 20, MobileNo);
+            if (LastService != "")
+            {
+                AddParameter("@LastService", SqlDbType.VarChar, 11, LastService);
+            }
+            if (NextService != "")
+            {
+                AddParameter("@NextService", SqlDbType.VarChar, 11, NextService);
+            }
+            AddParameter("@Remarks", SqlDbType.VarChar, 200, Remarks);
+            AddParameter("@LabId", SqlDbType.TinyInt, 0, LabId);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateLabEquipment");
             return ErrorMessage;
         }
-
-        public string InsertUpdateRoutesAndHalts(int RouteId, string RouteNo, int VehicleId, string StartPoint, string HaltNames, string StrAmounts, string StrTimes, string DriverName, string MobileNo, string HaltIds)
+        public string DeleteEquipmentType(int EquipmentId)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@RouteId", SqlDbType.SmallInt, 0, RouteId);
-            AddParameter("@RouteNo", SqlDbType.VarChar, 20, RouteNo);
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@StartPoint", SqlDbType.VarChar, 50, StartPoint);
-            AddParameter("@Halts", SqlDbType.VarChar, 1000, HaltNames);
-            AddParameter("@HaltAmounts", SqlDbType.VarChar, 100, StrAmounts);
-            AddParameter("@HaltTimes", SqlDbType.VarChar, 1000, StrTimes);
-            AddParameter("@Driver", SqlDbType.VarChar, 50, DriverName);
-            AddParameter("@MobileNo", SqlDbType.VarChar, 15, MobileNo);
-            AddParameter("@HaltIds", SqlDbType.VarChar, 1000, HaltIds);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateRouteAndHalts");
+            AddParameter("@Mode", SqlDbType.Char, 1, 'D');
+            // The id is declared SmallInt here, as in the insert/update call.
+            AddParameter("@EquipmentId", SqlDbType.SmallInt, 0, EquipmentId);
+            // The same procedure handles insert, update and delete, chosen by @Mode.
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateLabEquipment");
             return ErrorMessage;
         }
+        public string InsertUpdateDeptEquipment(int EquipmentId, int DepartmentId, int LabId, int Quantity, string CalibratedOn, string Remarks)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@EquipmentID", SqlDbType.SmallInt, 0, EquipmentId);
+            AddParameter("@DepartmentID", SqlDbType.TinyInt, 0, DepartmentId);
+            AddParameter("@LabId", SqlDbType.TinyInt, 0, LabId);
+            AddParameter("@Quantity", SqlDbType.SmallInt, 0, Quantity);
+            AddParameter("@CalibratedOn", SqlDbType.VarChar, 11, CalibratedOn);
+            AddParameter("@Remarks", SqlDbType.VarChar, 200, Remarks);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdatedDeptEquipment");
+            return ErrorMessage;
+        }
+        #endregion EquipmentType
 
+        #region Receipt
         /// <summary>
-        /// Capacity and VehicleId are TinyInt, so each must stay within 0 to 255.
+        /// The receipt header, the detail rows and, for DeptType 'C', the central stock update all
+        /// share one transaction. They commit together or not at all.
         /// </summary>
-        public string InsertUpdateVehicle(int VehicleId, string VehicleNo, string VehicleType, int Cost, string Model, string EngineNo, string ChasisNo, string Make, int Capacity, string DOP, string PurchasedFrom, string BillNo, string DCNo, string rcbookFileName)
+        public string InsertUpdateDeptReceipts(int ReceiptId, int POId, string BillNo, string BillDate, string DCNo, string DCDate, DataTable dtReceipts, char DeptType)
         {
+            ErrorMessage = string.Empty;
             CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@RegNumber", SqlDbType.VarChar, 20, VehicleNo);
-            AddParameter("@VehicleType", SqlDbType.VarChar, 50, VehicleType);
-            AddParameter("@Cost", SqlDbType.Int, 0, Cost);
-            AddParameter("@Model", SqlDbType.VarChar, 30, Model);
-            AddParameter("@EngineNumber", SqlDbType.VarChar, 20, EngineNo);
-            AddParameter("@ChasisNumber", SqlDbType.VarChar, 20, ChasisNo);
-            AddParameter("@Make", SqlDbType.VarChar, 50, Make);
-            AddParameter("@Capacity", SqlDbType.TinyInt, 0, Capacity);
-            // Dates travel as strings of up to 11 characters. The procedure parses them, so the
-            // caller's format must match what it expects.
-            AddParameter("@DOP", SqlDbType.VarChar, 11, DOP);
-            AddParameter("@PurchasedFrom", SqlDbType.VarChar, 50, PurchasedFrom);
+            AddParameter("@ReceiptId", SqlDbType.SmallInt, 0, ReceiptId);
+            AddParameter("@POId", SqlDbType.SmallInt, 0, POId);
             AddParameter("@BillNo", SqlDbType.VarChar, 20, BillNo);
-            AddParameter("@DCNo", SqlDbType.VarChar, 20, DCNo);
-            AddParameter("@rcbookfile", SqlDbType.VarChar, 50, rcbookFileName);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateVehicle");
-            return ErrorMessage;
-        }
-
-        /// <summary>
-        /// The same procedure inserts, updates or deletes, chosen by TranType.
-        /// </summary>
-        public string InsertVehicleExpenditure(int SlNo, int VehicleId, int ExpHeadId, string BillNo, string BillDate, double BillAmt, string BilledBy, double misCharges, double Qty, string Units, string TranType, string Remarks, string ExpenditureHead)
-        {
-            CmdCAP = new SqlCommand();
-            // A serial number is sent only when it is positive, so 0 or less leaves @SNo out, as a
-            // new row needs.
-            if (SlNo > 0)
-            {
-                AddParameter("@SNo", SqlDbType.Int, 0, SlNo);
-            }
-            AddParameter("@ExpHeadId", SqlDbType.TinyInt, 0, ExpHeadId);
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@BillNumber", SqlDbType.VarChar, 10, BillNo);
             AddParameter("@BillDate", SqlDbType.VarChar, 11, BillDate);
-            // BillAmt is a double but is sent as Int, so its fractional part does not reach the
-            // database as given.
-            AddParameter("@BillAmount", SqlDbType.Int, 0, BillAmt);
-            AddParameter("@BilledBy", SqlDbType.VarChar, 100, BilledBy);
-            AddParameter("@MiscCharges", SqlDbType.Real, 0, misCharges);
-            AddParameter("@Qty", SqlDbType.Real, 0, Qty);
-            // An empty Units string leaves @Units out rather than sending "", so the procedure
-            // default applies.
-            if (Units != "")
-            {
-                AddParameter("@Units", SqlDbType.VarChar, 20, Units);
-            }
-            AddParameter("@TranType", SqlDbType.VarChar, 1, TranType);
-            AddParameter("@Remarks", SqlDbType.VarChar, 200, Remarks);
-            AddParameter("@ExpName", SqlDbType.VarChar, 50, ExpenditureHead);
-            // This is the only expenditure call here that runs through the transaction-wrapped
-            // helper.
-            SqlCommandExecutionWithTransaction(CommandType.StoredProcedure, "uspInsertUpdateDeleteVehicleExpenditure");
-            return ErrorMessage;
-        }
-
-        /// <summary>
-        /// Deletion reuses the insert/update procedure, and TranType "D" selects it.
-        /// </summary>
-        public string DeleteVehicleExpenditure(int SerialNo)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@SNo", SqlDbType.Int, 0, SerialNo);
-            AddParameter("@TranType", SqlDbType.Char, 1, "D");
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateDeleteVehicleExpenditure");
-            return ErrorMessage;
-        }
-
-        /// <summary>
-        /// A VehicleId of 0 or less, or an empty BillDate, drops that filter, so with neither set
-        /// the whole list comes back.
-        /// </summary>
-        public DataTable getVehicleExpenditure(int VehicleId, string BillDate)
-        {
-            CmdCAP = new SqlCommand();
-            if (VehicleId > 0)
-            {
-                AddParameter("@VehicleId", SqlDbType.SmallInt, 0, VehicleId);
-            }
-            if (BillDate != "")
-            {
-                AddParameter("@BillDate", SqlDbType.VarChar, 11, BillDate);
-            }
-            FillDataTable("uspGetVehicleExpenditure");
-            return dt;
-        }
-
-        public string DeleteVehicle(int VehicleId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspDeleteVehicle");
-            return ErrorMessage;
-        }
-
-        public DataTable GetExpenditureHeads()
-        {
-            CmdCAP = new SqlCommand();
-            FillDataTable("uspGetExpenditureList");
-            return dt;
-        }
-
-        /// <summary>
-        /// This overload narrows the heads to one module. The other overload sends no parameter and
-        /// gets every head.
-        /// </summary>
-        public DataTable GetExpenditureHeads(int ModuleId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@ModuleId", SqlDbType.TinyInt, 0, ModuleId);
-            FillDataTable("uspGetExpenditureList");
-            return dt;
-        }
-
-        public DataSet ExpenditureReport(int VehicleId, int ExpId, string FromDate, string ToDate)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@ExpenditureId", SqlDbType.TinyInt, 0, ExpId);
-            AddParameter("@FromDate", SqlDbType.VarChar, 11, FromDate);
-            AddParameter("@ToDate", SqlDbType.VarChar, 11, ToDate);
-            FillDataSet("uspGetExpenditureReport");
-            return DsCAP;
-        }
-
-        /// <summary>
-        /// One procedure both inserts and updates log book rows, keyed by SerialNo.
-        /// </summary>
-        public string InsertUpdateLogBook(int SerialNo, int VehicleId, string TravelDate, int StartReading, int EndReading, string StartPlace, string Destination)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@SerialNo", SqlDbType.Int, 0, SerialNo);
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@TravelDate", SqlDbType.VarChar, 11, TravelDate);
-            AddParameter("@StartReading", SqlDbType.Int, 0, StartReading);
-            AddParameter("@EndReading", SqlDbType.Int, 0, EndReading);
-            AddParameter("@StartPlace", SqlDbType.VarChar, 50, StartPlace);
-            AddParameter("@DestPlace", SqlDbType.VarChar, 50, Destination);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateLogBook");
-            return ErrorMessage;
-        }
-
-        public string DeleteLogBook(int SerialNo)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@SerialNo", SqlDbType.Int, 0, SerialNo);
-            AddParameter("@IsDelete", SqlDbType.Bit, 0, true);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateLogBook");
-            return ErrorMessage;
-        }
-
-        public DataTable GetMeterReadingByDate(int VehicleId, string TravelDate)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@TravelDate", SqlDbType.VarChar, 11, TravelDate);
-            FillDataTable("uspGetVehicleReadingByDate");
-            return dt;
-        }
-
-        public string InsertUpdateVehicleFitness(int SerialNo, int VehicleId, string FCNo, string ValidFrom, string ValidTo, int Amount)
-        {
-            CmdCAP = new SqlCommand();
-            // SerialNo and Amount are SmallInt, so values above 32767 cannot be sent.
-            AddParameter("@SerialNo", SqlDbType.SmallInt, 0, SerialNo);
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@FCNo", SqlDbType.VarChar, 20, FCNo);
-            AddParameter("@ValidFrom", SqlDbType.VarChar, 11, ValidFrom);
-            AddParameter("@validTo", SqlDbType.VarChar, 11, ValidTo);
-            AddParameter("@Amount", SqlDbType.SmallInt, 0, Amount);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateVehicleFitness");
-            return ErrorMessage;
-        }
-
-        public DataTable GetVehicleFitnessList(int VehicleId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            FillDataTable("uspGetVehicleFitnessList");
-            return dt;
-        }
-
-        public string InsertUpdateVehicleInsuranceDetails(int VehicleId, string PolicyNo, string PolicyName, string CompanyName, int PremiumAmount, int MatureAmount, char MatureTerm, string PolicyConditions, string Benifits, string PolicyFromDate, string PolicyToDate, string INSRCode, string INSRName, decimal TotalPremium, decimal TotalVehicleValue, string CertificateNo)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@PolicyNo", SqlDbType.VarChar, 30, PolicyNo);
-            AddParameter("@PolicyName", SqlDbType.VarChar, 50, PolicyName);
-            AddParameter("@CompanyName", SqlDbType.VarChar, 50, CompanyName);
-            AddParameter("@PremiumAmount", SqlDbType.Int, 0, PremiumAmount);
-            AddParameter("@PolicyConditions", SqlDbType.VarChar, 200, PolicyConditions);
-            AddParameter("@Benifits", SqlDbType.VarChar, 200, Benifits);
-            AddParameter("@MaturityAmount", SqlDbType.Int, 0, MatureAmount);
-            AddParameter("@Periodicity", SqlDbType.Char, 1, MatureTerm);
-            AddParameter("@PolicyFromDate", SqlDbType.VarChar, 11, PolicyFromDate);
-            AddParameter("@PolicyToDate", SqlDbType.VarChar, 11, PolicyToDate);
-            AddParameter("@INSRCode", SqlDbType.VarChar, 30, INSRCode);
-            AddParameter("@INSRName", SqlDbType.VarChar, 100, INSRName);
-            AddParameter("@TotalPremium", SqlDbType.Decimal, 0, TotalPremium);
-            AddParameter("@TotalVehValue", SqlDbType.Decimal, 0, TotalVehicleValue);
-            AddParameter("@CertificateNo", SqlDbType.VarChar, 30, CertificateNo);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateVehicleInsurance");
-            return ErrorMessage;
-        }
-
-        public DataTable GetInsuranceVehiclesList()
-        {
-            CmdCAP = new SqlCommand();
-            FillDataTable("uspGetVehicleInsuranceDetails");
-            return dt;
-        }
-
-        public DataTable GetVehicleInsuranceDetails(int VehicleId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            FillDataTable("uspGetVehicleInsuranceDetails");
-            return dt;
-        }
-
-        public string InsertVehicleInsuranceReceipt(int VehicleId, string ReceiptNo, string ReceiptDate, int Amount)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@ReceiptNo", SqlDbType.VarChar, 10, ReceiptNo);
-            AddParameter("@ReceiptDate", SqlDbType.VarChar, 11, ReceiptDate);
-            AddParameter("@Amount", SqlDbType.Int, 0, Amount);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertVehicleInsuranceReceipt");
-            return ErrorMessage;
-        }
-
-        /// <summary>
-        /// This overload also records the covered period, the policy and the user. The shorter
-        /// overload leaves those parameters to the procedure's defaults.
-        /// </summary>
-        public string InsertVehicleInsuranceReceipt(int VehicleId, string ReceiptNo, string ReceiptDate, int Amount, string FromPeriod, string ToPeriod, string PolicyNo, int UserId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@ReceiptNo", SqlDbType.VarChar, 10, ReceiptNo);
-            AddParameter("@ReceiptDate", SqlDbType.VarChar, 11, ReceiptDate);
-            AddParameter("@Amount", SqlDbType.Int, 0, Amount);
-            AddParameter("@FromDate", SqlDbType.VarChar, 11, FromPeriod);
-            AddParameter("@ToDate", SqlDbType.VarChar, 11, ToPeriod);
-            AddParameter("@PolicyNo", SqlDbType.VarChar, 50, PolicyNo);
-            AddParameter("@UserId", SqlDbType.Int, 0, UserId);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertVehicleInsuranceReceipt");
-            return ErrorMessage;
-        }
-
-        public DataTable GetInsuranceReceipts(int VehicleId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            FillDataTable("uspGetVehicleInsuranceReceipts");
-            return dt;
-        }
-
-        /// <summary>
-        /// ErrorMessage is cleared first because this method builds its own connection instead of
-        /// using the helper. An empty return then means the commit succeeded.
-        /// </summary>
-        public string StudentTransportSubscription(string RollNo, int HaltId, double Amount, string Date, char TransType, int RouteId)
-        {
-            ErrorMessage = string.Empty;
-            CmdCAP = new SqlCommand();
-            AddParameter("@RollNo", SqlDbType.VarChar, 15, RollNo);
-            AddParameter("@HaltId", SqlDbType.SmallInt, 0, HaltId);
-            // The amount goes as Float; the desubscription path sends its amount as SmallInt to
-            // the same procedure.
-            AddParameter("@Amount", SqlDbType.Float, 0, Amount);
-            AddParameter("@Date", SqlDbType.VarChar, 11, Date);
-            AddParameter("@TransType", SqlDbType.Char, 1, TransType);
-            AddParameter("@RouteId", SqlDbType.SmallInt, 0, RouteId);
-            CmdCAP.CommandText = "uspStudentTransportSubscription";
+            AddParameter("@DCNo", SqlDbType.VarChar, 20, DCNo);
+            AddParameter("@DCDate", SqlDbType.VarChar, 11, DCDate);
+            // The value goes in as the given id and comes back as the id the procedure settles on.
+            // That id is stamped into the ReceiptID column of every row.
+            CmdCAP.Parameters["@ReceiptId"].Direction = ParameterDirection.InputOutput;
             CmdCAP.CommandType = CommandType.StoredProcedure;
-            // The using block disposes the connection on every path, including after a rollback.
+            CmdCAP.CommandText = "uspInsertUpdateReceipts";
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
                 {
                     ConCAP.Open();
-                    // The subscription runs in its own transaction, so a failure inside the
-                    // procedure leaves no partial change after the rollback.
                     tranCAP = ConCAP.BeginTransaction();
-                    CmdCAP.Connection = ConCAP;
                     CmdCAP.Transaction = tranCAP;
+                    CmdCAP.Connection = ConCAP;
                     CmdCAP.ExecuteNonQuery();
-                    tranCAP.Commit();
-                }
-                catch (Exception exception)
-                {
-                    ErrorMessage = exception.Message;
-                    if (tranCAP != null && tranCAP.Connection != null)
+                    ReceiptId = int.Parse(CmdCAP.Parameters["@ReceiptId"].Value.ToString());
+                    foreach (DataRow dr in dtReceipts.Rows)
                     {
-                        tranCAP.Rollback();
+                        dr["ReceiptID"] = ReceiptId;
                     }
-                }
-            }
-            return ErrorMessage;
-        }
-
-        /// <summary>
-        /// This uses the same procedure as subscription, with TransType 'D'. RefundAmount is
-        /// SmallInt, so it must not exceed 32767.
-        /// </summary>
-        public string StudentTransportDeSubscription(string RollNo, int RefundAmount, string DeSubscribeOn, string Remarks)
-        {
-            ErrorMessage = string.Empty;
-            CmdCAP = new SqlCommand();
-            AddParameter("@RollNo", SqlDbType.VarChar, 15, RollNo);
-            AddParameter("@TransType", SqlDbType.Char, 1, 'D');
-            AddParameter("@Amount", SqlDbType.SmallInt, 0, RefundAmount);
-            AddParameter("@DeSubDate", SqlDbType.VarChar, 11, DeSubscribeOn);
-            AddParameter("@Remarks", SqlDbType.VarChar, 200, Remarks);
-            CmdCAP.CommandText = "uspStudentTransportSubscription";
-            CmdCAP.CommandType = CommandType.StoredProcedure;
-            using (ConCAP = new SqlConnection(ConStrng))
-            {
-                try
-                {
-                    ConCAP.Open();
-                    tranCAP = ConCAP.BeginTransaction();
-                    CmdCAP.Connection = ConCAP;
-                    CmdCAP.Transaction = tranCAP;
-                    CmdCAP.ExecuteNonQuery();
-                    tranCAP.Commit();
-                }
-                catch (Exception exception)
-                {
-                    ErrorMessage = exception.Message;
-                    if (tranCAP != null && tranCAP.Connection != null)
+                    dtReceipts.AcceptChanges();
+                    SqlBulkCopy bulkCopy = new SqlBulkCopy(ConCAP, SqlBulkCopyOptions.Default, tranCAP);
+                    bulkCopy.BatchSize = 20;
+                    bulkCopy.BulkCopyTimeout = 30;
+                    bulkCopy.DestinationTableName = "tblReceiptDetails";
+                    bulkCopy.WriteToServer(dtReceipts);
+                    bulkCopy.Close();
+                    // Only 'C' updates central stores stock. Any other DeptType stores the receipt
+                    // alone.
+                    if (DeptType == 'C')
                     {
-                        tranCAP.Rollback();
-                    }
-                }
-            }
-            return ErrorMessage;
-        }
-
-        /// <summary>
-        /// RollNo drives the loop, and DeSubscribeOn and Remarks are read at the same index. Both
-        /// must be at least as long as RollNo. An empty RollNo array commits a transaction that
-        /// does nothing.
-        /// </summary>
-        public string BulkTransportDeSubscription(string[] RollNo, string[] DeSubscribeOn, string[] Remarks)
-        {
-            ErrorMessage = string.Empty;
-            CmdCAP = new SqlCommand();
-            // The parameters are added once with placeholder values and then overwritten for each
-            // student. Amount stays 0 for every row, so bulk desubscription records no refund.
-            AddParameter("@RollNo", SqlDbType.VarChar, 15, "");
-            AddParameter("@TransType", SqlDbType.Char, 1, 'D');
-            AddParameter("@Amount", SqlDbType.SmallInt, 0, 0);
-            AddParameter("@DeSubDate", SqlDbType.VarChar, 11, "");
-            AddParameter("@Remarks", SqlDbType.VarChar, 200, "");
-            CmdCAP.CommandText = "uspStudentTransportSubscription";
-            CmdCAP.CommandType = CommandType.StoredProcedure;
-            using (ConCAP = new SqlConnection(ConStrng))
-            {
-                try
-                {
-                    ConCAP.Open();
-                    // All rows share one transaction. If any student fails, every earlier
-                    // desubscription in the batch is rolled back too.
-                    tranCAP = ConCAP.BeginTransaction();
-                    CmdCAP.Connection = ConCAP;
-                    CmdCAP.Transaction = tranCAP;
-                    for (int i = 0; i < RollNo.Length; i++)
-                    {
-                        CmdCAP.Parameters["@RollNo"].Value = RollNo[i];
-                        CmdCAP.Parameters["@DeSubDate"].Value = DeSubscribeOn[i];
-                        CmdCAP.Parameters["@Remarks"].Value = Remarks[i];
-                        // An exception on any row jumps straight to the catch, so the rows after
-                        // it are never attempted.
+                        DataSet ReceiptsDs = new DataSet();
+                        ReceiptsDs.DataSetName = "ReceiptsDs";
+                        // This renames the caller's table. It also attaches the table to a new
+                        // DataSet, which throws if the table already belongs to another one, and
+                        // that rolls the whole receipt back.
+                        dtReceipts.TableName = "ReceiptsTable";
+                        ReceiptsDs.Tables.Add(dtReceipts);
+                        // GetXml wraps the rows in a ReceiptsDs element, with each row as a
+                        // ReceiptsTable element, so the procedure has to read those element names.
+                        string XmlItemList = ReceiptsDs.GetXml();
+                        // The same command object is reused, so the receipt parameters must be
+                        // cleared first. Its connection, transaction and stored-procedure type
+                        // stay set.
+                        CmdCAP.Parameters.Clear();
+                        AddParameter("@POId", SqlDbType.SmallInt, 0, POId);
+                        // 'R' is the transaction type passed for a stock change coming from a
+                        // receipt.
+                        AddParameter("@TransType", SqlDbType.Char, 1, 'R');
+                        AddParameter("@XMLData", SqlDbType.Text, 0, XmlItemList);
+                        CmdCAP.CommandText = "uspUpdateCentralStoresStock";
                         CmdCAP.ExecuteNonQuery();
                     }
                     tranCAP.Commit();
                 }
-                catch (Exception exception)
+                catch (Exception ex)
                 {
-                    ErrorMessage = exception.Message;
-                    if (tranCAP != null && tranCAP.Connection != null)
-                    {
-                        tranCAP.Rollback();
-                    }
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
+                    ErrorMessage = ex.Message;
                 }
             }
             return ErrorMessage;
         }
+        #endregion Receipt
+        #region Experiment
 
-        public DataSet GetStudentTransportDue(string RollNo)
+        public string InsertUpdateExperiments(int ExperimentId, int LabId, string Experiment, string Description, string EquipmentIds)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@RollNo", SqlDbType.VarChar, 15, RollNo);
-            FillDataSet("uspGetTransportDueByRollNo");
-            return DsCAP;
-        }
-
-        public string InsertTransportReceipt(string RollNo, string ReceiptDate, int Amount)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@RollNo", SqlDbType.VarChar, 15, RollNo);
-            AddParameter("@ReceiptDate", SqlDbType.VarChar, 11, ReceiptDate);
-            // Receipt amount is SmallInt, so it is limited to 32767.
-            AddParameter("@Amount", SqlDbType.SmallInt, 0, Amount);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertTransportReceipt");
+            AddParameter("@ExperimentId", SqlDbType.SmallInt, 0, ExperimentId);
+            AddParameter("@LabId", SqlDbType.TinyInt, 0, LabId);
+            AddParameter("@Experiment", SqlDbType.VarChar, 50, Experiment);
+            AddParameter("@Description", SqlDbType.VarChar, 200, Description);
+            // The equipment ids go in as one string of at most 20 characters, and SqlClient cuts
+            // anything longer.
+            AddParameter("@EquipmentIds", SqlDbType.VarChar, 20, EquipmentIds);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateLabExperiment");
             return ErrorMessage;
         }
-
-        /// <summary>
-        /// This sends one due date with no student or route, so the procedure applies it at its own
-        /// scope.
-        /// </summary>
-        public string SetTransportDueDate(string DueDate)
+        public DataTable GetExperimentsByLab(int LabId)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@DueDate", SqlDbType.VarChar, 11, DueDate);
-            SqlCommandExecution(CommandType.StoredProcedure, "uspSetTransportDueDate");
+            AddParameter("@LabId", SqlDbType.TinyInt, 0, LabId);
+            FillDataTable("uspGetExperimentsByLab");
+            return dt;
+        }
+        public string DeleteExperiment(int ExperimentId)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@ExperimentId", SqlDbType.SmallInt, 0, ExperimentId);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspDeleteExperiment");
             return ErrorMessage;
         }
-
-        public DataSet GetTransportDefaultersList(int CourseId, int BranchId, int SemesterId)
+        #endregion Experiment
+        #region Otheritems
+        public DataTable GetOtherItems()
         {
-            CmdCAP = new SqlCommand();
-            // @SearchBy picks the filter mode of the shared procedure. "C" is by course, "R" is by
-            // route and "B" is by vehicle.
-            AddParameter("@SearchBy", SqlDbType.Char, 1, "C");
-            AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
-            if (BranchId > 0)
+            int DepartmentId = 0;
+            if (HttpContext.Current.Session["DepartmentID"] != null)
             {
-                AddParameter("@BranchId", SqlDbType.TinyInt, 0, BranchId);
+                DepartmentId = (int)HttpContext.Current.Session["DepartmentID"];
             }
-            // Semester 0 is still sent; only a negative value leaves the filter out.
-            if (SemesterId >= 0)
+            CmdCAP = new SqlCommand();
+            AddParameter("@DepartmentId", SqlDbType.TinyInt, 0, DepartmentId);
+            return FillDataTable("uspGetOtherTypes");
+        }
+        /// <summary>
+        /// This follows the same header-then-details transaction as the stationery issues. The rows
+        /// need an IssueId column, and their column order must match tblDeptOtherItemsIssueDetails.
+        /// </summary>
+        public string InsertOtherItemsIssues(string IssueDate, DataTable dtItems, int DepartmentId)
+        {
+            ErrorMessage = string.Empty;
+            CmdCAP = new SqlCommand();
+            AddParameter("@DepartmentId", SqlDbType.TinyInt, 0, DepartmentId);
+            AddParameter("@IssueDate", SqlDbType.VarChar, 11, IssueDate);
+            AddParameter("@IssueId", SqlDbType.SmallInt, 0, null);
+            CmdCAP.Parameters["@IssueId"].Direction = ParameterDirection.Output;
+            CmdCAP.CommandText = "uspOtherItemsIssues";
+            CmdCAP.CommandType = CommandType.StoredProcedure;
+            int IssueId = 0;
+            using (ConCAP = new SqlConnection(ConStrng))
             {
-                AddParameter("@SemesterId", SqlDbType.TinyInt, 0, SemesterId);
+                try
+                {
+                    ConCAP.Open();
+                    tranCAP = ConCAP.BeginTransaction();
+                    CmdCAP.Transaction = tranCAP;
+                    CmdCAP.Connection = ConCAP;
+                    CmdCAP.ExecuteNonQuery();
+                    IssueId = int.Parse(CmdCAP.Parameters["@IssueId"].Value.ToString());
+                    foreach (DataRow dr in dtItems.Rows)
+                    {
+                        dr["IssueId"] = IssueId;
+                    }
+                    dtItems.AcceptChanges();
+
+                    SqlBulkCopy bulkCopy = new SqlBulkCopy(ConCAP, SqlBulkCopyOptions.FireTriggers, tranCAP);
+                    bulkCopy.BatchSize = 20;
+                    bulkCopy.BulkCopyTimeout = 30;
+                    //The name of the destination table on the server. 
+                    bulkCopy.DestinationTableName = "tblDeptOtherItemsIssueDetails";
+
+                    //write the data in the "dataTable"
+                    bulkCopy.WriteToServer(dtItems);
+                    tranCAP.Commit();
+                    bulkCopy.Close();
+                }
+                catch (Exception ex)
+                {
+                    if (tranCAP != null && tranCAP.Connection != null) tranCAP.Rollback();
+                    ErrorMessage = ex.Message;
+                }
             }
-            FillDataSet("uspGetTransportDefaultersList");
-            return DsCAP;
+            return ErrorMessage;
         }
-
-        public DataTable GetTransportDefaultersListByRoute(int RouteId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@SearchBy", SqlDbType.Char, 1, "R");
-            // RouteId is TinyInt here, though other calls send route ids as SmallInt, so this one
-            // only accepts 0 to 255.
-            AddParameter("@RouteId", SqlDbType.TinyInt, 0, RouteId);
-            FillDataTable("uspGetTransportDefaultersList");
-            return dt;
-        }
-
-        public DataTable GetTransportDefaultersListByVehicle(int VehicleId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@SearchBy", SqlDbType.Char, 1, "B");
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            FillDataTable("uspGetTransportDefaultersList");
-            return dt;
-        }
-
-        public DataSet GetRoutesAndHalts(int RouteId)
-        {
-            CmdCAP = new SqlCommand();
-            // Without a positive RouteId the parameter is left out, which asks the procedure for
-            // all routes.
-            if (RouteId > 0)
-            {
-                AddParameter("@RouteId", SqlDbType.TinyInt, 0, RouteId);
-            }
-            FillDataSet("uspGetRoutesAndHalts");
-            return DsCAP;
-        }
-
-        public DataTable GetHalts()
-        {
-            CmdCAP = new SqlCommand();
-            // With only @ShowDistinctHalts and no RouteId, the halts procedure returns each halt
-            // once across all routes.
-            AddParameter("@ShowDistinctHalts", SqlDbType.Bit, 0, true);
-            FillDataTable("uspGetHaltsByRouteId");
-            return dt;
-        }
-
-        public DataTable GetHaltSearchResult(string Location)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@Location", SqlDbType.VarChar, 50, Location);
-            FillDataTable("uspHaltSearch");
-            return dt;
-        }
+        #endregion Otheritems
+        #region CENTRAL STORES
+        #region FURNITURE
 
         /// <summary>
-        /// SearchBy is passed through unchanged. The other methods fix it to "C", "B" or "H" for
-        /// the same procedure.
+        /// Mode is passed straight through, and the same procedure also serves deletes with 'D'.
+        /// ItemId is TinyInt, which limits it to 0 to 255.
         /// </summary>
-        public DataSet GetTransportStudentsByRoute(int RouteId, char SearchBy)
+        public string InsertUpdateFurniture(int ItemId, string ItemName, char Mode, char Itemtype)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@RouteId", SqlDbType.SmallInt, 0, RouteId);
-            AddParameter("@SearchBy", SqlDbType.Char, 1, SearchBy);
-            FillDataSet("uspGetStudentsByBusRoute");
-            return DsCAP;
+            AddParameter("@Mode", SqlDbType.Char, 1, Mode);
+            AddParameter("@ItemId", SqlDbType.TinyInt, 0, ItemId);
+            AddParameter("@ItemName", SqlDbType.VarChar, 100, ItemName);
+            AddParameter("@ItemType", SqlDbType.Char, 1, Itemtype);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateItem");
+            return ErrorMessage;
         }
-
-        public DataSet GetTransportStudents(int CourseId, int BranchId, int SemesterId)
+        public string DeleteFurniture(int ItemId, char ItemType)
         {
             CmdCAP = new SqlCommand();
-            AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
-            AddParameter("@BranchId", SqlDbType.TinyInt, 0, BranchId);
-            // SemesterId is SmallInt here but TinyInt in the other class filters; the procedure
-            // receives whichever type is sent.
-            AddParameter("@SemesterId", SqlDbType.SmallInt, 0, SemesterId);
-            AddParameter("@SearchBy", SqlDbType.Char, 1, "C");
-            FillDataSet("uspGetStudentsByBusRoute");
-            return DsCAP;
+            AddParameter("@Mode", SqlDbType.Char, 1, 'D');
+            AddParameter("@ItemId", SqlDbType.TinyInt, 0, ItemId);
+            AddParameter("@ItemType", SqlDbType.Char, 1, ItemType);
+            SqlCommandExecution(CommandType.StoredProcedure, "uspInsertUpdateItem");
+            return ErrorMessage;
         }
-
-        public DataSet GetTransportStudents(int VehicleId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@VehicleId", SqlDbType.TinyInt, 0, VehicleId);
-            AddParameter("@SearchBy", SqlDbType.Char, 1, "B");
-            FillDataSet("uspGetStudentsByBusRoute");
-            return DsCAP;
-        }
-
-        public DataSet GetStudentsByRouteAndHalt(int RouteId, int HaltId)
-        {
-            CmdCAP = new SqlCommand();
-            AddParameter("@SearchBy", SqlDbType.Char, 1, "H");
-            AddParameter("@RouteId", SqlDbType.SmallInt, 0, RouteId);
-            AddParameter("@HaltId", SqlDbType.SmallInt, 0, HaltId);
-            FillDataSet("uspGetStudentsByBusRoute");
-            return DsCAP;
-        }
-
         /// <summary>
-        /// With HaltId 0 or less, only SearchBy "H" is sent and no halt is chosen, so the result
-        /// depends on the procedure's default.
+        /// This calls the same procedure as GetItemsByItemType, which returns items of the given
+        /// type.
         /// </summary>
-        public DataSet GetTransportStudentsByHalt(int HaltId)
+        public DataTable GetFurnitureTypes(char ItemType)
         {
             CmdCAP = new SqlCommand();
-            if (HaltId > 0)
+            AddParameter("@ItemType", SqlDbType.Char, 1, ItemType);
+            FillDataTable("uspGetItemsByType");
+            return dt;
+        }
+        #endregion FURNITURE
+        #endregion CENTRAL STORES
+        #region subroutines
+        /// <summary>
+        /// A size of 0 leaves Size unset, which suits fixed-size types such as TinyInt and
+        /// SmallInt. A set size makes SqlClient cut longer string values to that length without an
+        /// error.
+        /// </summary>
+        private void AddParameter(string paramName,
+             SqlDbType dbType, int paramSize, object paramValue)
+        {
+            SqlParameter param = new SqlParameter();
+            param.ParameterName = paramName;
+            param.SqlDbType = dbType;
+            if (paramSize > 0)
+                param.Size = paramSize;
+            // A null value is passed only for output parameters here, which the procedure fills
+            // in.
+            param.Value = paramValue;
+            CmdCAP.Parameters.Add(param);
+
+        }
+        /// <summary>
+        /// This is used by the single-statement methods. It returns an empty string on success and
+        /// a readable message on failure. CmdCAP must already hold its parameters.
+        /// </summary>
+        public string SqlCommandExecution(CommandType cmdType, String CommandText)
+        {
+            ErrorMessage = String.Empty;
+            try
             {
-                AddParameter("@HaltId", SqlDbType.SmallInt, 0, HaltId);
+                using (ConCAP = new SqlConnection(ConStrng))
+                {
+                    CmdCAP.CommandType = cmdType;
+                    CmdCAP.CommandText = CommandText;
+                    CmdCAP.Connection = ConCAP;
+                    ConCAP.Open();
+                    CmdCAP.ExecuteNonQuery();
+                }
             }
-            AddParameter("@SearchBy", SqlDbType.Char, 1, "H");
-            FillDataSet("uspGetStudentsByBusRoute");
+            catch (SqlException SQLex)
+            {
+                // The SQL Server error numbers are: 18456 for a login failure, 547 for a
+                // constraint conflict such as a foreign key, and 2627 and 2601 for a duplicate in
+                // a unique constraint or a unique index. Any other number passes the server
+                // message through.
+                switch (SQLex.Number)
+                {
+                    case 18456:
+                        ErrorMessage = "Database login fail";
+                        break;
+                    case 547:
+                        ErrorMessage = "Can't be deleted as it is using by other tables";
+                        break;
+                    case 2627:
+                        ErrorMessage = "Data already existing";
+                        break;
+                    case 2601:
+                        ErrorMessage = "Data already existing";
+                        break;
+                    default:
+                        ErrorMessage = SQLex.Message;
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = ex.Message;
+            }
+            return ErrorMessage;
+        }
+        /// <summary>
+        /// This starts from a new command, so any parameters added before the call are discarded.
+        /// It only suits procedures that take none.
+        /// </summary>
+        public string SqlCommandExecution2(CommandType cmdType, String CommandText)
+        {
+            ErrorMessage = String.Empty;
+            try
+            {
+                using (ConCAP = new SqlConnection(ConStrng))
+                {
+                    CmdCAP = new SqlCommand();
+                    CmdCAP.CommandType = cmdType;
+                    CmdCAP.CommandText = CommandText;
+                    CmdCAP.Connection = ConCAP;
+                    ConCAP.Open();
+                    CmdCAP.ExecuteNonQuery();
+                }
+            }
+            catch (SqlException SQLex)
+            {
+                switch (SQLex.Number)
+                {
+                    case 18456:
+                        ErrorMessage = "Database login fail";
+                        break;
+                    case 547:
+                        ErrorMessage = "Can't be deleted as it is using by other tables";
+                        break;
+                    case 2627:
+                        ErrorMessage = "Data already existing";
+                        break;
+                    case 2601:
+                        ErrorMessage = "Data already existing";
+                        break;
+                    default:
+                        ErrorMessage = SQLex.Message;
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = ex.Message;
+            }
+            return ErrorMessage;
+        }
+        /// <summary>
+        /// The ErrorMessage field is its only way of reporting a failure.
+        /// </summary>
+        private void SqlCommandExecutionWithTransaction(CommandType cmdType, String CommandText)
+        {
+            ErrorMessage = "";
+            try
+            {
+                using (ConCAP = new SqlConnection(ConStrng))
+                {
+
+                    try
+                    {
+                        CmdCAP.CommandType = cmdType;
+                        CmdCAP.CommandText = CommandText;
+                        CmdCAP.Connection = ConCAP;
+                        ConCAP.Open();
+                        tranCAP = ConCAP.BeginTransaction();
+                        CmdCAP.Transaction = tranCAP;
+                        CmdCAP.ExecuteNonQuery();
+                        tranCAP.Commit();
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorMessage = ex.Message;
+                        if (tranCAP != null && tranCAP.Connection != null)
+                        {
+                            tranCAP.Rollback();
+                        }
+                    }
+                }
+            }
+            catch (SqlException sqlex)
+            {
+                ErrorMessage = sqlex.Message;
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = ex.Message;
+            }
+        }
+        /// <summary>
+        /// This returns every result set the procedure produces. On failure it returns an empty
+        /// DataSet and sets ErrorMessage.
+        /// </summary>
+        private DataSet FillDataSet(String CommandText)
+        {
+            ErrorMessage = "";
+            CmdCAP.CommandText = CommandText;
+            CmdCAP.CommandType = CommandType.StoredProcedure;
+            CmdCAP.CommandText = CommandText;
+            DsCAP = new DataSet();
+            using (ConCAP = new SqlConnection(ConStrng))
+            {
+                try
+                {
+                    ConCAP.Open();
+                    tranCAP = ConCAP.BeginTransaction();
+                    CmdCAP.Connection = ConCAP;
+                    CmdCAP.Transaction = tranCAP;
+                    DaCAP = new SqlDataAdapter(CmdCAP);
+                    DaCAP.Fill(DsCAP);
+                    tranCAP.Commit();
+                }
+                catch (Exception ex)
+                {
+                    if (tranCAP != null && tranCAP.Connection != null)
+                    {
+                        tranCAP.Rollback();
+                    }
+                    ErrorMessage = ex.Message;
+                }
+            }
             return DsCAP;
         }
+        /// <summary>
+        /// dt is not cleared at the start. On failure it keeps whatever an earlier call on this
+        /// instance left there, or null on the first call, and ErrorMessage holds the reason.
+        /// </summary>
+        private DataTable FillDataTable(String CommandText)
+        {
+            ErrorMessage = "";
+            using (ConCAP = new SqlConnection(ConStrng))
+            {
+                try
+                {
+                    CmdCAP.CommandType = CommandType.StoredProcedure;
+                    CmdCAP.CommandText = CommandText;
+                    ConCAP.Open();
+                    tranCAP = ConCAP.BeginTransaction();
+                    CmdCAP.Connection = ConCAP;
+                    CmdCAP.Transaction = tranCAP;
+                    DsCAP = new DataSet();
+                    DaCAP = new SqlDataAdapter(CmdCAP);
+                    DaCAP.Fill(DsCAP);
+                    // Only the first result set is kept, and any further ones the procedure
+                    // returns are ignored.
+                    dt = DsCAP.Tables[0];
+                    tranCAP.Commit();
+                }
+                catch (Exception ex)
+                {
+                    if (tranCAP != null && tranCAP.Connection != null)
+                    {
+                        tranCAP.Rollback();
+                    }
+                    ErrorMessage = ex.Message;
+                }
+            }
+            return dt;
+        }
+        private SqlDataReader ExecuteDataReader(String CommandText)
+        {
+            CmdCAP.CommandType = CommandType.StoredProcedure;
+            CmdCAP.CommandText = CommandText;
+            using (ConCAP = new SqlConnection(ConStrng))
+            {
+                CmdCAP.Connection = ConCAP;
+                ConCAP.Open();
+                DrCAP = CmdCAP.ExecuteReader();
+                return DrCAP;
+            }
+        }
+
+        #endregion subroutines
+
+        #region Haltsheet
+
+        public DataTable GetItemsByItemType(char ItemType)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@ItemType", SqlDbType.Char, 1, ItemType);
+            FillDataTable("uspGetItemsByType");
+            return dt;
+        }
+        #endregion Haltsheet
+        #region Fixed assets
+        #region Equipments
+
+        public DataTable GetEquipmentList(int LabId)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@LabId", SqlDbType.TinyInt, 0, LabId);
+            FillDataTable("uspGetEquipmentList");
+            return dt;
+        }
+        public DataTable GetEquipmentDetails(int EquipmentId)
+        {
+            CmdCAP = new SqlCommand();
+            AddParameter("@EquipmentId", SqlDbType.SmallInt, 0, EquipmentId);
+            FillDataTable("uspGetEquipmentList");
+            return dt;
+        }
+        #endregion Equipments
+        #endregion Fixed assets
+        #region STUDENT HALT GENERATION
+
+        #region ADD NEW HALT
+        /// <summary>
+        /// The capacity check and the student inserts run in one transaction. An error raised by
+        /// uspCheckVehicleCapacity throws here, so the bulk copy never runs.
+        /// </summary>
+        public string AssignHaltToStudents(int HaltId, int RouteId, DataTable dtHalts)
+        {
+            ErrorMessage = "";
+            using (ConCAP = new SqlConnection(ConStrng))
+            {
+                try
+                {
+                    ConCAP.Open();
+                    tranCAP = ConCAP.BeginTransaction();
+                    CmdCAP = new SqlCommand();
+                    CmdCAP.Connection = ConCAP;
+                    CmdCAP.Transaction = tranCAP;
+                    CmdCAP.CommandType = CommandType.StoredProcedure;
+                    CmdCAP.CommandText = "uspCheckVehicleCapacity";
+                    AddParameter("@HaltId", SqlDbType.SmallInt, 0, HaltId);
+                    AddParameter("@RouteId", SqlDbType.SmallInt, 0, RouteId);
+                    // The number of rows about to be inserted is what the capacity check weighs
+                    // against the vehicle. With 40 rows, the procedure is asked about 40 new
+                    // students.
+                    AddParameter("@NewStudents", SqlDbType.SmallInt, 0, dtHalts.Rows.Count);
+                    CmdCAP.ExecuteNonQuery();
+
+                    SqlBulkCopy bulkCopy = new SqlBulkCopy(ConCAP, SqlBulkCopyOptions.FireTriggers, tranCAP);
+                    // With a batch size of 1, each student row goes to the server as its own
+                    // batch, and the insert triggers fire row by row. All of them still sit inside
+                    // tranCAP.
+                    bulkCopy.BatchSize = 1;
+                    bulkCopy.BulkCopyTimeout = 30;
+                    //The name of the destination table on the server. 
+                    bulkCopy.DestinationTableName = "tblStudentHalts";
+
+                    //write the data in the "dataTable"
+                    bulkCopy.WriteToServer(dtHalts);
+                    tranCAP.Commit();
+                    bulkCopy.Close();
+                }
+                catch (Exception ex)
+                {
+                    // tranCAP is checked for null because Open or BeginTransaction may be the step
+                    // that failed.
+                    if (tranCAP != null && tranCAP.Connection != null)
+                    {
+                        tranCAP.Rollback();
+                    }
+                    ErrorMessage = ex.Message;
+                }
+            }
+            return ErrorMessage;
+        }
+        #endregion ADD NEW HALT
+        #endregion STUDENT HALT GENERATION
+
     }
 }

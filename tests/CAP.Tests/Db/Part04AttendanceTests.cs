@@ -132,7 +132,7 @@ namespace CAP.Tests
             }
         }
 
-        // uspGetPastAttendance stands in Part 2's CAPAdminDAL.8.sql; these calls also send @NoOfBatches (output), @Category and @Scholarship
+        // uspGetPastAttendance stands in CAPAdminDAL.InternalMarks.sql; these calls also send @NoOfBatches (output), @Category and @Scholarship
         [Fact]
         public void MonthlyAttendanceReport_OfAMonthEnteredAsTotals()
         {

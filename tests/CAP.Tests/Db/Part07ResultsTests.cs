@@ -127,7 +127,7 @@ namespace CAP.Tests
         {
             MySql("DROP DATABASE IF EXISTS " + OldDb + "; CREATE DATABASE " + OldDb);
             MySql(null, System.IO.Path.Combine(Db(), "schema.sql"));
-            foreach (string p in new[] { "CAPAdminDAL.sql", "CAPAdminDAL.22.sql", "CAPAdminDAL.23.sql" }) MySql(null, System.IO.Path.Combine(Db(), "procedures", p));
+            foreach (string p in new[] { "CAPAdminDAL.sql", "CAPAdminDAL.AttendanceAndStudentLists.sql", "CAPAdminDAL.ExternalMarksAndResults.sql" }) MySql(null, System.IO.Path.Combine(Db(), "procedures", p));
             MySql("USE " + OldDb + ";\nINSERT IGNORE INTO tblCourses (CourseId, CourseName) VALUES (200, 'Old course');\n" +
                 "INSERT IGNORE INTO tblYears (YearId, CourseId, YearNo, YearName) VALUES (200, 200, 1, 'I');\n" +
                 "INSERT IGNORE INTO tblSemesters (SemesterId, CourseId, YearId, SemesterNo, SemesterName) VALUES (200, 200, 200, 1, 'I-I');\n" +

@@ -376,7 +376,7 @@ BEGIN
       WHERE FIND_IN_SET(f.FeeTypeId, REPLACE(p_StrFeeTypes, ' ', '')) > 0 AND f.CourseId = p_CourseId AND r.Batch = p_Batch AND f.YearId IN (0, p_YearId)
         AND f.SeatTypeId IN (0, IFNULL(st.SeatType, 0)) AND f.AdmissionType IN ('A', st.AdmissionType);
 END//
--- the periods (timings) of a course's branches; tblPeriods is NsCAPDAL.Admin.cs's (part 8) table
+-- the periods (timings) of a course's branches; tblPeriods is CAPAdminDAL.GovtReceiptsAndCalendar.cs's table
 DROP PROCEDURE IF EXISTS uspGetPeriodsByCourseId//
 CREATE PROCEDURE uspGetPeriodsByCourseId(IN p_CourseId INT)
 BEGIN
