@@ -1041,7 +1041,7 @@ CREATE TABLE IF NOT EXISTS tblAcadamicCalender (SemesterId INT NOT NULL, StartDa
 CREATE TABLE IF NOT EXISTS tblClassRooms (SNo INT AUTO_INCREMENT PRIMARY KEY, RoomNo VARCHAR(10) NOT NULL, CourseId INT NULL, YearId INT NULL, SubjectType CHAR(1) NOT NULL DEFAULT 'T',
   LabCodes VARCHAR(200) NULL, Benches INT NOT NULL DEFAULT 0, BenchRows INT NULL, BenchColumns INT NULL, BranchId INT NULL, SectionId INT NULL, UNIQUE KEY uqRoomNo (RoomNo)) ENGINE=InnoDB;
 -- period timings of a year's branch (SqlBulkCopy: PeriodId, YearId, BranchId, PeriodNo, StartTime, EndTime); times come as a grid writes them
--- ('09:00 AM', '13:30') and are kept as HH:MM:SS text (trgP8Periods*)
+-- ('09:00 AM', '13:30') and are kept as HH:MM:SS text (trgPeriods*)
 CREATE TABLE IF NOT EXISTS tblPeriods (PeriodId INT AUTO_INCREMENT PRIMARY KEY, YearId INT NULL, BranchId INT NOT NULL, PeriodNo INT NOT NULL, StartTime VARCHAR(11) NULL, EndTime VARCHAR(11) NULL,
   UNIQUE KEY uqPeriod (BranchId, YearId, PeriodNo)) ENGINE=InnoDB;
 -- the name SaveUserLevelsAndPermissions' SqlBulkCopy gives Part 3's tblUserLevelPermissions

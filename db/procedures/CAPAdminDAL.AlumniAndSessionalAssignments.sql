@@ -1,7 +1,7 @@
 DELIMITER //
--- students absent on a date in the per-class attendance tables (of a course, or all): tmpP8Absent (RollNo, class, periods absent and their numbers)
-DROP PROCEDURE IF EXISTS uspP8Absentees//
-CREATE PROCEDURE uspP8Absentees(IN p_Date DATE, IN p_CourseId INT)
+-- students absent on a date in the per-class attendance tables (of a course, or all): tmpAbsentees (RollNo, class, periods absent and their numbers)
+DROP PROCEDURE IF EXISTS uspAbsentees//
+CREATE PROCEDURE uspAbsentees(IN p_Date DATE, IN p_CourseId INT)
 BEGIN
   DECLARE v_Done INT DEFAULT 0;
   DECLARE v_T VARCHAR(50);
@@ -10,28 +10,28 @@ BEGIN
     ON t.table_schema = DATABASE() AND t.table_name = LOWER(CONCAT(c.TableName, '_attendance')) WHERE p_CourseId IS NULL OR c.CourseId = p_CourseId;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   DECLARE CONTINUE HANDLER FOR 1146 BEGIN END;
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Absent;
-  CREATE TEMPORARY TABLE tmpP8Absent (RollNo VARCHAR(15), BranchId INT, SemesterId INT, SectionId INT, AbsentPeriods INT, Periods VARCHAR(30));
+  DROP TEMPORARY TABLE IF EXISTS tmpAbsentees;
+  CREATE TEMPORARY TABLE tmpAbsentees (RollNo VARCHAR(15), BranchId INT, SemesterId INT, SectionId INT, AbsentPeriods INT, Periods VARCHAR(30));
   IF p_Date IS NULL THEN SET v_Done = 1; END IF;
   OPEN cur;
   l: LOOP
     FETCH cur INTO v_T, v_B, v_S, v_K;
     IF v_Done = 1 THEN LEAVE l; END IF;
-    CALL uspExecSql(CONCAT('INSERT INTO tmpP8Absent SELECT RollNo, ', v_B, ', ', v_S, ', ', v_K, ', (Period1<=>''A'')+(Period2<=>''A'')+(Period3<=>''A'')+(Period4<=>''A'')',
+    CALL uspExecSql(CONCAT('INSERT INTO tmpAbsentees SELECT RollNo, ', v_B, ', ', v_S, ', ', v_K, ', (Period1<=>''A'')+(Period2<=>''A'')+(Period3<=>''A'')+(Period4<=>''A'')',
       '+(Period5<=>''A'')+(Period6<=>''A'')+(Period7<=>''A'')+(Period8<=>''A'')+(Period9<=>''A'')+(Period10<=>''A''), CONCAT_WS('','', IF(Period1=''A'',1,NULL), IF(Period2=''A'',2,NULL),',
       ' IF(Period3=''A'',3,NULL), IF(Period4=''A'',4,NULL), IF(Period5=''A'',5,NULL), IF(Period6=''A'',6,NULL), IF(Period7=''A'',7,NULL), IF(Period8=''A'',8,NULL),',
       ' IF(Period9=''A'',9,NULL), IF(Period10=''A'',10,NULL)) FROM ', v_T, '_Attendance WHERE DOAttendance = ''', p_Date, ''''));
   END LOOP;
   CLOSE cur;
-  DELETE FROM tmpP8Absent WHERE IFNULL(AbsentPeriods, 0) = 0;
+  DELETE FROM tmpAbsentees WHERE IFNULL(AbsentPeriods, 0) = 0;
 END//
 DROP PROCEDURE IF EXISTS uspgetdayabsentees_cumulative//
 CREATE PROCEDURE uspgetdayabsentees_cumulative(IN p_strdate VARCHAR(30), IN p_noofabsentfperiods INT, IN p_courseid INT)
 BEGIN
-  CALL uspP8Absentees(fnToDate(p_strdate), p_courseid);
+  CALL uspAbsentees(fnToDate(p_strdate), p_courseid);
   SELECT a.RollNo, r.StudentName, c.CourseName Course, b.ShortName Branch, m.SemesterName Semester, k.SectionName Section, a.AbsentPeriods, a.Periods,
     s.MobileNo, s.FatherMobileNo
-  FROM tmpP8Absent a JOIN tblRollNumbers r ON r.RollNo = a.RollNo JOIN tblStudents s ON s.StudentId = r.StudentId JOIN tblBranches b ON b.BranchId = a.BranchId
+  FROM tmpAbsentees a JOIN tblRollNumbers r ON r.RollNo = a.RollNo JOIN tblStudents s ON s.StudentId = r.StudentId JOIN tblBranches b ON b.BranchId = a.BranchId
     JOIN tblCourses c ON c.CourseId = b.CourseId JOIN tblSemesters m ON m.SemesterId = a.SemesterId LEFT JOIN tblSections k ON k.SectionId = a.SectionId
   WHERE a.AbsentPeriods >= IFNULL(p_noofabsentfperiods, 1) ORDER BY c.CourseName, b.ShortName, a.SemesterId, a.SectionId, a.RollNo;
 END//
@@ -42,9 +42,9 @@ BEGIN
   SELECT f.SubjectId, j.SubjectCode, j.SubjectName, f.BranchId, b.ShortName Branch, f.SemesterId, m.SemesterName Semester, f.SectionName SectionId, k.SectionName Section
   FROM tblFacultyAssignments f JOIN tblSubjects j ON j.SubjectId = f.SubjectId JOIN tblBranches b ON b.BranchId = f.BranchId JOIN tblSemesters m ON m.SemesterId = f.SemesterId
     LEFT JOIN tblSections k ON k.SectionId = f.SectionName WHERE f.EmployeeId = p_employeeid ORDER BY b.ShortName, f.SemesterId, f.SectionName;
-  CALL uspP8Absentees(IFNULL(fnToDate(p_doa), CURDATE()), NULL);
+  CALL uspAbsentees(IFNULL(fnToDate(p_doa), CURDATE()), NULL);
   SELECT a.RollNo, r.StudentName, b.ShortName Branch, m.SemesterName Semester, k.SectionName Section, a.AbsentPeriods, a.Periods
-  FROM tmpP8Absent a JOIN tblRollNumbers r ON r.RollNo = a.RollNo JOIN tblBranches b ON b.BranchId = a.BranchId JOIN tblSemesters m ON m.SemesterId = a.SemesterId
+  FROM tmpAbsentees a JOIN tblRollNumbers r ON r.RollNo = a.RollNo JOIN tblBranches b ON b.BranchId = a.BranchId JOIN tblSemesters m ON m.SemesterId = a.SemesterId
     LEFT JOIN tblSections k ON k.SectionId = a.SectionId
   WHERE EXISTS (SELECT 1 FROM tblFacultyAssignments f WHERE f.EmployeeId = p_employeeid AND f.BranchId = a.BranchId AND f.SemesterId = a.SemesterId AND f.SectionName = a.SectionId)
   ORDER BY b.ShortName, a.SemesterId, a.SectionId, a.RollNo;
@@ -66,9 +66,9 @@ END//
 DROP PROCEDURE IF EXISTS uspGetAbsentStudents//
 CREATE PROCEDURE uspGetAbsentStudents(IN p_Date VARCHAR(30), IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Period INT, IN p_Section INT)
 BEGIN
-  CALL uspP8Absentees(fnToDate(p_Date), p_CourseId);
+  CALL uspAbsentees(fnToDate(p_Date), p_CourseId);
   SELECT a.RollNo, r.StudentName, s.MobileNo, s.FatherMobileNo, a.AbsentPeriods
-  FROM tmpP8Absent a JOIN tblRollNumbers r ON r.RollNo = a.RollNo JOIN tblStudents s ON s.StudentId = r.StudentId
+  FROM tmpAbsentees a JOIN tblRollNumbers r ON r.RollNo = a.RollNo JOIN tblStudents s ON s.StudentId = r.StudentId
   WHERE a.BranchId = p_BranchId AND a.SemesterId = p_SemesterId AND a.SectionId = IF(IFNULL(p_Section, 0) = 0, 1, p_Section)
     AND (IFNULL(p_Period, 0) = 0 OR FIND_IN_SET(p_Period, a.Periods) > 0) ORDER BY a.RollNo;
 END//
@@ -158,52 +158,52 @@ CREATE PROCEDURE uspgetalumnihistorymasters()
 BEGIN
   SELECT MasterId, MasterType, MasterName FROM tblAlumniMasters ORDER BY MasterType, MasterName;
 END//
-DROP FUNCTION IF EXISTS ufnP8AlumniMaster//
-CREATE FUNCTION ufnP8AlumniMaster(p_Id INT, p_Type CHAR(1), p_Name VARCHAR(100)) RETURNS INT MODIFIES SQL DATA
+DROP FUNCTION IF EXISTS ufnAlumniMaster//
+CREATE FUNCTION ufnAlumniMaster(p_Id INT, p_Type CHAR(1), p_Name VARCHAR(100)) RETURNS INT MODIFIES SQL DATA
 BEGIN
   IF IFNULL(p_Id, 0) > 0 THEN RETURN p_Id; END IF;
   IF IFNULL(TRIM(p_Name), '') = '' THEN RETURN NULL; END IF;
   INSERT IGNORE INTO tblAlumniMasters (MasterType, MasterName) VALUES (p_Type, TRIM(p_Name));
   RETURN (SELECT MasterId FROM tblAlumniMasters WHERE MasterType = p_Type AND MasterName = TRIM(p_Name));
 END//
-DROP PROCEDURE IF EXISTS uspP8AlumniRows//
-CREATE PROCEDURE uspP8AlumniRows()
+DROP PROCEDURE IF EXISTS uspAlumniRows//
+CREATE PROCEDURE uspAlumniRows()
 BEGIN
   SELECT h.SerialNo, h.StudentId, r.RollNo, r.StudentName, c.CourseName, b.ShortName Branch, r.Batch, h.PresentStatus,
     IF(h.PresentStatus = 'W', 'Working', 'Studying') Status, h.CompanyId, mc.MasterName CompanyName, h.DesignationId, md.MasterName Designation, h.Experience, h.Package,
     h.AlmCourseId, mh.MasterName HigherCourse, h.CollegeId, ml.MasterName CollegeName, h.LocationId, mp.MasterName LocationName, DATE_FORMAT(h.JoinDate, '%d-%b-%Y') JoinDate
-  FROM tmpP8Alumni h JOIN tmpP8Rolls r ON r.StudentId = h.StudentId JOIN tblCourses c ON c.CourseId = r.CId JOIN tblBranches b ON b.BranchId = r.BranchId
+  FROM tmpAlumni h JOIN tmpRolls r ON r.StudentId = h.StudentId JOIN tblCourses c ON c.CourseId = r.CId JOIN tblBranches b ON b.BranchId = r.BranchId
     LEFT JOIN tblAlumniMasters mc ON mc.MasterId = h.CompanyId LEFT JOIN tblAlumniMasters md ON md.MasterId = h.DesignationId
     LEFT JOIN tblAlumniMasters mh ON mh.MasterId = h.AlmCourseId LEFT JOIN tblAlumniMasters ml ON ml.MasterId = h.CollegeId LEFT JOIN tblAlumniMasters mp ON mp.MasterId = h.LocationId
   ORDER BY r.RollNo, h.JoinDate DESC, h.SerialNo DESC;
 END//
-DROP PROCEDURE IF EXISTS uspP8AlumniRolls//
-CREATE PROCEDURE uspP8AlumniRolls()
+DROP PROCEDURE IF EXISTS uspAlumniRolls//
+CREATE PROCEDURE uspAlumniRolls()
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Rolls;
-  CREATE TEMPORARY TABLE tmpP8Rolls AS SELECT StudentId, RollNo, StudentName, BranchId, Batch, CId FROM tblRollNumbers_alumini
+  DROP TEMPORARY TABLE IF EXISTS tmpRolls;
+  CREATE TEMPORARY TABLE tmpRolls AS SELECT StudentId, RollNo, StudentName, BranchId, Batch, CId FROM tblRollNumbers_alumini
     UNION SELECT StudentId, RollNo, StudentName, BranchId, Batch, CId FROM tblRollNumbers WHERE StudentId NOT IN (SELECT StudentId FROM tblRollNumbers_alumini);
 END//
 -- a student's details and what he has done since (latest first)
 DROP PROCEDURE IF EXISTS uspgetstudentalumnihistory//
 CREATE PROCEDURE uspgetstudentalumnihistory(IN p_rollno VARCHAR(15))
 BEGIN
-  CALL uspP8AlumniRolls();
+  CALL uspAlumniRolls();
   SELECT r.StudentId, r.RollNo, r.StudentName, c.CourseName, b.BranchName, r.Batch, s.MobileNo, s.MailId
-    FROM tmpP8Rolls r JOIN tblCourses c ON c.CourseId = r.CId JOIN tblBranches b ON b.BranchId = r.BranchId
+    FROM tmpRolls r JOIN tblCourses c ON c.CourseId = r.CId JOIN tblBranches b ON b.BranchId = r.BranchId
     LEFT JOIN tblStudents s ON s.StudentId = r.StudentId WHERE r.RollNo = p_rollno;
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Alumni;
-  CREATE TEMPORARY TABLE tmpP8Alumni AS SELECT h.* FROM tblAlumniHistory h JOIN tmpP8Rolls r ON r.StudentId = h.StudentId WHERE r.RollNo = p_rollno;
-  CALL uspP8AlumniRows();
+  DROP TEMPORARY TABLE IF EXISTS tmpAlumni;
+  CREATE TEMPORARY TABLE tmpAlumni AS SELECT h.* FROM tblAlumniHistory h JOIN tmpRolls r ON r.StudentId = h.StudentId WHERE r.RollNo = p_rollno;
+  CALL uspAlumniRows();
 END//
 -- alumni working (W: by company, experience and package ranges) or studying (S: by higher course and college), of a course, batch, branch, place
 DROP PROCEDURE IF EXISTS uspgetalumnihistory//
 CREATE PROCEDURE uspgetalumnihistory(IN p_presentstatus CHAR(1), IN p_courseid INT, IN p_batch INT, IN p_branchid INT, IN p_locationid INT, IN p_companyid INT,
   IN p_startexperience DOUBLE, IN p_endexperience DOUBLE, IN p_startsalary DOUBLE, IN p_endsalary DOUBLE, IN p_almcourseid INT, IN p_collegeid INT)
 BEGIN
-  CALL uspP8AlumniRolls();
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Alumni;
-  CREATE TEMPORARY TABLE tmpP8Alumni AS SELECT h.* FROM tblAlumniHistory h JOIN tmpP8Rolls r ON r.StudentId = h.StudentId
+  CALL uspAlumniRolls();
+  DROP TEMPORARY TABLE IF EXISTS tmpAlumni;
+  CREATE TEMPORARY TABLE tmpAlumni AS SELECT h.* FROM tblAlumniHistory h JOIN tmpRolls r ON r.StudentId = h.StudentId
   WHERE h.SerialNo = (SELECT x.SerialNo FROM tblAlumniHistory x WHERE x.StudentId = h.StudentId ORDER BY x.JoinDate DESC, x.SerialNo DESC LIMIT 1)
     AND h.PresentStatus = p_presentstatus AND (p_courseid IS NULL OR r.CId = p_courseid) AND (p_batch IS NULL OR r.Batch = p_batch)
     AND (p_branchid IS NULL OR r.BranchId = p_branchid) AND (IFNULL(p_locationid, 0) = 0 OR h.LocationId = p_locationid)
@@ -211,7 +211,7 @@ BEGIN
     AND (IFNULL(p_collegeid, 0) = 0 OR h.CollegeId = p_collegeid)
     AND (IFNULL(p_endexperience, 0) = 0 OR IFNULL(h.Experience, 0) BETWEEN IFNULL(p_startexperience, 0) AND p_endexperience)
     AND (IFNULL(p_endsalary, 0) = 0 OR IFNULL(h.Package, 0) BETWEEN IFNULL(p_startsalary, 0) AND p_endsalary);
-  CALL uspP8AlumniRows();
+  CALL uspAlumniRows();
 END//
 -- mode I/U puts in or changes a history (a name given with id 0 is added to the masters); D removes it
 DROP PROCEDURE IF EXISTS uspinsertupdatealumnihistory//
@@ -222,9 +222,9 @@ BEGIN
   DECLARE v_Co, v_De, v_Hc, v_Cl, v_Lo INT;
   IF p_mode = 'D' THEN DELETE FROM tblAlumniHistory WHERE SerialNo = p_serialno;
   ELSE
-    IF p_presentstatus = 'W' THEN SET v_Co = ufnP8AlumniMaster(p_companyid, 'C', p_companyname), v_De = ufnP8AlumniMaster(p_designationid, 'D', p_designation);
-    ELSE SET v_Hc = ufnP8AlumniMaster(p_courseid, 'H', p_coursename), v_Cl = ufnP8AlumniMaster(p_collegeid, 'L', p_collegename); END IF;
-    SET v_Lo = ufnP8AlumniMaster(p_locationid, 'P', p_locationname);
+    IF p_presentstatus = 'W' THEN SET v_Co = ufnAlumniMaster(p_companyid, 'C', p_companyname), v_De = ufnAlumniMaster(p_designationid, 'D', p_designation);
+    ELSE SET v_Hc = ufnAlumniMaster(p_courseid, 'H', p_coursename), v_Cl = ufnAlumniMaster(p_collegeid, 'L', p_collegename); END IF;
+    SET v_Lo = ufnAlumniMaster(p_locationid, 'P', p_locationname);
     IF p_mode = 'I' THEN
       INSERT INTO tblAlumniHistory (StudentId, PresentStatus, CompanyId, DesignationId, Experience, Package, AlmCourseId, CollegeId, LocationId, JoinDate, UserId)
         VALUES (p_studentid, p_presentstatus, v_Co, v_De, p_experience, p_package, v_Hc, v_Cl, v_Lo, fnToDate(p_joindate), p_userid);
@@ -281,12 +281,12 @@ BEGIN
   DECLARE v_B, v_S INT;
   SELECT BranchId, SemesterId INTO v_B, v_S FROM tblSubjects WHERE SubjectId = p_subjectid;
   SET p_tablename = (SELECT TableName FROM tblClassTables WHERE BranchId = v_B AND SemesterId = v_S AND SectionId = IFNULL(NULLIF(p_section, 0), 1) ORDER BY AcadamicYear DESC LIMIT 1);
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Marks;
-  CREATE TEMPORARY TABLE tmpP8Marks (RollNo VARCHAR(15) PRIMARY KEY, Marks DOUBLE);
+  DROP TEMPORARY TABLE IF EXISTS tmpSessionalMarks;
+  CREATE TEMPORARY TABLE tmpSessionalMarks (RollNo VARCHAR(15) PRIMARY KEY, Marks DOUBLE);
   IF p_tablename IS NOT NULL AND EXISTS (SELECT 1 FROM information_schema.tables WHERE table_schema = DATABASE() AND table_name = LOWER(CONCAT(p_tablename, '_marks'))) THEN
-    CALL uspExecSql(CONCAT('INSERT INTO tmpP8Marks SELECT RollNo, Marks FROM ', p_tablename, '_Marks WHERE SubjectId = ', p_subjectid, ' AND ExamId = ', IFNULL(p_sessionalid, 0)));
+    CALL uspExecSql(CONCAT('INSERT INTO tmpSessionalMarks SELECT RollNo, Marks FROM ', p_tablename, '_Marks WHERE SubjectId = ', p_subjectid, ' AND ExamId = ', IFNULL(p_sessionalid, 0)));
   END IF;
-  SELECT r.StudentId, r.RollNo, r.StudentName, m.Marks FROM tblRollNumbers r LEFT JOIN tmpP8Marks m ON m.RollNo = r.RollNo
+  SELECT r.StudentId, r.RollNo, r.StudentName, m.Marks FROM tblRollNumbers r LEFT JOIN tmpSessionalMarks m ON m.RollNo = r.RollNo
   WHERE r.BranchId = v_B AND r.SemesterId = v_S AND r.SectionId = IFNULL(NULLIF(p_section, 0), 1) ORDER BY r.RollNo;
 END//
 DELIMITER ;

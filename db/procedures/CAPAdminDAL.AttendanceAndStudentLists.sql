@@ -223,16 +223,16 @@ BEGIN
     ORDER BY a.AgentName, r.RollNo;
 END//
 -- Attendance reports. A class's attendance for a date range (not given: all of it), from Part 3's per-class tables: temporary
--- tmpP3Held (DOA, Period, SubjectId, BatchId), tmpP3Marks (RollNo, DOA, Period, Status), tmpP3Students (StudentId, RollNo, StudentName, JoinDate, BatchId);
+-- tmpHeldPeriods (DOA, Period, SubjectId, BatchId), tmpAttendanceMarks (RollNo, DOA, Period, Status), tmpStudentsOnRolls (StudentId, RollNo, StudentName, JoinDate, BatchId);
 -- JoinDate also from SaveRejoinDate's tblLateJoinStudents
-DROP PROCEDURE IF EXISTS uspP6ClassAttendance//
-CREATE PROCEDURE uspP6ClassAttendance(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, IN p_From DATE, IN p_To DATE)
+DROP PROCEDURE IF EXISTS uspLoadClassAttendance//
+CREATE PROCEDURE uspLoadClassAttendance(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, IN p_From DATE, IN p_To DATE)
 BEGIN
   DECLARE v_T VARCHAR(50);
-  CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_SectionId, v_T);
-  CALL uspP3Slots(v_T, IFNULL(p_From, '1900-01-01'), IFNULL(p_To, '2999-12-31'), p_BranchId, p_SemesterId, p_SectionId);
-  CALL uspP3ClassStudents(p_BranchId, p_SemesterId, p_SectionId);
-  UPDATE tmpP3Students st JOIN tblLateJoinStudents j ON j.StudentId = st.StudentId AND j.SemesterId = p_SemesterId SET st.JoinDate = fnToDate(j.JoinDate);
+  CALL uspEnsureClassTable(p_CourseId, p_BranchId, p_SemesterId, p_SectionId, v_T);
+  CALL uspSlots(v_T, IFNULL(p_From, '1900-01-01'), IFNULL(p_To, '2999-12-31'), p_BranchId, p_SemesterId, p_SectionId);
+  CALL uspClassStudents(p_BranchId, p_SemesterId, p_SectionId);
+  UPDATE tmpStudentsOnRolls st JOIN tblLateJoinStudents j ON j.StudentId = st.StudentId AND j.SemesterId = p_SemesterId SET st.JoinDate = fnToDate(j.JoinDate);
 END//
 -- a class's (or a student's, RollNo) attendance, in all or one subject (General's class and student attendance reports):
 -- subjects, held counts (a subject and lab batch), held counts of late joiners (from their join date), students, attended counts,
@@ -253,33 +253,33 @@ BEGIN
   END IF;
   IF p_CourseId IS NULL THEN SELECT CourseId INTO p_CourseId FROM tblBranches WHERE BranchId = p_BranchId; END IF;
   SET p_SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId);
-  CALL uspP6ClassAttendance(p_CourseId, p_BranchId, p_SemesterId, p_SectionId, fnToDate(p_FromDate), fnToDate(p_ToDate));
-  IF v_Student IS NOT NULL THEN DELETE FROM tmpP3Students WHERE StudentId <> v_Student; END IF;
+  CALL uspLoadClassAttendance(p_CourseId, p_BranchId, p_SemesterId, p_SectionId, fnToDate(p_FromDate), fnToDate(p_ToDate));
+  IF v_Student IS NOT NULL THEN DELETE FROM tmpStudentsOnRolls WHERE StudentId <> v_Student; END IF;
   SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.ShortForm ShortName, s.SubjectType, IFNULL(s.Regulation, '') regulation, s.ElectiveId, s.Credits
     FROM tblSubjects s JOIN tblSemesters sm ON sm.SemesterId = s.SemesterId
     WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId AND (p_SubjectId IS NULL OR s.SubjectId = p_SubjectId)
       AND (IFNULL(sm.Regulation, '') = '' OR s.Regulation IN ('', sm.Regulation)) AND (IFNULL(p_excludeothersubjects, 0) = 0 OR s.SubjectType <> 'O')
     ORDER BY s.DisplayOrder, s.SubjectType DESC, s.SubjectCode;
-  SELECT SubjectId, BatchId, COUNT(DISTINCT DOA, Period) HeldCount FROM tmpP3Held
+  SELECT SubjectId, BatchId, COUNT(DISTINCT DOA, Period) HeldCount FROM tmpHeldPeriods
     WHERE SubjectId IS NOT NULL AND (p_SubjectId IS NULL OR SubjectId = p_SubjectId) GROUP BY SubjectId, BatchId;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Join;
-  CREATE TEMPORARY TABLE tmpP6Join ENGINE=MEMORY SELECT StudentId, JoinDate, BatchId FROM tmpP3Students WHERE JoinDate IS NOT NULL;
-  SELECT j.StudentId, h.SubjectId, COUNT(DISTINCT h.DOA, h.Period) HeldCount FROM tmpP6Join j
-    JOIN tmpP3Held h ON h.DOA >= j.JoinDate AND (h.BatchId = 0 OR h.BatchId = j.BatchId)
+  DROP TEMPORARY TABLE IF EXISTS tmpJoin;
+  CREATE TEMPORARY TABLE tmpJoin ENGINE=MEMORY SELECT StudentId, JoinDate, BatchId FROM tmpStudentsOnRolls WHERE JoinDate IS NOT NULL;
+  SELECT j.StudentId, h.SubjectId, COUNT(DISTINCT h.DOA, h.Period) HeldCount FROM tmpJoin j
+    JOIN tmpHeldPeriods h ON h.DOA >= j.JoinDate AND (h.BatchId = 0 OR h.BatchId = j.BatchId)
     WHERE h.SubjectId IS NOT NULL AND (p_SubjectId IS NULL OR h.SubjectId = p_SubjectId) GROUP BY j.StudentId, h.SubjectId;
   SELECT st.StudentId, st.RollNo, st.StudentName, st.BatchId, st.JoinDate joindate, IFNULL(s.HostelId, 0) hostelid,
       IF(s.HostelId IS NULL, '-', CONCAT('Hostel-', s.HostelId)) hostelname, IFNULL(NULLIF(s.RoomNo, ''), '-') roomno,
       IF(r.StudentType = 'L', 1, 0) studenttype, NULL ElectiveId, s.MobileNo, s.FatherMobileNo
-    FROM tmpP3Students st JOIN tblStudents s ON s.StudentId = st.StudentId JOIN tblRollNumbers r ON r.StudentId = st.StudentId ORDER BY st.RollNo;
-  SELECT st.StudentId, h.SubjectId, COUNT(DISTINCT m.DOA, m.Period) AttendCount FROM tmpP3Marks m JOIN tmpP3Students st ON st.RollNo = m.RollNo
-    JOIN tmpP3Held h ON h.DOA = m.DOA AND h.Period = m.Period AND (h.BatchId = 0 OR h.BatchId = st.BatchId)
+    FROM tmpStudentsOnRolls st JOIN tblStudents s ON s.StudentId = st.StudentId JOIN tblRollNumbers r ON r.StudentId = st.StudentId ORDER BY st.RollNo;
+  SELECT st.StudentId, h.SubjectId, COUNT(DISTINCT m.DOA, m.Period) AttendCount FROM tmpAttendanceMarks m JOIN tmpStudentsOnRolls st ON st.RollNo = m.RollNo
+    JOIN tmpHeldPeriods h ON h.DOA = m.DOA AND h.Period = m.Period AND (h.BatchId = 0 OR h.BatchId = st.BatchId)
     WHERE m.Status = 'P' AND h.SubjectId IS NOT NULL AND (p_SubjectId IS NULL OR h.SubjectId = p_SubjectId) AND (st.JoinDate IS NULL OR m.DOA >= st.JoinDate)
     GROUP BY st.StudentId, h.SubjectId;
-  SELECT DISTINCT BatchId FROM tmpP3Students ORDER BY BatchId;
+  SELECT DISTINCT BatchId FROM tmpStudentsOnRolls ORDER BY BatchId;
   SELECT StudentId studentid, SubjectId electiveid FROM tblsubstitutesubjects WHERE FALSE;
   SELECT x.StudentId studentid, x.SubjectId regulationsubject, x.SubstituteSubjectId substitutesubject FROM tblsubstitutesubjects x
     JOIN tblRollNumbers r ON r.StudentId = x.StudentId WHERE r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND (v_Student IS NULL OR x.StudentId = v_Student);
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Join;
+  DROP TEMPORARY TABLE IF EXISTS tmpJoin;
 END//
 -- a student's attendance day by day: a row a day and period held for him, with the subject and his mark (P/A, - not marked)
 DROP PROCEDURE IF EXISTS uspgetstudentdaywiseattendance//
@@ -288,41 +288,41 @@ BEGIN
   DECLARE v_Id, v_C, v_B, v_S, v_Sec INT;
   SELECT StudentId, CId, BranchId, SemesterId, SectionId INTO v_Id, v_C, v_B, v_S, v_Sec FROM tblRollNumbers WHERE RollNo = p_rollno;
   IF v_Id IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid Roll No'; END IF;
-  CALL uspP6ClassAttendance(v_C, v_B, v_S, v_Sec, NULL, NULL);
-  DELETE FROM tmpP3Students WHERE StudentId <> v_Id;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Mine;
-  CREATE TEMPORARY TABLE tmpP6Mine ENGINE=MEMORY SELECT DOA, Period, Status FROM tmpP3Marks WHERE RollNo = p_rollno;
+  CALL uspLoadClassAttendance(v_C, v_B, v_S, v_Sec, NULL, NULL);
+  DELETE FROM tmpStudentsOnRolls WHERE StudentId <> v_Id;
+  DROP TEMPORARY TABLE IF EXISTS tmpStudentPeriodMarks;
+  CREATE TEMPORARY TABLE tmpStudentPeriodMarks ENGINE=MEMORY SELECT DOA, Period, Status FROM tmpAttendanceMarks WHERE RollNo = p_rollno;
   SELECT DATE_FORMAT(h.DOA, '%d-%b-%Y') DOAttendance, DAYNAME(h.DOA) DayName, h.Period, h.SubjectId, IFNULL(s.ShortForm, h.Val) Subject, IFNULL(m.Status, '-') Status
-    FROM tmpP3Held h JOIN tmpP3Students st ON h.BatchId = 0 OR h.BatchId = st.BatchId LEFT JOIN tblSubjects s ON s.SubjectId = h.SubjectId
-    LEFT JOIN tmpP6Mine m ON m.DOA = h.DOA AND m.Period = h.Period
+    FROM tmpHeldPeriods h JOIN tmpStudentsOnRolls st ON h.BatchId = 0 OR h.BatchId = st.BatchId LEFT JOIN tblSubjects s ON s.SubjectId = h.SubjectId
+    LEFT JOIN tmpStudentPeriodMarks m ON m.DOA = h.DOA AND m.Period = h.Period
     ORDER BY h.DOA, h.Period;
-  SELECT COUNT(*) Held, SUM(IFNULL(m.Status, '') = 'P') Attended FROM tmpP3Held h JOIN tmpP3Students st ON h.BatchId = 0 OR h.BatchId = st.BatchId
-    LEFT JOIN tmpP6Mine m ON m.DOA = h.DOA AND m.Period = h.Period;
-  DROP TEMPORARY TABLE tmpP6Mine;
+  SELECT COUNT(*) Held, SUM(IFNULL(m.Status, '') = 'P') Attended FROM tmpHeldPeriods h JOIN tmpStudentsOnRolls st ON h.BatchId = 0 OR h.BatchId = st.BatchId
+    LEFT JOIN tmpStudentPeriodMarks m ON m.DOA = h.DOA AND m.Period = h.Period;
+  DROP TEMPORARY TABLE tmpStudentPeriodMarks;
 END//
 -- each student's attendance in all subjects of his class
 DROP PROCEDURE IF EXISTS uspshowstudenttotalattendance//
 CREATE PROCEDURE uspshowstudenttotalattendance(IN p_courseid INT, IN p_branchid INT, IN p_semesterid INT, IN p_sectionid INT)
 BEGIN
-  CALL uspP6ClassAttendance(p_courseid, p_branchid, p_semesterid, p_sectionid, NULL, NULL);
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Tot;
-  CREATE TEMPORARY TABLE tmpP6Tot ENGINE=MEMORY SELECT st.StudentId, COUNT(DISTINCT h.DOA, h.Period) Held FROM tmpP3Students st
-    JOIN tmpP3Held h ON h.SubjectId IS NOT NULL AND (h.BatchId = 0 OR h.BatchId = st.BatchId) AND (st.JoinDate IS NULL OR h.DOA >= st.JoinDate) GROUP BY st.StudentId;
+  CALL uspLoadClassAttendance(p_courseid, p_branchid, p_semesterid, p_sectionid, NULL, NULL);
+  DROP TEMPORARY TABLE IF EXISTS tmpTot;
+  CREATE TEMPORARY TABLE tmpTot ENGINE=MEMORY SELECT st.StudentId, COUNT(DISTINCT h.DOA, h.Period) Held FROM tmpStudentsOnRolls st
+    JOIN tmpHeldPeriods h ON h.SubjectId IS NOT NULL AND (h.BatchId = 0 OR h.BatchId = st.BatchId) AND (st.JoinDate IS NULL OR h.DOA >= st.JoinDate) GROUP BY st.StudentId;
   SELECT st.StudentId, st.RollNo, st.StudentName, IFNULL(t.Held, 0) Held, IFNULL(a.Attended, 0) Attended,
       ROUND(IF(IFNULL(t.Held, 0) = 0, 0, IFNULL(a.Attended, 0) * 100 / t.Held), 2) Percentage
-    FROM tmpP3Students st LEFT JOIN tmpP6Tot t ON t.StudentId = st.StudentId
-    LEFT JOIN (SELECT m.RollNo, COUNT(DISTINCT m.DOA, m.Period) Attended FROM tmpP3Marks m WHERE m.Status = 'P' GROUP BY m.RollNo) a ON a.RollNo = st.RollNo
+    FROM tmpStudentsOnRolls st LEFT JOIN tmpTot t ON t.StudentId = st.StudentId
+    LEFT JOIN (SELECT m.RollNo, COUNT(DISTINCT m.DOA, m.Period) Attended FROM tmpAttendanceMarks m WHERE m.Status = 'P' GROUP BY m.RollNo) a ON a.RollNo = st.RollNo
     ORDER BY st.RollNo;
-  DROP TEMPORARY TABLE tmpP6Tot;
+  DROP TEMPORARY TABLE tmpTot;
 END//
--- the sections to report on (temporary tmpP6Sections): the one given, or every section of the branch's semester that has students
-DROP PROCEDURE IF EXISTS uspP6Sections//
-CREATE PROCEDURE uspP6Sections(IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT)
+-- the sections to report on (temporary tmpReportSections): the one given, or every section of the branch's semester that has students
+DROP PROCEDURE IF EXISTS uspSections//
+CREATE PROCEDURE uspSections(IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Sections;
-  CREATE TEMPORARY TABLE tmpP6Sections (SectionId INT PRIMARY KEY) ENGINE=MEMORY;
-  IF IFNULL(p_Section, 0) > 0 THEN INSERT INTO tmpP6Sections VALUES (p_Section);
-  ELSE INSERT INTO tmpP6Sections SELECT DISTINCT SectionId FROM tblRollNumbers WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId;
+  DROP TEMPORARY TABLE IF EXISTS tmpReportSections;
+  CREATE TEMPORARY TABLE tmpReportSections (SectionId INT PRIMARY KEY) ENGINE=MEMORY;
+  IF IFNULL(p_Section, 0) > 0 THEN INSERT INTO tmpReportSections VALUES (p_Section);
+  ELSE INSERT INTO tmpReportSections SELECT DISTINCT SectionId FROM tblRollNumbers WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId;
   END IF;
 END//
 -- a class's students absent on a date (in a period, or in any period held): their absent periods; OnlyHostel H/Y hostellers, D/N day scholars
@@ -333,32 +333,32 @@ BEGIN
   DECLARE v_D DATE DEFAULT fnToDate(p_Date);
   DECLARE v_Done INT DEFAULT 0;
   DECLARE v_Sec INT;
-  DECLARE c CURSOR FOR SELECT SectionId FROM tmpP6Sections ORDER BY SectionId;
+  DECLARE c CURSOR FOR SELECT SectionId FROM tmpReportSections ORDER BY SectionId;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
-  CALL uspP6Sections(p_BranchId, p_SemesterId, p_Section);
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent;
-  CREATE TEMPORARY TABLE tmpP6Absent (StudentId INT, SectionId INT, Periods VARCHAR(100), NoOfPeriods INT) ENGINE=MEMORY;
+  CALL uspSections(p_BranchId, p_SemesterId, p_Section);
+  DROP TEMPORARY TABLE IF EXISTS tmpSectionAbsentees;
+  CREATE TEMPORARY TABLE tmpSectionAbsentees (StudentId INT, SectionId INT, Periods VARCHAR(100), NoOfPeriods INT) ENGINE=MEMORY;
   OPEN c;
   l: LOOP
     FETCH c INTO v_Sec;
     IF v_Done = 1 THEN LEAVE l; END IF;
-    CALL uspP6ClassAttendance(p_CourseId, p_BranchId, p_SemesterId, v_Sec, v_D, v_D);
-    DROP TEMPORARY TABLE IF EXISTS tmpP6Marks;
-    CREATE TEMPORARY TABLE tmpP6Marks ENGINE=MEMORY SELECT RollNo, Period, Status FROM tmpP3Marks;
-    INSERT INTO tmpP6Absent
-      SELECT st.StudentId, v_Sec, GROUP_CONCAT(DISTINCT h.Period ORDER BY h.Period), COUNT(DISTINCT h.Period) FROM tmpP3Students st
-        JOIN tmpP3Held h ON (h.BatchId = 0 OR h.BatchId = st.BatchId) AND (IFNULL(p_PeriodId, 0) = 0 OR h.Period = p_PeriodId)
-        LEFT JOIN tmpP6Marks m ON m.RollNo = st.RollNo AND m.Period = h.Period
+    CALL uspLoadClassAttendance(p_CourseId, p_BranchId, p_SemesterId, v_Sec, v_D, v_D);
+    DROP TEMPORARY TABLE IF EXISTS tmpPeriodMarks;
+    CREATE TEMPORARY TABLE tmpPeriodMarks ENGINE=MEMORY SELECT RollNo, Period, Status FROM tmpAttendanceMarks;
+    INSERT INTO tmpSectionAbsentees
+      SELECT st.StudentId, v_Sec, GROUP_CONCAT(DISTINCT h.Period ORDER BY h.Period), COUNT(DISTINCT h.Period) FROM tmpStudentsOnRolls st
+        JOIN tmpHeldPeriods h ON (h.BatchId = 0 OR h.BatchId = st.BatchId) AND (IFNULL(p_PeriodId, 0) = 0 OR h.Period = p_PeriodId)
+        LEFT JOIN tmpPeriodMarks m ON m.RollNo = st.RollNo AND m.Period = h.Period
         WHERE IFNULL(m.Status, 'A') = 'A' GROUP BY st.StudentId;
   END LOOP;
   CLOSE c;
   SELECT r.StudentId, r.RollNo, r.StudentName, sc.SectionName Section, a.Periods AbsentPeriods, a.NoOfPeriods, s.MobileNo, s.FatherMobileNo,
       IFNULL(s.HostelId, 0) HostelId, IFNULL(NULLIF(s.RoomNo, ''), '-') RoomNo
-    FROM tmpP6Absent a JOIN tblRollNumbers r ON r.StudentId = a.StudentId JOIN tblStudents s ON s.StudentId = a.StudentId LEFT JOIN tblSections sc ON sc.SectionId = a.SectionId
+    FROM tmpSectionAbsentees a JOIN tblRollNumbers r ON r.StudentId = a.StudentId JOIN tblStudents s ON s.StudentId = a.StudentId LEFT JOIN tblSections sc ON sc.SectionId = a.SectionId
     WHERE IFNULL(p_OnlyHostel, '') = '' OR (p_OnlyHostel IN ('H', 'Y') AND s.HostelId IS NOT NULL) OR (p_OnlyHostel IN ('D', 'N') AND s.HostelId IS NULL)
     ORDER BY a.SectionId, r.RollNo;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent, tmpP6Marks;
+  DROP TEMPORARY TABLE IF EXISTS tmpSectionAbsentees, tmpPeriodMarks;
 END//
 -- students absent the whole of each of the last NoOfDays days attendance was held up to a date (DateBefore, or fdate)
 DROP PROCEDURE IF EXISTS uspGetConsequentNoOfDaysAbsentiesStudents//
@@ -369,34 +369,34 @@ BEGIN
   DECLARE v_N INT DEFAULT GREATEST(IFNULL(p_NoOfDays, 1), 1);
   DECLARE v_Done INT DEFAULT 0;
   DECLARE v_Sec INT;
-  DECLARE c CURSOR FOR SELECT SectionId FROM tmpP6Sections ORDER BY SectionId;
+  DECLARE c CURSOR FOR SELECT SectionId FROM tmpReportSections ORDER BY SectionId;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
   IF p_SemesterId IS NULL THEN SELECT MIN(SemesterId) INTO p_SemesterId FROM tblRollNumbers WHERE BranchId = p_BranchId; END IF;
-  CALL uspP6Sections(p_BranchId, p_SemesterId, p_Section);
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent;
-  CREATE TEMPORARY TABLE tmpP6Absent (StudentId INT, SectionId INT, FromDate DATE, ToDate DATE) ENGINE=MEMORY;
+  CALL uspSections(p_BranchId, p_SemesterId, p_Section);
+  DROP TEMPORARY TABLE IF EXISTS tmpSectionAbsentees;
+  CREATE TEMPORARY TABLE tmpSectionAbsentees (StudentId INT, SectionId INT, FromDate DATE, ToDate DATE) ENGINE=MEMORY;
   OPEN c;
   l: LOOP
     FETCH c INTO v_Sec;
     IF v_Done = 1 THEN LEAVE l; END IF;
-    CALL uspP6ClassAttendance(p_CourseId, p_BranchId, p_SemesterId, v_Sec, DATE_SUB(v_D, INTERVAL 120 DAY), v_D);
-    DROP TEMPORARY TABLE IF EXISTS tmpP6Days, tmpP6Present;
-    CREATE TEMPORARY TABLE tmpP6Days ENGINE=MEMORY SELECT DISTINCT DOA FROM tmpP3Held ORDER BY DOA DESC LIMIT v_N;
-    SELECT COUNT(*), MIN(DOA), MAX(DOA) INTO @p6n, @p6from, @p6to FROM tmpP6Days;
-    CREATE TEMPORARY TABLE tmpP6Present ENGINE=MEMORY SELECT DISTINCT RollNo FROM tmpP3Marks WHERE Status = 'P' AND DOA >= @p6from;
+    CALL uspLoadClassAttendance(p_CourseId, p_BranchId, p_SemesterId, v_Sec, DATE_SUB(v_D, INTERVAL 120 DAY), v_D);
+    DROP TEMPORARY TABLE IF EXISTS tmpAttendanceDays, tmpPresent;
+    CREATE TEMPORARY TABLE tmpAttendanceDays ENGINE=MEMORY SELECT DISTINCT DOA FROM tmpHeldPeriods ORDER BY DOA DESC LIMIT v_N;
+    SELECT COUNT(*), MIN(DOA), MAX(DOA) INTO @p6n, @p6from, @p6to FROM tmpAttendanceDays;
+    CREATE TEMPORARY TABLE tmpPresent ENGINE=MEMORY SELECT DISTINCT RollNo FROM tmpAttendanceMarks WHERE Status = 'P' AND DOA >= @p6from;
     IF @p6n = v_N THEN
-      INSERT INTO tmpP6Absent SELECT st.StudentId, v_Sec, @p6from, @p6to FROM tmpP3Students st
-        WHERE NOT EXISTS (SELECT 1 FROM tmpP6Present p WHERE p.RollNo = st.RollNo) AND (st.JoinDate IS NULL OR st.JoinDate <= @p6from);
+      INSERT INTO tmpSectionAbsentees SELECT st.StudentId, v_Sec, @p6from, @p6to FROM tmpStudentsOnRolls st
+        WHERE NOT EXISTS (SELECT 1 FROM tmpPresent p WHERE p.RollNo = st.RollNo) AND (st.JoinDate IS NULL OR st.JoinDate <= @p6from);
     END IF;
   END LOOP;
   CLOSE c;
   SELECT r.StudentId, r.RollNo, r.StudentName, sc.SectionName Section, DATE_FORMAT(a.FromDate, '%d-%b-%Y') FromDate, DATE_FORMAT(a.ToDate, '%d-%b-%Y') ToDate,
       v_N NoOfDays, s.MobileNo, s.FatherMobileNo, IFNULL(s.HostelId, 0) HostelId
-    FROM tmpP6Absent a JOIN tblRollNumbers r ON r.StudentId = a.StudentId JOIN tblStudents s ON s.StudentId = a.StudentId LEFT JOIN tblSections sc ON sc.SectionId = a.SectionId
+    FROM tmpSectionAbsentees a JOIN tblRollNumbers r ON r.StudentId = a.StudentId JOIN tblStudents s ON s.StudentId = a.StudentId LEFT JOIN tblSections sc ON sc.SectionId = a.SectionId
     WHERE IFNULL(p_OnlyHostel, '') = '' OR (p_OnlyHostel IN ('H', 'Y') AND s.HostelId IS NOT NULL) OR (p_OnlyHostel IN ('D', 'N') AND s.HostelId IS NULL)
     ORDER BY a.SectionId, r.RollNo;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Absent, tmpP6Days, tmpP6Present;
+  DROP TEMPORARY TABLE IF EXISTS tmpSectionAbsentees, tmpAttendanceDays, tmpPresent;
 END//
 -- a course's classes day by day between two dates: strength, students present in at least one period, absent the whole day, and the percentage
 DROP PROCEDURE IF EXISTS uspgetdailyattendance//
@@ -411,28 +411,28 @@ BEGIN
     ORDER BY r.BranchId, r.SemesterId, r.SectionId;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   IF v_From IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid from date'; END IF;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Daily;
-  CREATE TEMPORARY TABLE tmpP6Daily (DOA DATE, BranchId INT, SemesterId INT, SectionId INT, Strength INT, Present INT) ENGINE=MEMORY;
+  DROP TEMPORARY TABLE IF EXISTS tmpDaily;
+  CREATE TEMPORARY TABLE tmpDaily (DOA DATE, BranchId INT, SemesterId INT, SectionId INT, Strength INT, Present INT) ENGINE=MEMORY;
   OPEN c;
   l: LOOP
     FETCH c INTO v_C, v_B, v_S, v_Sec;
     IF v_Done = 1 THEN LEAVE l; END IF;
     IF EXISTS (SELECT 1 FROM tblClassTables WHERE BranchId = v_B AND SemesterId = v_S AND SectionId = v_Sec AND HasAttendance = 1) THEN
-      CALL uspP6ClassAttendance(v_C, v_B, v_S, v_Sec, v_From, v_To);
-      DROP TEMPORARY TABLE IF EXISTS tmpP6Days;
-      CREATE TEMPORARY TABLE tmpP6Days ENGINE=MEMORY SELECT DOA, COUNT(DISTINCT RollNo) Present FROM tmpP3Marks WHERE Status = 'P' GROUP BY DOA;
-      INSERT INTO tmpP6Daily SELECT h.DOA, v_B, v_S, v_Sec, (SELECT COUNT(*) FROM tmpP3Students), IFNULL(MAX(d.Present), 0)
-        FROM tmpP3Held h LEFT JOIN tmpP6Days d ON d.DOA = h.DOA GROUP BY h.DOA;
+      CALL uspLoadClassAttendance(v_C, v_B, v_S, v_Sec, v_From, v_To);
+      DROP TEMPORARY TABLE IF EXISTS tmpAttendanceDays;
+      CREATE TEMPORARY TABLE tmpAttendanceDays ENGINE=MEMORY SELECT DOA, COUNT(DISTINCT RollNo) Present FROM tmpAttendanceMarks WHERE Status = 'P' GROUP BY DOA;
+      INSERT INTO tmpDaily SELECT h.DOA, v_B, v_S, v_Sec, (SELECT COUNT(*) FROM tmpStudentsOnRolls), IFNULL(MAX(d.Present), 0)
+        FROM tmpHeldPeriods h LEFT JOIN tmpAttendanceDays d ON d.DOA = h.DOA GROUP BY h.DOA;
     END IF;
   END LOOP;
   CLOSE c;
   SELECT DATE_FORMAT(d.DOA, '%d-%b-%Y') DOAttendance, d.BranchId, b.ShortName Branch, d.SemesterId, sm.SemesterName Semester, sc.SectionName Section,
       d.Strength, d.Present, d.Strength - d.Present Absent, ROUND(IF(d.Strength = 0, 0, d.Present * 100 / d.Strength), 2) Percentage
-    FROM tmpP6Daily d JOIN tblBranches b ON b.BranchId = d.BranchId LEFT JOIN tblSemesters sm ON sm.SemesterId = d.SemesterId LEFT JOIN tblSections sc ON sc.SectionId = d.SectionId
+    FROM tmpDaily d JOIN tblBranches b ON b.BranchId = d.BranchId LEFT JOIN tblSemesters sm ON sm.SemesterId = d.SemesterId LEFT JOIN tblSections sc ON sc.SectionId = d.SectionId
     ORDER BY d.DOA, b.ShortName, d.SemesterId, d.SectionId;
   SELECT d.BranchId, b.ShortName Branch, d.SemesterId, d.SectionId, COUNT(*) NoOfDays, ROUND(AVG(IF(d.Strength = 0, 0, d.Present * 100 / d.Strength)), 2) AveragePercentage
-    FROM tmpP6Daily d JOIN tblBranches b ON b.BranchId = d.BranchId GROUP BY d.BranchId, b.ShortName, d.SemesterId, d.SectionId ORDER BY b.ShortName, d.SemesterId, d.SectionId;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Daily, tmpP6Days;
+    FROM tmpDaily d JOIN tblBranches b ON b.BranchId = d.BranchId GROUP BY d.BranchId, b.ShortName, d.SemesterId, d.SectionId ORDER BY b.ShortName, d.SemesterId, d.SectionId;
+  DROP TEMPORARY TABLE IF EXISTS tmpDaily, tmpAttendanceDays;
 END//
 -- the periods of a day's time tables whose attendance is not posted, with the faculty who take them (a department, course, class or period;
 -- each not given: all); then a row a faculty with how many
@@ -449,36 +449,36 @@ BEGIN
       AND (p_semesterid IS NULL OR t.SemesterId = p_semesterid) AND (p_section IS NULL OR t.SectionId = p_section);
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Slots, tmpP6Posted;
-  CREATE TEMPORARY TABLE tmpP6Slots (BranchId INT, SemesterId INT, SectionId INT, Period INT, SubjectId INT) ENGINE=MEMORY;
-  CREATE TEMPORARY TABLE tmpP6Posted (BranchId INT, SemesterId INT, SectionId INT, Period INT) ENGINE=MEMORY;
+  DROP TEMPORARY TABLE IF EXISTS tmpSlots, tmpPosted;
+  CREATE TEMPORARY TABLE tmpSlots (BranchId INT, SemesterId INT, SectionId INT, Period INT, SubjectId INT) ENGINE=MEMORY;
+  CREATE TEMPORARY TABLE tmpPosted (BranchId INT, SemesterId INT, SectionId INT, Period INT) ENGINE=MEMORY;
   OPEN c;
   l: LOOP
     FETCH c INTO v_C, v_B, v_S, v_Sec;
     IF v_Done = 1 THEN LEAVE l; END IF;
-    SET v_Id = ufnP3TimeTableId(v_B, v_S, v_Sec, v_D);
-    INSERT INTO tmpP6Slots SELECT v_B, v_S, v_Sec, d.Period, d.SubjectId FROM tblTimeTableDetails d
+    SET v_Id = ufnTimeTableId(v_B, v_S, v_Sec, v_D);
+    INSERT INTO tmpSlots SELECT v_B, v_S, v_Sec, d.Period, d.SubjectId FROM tblTimeTableDetails d
       WHERE d.SelectionId = v_Id AND d.DayId = WEEKDAY(v_D) + 1 AND (IFNULL(p_periodid, 0) = 0 OR d.Period = p_periodid);
-    CALL uspP3ClassTable(v_C, v_B, v_S, v_Sec, v_T);
-    CALL uspP3Slots(v_T, v_D, v_D, v_B, v_S, v_Sec);
-    INSERT INTO tmpP6Posted SELECT DISTINCT v_B, v_S, v_Sec, Period FROM tmpP3Held;
+    CALL uspEnsureClassTable(v_C, v_B, v_S, v_Sec, v_T);
+    CALL uspSlots(v_T, v_D, v_D, v_B, v_S, v_Sec);
+    INSERT INTO tmpPosted SELECT DISTINCT v_B, v_S, v_Sec, Period FROM tmpHeldPeriods;
   END LOOP;
   CLOSE c;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Due;
-  CREATE TEMPORARY TABLE tmpP6Due ENGINE=MEMORY
-    SELECT DISTINCT x.BranchId, x.SemesterId, x.SectionId, x.Period, x.SubjectId, f.EmployeeId FROM tmpP6Slots x
+  DROP TEMPORARY TABLE IF EXISTS tmpUnpostedPeriods;
+  CREATE TEMPORARY TABLE tmpUnpostedPeriods ENGINE=MEMORY
+    SELECT DISTINCT x.BranchId, x.SemesterId, x.SectionId, x.Period, x.SubjectId, f.EmployeeId FROM tmpSlots x
       JOIN tblFacultyAssignments f ON f.SubjectId = x.SubjectId AND f.SectionName = x.SectionId
       JOIN tblEmployees e ON e.EmployeeId = f.EmployeeId
     WHERE (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId)
-      AND NOT EXISTS (SELECT 1 FROM tmpP6Posted p WHERE p.BranchId = x.BranchId AND p.SemesterId = x.SemesterId AND p.SectionId = x.SectionId AND p.Period = x.Period);
+      AND NOT EXISTS (SELECT 1 FROM tmpPosted p WHERE p.BranchId = x.BranchId AND p.SemesterId = x.SemesterId AND p.SectionId = x.SectionId AND p.Period = x.Period);
   SELECT d.EmployeeId, e.EmployeeCode, e.EmployeeName, e.CellPhone, dp.DepartmentName, b.ShortName Branch, sm.SemesterName Semester, sc.SectionName Section,
       d.Period, s.ShortForm Subject, s.SubjectName, DATE_FORMAT(v_D, '%d-%b-%Y') ReportDate
-    FROM tmpP6Due d JOIN tblEmployees e ON e.EmployeeId = d.EmployeeId LEFT JOIN tblDepartments dp ON dp.DepartmentId = e.DepartmentId
+    FROM tmpUnpostedPeriods d JOIN tblEmployees e ON e.EmployeeId = d.EmployeeId LEFT JOIN tblDepartments dp ON dp.DepartmentId = e.DepartmentId
     JOIN tblBranches b ON b.BranchId = d.BranchId LEFT JOIN tblSemesters sm ON sm.SemesterId = d.SemesterId LEFT JOIN tblSections sc ON sc.SectionId = d.SectionId
     JOIN tblSubjects s ON s.SubjectId = d.SubjectId
     ORDER BY e.EmployeeName, b.ShortName, d.SemesterId, d.SectionId, d.Period;
-  SELECT d.EmployeeId, e.EmployeeName, dp.DepartmentName, COUNT(*) NoOfPeriods FROM tmpP6Due d JOIN tblEmployees e ON e.EmployeeId = d.EmployeeId
+  SELECT d.EmployeeId, e.EmployeeName, dp.DepartmentName, COUNT(*) NoOfPeriods FROM tmpUnpostedPeriods d JOIN tblEmployees e ON e.EmployeeId = d.EmployeeId
     LEFT JOIN tblDepartments dp ON dp.DepartmentId = e.DepartmentId GROUP BY d.EmployeeId, e.EmployeeName, dp.DepartmentName ORDER BY e.EmployeeName;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Slots, tmpP6Posted, tmpP6Due;
+  DROP TEMPORARY TABLE IF EXISTS tmpSlots, tmpPosted, tmpUnpostedPeriods;
 END//
 DELIMITER ;

@@ -11,7 +11,7 @@ CREATE PROCEDURE uspSaveAttendanceByFaculty(IN p_CourseId INT, IN p_BranchId INT
 BEGIN
   DECLARE v_D DATE DEFAULT fnToDate(p_DOA);
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date of attendance'; END IF;
-  CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
+  CALL uspEnsureClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
   CALL uspExecSql(CONCAT('SELECT * FROM ', p_TableName, '_AttendancePeriods WHERE DOAttendance = ''', v_D, ''''));
   CALL uspExecSql(CONCAT('SELECT * FROM ', p_TableName, '_Attendance WHERE DOAttendance = ''', v_D, ''' ORDER BY RollNo'));
 END//
@@ -30,7 +30,7 @@ BEGIN
     SELECT CId, BranchId, SemesterId, SectionId INTO p_courseid, p_branchid, p_semesterid, p_sectionid FROM tblRollNumbers WHERE RollNo = p_rollno;
     IF p_branchid IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid Roll No'; END IF;
   END IF;
-  CALL uspP3ClassTable(p_courseid, p_branchid, p_semesterid, p_sectionid, v_T);
+  CALL uspEnsureClassTable(p_courseid, p_branchid, p_semesterid, p_sectionid, v_T);
   SET v_Range = CONCAT(' BETWEEN ''', v_From, ''' AND ''', v_To, '''');
   SELECT ShortForm INTO v_Short FROM tblSubjects WHERE SubjectId = p_subjectid;
   IF p_subjectid IS NULL AND NULLIF(p_strperiod, '') IS NULL THEN
@@ -65,7 +65,7 @@ CREATE PROCEDURE usp_attendancecalculateprocess(IN p_courseid INT, IN p_brid INT
 BEGIN
   DECLARE v_T VARCHAR(50);
   IF STR_TO_DATE(CONCAT(p_heldyear, '-', p_heldmonth, '-01'), '%Y-%m-%d') IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid month'; END IF;
-  CALL uspP3ClassTable(p_courseid, p_brid, p_semesterid, p_secid, v_T);
+  CALL uspEnsureClassTable(p_courseid, p_brid, p_semesterid, p_secid, v_T);
   CALL uspCalculateClassesHeldAndAttend(p_courseid, p_semesterid, v_T, CONCAT(p_heldyear, '-', LPAD(p_heldmonth, 2, '0'), '-01'), p_brid, p_secid, 'U', NULL, 0);
 END//
 -- extra classes (Mode I new, U change, D remove)

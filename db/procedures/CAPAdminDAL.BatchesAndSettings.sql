@@ -34,11 +34,11 @@ BEGIN
 END//
 -- an employee's classes: the timetables in force on p_On (NULL: the latest) for the subjects and sections he teaches (ScheduleType T),
 -- and on p_On the periods he takes for others (ScheduleType A); StartTime a time on 1-Jan-1900, EndTime as text (hh:mm AM)
-DROP PROCEDURE IF EXISTS uspP5WorkOrder//
-CREATE PROCEDURE uspP5WorkOrder(IN p_EmployeeId INT, IN p_On DATE)
+DROP PROCEDURE IF EXISTS uspWorkOrder//
+CREATE PROCEDURE uspWorkOrder(IN p_EmployeeId INT, IN p_On DATE)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP5WorkOrder;
-  CREATE TEMPORARY TABLE tmpP5WorkOrder AS
+  DROP TEMPORARY TABLE IF EXISTS tmpWorkOrder;
+  CREATE TEMPORARY TABLE tmpWorkOrder AS
   SELECT w.DayID, w.Period, w.SubjectId, s.SubjectCode, s.SubjectName, IFNULL(b.BranchCode, b.ShortName) BranchCode, c.CourseName, m.SemesterName, w.BranchId,
     w.SemesterId, w.SectionId SectionName, w.ScheduleType,
     TIMESTAMP('1900-01-01', IFNULL(p.StartTime, SEC_TO_TIME(32400 + (w.Period - 1) * 3000))) StartTime,
@@ -46,7 +46,7 @@ BEGIN
   FROM (SELECT d.DayId DayID, d.Period, d.SubjectId, t.BranchId, t.SemesterId, t.SectionId, 'T' ScheduleType
         FROM tblTimeTable t JOIN tblTimeTableDetails d ON d.SelectionId = t.SelectionId
         JOIN tblFacultyAssignments f ON f.SubjectId = d.SubjectId AND f.SectionName = t.SectionId AND f.EmployeeId = p_EmployeeId
-        WHERE t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, p_On) AND (p_On IS NULL OR d.DayId = DAYOFWEEK(p_On) - 1)
+        WHERE t.SelectionId = ufnTimeTableId(t.BranchId, t.SemesterId, t.SectionId, p_On) AND (p_On IS NULL OR d.DayId = DAYOFWEEK(p_On) - 1)
         UNION SELECT DAYOFWEEK(a.DOA) - 1, x.Period, x.SubjectId, a.BranchId, a.SemesterId, a.SectionId, 'A'
         FROM tblFacultyAdjustments a JOIN tblFacultyAdjustmentDetails x ON x.SerialNo = a.SerialNo WHERE x.EmployeeId = p_EmployeeId AND a.DOA = p_On
         UNION SELECT DAYOFWEEK(sa.AssignmentDate) - 1, sa.Period, sa.SubjectId, IFNULL(sa.BranchId, j.BranchId), IFNULL(sa.SemesterId, j.SemesterId), IFNULL(sa.SectionId, 1), 'A'
@@ -58,10 +58,10 @@ DROP PROCEDURE IF EXISTS uspGetEmployeeWorkOrder//
 CREATE PROCEDURE uspGetEmployeeWorkOrder(IN p_EmployeeCode VARCHAR(15), IN p_EmployeeId INT, OUT p_EndPeriod INT, IN p_scheduledate VARCHAR(30))
 BEGIN
   DECLARE v_Emp INT DEFAULT IFNULL(p_EmployeeId, (SELECT EmployeeId FROM tblEmployees WHERE EmployeeCode = p_EmployeeCode));
-  CALL uspP5WorkOrder(v_Emp, fnToDate(p_scheduledate));
-  SELECT IFNULL(MAX(Period), 0) INTO p_EndPeriod FROM tmpP5WorkOrder;
-  SELECT * FROM tmpP5WorkOrder ORDER BY DayID, Period, StartTime;
-  DROP TEMPORARY TABLE tmpP5WorkOrder;
+  CALL uspWorkOrder(v_Emp, fnToDate(p_scheduledate));
+  SELECT IFNULL(MAX(Period), 0) INTO p_EndPeriod FROM tmpWorkOrder;
+  SELECT * FROM tmpWorkOrder ORDER BY DayID, Period, StartTime;
+  DROP TEMPORARY TABLE tmpWorkOrder;
 END//
 -- the classes an employee leaves on the days of a leave (halfdaytype F: the forenoon periods, A: the afternoon ones)
 DROP PROCEDURE IF EXISTS uspGetEmployeeWorkOrder_forleaves//
@@ -70,13 +70,13 @@ CREATE PROCEDURE uspGetEmployeeWorkOrder_forleaves(IN p_EmployeeId INT, IN p_for
 BEGIN
   DECLARE v_From DATE DEFAULT fnToDate(p_fromdate);
   DECLARE v_To DATE DEFAULT IFNULL(fnToDate(p_todate), fnToDate(p_fromdate));
-  CALL uspP5WorkOrder(p_EmployeeId, NULL);
+  CALL uspWorkOrder(p_EmployeeId, NULL);
   SELECT DATE_FORMAT(d.ClassDate, '%d-%b-%Y') ClassDate, w.* FROM
     (WITH RECURSIVE ds (ClassDate) AS (SELECT v_From UNION ALL SELECT ClassDate + INTERVAL 1 DAY FROM ds WHERE ClassDate < v_To) SELECT ClassDate FROM ds) d
-  JOIN tmpP5WorkOrder w ON w.DayID = DAYOFWEEK(d.ClassDate) - 1
+  JOIN tmpWorkOrder w ON w.DayID = DAYOFWEEK(d.ClassDate) - 1
   WHERE IFNULL(p_halfdaytype, '-') NOT IN ('F', 'A') OR (p_halfdaytype = 'F' AND TIME(w.StartTime) < '12:30:00') OR (p_halfdaytype = 'A' AND TIME(w.StartTime) >= '12:30:00')
   ORDER BY d.ClassDate, w.Period;
-  DROP TEMPORARY TABLE tmpP5WorkOrder;
+  DROP TEMPORARY TABLE tmpWorkOrder;
 END//
 -- the academic year the students of a semester are in (their batch and the semester's year of study), else the college's current one
 DROP PROCEDURE IF EXISTS uspGetAcademicYear//
@@ -229,7 +229,7 @@ DROP PROCEDURE IF EXISTS uspGetTeachingLoadByCourse//
 CREATE PROCEDURE uspGetTeachingLoadByCourse(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT)
 BEGIN
   DECLARE v_Sec INT DEFAULT IF(IFNULL(p_Section, 0) = 0, 1, p_Section);
-  DECLARE v_Tt INT DEFAULT ufnP3TimeTableId(p_BranchId, p_SemesterId, v_Sec, NULL);
+  DECLARE v_Tt INT DEFAULT ufnTimeTableId(p_BranchId, p_SemesterId, v_Sec, NULL);
   SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.SubjectType, e.EmployeeId, e.EmployeeCode, e.EmployeeName,
     (SELECT COUNT(*) FROM tblTimeTableDetails d WHERE d.SelectionId = v_Tt AND d.SubjectId = s.SubjectId) PeriodsPerWeek
   FROM tblSubjects s LEFT JOIN tblFacultyAssignments f ON f.SubjectId = s.SubjectId AND f.SectionName = v_Sec LEFT JOIN tblEmployees e ON e.EmployeeId = f.EmployeeId
@@ -239,19 +239,19 @@ END//
 DROP PROCEDURE IF EXISTS uspGetTeachingLoadByDept//
 CREATE PROCEDURE uspGetTeachingLoadByDept(IN p_DepartmentId INT, IN p_EmployeeId INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP5Load;
-  CREATE TEMPORARY TABLE tmpP5Load AS
+  DROP TEMPORARY TABLE IF EXISTS tmpLoad;
+  CREATE TEMPORARY TABLE tmpLoad AS
   SELECT e.EmployeeId, s.SubjectId, s.SubjectCode, s.SubjectName, c.CourseName, IFNULL(b.BranchCode, b.ShortName) BranchCode, m.SemesterName, f.SectionName SectionId,
-    (SELECT COUNT(*) FROM tblTimeTableDetails d WHERE d.SelectionId = ufnP3TimeTableId(s.BranchId, s.SemesterId, f.SectionName, NULL) AND d.SubjectId = s.SubjectId) Periods
+    (SELECT COUNT(*) FROM tblTimeTableDetails d WHERE d.SelectionId = ufnTimeTableId(s.BranchId, s.SemesterId, f.SectionName, NULL) AND d.SubjectId = s.SubjectId) Periods
   FROM tblEmployees e JOIN tblFacultyAssignments f ON f.EmployeeId = e.EmployeeId JOIN tblSubjects s ON s.SubjectId = f.SubjectId
   JOIN tblBranches b ON b.BranchId = s.BranchId JOIN tblCourses c ON c.CourseId = s.CourseId JOIN tblSemesters m ON m.SemesterId = s.SemesterId
   WHERE (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId);
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, IFNULL(SUM(l.Periods), 0) TotalPeriods
-  FROM tblEmployees e LEFT JOIN tmpP5Load l ON l.EmployeeId = e.EmployeeId
+  FROM tblEmployees e LEFT JOIN tmpLoad l ON l.EmployeeId = e.EmployeeId
   WHERE e.EmployeeType = 'T' AND e.Status = 'P' AND (p_EmployeeId IS NULL OR e.EmployeeId = p_EmployeeId) AND (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId)
   GROUP BY e.EmployeeId, e.EmployeeCode, e.EmployeeName ORDER BY e.EmployeeName;
-  SELECT * FROM tmpP5Load ORDER BY EmployeeId, CourseName, BranchCode, SemesterName, SubjectCode;
-  DROP TEMPORARY TABLE tmpP5Load;
+  SELECT * FROM tmpLoad ORDER BY EmployeeId, CourseName, BranchCode, SemesterName, SubjectCode;
+  DROP TEMPORARY TABLE tmpLoad;
 END//
 -- students of a class of a year (SectionId 0: every section) for project groups; WithoutDetails 0: only those in no project yet
 DROP PROCEDURE IF EXISTS uspGetStudentsForProjects//

@@ -32,8 +32,8 @@ CREATE PROCEDURE uspGetFeeCollection(IN p_CourseId INT, IN p_BranchId INT, IN p_
 BEGIN
   DECLARE v_From DATE DEFAULT IFNULL(fnToDate(p_FromDate), '1900-01-01');
   DECLARE v_To DATE DEFAULT IFNULL(fnToDate(p_ToDate), CURDATE());
-  DROP TEMPORARY TABLE IF EXISTS tmpP5Collection;
-  CREATE TEMPORARY TABLE tmpP5Collection AS
+  DROP TEMPORARY TABLE IF EXISTS tmpCollection;
+  CREATE TEMPORARY TABLE tmpCollection AS
   SELECT p.SlNo, p.ReceiptNo, DATE_FORMAT(p.DOP, '%d-%b-%Y') ReceiptDate, p.RollNo, IFNULL(r.StudentName, st.FullName) StudentName, c.CourseName,
     b.ShortName Branch, m.SemesterName Semester, p.PayMethod, x.RevenueId, h.RevenueName, x.YearId, x.Amount, x.FineAmount
   FROM tblFeesPayments p JOIN tblFeesPaymentDetails x ON x.SlNo = p.SlNo JOIN tblRevenueHeads h ON h.RevenueId = x.RevenueId
@@ -43,9 +43,9 @@ BEGIN
     AND (p_SemesterId IS NULL OR m.SemesterId = p_SemesterId) AND (IFNULL(p_RevenueId, '0') IN ('', '0') OR FIND_IN_SET(x.RevenueId, REPLACE(p_RevenueId, ' ', '')))
     AND (IFNULL(p_paymentmodes, '') = '' OR FIND_IN_SET(TRIM(p.PayMethod), REPLACE(p_paymentmodes, ' ', '')))
     AND (IFNULL(p_courseids, '') IN ('', '0') OR FIND_IN_SET(st.CourseId, REPLACE(p_courseids, ' ', '')));
-  SELECT * FROM tmpP5Collection ORDER BY SlNo, RevenueName;
-  SELECT RevenueId, RevenueName, SUM(Amount) Amount, SUM(FineAmount) FineAmount FROM tmpP5Collection GROUP BY RevenueId, RevenueName ORDER BY RevenueName;
-  DROP TEMPORARY TABLE tmpP5Collection;
+  SELECT * FROM tmpCollection ORDER BY SlNo, RevenueName;
+  SELECT RevenueId, RevenueName, SUM(Amount) Amount, SUM(FineAmount) FineAmount FROM tmpCollection GROUP BY RevenueId, RevenueName ORDER BY RevenueName;
+  DROP TEMPORARY TABLE tmpCollection;
 END//
 -- the collection between two dates a batch and fee head, then a batch and pay mode; the first and last receipt numbers back
 DROP PROCEDURE IF EXISTS uspGetDayReportByBatch//
@@ -54,16 +54,16 @@ CREATE PROCEDURE uspGetDayReportByBatch(IN p_FromDate VARCHAR(30), IN p_ToDate V
 BEGIN
   DECLARE v_From DATE DEFAULT IFNULL(fnToDate(p_FromDate), CURDATE());
   DECLARE v_To DATE DEFAULT IFNULL(fnToDate(p_ToDate), v_From);
-  DROP TEMPORARY TABLE IF EXISTS tmpP5Day;
-  CREATE TEMPORARY TABLE tmpP5Day AS
+  DROP TEMPORARY TABLE IF EXISTS tmpPaymentLines;
+  CREATE TEMPORARY TABLE tmpPaymentLines AS
   SELECT p.SlNo, p.ReceiptNo, p.PayMethod, st.CourseId, c.CourseName, IFNULL(r.Batch, st.JoinedBatch) Batch, x.RevenueId, h.RevenueName, x.Amount + x.FineAmount Amount
   FROM tblFeesPayments p JOIN tblFeesPaymentDetails x ON x.SlNo = p.SlNo JOIN tblRevenueHeads h ON h.RevenueId = x.RevenueId
   JOIN tblStudents st ON st.StudentId = p.StudentId JOIN tblCourses c ON c.CourseId = st.CourseId LEFT JOIN tblRollNumbers r ON r.StudentId = p.StudentId
   WHERE p.DOP BETWEEN v_From AND v_To AND (IFNULL(p_courseid, 0) = 0 OR st.CourseId = p_courseid);
-  SELECT MIN(ReceiptNo), MAX(ReceiptNo) INTO p_startreceiptno, p_endreceiptno FROM (SELECT ReceiptNo, SlNo FROM tmpP5Day ORDER BY SlNo) t;
-  SELECT CourseName, Batch, RevenueId, RevenueName, SUM(Amount) Amount FROM tmpP5Day GROUP BY CourseName, Batch, RevenueId, RevenueName ORDER BY CourseName, Batch, RevenueName;
-  SELECT CourseName, Batch, PayMethod, SUM(Amount) Amount FROM tmpP5Day GROUP BY CourseName, Batch, PayMethod ORDER BY CourseName, Batch, PayMethod;
-  DROP TEMPORARY TABLE tmpP5Day;
+  SELECT MIN(ReceiptNo), MAX(ReceiptNo) INTO p_startreceiptno, p_endreceiptno FROM (SELECT ReceiptNo, SlNo FROM tmpPaymentLines ORDER BY SlNo) t;
+  SELECT CourseName, Batch, RevenueId, RevenueName, SUM(Amount) Amount FROM tmpPaymentLines GROUP BY CourseName, Batch, RevenueId, RevenueName ORDER BY CourseName, Batch, RevenueName;
+  SELECT CourseName, Batch, PayMethod, SUM(Amount) Amount FROM tmpPaymentLines GROUP BY CourseName, Batch, PayMethod ORDER BY CourseName, Batch, PayMethod;
+  DROP TEMPORARY TABLE tmpPaymentLines;
 END//
 -- SerialNo 0: a new event of the date; else the event of that serial is changed
 DROP PROCEDURE IF EXISTS uspInsertEvent//
@@ -155,17 +155,17 @@ END//
 DROP PROCEDURE IF EXISTS uspGetComplaintsAndSuggestions//
 CREATE PROCEDURE uspGetComplaintsAndSuggestions(IN p_StudentId INT, IN p_EmployeeId INT, IN p_FromDate VARCHAR(30), IN p_ToDate VARCHAR(30))
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP5Complaints;
-  CREATE TEMPORARY TABLE tmpP5Complaints AS
+  DROP TEMPORARY TABLE IF EXISTS tmpComplaints;
+  CREATE TEMPORARY TABLE tmpComplaints AS
   SELECT c.TransId, c.TransType, DATE_FORMAT(c.TransDate, '%d-%b-%Y') TransDate, c.TransDescription, c.StudentId, c.EmployeeId,
     IFNULL(r.RollNo, e.EmployeeCode) Code, IFNULL(IFNULL(r.StudentName, st.FullName), e.EmployeeName) Name, IF(c.StudentId IS NULL, 'Staff', 'Student') PostedBy
   FROM tblComplaints c LEFT JOIN tblStudents st ON st.StudentId = c.StudentId LEFT JOIN tblRollNumbers r ON r.StudentId = c.StudentId
   LEFT JOIN tblEmployees e ON e.EmployeeId = c.EmployeeId
   WHERE (p_StudentId IS NOT NULL AND c.StudentId = p_StudentId) OR (p_EmployeeId IS NOT NULL AND c.EmployeeId = p_EmployeeId)
     OR (p_StudentId IS NULL AND p_EmployeeId IS NULL AND DATE(c.TransDate) BETWEEN IFNULL(fnToDate(p_FromDate), '1900-01-01') AND IFNULL(fnToDate(p_ToDate), '9999-12-31'));
-  SELECT * FROM tmpP5Complaints WHERE TransType = 'C' ORDER BY TransId;
-  SELECT * FROM tmpP5Complaints WHERE TransType = 'S' ORDER BY TransId;
-  DROP TEMPORARY TABLE tmpP5Complaints;
+  SELECT * FROM tmpComplaints WHERE TransType = 'C' ORDER BY TransId;
+  SELECT * FROM tmpComplaints WHERE TransType = 'S' ORDER BY TransId;
+  DROP TEMPORARY TABLE tmpComplaints;
 END//
 -- the special assignments of a date: of an employee, or of a department's employees
 DROP PROCEDURE IF EXISTS uspGetSpecialAssignmentsByDateAndEmployee//
@@ -188,10 +188,10 @@ CREATE PROCEDURE uspGetFacultyPerformance(IN p_EmployeeId INT)
 BEGIN
   DECLARE v_Done INT DEFAULT 0;
   DECLARE v_Sub, v_Sec INT; DECLARE v_T VARCHAR(50); DECLARE v_Att, v_Marks TINYINT;
-  DECLARE cur CURSOR FOR SELECT w.SubjectId, w.SectionId, w.TableName, w.HasAttendance, w.HasMarks FROM tmpP5Perf w;
+  DECLARE cur CURSOR FOR SELECT w.SubjectId, w.SectionId, w.TableName, w.HasAttendance, w.HasMarks FROM tmpPerf w;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
-  DROP TEMPORARY TABLE IF EXISTS tmpP5Perf;
-  CREATE TEMPORARY TABLE tmpP5Perf AS
+  DROP TEMPORARY TABLE IF EXISTS tmpPerf;
+  CREATE TEMPORARY TABLE tmpPerf AS
   SELECT f.SubjectId, f.SectionName SectionId, s.SubjectCode, CONCAT(m.SemesterName, ' / ', b.ShortName, ', Sec-', IFNULL(x.SectionName, f.SectionName)) SemesterAndBranch,
     c.CourseName coursename, b.ShortName branch, m.SemesterName semestername, (SELECT MAX(r.Batch) FROM tblRollNumbers r WHERE r.BranchId = s.BranchId
       AND r.SemesterId = s.SemesterId AND r.SectionId = f.SectionName) batch, s.Sessions TotalClasses, 0 ClassesTaken, 0 AppearedStudents, 0 PassStudents,
@@ -207,25 +207,25 @@ BEGIN
     IF v_Done = 1 THEN LEAVE l; END IF;
     IF v_Att = 1 THEN
       CALL uspExecSql(CONCAT('SELECT IFNULL(SUM(ClassesHeld), 0) INTO @p5Held FROM ', v_T, '_AttendanceHeld WHERE SubjectId = ', v_Sub));
-      UPDATE tmpP5Perf SET ClassesTaken = @p5Held WHERE SubjectId = v_Sub AND SectionId = v_Sec;
+      UPDATE tmpPerf SET ClassesTaken = @p5Held WHERE SubjectId = v_Sub AND SectionId = v_Sec;
     END IF;
     IF v_Marks = 1 THEN
       CALL uspExecSql(CONCAT('SELECT COUNT(Marks), MAX(Marks) INTO @p5App, @p5Top FROM ', v_T, '_FinalMarks WHERE SubjectId = ', v_Sub));
-      CALL uspExecSql(CONCAT('SELECT COUNT(*) INTO @p5Pass FROM ', v_T, '_FinalMarks f, tmpP5Perf p WHERE f.SubjectId = ', v_Sub,
+      CALL uspExecSql(CONCAT('SELECT COUNT(*) INTO @p5Pass FROM ', v_T, '_FinalMarks f, tmpPerf p WHERE f.SubjectId = ', v_Sub,
         ' AND p.SubjectId = ', v_Sub, ' AND p.SectionId = ', v_Sec, ' AND f.Marks >= p.PassMarks'));
-      UPDATE tmpP5Perf SET AppearedStudents = @p5App, PassStudents = @p5Pass, TopMarks = @p5Top WHERE SubjectId = v_Sub AND SectionId = v_Sec;
+      UPDATE tmpPerf SET AppearedStudents = @p5App, PassStudents = @p5Pass, TopMarks = @p5Top WHERE SubjectId = v_Sub AND SectionId = v_Sec;
     END IF;
   END LOOP;
   CLOSE cur;
-  SELECT SubjectId, SubjectCode, SemesterAndBranch, TotalClasses, ClassesTaken FROM tmpP5Perf ORDER BY SemesterAndBranch, SubjectCode;
-  SELECT coursename, branch, semestername, batch, SubjectCode, AppearedStudents, PassStudents, TopMarks FROM tmpP5Perf WHERE AppearedStudents > 0
+  SELECT SubjectId, SubjectCode, SemesterAndBranch, TotalClasses, ClassesTaken FROM tmpPerf ORDER BY SemesterAndBranch, SubjectCode;
+  SELECT coursename, branch, semestername, batch, SubjectCode, AppearedStudents, PassStudents, TopMarks FROM tmpPerf WHERE AppearedStudents > 0
   ORDER BY coursename, branch, semestername, SubjectCode;
   SELECT SerialNo, DATE_FORMAT(DOA, '%d-%b-%Y') achievedate, Description achievementdescription FROM tblFacultyAchievements WHERE EmployeeId = p_EmployeeId ORDER BY DOA;
   SELECT SerialNo, CASE TypeOfPaper WHEN 'J' THEN 'Journal' WHEN 'C' THEN 'Conference' WHEN 'B' THEN 'Book' ELSE TypeOfPaper END researchtype,
     DATE_FORMAT(DOP, '%d-%b-%Y') researchdate,
     CONCAT_WS(', ', PaperTitle, NULLIF(Journal, ''), IF(IFNULL(Volume, '') = '', NULL, CONCAT('Vol. ', Volume)), NULLIF(IndexFactor, '')) researchdescription
   FROM tblFacultyResearchPapers WHERE EmployeeId = p_EmployeeId ORDER BY DOP;
-  DROP TEMPORARY TABLE tmpP5Perf;
+  DROP TEMPORARY TABLE tmpPerf;
 END//
 -- SerialNo 0: a new achievement; else that one changed
 DROP PROCEDURE IF EXISTS uspInsertUpdateFacultyAchievement//
@@ -259,26 +259,26 @@ BEGIN
   DECLARE v_D DATE DEFAULT IFNULL(fnToDate(p_StrDate), CURDATE());
   DECLARE v_From TIME DEFAULT IFNULL(TIME(STR_TO_DATE(p_FromTime, '%h:%i %p')), TIME(p_FromTime));
   DECLARE v_To TIME DEFAULT IFNULL(TIME(STR_TO_DATE(p_ToTime, '%h:%i %p')), TIME(p_ToTime));
-  DROP TEMPORARY TABLE IF EXISTS tmpP5Busy;
-  CREATE TEMPORARY TABLE tmpP5Busy AS
+  DROP TEMPORARY TABLE IF EXISTS tmpBusy;
+  CREATE TEMPORARY TABLE tmpBusy AS
   SELECT f.EmployeeId, d.Period, s.SubjectCode, b.ShortName Branch, m.SemesterName Semester, t.SectionId,
     IFNULL(p.StartTime, SEC_TO_TIME(32400 + (d.Period - 1) * 3000)) StartTime, IFNULL(p.EndTime, SEC_TO_TIME(32400 + d.Period * 3000)) EndTime
   FROM tblTimeTable t JOIN tblTimeTableDetails d ON d.SelectionId = t.SelectionId JOIN tblFacultyAssignments f ON f.SubjectId = d.SubjectId AND f.SectionName = t.SectionId
   JOIN tblSubjects s ON s.SubjectId = d.SubjectId JOIN tblBranches b ON b.BranchId = t.BranchId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
   LEFT JOIN tblPeriods p ON p.BranchId = t.BranchId AND p.PeriodNo = d.Period AND (p.YearId IS NULL OR p.YearId = m.YearId)
-  WHERE t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D) AND d.DayId = DAYOFWEEK(v_D) - 1;
-  DELETE FROM tmpP5Busy WHERE NOT (StartTime < v_To AND EndTime > v_From);
+  WHERE t.SelectionId = ufnTimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D) AND d.DayId = DAYOFWEEK(v_D) - 1;
+  DELETE FROM tmpBusy WHERE NOT (StartTime < v_To AND EndTime > v_From);
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, d.DepartmentName Department, g.Designation, e.CellPhone
   FROM tblEmployees e LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId LEFT JOIN tblDesignations g ON g.DesignationId = e.DesignationId
   WHERE e.EmployeeType = 'T' AND e.Status = 'P' AND (p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId)
-    AND NOT EXISTS (SELECT 1 FROM tmpP5Busy x WHERE x.EmployeeId = e.EmployeeId)
+    AND NOT EXISTS (SELECT 1 FROM tmpBusy x WHERE x.EmployeeId = e.EmployeeId)
     AND NOT EXISTS (SELECT 1 FROM tblEmployeeLeaves l WHERE l.EmployeeId = e.EmployeeId AND v_D BETWEEN l.LeaveFrom AND IFNULL(l.LeaveTo, l.LeaveFrom))
   ORDER BY e.EmployeeName;
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, x.Period, x.SubjectCode, x.Branch, x.Semester, x.SectionId,
     TIME_FORMAT(x.StartTime, '%h:%i %p') StartTime, TIME_FORMAT(x.EndTime, '%h:%i %p') EndTime
-  FROM tmpP5Busy x JOIN tblEmployees e ON e.EmployeeId = x.EmployeeId
+  FROM tmpBusy x JOIN tblEmployees e ON e.EmployeeId = x.EmployeeId
   WHERE p_DepartmentId IS NULL OR e.DepartmentId = p_DepartmentId ORDER BY e.EmployeeName, x.Period;
-  DROP TEMPORARY TABLE tmpP5Busy;
+  DROP TEMPORARY TABLE tmpBusy;
 END//
 -- SerialNo 0: a new paper, its number back; else that paper changed
 DROP PROCEDURE IF EXISTS uspInsertUpdateFacultyResearchPaper//

@@ -188,8 +188,8 @@ BEGIN
 END//
 -- the academic register of a class (a subject, 0 all) between two dates (not given: the whole semester): the students, the periods each missed,
 -- the periods held a date and subject, the semester's internal exams, the marks in them, the subjects; a date as dd-mm-yyyy text
-DROP PROCEDURE IF EXISTS uspP6Register//
-CREATE PROCEDURE uspP6Register(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_SubjectId INT, IN p_RollNo VARCHAR(15),
+DROP PROCEDURE IF EXISTS uspRegister//
+CREATE PROCEDURE uspRegister(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_SubjectId INT, IN p_RollNo VARCHAR(15),
   INOUT p_startdate VARCHAR(11), INOUT p_enddate VARCHAR(11))
 BEGIN
   DECLARE v_T VARCHAR(50);
@@ -199,17 +199,17 @@ BEGIN
     IF p_BranchId IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid Roll No'; END IF;
   END IF;
   SET p_Section = IF(IFNULL(p_Section, 0) = 0, 1, p_Section), p_SubjectId = NULLIF(p_SubjectId, 0);
-  CALL uspP6ClassAttendance(p_CourseId, p_BranchId, p_SemesterId, p_Section, fnToDate(p_startdate), fnToDate(p_enddate));
-  IF p_RollNo IS NOT NULL THEN DELETE FROM tmpP3Students WHERE RollNo <> p_RollNo; END IF;
-  SELECT DATE_FORMAT(IFNULL(fnToDate(p_startdate), MIN(DOA)), '%d-%b-%Y'), DATE_FORMAT(IFNULL(fnToDate(p_enddate), MAX(DOA)), '%d-%b-%Y') INTO p_startdate, p_enddate FROM tmpP3Held;
-  SELECT st.StudentId, st.RollNo, st.StudentName, st.BatchId, p_Section SectionId FROM tmpP3Students st ORDER BY st.RollNo;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Held;
-  CREATE TEMPORARY TABLE tmpP6Held ENGINE=MEMORY SELECT DOA, Period, SubjectId, BatchId FROM tmpP3Held WHERE SubjectId IS NOT NULL AND (p_SubjectId IS NULL OR SubjectId = p_SubjectId);
-  SELECT st.RollNo, DATE_FORMAT(h.DOA, '%d-%m-%Y') DOA, h.SubjectId, h.Period PeriodNo FROM tmpP3Held h JOIN tmpP3Students st ON h.BatchId = 0 OR h.BatchId = st.BatchId
-    LEFT JOIN tmpP3Marks m ON m.RollNo = st.RollNo AND m.DOA = h.DOA AND m.Period = h.Period
+  CALL uspLoadClassAttendance(p_CourseId, p_BranchId, p_SemesterId, p_Section, fnToDate(p_startdate), fnToDate(p_enddate));
+  IF p_RollNo IS NOT NULL THEN DELETE FROM tmpStudentsOnRolls WHERE RollNo <> p_RollNo; END IF;
+  SELECT DATE_FORMAT(IFNULL(fnToDate(p_startdate), MIN(DOA)), '%d-%b-%Y'), DATE_FORMAT(IFNULL(fnToDate(p_enddate), MAX(DOA)), '%d-%b-%Y') INTO p_startdate, p_enddate FROM tmpHeldPeriods;
+  SELECT st.StudentId, st.RollNo, st.StudentName, st.BatchId, p_Section SectionId FROM tmpStudentsOnRolls st ORDER BY st.RollNo;
+  DROP TEMPORARY TABLE IF EXISTS tmpHeldSubjectPeriods;
+  CREATE TEMPORARY TABLE tmpHeldSubjectPeriods ENGINE=MEMORY SELECT DOA, Period, SubjectId, BatchId FROM tmpHeldPeriods WHERE SubjectId IS NOT NULL AND (p_SubjectId IS NULL OR SubjectId = p_SubjectId);
+  SELECT st.RollNo, DATE_FORMAT(h.DOA, '%d-%m-%Y') DOA, h.SubjectId, h.Period PeriodNo FROM tmpHeldPeriods h JOIN tmpStudentsOnRolls st ON h.BatchId = 0 OR h.BatchId = st.BatchId
+    LEFT JOIN tmpAttendanceMarks m ON m.RollNo = st.RollNo AND m.DOA = h.DOA AND m.Period = h.Period
     WHERE h.SubjectId IS NOT NULL AND (p_SubjectId IS NULL OR h.SubjectId = p_SubjectId) AND IFNULL(m.Status, 'A') <> 'P' ORDER BY h.DOA, h.Period;
-  SELECT DATE_FORMAT(h.DOA, '%d-%m-%Y') DOA, h.SubjectId, h.Period PeriodNo, 1 NoOfPeriods, h.BatchId FROM tmpP6Held h
-    WHERE p_RollNo IS NULL OR h.BatchId = 0 OR h.BatchId = (SELECT MAX(BatchId) FROM tmpP3Students) ORDER BY h.DOA, h.Period;
+  SELECT DATE_FORMAT(h.DOA, '%d-%m-%Y') DOA, h.SubjectId, h.Period PeriodNo, 1 NoOfPeriods, h.BatchId FROM tmpHeldSubjectPeriods h
+    WHERE p_RollNo IS NULL OR h.BatchId = 0 OR h.BatchId = (SELECT MAX(BatchId) FROM tmpStudentsOnRolls) ORDER BY h.DOA, h.Period;
   SELECT e.ExamNameId ExamId, n.ExamName FROM tblInternalExams e JOIN tblExamNames n ON n.SerialNo = e.ExamNameId WHERE e.SemesterId = p_SemesterId ORDER BY e.SequenceOrder;
   CALL uspGetClassTableName(p_CourseId, p_BranchId, p_SemesterId, p_Section, v_T);
   SELECT COUNT(*) INTO v_Marks FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(CONCAT(v_T, '_marks'));
@@ -217,25 +217,25 @@ BEGIN
     CALL uspExecSql(CONCAT('SELECT m.RollNo, m.ExamId, m.SubjectId, m.Marks FROM ', v_T, '_Marks m WHERE ', IF(p_RollNo IS NULL, '1 = 1', CONCAT('m.RollNo = ', QUOTE(p_RollNo))),
       IF(p_SubjectId IS NULL, '', CONCAT(' AND m.SubjectId = ', p_SubjectId))));
   ELSE
-    SELECT RollNo, 0 ExamId, 0 SubjectId, 0.0 Marks FROM tmpP3Students WHERE FALSE;
+    SELECT RollNo, 0 ExamId, 0 SubjectId, 0.0 Marks FROM tmpStudentsOnRolls WHERE FALSE;
   END IF;
   SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.ShortForm, s.SubjectType FROM tblSubjects s JOIN tblSemesters sm ON sm.SemesterId = s.SemesterId
     WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId AND (p_SubjectId IS NULL OR s.SubjectId = p_SubjectId)
       AND (IFNULL(sm.Regulation, '') = '' OR s.Regulation IN ('', sm.Regulation)) ORDER BY s.DisplayOrder, s.SubjectType DESC, s.SubjectCode;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Held;
+  DROP TEMPORARY TABLE IF EXISTS tmpHeldSubjectPeriods;
 END//
 DROP PROCEDURE IF EXISTS uspGetAcademicRegisterTables//
 CREATE PROCEDURE uspGetAcademicRegisterTables(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_SubjectId INT,
   IN p_startdate VARCHAR(11), IN p_enddate VARCHAR(11))
 BEGIN
-  CALL uspP6Register(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_SubjectId, NULL, p_startdate, p_enddate);
+  CALL uspRegister(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_SubjectId, NULL, p_startdate, p_enddate);
 END//
 -- a student's academic register (General.ShowStudentAcadamicRegister); startdate and enddate come back as the range used
 DROP PROCEDURE IF EXISTS uspGetAcademicRegisterTables_StudentWise//
 CREATE PROCEDURE uspGetAcademicRegisterTables_StudentWise(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_RollNo VARCHAR(15),
   INOUT p_startdate VARCHAR(11), INOUT p_enddate VARCHAR(11))
 BEGIN
-  CALL uspP6Register(p_CourseId, p_BranchId, p_SemesterId, p_Section, NULL, p_RollNo, p_startdate, p_enddate);
+  CALL uspRegister(p_CourseId, p_BranchId, p_SemesterId, p_Section, NULL, p_RollNo, p_startdate, p_enddate);
 END//
 -- attendance entry by a faculty for a class on a day: his subjects in the class, its students, the day's time table periods of his subjects,
 -- and the periods already posted that day
@@ -245,13 +245,13 @@ BEGIN
   DECLARE v_D DATE DEFAULT fnToDate(p_DOA);
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date of attendance'; END IF;
   SET p_Section = IF(IFNULL(p_Section, 0) = 0, 1, p_Section);
-  CALL uspP6ClassAttendance(p_CourseId, p_BranchId, p_SemesterId, p_Section, v_D, v_D);
+  CALL uspLoadClassAttendance(p_CourseId, p_BranchId, p_SemesterId, p_Section, v_D, v_D);
   SELECT s.SubjectId, s.SubjectCode, s.SubjectName, s.ShortForm, s.SubjectType FROM tblFacultyAssignments f JOIN tblSubjects s ON s.SubjectId = f.SubjectId
     WHERE f.EmployeeId = p_EmployeeId AND f.BranchId = p_BranchId AND f.SemesterId = p_SemesterId AND f.SectionName = p_Section ORDER BY s.DisplayOrder, s.SubjectCode;
-  SELECT StudentId, RollNo, StudentName, BatchId FROM tmpP3Students ORDER BY RollNo;
+  SELECT StudentId, RollNo, StudentName, BatchId FROM tmpStudentsOnRolls ORDER BY RollNo;
   SELECT d.Period, d.SubjectId, s.ShortForm, d.BatchId FROM tblTimeTableDetails d JOIN tblSubjects s ON s.SubjectId = d.SubjectId
     JOIN tblFacultyAssignments f ON f.SubjectId = d.SubjectId AND f.EmployeeId = p_EmployeeId AND f.SectionName = p_Section
-    WHERE d.SelectionId = ufnP3TimeTableId(p_BranchId, p_SemesterId, p_Section, v_D) AND d.DayId = WEEKDAY(v_D) + 1 ORDER BY d.Period;
-  SELECT h.Period, h.Val, h.SubjectId, h.BatchId FROM tmpP3Held h ORDER BY h.Period;
+    WHERE d.SelectionId = ufnTimeTableId(p_BranchId, p_SemesterId, p_Section, v_D) AND d.DayId = WEEKDAY(v_D) + 1 ORDER BY d.Period;
+  SELECT h.Period, h.Val, h.SubjectId, h.BatchId FROM tmpHeldPeriods h ORDER BY h.Period;
 END//
 DELIMITER ;

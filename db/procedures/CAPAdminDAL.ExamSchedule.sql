@@ -289,11 +289,11 @@ BEGIN
     LEFT JOIN tblRollNumbers rn ON rn.RollNo = t.RollNo ORDER BY t.DOR, t.ReceiptNo;
   DROP TEMPORARY TABLE tmpDayReg;
 END//
--- the table of a branch's batch's external marks (Part 7's: registered in tblMarksTables, made where missing by uspP7MarksTable)
+-- the table of a branch's batch's external marks (Part 7's: registered in tblMarksTables, made where missing by uspMarksTable)
 DROP PROCEDURE IF EXISTS uspGetExternalMarksTable//
 CREATE PROCEDURE uspGetExternalMarksTable(IN p_CourseId INT, IN p_BranchId INT, IN p_Batch INT, OUT p_TableName VARCHAR(50))
 BEGIN
-  CALL uspP7MarksTable(p_CourseId, p_BranchId, p_Batch, NULL, NULL, p_TableName);
+  CALL uspMarksTable(p_CourseId, p_BranchId, p_Batch, NULL, NULL, p_TableName);
 END//
 -- external marks entry: a class's students (a batch's when Year is given), the marks semester's subjects, the marks entered in it;
 -- TableName the batch's external marks table

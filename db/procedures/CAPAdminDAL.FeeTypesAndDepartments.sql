@@ -130,8 +130,8 @@ BEGIN
     WHERE t.CourseId = p_CourseId AND (IFNULL(p_BranchId, 0) = 0 OR t.BranchId = p_BranchId) ORDER BY b.BranchName, t.AdmissionType;
 END//
 -- one semester of a course, on the lowest free id
-DROP PROCEDURE IF EXISTS uspP1AddSemester//
-CREATE PROCEDURE uspP1AddSemester(IN p_CourseId INT, IN p_YearId INT, IN p_No INT, IN p_Name VARCHAR(50))
+DROP PROCEDURE IF EXISTS uspAddSemester//
+CREATE PROCEDURE uspAddSemester(IN p_CourseId INT, IN p_YearId INT, IN p_No INT, IN p_Name VARCHAR(50))
 BEGIN
   DECLARE v_Id, v_Dup, v_Try INT;
   SET v_Dup = 1, v_Try = 0;
@@ -149,8 +149,8 @@ BEGIN
   END IF;
 END//
 -- one year of study of a course, on the lowest free id
-DROP PROCEDURE IF EXISTS uspP1AddYear//
-CREATE PROCEDURE uspP1AddYear(IN p_CourseId INT, IN p_No INT, OUT v_Id INT)
+DROP PROCEDURE IF EXISTS uspAddYear//
+CREATE PROCEDURE uspAddYear(IN p_CourseId INT, IN p_No INT, OUT v_Id INT)
 BEGIN
   DECLARE v_Dup, v_Try INT;
   SET v_Dup = 1, v_Try = 0;
@@ -192,10 +192,10 @@ BEGIN
       END IF;
       SET y = 1;
       WHILE y <= 4 DO
-        CALL uspP1AddYear(v_Id, y, v_Year);
+        CALL uspAddYear(v_Id, y, v_Year);
         SET m = 1;
         WHILE m <= 2 DO
-          CALL uspP1AddSemester(v_Id, v_Year, (y - 1) * 2 + m, CONCAT(ELT(y, 'I', 'II', 'III', 'IV'), '-', ELT(m, 'I', 'II'), ' Sem'));
+          CALL uspAddSemester(v_Id, v_Year, (y - 1) * 2 + m, CONCAT(ELT(y, 'I', 'II', 'III', 'IV'), '-', ELT(m, 'I', 'II'), ' Sem'));
           SET m = m + 1;
         END WHILE;
         SET y = y + 1;

@@ -51,26 +51,26 @@ END//
 DROP PROCEDURE IF EXISTS uspGetClassFeedback//
 CREATE PROCEDURE uspGetClassFeedback(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, IN p_ExamId INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Feedback;
-  CREATE TEMPORARY TABLE tmpP6Feedback ENGINE=MEMORY
+  DROP TEMPORARY TABLE IF EXISTS tmpFeedback;
+  CREATE TEMPORARY TABLE tmpFeedback ENGINE=MEMORY
     SELECT m.SerialNo, m.EmployeeId, m.SubjectId FROM tblStudentFeedbackMaster m JOIN tblRollNumbers r ON r.RollNo = m.RollNo
     WHERE r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND (IFNULL(p_SectionId, 0) = 0 OR IFNULL(m.SectionId, r.SectionId) = p_SectionId)
       AND (IFNULL(p_ExamId, 0) = 0 OR m.TermId = p_ExamId);
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Questions;
-  CREATE TEMPORARY TABLE tmpP6Questions ENGINE=MEMORY
+  DROP TEMPORARY TABLE IF EXISTS tmpQuestions;
+  CREATE TEMPORARY TABLE tmpQuestions ENGINE=MEMORY
     SELECT QuestionId, Question, CategoryId FROM tblFeedbackQuestions WHERE CategoryId <> 2 AND QuestionId IN (SELECT f.QuestionId
-      FROM tblStudentFeedback f JOIN tmpP6Feedback t ON t.SerialNo = f.SerialNo);
+      FROM tblStudentFeedback f JOIN tmpFeedback t ON t.SerialNo = f.SerialNo);
   SELECT t.EmployeeId, e.EmployeeName EmpName, t.SubjectId, s.SubjectName, s.ShortForm, d.DepartmentName Department, COUNT(*) NoOfPosted
-    FROM tmpP6Feedback t JOIN tblEmployees e ON e.EmployeeId = t.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = t.SubjectId
+    FROM tmpFeedback t JOIN tblEmployees e ON e.EmployeeId = t.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = t.SubjectId
     LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
     GROUP BY t.EmployeeId, t.SubjectId ORDER BY s.DisplayOrder, s.SubjectName, e.EmployeeName;
-  SELECT c.CategoryId, c.CategoryName FROM tblFeedbackCategories c WHERE c.CategoryId IN (SELECT CategoryId FROM tmpP6Questions) ORDER BY c.CategoryId;
-  SELECT QuestionId, Question, CategoryId FROM tmpP6Questions ORDER BY CategoryId, QuestionId;
-  SELECT t.EmployeeId, t.SubjectId, f.QuestionId, SUM(g.GradePoints) NoOfPoints FROM tmpP6Feedback t JOIN tblStudentFeedback f ON f.SerialNo = t.SerialNo
-    JOIN tblGradeList g ON g.GradeId = f.GradeId WHERE f.QuestionId IN (SELECT QuestionId FROM tmpP6Questions)
+  SELECT c.CategoryId, c.CategoryName FROM tblFeedbackCategories c WHERE c.CategoryId IN (SELECT CategoryId FROM tmpQuestions) ORDER BY c.CategoryId;
+  SELECT QuestionId, Question, CategoryId FROM tmpQuestions ORDER BY CategoryId, QuestionId;
+  SELECT t.EmployeeId, t.SubjectId, f.QuestionId, SUM(g.GradePoints) NoOfPoints FROM tmpFeedback t JOIN tblStudentFeedback f ON f.SerialNo = t.SerialNo
+    JOIN tblGradeList g ON g.GradeId = f.GradeId WHERE f.QuestionId IN (SELECT QuestionId FROM tmpQuestions)
     GROUP BY t.EmployeeId, t.SubjectId, f.QuestionId;
-  DROP TEMPORARY TABLE tmpP6Questions;
-  DROP TEMPORARY TABLE tmpP6Feedback;
+  DROP TEMPORARY TABLE tmpQuestions;
+  DROP TEMPORARY TABLE tmpFeedback;
 END//
 -- the staff of a department with their feedback in a term (ExamId, 0 all): points scored against the most possible, as a percentage
 DROP PROCEDURE IF EXISTS uspGetFeedbackByDept//
@@ -200,14 +200,14 @@ DROP PROCEDURE IF EXISTS uspSearchReceipts//
 CREATE PROCEDURE uspSearchReceipts(IN p_ReceiptNo VARCHAR(20), IN p_FromDate DATETIME, IN p_ToDate DATETIME, INOUT p_dueamount DOUBLE)
 BEGIN
   DECLARE v_SlNo INT; DECLARE v_Student INT;
-  DROP TEMPORARY TABLE IF EXISTS tmpP6Receipts;
-  CREATE TEMPORARY TABLE tmpP6Receipts ENGINE=MEMORY SELECT SlNo FROM tblFeesPayments
+  DROP TEMPORARY TABLE IF EXISTS tmpFeeReceipts;
+  CREATE TEMPORARY TABLE tmpFeeReceipts ENGINE=MEMORY SELECT SlNo FROM tblFeesPayments
     WHERE (p_ReceiptNo IS NULL OR ReceiptNo = p_ReceiptNo) AND (p_FromDate IS NULL OR DOP BETWEEN DATE(p_FromDate) AND DATE(IFNULL(p_ToDate, p_FromDate)));
-  SELECT MIN(SlNo) INTO v_SlNo FROM tmpP6Receipts;
+  SELECT MIN(SlNo) INTO v_SlNo FROM tmpFeeReceipts;
   SELECT StudentId INTO v_Student FROM tblFeesPayments WHERE SlNo = v_SlNo;
   SELECT p.SlNo, p.ReceiptNo, DATE_FORMAT(p.DOP, '%d-%b-%Y') ReceiptDate, p.RollNo ReceivedFrom, p.StudentId, p.PayMethod, IFNULL(p.ReceiptRemarks, '') receiptremarks,
       (SELECT SUM(d.Amount + d.FineAmount) FROM tblFeesPaymentDetails d WHERE d.SlNo = p.SlNo) Amount
-    FROM tblFeesPayments p JOIN tmpP6Receipts t ON t.SlNo = p.SlNo ORDER BY p.SlNo;
+    FROM tblFeesPayments p JOIN tmpFeeReceipts t ON t.SlNo = p.SlNo ORDER BY p.SlNo;
   -- a student off the rolls (detained) keeps the receipt's roll number and his last class
   SELECT s.StudentId, IFNULL(r.RollNo, (SELECT RollNo FROM tblFeesPayments WHERE SlNo = v_SlNo)) RollNo, IFNULL(r.StudentName, s.FullName) StudentName,
       sm.SemesterName, b.ShortName Branch, IFNULL(s.FatherName, '') ParentName, '-' routeno, '-' haltname
@@ -219,7 +219,7 @@ BEGIN
     FROM tblFeesPaymentDetails d JOIN tblFeesPayments p ON p.SlNo = d.SlNo JOIN tblRevenueHeads h ON h.RevenueId = d.RevenueId
     LEFT JOIN tblYears y ON y.YearId = d.YearId WHERE d.SlNo = v_SlNo ORDER BY h.DisplayOrder, h.RevenueName;
   SELECT IFNULL(SUM(Amount - AmountPaid), 0) INTO p_dueamount FROM tblFeesDues WHERE StudentId = v_Student AND Amount - AmountPaid > 0;
-  DROP TEMPORARY TABLE tmpP6Receipts;
+  DROP TEMPORARY TABLE tmpFeeReceipts;
 END//
 DROP PROCEDURE IF EXISTS uspGetMBAElectiveAreas//
 CREATE PROCEDURE uspGetMBAElectiveAreas()
@@ -290,8 +290,8 @@ BEGIN
   ORDER BY t.DOP, t.TransTableType, t.SlNo, t.FeeSerialNo;
 END//
 -- a fee receipt's line (its number in the receipt) and the due it paid (temporary values @p6Rev, @p6Year, @p6Amt, @p6Due, @p6Stu)
-DROP PROCEDURE IF EXISTS uspP6FeeLine//
-CREATE PROCEDURE uspP6FeeLine(IN p_SlNo INT, IN p_Line INT)
+DROP PROCEDURE IF EXISTS uspFeeLine//
+CREATE PROCEDURE uspFeeLine(IN p_SlNo INT, IN p_Line INT)
 BEGIN
   SET @p6Rev = NULL, @p6Year = NULL, @p6Amt = NULL, @p6Due = NULL, @p6Stu = NULL;
   SELECT RevenueId, YearId, Amount, DueSlNo INTO @p6Rev, @p6Year, @p6Amt, @p6Due FROM
@@ -299,8 +299,8 @@ BEGIN
   SELECT StudentId INTO @p6Stu FROM tblFeesPayments WHERE SlNo = p_SlNo;
 END//
 -- what a fee receipt line paid changes by p_Delta on the student's due
-DROP PROCEDURE IF EXISTS uspP6ApplyToDue//
-CREATE PROCEDURE uspP6ApplyToDue(IN p_Delta DOUBLE)
+DROP PROCEDURE IF EXISTS uspApplyToDue//
+CREATE PROCEDURE uspApplyToDue(IN p_Delta DOUBLE)
 BEGIN
   -- MariaDB applies SET left to right: BalanceAmount reads the AmountPaid already raised
   UPDATE tblFeesDues SET AmountPaid = AmountPaid + p_Delta, BalanceAmount = Amount - AmountPaid
@@ -321,11 +321,11 @@ BEGIN
     UPDATE tblFeesPayments SET DOP = v_Date, PayMethod = p_PayMethod, BankId = NULLIF(p_BankId, 0), DDNo = p_DDNo, Branch = p_Branch, DDDate = fnToDate(p_DDDate),
         ReceiptRemarks = p_Narration WHERE SlNo = p_SlNo;
     IF p_FeeSerialNo IS NOT NULL THEN
-      CALL uspP6FeeLine(p_SlNo, p_FeeSerialNo);
+      CALL uspFeeLine(p_SlNo, p_FeeSerialNo);
       IF @p6Rev IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
       SET v_Old = @p6Amt;
       UPDATE tblFeesPaymentDetails SET Amount = p_Amount WHERE SlNo = p_SlNo AND RevenueId = @p6Rev AND YearId = @p6Year;
-      CALL uspP6ApplyToDue(p_Amount - v_Old);
+      CALL uspApplyToDue(p_Amount - v_Old);
     END IF;
   ELSE
     SELECT Amount, DOP, ReceiptNo INTO v_Old, v_OldDate, v_No FROM tblAccReceipts WHERE SlNo = p_SlNo;
@@ -361,16 +361,16 @@ BEGIN
     IF v_No IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such receipt'; END IF;
     SELECT COUNT(*), SUM(Amount + FineAmount) INTO v_Lines, v_Old FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo;
     IF p_FeeSlNo IS NOT NULL THEN
-      CALL uspP6FeeLine(p_SlNo, p_FeeSlNo);
+      CALL uspFeeLine(p_SlNo, p_FeeSlNo);
       IF @p6Rev IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
       SET v_Old = @p6Amt;
-      CALL uspP6ApplyToDue(-@p6Amt);
+      CALL uspApplyToDue(-@p6Amt);
       DELETE FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo AND RevenueId = @p6Rev AND YearId = @p6Year;
       IF v_Lines = 1 THEN DELETE FROM tblFeesPayments WHERE SlNo = p_SlNo; END IF;
     ELSE
       WHILE v_Lines > 0 DO
-        CALL uspP6FeeLine(p_SlNo, v_Lines);
-        CALL uspP6ApplyToDue(-@p6Amt);
+        CALL uspFeeLine(p_SlNo, v_Lines);
+        CALL uspApplyToDue(-@p6Amt);
         SET v_Lines = v_Lines - 1;
       END WHILE;
       DELETE FROM tblFeesPayments WHERE SlNo = p_SlNo;

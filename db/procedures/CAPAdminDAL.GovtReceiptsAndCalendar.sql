@@ -172,20 +172,20 @@ BEGIN
   SELECT YearId, YearName FROM tblYears WHERE CourseId = (SELECT CourseId FROM tblBranches WHERE BranchId = p_BranchId) ORDER BY YearNo;
 END//
 -- a period's time as a grid writes it ('09:00 AM', '9:00AM', '13:30', '13:30:00') as HH:MM:SS; NULL when empty
-DROP FUNCTION IF EXISTS fnP8Time//
-CREATE FUNCTION fnP8Time(p VARCHAR(20)) RETURNS VARCHAR(8) DETERMINISTIC
+DROP FUNCTION IF EXISTS fnTime//
+CREATE FUNCTION fnTime(p VARCHAR(20)) RETURNS VARCHAR(8) DETERMINISTIC
 BEGIN
   DECLARE v VARCHAR(20) DEFAULT UPPER(REPLACE(TRIM(p), ' ', ''));
   IF v IS NULL OR v = '' THEN RETURN NULL; END IF;
   IF v REGEXP '^[0-9]{1,2}:[0-9]{2}(:[0-9]{2})?[AP]M$' THEN RETURN TIME_FORMAT(STR_TO_DATE(v, IF(v REGEXP ':.*:', '%h:%i:%s%p', '%h:%i%p')), '%H:%i:%s'); END IF;
   RETURN TIME_FORMAT(CAST(v AS TIME), '%H:%i:%s');
 END//
-DROP TRIGGER IF EXISTS trgP8PeriodsInsert//
-CREATE TRIGGER trgP8PeriodsInsert BEFORE INSERT ON tblPeriods FOR EACH ROW
-  SET NEW.StartTime = IF(@capRestoring IS NULL, fnP8Time(NEW.StartTime), NEW.StartTime), NEW.EndTime = IF(@capRestoring IS NULL, fnP8Time(NEW.EndTime), NEW.EndTime)//
-DROP TRIGGER IF EXISTS trgP8PeriodsUpdate//
-CREATE TRIGGER trgP8PeriodsUpdate BEFORE UPDATE ON tblPeriods FOR EACH ROW
-  SET NEW.StartTime = IF(@capRestoring IS NULL, fnP8Time(NEW.StartTime), NEW.StartTime), NEW.EndTime = IF(@capRestoring IS NULL, fnP8Time(NEW.EndTime), NEW.EndTime)//
+DROP TRIGGER IF EXISTS trgPeriodsInsert//
+CREATE TRIGGER trgPeriodsInsert BEFORE INSERT ON tblPeriods FOR EACH ROW
+  SET NEW.StartTime = IF(@capRestoring IS NULL, fnTime(NEW.StartTime), NEW.StartTime), NEW.EndTime = IF(@capRestoring IS NULL, fnTime(NEW.EndTime), NEW.EndTime)//
+DROP TRIGGER IF EXISTS trgPeriodsUpdate//
+CREATE TRIGGER trgPeriodsUpdate BEFORE UPDATE ON tblPeriods FOR EACH ROW
+  SET NEW.StartTime = IF(@capRestoring IS NULL, fnTime(NEW.StartTime), NEW.StartTime), NEW.EndTime = IF(@capRestoring IS NULL, fnTime(NEW.EndTime), NEW.EndTime)//
 -- clears the periods of the years (comma list) of a branch (all the course's branches when 0) before the DAL writes them again; PeriodID: the next id
 DROP PROCEDURE IF EXISTS uspDeletePeriods//
 CREATE PROCEDURE uspDeletePeriods(IN p_CourseId INT, IN p_YearIds VARCHAR(50), OUT p_PeriodID INT, IN p_NoOfPeriods INT, IN p_BranchId INT)

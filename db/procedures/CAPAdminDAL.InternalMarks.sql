@@ -355,23 +355,23 @@ BEGIN
   DECLARE v_T VARCHAR(50);
   CALL uspCreateAttendanceTables(p_CourseId, p_BranchId, p_SemesterId, v_Sec);
   CALL uspGetClassTableName(p_CourseId, p_BranchId, p_SemesterId, v_Sec, v_T);
-  CALL uspP3ClassStudents(p_BranchId, p_SemesterId, v_Sec);
-  CALL uspP3Slots(v_T, '1900-01-01', v_To, p_BranchId, p_SemesterId, v_Sec);
+  CALL uspClassStudents(p_BranchId, p_SemesterId, v_Sec);
+  CALL uspSlots(v_T, '1900-01-01', v_To, p_BranchId, p_SemesterId, v_Sec);
   DROP TEMPORARY TABLE IF EXISTS tmpCumAtt;
   CREATE TEMPORARY TABLE tmpCumAtt (RollNo VARCHAR(15), SubjectId INT, Held INT, Attended INT);
   INSERT INTO tmpCumAtt SELECT st.RollNo, h.SubjectId, COUNT(*), SUM(IFNULL(m.Status, 'P') <> 'A')
-    FROM tmpP3Students st JOIN tmpP3Held h ON h.BatchId IN (0, st.BatchId) AND (st.JoinDate IS NULL OR h.DOA >= st.JoinDate)
-    LEFT JOIN tmpP3Marks m ON m.RollNo = st.RollNo AND m.DOA = h.DOA AND m.Period = h.Period WHERE h.SubjectId IS NOT NULL GROUP BY st.RollNo, h.SubjectId;
+    FROM tmpStudentsOnRolls st JOIN tmpHeldPeriods h ON h.BatchId IN (0, st.BatchId) AND (st.JoinDate IS NULL OR h.DOA >= st.JoinDate)
+    LEFT JOIN tmpAttendanceMarks m ON m.RollNo = st.RollNo AND m.DOA = h.DOA AND m.Period = h.Period WHERE h.SubjectId IS NOT NULL GROUP BY st.RollNo, h.SubjectId;
   SET @uspGCA = CONCAT('INSERT INTO tmpCumAtt SELECT st.RollNo, h.SubjectId, h.ClassesHeld, IFNULL(a.ClassesAttended, 0) FROM ', v_T, '_AttendanceHeld h ',
-    'JOIN tmpP3Students st LEFT JOIN ', v_T, '_AttendanceAttend a ON a.SerialNo = h.SerialNo AND a.RollNo = st.RollNo AND a.SubjectId = h.SubjectId ',
+    'JOIN tmpStudentsOnRolls st LEFT JOIN ', v_T, '_AttendanceAttend a ON a.SerialNo = h.SerialNo AND a.RollNo = st.RollNo AND a.SubjectId = h.SubjectId ',
     'WHERE STR_TO_DATE(CONCAT(''01-'', h.MonthNYear), ''%d-%m-%Y'') <= ?'), @d = v_To;
   PREPARE st FROM @uspGCA; EXECUTE st USING @d; DEALLOCATE PREPARE st;
   SELECT s.SubjectId, s.SubjectCode, s.ShortForm, s.SubjectType FROM tblSubjects s JOIN tblSemesters sm ON sm.SemesterId = s.SemesterId
     WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId AND (IFNULL(sm.Regulation, '') = '' OR s.Regulation = sm.Regulation) ORDER BY s.DisplayOrder, s.SubjectCode;
-  SELECT StudentId, RollNo, StudentName FROM tmpP3Students ORDER BY RollNo;
+  SELECT StudentId, RollNo, StudentName FROM tmpStudentsOnRolls ORDER BY RollNo;
   SELECT RollNo, SubjectId, SUM(Held) ClassesHeld, SUM(Attended) ClassesAttended FROM tmpCumAtt GROUP BY RollNo, SubjectId ORDER BY RollNo, SubjectId;
   SELECT RollNo, SUM(Held) ClassesHeld, SUM(Attended) ClassesAttended, ROUND(SUM(Attended) * 100 / NULLIF(SUM(Held), 0), 2) Percentage
     FROM tmpCumAtt GROUP BY RollNo ORDER BY RollNo;
-  DROP TEMPORARY TABLE IF EXISTS tmpCumAtt, tmpP3Raw, tmpP3Held, tmpP3Marks, tmpP3Students;
+  DROP TEMPORARY TABLE IF EXISTS tmpCumAtt, tmpRaw, tmpHeldPeriods, tmpAttendanceMarks, tmpStudentsOnRolls;
 END//
 DELIMITER ;

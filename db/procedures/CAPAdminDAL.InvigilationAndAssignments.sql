@@ -3,7 +3,7 @@ DELIMITER //
 DROP PROCEDURE IF EXISTS uspPostInvDuties//
 CREATE PROCEDURE uspPostInvDuties(IN p_EDate VARCHAR(11), IN p_ECode VARCHAR(10), IN p_DesigId INT, IN p_SubjectId INT, IN p_Index INT)
 BEGIN
-  DECLARE v_D DATE DEFAULT ufnP7Date(p_EDate);
+  DECLARE v_D DATE DEFAULT ufnPageDate(p_EDate);
   DECLARE v_E INT DEFAULT NULL;
   DECLARE v_From VARCHAR(10); DECLARE v_To VARCHAR(10);
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
@@ -23,7 +23,7 @@ END//
 DROP PROCEDURE IF EXISTS freeStaff//
 CREATE PROCEDURE freeStaff(IN p_EDate VARCHAR(11), IN p_FTime VARCHAR(10), IN p_TTime VARCHAR(10), IN p_DAssigned VARCHAR(10), IN p_SubjectId INT)
 BEGIN
-  DECLARE v_D DATE DEFAULT ufnP7Date(p_EDate);
+  DECLARE v_D DATE DEFAULT ufnPageDate(p_EDate);
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, d.DepartmentCode, g.Designation FROM tblEmployees e LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
     LEFT JOIN tblDesignations g ON g.DesignationId = e.DesignationId
     WHERE e.Status <> 'R' AND NOT EXISTS (SELECT 1 FROM tblInvigilations i WHERE i.EmployeeId = e.EmployeeId AND i.InvDate = v_D
@@ -40,10 +40,10 @@ BEGIN
   SELECT i.SerialNo, DATE_FORMAT(i.InvDate, '%d-%b-%Y') InvDate, i.FromTime, i.ToTime, i.RoomNo, s.SubjectName, e.EmployeeId, e.EmployeeCode, e.EmployeeName, d.Designation
     FROM tblInvigilations i JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId LEFT JOIN tblInvDesignations d ON d.DesigId = i.DesigId LEFT JOIN tblSubjects s ON s.SubjectId = i.SubjectId
     WHERE (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId) AND (IFNULL(p_EmployeeId, 0) = 0 OR e.EmployeeId = p_EmployeeId)
-      AND i.InvDate BETWEEN IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND IFNULL(ufnP7Date(p_TDate), '2999-12-31') ORDER BY i.InvDate, e.EmployeeName;
+      AND i.InvDate BETWEEN IFNULL(ufnPageDate(p_FDate), '1900-01-01') AND IFNULL(ufnPageDate(p_TDate), '2999-12-31') ORDER BY i.InvDate, e.EmployeeName;
   SELECT e.EmployeeId, e.EmployeeCode, e.EmployeeName, COUNT(*) Duties FROM tblInvigilations i JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId
     WHERE (IFNULL(p_DepartmentId, 0) = 0 OR e.DepartmentId = p_DepartmentId) AND (IFNULL(p_EmployeeId, 0) = 0 OR e.EmployeeId = p_EmployeeId)
-      AND i.InvDate BETWEEN IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND IFNULL(ufnP7Date(p_TDate), '2999-12-31')
+      AND i.InvDate BETWEEN IFNULL(ufnPageDate(p_FDate), '1900-01-01') AND IFNULL(ufnPageDate(p_TDate), '2999-12-31')
     GROUP BY e.EmployeeId, e.EmployeeCode, e.EmployeeName ORDER BY e.EmployeeName;
 END//
 DROP PROCEDURE IF EXISTS uspgetEmployees//
@@ -59,7 +59,7 @@ BEGIN
   SELECT p.SerialNo, p.SetId, p.SubjectId, s.SubjectCode, s.SubjectName, b.ShortName Branch, p.FromRollNo, p.ToRollNo,
     (SELECT COUNT(*) FROM tblRollNumbers r WHERE r.BranchId = p.BranchId AND r.RollNo BETWEEN p.FromRollNo AND p.ToRollNo) Students
     FROM tblSeatingPlanSets p JOIN tblSubjects s ON s.SubjectId = p.SubjectId JOIN tblBranches b ON b.BranchId = p.BranchId
-    WHERE p.EDate = ufnP7Date(p_date) AND p.RoomNo = p_room ORDER BY p.SetId, p.FromRollNo;
+    WHERE p.EDate = ufnPageDate(p_date) AND p.RoomNo = p_room ORDER BY p.SetId, p.FromRollNo;
 END//
 -- students registered for a subject's exam and not yet seated on its date
 DROP PROCEDURE IF EXISTS uspShowRegistrations//
@@ -69,27 +69,27 @@ BEGIN
     LEFT JOIN tblRollNumbers r ON r.RollNo = d.RollNo
     WHERE d.SubjectId = p_subjectId AND (p_courseId IS NULL OR g.CourseId = p_courseId) AND (IFNULL(p_branchId, 0) = 0 OR g.BranchId = p_branchId)
       AND (p_regulation IS NULL OR p_regulation = '' OR IFNULL(d.Regulation, '') = p_regulation)
-      AND NOT EXISTS (SELECT 1 FROM tblSeatingPlanSets p WHERE p.SubjectId = d.SubjectId AND p.EDate = ufnP7Date(p_doe) AND d.RollNo BETWEEN p.FromRollNo AND p.ToRollNo)
+      AND NOT EXISTS (SELECT 1 FROM tblSeatingPlanSets p WHERE p.SubjectId = d.SubjectId AND p.EDate = ufnPageDate(p_doe) AND d.RollNo BETWEEN p.FromRollNo AND p.ToRollNo)
     ORDER BY d.RollNo;
 END//
 DROP PROCEDURE IF EXISTS uspInsertSeatingPlan//
 CREATE PROCEDURE uspInsertSeatingPlan(IN p_EDate VARCHAR(11), IN p_Room VARCHAR(10), IN p_courseId INT, IN p_branchid INT, IN p_semesterId INT, IN p_regulation VARCHAR(15),
   IN p_subjectId INT, IN p_setId INT, IN p_frollno VARCHAR(15), IN p_trollno VARCHAR(15))
 BEGIN
-  IF ufnP7Date(p_EDate) IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
+  IF ufnPageDate(p_EDate) IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date'; END IF;
   INSERT INTO tblSeatingPlanSets (EDate, RoomNo, CourseId, BranchId, SemesterId, Regulation, SubjectId, SetId, FromRollNo, ToRollNo)
-    VALUES (ufnP7Date(p_EDate), p_Room, p_courseId, p_branchid, p_semesterId, p_regulation, p_subjectId, IFNULL(p_setId, 1), p_frollno, p_trollno);
+    VALUES (ufnPageDate(p_EDate), p_Room, p_courseId, p_branchid, p_semesterId, p_regulation, p_subjectId, IFNULL(p_setId, 1), p_frollno, p_trollno);
 END//
 DROP PROCEDURE IF EXISTS checkseatingplan//
 CREATE PROCEDURE checkseatingplan(IN p_edate VARCHAR(11), IN p_room VARCHAR(10), IN p_regulation VARCHAR(15), IN p_subjectid INT)
 BEGIN
   SELECT SerialNo, RoomNo, SubjectId, SetId, FromRollNo, ToRollNo FROM tblSeatingPlanSets
-  WHERE EDate = ufnP7Date(p_edate) AND RoomNo = p_room AND SubjectId = p_subjectid AND (p_regulation IS NULL OR IFNULL(Regulation, '') = p_regulation) ORDER BY SetId;
+  WHERE EDate = ufnPageDate(p_edate) AND RoomNo = p_room AND SubjectId = p_subjectid AND (p_regulation IS NULL OR IFNULL(Regulation, '') = p_regulation) ORDER BY SetId;
 END//
 DROP PROCEDURE IF EXISTS uspDeleteSPlan//
 CREATE PROCEDURE uspDeleteSPlan(IN p_edate VARCHAR(11), IN p_room VARCHAR(10), IN p_subjectId INT)
 BEGIN
-  DELETE FROM tblSeatingPlanSets WHERE EDate = ufnP7Date(p_edate) AND RoomNo = p_room AND SubjectId = p_subjectId;
+  DELETE FROM tblSeatingPlanSets WHERE EDate = ufnPageDate(p_edate) AND RoomNo = p_room AND SubjectId = p_subjectId;
 END//
 -- a room's plan on a date: the sets (T0) and the students seated (T1)
 DROP PROCEDURE IF EXISTS uspGetSeatingPlan//
@@ -97,9 +97,9 @@ CREATE PROCEDURE uspGetSeatingPlan(IN p_edate VARCHAR(11), IN p_time VARCHAR(10)
 BEGIN
   SELECT p.SerialNo, p.SetId, p.SubjectId, s.SubjectCode, s.SubjectName, b.ShortName Branch, m.SemesterName, p.Regulation, p.FromRollNo, p.ToRollNo
     FROM tblSeatingPlanSets p JOIN tblSubjects s ON s.SubjectId = p.SubjectId JOIN tblBranches b ON b.BranchId = p.BranchId JOIN tblSemesters m ON m.SemesterId = p.SemesterId
-    WHERE p.EDate = ufnP7Date(p_edate) AND p.RoomNo = p_room ORDER BY p.SetId, p.FromRollNo;
+    WHERE p.EDate = ufnPageDate(p_edate) AND p.RoomNo = p_room ORDER BY p.SetId, p.FromRollNo;
   SELECT p.SetId, p.SubjectId, r.RollNo, r.StudentName FROM tblSeatingPlanSets p JOIN tblRollNumbers r ON r.BranchId = p.BranchId AND r.RollNo BETWEEN p.FromRollNo AND p.ToRollNo
-    WHERE p.EDate = ufnP7Date(p_edate) AND p.RoomNo = p_room ORDER BY p.SetId, r.RollNo;
+    WHERE p.EDate = ufnPageDate(p_edate) AND p.RoomNo = p_room ORDER BY p.SetId, r.RollNo;
 END//
 DROP PROCEDURE IF EXISTS GetCourseBranches//
 CREATE PROCEDURE GetCourseBranches(IN p_CourseId INT)
@@ -182,7 +182,7 @@ BEGIN
   SELECT a.AssignmentNo, a.Assignment, DATE_FORMAT(a.AssignedDate, '%d-%b-%Y') AssignedDate, b.EmployeeName AssignedBy, d.Status,
     CASE d.Status WHEN 'C' THEN 'Completed' ELSE 'Pending' END StatusName, d.Remarks, a.Attachments
     FROM tblStaffAssignmentDetails d JOIN tblStaffAssignments a ON a.AssignmentNo = d.AssignmentNo JOIN tblEmployees b ON b.EmployeeId = a.AssignedBy
-    WHERE d.EmployeeId = p_EID AND DATE(a.AssignedDate) BETWEEN IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND IFNULL(ufnP7Date(p_TDate), '2999-12-31')
+    WHERE d.EmployeeId = p_EID AND DATE(a.AssignedDate) BETWEEN IFNULL(ufnPageDate(p_FDate), '1900-01-01') AND IFNULL(ufnPageDate(p_TDate), '2999-12-31')
     ORDER BY a.AssignmentNo DESC;
 END//
 -- work an employee gave: a report by employee and department
@@ -285,7 +285,7 @@ BEGIN
   WHERE e.Status <> 'R' AND (p_EmployeeId IS NULL OR e.EmployeeId <> p_EmployeeId) AND (p_DeptId IS NULL OR e.DepartmentId = p_DeptId)
     AND NOT EXISTS (SELECT 1 FROM tblFacultyAssignments f JOIN tblTimeTableDetails d ON d.SubjectId = f.SubjectId JOIN tblTimeTable t ON t.SelectionId = d.SelectionId
       AND t.SectionId = f.SectionName WHERE f.EmployeeId = e.EmployeeId AND d.Period = p_Period AND d.DayId = WEEKDAY(v_D) + 1
-      AND t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D))
+      AND t.SelectionId = ufnTimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D))
     AND NOT EXISTS (SELECT 1 FROM tblClassSubstitutes c WHERE c.NewEmployeeId = e.EmployeeId AND c.ADate = v_D AND c.Period = p_Period)
   ORDER BY e.EmployeeName;
 END//
@@ -320,7 +320,7 @@ BEGIN
     JOIN tblTimeTable t ON t.SelectionId = d.SelectionId AND t.SectionId = f.SectionName JOIN tblSubjects s ON s.SubjectId = d.SubjectId
     JOIN tblBranches b ON b.BranchId = t.BranchId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
     WHERE l.Status IN ('Approved', 'Recommended', 'Pending') AND v_D BETWEEN l.FromDate AND l.ToDate AND d.DayId = WEEKDAY(v_D) + 1
-      AND t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D) AND (v_Dept IS NULL OR e.DepartmentId = v_Dept)
+      AND t.SelectionId = ufnTimeTableId(t.BranchId, t.SemesterId, t.SectionId, v_D) AND (v_Dept IS NULL OR e.DepartmentId = v_Dept)
     ORDER BY d.Period, e.EmployeeName;
   SELECT c.SNo, c.Period, c.OldSubjectId, o.EmployeeCode OldEmployeeCode, o.EmployeeName OldEmployeeName, n.EmployeeId, n.EmployeeCode, n.EmployeeName, c.NewSubjectId
     FROM tblClassSubstitutes c JOIN tblEmployees n ON n.EmployeeId = c.NewEmployeeId LEFT JOIN tblEmployees o ON o.EmployeeId = c.OldEmployeeId
@@ -388,10 +388,10 @@ CREATE PROCEDURE uspInsertUpdateComments(IN p_CommentId INT, IN p_StudentId INT,
 BEGIN
   IF IFNULL(p_CommentId, 0) = 0 THEN
     INSERT INTO tblCounsellingComments (StudentId, StaffId, StaffComments, StdComments, CommentDate)
-      VALUES (p_StudentId, p_StaffId, p_Comments, p_StdComments, IFNULL(ufnP7Date(p_CommentDate), CURDATE()));
+      VALUES (p_StudentId, p_StaffId, p_Comments, p_StdComments, IFNULL(ufnPageDate(p_CommentDate), CURDATE()));
   ELSE
     UPDATE tblCounsellingComments SET StaffComments = IFNULL(p_Comments, StaffComments), StdComments = IFNULL(p_StdComments, StdComments),
-      CommentDate = IFNULL(ufnP7Date(p_CommentDate), CommentDate) WHERE CommentId = p_CommentId;
+      CommentDate = IFNULL(ufnPageDate(p_CommentDate), CommentDate) WHERE CommentId = p_CommentId;
   END IF;
 END//
 DROP PROCEDURE IF EXISTS uspDeleteComments//

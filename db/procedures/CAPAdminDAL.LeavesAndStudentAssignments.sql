@@ -62,14 +62,14 @@ END//
 DROP PROCEDURE IF EXISTS uspGetClasses//
 CREATE PROCEDURE uspGetClasses(IN p_EID INT, IN p_FDate VARCHAR(11), IN p_TDate VARCHAR(11), IN p_FN CHAR(1), IN p_AN CHAR(1))
 BEGIN
-  DECLARE v_F DATE DEFAULT ufnP7Date(p_FDate);
-  DECLARE v_T DATE DEFAULT IFNULL(ufnP7Date(p_TDate), ufnP7Date(p_FDate));
+  DECLARE v_F DATE DEFAULT ufnPageDate(p_FDate);
+  DECLARE v_T DATE DEFAULT IFNULL(ufnPageDate(p_TDate), ufnPageDate(p_FDate));
   WITH RECURSIVE days (D) AS (SELECT v_F UNION ALL SELECT D + INTERVAL 1 DAY FROM days WHERE D < v_T AND D < v_F + INTERVAL 60 DAY)
   SELECT DATE_FORMAT(x.D, '%d-%b-%Y') ClassDate, d.Period, d.SubjectId, s.SubjectName, s.ShortForm, b.ShortName Branch, m.SemesterName, t.SectionId, t.BranchId, t.SemesterId
     FROM days x JOIN tblTimeTableDetails d ON d.DayId = WEEKDAY(x.D) + 1 JOIN tblTimeTable t ON t.SelectionId = d.SelectionId
     JOIN tblFacultyAssignments f ON f.SubjectId = d.SubjectId AND f.SectionName = t.SectionId AND f.EmployeeId = p_EID
     JOIN tblSubjects s ON s.SubjectId = d.SubjectId JOIN tblBranches b ON b.BranchId = t.BranchId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
-    WHERE t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, x.D)
+    WHERE t.SelectionId = ufnTimeTableId(t.BranchId, t.SemesterId, t.SectionId, x.D)
       AND ((p_FN IS NULL AND p_AN IS NULL) OR (p_FN IS NOT NULL AND d.Period <= 4) OR (p_AN IS NOT NULL AND d.Period > 4))
     ORDER BY x.D, d.Period;
 END//
@@ -88,7 +88,7 @@ BEGIN
   WHILE i <= n DO
     INSERT INTO tblSubstituteFaculty (RequestedBy, EmployeeId, ClassDate, Period, SubjectId, SectionId)
       VALUES (p_EID, TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Employees, ',', i), ',', -1)),
-        IFNULL(ufnP7Date(p_Date), ufnP7Date(TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Dates, ',', i), ',', -1)))),
+        IFNULL(ufnPageDate(p_Date), ufnPageDate(TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Dates, ',', i), ',', -1)))),
         TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Periods, ',', i), ',', -1)), TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_Subjects, ',', i), ',', -1)),
         IFNULL(NULLIF(TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(p_sections, ',', i), ',', -1)), ''), 1));
     SET i = i + 1;
@@ -99,16 +99,16 @@ DROP PROCEDURE IF EXISTS uspGetFacultyRequests//
 CREATE PROCEDURE uspGetFacultyRequests(IN p_EID INT)
 BEGIN
   DECLARE v_Dept INT DEFAULT (SELECT MIN(DepartmentId) FROM tblDepartments WHERE HeadOfEmployee = p_EID);
-  DROP TEMPORARY TABLE IF EXISTS tmpP7Requests;
-  CREATE TEMPORARY TABLE tmpP7Requests AS SELECT l.SlNo, l.EmployeeId, l.FromDate, l.ToDate FROM tblLeaveRequests l JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
+  DROP TEMPORARY TABLE IF EXISTS tmpRequests;
+  CREATE TEMPORARY TABLE tmpRequests AS SELECT l.SlNo, l.EmployeeId, l.FromDate, l.ToDate FROM tblLeaveRequests l JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
     WHERE l.EmployeeId <> p_EID AND ((v_Dept IS NOT NULL AND e.DepartmentId = v_Dept AND l.Status = 'Pending') OR (v_Dept IS NULL AND l.Status IN ('Pending', 'Recommended')));
   SELECT l.SlNo, e.EmployeeId, e.EmployeeCode, e.EmployeeName, p.DepartmentCode, l.LeaveId, DATE_FORMAT(l.FromDate, '%d-%b-%Y') FromDate, DATE_FORMAT(l.ToDate, '%d-%b-%Y') ToDate,
-    l.FN, l.AN, l.Reason, l.Attachments, l.Status, l.HODRemarks FROM tmpP7Requests t JOIN tblLeaveRequests l ON l.SlNo = t.SlNo JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
+    l.FN, l.AN, l.Reason, l.Attachments, l.Status, l.HODRemarks FROM tmpRequests t JOIN tblLeaveRequests l ON l.SlNo = t.SlNo JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
     LEFT JOIN tblDepartments p ON p.DepartmentId = e.DepartmentId ORDER BY l.FromDate, e.EmployeeName;
   SELECT t.SlNo, q.ID Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, q.SubjectId, s.SubjectName, e.EmployeeName Substitute, q.Status
-    FROM tmpP7Requests t JOIN tblSubstituteFaculty q ON q.LeaveSlno = t.SlNo OR (q.LeaveSlno IS NULL AND q.RequestedBy = t.EmployeeId AND q.ClassDate BETWEEN t.FromDate AND t.ToDate)
+    FROM tmpRequests t JOIN tblSubstituteFaculty q ON q.LeaveSlno = t.SlNo OR (q.LeaveSlno IS NULL AND q.RequestedBy = t.EmployeeId AND q.ClassDate BETWEEN t.FromDate AND t.ToDate)
     JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = q.SubjectId ORDER BY t.SlNo, q.ClassDate, q.Period;
-  DROP TEMPORARY TABLE IF EXISTS tmpP7Requests;
+  DROP TEMPORARY TABLE IF EXISTS tmpRequests;
 END//
 -- a leave request approved: by the HOD (H: Recommended) or the principal (Approved)
 DROP PROCEDURE IF EXISTS uspFacultyRequestApproval//
@@ -152,7 +152,7 @@ CREATE PROCEDURE uspSaveStudentsAssignments(IN p_ANumber INT, IN p_Attachments V
   IN p_SubjectId INT, IN p_DueDate VARCHAR(11))
 BEGIN
   INSERT INTO tblStudentAssignments (ANumber, Assignment, EmployeeId, SubjectId, DueDate, Attachments)
-    VALUES (p_ANumber, p_Assignment, p_EID, p_SubjectId, ufnP7Date(p_DueDate), NULLIF(p_Attachments, ''));
+    VALUES (p_ANumber, p_Assignment, p_EID, p_SubjectId, ufnPageDate(p_DueDate), NULLIF(p_Attachments, ''));
   INSERT INTO tblStudentAssignmentDetails (ANumber, StudentId) SELECT p_ANumber, StudentId FROM tblStudents WHERE FIND_IN_SET(StudentId, REPLACE(p_Students, ' ', '')) > 0;
 END//
 DROP PROCEDURE IF EXISTS uspGetStudents//
@@ -187,12 +187,12 @@ BEGIN
   SELECT l.SlNo, e.EmployeeCode, e.EmployeeName, p.DepartmentCode, l.LeaveId, DATE_FORMAT(l.FromDate, '%d-%b-%Y') FromDate, DATE_FORMAT(l.ToDate, '%d-%b-%Y') ToDate,
     DATEDIFF(l.ToDate, l.FromDate) + 1 Days, l.Reason, l.Status, l.HODRemarks, l.PrincipalRemarks
     FROM tblLeaveRequests l JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId LEFT JOIN tblDepartments p ON p.DepartmentId = e.DepartmentId
-    WHERE l.ToDate >= IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND l.FromDate <= IFNULL(ufnP7Date(p_TDate), '2999-12-31')
+    WHERE l.ToDate >= IFNULL(ufnPageDate(p_FDate), '1900-01-01') AND l.FromDate <= IFNULL(ufnPageDate(p_TDate), '2999-12-31')
       AND (p_DID IS NULL OR e.DepartmentId = p_DID) AND (p_StaffId IS NULL OR e.EmployeeId = p_StaffId) AND (v_S IS NULL OR l.Status = v_S)
     ORDER BY l.FromDate, e.EmployeeName;
   SELECT e.EmployeeCode, e.EmployeeName, COUNT(*) Requests, SUM(DATEDIFF(l.ToDate, l.FromDate) + 1) Days
     FROM tblLeaveRequests l JOIN tblEmployees e ON e.EmployeeId = l.EmployeeId
-    WHERE l.ToDate >= IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND l.FromDate <= IFNULL(ufnP7Date(p_TDate), '2999-12-31')
+    WHERE l.ToDate >= IFNULL(ufnPageDate(p_FDate), '1900-01-01') AND l.FromDate <= IFNULL(ufnPageDate(p_TDate), '2999-12-31')
       AND (p_DID IS NULL OR e.DepartmentId = p_DID) AND (p_StaffId IS NULL OR e.EmployeeId = p_StaffId) AND (v_S IS NULL OR l.Status = v_S)
     GROUP BY e.EmployeeCode, e.EmployeeName ORDER BY e.EmployeeName;
 END//
@@ -220,8 +220,8 @@ DROP PROCEDURE IF EXISTS uspCheckLeave//
 CREATE PROCEDURE uspCheckLeave(IN p_EID INT, IN p_LeaveId INT, IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11), IN p_FN CHAR(1), IN p_AN CHAR(1),
   INOUT p_Serialno INT, INOUT p_Result INT)
 BEGIN
-  DECLARE v_F DATE DEFAULT ufnP7Date(p_FromDate);
-  DECLARE v_T DATE DEFAULT IFNULL(ufnP7Date(p_ToDate), ufnP7Date(p_FromDate));
+  DECLARE v_F DATE DEFAULT ufnPageDate(p_FromDate);
+  DECLARE v_T DATE DEFAULT IFNULL(ufnPageDate(p_ToDate), ufnPageDate(p_FromDate));
   SET p_Serialno = (SELECT MIN(SlNo) FROM tblLeaveRequests WHERE EmployeeId = p_EID AND Status NOT IN ('Rejected', 'Cancelled') AND FromDate <= v_T AND ToDate >= v_F);
   SET p_Result = IF(p_Serialno IS NULL, 0, 1);
   SELECT SlNo, LeaveId, DATE_FORMAT(FromDate, '%d-%b-%Y') FromDate, DATE_FORMAT(ToDate, '%d-%b-%Y') ToDate, FN, AN, Status FROM tblLeaveRequests
@@ -313,11 +313,11 @@ BEGIN
   SELECT q.ID Id, DATE_FORMAT(q.ClassDate, '%d-%b-%Y') ClassDate, q.Period, s.SubjectName, q.SectionId, a.EmployeeCode RequestedByCode, a.EmployeeName RequestedBy,
     e.EmployeeCode, e.EmployeeName Substitute, CASE q.Status WHEN 'A' THEN 'Accepted' ELSE 'Pending' END Status
     FROM tblSubstituteFaculty q JOIN tblEmployees a ON a.EmployeeId = q.RequestedBy JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId LEFT JOIN tblSubjects s ON s.SubjectId = q.SubjectId
-    WHERE q.ClassDate BETWEEN IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND IFNULL(ufnP7Date(p_TDate), '2999-12-31')
+    WHERE q.ClassDate BETWEEN IFNULL(ufnPageDate(p_FDate), '1900-01-01') AND IFNULL(ufnPageDate(p_TDate), '2999-12-31')
       AND (p_DID IS NULL OR a.DepartmentId = p_DID) AND (p_StaffId IS NULL OR q.RequestedBy = p_StaffId OR q.EmployeeId = p_StaffId) ORDER BY q.ClassDate, q.Period;
   SELECT e.EmployeeCode, e.EmployeeName, COUNT(*) Classes, SUM(q.Status = 'A') Accepted FROM tblSubstituteFaculty q JOIN tblEmployees a ON a.EmployeeId = q.RequestedBy
     JOIN tblEmployees e ON e.EmployeeId = q.EmployeeId
-    WHERE q.ClassDate BETWEEN IFNULL(ufnP7Date(p_FDate), '1900-01-01') AND IFNULL(ufnP7Date(p_TDate), '2999-12-31')
+    WHERE q.ClassDate BETWEEN IFNULL(ufnPageDate(p_FDate), '1900-01-01') AND IFNULL(ufnPageDate(p_TDate), '2999-12-31')
       AND (p_DID IS NULL OR a.DepartmentId = p_DID) AND (p_StaffId IS NULL OR q.RequestedBy = p_StaffId OR q.EmployeeId = p_StaffId)
     GROUP BY e.EmployeeCode, e.EmployeeName ORDER BY e.EmployeeName;
 END//
@@ -365,8 +365,8 @@ DROP PROCEDURE IF EXISTS uspSaveReason//
 CREATE PROCEDURE uspSaveReason(IN p_LID INT, IN p_EID INT, IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11), IN p_FN CHAR(1), IN p_AN CHAR(1), IN p_Reason VARCHAR(1000),
   IN p_Attachments VARCHAR(500))
 BEGIN
-  DECLARE v_F DATE DEFAULT ufnP7Date(p_FromDate);
-  DECLARE v_T DATE DEFAULT IFNULL(ufnP7Date(p_ToDate), ufnP7Date(p_FromDate));
+  DECLARE v_F DATE DEFAULT ufnPageDate(p_FromDate);
+  DECLARE v_T DATE DEFAULT IFNULL(ufnPageDate(p_ToDate), ufnPageDate(p_FromDate));
   IF v_F IS NULL OR v_T < v_F THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid dates'; END IF;
   IF EXISTS (SELECT 1 FROM tblLeaveRequests WHERE EmployeeId = p_EID AND Status NOT IN ('Rejected', 'Cancelled') AND FromDate <= v_T AND ToDate >= v_F) THEN
     SIGNAL SQLSTATE '23000' SET MYSQL_ERRNO = 1062, MESSAGE_TEXT = 'A leave request for these dates stands';
@@ -410,7 +410,7 @@ CREATE PROCEDURE uspShowSubjects(IN p_EDate VARCHAR(11), IN p_CourseId INT, IN p
 BEGIN
   SELECT DISTINCT j.SubjectId, j.SubjectCode, j.SubjectName, j.BranchId, s.FromTime, s.ToTime FROM tblExamSchedule s JOIN tblExamScheduleDetails d ON d.SerialNo = s.SerialNo
     JOIN tblSubjects j ON j.SubjectId = d.SubjectId
-    WHERE s.ExamDate = ufnP7Date(p_EDate) AND j.CourseId = p_CourseId AND (p_BranchId IS NULL OR j.BranchId = p_BranchId) AND j.SemesterId = p_SemesterId
+    WHERE s.ExamDate = ufnPageDate(p_EDate) AND j.CourseId = p_CourseId AND (p_BranchId IS NULL OR j.BranchId = p_BranchId) AND j.SemesterId = p_SemesterId
       AND (IFNULL(p_Regulation, '') = '' OR j.Regulation = p_Regulation) ORDER BY j.SubjectCode;
 END//
 DROP PROCEDURE IF EXISTS uspGetMaxStudentsAssignmentNumber//
@@ -429,22 +429,22 @@ END//
 DROP PROCEDURE IF EXISTS uspGetDailyAbsentees//
 CREATE PROCEDURE uspGetDailyAbsentees(IN p_EID INT, IN p_ADate VARCHAR(11), IN p_courseid INT)
 BEGIN
-  DECLARE v_D DATE DEFAULT ufnP7Date(p_ADate);
+  DECLARE v_D DATE DEFAULT ufnPageDate(p_ADate);
   DECLARE v_Sql TEXT DEFAULT NULL;
   DECLARE v_A VARCHAR(500) DEFAULT 'CONCAT_WS('''', Period1, Period2, Period3, Period4, Period5, Period6, Period7, Period8, Period9, Period10)';
   SELECT GROUP_CONCAT(CONCAT('SELECT RollNo, ', v_A, ' Marks FROM ', c.TableName, '_Attendance WHERE DOAttendance = ''', v_D, '''') SEPARATOR ' UNION ALL ') INTO v_Sql
     FROM tblClassTables c JOIN information_schema.TABLES t ON t.TABLE_SCHEMA = DATABASE() AND t.TABLE_NAME = LOWER(CONCAT(c.TableName, '_Attendance'))
     WHERE c.HasAttendance = 1 AND (p_courseid IS NULL OR c.CourseId = p_courseid);
-  DROP TEMPORARY TABLE IF EXISTS tmpP7Absent;
-  CREATE TEMPORARY TABLE tmpP7Absent (RollNo VARCHAR(15), Marks VARCHAR(20));
-  IF v_Sql IS NOT NULL THEN CALL uspExecSql(CONCAT('INSERT INTO tmpP7Absent ', v_Sql)); END IF;
+  DROP TEMPORARY TABLE IF EXISTS tmpDayMarks;
+  CREATE TEMPORARY TABLE tmpDayMarks (RollNo VARCHAR(15), Marks VARCHAR(20));
+  IF v_Sql IS NOT NULL THEN CALL uspExecSql(CONCAT('INSERT INTO tmpDayMarks ', v_Sql)); END IF;
   SELECT r.StudentId, r.RollNo, r.StudentName, b.ShortName Branch, m.SemesterName, r.SectionId, s.MobileNo, s.FatherMobileNo,
-    LENGTH(a.Marks) - LENGTH(REPLACE(a.Marks, 'A', '')) AbsentPeriods FROM tmpP7Absent a JOIN tblRollNumbers r ON r.RollNo = a.RollNo
+    LENGTH(a.Marks) - LENGTH(REPLACE(a.Marks, 'A', '')) AbsentPeriods FROM tmpDayMarks a JOIN tblRollNumbers r ON r.RollNo = a.RollNo
     JOIN tblStudents s ON s.StudentId = r.StudentId JOIN tblBranches b ON b.BranchId = r.BranchId JOIN tblSemesters m ON m.SemesterId = r.SemesterId
     WHERE a.Marks LIKE '%A%' AND (p_courseid IS NULL OR r.CId = p_courseid) ORDER BY b.ShortName, r.SemesterId, r.SectionId, r.RollNo;
-  SELECT b.ShortName Branch, m.SemesterName, r.SectionId, COUNT(*) Absentees FROM tmpP7Absent a JOIN tblRollNumbers r ON r.RollNo = a.RollNo
+  SELECT b.ShortName Branch, m.SemesterName, r.SectionId, COUNT(*) Absentees FROM tmpDayMarks a JOIN tblRollNumbers r ON r.RollNo = a.RollNo
     JOIN tblBranches b ON b.BranchId = r.BranchId JOIN tblSemesters m ON m.SemesterId = r.SemesterId
     WHERE a.Marks LIKE '%A%' AND (p_courseid IS NULL OR r.CId = p_courseid) GROUP BY b.ShortName, m.SemesterName, r.SectionId ORDER BY b.ShortName, m.SemesterName, r.SectionId;
-  DROP TEMPORARY TABLE IF EXISTS tmpP7Absent;
+  DROP TEMPORARY TABLE IF EXISTS tmpDayMarks;
 END//
 DELIMITER ;

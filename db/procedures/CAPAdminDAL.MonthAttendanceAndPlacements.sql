@@ -135,59 +135,59 @@ BEGIN
   ORDER BY k.CompanyName, b.ShortName, RollNo;
 END//
 -- the latest class table (of tblClassTables) of a class that has attendance tables
-DROP PROCEDURE IF EXISTS uspP4ClassTable//
-CREATE PROCEDURE uspP4ClassTable(IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, OUT p_T VARCHAR(50))
+DROP PROCEDURE IF EXISTS uspLatestClassTable//
+CREATE PROCEDURE uspLatestClassTable(IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, OUT p_T VARCHAR(50))
 BEGIN
   SET p_T = (SELECT c.TableName FROM tblClassTables c WHERE c.BranchId = p_BranchId AND c.SemesterId = p_SemesterId AND c.SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId)
     AND EXISTS (SELECT 1 FROM information_schema.TABLES t WHERE t.TABLE_SCHEMA = DATABASE() AND t.TABLE_NAME = LOWER(CONCAT(c.TableName, '_attendanceheld')))
     ORDER BY c.AcadamicYear DESC LIMIT 1);
 END//
--- a class's attendance between two dates, a student and subject (temporary tmpP4Att: RollNo, SubjectId, Held, Attended): the periods marked day by day
--- (Part 3's uspP3Slots), the months entered as totals (SaveMonthAttendance: held rows with MonthNYear 'mm-yyyy', months without day rows) and the months
+-- a class's attendance between two dates, a student and subject (temporary tmpAtt: RollNo, SubjectId, Held, Attended): the periods marked day by day
+-- (Part 3's uspSlots), the months entered as totals (SaveMonthAttendance: held rows with MonthNYear 'mm-yyyy', months without day rows) and the months
 -- entered cumulatively (tblCumulativeAttendance);
--- a lateral-entry student's held classes of a month come from tblLateralAttendanceHeld. tmpP4Class: the class's students now.
-DROP PROCEDURE IF EXISTS uspP4ClassAttendance//
-CREATE PROCEDURE uspP4ClassAttendance(IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, IN p_From DATE, IN p_To DATE)
+-- a lateral-entry student's held classes of a month come from tblLateralAttendanceHeld. tmpClass: the class's students now.
+DROP PROCEDURE IF EXISTS uspClassAttendanceTotals//
+CREATE PROCEDURE uspClassAttendanceTotals(IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, IN p_From DATE, IN p_To DATE)
 BEGIN
   DECLARE v_T VARCHAR(50);
   DECLARE v_F DATE;
   SET p_SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId), p_From = IFNULL(p_From, '2000-01-01'), p_To = IFNULL(p_To, CURDATE());
   SET v_F = DATE_SUB(p_From, INTERVAL DAY(p_From) - 1 DAY);
-  DROP TEMPORARY TABLE IF EXISTS tmpP4Att, tmpP4Class;
-  CREATE TEMPORARY TABLE tmpP4Att (RollNo VARCHAR(15) NOT NULL, SubjectId INT NOT NULL, Held INT NOT NULL DEFAULT 0, Attended INT NOT NULL DEFAULT 0,
+  DROP TEMPORARY TABLE IF EXISTS tmpAtt, tmpClass;
+  CREATE TEMPORARY TABLE tmpAtt (RollNo VARCHAR(15) NOT NULL, SubjectId INT NOT NULL, Held INT NOT NULL DEFAULT 0, Attended INT NOT NULL DEFAULT 0,
     PRIMARY KEY (RollNo, SubjectId)) ENGINE=MEMORY;
-  CREATE TEMPORARY TABLE tmpP4Class (RollNo VARCHAR(15) NOT NULL PRIMARY KEY) ENGINE=MEMORY;
-  INSERT INTO tmpP4Class SELECT RollNo FROM tblRollNumbers WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = p_SectionId;
-  CALL uspP4ClassTable(p_BranchId, p_SemesterId, p_SectionId, v_T);
+  CREATE TEMPORARY TABLE tmpClass (RollNo VARCHAR(15) NOT NULL PRIMARY KEY) ENGINE=MEMORY;
+  INSERT INTO tmpClass SELECT RollNo FROM tblRollNumbers WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = p_SectionId;
+  CALL uspLatestClassTable(p_BranchId, p_SemesterId, p_SectionId, v_T);
   IF v_T IS NOT NULL THEN
-    CALL uspP3Slots(v_T, p_From, p_To, p_BranchId, p_SemesterId, p_SectionId);
-    INSERT INTO tmpP4Att (RollNo, SubjectId, Held, Attended)
+    CALL uspSlots(v_T, p_From, p_To, p_BranchId, p_SemesterId, p_SectionId);
+    INSERT INTO tmpAtt (RollNo, SubjectId, Held, Attended)
     SELECT m.RollNo, h.SubjectId, COUNT(DISTINCT m.DOA, m.Period), COUNT(DISTINCT IF(m.Status = 'P', CONCAT(m.DOA, '/', m.Period), NULL))
-    FROM tmpP3Marks m JOIN tmpP3Held h ON h.DOA = m.DOA AND h.Period = m.Period
+    FROM tmpAttendanceMarks m JOIN tmpHeldPeriods h ON h.DOA = m.DOA AND h.Period = m.Period
       LEFT JOIN tblRollNumbers r ON r.RollNo = m.RollNo LEFT JOIN tblBatchesDetails bd ON bd.StudentId = r.StudentId
     WHERE h.SubjectId IS NOT NULL AND m.Status IN ('P', 'A') AND (h.BatchId = 0 OR bd.BatchId IS NULL OR bd.BatchId = h.BatchId)
     GROUP BY m.RollNo, h.SubjectId;
-    CALL uspExecSql(CONCAT('INSERT INTO tmpP4Att (RollNo, SubjectId, Held, Attended) SELECT s.RollNo, h.SubjectId, IFNULL(l.ClassesHeld, h.ClassesHeld), IFNULL(a.ClassesAttended, 0) FROM ',
+    CALL uspExecSql(CONCAT('INSERT INTO tmpAtt (RollNo, SubjectId, Held, Attended) SELECT s.RollNo, h.SubjectId, IFNULL(l.ClassesHeld, h.ClassesHeld), IFNULL(a.ClassesAttended, 0) FROM ',
       v_T, '_AttendanceHeld h JOIN (SELECT SerialNo, RollNo FROM ', v_T, '_AttendanceAttend UNION SELECT x.SerialNo, c.RollNo FROM (SELECT DISTINCT SerialNo FROM ', v_T,
-      '_AttendanceHeld) x JOIN tmpP4Class c) s ON s.SerialNo = h.SerialNo LEFT JOIN ', v_T, '_AttendanceAttend a ON a.SerialNo = h.SerialNo AND a.RollNo = s.RollNo AND a.SubjectId = h.SubjectId',
+      '_AttendanceHeld) x JOIN tmpClass c) s ON s.SerialNo = h.SerialNo LEFT JOIN ', v_T, '_AttendanceAttend a ON a.SerialNo = h.SerialNo AND a.RollNo = s.RollNo AND a.SubjectId = h.SubjectId',
       ' LEFT JOIN tblLateralAttendanceHeld l ON l.RefNo = h.SerialNo AND l.RollNo = s.RollNo AND l.SubjectId = h.SubjectId',
       ' WHERE STR_TO_DATE(CONCAT(''01-'', h.MonthNYear), ''%d-%m-%Y'') BETWEEN ''', v_F, ''' AND ''', p_To, '''',
       ' AND NOT EXISTS (SELECT 1 FROM ', v_T, '_AttendancePeriods p WHERE DATE_FORMAT(p.DOAttendance, ''%m-%Y'') = h.MonthNYear)',
-      ' ON DUPLICATE KEY UPDATE Held = tmpP4Att.Held + VALUES(Held), Attended = tmpP4Att.Attended + VALUES(Attended)'));
+      ' ON DUPLICATE KEY UPDATE Held = tmpAtt.Held + VALUES(Held), Attended = tmpAtt.Attended + VALUES(Attended)'));
   END IF;
-  INSERT INTO tmpP4Att (RollNo, SubjectId, Held, Attended)
+  INSERT INTO tmpAtt (RollNo, SubjectId, Held, Attended)
   SELECT s.RollNo, h.SubjectId, IFNULL(l.ClassesHeld, h.ClassesHeld), IFNULL(a.ClassesAttended, 0)
   FROM tblCumulativeAttendance c JOIN tblAttendanceHeld h ON h.SerialNo = c.SerialNo
-    JOIN (SELECT SerialNo, RollNo FROM tblAttendanceAttended UNION SELECT c2.SerialNo, k.RollNo FROM tblCumulativeAttendance c2 JOIN tmpP4Class k WHERE c2.BatchId = 0) s ON s.SerialNo = c.SerialNo
+    JOIN (SELECT SerialNo, RollNo FROM tblAttendanceAttended UNION SELECT c2.SerialNo, k.RollNo FROM tblCumulativeAttendance c2 JOIN tmpClass k WHERE c2.BatchId = 0) s ON s.SerialNo = c.SerialNo
     LEFT JOIN tblAttendanceAttended a ON a.SerialNo = c.SerialNo AND a.RollNo = s.RollNo AND a.SubjectId = h.SubjectId
     LEFT JOIN tblLateralAttendanceHeld l ON l.RefNo = c.SerialNo AND l.RollNo = s.RollNo AND l.SubjectId = h.SubjectId
   WHERE c.BranchId = p_BranchId AND c.SemesterId = p_SemesterId AND c.SectionId = p_SectionId
     AND MAKEDATE(c.YearNo, 1) + INTERVAL (c.MonthNo - 1) MONTH BETWEEN v_F AND p_To
-  ON DUPLICATE KEY UPDATE Held = tmpP4Att.Held + VALUES(Held), Attended = tmpP4Att.Attended + VALUES(Attended);
+  ON DUPLICATE KEY UPDATE Held = tmpAtt.Held + VALUES(Held), Attended = tmpAtt.Attended + VALUES(Attended);
 END//
 -- where a student studies now (or studied last)
-DROP PROCEDURE IF EXISTS uspP4Student//
-CREATE PROCEDURE uspP4Student(IN p_RollNo VARCHAR(15), OUT p_StudentId INT, OUT p_CourseId INT, OUT p_BranchId INT, OUT p_SemesterId INT, OUT p_SectionId INT)
+DROP PROCEDURE IF EXISTS uspStudent//
+CREATE PROCEDURE uspStudent(IN p_RollNo VARCHAR(15), OUT p_StudentId INT, OUT p_CourseId INT, OUT p_BranchId INT, OUT p_SemesterId INT, OUT p_SectionId INT)
 BEGIN
   SELECT StudentId, CId, BranchId, SemesterId, SectionId INTO p_StudentId, p_CourseId, p_BranchId, p_SemesterId, p_SectionId FROM tblRollNumbers WHERE RollNo = p_RollNo LIMIT 1;
   IF p_StudentId IS NULL THEN
@@ -209,7 +209,7 @@ BEGIN
     DELETE l FROM tblLateralAttendanceHeld l JOIN tblCumulativeAttendance c ON c.SerialNo = l.RefNo JOIN tblRollNumbers r ON r.RollNo = l.RollNo AND r.BranchId = c.BranchId
     WHERE c.BranchId = p_BranchId AND c.SemesterId = p_SemesterId AND c.SectionId = p_SectionId AND c.MonthNo = p_Month AND c.YearNo = p_Year;
     DELETE FROM tblCumulativeAttendance WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = p_SectionId AND MonthNo = p_Month AND YearNo = p_Year;
-    CALL uspP4ClassTable(p_BranchId, p_SemesterId, p_SectionId, v_T);
+    CALL uspLatestClassTable(p_BranchId, p_SemesterId, p_SectionId, v_T);
     IF v_T IS NOT NULL THEN
       CALL uspExecSql(CONCAT('DELETE a FROM ', v_T, '_AttendanceAttend a JOIN ', v_T, '_AttendanceHeld h ON h.SerialNo = a.SerialNo WHERE h.MonthNYear = ''', v_M, ''''));
       CALL uspExecSql(CONCAT('DELETE FROM ', v_T, '_AttendanceHeld WHERE MonthNYear = ''', v_M, ''''));
@@ -238,12 +238,12 @@ CREATE PROCEDURE uspGetAttendanceByDay(IN p_RollNo VARCHAR(15), IN p_FromDate VA
 BEGIN
   DECLARE v_Id, v_C, v_B, v_S, v_Sec INT;
   DECLARE v_T VARCHAR(50);
-  CALL uspP4Student(p_RollNo, v_Id, v_C, v_B, v_S, v_Sec);
+  CALL uspStudent(p_RollNo, v_Id, v_C, v_B, v_S, v_Sec);
   SELECT s.FullName, LEFT(c.CourseName, 10), m.SemesterName, b.BranchName INTO p_StudentName, p_CourseName, p_SemesterName, p_BranchName
   FROM tblStudents s JOIN tblCourses c ON c.CourseId = v_C JOIN tblBranches b ON b.BranchId = v_B JOIN tblSemesters m ON m.SemesterId = v_S WHERE s.StudentId = v_Id;
-  CALL uspP4ClassTable(v_B, v_S, v_Sec, v_T);
+  CALL uspLatestClassTable(v_B, v_S, v_Sec, v_T);
   IF v_T IS NOT NULL THEN
-    CALL uspP3Slots(v_T, IFNULL(fnToDate(p_FromDate), '2000-01-01'), IFNULL(fnToDate(p_ToDate), CURDATE()), v_B, v_S, v_Sec);
+    CALL uspSlots(v_T, IFNULL(fnToDate(p_FromDate), '2000-01-01'), IFNULL(fnToDate(p_ToDate), CURDATE()), v_B, v_S, v_Sec);
     SELECT DATE_FORMAT(m.DOA, '%d-%b-%Y') DOA, DAYNAME(m.DOA) DayName,
       MAX(IF(m.Period = 1, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period1, MAX(IF(m.Period = 2, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period2,
       MAX(IF(m.Period = 3, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period3, MAX(IF(m.Period = 4, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period4,
@@ -251,7 +251,7 @@ BEGIN
       MAX(IF(m.Period = 7, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period7, MAX(IF(m.Period = 8, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period8,
       MAX(IF(m.Period = 9, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period9, MAX(IF(m.Period = 10, CONCAT(IFNULL(j.ShortForm, h.Val), ':', m.Status), NULL)) Period10,
       COUNT(DISTINCT m.Period) Held, COUNT(DISTINCT IF(m.Status = 'P', m.Period, NULL)) Attended
-    FROM tmpP3Marks m JOIN tmpP3Held h ON h.DOA = m.DOA AND h.Period = m.Period LEFT JOIN tblSubjects j ON j.SubjectId = h.SubjectId
+    FROM tmpAttendanceMarks m JOIN tmpHeldPeriods h ON h.DOA = m.DOA AND h.Period = m.Period LEFT JOIN tblSubjects j ON j.SubjectId = h.SubjectId
     WHERE m.RollNo = p_RollNo AND m.Status IN ('P', 'A') GROUP BY m.DOA ORDER BY m.DOA;
   ELSE
     SELECT NULL DOA, NULL DayName, NULL Held, NULL Attended FROM DUAL WHERE 1 = 0;
@@ -262,25 +262,25 @@ DROP PROCEDURE IF EXISTS uspGetAllStudentsAttendance//
 CREATE PROCEDURE uspGetAllStudentsAttendance(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11),
   IN p_Course VARCHAR(10), IN p_BranchCode VARCHAR(10))
 BEGIN
-  CALL uspP4ClassAttendance(p_BranchId, p_SemesterId, p_Section, fnToDate(p_FromDate), fnToDate(p_ToDate));
+  CALL uspClassAttendanceTotals(p_BranchId, p_SemesterId, p_Section, fnToDate(p_FromDate), fnToDate(p_ToDate));
   SELECT p_Course Course, p_BranchCode BranchCode, (SELECT SemesterName FROM tblSemesters WHERE SemesterId = p_SemesterId) Semester,
     (SELECT SectionName FROM tblSections WHERE SectionId = IF(IFNULL(p_Section, 0) = 0, 1, p_Section)) Section, p_FromDate FromDate, p_ToDate ToDate;
-  CALL uspP4AttendanceSets(p_BranchId, p_SemesterId, NULL);
+  CALL uspAttendanceSets(p_BranchId, p_SemesterId, NULL);
 END//
--- the three sets the class reports share, from tmpP4Att: subjects (held), students (totals), student by subject
-DROP PROCEDURE IF EXISTS uspP4AttendanceSets//
-CREATE PROCEDURE uspP4AttendanceSets(IN p_BranchId INT, IN p_SemesterId INT, IN p_SubjectId INT)
+-- the three sets the class reports share, from tmpAtt: subjects (held), students (totals), student by subject
+DROP PROCEDURE IF EXISTS uspAttendanceSets//
+CREATE PROCEDURE uspAttendanceSets(IN p_BranchId INT, IN p_SemesterId INT, IN p_SubjectId INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP4Sum;
-  CREATE TEMPORARY TABLE tmpP4Sum ENGINE=MEMORY SELECT RollNo, SUM(Held) Held, SUM(Attended) Attended FROM tmpP4Att WHERE p_SubjectId IS NULL OR SubjectId = p_SubjectId GROUP BY RollNo;
-  SELECT s.SubjectId, s.SubjectCode, s.ShortForm, s.SubjectName, s.SubjectType, IFNULL((SELECT MAX(a.Held) FROM tmpP4Att a WHERE a.SubjectId = s.SubjectId), 0) Held
+  DROP TEMPORARY TABLE IF EXISTS tmpSum;
+  CREATE TEMPORARY TABLE tmpSum ENGINE=MEMORY SELECT RollNo, SUM(Held) Held, SUM(Attended) Attended FROM tmpAtt WHERE p_SubjectId IS NULL OR SubjectId = p_SubjectId GROUP BY RollNo;
+  SELECT s.SubjectId, s.SubjectCode, s.ShortForm, s.SubjectName, s.SubjectType, IFNULL((SELECT MAX(a.Held) FROM tmpAtt a WHERE a.SubjectId = s.SubjectId), 0) Held
   FROM tblSubjects s WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId AND (p_SubjectId IS NULL OR s.SubjectId = p_SubjectId) ORDER BY s.DisplayOrder, s.SubjectId;
   SELECT k.RollNo, IFNULL(r.StudentName, k.RollNo) StudentName, IFNULL(bd.BatchId, 0) BatchId, IFNULL(t.Held, 0) Held, IFNULL(t.Attended, 0) Attended,
     ROUND(IF(IFNULL(t.Held, 0) = 0, 0, t.Attended * 100 / t.Held), 2) Percentage
-  FROM (SELECT RollNo FROM tmpP4Class UNION SELECT RollNo FROM tmpP4Sum) k LEFT JOIN tmpP4Sum t ON t.RollNo = k.RollNo
+  FROM (SELECT RollNo FROM tmpClass UNION SELECT RollNo FROM tmpSum) k LEFT JOIN tmpSum t ON t.RollNo = k.RollNo
     LEFT JOIN tblRollNumbers r ON r.RollNo = k.RollNo LEFT JOIN tblBatchesDetails bd ON bd.StudentId = r.StudentId ORDER BY k.RollNo;
   SELECT a.RollNo, a.SubjectId, j.ShortForm, a.Held, a.Attended, ROUND(IF(a.Held = 0, 0, a.Attended * 100 / a.Held), 2) Percentage
-  FROM tmpP4Att a LEFT JOIN tblSubjects j ON j.SubjectId = a.SubjectId WHERE p_SubjectId IS NULL OR a.SubjectId = p_SubjectId ORDER BY a.RollNo, j.DisplayOrder, a.SubjectId;
+  FROM tmpAtt a LEFT JOIN tblSubjects j ON j.SubjectId = a.SubjectId WHERE p_SubjectId IS NULL OR a.SubjectId = p_SubjectId ORDER BY a.RollNo, j.DisplayOrder, a.SubjectId;
 END//
 -- the dues of a class not paid by their due date (SeatType 0/A/'' and FeeTypeId 0: all); FeeTypeId matches the due's fee type or its revenue head
 DROP PROCEDURE IF EXISTS uspGetFeeDefaulters//
@@ -312,8 +312,8 @@ DROP PROCEDURE IF EXISTS uspGetFeeReport//
 CREATE PROCEDURE uspGetFeeReport(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_FeeTypeId INT, IN p_Section INT, IN p_SeatType VARCHAR(5), IN p_YearId INT,
   IN p_Batch INT, IN p_excludescholars TINYINT(1))
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP4Fee;
-  CREATE TEMPORARY TABLE tmpP4Fee ENGINE=MEMORY
+  DROP TEMPORARY TABLE IF EXISTS tmpFee;
+  CREATE TEMPORARY TABLE tmpFee ENGINE=MEMORY
   SELECT r.StudentId, r.RollNo, r.StudentName, b.ShortName Branch, m.SemesterName Semester, r.SectionId, SUM(d.Amount) Amount, SUM(d.AmountPaid) AmountPaid,
     SUM(d.Amount - d.AmountPaid) Balance
   FROM tblFeesDues d JOIN tblRollNumbers r ON r.StudentId = d.StudentId JOIN tblStudents s ON s.StudentId = d.StudentId
@@ -323,8 +323,8 @@ BEGIN
     AND (IFNULL(p_YearId, 0) = 0 OR d.YearId = p_YearId) AND (IFNULL(p_Batch, 0) = 0 OR r.Batch = p_Batch) AND NOT (IFNULL(p_excludescholars, 0) = 1 AND s.Scholarship = 1)
     AND (IFNULL(p_FeeTypeId, 0) = 0 OR d.FeeTypeId = p_FeeTypeId OR d.RevenueId = (SELECT RevenueId FROM tblFeeTypes WHERE FeeTypeId = p_FeeTypeId))
   GROUP BY r.StudentId, r.RollNo, r.StudentName, b.ShortName, m.SemesterName, r.SectionId;
-  SELECT * FROM tmpP4Fee ORDER BY RollNo;
-  SELECT COUNT(*) NoOfStudents, IFNULL(SUM(Amount), 0) TotalAmount, IFNULL(SUM(AmountPaid), 0) TotalPaid, IFNULL(SUM(Balance), 0) TotalBalance FROM tmpP4Fee;
+  SELECT * FROM tmpFee ORDER BY RollNo;
+  SELECT COUNT(*) NoOfStudents, IFNULL(SUM(Amount), 0) TotalAmount, IFNULL(SUM(AmountPaid), 0) TotalPaid, IFNULL(SUM(Balance), 0) TotalBalance FROM tmpFee;
 END//
 -- admitted students (AdmissionDate: admitted on or before; YearCode: the year of joining; 0, '', '-' or 'All': no filter)
 DROP PROCEDURE IF EXISTS uspGetAdmissions//

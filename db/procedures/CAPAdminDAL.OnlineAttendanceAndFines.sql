@@ -21,7 +21,7 @@ CREATE PROCEDURE uspExportStudentsAttendance(IN p_CourseId INT, IN p_BranchId IN
 BEGIN
   DECLARE v_Rest VARCHAR(1000) DEFAULT IFNULL(p_AttendanceDates, '');
   DECLARE v_D DATE;
-  CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
+  CALL uspEnsureClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
   WHILE v_Rest <> '' DO
     SET v_D = fnToDate(SUBSTRING_INDEX(v_Rest, '|', 1));
     SET v_Rest = IF(LOCATE('|', v_Rest) > 0, SUBSTRING(v_Rest, LOCATE('|', v_Rest) + 1), '');
@@ -53,16 +53,16 @@ BEGIN
   IF v_From IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid month'; END IF;
   SELECT FineAmount, DueDay INTO p_FineAmount, p_DueDay FROM tblFines WHERE FineId = 1;
   SET p_FineAmount = IFNULL(p_FineAmount, 0), p_DueDay = IFNULL(p_DueDay, 0);
-  CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, v_T);
-  CALL uspP3Slots(v_T, v_From, LAST_DAY(v_From), p_BranchId, p_SemesterId, p_Section);
-  CALL uspP3ClassStudents(p_BranchId, p_SemesterId, p_Section);
-  DROP TEMPORARY TABLE IF EXISTS tmpP3Days;
-  CREATE TEMPORARY TABLE tmpP3Days ENGINE=MEMORY
-    SELECT RollNo, DOA FROM tmpP3Marks GROUP BY RollNo, DOA HAVING SUM(Status = 'A') > 0 AND SUM(Status = 'P') = 0;
+  CALL uspEnsureClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, v_T);
+  CALL uspSlots(v_T, v_From, LAST_DAY(v_From), p_BranchId, p_SemesterId, p_Section);
+  CALL uspClassStudents(p_BranchId, p_SemesterId, p_Section);
+  DROP TEMPORARY TABLE IF EXISTS tmpAbsentDays;
+  CREATE TEMPORARY TABLE tmpAbsentDays ENGINE=MEMORY
+    SELECT RollNo, DOA FROM tmpAttendanceMarks GROUP BY RollNo, DOA HAVING SUM(Status = 'A') > 0 AND SUM(Status = 'P') = 0;
   SELECT st.StudentId, st.RollNo, st.StudentName, COUNT(d.DOA) AbsentDays, COUNT(d.DOA) * p_FineAmount FineAmount,
     GROUP_CONCAT(DATE_FORMAT(d.DOA, '%d') ORDER BY d.DOA SEPARATOR ',') AbsentDates, CONCAT(p_StrMonth, '-', p_Year) MonthNYear
-  FROM tmpP3Students st JOIN tmpP3Days d ON d.RollNo = st.RollNo GROUP BY st.StudentId, st.RollNo, st.StudentName ORDER BY st.RollNo;
-  SELECT f.StudentId, f.MonthNYear, f.AbsentDays, f.FineAmount, f.LateFine, f.DOP, f.ReceiptNo FROM tblStudentFines f JOIN tmpP3Students st ON st.StudentId = f.StudentId
+  FROM tmpStudentsOnRolls st JOIN tmpAbsentDays d ON d.RollNo = st.RollNo GROUP BY st.StudentId, st.RollNo, st.StudentName ORDER BY st.RollNo;
+  SELECT f.StudentId, f.MonthNYear, f.AbsentDays, f.FineAmount, f.LateFine, f.DOP, f.ReceiptNo FROM tblStudentFines f JOIN tmpStudentsOnRolls st ON st.StudentId = f.StudentId
   WHERE f.MonthNYear IN (CONCAT(p_StrMonth, '-', p_Year), CONCAT(LPAD(p_Month, 2, '0'), '-', p_Year));
 END//
 -- a student's attendance fines not yet paid, with the late fine a month past its due day
@@ -115,13 +115,13 @@ BEGIN
   DECLARE v_D DATE DEFAULT fnToDate(p_DOA);
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date of attendance'; END IF;
   SET p_SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId);
-  CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_SectionId, p_TableName);
-  CALL uspP3ClassStudents(p_BranchId, p_SemesterId, p_SectionId);
-  SELECT StudentId, RollNo, StudentName, BatchId FROM tmpP3Students ORDER BY RollNo;
+  CALL uspEnsureClassTable(p_CourseId, p_BranchId, p_SemesterId, p_SectionId, p_TableName);
+  CALL uspClassStudents(p_BranchId, p_SemesterId, p_SectionId);
+  SELECT StudentId, RollNo, StudentName, BatchId FROM tmpStudentsOnRolls ORDER BY RollNo;
   SELECT d.Period, d.SubjectId, s.ShortForm, s.SubjectName, s.SubjectType, d.BatchId,
     EXISTS (SELECT 1 FROM tblFacultyAssignments f WHERE f.SubjectId = d.SubjectId AND f.SectionName = p_SectionId AND f.EmployeeId = p_employeeid) Mine
   FROM tblTimeTableDetails d JOIN tblSubjects s ON s.SubjectId = d.SubjectId
-  WHERE d.SelectionId = ufnP3TimeTableId(p_BranchId, p_SemesterId, p_SectionId, v_D) AND d.DayId = WEEKDAY(v_D) + 1 ORDER BY d.Period, d.BatchId;
+  WHERE d.SelectionId = ufnTimeTableId(p_BranchId, p_SemesterId, p_SectionId, v_D) AND d.DayId = WEEKDAY(v_D) + 1 ORDER BY d.Period, d.BatchId;
   CALL uspExecSql(CONCAT('SELECT * FROM ', p_TableName, '_AttendancePeriods WHERE DOAttendance = ''', v_D, ''''));
   CALL uspExecSql(CONCAT('SELECT * FROM ', p_TableName, '_Attendance WHERE DOAttendance = ''', v_D, ''' ORDER BY RollNo'));
 END//
@@ -145,10 +145,10 @@ BEGIN
   DECLARE v_D DATE DEFAULT fnToDate(p_DOA);
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date of attendance'; END IF;
   SET p_Section = IF(IFNULL(p_Section, 0) = 0, 1, p_Section);
-  CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
+  CALL uspEnsureClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
   CALL uspExecSql(CONCAT('SELECT * FROM ', p_TableName, '_AttendancePeriods WHERE DOAttendance = ''', v_D, ''''));
   SELECT d.Period, d.SubjectId, s.ShortForm, s.SubjectName, s.SubjectType, d.BatchId FROM tblTimeTableDetails d JOIN tblSubjects s ON s.SubjectId = d.SubjectId
-  WHERE d.SelectionId = ufnP3TimeTableId(p_BranchId, p_SemesterId, p_Section, v_D) AND d.DayId = WEEKDAY(v_D) + 1 ORDER BY d.Period, d.BatchId;
+  WHERE d.SelectionId = ufnTimeTableId(p_BranchId, p_SemesterId, p_Section, v_D) AND d.DayId = WEEKDAY(v_D) + 1 ORDER BY d.Period, d.BatchId;
   SELECT SubjectId, SubjectCode, SubjectName, ShortForm, SubjectType FROM tblSubjects WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId
   ORDER BY IFNULL(DisplayOrder, SubjectId);
 END//

@@ -26,11 +26,11 @@ BEGIN
     FETCH cur INTO v_T, v_B;
     IF v_Done = 1 THEN LEAVE l; END IF;
     IF v_B = p_branchid THEN
-      SET @uspP8Sql = CONCAT('DELETE FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
-      PREPARE st FROM @uspP8Sql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
+      SET @uspSql = CONCAT('DELETE FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
+      PREPARE st FROM @uspSql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
     ELSE
-      SET @uspP8Sql = CONCAT('SELECT COUNT(*) INTO @p8N FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
-      PREPARE st FROM @uspP8Sql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
+      SET @uspSql = CONCAT('SELECT COUNT(*) INTO @p8N FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
+      PREPARE st FROM @uspSql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
       SET v_Left = v_Left + @p8N;
     END IF;
   END LOOP;
@@ -77,14 +77,14 @@ END//
 DROP PROCEDURE IF EXISTS uspgetclassfeedback_alumni//
 CREATE PROCEDURE uspgetclassfeedback_alumni(IN p_courseid INT, IN p_branchid INT, IN p_semesterid INT, IN p_sectionid INT, IN p_batch INT, IN p_termid INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Fb;
-  CREATE TEMPORARY TABLE tmpP8Fb AS SELECT f.SerialNo, f.SubjectId, f.EmployeeId FROM tblStudentFeedbackMaster f JOIN tblRollNumbers_alumini a ON a.RollNo = f.RollNo
+  DROP TEMPORARY TABLE IF EXISTS tmpFb;
+  CREATE TEMPORARY TABLE tmpFb AS SELECT f.SerialNo, f.SubjectId, f.EmployeeId FROM tblStudentFeedbackMaster f JOIN tblRollNumbers_alumini a ON a.RollNo = f.RollNo
     JOIN tblSubjects j ON j.SubjectId = f.SubjectId
     WHERE a.CId = p_courseid AND a.BranchId = p_branchid AND a.Batch = p_batch AND j.SemesterId = p_semesterid
       AND (IFNULL(p_sectionid, 0) = 0 OR f.SectionId = p_sectionid) AND (IFNULL(p_termid, 0) = 0 OR f.TermId = p_termid);
-  SELECT t.SubjectId, j.SubjectCode, j.SubjectName, t.EmployeeId, e.EmployeeName, COUNT(*) NoOfStudents FROM tmpP8Fb t JOIN tblSubjects j ON j.SubjectId = t.SubjectId
+  SELECT t.SubjectId, j.SubjectCode, j.SubjectName, t.EmployeeId, e.EmployeeName, COUNT(*) NoOfStudents FROM tmpFb t JOIN tblSubjects j ON j.SubjectId = t.SubjectId
     LEFT JOIN tblEmployees e ON e.EmployeeId = t.EmployeeId GROUP BY t.SubjectId, j.SubjectCode, j.SubjectName, t.EmployeeId, e.EmployeeName ORDER BY j.SubjectCode;
-  SELECT t.SubjectId, t.EmployeeId, q.QuestionId, q.Question, ROUND(AVG(g.GradePoints), 2) AvgPoints FROM tmpP8Fb t JOIN tblStudentFeedback s ON s.SerialNo = t.SerialNo
+  SELECT t.SubjectId, t.EmployeeId, q.QuestionId, q.Question, ROUND(AVG(g.GradePoints), 2) AvgPoints FROM tmpFb t JOIN tblStudentFeedback s ON s.SerialNo = t.SerialNo
     JOIN tblFeedbackQuestions q ON q.QuestionId = s.QuestionId JOIN tblGradeList g ON g.GradeId = s.GradeId
     GROUP BY t.SubjectId, t.EmployeeId, q.QuestionId, q.Question ORDER BY t.SubjectId, q.QuestionId;
 END//
@@ -129,11 +129,11 @@ BEGIN
   IF EXISTS (SELECT 1 FROM information_schema.columns WHERE table_schema = DATABASE() AND table_name = LOWER(p_lptable) AND column_name = 'SubjectId') THEN
     SET @p8S = p_subjectid, @p8K = IFNULL(p_sectionid, 1);
     IF EXISTS (SELECT 1 FROM information_schema.columns WHERE table_schema = DATABASE() AND table_name = LOWER(p_lptable) AND column_name = 'SectionId') THEN
-      SET @uspP8Sql = CONCAT('SELECT * FROM `', p_lptable, '` WHERE SubjectId = ? AND SectionId = ?');
-      PREPARE st FROM @uspP8Sql; EXECUTE st USING @p8S, @p8K; DEALLOCATE PREPARE st;
+      SET @uspSql = CONCAT('SELECT * FROM `', p_lptable, '` WHERE SubjectId = ? AND SectionId = ?');
+      PREPARE st FROM @uspSql; EXECUTE st USING @p8S, @p8K; DEALLOCATE PREPARE st;
     ELSE
-      SET @uspP8Sql = CONCAT('SELECT * FROM `', p_lptable, '` WHERE SubjectId = ?');
-      PREPARE st FROM @uspP8Sql; EXECUTE st USING @p8S; DEALLOCATE PREPARE st;
+      SET @uspSql = CONCAT('SELECT * FROM `', p_lptable, '` WHERE SubjectId = ?');
+      PREPARE st FROM @uspSql; EXECUTE st USING @p8S; DEALLOCATE PREPARE st;
     END IF;
   ELSE
     SELECT NULL SubjectId, NULL UnitNo, NULL Topic FROM DUAL WHERE 1 = 0;
@@ -143,11 +143,11 @@ END//
 DROP PROCEDURE IF EXISTS uspgetprevioustimetable//
 CREATE PROCEDURE uspgetprevioustimetable(IN p_courseid INT, IN p_branchid INT, IN p_semesterid INT, IN p_sectionid INT, IN p_academicyear INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Tt;
-  CREATE TEMPORARY TABLE tmpP8Tt AS SELECT SelectionId, DATE_FORMAT(WEF, '%d-%b-%Y') WEF, RoomNo FROM tblTimeTable
+  DROP TEMPORARY TABLE IF EXISTS tmpTt;
+  CREATE TEMPORARY TABLE tmpTt AS SELECT SelectionId, DATE_FORMAT(WEF, '%d-%b-%Y') WEF, RoomNo FROM tblTimeTable
     WHERE BranchId = p_branchid AND SemesterId = p_semesterid AND SectionId = IFNULL(NULLIF(p_sectionid, 0), 1)
       AND IFNULL(WEF, DATE(CreatedDate)) BETWEEN MAKEDATE(p_academicyear, 1) + INTERVAL 5 MONTH AND MAKEDATE(p_academicyear + 1, 1) + INTERVAL 5 MONTH - INTERVAL 1 DAY;
-  SELECT * FROM tmpP8Tt ORDER BY SelectionId;
+  SELECT * FROM tmpTt ORDER BY SelectionId;
   SELECT d.SelectionId, d.DayId, d.Period, d.SubjectId, j.SubjectCode, j.ShortForm, j.SubjectName, d.BatchId FROM tblTimeTableDetails d JOIN tblSubjects j ON j.SubjectId = d.SubjectId
     WHERE d.SelectionId IN (SELECT SelectionId FROM tblTimeTable WHERE BranchId = p_branchid AND SemesterId = p_semesterid AND SectionId = IFNULL(NULLIF(p_sectionid, 0), 1)
       AND IFNULL(WEF, DATE(CreatedDate)) BETWEEN MAKEDATE(p_academicyear, 1) + INTERVAL 5 MONTH AND MAKEDATE(p_academicyear + 1, 1) + INTERVAL 5 MONTH - INTERVAL 1 DAY)
@@ -158,32 +158,32 @@ DROP PROCEDURE IF EXISTS uspgetcollegestrength_previousay//
 CREATE PROCEDURE uspgetcollegestrength_previousay(IN p_academicyear VARCHAR(4), IN p_semesterid INT, IN p_gender CHAR(1), IN p_branchid INT)
 BEGIN
   DECLARE v_AY INT DEFAULT CAST(p_academicyear AS SIGNED);
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Str;
-  CREATE TEMPORARY TABLE tmpP8Str AS
+  DROP TEMPORARY TABLE IF EXISTS tmpPastStrength;
+  CREATE TEMPORARY TABLE tmpPastStrength AS
     SELECT r.StudentId, r.RollNo, r.StudentName, r.BranchId, r.CId, r.Batch, s.Gender, y.YearId, y.YearName, y.YearNo
     FROM (SELECT StudentId, RollNo, StudentName, BranchId, CId, Batch FROM tblRollNumbers UNION ALL SELECT StudentId, RollNo, StudentName, BranchId, CId, Batch FROM tblRollNumbers_alumini) r
       JOIN tblStudents s ON s.StudentId = r.StudentId JOIN tblYears y ON y.CourseId = r.CId AND y.YearNo = v_AY - r.Batch + 1;
   IF p_semesterid IS NULL THEN
     SELECT c.CourseName, b.ShortName Branch, t.YearName, t.Batch, SUM(t.Gender = 'M') Boys, SUM(t.Gender = 'F') Girls, COUNT(*) Total
-      FROM tmpP8Str t JOIN tblCourses c ON c.CourseId = t.CId JOIN tblBranches b ON b.BranchId = t.BranchId
+      FROM tmpPastStrength t JOIN tblCourses c ON c.CourseId = t.CId JOIN tblBranches b ON b.BranchId = t.BranchId
       GROUP BY c.CourseName, b.ShortName, t.YearNo, t.YearName, t.Batch ORDER BY c.CourseName, b.ShortName, t.YearNo;
   ELSE
-    SELECT t.StudentId, t.RollNo, t.StudentName, t.Gender, b.ShortName Branch, t.Batch FROM tmpP8Str t JOIN tblBranches b ON b.BranchId = t.BranchId
+    SELECT t.StudentId, t.RollNo, t.StudentName, t.Gender, b.ShortName Branch, t.Batch FROM tmpPastStrength t JOIN tblBranches b ON b.BranchId = t.BranchId
       WHERE t.YearId = (SELECT YearId FROM tblSemesters WHERE SemesterId = p_semesterid) AND (p_gender IS NULL OR t.Gender = p_gender)
         AND (IFNULL(p_branchid, 0) = 0 OR t.BranchId = p_branchid) ORDER BY t.RollNo;
   END IF;
 END//
 -- an organization / venue by id, or by name (added when new)
-DROP FUNCTION IF EXISTS ufnP8Organization//
-CREATE FUNCTION ufnP8Organization(p_Id INT, p_Name VARCHAR(100)) RETURNS INT MODIFIES SQL DATA
+DROP FUNCTION IF EXISTS ufnOrganization//
+CREATE FUNCTION ufnOrganization(p_Id INT, p_Name VARCHAR(100)) RETURNS INT MODIFIES SQL DATA
 BEGIN
   IF IFNULL(p_Id, 0) > 0 THEN RETURN p_Id; END IF;
   IF IFNULL(TRIM(p_Name), '') = '' THEN RETURN NULL; END IF;
   INSERT IGNORE INTO tblOrganizations (OrganizationName) VALUES (TRIM(p_Name));
   RETURN (SELECT OrganizationId FROM tblOrganizations WHERE OrganizationName = TRIM(p_Name));
 END//
-DROP FUNCTION IF EXISTS ufnP8Venue//
-CREATE FUNCTION ufnP8Venue(p_Id INT, p_Name VARCHAR(100)) RETURNS INT MODIFIES SQL DATA
+DROP FUNCTION IF EXISTS ufnVenue//
+CREATE FUNCTION ufnVenue(p_Id INT, p_Name VARCHAR(100)) RETURNS INT MODIFIES SQL DATA
 BEGIN
   IF IFNULL(p_Id, 0) > 0 THEN RETURN p_Id; END IF;
   IF IFNULL(TRIM(p_Name), '') = '' THEN RETURN NULL; END IF;
@@ -197,11 +197,11 @@ BEGIN
   IF p_mode = 'D' THEN DELETE FROM tblFacultyConferences WHERE SerialNo = p_serialno;
   ELSEIF p_mode = 'I' THEN
     INSERT INTO tblFacultyConferences (FacultyId, Theme, FromDate, ToDate, OrganizedBy, VenueId, Title, ConferenceType)
-      VALUES (p_facultyid, p_theme, fnToDate(p_fromdate), fnToDate(p_todate), ufnP8Organization(p_organizedby, p_organization), ufnP8Venue(p_venueid, p_venue), p_title, p_conferencetype);
+      VALUES (p_facultyid, p_theme, fnToDate(p_fromdate), fnToDate(p_todate), ufnOrganization(p_organizedby, p_organization), ufnVenue(p_venueid, p_venue), p_title, p_conferencetype);
     SET p_serialno = LAST_INSERT_ID();
   ELSE
-    UPDATE tblFacultyConferences SET Theme = p_theme, FromDate = fnToDate(p_fromdate), ToDate = fnToDate(p_todate), OrganizedBy = ufnP8Organization(p_organizedby, p_organization),
-      VenueId = ufnP8Venue(p_venueid, p_venue), Title = p_title, ConferenceType = p_conferencetype WHERE SerialNo = p_serialno;
+    UPDATE tblFacultyConferences SET Theme = p_theme, FromDate = fnToDate(p_fromdate), ToDate = fnToDate(p_todate), OrganizedBy = ufnOrganization(p_organizedby, p_organization),
+      VenueId = ufnVenue(p_venueid, p_venue), Title = p_title, ConferenceType = p_conferencetype WHERE SerialNo = p_serialno;
   END IF;
 END//
 DROP PROCEDURE IF EXISTS uspgetfacultyconferences//
@@ -237,11 +237,11 @@ BEGIN
   IF p_mode = 'D' THEN DELETE FROM tblFacultyWorkshops WHERE SerialNo = p_serialno;
   ELSEIF p_mode = 'I' THEN
     INSERT INTO tblFacultyWorkshops (FacultyId, Theme, FromDate, ToDate, OrganizedBy, VenueId, WorkshopType)
-      VALUES (p_facultyid, p_theme, fnToDate(p_fromdate), fnToDate(p_todate), ufnP8Organization(p_organizedby, p_organization), ufnP8Venue(p_venueid, p_venue), p_workshoptype);
+      VALUES (p_facultyid, p_theme, fnToDate(p_fromdate), fnToDate(p_todate), ufnOrganization(p_organizedby, p_organization), ufnVenue(p_venueid, p_venue), p_workshoptype);
     SET p_serialno = LAST_INSERT_ID();
   ELSE
-    UPDATE tblFacultyWorkshops SET Theme = p_theme, FromDate = fnToDate(p_fromdate), ToDate = fnToDate(p_todate), OrganizedBy = ufnP8Organization(p_organizedby, p_organization),
-      VenueId = ufnP8Venue(p_venueid, p_venue), WorkshopType = p_workshoptype WHERE SerialNo = p_serialno;
+    UPDATE tblFacultyWorkshops SET Theme = p_theme, FromDate = fnToDate(p_fromdate), ToDate = fnToDate(p_todate), OrganizedBy = ufnOrganization(p_organizedby, p_organization),
+      VenueId = ufnVenue(p_venueid, p_venue), WorkshopType = p_workshoptype WHERE SerialNo = p_serialno;
   END IF;
 END//
 DROP PROCEDURE IF EXISTS uspgetfacultyworkshops//

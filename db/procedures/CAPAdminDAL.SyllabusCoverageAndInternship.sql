@@ -102,19 +102,19 @@ END//
 DROP PROCEDURE IF EXISTS uspGetStudentLocations//
 CREATE PROCEDURE uspGetStudentLocations(IN p_StateId INT, IN p_DistId INT, IN p_MandalId INT, IN p_VillId INT, IN p_AType VARCHAR(1), IN p_courseid INT, IN p_batch INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Loc;
-  CREATE TEMPORARY TABLE tmpP8Loc AS
+  DROP TEMPORARY TABLE IF EXISTS tmpLoc;
+  CREATE TEMPORARY TABLE tmpLoc AS
     SELECT s.StudentId, r.RollNo, r.StudentName, c.CourseName, b.ShortName Branch, r.Batch, s.MobileNo,
       IF(IFNULL(p_AType, 'P') = 'P', s.PAStateId, s.ACStateId) StateId, IF(IFNULL(p_AType, 'P') = 'P', s.PADistrictId, s.ACDistrictId) DistId,
       IF(IFNULL(p_AType, 'P') = 'P', s.PAMandalId, s.ACMandalId) MandalId, IF(IFNULL(p_AType, 'P') = 'P', s.PAVillageId, s.ACVillageId) VillId
     FROM tblRollNumbers r JOIN tblStudents s ON s.StudentId = r.StudentId JOIN tblCourses c ON c.CourseId = r.CId JOIN tblBranches b ON b.BranchId = r.BranchId
     WHERE (p_courseid IS NULL OR r.CId = p_courseid) AND (p_batch IS NULL OR r.Batch = p_batch);
-  DELETE FROM tmpP8Loc WHERE (p_StateId IS NOT NULL AND IFNULL(StateId, 0) <> p_StateId) OR (p_DistId IS NOT NULL AND IFNULL(DistId, 0) <> p_DistId)
+  DELETE FROM tmpLoc WHERE (p_StateId IS NOT NULL AND IFNULL(StateId, 0) <> p_StateId) OR (p_DistId IS NOT NULL AND IFNULL(DistId, 0) <> p_DistId)
     OR (p_MandalId IS NOT NULL AND IFNULL(MandalId, 0) <> p_MandalId) OR (p_VillId IS NOT NULL AND IFNULL(VillId, 0) <> p_VillId);
-  SELECT t.*, ls.LocationName State, ld.LocationName District, lm.LocationName Mandal, lv.LocationName Village FROM tmpP8Loc t
+  SELECT t.*, ls.LocationName State, ld.LocationName District, lm.LocationName Mandal, lv.LocationName Village FROM tmpLoc t
     LEFT JOIN tblLocations ls ON ls.LocationId = t.StateId LEFT JOIN tblLocations ld ON ld.LocationId = t.DistId LEFT JOIN tblLocations lm ON lm.LocationId = t.MandalId
     LEFT JOIN tblLocations lv ON lv.LocationId = t.VillId ORDER BY t.RollNo;
-  SELECT t.VillId, l.LocationName Village, COUNT(*) NoOfStudents FROM tmpP8Loc t LEFT JOIN tblLocations l ON l.LocationId = t.VillId GROUP BY t.VillId, l.LocationName ORDER BY l.LocationName;
+  SELECT t.VillId, l.LocationName Village, COUNT(*) NoOfStudents FROM tmpLoc t LEFT JOIN tblLocations l ON l.LocationId = t.VillId GROUP BY t.VillId, l.LocationName ORDER BY l.LocationName;
 END//
 DROP PROCEDURE IF EXISTS uspInsertUpdateLeaveTypes//
 CREATE PROCEDURE uspInsertUpdateLeaveTypes(IN p_Mode CHAR(1), IN p_LId INT, IN p_LName VARCHAR(150), IN p_LSName VARCHAR(10), IN p_HODLimit INT, IN p_LType CHAR(1),
@@ -178,10 +178,10 @@ END//
 DROP PROCEDURE IF EXISTS uspGetIntershipReport//
 CREATE PROCEDURE uspGetIntershipReport(IN p_Batch INT, IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_CompanyId INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP8Int;
-  CREATE TEMPORARY TABLE tmpP8Int AS SELECT SerialNo FROM tblInternships WHERE Batch = p_Batch AND CourseId = p_CourseId AND (p_BranchId IS NULL OR BranchId = p_BranchId)
+  DROP TEMPORARY TABLE IF EXISTS tmpInt;
+  CREATE TEMPORARY TABLE tmpInt AS SELECT SerialNo FROM tblInternships WHERE Batch = p_Batch AND CourseId = p_CourseId AND (p_BranchId IS NULL OR BranchId = p_BranchId)
     AND (p_SemesterId IS NULL OR SemesterId = p_SemesterId) AND (p_CompanyId IS NULL OR CompanyId = p_CompanyId);
-  SELECT i.SerialNo, i.Title, i.Remarks, b.ShortName Branch, m.SemesterName, i.Batch, k.CompanyName FROM tblInternships i JOIN tmpP8Int t ON t.SerialNo = i.SerialNo
+  SELECT i.SerialNo, i.Title, i.Remarks, b.ShortName Branch, m.SemesterName, i.Batch, k.CompanyName FROM tblInternships i JOIN tmpInt t ON t.SerialNo = i.SerialNo
     JOIN tblBranches b ON b.BranchId = i.BranchId JOIN tblSemesters m ON m.SemesterId = i.SemesterId LEFT JOIN tblCompanies k ON k.CompanyId = i.CompanyId ORDER BY b.ShortName, m.SemesterNo, i.Title;
   SELECT d.SerialNo, d.StudentId, COALESCE(r.RollNo, a.RollNo) RollNo, COALESCE(r.StudentName, a.StudentName) StudentName FROM tblInternshipDetails d
     JOIN tblInternships i ON i.SerialNo = d.SerialNo AND i.SerialNo IN (SELECT SerialNo FROM tblInternships WHERE Batch = p_Batch AND CourseId = p_CourseId

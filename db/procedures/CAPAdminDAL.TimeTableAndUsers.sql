@@ -1,36 +1,36 @@
 DELIMITER //
 -- Time table
 -- the timetable of a class in force on a date (NULL: the latest); 0 when none
-DROP FUNCTION IF EXISTS ufnP3TimeTableId//
-CREATE FUNCTION ufnP3TimeTableId(p_BranchId INT, p_SemesterId INT, p_SectionId INT, p_On DATE) RETURNS INT READS SQL DATA
+DROP FUNCTION IF EXISTS ufnTimeTableId//
+CREATE FUNCTION ufnTimeTableId(p_BranchId INT, p_SemesterId INT, p_SectionId INT, p_On DATE) RETURNS INT READS SQL DATA
 BEGIN
   RETURN IFNULL((SELECT SelectionId FROM tblTimeTable WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId
     AND SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId) AND (p_On IS NULL OR WEF IS NULL OR WEF <= p_On)
     ORDER BY WEF IS NULL, WEF DESC, SelectionId DESC LIMIT 1), 0);
 END//
--- a class's periods a day (temporary tmpP3Periods: Period, StartTime, EndTime): as many as its timetable or the period master has;
+-- a class's periods a day (temporary tmpPeriods: Period, StartTime, EndTime): as many as its timetable or the period master has;
 -- the timings are the branch's periods (InsertPeriods) of the semester's year, those kept for no year when the year has none
-DROP PROCEDURE IF EXISTS uspP3Periods//
-CREATE PROCEDURE uspP3Periods(IN p_BranchId INT, IN p_SemesterId INT, IN p_SelectionId INT)
+DROP PROCEDURE IF EXISTS uspPeriods//
+CREATE PROCEDURE uspPeriods(IN p_BranchId INT, IN p_SemesterId INT, IN p_SelectionId INT)
 BEGIN
   DECLARE v_Max INT;
   DECLARE v_Year INT DEFAULT (SELECT YearId FROM tblSemesters WHERE SemesterId = p_SemesterId);
   SELECT GREATEST(IFNULL((SELECT MAX(Period) FROM tblTimeTableDetails WHERE SelectionId = p_SelectionId), 0),
     IFNULL((SELECT MAX(PeriodNo) FROM tblPeriods WHERE BranchId = p_BranchId AND (YearId = v_Year OR YearId IS NULL)), 0)) INTO v_Max;
-  DROP TEMPORARY TABLE IF EXISTS tmpP3Periods;
-  CREATE TEMPORARY TABLE tmpP3Periods (Period INT PRIMARY KEY, StartTime VARCHAR(10) NOT NULL DEFAULT '', EndTime VARCHAR(10) NOT NULL DEFAULT '') ENGINE=MEMORY;
-  INSERT INTO tmpP3Periods (Period) WITH RECURSIVE n (p) AS (SELECT 1 UNION ALL SELECT p + 1 FROM n WHERE p < v_Max) SELECT p FROM n WHERE v_Max > 0;
-  UPDATE tmpP3Periods t JOIN tblPeriods p ON p.PeriodNo = t.Period AND p.BranchId = p_BranchId AND p.YearId IS NULL
+  DROP TEMPORARY TABLE IF EXISTS tmpPeriods;
+  CREATE TEMPORARY TABLE tmpPeriods (Period INT PRIMARY KEY, StartTime VARCHAR(10) NOT NULL DEFAULT '', EndTime VARCHAR(10) NOT NULL DEFAULT '') ENGINE=MEMORY;
+  INSERT INTO tmpPeriods (Period) WITH RECURSIVE n (p) AS (SELECT 1 UNION ALL SELECT p + 1 FROM n WHERE p < v_Max) SELECT p FROM n WHERE v_Max > 0;
+  UPDATE tmpPeriods t JOIN tblPeriods p ON p.PeriodNo = t.Period AND p.BranchId = p_BranchId AND p.YearId IS NULL
     SET t.StartTime = IFNULL(TIME_FORMAT(p.StartTime, '%h:%i %p'), ''), t.EndTime = IFNULL(TIME_FORMAT(p.EndTime, '%h:%i %p'), '');
-  UPDATE tmpP3Periods t JOIN tblPeriods p ON p.PeriodNo = t.Period AND p.BranchId = p_BranchId AND p.YearId = v_Year
+  UPDATE tmpPeriods t JOIN tblPeriods p ON p.PeriodNo = t.Period AND p.BranchId = p_BranchId AND p.YearId = v_Year
     SET t.StartTime = IFNULL(TIME_FORMAT(p.StartTime, '%h:%i %p'), ''), t.EndTime = IFNULL(TIME_FORMAT(p.EndTime, '%h:%i %p'), '');
 END//
 -- the four tables ShowTimeTable draws: periods (Period, StartTime, EndTime), subjects of the class, the timetable's slots, faculty per subject
-DROP PROCEDURE IF EXISTS uspP3ShowTimeTable//
-CREATE PROCEDURE uspP3ShowTimeTable(IN p_SelectionId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT)
+DROP PROCEDURE IF EXISTS uspShowTimeTable//
+CREATE PROCEDURE uspShowTimeTable(IN p_SelectionId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT)
 BEGIN
-  CALL uspP3Periods(p_BranchId, p_SemesterId, p_SelectionId);
-  SELECT Period, StartTime, EndTime FROM tmpP3Periods ORDER BY Period;
+  CALL uspPeriods(p_BranchId, p_SemesterId, p_SelectionId);
+  SELECT Period, StartTime, EndTime FROM tmpPeriods ORDER BY Period;
   SELECT SubjectId, SubjectCode, SubjectName, ShortForm, SubjectType FROM tblSubjects WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId
   ORDER BY IFNULL(DisplayOrder, SubjectId);
   SELECT d.SelectionId, d.DayId, d.Period, d.SubjectId, d.BatchId, s.ShortForm, s.SubjectType FROM tblTimeTableDetails d JOIN tblSubjects s ON s.SubjectId = d.SubjectId
@@ -44,7 +44,7 @@ CREATE PROCEDURE uspInsertTimeTable(INOUT p_SelectionId INT, IN p_CourseId INT, 
 BEGIN
   -- a class keeps its current timetable: its slots are replaced (the rows come next by SqlBulkCopy)
   SET p_Section = IF(IFNULL(p_Section, 0) = 0, 1, p_Section);
-  IF IFNULL(p_SelectionId, 0) = 0 THEN SET p_SelectionId = ufnP3TimeTableId(p_BranchId, p_SemesterId, p_Section, NULL); END IF;
+  IF IFNULL(p_SelectionId, 0) = 0 THEN SET p_SelectionId = ufnTimeTableId(p_BranchId, p_SemesterId, p_Section, NULL); END IF;
   IF p_SelectionId = 0 THEN
     INSERT INTO tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF) VALUES (p_CourseId, p_BranchId, p_SemesterId, p_Section, CURDATE());
     SET p_SelectionId = LAST_INSERT_ID();
@@ -56,7 +56,7 @@ DROP PROCEDURE IF EXISTS uspGetTimeTable//
 CREATE PROCEDURE uspGetTimeTable(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, IN p_DayId INT, IN p_TableName VARCHAR(100), OUT p_SelectionId INT)
 BEGIN
   -- the class's current timetable (a day's slots when DayId is given) and its subjects
-  SET p_SelectionId = NULLIF(ufnP3TimeTableId(p_BranchId, p_SemesterId, p_Section, CURDATE()), 0);
+  SET p_SelectionId = NULLIF(ufnTimeTableId(p_BranchId, p_SemesterId, p_Section, CURDATE()), 0);
   SELECT d.SelectionId, d.DayId, d.Period, d.SubjectId, d.BatchId, s.SubjectName, s.ShortForm, s.SubjectType
   FROM tblTimeTableDetails d JOIN tblSubjects s ON s.SubjectId = d.SubjectId
   WHERE d.SelectionId = p_SelectionId AND (IFNULL(p_DayId, 0) = 0 OR d.DayId = p_DayId) ORDER BY d.DayId, d.Period, d.BatchId;
@@ -69,10 +69,10 @@ BEGIN
   DECLARE v_B, v_S, v_C INT;
   SELECT BranchId, SemesterId, SectionId INTO v_B, v_S, v_C FROM tblRollNumbers WHERE RollNo = p_RollNo;
   IF v_B IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid Roll No'; END IF;
-  CALL uspP3ShowTimeTable(ufnP3TimeTableId(v_B, v_S, v_C, CURDATE()), v_B, v_S, v_C);
+  CALL uspShowTimeTable(ufnTimeTableId(v_B, v_S, v_C, CURDATE()), v_B, v_S, v_C);
   SELECT r.RollNo, r.StudentName, c.CourseName, b.BranchName, m.SemesterName, r.SectionId, DATE_FORMAT(t.WEF, '%d/%m/%Y') WEF, t.RoomNo
   FROM tblRollNumbers r JOIN tblCourses c ON c.CourseId = r.CId JOIN tblBranches b ON b.BranchId = r.BranchId JOIN tblSemesters m ON m.SemesterId = r.SemesterId
-    LEFT JOIN tblTimeTable t ON t.SelectionId = ufnP3TimeTableId(v_B, v_S, v_C, CURDATE())
+    LEFT JOIN tblTimeTable t ON t.SelectionId = ufnTimeTableId(v_B, v_S, v_C, CURDATE())
   WHERE r.RollNo = p_RollNo;
 END//
 DROP PROCEDURE IF EXISTS uspUpdateTimeTable//
@@ -84,10 +84,10 @@ DROP PROCEDURE IF EXISTS uspGetTimeTableDetails//
 CREATE PROCEDURE uspGetTimeTableDetails(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT, INOUT p_WEF VARCHAR(30), INOUT p_roomno VARCHAR(10))
 BEGIN
   -- the timetable in force on WEF (the latest when not given); WEF and room come back
-  DECLARE v_Id INT DEFAULT ufnP3TimeTableId(p_BranchId, p_SemesterId, p_Section, fnToDate(p_WEF));
+  DECLARE v_Id INT DEFAULT ufnTimeTableId(p_BranchId, p_SemesterId, p_Section, fnToDate(p_WEF));
   SELECT DATE_FORMAT(WEF, '%Y-%m-%d'), RoomNo INTO p_WEF, p_roomno FROM tblTimeTable WHERE SelectionId = v_Id;
   IF v_Id = 0 THEN SET p_WEF = NULL, p_roomno = NULL; END IF;
-  CALL uspP3ShowTimeTable(v_Id, p_BranchId, p_SemesterId, p_Section);
+  CALL uspShowTimeTable(v_Id, p_BranchId, p_SemesterId, p_Section);
 END//
 DROP PROCEDURE IF EXISTS uspSaveTimeTable//
 CREATE PROCEDURE uspSaveTimeTable(INOUT p_SerialNo INT, IN p_CourseId INT, IN p_SemesterId INT, IN p_BranchId INT, IN p_Section INT, IN p_WEF VARCHAR(30),
@@ -120,7 +120,7 @@ BEGIN
   SELECT d.DayId, d.Period, d.SubjectId, s.SubjectName, s.ShortForm, d.BatchId, t.BranchId, b.BranchName, b.ShortName BranchShortName, t.SemesterId, m.SemesterName, t.SectionId
   FROM tblTimeTable t JOIN tblTimeTableDetails d ON d.SelectionId = t.SelectionId JOIN tblSubjects s ON s.SubjectId = d.SubjectId
     JOIN tblBranches b ON b.BranchId = t.BranchId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
-  WHERE s.LabId = p_LabId AND t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, CURDATE())
+  WHERE s.LabId = p_LabId AND t.SelectionId = ufnTimeTableId(t.BranchId, t.SemesterId, t.SectionId, CURDATE())
   ORDER BY d.DayId, d.Period, b.BranchName, t.SectionId;
 END//
 DROP PROCEDURE IF EXISTS uspGetDayTimeTable//
@@ -133,7 +133,7 @@ BEGIN
   FROM tblTimeTable t JOIN tblTimeTableDetails d ON d.SelectionId = t.SelectionId JOIN tblSubjects s ON s.SubjectId = d.SubjectId
     JOIN tblBranches b ON b.BranchId = t.BranchId JOIN tblSemesters m ON m.SemesterId = t.SemesterId
   WHERE t.CourseId = p_CourseId AND (IFNULL(p_DayId, 0) = 0 OR d.DayId = p_DayId)
-    AND t.SelectionId = ufnP3TimeTableId(t.BranchId, t.SemesterId, t.SectionId, CURDATE())
+    AND t.SelectionId = ufnTimeTableId(t.BranchId, t.SemesterId, t.SectionId, CURDATE())
   ORDER BY b.BranchName, m.SemesterId, t.SectionId, d.DayId, d.Period;
 END//
 DROP PROCEDURE IF EXISTS uspDeleteTimeTable//
@@ -294,8 +294,8 @@ BEGIN
 END//
 -- Attendance
 -- the base name of a class's attendance tables; the tables are made when missing (Part 1's uspCreateAttendanceTables)
-DROP PROCEDURE IF EXISTS uspP3ClassTable//
-CREATE PROCEDURE uspP3ClassTable(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, OUT p_TableName VARCHAR(50))
+DROP PROCEDURE IF EXISTS uspEnsureClassTable//
+CREATE PROCEDURE uspEnsureClassTable(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, OUT p_TableName VARCHAR(50))
 BEGIN
   SET p_SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId);
   CALL uspGetClassTableName(p_CourseId, p_BranchId, p_SemesterId, p_SectionId, p_TableName);
@@ -303,36 +303,36 @@ BEGIN
     CALL uspCreateAttendanceTables(p_CourseId, p_BranchId, p_SemesterId, p_SectionId);
   END IF;
 END//
--- a class's students now on the rolls (temporary tmpP3Students): lab batch as given (tblBatchesDetails) or else by roll order over the class's
+-- a class's students now on the rolls (temporary tmpStudentsOnRolls): lab batch as given (tblBatchesDetails) or else by roll order over the class's
 -- NoOfBatches; JoinDate when taken back on the rolls
-DROP PROCEDURE IF EXISTS uspP3ClassStudents//
-CREATE PROCEDURE uspP3ClassStudents(IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT)
+DROP PROCEDURE IF EXISTS uspClassStudents//
+CREATE PROCEDURE uspClassStudents(IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT)
 BEGIN
   DECLARE v_N, v_Count INT;
   SET p_SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId);
   SELECT IFNULL(MAX(NoOfBatches), 1) INTO v_N FROM tblLabBatches WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = p_SectionId;
   SELECT COUNT(*) INTO v_Count FROM tblRollNumbers WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId AND SectionId = p_SectionId;
-  DROP TEMPORARY TABLE IF EXISTS tmpP3Students;
-  CREATE TEMPORARY TABLE tmpP3Students (StudentId INT PRIMARY KEY, RollNo VARCHAR(15), StudentName VARCHAR(100), JoinDate DATE NULL, BatchId INT NOT NULL) ENGINE=MEMORY;
-  INSERT INTO tmpP3Students
+  DROP TEMPORARY TABLE IF EXISTS tmpStudentsOnRolls;
+  CREATE TEMPORARY TABLE tmpStudentsOnRolls (StudentId INT PRIMARY KEY, RollNo VARCHAR(15), StudentName VARCHAR(100), JoinDate DATE NULL, BatchId INT NOT NULL) ENGINE=MEMORY;
+  INSERT INTO tmpStudentsOnRolls
   SELECT r.StudentId, r.RollNo, r.StudentName, (SELECT MAX(j.JoinDate) FROM tblRejoinedStudents j WHERE j.StudentId = r.StudentId AND j.JoinedSemesterId = r.SemesterId),
     IFNULL(d.BatchId, CEIL(ROW_NUMBER() OVER (ORDER BY r.RollNo) * GREATEST(v_N, 1) / GREATEST(v_Count, 1)))
   FROM tblRollNumbers r LEFT JOIN tblBatchesDetails d ON d.StudentId = r.StudentId WHERE r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND r.SectionId = p_SectionId;
 END//
--- the periods held in a class between two dates (temporary tmpP3Held: DOA, Period, Val, SubjectId, BatchId 0 whole class) and the
--- students' marks in them (tmpP3Marks: RollNo, DOA, Period, Status); a '-Lab-' period is the lab held then (tblLabsHeld), '-SPZ-' the electives (tblElectiveHeld)
-DROP PROCEDURE IF EXISTS uspP3Slots//
-CREATE PROCEDURE uspP3Slots(IN p_TableName VARCHAR(50), IN p_From DATE, IN p_To DATE, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT)
+-- the periods held in a class between two dates (temporary tmpHeldPeriods: DOA, Period, Val, SubjectId, BatchId 0 whole class) and the
+-- students' marks in them (tmpAttendanceMarks: RollNo, DOA, Period, Status); a '-Lab-' period is the lab held then (tblLabsHeld), '-SPZ-' the electives (tblElectiveHeld)
+DROP PROCEDURE IF EXISTS uspSlots//
+CREATE PROCEDURE uspSlots(IN p_TableName VARCHAR(50), IN p_From DATE, IN p_To DATE, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT)
 BEGIN
   DECLARE v_N, i INT DEFAULT 1;
   DECLARE v_H, v_M TEXT DEFAULT '';
   SET p_SectionId = IF(IFNULL(p_SectionId, 0) = 0, 1, p_SectionId);
   SELECT COUNT(*) INTO v_N FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(CONCAT(p_TableName, '_attendanceperiods'))
     AND COLUMN_NAME REGEXP '^Period[0-9]+$';
-  DROP TEMPORARY TABLE IF EXISTS tmpP3Raw, tmpP3Held, tmpP3Marks;
-  CREATE TEMPORARY TABLE tmpP3Raw (DOA DATE, Period INT, Val VARCHAR(50)) ENGINE=MEMORY;
-  CREATE TEMPORARY TABLE tmpP3Held (DOA DATE, Period INT, Val VARCHAR(50), SubjectId INT NULL, BatchId INT NOT NULL DEFAULT 0) ENGINE=MEMORY;
-  CREATE TEMPORARY TABLE tmpP3Marks (RollNo VARCHAR(15), DOA DATE, Period INT, Status CHAR(1), KEY (DOA, Period)) ENGINE=MEMORY;
+  DROP TEMPORARY TABLE IF EXISTS tmpRaw, tmpHeldPeriods, tmpAttendanceMarks;
+  CREATE TEMPORARY TABLE tmpRaw (DOA DATE, Period INT, Val VARCHAR(50)) ENGINE=MEMORY;
+  CREATE TEMPORARY TABLE tmpHeldPeriods (DOA DATE, Period INT, Val VARCHAR(50), SubjectId INT NULL, BatchId INT NOT NULL DEFAULT 0) ENGINE=MEMORY;
+  CREATE TEMPORARY TABLE tmpAttendanceMarks (RollNo VARCHAR(15), DOA DATE, Period INT, Status CHAR(1), KEY (DOA, Period)) ENGINE=MEMORY;
   IF v_N > 0 THEN
     WHILE i <= v_N DO
       SET v_H = CONCAT(v_H, IF(i > 1, ' UNION ALL ', ''), 'SELECT DOAttendance, ', i, ', Period', i, ' FROM ', p_TableName, '_AttendancePeriods WHERE DOAttendance BETWEEN ''',
@@ -341,27 +341,27 @@ BEGIN
         p_From, ''' AND ''', p_To, ''' AND Period', i, ' IS NOT NULL');
       SET i = i + 1;
     END WHILE;
-    CALL uspExecSql(CONCAT('INSERT INTO tmpP3Raw ', v_H));
-    CALL uspExecSql(CONCAT('INSERT INTO tmpP3Marks ', v_M));
+    CALL uspExecSql(CONCAT('INSERT INTO tmpRaw ', v_H));
+    CALL uspExecSql(CONCAT('INSERT INTO tmpAttendanceMarks ', v_M));
   END IF;
-  INSERT INTO tmpP3Held (DOA, Period, Val, SubjectId, BatchId)
+  INSERT INTO tmpHeldPeriods (DOA, Period, Val, SubjectId, BatchId)
   SELECT h.DOA, h.Period, h.Val, (SELECT MIN(s.SubjectId) FROM tblSubjects s WHERE s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId
       AND (s.ShortForm = h.Val OR s.SubjectCode = h.Val OR CAST(s.SubjectId AS CHAR) = h.Val)), 0
-  FROM tmpP3Raw h WHERE h.Val NOT IN ('-Lab-', '-SPZ-');
-  INSERT INTO tmpP3Held (DOA, Period, Val, SubjectId, BatchId)
+  FROM tmpRaw h WHERE h.Val NOT IN ('-Lab-', '-SPZ-');
+  INSERT INTO tmpHeldPeriods (DOA, Period, Val, SubjectId, BatchId)
   SELECT h.DOA, h.Period, h.Val, l.SubjectId, IF(l.BatchId = 100, 0, l.BatchId)
-  FROM tmpP3Raw h JOIN tblLabsHeld l ON l.DOL = h.DOA AND l.SectionId = p_SectionId AND h.Period BETWEEN l.FromPeriod AND l.ToPeriod
+  FROM tmpRaw h JOIN tblLabsHeld l ON l.DOL = h.DOA AND l.SectionId = p_SectionId AND h.Period BETWEEN l.FromPeriod AND l.ToPeriod
     JOIN tblSubjects s ON s.SubjectId = l.SubjectId AND s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId
   WHERE h.Val = '-Lab-';
-  INSERT INTO tmpP3Held (DOA, Period, Val, SubjectId, BatchId)
+  INSERT INTO tmpHeldPeriods (DOA, Period, Val, SubjectId, BatchId)
   SELECT h.DOA, h.Period, h.Val, e.SubjectId, 0
-  FROM tmpP3Raw h JOIN tblElectiveHeld e ON e.HeldDate = h.DOA AND e.PeriodNo = h.Period AND e.SectionId = p_SectionId
+  FROM tmpRaw h JOIN tblElectiveHeld e ON e.HeldDate = h.DOA AND e.PeriodNo = h.Period AND e.SectionId = p_SectionId
     JOIN tblSubjects s ON s.SubjectId = e.SubjectId AND s.BranchId = p_BranchId AND s.SemesterId = p_SemesterId
   WHERE h.Val = '-SPZ-';
   -- a '-Lab-' or '-SPZ-' period with no lab or elective on record still counts as held for the whole class
-  INSERT INTO tmpP3Held (DOA, Period, Val, SubjectId, BatchId)
-  SELECT h.DOA, h.Period, h.Val, NULL, 0 FROM tmpP3Raw h
-  WHERE h.Val IN ('-Lab-', '-SPZ-') AND NOT EXISTS (SELECT 1 FROM tmpP3Held x WHERE x.DOA = h.DOA AND x.Period = h.Period);
+  INSERT INTO tmpHeldPeriods (DOA, Period, Val, SubjectId, BatchId)
+  SELECT h.DOA, h.Period, h.Val, NULL, 0 FROM tmpRaw h
+  WHERE h.Val IN ('-Lab-', '-SPZ-') AND NOT EXISTS (SELECT 1 FROM tmpHeldPeriods x WHERE x.DOA = h.DOA AND x.Period = h.Period);
 END//
 -- recounts the month of DOA: classes held a subject (_AttendanceHeld) and attended a student and subject (_AttendanceAttend), under the month's SerialNo
 DROP PROCEDURE IF EXISTS uspCalculateClassesHeldAndAttend//
@@ -372,7 +372,7 @@ BEGIN
   DECLARE v_Month CHAR(7);
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date of attendance'; END IF;
   SET v_Month = DATE_FORMAT(v_D, '%m-%Y');
-  CALL uspP3Slots(p_TableName, DATE_SUB(v_D, INTERVAL DAY(v_D) - 1 DAY), LAST_DAY(v_D), p_BranchId, p_SemesterId, p_Section);
+  CALL uspSlots(p_TableName, DATE_SUB(v_D, INTERVAL DAY(v_D) - 1 DAY), LAST_DAY(v_D), p_BranchId, p_SemesterId, p_Section);
   SET @p3Serial = NULL;
   CALL uspExecSql(CONCAT('SELECT MAX(SerialNo) INTO @p3Serial FROM ', p_TableName, '_AttendanceHeld WHERE MonthNYear = ''', v_Month, ''''));
   IF @p3Serial IS NULL THEN
@@ -380,15 +380,15 @@ BEGIN
   END IF;
   CALL uspExecSql(CONCAT('DELETE FROM ', p_TableName, '_AttendanceAttend WHERE SerialNo = ', @p3Serial));
   CALL uspExecSql(CONCAT('DELETE FROM ', p_TableName, '_AttendanceHeld WHERE SerialNo = ', @p3Serial));
-  DROP TEMPORARY TABLE IF EXISTS tmpP3Count;
-  CREATE TEMPORARY TABLE tmpP3Count ENGINE=MEMORY
-    SELECT SubjectId, BatchId, COUNT(DISTINCT DOA, Period) Held FROM tmpP3Held WHERE SubjectId IS NOT NULL GROUP BY SubjectId, BatchId;
+  DROP TEMPORARY TABLE IF EXISTS tmpCount;
+  CREATE TEMPORARY TABLE tmpCount ENGINE=MEMORY
+    SELECT SubjectId, BatchId, COUNT(DISTINCT DOA, Period) Held FROM tmpHeldPeriods WHERE SubjectId IS NOT NULL GROUP BY SubjectId, BatchId;
   CALL uspExecSql(CONCAT('INSERT INTO ', p_TableName, '_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) SELECT ', @p3Serial, ', ''', v_Month,
-    ''', SubjectId, SUM(IF(BatchId = 0, Held, 0)) + MAX(IF(BatchId > 0, Held, 0)) FROM tmpP3Count GROUP BY SubjectId'));
-  CALL uspP3ClassStudents(p_BranchId, p_SemesterId, p_Section);
+    ''', SubjectId, SUM(IF(BatchId = 0, Held, 0)) + MAX(IF(BatchId > 0, Held, 0)) FROM tmpCount GROUP BY SubjectId'));
+  CALL uspClassStudents(p_BranchId, p_SemesterId, p_Section);
   CALL uspExecSql(CONCAT('INSERT INTO ', p_TableName, '_AttendanceAttend (SerialNo, RollNo, SubjectId, ClassesAttended) SELECT ', @p3Serial,
-    ', m.RollNo, h.SubjectId, COUNT(DISTINCT m.DOA, m.Period) FROM tmpP3Marks m LEFT JOIN tmpP3Students st ON st.RollNo = m.RollNo',
-    ' JOIN tmpP3Held h ON h.DOA = m.DOA AND h.Period = m.Period AND (h.BatchId = 0 OR st.BatchId IS NULL OR h.BatchId = st.BatchId)',
+    ', m.RollNo, h.SubjectId, COUNT(DISTINCT m.DOA, m.Period) FROM tmpAttendanceMarks m LEFT JOIN tmpStudentsOnRolls st ON st.RollNo = m.RollNo',
+    ' JOIN tmpHeldPeriods h ON h.DOA = m.DOA AND h.Period = m.Period AND (h.BatchId = 0 OR st.BatchId IS NULL OR h.BatchId = st.BatchId)',
     ' WHERE h.SubjectId IS NOT NULL AND m.Status = ''P'' GROUP BY m.RollNo, h.SubjectId'));
 END//
 DROP PROCEDURE IF EXISTS uspGetStudentDetailsAndPeriods//
@@ -399,14 +399,14 @@ BEGIN
   DECLARE v_D DATE DEFAULT fnToDate(p_DOA);
   DECLARE v_Id INT;
   SET p_Section = IF(IFNULL(p_Section, 0) = 0, 1, p_Section);
-  CALL uspP3ClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
-  SET v_Id = ufnP3TimeTableId(p_BranchId, p_SemesterId, p_Section, v_D);
+  CALL uspEnsureClassTable(p_CourseId, p_BranchId, p_SemesterId, p_Section, p_TableName);
+  SET v_Id = ufnTimeTableId(p_BranchId, p_SemesterId, p_Section, v_D);
   SELECT COUNT(*) INTO p_NoOfPeriods FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE()
     AND TABLE_NAME = LOWER(CONCAT(p_TableName, '_attendanceperiods')) AND COLUMN_NAME REGEXP '^Period[0-9]+$';
-  CALL uspP3Periods(p_BranchId, p_SemesterId, v_Id);
-  SET p_NoOfPeriods = LEAST(p_NoOfPeriods, IFNULL(NULLIF((SELECT MAX(Period) FROM tmpP3Periods), 0), p_NoOfPeriods));
-  CALL uspP3ClassStudents(p_BranchId, p_SemesterId, p_Section);
-  SELECT StudentId, RollNo, StudentName, BatchId FROM tmpP3Students ORDER BY RollNo;
+  CALL uspPeriods(p_BranchId, p_SemesterId, v_Id);
+  SET p_NoOfPeriods = LEAST(p_NoOfPeriods, IFNULL(NULLIF((SELECT MAX(Period) FROM tmpPeriods), 0), p_NoOfPeriods));
+  CALL uspClassStudents(p_BranchId, p_SemesterId, p_Section);
+  SELECT StudentId, RollNo, StudentName, BatchId FROM tmpStudentsOnRolls ORDER BY RollNo;
   SELECT d.Period, d.SubjectId, s.ShortForm, s.SubjectName, s.SubjectType, d.BatchId FROM tblTimeTableDetails d JOIN tblSubjects s ON s.SubjectId = d.SubjectId
   WHERE d.SelectionId = v_Id AND d.DayId = IFNULL(NULLIF(p_DayId, 0), WEEKDAY(v_D) + 1) ORDER BY d.Period, d.BatchId;
   CALL uspExecSql(CONCAT('SELECT * FROM ', p_TableName, '_AttendancePeriods WHERE DOAttendance = ''', v_D, ''''));

@@ -79,15 +79,15 @@ BEGIN
 END//
 -- due dates of tblFeesDues kept as yyyy-mm-dd text whatever form they are written in; when one SET moves DueDate and sets Permission=DueDate
 -- (UpdateStudentFees), Permission keeps the earlier due date, as SQL Server's SET reads the row as it was
-DROP TRIGGER IF EXISTS trgP1FeesDuesInsert//
-CREATE TRIGGER trgP1FeesDuesInsert BEFORE INSERT ON tblFeesDues FOR EACH ROW
+DROP TRIGGER IF EXISTS trgFeesDuesInsert//
+CREATE TRIGGER trgFeesDuesInsert BEFORE INSERT ON tblFeesDues FOR EACH ROW
 b: BEGIN
   IF @capRestoring IS NOT NULL THEN LEAVE b; END IF;
   SET NEW.DueDate = IFNULL(DATE_FORMAT(fnToDate(NEW.DueDate), '%Y-%m-%d'), NULLIF(NEW.DueDate, '')),
     NEW.Permission = IFNULL(DATE_FORMAT(fnToDate(NEW.Permission), '%Y-%m-%d'), NULLIF(NEW.Permission, ''));
 END//
-DROP TRIGGER IF EXISTS trgP1FeesDuesUpdate//
-CREATE TRIGGER trgP1FeesDuesUpdate BEFORE UPDATE ON tblFeesDues FOR EACH ROW
+DROP TRIGGER IF EXISTS trgFeesDuesUpdate//
+CREATE TRIGGER trgFeesDuesUpdate BEFORE UPDATE ON tblFeesDues FOR EACH ROW
 b: BEGIN
   IF @capRestoring IS NOT NULL THEN LEAVE b; END IF;
   SET NEW.DueDate = IFNULL(DATE_FORMAT(fnToDate(NEW.DueDate), '%Y-%m-%d'), NULLIF(NEW.DueDate, '')),

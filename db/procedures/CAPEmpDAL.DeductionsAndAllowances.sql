@@ -102,9 +102,9 @@ CREATE PROCEDURE uspInsertUpdateLoan(IN p_LoanId INT, IN p_EmployeeId INT, IN p_
 BEGIN
   IF IFNULL(p_LoanId, 0) = 0 THEN
     INSERT INTO tblLoans (EmployeeId, LoanAmount, InterestRate, LoanDate, LoanPurpose, EMI, RecoveryFrom, NoOfEMIs)
-      VALUES (p_EmployeeId, p_LoanAmount, IFNULL(p_InterestRate, 0), ufnP9Date(p_LoanDate), p_LoanPurpose, IFNULL(p_EMI, 0), p_RecoveryFrom, IFNULL(p_NoOfEMIs, 0));
+      VALUES (p_EmployeeId, p_LoanAmount, IFNULL(p_InterestRate, 0), ufnLenientDate(p_LoanDate), p_LoanPurpose, IFNULL(p_EMI, 0), p_RecoveryFrom, IFNULL(p_NoOfEMIs, 0));
   ELSE
-    UPDATE tblLoans SET EmployeeId = p_EmployeeId, LoanAmount = p_LoanAmount, InterestRate = IFNULL(p_InterestRate, 0), LoanDate = ufnP9Date(p_LoanDate),
+    UPDATE tblLoans SET EmployeeId = p_EmployeeId, LoanAmount = p_LoanAmount, InterestRate = IFNULL(p_InterestRate, 0), LoanDate = ufnLenientDate(p_LoanDate),
       LoanPurpose = p_LoanPurpose, EMI = IFNULL(p_EMI, 0), RecoveryFrom = p_RecoveryFrom, NoOfEMIs = IFNULL(p_NoOfEMIs, 0) WHERE LoanId = p_LoanId;
   END IF;
 END//
@@ -182,8 +182,8 @@ DROP PROCEDURE IF EXISTS uspInsertUpdateEmployeeLeave//
 CREATE PROCEDURE uspInsertUpdateEmployeeLeave(IN p_LeaveId INT, IN p_EmployeeId INT, IN p_LeaveType CHAR(1), IN p_LeaveFrom VARCHAR(11), IN p_LeaveTo VARCHAR(11),
   IN p_PermissionDate VARCHAR(11), IN p_PermissionTime INT, IN p_HalfDayOn VARCHAR(11))
 BEGIN
-  DECLARE v_From DATE DEFAULT ufnP9Date(p_LeaveFrom);
-  DECLARE v_To DATE DEFAULT IFNULL(ufnP9Date(p_LeaveTo), ufnP9Date(p_LeaveFrom));
+  DECLARE v_From DATE DEFAULT ufnLenientDate(p_LeaveFrom);
+  DECLARE v_To DATE DEFAULT IFNULL(ufnLenientDate(p_LeaveTo), ufnLenientDate(p_LeaveFrom));
   IF p_LeaveType <> 'P' AND (v_From IS NULL OR v_To < v_From) THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid leave dates';
   END IF;
@@ -193,11 +193,11 @@ BEGIN
   END IF;
   IF IFNULL(p_LeaveId, 0) = 0 THEN
     INSERT INTO tblEmployeeLeaves (EmployeeId, LeaveType, LeaveFrom, LeaveTo, PermissionDate, PermissionTime, HalfDayOn)
-      VALUES (p_EmployeeId, p_LeaveType, IF(p_LeaveType = 'P', NULL, v_From), IF(p_LeaveType = 'P', NULL, v_To), IF(p_LeaveType = 'P', ufnP9Date(p_PermissionDate), NULL),
+      VALUES (p_EmployeeId, p_LeaveType, IF(p_LeaveType = 'P', NULL, v_From), IF(p_LeaveType = 'P', NULL, v_To), IF(p_LeaveType = 'P', ufnLenientDate(p_PermissionDate), NULL),
         IF(p_LeaveType = 'P', p_PermissionTime, NULL), NULLIF(p_HalfDayOn, ''));
   ELSE
     UPDATE tblEmployeeLeaves SET LeaveType = p_LeaveType, LeaveFrom = IF(p_LeaveType = 'P', NULL, v_From), LeaveTo = IF(p_LeaveType = 'P', NULL, v_To),
-      PermissionDate = IF(p_LeaveType = 'P', ufnP9Date(p_PermissionDate), NULL), PermissionTime = IF(p_LeaveType = 'P', p_PermissionTime, NULL),
+      PermissionDate = IF(p_LeaveType = 'P', ufnLenientDate(p_PermissionDate), NULL), PermissionTime = IF(p_LeaveType = 'P', p_PermissionTime, NULL),
       HalfDayOn = NULLIF(p_HalfDayOn, '') WHERE LeaveId = p_LeaveId AND EmployeeId = p_EmployeeId;
   END IF;
 END//
@@ -270,7 +270,7 @@ BEGIN
     INSERT INTO Checkinout (USERID, CHECKTIME, CHECKTYPE)
       SELECT v_Id, NOW(), IF(EXISTS (SELECT 1 FROM Checkinout WHERE USERID = v_Id AND DATE(CHECKTIME) = CURDATE()), 'O', 'I');
   ELSE
-    SET v_Time = ufnP9DateTime(p_CheckTime);
+    SET v_Time = ufnDateTime(p_CheckTime);
     IF v_Time IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid attendance time'; END IF;
     INSERT INTO Checkinout (USERID, CHECKTIME, CHECKTYPE) VALUES (p_EmployeeId, v_Time, IFNULL(p_CheckType, 'I'))
       ON DUPLICATE KEY UPDATE CHECKTYPE = VALUES(CHECKTYPE);

@@ -1,7 +1,7 @@
 DELIMITER //
 -- days a lending is overdue on a day (Sundays left out when the settings say so)
-DROP FUNCTION IF EXISTS ufnP9LibFineDays//
-CREATE FUNCTION ufnP9LibFineDays(p_IssueId INT, p_Date DATE) RETURNS INT READS SQL DATA
+DROP FUNCTION IF EXISTS ufnLibFineDays//
+CREATE FUNCTION ufnLibFineDays(p_IssueId INT, p_Date DATE) RETURNS INT READS SQL DATA
 BEGIN
   DECLARE v_Due DATE;
   DECLARE d, k INT;
@@ -14,10 +14,10 @@ BEGIN
   RETURN d;
 END//
 -- the fine on a lending returned on a day: book bank and welfare books by the day, others by the three slabs; staff pay none
-DROP FUNCTION IF EXISTS ufnP9LibFine//
-CREATE FUNCTION ufnP9LibFine(p_IssueId INT, p_Date DATE) RETURNS DECIMAL(18,2) READS SQL DATA
+DROP FUNCTION IF EXISTS ufnLibFine//
+CREATE FUNCTION ufnLibFine(p_IssueId INT, p_Date DATE) RETURNS DECIMAL(18,2) READS SQL DATA
 BEGIN
-  DECLARE d INT DEFAULT ufnP9LibFineDays(p_IssueId, p_Date);
+  DECLARE d INT DEFAULT ufnLibFineDays(p_IssueId, p_Date);
   DECLARE v_Cat CHAR(1);
   DECLARE v_Student INT;
   SELECT Category, StudentId INTO v_Cat, v_Student FROM tblLibraryIssues WHERE IssueId = p_IssueId;
@@ -27,8 +27,8 @@ BEGIN
       + GREATEST(d - GREATEST(FinePeriod2, FinePeriod1), 0) * Period3Fine END FROM tblLibraryFineSettings WHERE Id = 1);
 END//
 -- a lending's period in days: book bank / welfare categories, staff by teaching or not, students the general period
-DROP FUNCTION IF EXISTS ufnP9LendingDays//
-CREATE FUNCTION ufnP9LendingDays(p_Category CHAR(1), p_EmployeeId INT) RETURNS INT READS SQL DATA
+DROP FUNCTION IF EXISTS ufnLendingDays//
+CREATE FUNCTION ufnLendingDays(p_Category CHAR(1), p_EmployeeId INT) RETURNS INT READS SQL DATA
 BEGIN
   RETURN (SELECT CASE WHEN p_EmployeeId IS NOT NULL THEN IF((SELECT EmployeeType FROM tblEmployees WHERE EmployeeId = p_EmployeeId) = 'T', TSLPeriod, NTSLPeriod)
     WHEN p_Category = 'B' THEN BBLendingPeriod WHEN p_Category = 'W' THEN SWLendingPeriod ELSE LendingPeriod END FROM tblLibraryFineSettings WHERE Id = 1);
@@ -73,7 +73,7 @@ CREATE PROCEDURE uspLibraryIssuesDueList()
 BEGIN
   SELECT i.IssueId, i.AccNo, t.Title, IF(i.StudentId IS NULL, 'E', 'S') IssueTo, IFNULL(r.RollNo, e.EmployeeCode) RollNo, IFNULL(r.StudentName, e.EmployeeName) Name,
     r.BranchId, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate, DATEDIFF(CURDATE(), i.DueDate) OverdueDays,
-    ufnP9LibFine(i.IssueId, CURDATE()) FineAmount, IFNULL(e.CellPhone, '') Phone
+    ufnLibFine(i.IssueId, CURDATE()) FineAmount, IFNULL(e.CellPhone, '') Phone
   FROM tblLibraryIssues i JOIN tblLibraryAccNumbers a ON a.AccNo = i.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
     LEFT JOIN tblRollNumbers r ON r.StudentId = i.StudentId LEFT JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId
   WHERE i.Status = 'I' AND i.DueDate < CURDATE() ORDER BY i.DueDate, Name;
@@ -91,7 +91,7 @@ BEGIN
   FROM tblLibraryReturns x JOIN tblLibraryAccNumbers a ON a.AccNo = x.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
   WHERE x.StudentId = v_Id AND IFNULL(x.FinePayable, x.FineAmount) > x.PaidAmount ORDER BY x.DOR;
   SELECT SerialNo ReceiptNo, DATE_FORMAT(DOP, '%d-%b-%Y') DOP, Amount, Remarks FROM tblLibraryFinePayments WHERE StudentId = v_Id ORDER BY SerialNo;
-  SELECT i.IssueId, i.AccNo, t.Title, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate, ufnP9LibFine(i.IssueId, CURDATE()) FineAmount
+  SELECT i.IssueId, i.AccNo, t.Title, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate, ufnLibFine(i.IssueId, CURDATE()) FineAmount
   FROM tblLibraryIssues i JOIN tblLibraryAccNumbers a ON a.AccNo = i.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
   WHERE i.StudentId = v_Id AND i.Status = 'I' ORDER BY i.DOI;
 END//
@@ -103,7 +103,7 @@ BEGIN
   DECLARE v_Ret INT;
   DECLARE v_Due DECIMAL(18,2);
   IF IFNULL(p_Amount, 0) <= 0 THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Amount must be more than zero'; END IF;
-  INSERT INTO tblLibraryFinePayments (StudentId, DOP, Amount, Remarks, UserId) VALUES (p_StudentId, IFNULL(ufnP9Date(p_DOP), CURDATE()), p_Amount, p_Remarks, p_userid);
+  INSERT INTO tblLibraryFinePayments (StudentId, DOP, Amount, Remarks, UserId) VALUES (p_StudentId, IFNULL(ufnLenientDate(p_DOP), CURDATE()), p_Amount, p_Remarks, p_userid);
   SET p_SerialNo = LAST_INSERT_ID();
   pay: LOOP
     SET v_Ret = NULL;
@@ -207,7 +207,7 @@ BEGIN
   IF v_Sl > 0 THEN
     UPDATE tblLibraryBooks SET ClassNo = p_ClassNo, TitleId = v_Title, AuthorId = v_Author, Publisher = v_Pub, Edition = p_Edition, Volume = p_Volume, Year = p_Year,
       SupplierId = NULLIF(p_SupplierId, 0), ISBN = p_ISBN, Cost = p_Cost, RackNo = p_RackNo, SubRackNo = p_SubRackNo, Category = p_Category, Type = IFNULL(p_Type, Type),
-      Remarks = p_Remarks, DepartmentId = NULLIF(p_DepartmentId, 0), InvoiceNo = p_InvoiceNo, InvoiceDate = ufnP9Date(p_InvoiceDate), NoOfPages = p_NoOfPages,
+      Remarks = p_Remarks, DepartmentId = NULLIF(p_DepartmentId, 0), InvoiceNo = p_InvoiceNo, InvoiceDate = ufnLenientDate(p_InvoiceDate), NoOfPages = p_NoOfPages,
       Discount = p_Discount, SizeAndBindingType = p_SizeAndBindingType, Language = p_Language, SubjectId = NULLIF(p_SubjectId, 0), BookType = p_BookType,
       CourseId = NULLIF(p_CourseId, 0), EncloseType = p_EncloseType, NoOfEncloseItems = p_NoOfEncloseItems, Currency = p_Currency, CallNo = p_CallNo,
       StrAuthorIds = p_StrAuthorIds, StrAuthorNames = p_StrAuthorNames, StrDeptIds = p_StrDeptIds, PlaceId = v_Place
@@ -221,7 +221,7 @@ BEGIN
       DepartmentId, InvoiceNo, InvoiceDate, NoOfPages, Discount, SizeAndBindingType, Language, SubjectId, BookType, CourseId, EncloseType, NoOfEncloseItems,
       Currency, CallNo, StrAuthorIds, StrAuthorNames, StrDeptIds, PlaceId)
     VALUES (p_ClassNo, v_Title, v_Author, v_Pub, p_Edition, p_Volume, p_Year, NULLIF(p_SupplierId, 0), p_ISBN, p_Cost, p_RackNo, p_SubRackNo, p_Category, p_Type, p_Remarks,
-      NULLIF(p_DepartmentId, 0), p_InvoiceNo, ufnP9Date(p_InvoiceDate), p_NoOfPages, p_Discount, p_SizeAndBindingType, p_Language, NULLIF(p_SubjectId, 0), p_BookType,
+      NULLIF(p_DepartmentId, 0), p_InvoiceNo, ufnLenientDate(p_InvoiceDate), p_NoOfPages, p_Discount, p_SizeAndBindingType, p_Language, NULLIF(p_SubjectId, 0), p_BookType,
       NULLIF(p_CourseId, 0), p_EncloseType, p_NoOfEncloseItems, p_Currency, p_CallNo, p_StrAuthorIds, p_StrAuthorNames, p_StrDeptIds, v_Place);
     SET v_Sl = LAST_INSERT_ID();
     SET n = i + n;

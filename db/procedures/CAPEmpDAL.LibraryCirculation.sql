@@ -9,12 +9,12 @@ BEGIN
     INSERT INTO tblJournals (SubRefNo, JournalId, DepartmentId, EntryType, Coverage, NoOfCopies, Publisher, Supplier, Periodicity, JournalDate, Volume, SerialNo,
       ReceivedBy, ReceivedDate, Cost, Accessories, NoOfAccessories, Currency)
     VALUES (NULLIF(p_SubRefNo, 0), p_JournalId, NULLIF(p_DepartmentId, 0), p_EntryType, p_Coverage, IFNULL(p_NoOfCopies, 1), NULLIF(p_Publisher, 0), NULLIF(p_Supplier, 0),
-      NULLIF(p_Periodicity, 0), ufnP9Date(p_JournalDate), p_Volume, p_SerialNo, p_ReceivedBy, IFNULL(ufnP9Date(p_ReceivedDate), CURDATE()), p_Cost, p_Accessories,
+      NULLIF(p_Periodicity, 0), ufnLenientDate(p_JournalDate), p_Volume, p_SerialNo, p_ReceivedBy, IFNULL(ufnLenientDate(p_ReceivedDate), CURDATE()), p_Cost, p_Accessories,
       p_NoOfAccessories, p_Currency);
   ELSE
     UPDATE tblJournals SET SubRefNo = NULLIF(p_SubRefNo, 0), JournalId = p_JournalId, DepartmentId = NULLIF(p_DepartmentId, 0), EntryType = p_EntryType, Coverage = p_Coverage,
       NoOfCopies = IFNULL(p_NoOfCopies, 1), Publisher = NULLIF(p_Publisher, 0), Supplier = NULLIF(p_Supplier, 0), Periodicity = NULLIF(p_Periodicity, 0),
-      JournalDate = ufnP9Date(p_JournalDate), Volume = p_Volume, SerialNo = p_SerialNo, ReceivedBy = p_ReceivedBy, ReceivedDate = IFNULL(ufnP9Date(p_ReceivedDate), ReceivedDate),
+      JournalDate = ufnLenientDate(p_JournalDate), Volume = p_Volume, SerialNo = p_SerialNo, ReceivedBy = p_ReceivedBy, ReceivedDate = IFNULL(ufnLenientDate(p_ReceivedDate), ReceivedDate),
       Cost = p_Cost, Accessories = p_Accessories, NoOfAccessories = p_NoOfAccessories, Currency = p_Currency WHERE SlNo = p_SlNo;
   END IF;
 END//
@@ -25,7 +25,7 @@ CREATE PROCEDURE uspUpdateJournal(IN p_mode CHAR(1), IN p_SlNo INT, IN p_Volume 
 BEGIN
   IF p_mode = 'D' THEN DELETE FROM tblJournals WHERE SlNo = p_SlNo;
   ELSE
-    UPDATE tblJournals SET Volume = p_Volume, SerialNo = p_SerialNo, JournalDate = ufnP9Date(p_JournalDate), ReceivedDate = IFNULL(ufnP9Date(p_InsertedDate), ReceivedDate),
+    UPDATE tblJournals SET Volume = p_Volume, SerialNo = p_SerialNo, JournalDate = ufnLenientDate(p_JournalDate), ReceivedDate = IFNULL(ufnLenientDate(p_InsertedDate), ReceivedDate),
       Accessories = IFNULL(p_Accessories, Accessories), NoOfAccessories = IFNULL(p_NoOfAcc, NoOfAccessories) WHERE SlNo = p_SlNo;
   END IF;
 END//
@@ -54,7 +54,7 @@ BEGIN
   FROM tblRollNumbers r JOIN tblStudents st ON st.StudentId = r.StudentId JOIN tblBranches b ON b.BranchId = r.BranchId LEFT JOIN tblSemesters s ON s.SemesterId = r.SemesterId
   WHERE r.StudentId = v_Id;
   SELECT i.IssueId, i.AccNo, t.Title, IFNULL(k.StrAuthorNames, au.AuthorName) Author, i.Category, i.IssueType, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI,
-    DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate, i.Renewals, ufnP9LibFineDays(i.IssueId, CURDATE()) FineDays, ufnP9LibFine(i.IssueId, CURDATE()) FineAmount
+    DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate, i.Renewals, ufnLibFineDays(i.IssueId, CURDATE()) FineDays, ufnLibFine(i.IssueId, CURDATE()) FineAmount
   FROM tblLibraryIssues i JOIN tblLibraryAccNumbers a ON a.AccNo = i.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
     LEFT JOIN tblLibraryBookAuthor au ON au.AuthorId = k.AuthorId
   WHERE i.StudentId = v_Id AND i.Status = 'I' ORDER BY i.DOI;
@@ -76,7 +76,7 @@ BEGIN
   DECLARE v_Acc VARCHAR(10);
   DECLARE v_Type CHAR(1);
   DECLARE v_Cat CHAR(1) DEFAULT IFNULL(p_Category, 'G');
-  DECLARE v_DOI DATE DEFAULT IFNULL(ufnP9Date(p_DOI), CURDATE());
+  DECLARE v_DOI DATE DEFAULT IFNULL(ufnLenientDate(p_DOI), CURDATE());
   DECLARE v_Emp INT DEFAULT IF(p_StudentId IS NULL, p_EmployeeId, NULL);
   DECLARE v_Due DATE;
   DECLARE v_Limit, v_Used INT;
@@ -110,8 +110,8 @@ BEGIN
         END IF;
         IF v_Type = 'I' THEN SET v_New = v_New + 1; END IF;
       ELSE
-        SET v_Due = ufnP9Date(TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(IFNULL(p_StrDueDate, ''), ',', n), ',', -1)));
-        IF v_Due IS NULL THEN SET v_Due = DATE_ADD(v_DOI, INTERVAL IF(v_Type = 'R', 1, ufnP9LendingDays(v_Cat, v_Emp)) DAY); END IF;
+        SET v_Due = ufnLenientDate(TRIM(SUBSTRING_INDEX(SUBSTRING_INDEX(IFNULL(p_StrDueDate, ''), ',', n), ',', -1)));
+        IF v_Due IS NULL THEN SET v_Due = DATE_ADD(v_DOI, INTERVAL IF(v_Type = 'R', 1, ufnLendingDays(v_Cat, v_Emp)) DAY); END IF;
         INSERT INTO tblLibraryIssues (AccNo, StudentId, EmployeeId, Category, IssueType, DOI, DueDate, IssuedBy)
           VALUES (v_Acc, p_StudentId, v_Emp, v_Cat, v_Type, v_DOI, v_Due, NULLIF(p_IssuedBy, 0));
         UPDATE tblLibraryAccNumbers SET IssueStatus = 'Y' WHERE AccNo = v_Acc;
@@ -146,7 +146,7 @@ BEGIN
   IF IFNULL(p_IssueId, 0) > 0 THEN
     SELECT i.IssueId, i.AccNo, t.Title, IF(i.StudentId IS NULL, 'E', 'S') IssueTo, IFNULL(i.StudentId, i.EmployeeId) Id, IFNULL(r.RollNo, e.EmployeeCode) RollNo,
       IFNULL(r.StudentName, e.EmployeeName) Name, i.Category, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate, i.Renewals,
-      ufnP9LibFineDays(i.IssueId, CURDATE()) FineDays, ufnP9LibFine(i.IssueId, CURDATE()) FineAmount, i.Status
+      ufnLibFineDays(i.IssueId, CURDATE()) FineDays, ufnLibFine(i.IssueId, CURDATE()) FineAmount, i.Status
     FROM tblLibraryIssues i JOIN tblLibraryAccNumbers a ON a.AccNo = i.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
       LEFT JOIN tblRollNumbers r ON r.StudentId = i.StudentId LEFT JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId
     WHERE i.IssueId = p_IssueId AND (p_StudentType IS NULL OR (p_StudentType = 'S') = (i.StudentId IS NOT NULL));
@@ -157,7 +157,7 @@ BEGIN
     WHERE a.AccNo = p_AccNo;
     SELECT i.IssueId, i.AccNo, IF(i.StudentId IS NULL, 'E', 'S') IssueTo, IFNULL(i.StudentId, i.EmployeeId) Id, IFNULL(r.RollNo, e.EmployeeCode) RollNo,
       IFNULL(r.StudentName, e.EmployeeName) Name, b.BranchName, i.Category, i.IssueType, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate,
-      i.Renewals, ufnP9LibFineDays(i.IssueId, CURDATE()) FineDays, ufnP9LibFine(i.IssueId, CURDATE()) FineAmount
+      i.Renewals, ufnLibFineDays(i.IssueId, CURDATE()) FineDays, ufnLibFine(i.IssueId, CURDATE()) FineAmount
     FROM tblLibraryIssues i LEFT JOIN tblRollNumbers r ON r.StudentId = i.StudentId LEFT JOIN tblBranches b ON b.BranchId = r.BranchId
       LEFT JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId
     WHERE i.AccNo = p_AccNo AND i.Status = 'I';
@@ -174,10 +174,10 @@ END//
 DROP PROCEDURE IF EXISTS uspGetIssueBooks//
 CREATE PROCEDURE uspGetIssueBooks(IN p_StrAccNo VARCHAR(100), IN p_ReturnDate VARCHAR(11))
 BEGIN
-  DECLARE v_Date DATE DEFAULT IFNULL(ufnP9Date(p_ReturnDate), CURDATE());
+  DECLARE v_Date DATE DEFAULT IFNULL(ufnLenientDate(p_ReturnDate), CURDATE());
   SELECT i.IssueId, i.AccNo, t.Title, IF(i.StudentId IS NULL, 'E', 'S') IssueTo, IFNULL(i.StudentId, i.EmployeeId) Id, IFNULL(r.RollNo, e.EmployeeCode) RollNo,
     IFNULL(r.StudentName, e.EmployeeName) Name, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate,
-    ufnP9LibFineDays(i.IssueId, v_Date) FineDays, ufnP9LibFine(i.IssueId, v_Date) FineAmount
+    ufnLibFineDays(i.IssueId, v_Date) FineDays, ufnLibFine(i.IssueId, v_Date) FineAmount
   FROM tblLibraryIssues i JOIN tblLibraryAccNumbers a ON a.AccNo = i.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
     LEFT JOIN tblRollNumbers r ON r.StudentId = i.StudentId LEFT JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId
   WHERE i.Status = 'I' AND FIND_IN_SET(i.AccNo, REPLACE(p_StrAccNo, ' ', '')) > 0 ORDER BY i.AccNo;
@@ -185,8 +185,8 @@ END//
 DROP PROCEDURE IF EXISTS uspGetLibraryFine//
 CREATE PROCEDURE uspGetLibraryFine(IN p_StudentId INT, IN p_IssueId INT, IN p_ReturnDate DATETIME, OUT p_FineAmount DOUBLE, OUT p_FineDays INT)
 BEGIN
-  SET p_FineDays = ufnP9LibFineDays(p_IssueId, IFNULL(DATE(p_ReturnDate), CURDATE()));
-  SET p_FineAmount = ufnP9LibFine(p_IssueId, IFNULL(DATE(p_ReturnDate), CURDATE()));
+  SET p_FineDays = ufnLibFineDays(p_IssueId, IFNULL(DATE(p_ReturnDate), CURDATE()));
+  SET p_FineAmount = ufnLibFine(p_IssueId, IFNULL(DATE(p_ReturnDate), CURDATE()));
 END//
 -- a copy comes back: its lending now (by IssueId, else by AccNo) is closed with the fine charged and paid; DOR defaults to today
 DROP PROCEDURE IF EXISTS uspInsertBookReturn//
@@ -200,7 +200,7 @@ BEGIN
   IF v_Issue IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Book is not issued'; END IF;
   UPDATE tblLibraryIssues SET Status = 'R' WHERE IssueId = v_Issue;
   INSERT INTO tblLibraryReturns (IssueId, AccNo, StudentId, EmployeeId, DOI, DOR, FineAmount, PaidAmount, UserId)
-    SELECT i.IssueId, i.AccNo, i.StudentId, i.EmployeeId, i.DOI, IFNULL(ufnP9Date(p_DOR), CURDATE()), IFNULL(p_FineAmount, 0), IFNULL(p_PaidAmount, 0), NULLIF(p_UserId, 0)
+    SELECT i.IssueId, i.AccNo, i.StudentId, i.EmployeeId, i.DOI, IFNULL(ufnLenientDate(p_DOR), CURDATE()), IFNULL(p_FineAmount, 0), IFNULL(p_PaidAmount, 0), NULLIF(p_UserId, 0)
     FROM tblLibraryIssues i WHERE i.IssueId = v_Issue;
   UPDATE tblLibraryAccNumbers SET IssueStatus = 'N' WHERE AccNo = v_Acc AND BookStatus = 'A';
 END//
@@ -214,14 +214,14 @@ END//
 DROP PROCEDURE IF EXISTS uspInsertBookRenewal//
 CREATE PROCEDURE uspInsertBookRenewal(IN p_IssueId INT, IN p_FineAmount DOUBLE, IN p_RenewalDate VARCHAR(11), IN p_FinePaid DOUBLE, IN p_userid INT)
 BEGIN
-  DECLARE v_Date DATE DEFAULT IFNULL(ufnP9Date(p_RenewalDate), CURDATE());
+  DECLARE v_Date DATE DEFAULT IFNULL(ufnLenientDate(p_RenewalDate), CURDATE());
   IF NOT EXISTS (SELECT 1 FROM tblLibraryIssues WHERE IssueId = p_IssueId AND Status = 'I') THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Book is not issued'; END IF;
   IF (SELECT i.Renewals FROM tblLibraryIssues i WHERE i.IssueId = p_IssueId) >= (SELECT NoOfRenewals FROM tblLibraryFineSettings WHERE Id = 1) THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No more renewals allowed';
   END IF;
   INSERT INTO tblLibraryRenewals (IssueId, RenewalDate, OldDueDate, FineAmount, FinePaid, UserId)
     SELECT IssueId, v_Date, DueDate, IFNULL(p_FineAmount, 0), IFNULL(p_FinePaid, IFNULL(p_FineAmount, 0)), NULLIF(p_userid, 0) FROM tblLibraryIssues WHERE IssueId = p_IssueId;
-  UPDATE tblLibraryIssues SET Renewals = Renewals + 1, DueDate = DATE_ADD(v_Date, INTERVAL ufnP9LendingDays(Category, IF(StudentId IS NULL, EmployeeId, NULL)) DAY)
+  UPDATE tblLibraryIssues SET Renewals = Renewals + 1, DueDate = DATE_ADD(v_Date, INTERVAL ufnLendingDays(Category, IF(StudentId IS NULL, EmployeeId, NULL)) DAY)
     WHERE IssueId = p_IssueId;
 END//
 DROP PROCEDURE IF EXISTS uspInsertBulkBookRenewal//
@@ -291,7 +291,7 @@ BEGIN
   DECLARE c INT DEFAULT ExtractValue(p_PODetailsXML, 'count(/PODs/POTable)');
   IF c = 0 THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No books in the order'; END IF;
   INSERT INTO tblLibraryPO (PONumber, PODate, Remarks, SupplierId, SubjectId, RequisitionId)
-    VALUES (p_PONumber, IFNULL(ufnP9Date(p_PODate), CURDATE()), p_Remarks, NULLIF(p_SupplierId, 0), NULLIF(p_SubjectId, 0), NULLIF(p_RequisitionId, 0));
+    VALUES (p_PONumber, IFNULL(ufnLenientDate(p_PODate), CURDATE()), p_Remarks, NULLIF(p_SupplierId, 0), NULLIF(p_SubjectId, 0), NULLIF(p_RequisitionId, 0));
   SET v_Id = LAST_INSERT_ID();
   WHILE n <= c DO
     INSERT INTO tblLibraryPODetails (POId, Title, Author, Publisher, Edition, Quantity, Cost)
@@ -323,7 +323,7 @@ END//
 DROP PROCEDURE IF EXISTS uspInsertLibraryReceipt//
 CREATE PROCEDURE uspInsertLibraryReceipt(IN p_POId INT, IN p_ReceiptDate VARCHAR(11), OUT p_ReceiptId INT, IN p_BillNo VARCHAR(10), IN p_Amount INT, IN p_MisCharges INT)
 BEGIN
-  INSERT INTO tblLibraryReceipts (POId, ReceiptDate, BillNo, Amount, MisCharges) VALUES (p_POId, IFNULL(ufnP9Date(p_ReceiptDate), CURDATE()), p_BillNo, p_Amount, p_MisCharges);
+  INSERT INTO tblLibraryReceipts (POId, ReceiptDate, BillNo, Amount, MisCharges) VALUES (p_POId, IFNULL(ufnLenientDate(p_ReceiptDate), CURDATE()), p_BillNo, p_Amount, p_MisCharges);
   SET p_ReceiptId = LAST_INSERT_ID();
 END//
 -- the copies of a title (narrowed by author, publisher), or (IsOnlyAccNos) every accession number

@@ -107,7 +107,7 @@ BEGIN
   FROM tblLibraryAccNumbers a JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
     LEFT JOIN tblLibraryBookAuthor au ON au.AuthorId = k.AuthorId LEFT JOIN tblLibraryBookPublisher p ON p.PublisherId = k.Publisher
     LEFT JOIN tblBooksSuppliers su ON su.SupplierId = k.SupplierId LEFT JOIN tblDepartments d ON d.DepartmentId = k.DepartmentId
-  WHERE DATE(a.CreatedDate) BETWEEN IFNULL(ufnP9Date(p_FromDate), '1900-01-01') AND IFNULL(ufnP9Date(p_ToDate), '2999-12-31')
+  WHERE DATE(a.CreatedDate) BETWEEN IFNULL(ufnLenientDate(p_FromDate), '1900-01-01') AND IFNULL(ufnLenientDate(p_ToDate), '2999-12-31')
     AND (p_DepartmentId IS NULL OR k.DepartmentId = p_DepartmentId)
   ORDER BY a.Prefix, a.AccNumber;
 END//
@@ -152,7 +152,7 @@ END//
 DROP PROCEDURE IF EXISTS uspGetLibraryDayTransactions//
 CREATE PROCEDURE uspGetLibraryDayTransactions(IN p_TransDate VARCHAR(10))
 BEGIN
-  DECLARE v_Day DATE DEFAULT IFNULL(ufnP9Date(p_TransDate), CURDATE());
+  DECLARE v_Day DATE DEFAULT IFNULL(ufnLenientDate(p_TransDate), CURDATE());
   SELECT i.IssueId, i.AccNo, t.Title, IFNULL(r.RollNo, e.EmployeeCode) RollNo, IFNULL(r.StudentName, e.EmployeeName) Name, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate
   FROM tblLibraryIssues i JOIN tblLibraryAccNumbers a ON a.AccNo = i.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
     LEFT JOIN tblRollNumbers r ON r.StudentId = i.StudentId LEFT JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId
@@ -235,7 +235,7 @@ CREATE PROCEDURE uspGetLibBudgets(IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR
 BEGIN
   SELECT b.SerialNo, b.BAmount, DATE_FORMAT(b.DOB, '%d-%b-%Y') DOB, b.DeptId, IFNULL(d.DepartmentName, 'General') DepartmentName, b.DeptType, b.Coverage, b.Remarks
   FROM tblLibraryBudgets b LEFT JOIN tblDepartments d ON d.DepartmentId = b.DeptId
-  WHERE b.DOB BETWEEN IFNULL(ufnP9Date(p_FromDate), '1900-01-01') AND IFNULL(ufnP9Date(p_ToDate), '2999-12-31') ORDER BY b.DOB, b.SerialNo;
+  WHERE b.DOB BETWEEN IFNULL(ufnLenientDate(p_FromDate), '1900-01-01') AND IFNULL(ufnLenientDate(p_ToDate), '2999-12-31') ORDER BY b.DOB, b.SerialNo;
 END//
 -- Mode I/U/D of a budget sanctioned to the library (DeptId 0: general)
 DROP PROCEDURE IF EXISTS uspSaveLibBudgetTransactions//
@@ -243,12 +243,12 @@ CREATE PROCEDURE uspSaveLibBudgetTransactions(IN p_Mode CHAR(1), IN p_SerialNo I
   IN p_Coverage CHAR(1), IN p_Remarks VARCHAR(100))
 BEGIN
   IF p_Mode = 'D' THEN DELETE FROM tblLibraryBudgets WHERE SerialNo = p_SerialNo;
-  ELSEIF ufnP9Date(p_DOB) IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date';
+  ELSEIF ufnLenientDate(p_DOB) IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date';
   ELSEIF p_Mode = 'U' THEN
-    UPDATE tblLibraryBudgets SET BAmount = p_BAmount, DOB = ufnP9Date(p_DOB), DeptId = IFNULL(p_DeptId, 0), DeptType = p_DeptType, Coverage = p_Coverage, Remarks = p_Remarks
+    UPDATE tblLibraryBudgets SET BAmount = p_BAmount, DOB = ufnLenientDate(p_DOB), DeptId = IFNULL(p_DeptId, 0), DeptType = p_DeptType, Coverage = p_Coverage, Remarks = p_Remarks
       WHERE SerialNo = p_SerialNo;
   ELSE
-    INSERT INTO tblLibraryBudgets (BAmount, DOB, DeptId, DeptType, Coverage, Remarks) VALUES (p_BAmount, ufnP9Date(p_DOB), IFNULL(p_DeptId, 0), p_DeptType, p_Coverage, p_Remarks);
+    INSERT INTO tblLibraryBudgets (BAmount, DOB, DeptId, DeptType, Coverage, Remarks) VALUES (p_BAmount, ufnLenientDate(p_DOB), IFNULL(p_DeptId, 0), p_DeptType, p_Coverage, p_Remarks);
   END IF;
 END//
 DROP PROCEDURE IF EXISTS uspGetLibraryExpenses//
@@ -256,19 +256,19 @@ CREATE PROCEDURE uspGetLibraryExpenses(IN p_FromDate VARCHAR(11), IN p_ToDate VA
 BEGIN
   SELECT x.SerialNo, x.ExpAmount, DATE_FORMAT(x.DOE, '%d-%b-%Y') DOE, x.Remarks, x.DeptId, IFNULL(d.DepartmentName, 'General') DepartmentName, x.DeptType, x.Coverage
   FROM tblLibraryExpenditure x LEFT JOIN tblDepartments d ON d.DepartmentId = x.DeptId
-  WHERE x.DOE BETWEEN IFNULL(ufnP9Date(p_FromDate), '1900-01-01') AND IFNULL(ufnP9Date(p_ToDate), '2999-12-31') ORDER BY x.DOE, x.SerialNo;
+  WHERE x.DOE BETWEEN IFNULL(ufnLenientDate(p_FromDate), '1900-01-01') AND IFNULL(ufnLenientDate(p_ToDate), '2999-12-31') ORDER BY x.DOE, x.SerialNo;
 END//
 DROP PROCEDURE IF EXISTS uspLibraryExpenditure//
 CREATE PROCEDURE uspLibraryExpenditure(IN p_Mode CHAR(1), IN p_SerialNo INT, IN p_ExpAmount DOUBLE, IN p_DOE VARCHAR(11), IN p_Remarks VARCHAR(100), IN p_DeptId INT,
   IN p_DeptType CHAR(1), IN p_Coverage CHAR(1))
 BEGIN
   IF p_Mode = 'D' THEN DELETE FROM tblLibraryExpenditure WHERE SerialNo = p_SerialNo;
-  ELSEIF ufnP9Date(p_DOE) IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date';
+  ELSEIF ufnLenientDate(p_DOE) IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date';
   ELSEIF p_Mode = 'U' THEN
-    UPDATE tblLibraryExpenditure SET ExpAmount = p_ExpAmount, DOE = ufnP9Date(p_DOE), Remarks = p_Remarks, DeptId = IFNULL(p_DeptId, 0), DeptType = p_DeptType, Coverage = p_Coverage
+    UPDATE tblLibraryExpenditure SET ExpAmount = p_ExpAmount, DOE = ufnLenientDate(p_DOE), Remarks = p_Remarks, DeptId = IFNULL(p_DeptId, 0), DeptType = p_DeptType, Coverage = p_Coverage
       WHERE SerialNo = p_SerialNo;
   ELSE
-    INSERT INTO tblLibraryExpenditure (ExpAmount, DOE, Remarks, DeptId, DeptType, Coverage) VALUES (p_ExpAmount, ufnP9Date(p_DOE), p_Remarks, IFNULL(p_DeptId, 0), p_DeptType, p_Coverage);
+    INSERT INTO tblLibraryExpenditure (ExpAmount, DOE, Remarks, DeptId, DeptType, Coverage) VALUES (p_ExpAmount, ufnLenientDate(p_DOE), p_Remarks, IFNULL(p_DeptId, 0), p_DeptType, p_Coverage);
   END IF;
 END//
 -- OpeningBalance: budgets less expenses before FromDate; then the budgets and expenses between the days, a row each, in date order
@@ -276,8 +276,8 @@ DROP PROCEDURE IF EXISTS uspGetLibraryBudgetAndExpense//
 CREATE PROCEDURE uspGetLibraryBudgetAndExpense(IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(11), OUT p_OpeningBalance DOUBLE, IN p_DeptId INT, IN p_DeptType CHAR(1),
   IN p_Coverage CHAR(1))
 BEGIN
-  DECLARE v_From DATE DEFAULT IFNULL(ufnP9Date(p_FromDate), '1900-01-01');
-  DECLARE v_To DATE DEFAULT IFNULL(ufnP9Date(p_ToDate), '2999-12-31');
+  DECLARE v_From DATE DEFAULT IFNULL(ufnLenientDate(p_FromDate), '1900-01-01');
+  DECLARE v_To DATE DEFAULT IFNULL(ufnLenientDate(p_ToDate), '2999-12-31');
   SET p_OpeningBalance = (SELECT IFNULL(SUM(BAmount), 0) FROM tblLibraryBudgets WHERE DOB < v_From AND (p_DeptId IS NULL OR DeptId = p_DeptId)
       AND (p_DeptType IS NULL OR DeptType = p_DeptType) AND (p_Coverage IS NULL OR Coverage = p_Coverage))
     - (SELECT IFNULL(SUM(ExpAmount), 0) FROM tblLibraryExpenditure WHERE DOE < v_From AND (p_DeptId IS NULL OR DeptId = p_DeptId)
@@ -302,18 +302,18 @@ CREATE PROCEDURE uspSaveBackVolume(IN p_Mode CHAR(1), IN p_SerialNo INT, IN p_Vo
 BEGIN
   IF p_Mode = 'D' THEN DELETE FROM tblBackVolumes WHERE SerialNo = p_SerialNo;
   ELSEIF p_Mode = 'U' THEN
-    UPDATE tblBackVolumes SET VolumeNo = p_VolumeNo, TitleId = p_TitleId, SubjectId = p_SubjectId, AccNo = p_AccNo, JPeriod = ufnP9Date(p_JPeriod), JPeriod1 = ufnP9Date(p_JPeriod1),
+    UPDATE tblBackVolumes SET VolumeNo = p_VolumeNo, TitleId = p_TitleId, SubjectId = p_SubjectId, AccNo = p_AccNo, JPeriod = ufnLenientDate(p_JPeriod), JPeriod1 = ufnLenientDate(p_JPeriod1),
       FromIssue = p_FromIssue, ToIssue = p_ToIssue, Coverage = p_Coverage, VolType = p_VolType WHERE SerialNo = p_SerialNo;
   ELSE
     INSERT INTO tblBackVolumes (VolumeNo, TitleId, SubjectId, AccNo, JPeriod, JPeriod1, FromIssue, ToIssue, Coverage, VolType)
-      VALUES (p_VolumeNo, p_TitleId, p_SubjectId, p_AccNo, ufnP9Date(p_JPeriod), ufnP9Date(p_JPeriod1), p_FromIssue, p_ToIssue, p_Coverage, p_VolType);
+      VALUES (p_VolumeNo, p_TitleId, p_SubjectId, p_AccNo, ufnLenientDate(p_JPeriod), ufnLenientDate(p_JPeriod1), p_FromIssue, p_ToIssue, p_Coverage, p_VolType);
   END IF;
 END//
 -- back volumes, or those covering a month (SearchPeriod a day of it)
 DROP PROCEDURE IF EXISTS uspGetBackVolumes//
 CREATE PROCEDURE uspGetBackVolumes(IN p_SearchPeriod VARCHAR(11))
 BEGIN
-  DECLARE v_Day DATE DEFAULT ufnP9Date(p_SearchPeriod);
+  DECLARE v_Day DATE DEFAULT ufnLenientDate(p_SearchPeriod);
   SELECT v.SerialNo, v.VolumeNo, v.TitleId, t.Title, v.SubjectId, s.SubjectName, v.AccNo, DATE_FORMAT(v.JPeriod, '%d-%b-%Y') JPeriod, DATE_FORMAT(v.JPeriod1, '%d-%b-%Y') JPeriod1,
     v.FromIssue, v.ToIssue, v.Coverage, v.VolType
   FROM tblBackVolumes v JOIN tblJournalTitles t ON t.TitleId = v.TitleId LEFT JOIN tblLibrarySubjects s ON s.SubjectId = v.SubjectId
@@ -326,10 +326,10 @@ CREATE PROCEDURE uspSaveLibraryEquipment(IN p_EquipId INT, IN p_EquipDesc VARCHA
 BEGIN
   IF p_EquipId IS NULL THEN
     INSERT INTO tblLibraryEquipment (EquipDesc, EquipSpec, Supplier, SupplierNo, DeptInvNo, InUse, InstallDate, Remarks)
-      VALUES (p_EquipDesc, p_EquipSpec, p_Supplier, p_SupplierNo, NULLIF(p_DeptInvNo, ''), IFNULL(p_InUse, 1), ufnP9Date(p_InstallDate), p_Remarks);
+      VALUES (p_EquipDesc, p_EquipSpec, p_Supplier, p_SupplierNo, NULLIF(p_DeptInvNo, ''), IFNULL(p_InUse, 1), ufnLenientDate(p_InstallDate), p_Remarks);
   ELSE
     UPDATE tblLibraryEquipment SET EquipDesc = p_EquipDesc, EquipSpec = p_EquipSpec, Supplier = p_Supplier, SupplierNo = p_SupplierNo, DeptInvNo = NULLIF(p_DeptInvNo, ''),
-      InUse = IFNULL(p_InUse, 1), InstallDate = ufnP9Date(p_InstallDate), Remarks = p_Remarks WHERE EquipId = p_EquipId;
+      InUse = IFNULL(p_InUse, 1), InstallDate = ufnLenientDate(p_InstallDate), Remarks = p_Remarks WHERE EquipId = p_EquipId;
   END IF;
 END//
 DROP PROCEDURE IF EXISTS uspGetLibraryEquipment//

@@ -3,7 +3,7 @@ DELIMITER //
 DROP PROCEDURE IF EXISTS uspInsertLibraryDeptIssues//
 CREATE PROCEDURE uspInsertLibraryDeptIssues(OUT p_IssueId INT, IN p_DepartmentId INT, IN p_DOI VARCHAR(11))
 BEGIN
-  INSERT INTO tblLibraryDeptIssues (DepartmentId, DOI) VALUES (p_DepartmentId, IFNULL(ufnP9Date(p_DOI), CURDATE()));
+  INSERT INTO tblLibraryDeptIssues (DepartmentId, DOI) VALUES (p_DepartmentId, IFNULL(ufnLenientDate(p_DOI), CURDATE()));
   SET p_IssueId = LAST_INSERT_ID();
 END//
 -- 0 the copies with the departments (narrowed by department and days lent), 1 how many each department holds
@@ -89,8 +89,8 @@ BEGIN
   DECLARE v_Title INT DEFAULT p_TitleId;
   DECLARE v_Sup INT DEFAULT p_SupplierId;
   DECLARE v_Pub INT DEFAULT p_PublisherId;
-  DECLARE v_From DATE DEFAULT ufnP9Date(p_FromPeriod);
-  DECLARE v_To DATE DEFAULT ufnP9Date(p_ToPeriod);
+  DECLARE v_From DATE DEFAULT ufnLenientDate(p_FromPeriod);
+  DECLARE v_To DATE DEFAULT ufnLenientDate(p_ToPeriod);
   IF v_From IS NULL OR v_To IS NULL OR v_To < v_From THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid subscription period'; END IF;
   IF v_Title IS NULL THEN
     SELECT TitleId INTO v_Title FROM tblJournalTitles WHERE Title = TRIM(p_Title);
@@ -108,12 +108,12 @@ BEGIN
   IF IFNULL(p_SerialNo, 0) = 0 THEN
     INSERT INTO tblJournalSubscriptions (TitleId, Periodicity, FromPeriod, ToPeriod, SupplierId, Amount, EntryType, SubNo, PublisherId, GenOrTech, IndOrForeign,
       ChequeNo, ChequeDate, DepartmentId, Currency, PayMode, InFavourOf, MailingAddress)
-    VALUES (v_Title, p_Periodicity, v_From, v_To, v_Sup, IFNULL(p_Amount, 0), p_EntryType, p_SubNo, v_Pub, p_GenOrTech, p_IndOrForeign, p_ChequeNo, ufnP9Date(p_ChequeDate),
+    VALUES (v_Title, p_Periodicity, v_From, v_To, v_Sup, IFNULL(p_Amount, 0), p_EntryType, p_SubNo, v_Pub, p_GenOrTech, p_IndOrForeign, p_ChequeNo, ufnLenientDate(p_ChequeDate),
       NULLIF(p_DepartmentId, 0), p_Currency, p_PayMode, p_InFavourOf, p_MailingAddress);
   ELSE
     UPDATE tblJournalSubscriptions SET TitleId = v_Title, Periodicity = p_Periodicity, FromPeriod = v_From, ToPeriod = v_To, SupplierId = v_Sup, Amount = IFNULL(p_Amount, 0),
       EntryType = p_EntryType, SubNo = p_SubNo, PublisherId = v_Pub, GenOrTech = p_GenOrTech, IndOrForeign = p_IndOrForeign, ChequeNo = p_ChequeNo,
-      ChequeDate = ufnP9Date(p_ChequeDate), DepartmentId = NULLIF(p_DepartmentId, 0), Currency = p_Currency, PayMode = p_PayMode, InFavourOf = p_InFavourOf,
+      ChequeDate = ufnLenientDate(p_ChequeDate), DepartmentId = NULLIF(p_DepartmentId, 0), Currency = p_Currency, PayMode = p_PayMode, InFavourOf = p_InFavourOf,
       MailingAddress = p_MailingAddress WHERE SerialNo = p_SerialNo;
   END IF;
 END//
@@ -211,10 +211,10 @@ END//
 DROP PROCEDURE IF EXISTS uspGetIssuesReport//
 CREATE PROCEDURE uspGetIssuesReport(IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(20), IN p_IsIncludeReturns TINYINT(1), IN p_ConsiderDueDate TINYINT(1))
 BEGIN
-  DECLARE v_From DATE DEFAULT IFNULL(ufnP9Date(p_FromDate), '1900-01-01');
-  DECLARE v_To DATE DEFAULT IFNULL(ufnP9Date(p_ToDate), '2999-12-31');
-  DROP TEMPORARY TABLE IF EXISTS tmpP9Issues;
-  CREATE TEMPORARY TABLE tmpP9Issues AS
+  DECLARE v_From DATE DEFAULT IFNULL(ufnLenientDate(p_FromDate), '1900-01-01');
+  DECLARE v_To DATE DEFAULT IFNULL(ufnLenientDate(p_ToDate), '2999-12-31');
+  DROP TEMPORARY TABLE IF EXISTS tmpIssues;
+  CREATE TEMPORARY TABLE tmpIssues AS
     SELECT i.IssueId, i.AccNo, t.Title, IF(i.StudentId IS NULL, 'E', 'S') IssueTo, IFNULL(r.RollNo, e.EmployeeCode) RollNo, IFNULL(r.StudentName, e.EmployeeName) Name,
       IFNULL(b.BranchName, d.DepartmentName) BranchName, DATE_FORMAT(i.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(i.DueDate, '%d-%b-%Y') DueDate,
       CASE i.Status WHEN 'I' THEN 'Issued' WHEN 'R' THEN 'Returned' ELSE 'Lost' END Status, i.DOI IssueDate
@@ -222,16 +222,16 @@ BEGIN
       LEFT JOIN tblRollNumbers r ON r.StudentId = i.StudentId LEFT JOIN tblBranches b ON b.BranchId = r.BranchId
       LEFT JOIN tblEmployees e ON e.EmployeeId = i.EmployeeId LEFT JOIN tblDepartments d ON d.DepartmentId = e.DepartmentId
     WHERE IF(IFNULL(p_ConsiderDueDate, 0) = 1, i.DueDate, i.DOI) BETWEEN v_From AND v_To AND (IFNULL(p_IsIncludeReturns, 0) = 1 OR i.Status = 'I');
-  SELECT IssueId, AccNo, Title, IssueTo, RollNo, Name, BranchName, DOI, DueDate, Status FROM tmpP9Issues ORDER BY IssueDate, IssueId;
-  SELECT IF(IssueTo = 'S', 'Students', 'Staff') IssuedTo, COUNT(*) NoOfBooks FROM tmpP9Issues GROUP BY IssueTo;
-  DROP TEMPORARY TABLE IF EXISTS tmpP9Issues;
+  SELECT IssueId, AccNo, Title, IssueTo, RollNo, Name, BranchName, DOI, DueDate, Status FROM tmpIssues ORDER BY IssueDate, IssueId;
+  SELECT IF(IssueTo = 'S', 'Students', 'Staff') IssuedTo, COUNT(*) NoOfBooks FROM tmpIssues GROUP BY IssueTo;
+  DROP TEMPORARY TABLE IF EXISTS tmpIssues;
 END//
 -- 0 books returned between the days with their fines, 1 the totals
 DROP PROCEDURE IF EXISTS uspGetReturnsReport//
 CREATE PROCEDURE uspGetReturnsReport(IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(20))
 BEGIN
-  DECLARE v_From DATE DEFAULT IFNULL(ufnP9Date(p_FromDate), '1900-01-01');
-  DECLARE v_To DATE DEFAULT IFNULL(ufnP9Date(p_ToDate), '2999-12-31');
+  DECLARE v_From DATE DEFAULT IFNULL(ufnLenientDate(p_FromDate), '1900-01-01');
+  DECLARE v_To DATE DEFAULT IFNULL(ufnLenientDate(p_ToDate), '2999-12-31');
   SELECT x.ReturnId, x.AccNo, t.Title, IF(x.StudentId IS NULL, 'E', 'S') IssueTo, IFNULL(r.RollNo, e.EmployeeCode) RollNo, IFNULL(r.StudentName, e.EmployeeName) Name,
     DATE_FORMAT(x.DOI, '%d-%b-%Y') DOI, DATE_FORMAT(x.DOR, '%d-%b-%Y') DOR, x.FineAmount, x.PaidAmount
   FROM tblLibraryReturns x JOIN tblLibraryAccNumbers a ON a.AccNo = x.AccNo JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
@@ -243,8 +243,8 @@ END//
 DROP PROCEDURE IF EXISTS uspGetLibraryReceipts//
 CREATE PROCEDURE uspGetLibraryReceipts(IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(20), IN p_accnosonly TINYINT(1), IN p_DepartmentId INT, IN p_GroupByInvoiceNo TINYINT(1))
 BEGIN
-  DECLARE v_From DATE DEFAULT IFNULL(ufnP9Date(p_FromDate), '1900-01-01');
-  DECLARE v_To DATE DEFAULT IFNULL(ufnP9Date(p_ToDate), '2999-12-31');
+  DECLARE v_From DATE DEFAULT IFNULL(ufnLenientDate(p_FromDate), '1900-01-01');
+  DECLARE v_To DATE DEFAULT IFNULL(ufnLenientDate(p_ToDate), '2999-12-31');
   IF IFNULL(p_accnosonly, 0) = 1 THEN
     SELECT a.AccNo, t.Title FROM tblLibraryAccNumbers a JOIN tblLibraryBooks k ON k.SlNo = a.SlNo JOIN tblLibraryBookTitles t ON t.TitleId = k.TitleId
     WHERE IFNULL(k.InvoiceDate, DATE(k.CreatedDate)) BETWEEN v_From AND v_To ORDER BY a.Prefix, a.AccNumber;
@@ -267,8 +267,8 @@ END//
 DROP PROCEDURE IF EXISTS uspGetFinesReport//
 CREATE PROCEDURE uspGetFinesReport(IN p_FromDate VARCHAR(11), IN p_ToDate VARCHAR(20), IN p_rollno VARCHAR(15), IN p_accno VARCHAR(10), IN p_isfinespaid TINYINT(1))
 BEGIN
-  DECLARE v_From DATE DEFAULT IFNULL(ufnP9Date(p_FromDate), '1900-01-01');
-  DECLARE v_To DATE DEFAULT IFNULL(ufnP9Date(p_ToDate), '2999-12-31');
+  DECLARE v_From DATE DEFAULT IFNULL(ufnLenientDate(p_FromDate), '1900-01-01');
+  DECLARE v_To DATE DEFAULT IFNULL(ufnLenientDate(p_ToDate), '2999-12-31');
   IF IFNULL(p_isfinespaid, 0) = 0 THEN
     SELECT x.ReturnId, x.AccNo, IFNULL(r.RollNo, e.EmployeeCode) RollNo, IFNULL(r.StudentName, e.EmployeeName) Name, DATE_FORMAT(x.DOI, '%d-%b-%Y') DOI,
       DATE_FORMAT(x.DOR, '%d-%b-%Y') DOR, x.FineAmount, x.PaidAmount, IFNULL(x.FinePayable, x.FineAmount) - x.PaidAmount Balance

@@ -165,12 +165,12 @@ END//
 DROP PROCEDURE IF EXISTS uspCopyLessonPlan//
 CREATE PROCEDURE uspCopyLessonPlan(IN p_FromSubject INT, IN p_ToSubject INT, IN p_fromsectionid INT, IN p_tosectionid INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP10LP;
-  CREATE TEMPORARY TABLE tmpP10LP AS SELECT * FROM tblLessonPlan WHERE SubjectId = IFNULL(p_FromSubject, p_ToSubject) AND SectionId = IFNULL(p_fromsectionid, 1);
-  UPDATE tmpP10LP SET SubjectId = p_ToSubject, SectionId = IFNULL(p_tosectionid, 1);
+  DROP TEMPORARY TABLE IF EXISTS tmpLP;
+  CREATE TEMPORARY TABLE tmpLP AS SELECT * FROM tblLessonPlan WHERE SubjectId = IFNULL(p_FromSubject, p_ToSubject) AND SectionId = IFNULL(p_fromsectionid, 1);
+  UPDATE tmpLP SET SubjectId = p_ToSubject, SectionId = IFNULL(p_tosectionid, 1);
   DELETE FROM tblLessonPlan WHERE SubjectId = p_ToSubject AND SectionId = IFNULL(p_tosectionid, 1);
-  INSERT INTO tblLessonPlan SELECT * FROM tmpP10LP;
-  DROP TEMPORARY TABLE tmpP10LP;
+  INSERT INTO tblLessonPlan SELECT * FROM tmpLP;
+  DROP TEMPORARY TABLE tmpLP;
 END//
 -- session plan: Topics and probable date (StrPDate, dd/MM/yyyy) a session, with NoOfSessions one row a session 1..N; facultynames who planned it
 DROP PROCEDURE IF EXISTS uspGetLPlan//

@@ -216,16 +216,16 @@ DROP PROCEDURE IF EXISTS uspGetSalaryStatementDetails//
 CREATE PROCEDURE uspGetSalaryStatementDetails(IN p_DeptId INT, IN p_EmpId INT, IN p_MonthYear VARCHAR(10), IN p_emptype CHAR(1))
 BEGIN
   DECLARE v_y INT DEFAULT CAST(SUBSTRING_INDEX(p_MonthYear, '/', -1) AS UNSIGNED);
-  DROP TEMPORARY TABLE IF EXISTS tmpP10Slips;
-  CREATE TEMPORARY TABLE tmpP10Slips AS SELECT m.PaySlipId, e.EmployeeId, m.EmpCode, m.EmpName, m.EmpType, m.Department, m.DOJ Doj, m.Designation, m.LopDays, m.NoOfDaysPaid,
+  DROP TEMPORARY TABLE IF EXISTS tmpSlips;
+  CREATE TEMPORARY TABLE tmpSlips AS SELECT m.PaySlipId, e.EmployeeId, m.EmpCode, m.EmpName, m.EmpType, m.Department, m.DOJ Doj, m.Designation, m.LopDays, m.NoOfDaysPaid,
       e.BankName, e.BankAcNo AccountNo, e.PanNo PAN, e.PFNo PFNO FROM tblPaySlipMaster m JOIN tblEmployees e ON e.EmployeeCode = m.EmpCode
     WHERE m.YearMonth = p_MonthYear AND (p_DeptId IS NULL OR e.DepartmentId = p_DeptId) AND (p_EmpId IS NULL OR e.EmployeeId = p_EmpId) AND (p_emptype IS NULL OR e.EmployeeType = p_emptype);
-  SELECT * FROM tmpP10Slips ORDER BY Department, EmpCode;
-  SELECT d.PayslipId, d.HeadName, d.Amount, d.Type, d.SeqNo FROM tblPaySlipDetails d WHERE d.PayslipId IN (SELECT PaySlipId FROM tmpP10Slips) ORDER BY d.PayslipId, d.Type, d.SeqNo;
-  SELECT DISTINCT Department DepartmentCode FROM tmpP10Slips ORDER BY Department;
+  SELECT * FROM tmpSlips ORDER BY Department, EmpCode;
+  SELECT d.PayslipId, d.HeadName, d.Amount, d.Type, d.SeqNo FROM tblPaySlipDetails d WHERE d.PayslipId IN (SELECT PaySlipId FROM tmpSlips) ORDER BY d.PayslipId, d.Type, d.SeqNo;
+  SELECT DISTINCT Department DepartmentCode FROM tmpSlips ORDER BY Department;
   SELECT o.EmployeeId, t.LSName lsname, o.OpeningLeaves - IFNULL((SELECT SUM(CASE WHEN l.FN = 'Y' OR l.AN = 'Y' THEN 0.5 ELSE DATEDIFF(l.ToDate, l.FromDate) + 1 END) FROM tblLeaveRequests l
       WHERE l.EmployeeId = o.EmployeeId AND l.LeaveId = o.LId AND YEAR(l.FromDate) = o.AcademicYear AND l.Status NOT IN ('Cancelled', 'Rejected')), 0) al
-    FROM tblstaffopeningleaves o JOIN tblLeaveTypes t ON t.LId = o.LId WHERE o.AcademicYear = v_y AND o.EmployeeId IN (SELECT EmployeeId FROM tmpP10Slips) ORDER BY o.EmployeeId, t.LId;
-  DROP TEMPORARY TABLE IF EXISTS tmpP10Slips;
+    FROM tblstaffopeningleaves o JOIN tblLeaveTypes t ON t.LId = o.LId WHERE o.AcademicYear = v_y AND o.EmployeeId IN (SELECT EmployeeId FROM tmpSlips) ORDER BY o.EmployeeId, t.LId;
+  DROP TEMPORARY TABLE IF EXISTS tmpSlips;
 END//
 DELIMITER ;

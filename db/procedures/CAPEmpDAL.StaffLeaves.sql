@@ -9,8 +9,8 @@ BEGIN
       AND (p_IsDeleteChd = 1 OR NOT EXISTS (SELECT 1 FROM tblStaffLeaves x WHERE x.EmployeeId = e.EmployeeId AND x.Year = p_Year)) ORDER BY e.EmployeeCode, s.LId;
 END//
 -- a grant (tblStaffLeaves) opens its balance at once
-DROP TRIGGER IF EXISTS trgP10StaffLeavesIns//
-CREATE TRIGGER trgP10StaffLeavesIns AFTER INSERT ON tblStaffLeaves FOR EACH ROW
+DROP TRIGGER IF EXISTS trgStaffLeavesIns//
+CREATE TRIGGER trgStaffLeavesIns AFTER INSERT ON tblStaffLeaves FOR EACH ROW
   INSERT INTO tblstaffopeningleaves (AcademicYear, EmployeeId, LId, OpeningLeaves) SELECT NEW.Year, NEW.EmployeeId, NEW.LId, NEW.NoOfLeaves FROM DUAL WHERE @capRestoring IS NULL
     ON DUPLICATE KEY UPDATE OpeningLeaves = NEW.NoOfLeaves//
 -- the year's grants and opening balances of the department / employee: the grants put in before this transaction go (the 4-argument saveEmployeeLeaves
@@ -87,16 +87,16 @@ CREATE PROCEDURE uspGetMonthlySalaryReport(IN p_DepartmentId INT, IN p_Designati
 BEGIN
   DECLARE v_f DATE DEFAULT IFNULL(COALESCE(IF(p_fromdate LIKE '____-__-__%', DATE(p_fromdate), STR_TO_DATE(p_fromdate, '%d-%b-%Y'))), MAKEDATE(IFNULL(p_SearchYear, YEAR(CURDATE())), 1) + INTERVAL 3 MONTH);
   DECLARE v_t DATE DEFAULT IFNULL(COALESCE(IF(p_todate LIKE '____-__-__%', DATE(p_todate), STR_TO_DATE(p_todate, '%d-%b-%Y'))), MAKEDATE(IFNULL(p_SearchYear, YEAR(CURDATE())) + 1, 1) + INTERVAL 3 MONTH - INTERVAL 1 DAY);
-  DROP TEMPORARY TABLE IF EXISTS tmpP10Sal;
-  CREATE TEMPORARY TABLE tmpP10Sal AS SELECT m.PaySlipId PayslipId, m.EmpCode, m.EmpName, m.DOJ doj, m.Designation desig, DATE_FORMAT(e.DOB, '%d-%b-%Y') dob, m.Department dept, e.PanNo panno,
+  DROP TEMPORARY TABLE IF EXISTS tmpSal;
+  CREATE TEMPORARY TABLE tmpSal AS SELECT m.PaySlipId PayslipId, m.EmpCode, m.EmpName, m.DOJ doj, m.Designation desig, DATE_FORMAT(e.DOB, '%d-%b-%Y') dob, m.Department dept, e.PanNo panno,
       CAST(NULL AS CHAR(100)) fathername, e.BankAcNo accno, MONTH(STR_TO_DATE(CONCAT('1/', m.YearMonth), '%d/%c/%Y')) PayslipMonth, m.NoOfDaysPaid noofdayspaid, m.LopDays lopdays, m.YearMonth
     FROM tblPaySlipMaster m JOIN tblEmployees e ON e.EmployeeCode = m.EmpCode
     WHERE STR_TO_DATE(CONCAT('1/', m.YearMonth), '%d/%c/%Y') BETWEEN DATE_FORMAT(v_f, '%Y-%m-01') AND v_t
       AND (p_DepartmentId IS NULL OR p_DepartmentId = 0 OR e.DepartmentId = p_DepartmentId) AND (p_DesignationId IS NULL OR p_DesignationId = 0 OR e.DesignationId = p_DesignationId)
       AND (p_EmployeeCode IS NULL OR p_EmployeeCode IN ('', '0') OR e.EmployeeCode = p_EmployeeCode) AND (p_emptype IS NULL OR p_emptype IN ('-', 'A') OR e.EmployeeType = p_emptype);
-  SELECT * FROM tmpP10Sal ORDER BY EmpCode, STR_TO_DATE(CONCAT('1/', YearMonth), '%d/%c/%Y');
-  SELECT d.PayslipId, d.HeadName, d.Amount, d.Type type, d.SeqNo FROM tblPaySlipDetails d WHERE d.PayslipId IN (SELECT PayslipId FROM tmpP10Sal) ORDER BY d.Type DESC, d.SeqNo;
-  DROP TEMPORARY TABLE IF EXISTS tmpP10Sal;
+  SELECT * FROM tmpSal ORDER BY EmpCode, STR_TO_DATE(CONCAT('1/', YearMonth), '%d/%c/%Y');
+  SELECT d.PayslipId, d.HeadName, d.Amount, d.Type type, d.SeqNo FROM tblPaySlipDetails d WHERE d.PayslipId IN (SELECT PayslipId FROM tmpSal) ORDER BY d.Type DESC, d.SeqNo;
+  DROP TEMPORARY TABLE IF EXISTS tmpSal;
 END//
 DROP PROCEDURE IF EXISTS uspGet_Tran_Not_Subscribed_Employees//
 CREATE PROCEDURE uspGet_Tran_Not_Subscribed_Employees(IN p_DeptId INT, IN p_DesigId INT, IN p_NewEmpIds VARCHAR(50))

@@ -1,7 +1,7 @@
 DELIMITER //
 -- dates arrive as text: dd-MMM-yyyy (General.DateConversion), dd/MM/yyyy, yyyy-MM-dd or SQL Server's 'Mon d yyyy'; anything else is NULL
-DROP FUNCTION IF EXISTS ufnP9Date//
-CREATE FUNCTION ufnP9Date(p_Text VARCHAR(40)) RETURNS DATE DETERMINISTIC
+DROP FUNCTION IF EXISTS ufnLenientDate//
+CREATE FUNCTION ufnLenientDate(p_Text VARCHAR(40)) RETURNS DATE DETERMINISTIC
 BEGIN
   DECLARE s VARCHAR(40) DEFAULT TRIM(IFNULL(p_Text, ''));
   DECLARE d DATE;
@@ -17,11 +17,11 @@ BEGIN
   RETURN IF(DAY(d) = 0 OR MONTH(d) = 0, NULL, d); -- nor is a day 0 (00-Feb)
 END//
 -- a date with an optional time after it (hh:mm[:ss] [AM|PM])
-DROP FUNCTION IF EXISTS ufnP9DateTime//
-CREATE FUNCTION ufnP9DateTime(p_Text VARCHAR(40)) RETURNS DATETIME DETERMINISTIC
+DROP FUNCTION IF EXISTS ufnDateTime//
+CREATE FUNCTION ufnDateTime(p_Text VARCHAR(40)) RETURNS DATETIME DETERMINISTIC
 BEGIN
   DECLARE s VARCHAR(40) DEFAULT TRIM(IFNULL(p_Text, ''));
-  DECLARE d DATE DEFAULT ufnP9Date(s);
+  DECLARE d DATE DEFAULT ufnLenientDate(s);
   DECLARE t VARCHAR(20) DEFAULT REGEXP_SUBSTR(s, '[0-9]{1,2}:[0-9]{2}(:[0-9]{2})?( *[AaPp][Mm])?$');
   IF d IS NULL THEN RETURN NULL; END IF;
   IF t = '' THEN RETURN d; END IF;
@@ -49,14 +49,14 @@ BEGIN
     INSERT INTO tblEmployees (EmployeeCode, EmployeeName, ShortName, EmployeeType, DesignationId, DepartmentId, Gender, DOB, DOJ, CorrespondenceAddress, Photo,
       LandLinePhone, CellPhone, Email, Certificates, DeviceId, MartialStatus, DOM, BankName, BankAcNo, PFNo, PanNo, AdharCardNo, IFSCCode, RTGSNo, ShiftId)
     VALUES (p_EmployeeCode, p_EmpoloyeeName, p_ShortName, IFNULL(p_EmployeeType, 'T'), NULLIF(p_DesignationId, 0), NULLIF(p_DepartmentId, 0), p_Gender,
-      ufnP9Date(p_DOB), ufnP9Date(p_DOJ), p_CorrespondenceAddress, p_Photo, p_LandLinePhone, p_CellPhone, p_Email, p_Certificates, p_DeviceId, p_MartialStatus,
-      ufnP9Date(p_DOM), p_BankName, p_BankACno, p_PFNo, p_PanNo, p_AdharCardNo, p_IFSCCode, p_RTGSNo, NULLIF(p_shiftid, 0));
+      ufnLenientDate(p_DOB), ufnLenientDate(p_DOJ), p_CorrespondenceAddress, p_Photo, p_LandLinePhone, p_CellPhone, p_Email, p_Certificates, p_DeviceId, p_MartialStatus,
+      ufnLenientDate(p_DOM), p_BankName, p_BankACno, p_PFNo, p_PanNo, p_AdharCardNo, p_IFSCCode, p_RTGSNo, NULLIF(p_shiftid, 0));
     SET p_EmployeeId = LAST_INSERT_ID();
   ELSE
     UPDATE tblEmployees SET EmployeeCode = p_EmployeeCode, EmployeeName = p_EmpoloyeeName, ShortName = p_ShortName, EmployeeType = IFNULL(p_EmployeeType, EmployeeType),
-      DesignationId = NULLIF(p_DesignationId, 0), DepartmentId = NULLIF(p_DepartmentId, 0), Gender = p_Gender, DOB = ufnP9Date(p_DOB), DOJ = ufnP9Date(p_DOJ),
+      DesignationId = NULLIF(p_DesignationId, 0), DepartmentId = NULLIF(p_DepartmentId, 0), Gender = p_Gender, DOB = ufnLenientDate(p_DOB), DOJ = ufnLenientDate(p_DOJ),
       CorrespondenceAddress = p_CorrespondenceAddress, Photo = IFNULL(p_Photo, Photo), LandLinePhone = p_LandLinePhone, CellPhone = p_CellPhone, Email = p_Email,
-      Certificates = p_Certificates, DeviceId = p_DeviceId, MartialStatus = p_MartialStatus, DOM = ufnP9Date(p_DOM), BankName = p_BankName, BankAcNo = p_BankACno,
+      Certificates = p_Certificates, DeviceId = p_DeviceId, MartialStatus = p_MartialStatus, DOM = ufnLenientDate(p_DOM), BankName = p_BankName, BankAcNo = p_BankACno,
       PFNo = p_PFNo, PanNo = p_PanNo, AdharCardNo = p_AdharCardNo, IFSCCode = p_IFSCCode, RTGSNo = p_RTGSNo, ShiftId = NULLIF(p_shiftid, 0)
     WHERE EmployeeId = p_EmployeeId;
   END IF;
@@ -161,7 +161,7 @@ CREATE PROCEDURE uspGetStaffAttendanceReport(IN p_StaffId INT, IN p_FromDate VAR
 BEGIN
   SELECT DATE_FORMAT(DATE(c.CHECKTIME), '%d-%b-%Y') AttendanceDate, DAYNAME(c.CHECKTIME) DayName, DATE_FORMAT(MIN(c.CHECKTIME), '%h:%i %p') InTime,
     IF(COUNT(*) > 1, DATE_FORMAT(MAX(c.CHECKTIME), '%h:%i %p'), '') OutTime, TIME_FORMAT(TIMEDIFF(MAX(c.CHECKTIME), MIN(c.CHECKTIME)), '%H:%i') WorkedHours, COUNT(*) Punches
-  FROM Checkinout c WHERE c.USERID = p_StaffId AND DATE(c.CHECKTIME) BETWEEN ufnP9Date(p_FromDate) AND ufnP9Date(p_ToDate)
+  FROM Checkinout c WHERE c.USERID = p_StaffId AND DATE(c.CHECKTIME) BETWEEN ufnLenientDate(p_FromDate) AND ufnLenientDate(p_ToDate)
   GROUP BY DATE(c.CHECKTIME), DAYNAME(c.CHECKTIME) ORDER BY DATE(c.CHECKTIME);
 END//
 -- DeleteMode D removes the employee (refused while referred to); R marks resigned/retired on ResignDate; P takes him back
@@ -171,7 +171,7 @@ BEGIN
   IF p_DeleteMode = 'D' THEN
     DELETE FROM tblEmployees WHERE EmployeeId = p_EmployeeId AND EmployeeId > 1;
   ELSE
-    UPDATE tblEmployees SET Status = IFNULL(p_DeleteMode, 'R'), ResignDate = IF(IFNULL(p_DeleteMode, 'R') = 'P', NULL, IFNULL(ufnP9Date(p_ResignDate), CURDATE()))
+    UPDATE tblEmployees SET Status = IFNULL(p_DeleteMode, 'R'), ResignDate = IF(IFNULL(p_DeleteMode, 'R') = 'P', NULL, IFNULL(ufnLenientDate(p_ResignDate), CURDATE()))
       WHERE EmployeeId = p_EmployeeId;
   END IF;
 END//

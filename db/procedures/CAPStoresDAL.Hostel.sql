@@ -189,33 +189,33 @@ BEGIN
 END//
 -- the stock of the hostel's items follows their issues and receipts (ItemType G general items, else special menu items);
 -- not while a restore copies the tables back (@capRestoring, db/master.sql): the stock is copied as it was
-DROP PROCEDURE IF EXISTS uspP11MoveHostelStock//
-CREATE PROCEDURE uspP11MoveHostelStock(IN p_ItemType CHAR(1), IN p_ItemId INT, IN p_Quantity DOUBLE)
+DROP PROCEDURE IF EXISTS uspMoveHostelStock//
+CREATE PROCEDURE uspMoveHostelStock(IN p_ItemType CHAR(1), IN p_ItemId INT, IN p_Quantity DOUBLE)
 BEGIN
   IF @capRestoring IS NOT NULL THEN DO 0;
   ELSEIF p_ItemType = 'G' THEN UPDATE tblHostelGeneralItems SET CurrentStock = CurrentStock + p_Quantity WHERE ItemId = p_ItemId;
   ELSE UPDATE tblHostelSpecialMenuItems SET CurrentStock = CurrentStock + p_Quantity WHERE ItemId = p_ItemId; END IF;
 END//
 -- an issue takes no more than the stock holds (the issue's lines are copied in one transaction, so a short line refuses the whole issue)
-DROP TRIGGER IF EXISTS trgP11HostelIssueIns//
-CREATE TRIGGER trgP11HostelIssueIns AFTER INSERT ON tblHostelIssueDetails FOR EACH ROW
+DROP TRIGGER IF EXISTS trgHostelIssueIns//
+CREATE TRIGGER trgHostelIssueIns AFTER INSERT ON tblHostelIssueDetails FOR EACH ROW
 BEGIN
   DECLARE v_Type CHAR(1) DEFAULT (SELECT ItemType FROM tblHostelIssues WHERE IssueId = NEW.IssueId);
-  CALL uspP11MoveHostelStock(v_Type, NEW.ItemId, -NEW.Quantity);
+  CALL uspMoveHostelStock(v_Type, NEW.ItemId, -NEW.Quantity);
   IF @capRestoring IS NULL AND IF(v_Type = 'G', (SELECT CurrentStock FROM tblHostelGeneralItems WHERE ItemId = NEW.ItemId),
       (SELECT CurrentStock FROM tblHostelSpecialMenuItems WHERE ItemId = NEW.ItemId)) < 0 THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Quantity not available in the stock';
   END IF;
 END//
-DROP TRIGGER IF EXISTS trgP11HostelIssueDel//
-CREATE TRIGGER trgP11HostelIssueDel AFTER DELETE ON tblHostelIssueDetails FOR EACH ROW
-  CALL uspP11MoveHostelStock((SELECT ItemType FROM tblHostelIssues WHERE IssueId = OLD.IssueId), OLD.ItemId, OLD.Quantity)//
-DROP TRIGGER IF EXISTS trgP11HostelReceiptIns//
-CREATE TRIGGER trgP11HostelReceiptIns AFTER INSERT ON tblHostelReceiptDetails FOR EACH ROW
-  CALL uspP11MoveHostelStock((SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = NEW.ReceiptId), NEW.ItemId, NEW.Quantity)//
-DROP TRIGGER IF EXISTS trgP11HostelReceiptDel//
-CREATE TRIGGER trgP11HostelReceiptDel AFTER DELETE ON tblHostelReceiptDetails FOR EACH ROW
-  CALL uspP11MoveHostelStock((SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = OLD.ReceiptId), OLD.ItemId, -OLD.Quantity)//
+DROP TRIGGER IF EXISTS trgHostelIssueDel//
+CREATE TRIGGER trgHostelIssueDel AFTER DELETE ON tblHostelIssueDetails FOR EACH ROW
+  CALL uspMoveHostelStock((SELECT ItemType FROM tblHostelIssues WHERE IssueId = OLD.IssueId), OLD.ItemId, OLD.Quantity)//
+DROP TRIGGER IF EXISTS trgHostelReceiptIns//
+CREATE TRIGGER trgHostelReceiptIns AFTER INSERT ON tblHostelReceiptDetails FOR EACH ROW
+  CALL uspMoveHostelStock((SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = NEW.ReceiptId), NEW.ItemId, NEW.Quantity)//
+DROP TRIGGER IF EXISTS trgHostelReceiptDel//
+CREATE TRIGGER trgHostelReceiptDel AFTER DELETE ON tblHostelReceiptDetails FOR EACH ROW
+  CALL uspMoveHostelStock((SELECT ItemsType FROM tblHostelReceipts WHERE ReceiptId = OLD.ReceiptId), OLD.ItemId, -OLD.Quantity)//
 -- each student staying in the hostel gets the month's bill (MonthName mm-yy): room charges (of the room's type, else the hostel's) and the charges given, each a student's share
 DROP PROCEDURE IF EXISTS uspGenerateHostelMonthlyBill//
 CREATE PROCEDURE uspGenerateHostelMonthlyBill(IN p_Month CHAR(2), IN p_Year INT, IN p_ElectricityCharges INT, IN p_WaterCharges INT, IN p_MiscCharges INT)
@@ -303,8 +303,8 @@ DROP PROCEDURE IF EXISTS uspGetHostelFeeDefaulters//
 CREATE PROCEDURE uspGetHostelFeeDefaulters(IN p_ReportType VARCHAR(5), IN p_RoomNo VARCHAR(4), IN p_HostelId INT, IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT,
   IN p_RollNo VARCHAR(15), OUT p_TotalCapacity INT, OUT p_Occupied INT, IN p_DeptId INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP11Hostelers;
-  CREATE TEMPORARY TABLE tmpP11Hostelers AS
+  DROP TEMPORARY TABLE IF EXISTS tmpHostelers;
+  CREATE TEMPORARY TABLE tmpHostelers AS
   SELECT rn.StudentId, rn.RollNo, rn.StudentName, b.ShortName AS Branch, rn.SemesterId, rn.SectionId, s.HostelId, s.RoomNo, s.MenuType, DATE_FORMAT(s.JoinDate, '%d-%b-%Y') AS JoinDate,
     s.CautionDeposit, st.MobileNo, st.FatherName,
     IFNULL((SELECT SUM(TotalAmount) FROM tblHostelMonthlyBills mb WHERE mb.StudentId = s.StudentId), 0) AS BillAmount,
@@ -314,13 +314,13 @@ BEGIN
     AND (p_CourseId IS NULL OR rn.CId = p_CourseId) AND (p_BranchId IS NULL OR rn.BranchId = p_BranchId) AND (p_SemesterId IS NULL OR rn.SemesterId = p_SemesterId)
     AND (p_RollNo IS NULL OR rn.RollNo = p_RollNo) AND (IFNULL(p_DeptId, 0) = 0 OR b.DepartmentId = p_DeptId);
   IF p_ReportType IN ('D', 'C') THEN
-    SELECT *, BillAmount - PaidAmount AS DueAmount FROM tmpP11Hostelers WHERE BillAmount > PaidAmount ORDER BY HostelId, RoomNo, RollNo;
+    SELECT *, BillAmount - PaidAmount AS DueAmount FROM tmpHostelers WHERE BillAmount > PaidAmount ORDER BY HostelId, RoomNo, RollNo;
   ELSE
-    SELECT *, BillAmount - PaidAmount AS DueAmount FROM tmpP11Hostelers ORDER BY HostelId, LENGTH(RoomNo), RoomNo, RollNo;
+    SELECT *, BillAmount - PaidAmount AS DueAmount FROM tmpHostelers ORDER BY HostelId, LENGTH(RoomNo), RoomNo, RollNo;
   END IF;
   SELECT IFNULL(SUM(RoomCapacity), 0) INTO p_TotalCapacity FROM tblHostelRooms WHERE (p_RoomNo IS NULL OR RoomNo = p_RoomNo) AND (IFNULL(p_HostelId, 0) = 0 OR HostelId = p_HostelId);
   SELECT COUNT(*) INTO p_Occupied FROM tblHostelStudents WHERE Status = 'A' AND (p_RoomNo IS NULL OR RoomNo = p_RoomNo) AND (IFNULL(p_HostelId, 0) = 0 OR HostelId = p_HostelId);
-  DROP TEMPORARY TABLE tmpP11Hostelers;
+  DROP TEMPORARY TABLE tmpHostelers;
 END//
 -- the hostel's students of a class, then their count by room; or (studentorstaffname) those whose name has the text
 DROP PROCEDURE IF EXISTS uspGetHostelStudentsByCourse//

@@ -1,7 +1,7 @@
 DELIMITER //
 -- a date and time in any form the code writes (dd-MMM-yyyy hh:mm tt, yyyy-MM-dd HH:mm:ss, dd/MM/yyyy ...)
-DROP FUNCTION IF EXISTS fnP12DateTime//
-CREATE FUNCTION fnP12DateTime(p VARCHAR(40)) RETURNS DATETIME DETERMINISTIC
+DROP FUNCTION IF EXISTS fnDateTime//
+CREATE FUNCTION fnDateTime(p VARCHAR(40)) RETURNS DATETIME DETERMINISTIC
 BEGIN
   DECLARE v VARCHAR(40) DEFAULT TRIM(p);
   DECLARE d DATE; DECLARE t VARCHAR(20);
@@ -15,12 +15,12 @@ BEGIN
   IF t REGEXP '[AaPp][Mm]$' THEN RETURN TIMESTAMP(d, TIME(STR_TO_DATE(REPLACE(UPPER(t), ' ', ''), IF(t REGEXP ':[0-9]{2}:', '%h:%i:%s%p', '%h:%i%p')))); END IF;
   RETURN TIMESTAMP(d, CAST(t AS TIME));
 END//
-DROP TRIGGER IF EXISTS trgP12OutingInsert//
-CREATE TRIGGER trgP12OutingInsert BEFORE INSERT ON tblHostelOuting FOR EACH ROW
-  SET NEW.ReturnDate = IF(@capRestoring IS NULL, IFNULL(DATE_FORMAT(fnP12DateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, '')), NEW.ReturnDate)//
-DROP TRIGGER IF EXISTS trgP12OutingUpdate//
-CREATE TRIGGER trgP12OutingUpdate BEFORE UPDATE ON tblHostelOuting FOR EACH ROW
-  SET NEW.ReturnDate = IF(@capRestoring IS NULL, IFNULL(DATE_FORMAT(fnP12DateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, '')), NEW.ReturnDate)//
+DROP TRIGGER IF EXISTS trgOutingInsert//
+CREATE TRIGGER trgOutingInsert BEFORE INSERT ON tblHostelOuting FOR EACH ROW
+  SET NEW.ReturnDate = IF(@capRestoring IS NULL, IFNULL(DATE_FORMAT(fnDateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, '')), NEW.ReturnDate)//
+DROP TRIGGER IF EXISTS trgOutingUpdate//
+CREATE TRIGGER trgOutingUpdate BEFORE UPDATE ON tblHostelOuting FOR EACH ROW
+  SET NEW.ReturnDate = IF(@capRestoring IS NULL, IFNULL(DATE_FORMAT(fnDateTime(NEW.ReturnDate), '%Y-%m-%d %H:%i:%s'), NULLIF(NEW.ReturnDate, '')), NEW.ReturnDate)//
 
 DROP PROCEDURE IF EXISTS uspDeRegisterFromHostel//
 CREATE PROCEDURE uspDeRegisterFromHostel(IN p_RollNo VARCHAR(15), IN p_ReturnAmount DOUBLE, IN p_Remarks VARCHAR(200), IN p_deregdate VARCHAR(30))
@@ -29,7 +29,7 @@ BEGIN
   SELECT r.StudentId INTO v_Id FROM tblRollNumbers r JOIN tblHostelStudents h ON h.StudentId = r.StudentId WHERE r.RollNo = p_RollNo AND h.Status = 'A';
   IF v_Id IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The student is not staying in the hostel'; END IF;
   INSERT INTO tblHostelDeRegistrations (StudentId, RollNo, DeRegDate, ReturnAmount, Remarks)
-    VALUES (v_Id, p_RollNo, IFNULL(DATE(fnP12DateTime(p_deregdate)), CURDATE()), IFNULL(p_ReturnAmount, 0), p_Remarks);
+    VALUES (v_Id, p_RollNo, IFNULL(DATE(fnDateTime(p_deregdate)), CURDATE()), IFNULL(p_ReturnAmount, 0), p_Remarks);
   UPDATE tblHostelStudents SET Status = 'L' WHERE StudentId = v_Id;
   UPDATE tblStudents SET HostelId = NULL, RoomNo = NULL WHERE StudentId = v_Id;
 END//
@@ -39,7 +39,7 @@ BEGIN
   SELECT d.SerialNo, d.RollNo, s.FullName StudentName, b.ShortName Branch, h.HostelId, hs.HostelName, h.RoomNo, h.JoinDate, d.DeRegDate, d.ReturnAmount, d.Remarks
   FROM tblHostelDeRegistrations d JOIN tblStudents s ON s.StudentId = d.StudentId JOIN tblBranches b ON b.BranchId = s.BranchId
     LEFT JOIN tblHostelStudents h ON h.StudentId = d.StudentId LEFT JOIN tblHostels hs ON hs.HostelId = h.HostelId
-  WHERE (p_FromDate IS NULL OR d.DeRegDate >= DATE(fnP12DateTime(p_FromDate))) AND (p_ToDate IS NULL OR d.DeRegDate <= DATE(fnP12DateTime(p_ToDate)))
+  WHERE (p_FromDate IS NULL OR d.DeRegDate >= DATE(fnDateTime(p_FromDate))) AND (p_ToDate IS NULL OR d.DeRegDate <= DATE(fnDateTime(p_ToDate)))
   ORDER BY d.DeRegDate, d.RollNo;
 END//
 DROP PROCEDURE IF EXISTS uspUpdateRoomAllotment//
@@ -63,7 +63,7 @@ BEGIN
     AND (p_SectionId IS NULL OR p_SectionId = 0 OR r.SectionId = p_SectionId) AND (p_TransType IS NULL OR o.TransType = p_TransType)
     AND (p_gender IS NULL OR s.Gender = p_gender)
     AND (p_ReportType IS NULL OR p_ReportType = 'A' OR p_ReportType = 'C' AND o.ReturnDate IS NULL
-      OR p_ReportType NOT IN ('A', 'C') AND o.OutingDate >= fnP12DateTime(p_FromDate) AND o.OutingDate <= fnP12DateTime(p_ToDate))
+      OR p_ReportType NOT IN ('A', 'C') AND o.OutingDate >= fnDateTime(p_FromDate) AND o.OutingDate <= fnDateTime(p_ToDate))
     AND (p_TransType IS NULL OR p_ReportType IS NOT NULL OR o.ReturnDate IS NULL)
   ORDER BY o.OutingDate DESC, o.RollNo;
 END//
@@ -215,7 +215,7 @@ CREATE PROCEDURE uspGetExamGrants(IN p_FromDate VARCHAR(30), IN p_ToDate VARCHAR
 BEGIN
   SELECT g.GrantId, g.GrantDate, g.GrantAmount, g.PayMethod, g.BankId, b.BankName, g.DDNo, g.Branch, g.DDDate, g.Narration, g.ReceivedFrom
   FROM tblExamGrants g LEFT JOIN tblBanks b ON b.BankId = g.BankId
-  WHERE (p_FromDate IS NULL OR g.GrantDate >= DATE(fnP12DateTime(p_FromDate))) AND (p_ToDate IS NULL OR g.GrantDate <= DATE(fnP12DateTime(p_ToDate)))
+  WHERE (p_FromDate IS NULL OR g.GrantDate >= DATE(fnDateTime(p_FromDate))) AND (p_ToDate IS NULL OR g.GrantDate <= DATE(fnDateTime(p_ToDate)))
     AND (p_RecFrom IS NULL OR g.ReceivedFrom = p_RecFrom)
   ORDER BY g.GrantDate, g.GrantId;
 END//

@@ -59,8 +59,8 @@ END//
 DROP PROCEDURE IF EXISTS uspGetDayBook//
 CREATE PROCEDURE uspGetDayBook(IN p_FromDate VARCHAR(30), IN p_ToDate VARCHAR(30), IN p_HeadId INT)
 BEGIN
-  DECLARE v_From DATE DEFAULT DATE(fnP12DateTime(p_FromDate));
-  DECLARE v_To DATE DEFAULT IFNULL(DATE(fnP12DateTime(p_ToDate)), DATE(fnP12DateTime(p_FromDate)));
+  DECLARE v_From DATE DEFAULT DATE(fnDateTime(p_FromDate));
+  DECLARE v_To DATE DEFAULT IFNULL(DATE(fnDateTime(p_ToDate)), DATE(fnDateTime(p_FromDate)));
   SELECT d.RevenueId HeadId, h.RevenueName HeadName, a.DOP, a.ReceiptNo, CONCAT(IFNULL(NULLIF(a.ReceivedFrom, ''), '-'), IFNULL(CONCAT(' (', NULLIF(a.Narration, ''), ')'), '')) Person, d.Amount
   FROM tblAccReceipts a JOIN tblAccReceiptDetails d ON d.SlNo = a.SlNo LEFT JOIN tblRevenueHeads h ON h.RevenueId = d.RevenueId
   WHERE a.DOP BETWEEN v_From AND v_To AND (p_HeadId IS NULL OR d.RevenueId = p_HeadId) ORDER BY a.DOP, a.SlNo;
@@ -83,8 +83,8 @@ END//
 DROP PROCEDURE IF EXISTS uspgetdaybooknew//
 CREATE PROCEDURE uspgetdaybooknew(IN p_ondate VARCHAR(30), INOUT p_cashopbalance DOUBLE, INOUT p_bankopbalance DOUBLE, IN p_todate VARCHAR(30), IN p_withnarration TINYINT(1))
 BEGIN
-  DECLARE v_From DATE DEFAULT DATE(fnP12DateTime(p_ondate));
-  DECLARE v_To DATE DEFAULT IFNULL(DATE(fnP12DateTime(p_todate)), DATE(fnP12DateTime(p_ondate)));
+  DECLARE v_From DATE DEFAULT DATE(fnDateTime(p_ondate));
+  DECLARE v_To DATE DEFAULT IFNULL(DATE(fnDateTime(p_todate)), DATE(fnDateTime(p_ondate)));
   SELECT IFNULL(SUM(IF(t.Cash, t.Amount, 0)), 0), IFNULL(SUM(IF(t.Cash, 0, t.Amount)), 0) INTO p_cashopbalance, p_bankopbalance FROM (
     SELECT IFNULL(PayMethod, 'CA') = 'CA' Cash, Amount FROM tblAccReceipts WHERE DOP < v_From
     UNION ALL SELECT IFNULL(PayMethod, 'CA') = 'CA', -Amount FROM tblAccExpenditures WHERE DOP < v_From) t;
@@ -101,7 +101,7 @@ BEGIN
   SELECT a.SlNo, a.ReceiptNo, a.DOP, d.RevenueId, h.RevenueName, d.Amount, a.ReceivedFrom, r.StudentName, a.PayMethod, a.DDNo, a.DDDate, b.BankName, a.Narration
   FROM tblAccReceipts a JOIN tblAccReceiptDetails d ON d.SlNo = a.SlNo LEFT JOIN tblRevenueHeads h ON h.RevenueId = d.RevenueId
     LEFT JOIN tblRollNumbers r ON r.StudentId = a.StudentId LEFT JOIN tblBanks b ON b.BankId = a.BankId
-  WHERE a.DOP BETWEEN DATE(fnP12DateTime(p_fromdate)) AND DATE(fnP12DateTime(p_todate))
+  WHERE a.DOP BETWEEN DATE(fnDateTime(p_fromdate)) AND DATE(fnDateTime(p_todate))
     AND (p_headid IS NULL OR p_headid = '' OR FIND_IN_SET(d.RevenueId, REPLACE(p_headid, ' ', ''))) AND (p_courseid IS NULL OR r.CId = p_courseid)
   ORDER BY a.DOP, a.SlNo;
 END//
@@ -109,7 +109,7 @@ END//
 DROP PROCEDURE IF EXISTS uspgetbanktransactions//
 CREATE PROCEDURE uspgetbanktransactions(IN p_fromdate VARCHAR(30), IN p_todate VARCHAR(30), IN p_bankacno VARCHAR(50), INOUT p_bankopbalance DOUBLE)
 BEGIN
-  DECLARE v_From DATE DEFAULT DATE(fnP12DateTime(p_fromdate)); DECLARE v_To DATE DEFAULT DATE(fnP12DateTime(p_todate));
+  DECLARE v_From DATE DEFAULT DATE(fnDateTime(p_fromdate)); DECLARE v_To DATE DEFAULT DATE(fnDateTime(p_todate));
   SELECT IFNULL((SELECT OpeningBalance FROM tblBankAccounts WHERE AccNo = p_bankacno), 0)
     + IFNULL((SELECT SUM(IF(TransType = 'D', Amount, -Amount)) FROM tblBankCashTransactions WHERE AccNo = p_bankacno AND TransDate < v_From), 0)
     - IFNULL((SELECT SUM(Amount) FROM tblAccExpenditures WHERE BankId = p_bankacno AND IFNULL(PayMethod, 'CA') <> 'CA' AND DOP < v_From), 0) INTO p_bankopbalance;
@@ -125,7 +125,7 @@ BEGIN
   SELECT e.SlNo, e.VoucherNo, e.DOP, e.ExpenditureId, IF(e.ExpenditureId = 255, 'Fee Refund', x.ExpenditureName) ExpenditureName, e.Amount, e.PaidTo, e.PayMethod, e.BankId, e.DDNo,
     e.DDDate, e.Narration, e.ChequeIssued
   FROM tblAccExpenditures e LEFT JOIN tblExpenditureHeads x ON x.ExpHeadId = e.ExpenditureId
-  WHERE e.DOP BETWEEN DATE(fnP12DateTime(p_FromDate)) AND DATE(fnP12DateTime(p_ToDate)) AND (p_headid IS NULL OR e.ExpenditureId = p_headid)
+  WHERE e.DOP BETWEEN DATE(fnDateTime(p_FromDate)) AND DATE(fnDateTime(p_ToDate)) AND (p_headid IS NULL OR e.ExpenditureId = p_headid)
   ORDER BY e.DOP, e.SlNo;
 END//
 -- hostel students of a hostel / room, their class and today's attendance percentage is not kept here: the class and room are listed
@@ -168,7 +168,7 @@ BEGIN
   SELECT r.ReceiptId, r.ReceiptDate, r.SupplierId, s.SupplierName, r.BillNumber, r.ItemsType,
     (SELECT IFNULL(SUM(d.Quantity * IFNULL(d.Rate, 0)), 0) FROM tblHostelReceiptDetails d WHERE d.ReceiptId = r.ReceiptId) Amount
   FROM tblHostelReceipts r LEFT JOIN tblHostelSuppliers s ON s.SupplierId = r.SupplierId
-  WHERE (p_fromdate IS NULL OR r.ReceiptDate >= DATE(fnP12DateTime(p_fromdate))) AND (p_todate IS NULL OR r.ReceiptDate <= DATE(fnP12DateTime(p_todate)))
+  WHERE (p_fromdate IS NULL OR r.ReceiptDate >= DATE(fnDateTime(p_fromdate))) AND (p_todate IS NULL OR r.ReceiptDate <= DATE(fnDateTime(p_todate)))
   ORDER BY r.ReceiptDate, r.ReceiptId;
 END//
 DROP PROCEDURE IF EXISTS uspgethostelreceiptdetails//
@@ -185,7 +185,7 @@ BEGIN
   SELECT i.IssueId, i.IssueDate, i.ItemType, (SELECT COUNT(*) FROM tblHostelIssueDetails d WHERE d.IssueId = i.IssueId) Items,
     (SELECT IFNULL(SUM(d.Quantity * IFNULL(d.Rate, 0)), 0) FROM tblHostelIssueDetails d WHERE d.IssueId = i.IssueId) Amount
   FROM tblHostelIssues i
-  WHERE (p_fromdate IS NULL OR i.IssueDate >= DATE(fnP12DateTime(p_fromdate))) AND (p_todate IS NULL OR i.IssueDate <= DATE(fnP12DateTime(p_todate)))
+  WHERE (p_fromdate IS NULL OR i.IssueDate >= DATE(fnDateTime(p_fromdate))) AND (p_todate IS NULL OR i.IssueDate <= DATE(fnDateTime(p_todate)))
   ORDER BY i.IssueDate, i.IssueId;
 END//
 DROP PROCEDURE IF EXISTS uspgethostelissuedetails//
@@ -199,16 +199,16 @@ END//
 DROP PROCEDURE IF EXISTS uspgethosteingredientbilldetails//
 CREATE PROCEDURE uspgethosteingredientbilldetails(IN p_supplierid INT, IN p_fromdate VARCHAR(20), IN p_todate VARCHAR(20))
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpP12Receipts;
-  CREATE TEMPORARY TABLE tmpP12Receipts AS SELECT r.ReceiptId, r.ReceiptDate, r.SupplierId, s.SupplierName, r.BillNumber, r.ItemsType
+  DROP TEMPORARY TABLE IF EXISTS tmpHostelReceipts;
+  CREATE TEMPORARY TABLE tmpHostelReceipts AS SELECT r.ReceiptId, r.ReceiptDate, r.SupplierId, s.SupplierName, r.BillNumber, r.ItemsType
     FROM tblHostelReceipts r LEFT JOIN tblHostelSuppliers s ON s.SupplierId = r.SupplierId
-    WHERE (p_supplierid IS NULL OR r.SupplierId = p_supplierid) AND (p_fromdate IS NULL OR r.ReceiptDate BETWEEN DATE(fnP12DateTime(p_fromdate)) AND DATE(fnP12DateTime(p_todate)));
-  SELECT * FROM tmpP12Receipts ORDER BY ReceiptDate, ReceiptId;
+    WHERE (p_supplierid IS NULL OR r.SupplierId = p_supplierid) AND (p_fromdate IS NULL OR r.ReceiptDate BETWEEN DATE(fnDateTime(p_fromdate)) AND DATE(fnDateTime(p_todate)));
+  SELECT * FROM tmpHostelReceipts ORDER BY ReceiptDate, ReceiptId;
   SELECT d.ReceiptId, d.ItemId, IFNULL(g.ItemName, m.ItemName) ItemName, IFNULL(g.ItemUnits, m.ItemUnits) ItemUnits, d.Quantity, d.Rate, d.Quantity * IFNULL(d.Rate, 0) Amount
-  FROM tmpP12Receipts r JOIN tblHostelReceiptDetails d ON d.ReceiptId = r.ReceiptId
+  FROM tmpHostelReceipts r JOIN tblHostelReceiptDetails d ON d.ReceiptId = r.ReceiptId
     LEFT JOIN tblHostelGeneralItems g ON r.ItemsType = 'G' AND g.ItemId = d.ItemId LEFT JOIN tblHostelSpecialMenuItems m ON r.ItemsType <> 'G' AND m.ItemId = d.ItemId
   ORDER BY d.ReceiptId, ItemName;
-  DROP TEMPORARY TABLE tmpP12Receipts;
+  DROP TEMPORARY TABLE tmpHostelReceipts;
 END//
 DROP PROCEDURE IF EXISTS uspgethosteingredientissuedetails//
 CREATE PROCEDURE uspgethosteingredientissuedetails(IN p_itemid INT, IN p_fromdate VARCHAR(20), IN p_todate VARCHAR(20))
@@ -217,12 +217,12 @@ BEGIN
     d.Quantity * IFNULL(d.Rate, 0) Amount
   FROM tblHostelIssues i JOIN tblHostelIssueDetails d ON d.IssueId = i.IssueId
     LEFT JOIN tblHostelGeneralItems g ON i.ItemType = 'G' AND g.ItemId = d.ItemId LEFT JOIN tblHostelSpecialMenuItems m ON i.ItemType <> 'G' AND m.ItemId = d.ItemId
-  WHERE (p_itemid IS NULL OR d.ItemId = p_itemid) AND (p_fromdate IS NULL OR i.IssueDate BETWEEN DATE(fnP12DateTime(p_fromdate)) AND DATE(fnP12DateTime(p_todate)))
+  WHERE (p_itemid IS NULL OR d.ItemId = p_itemid) AND (p_fromdate IS NULL OR i.IssueDate BETWEEN DATE(fnDateTime(p_fromdate)) AND DATE(fnDateTime(p_todate)))
   ORDER BY i.IssueDate, i.IssueId, ItemName;
   SELECT d.ItemId, IFNULL(g.ItemName, m.ItemName) ItemName, SUM(d.Quantity) Quantity, SUM(d.Quantity * IFNULL(d.Rate, 0)) Amount
   FROM tblHostelIssues i JOIN tblHostelIssueDetails d ON d.IssueId = i.IssueId
     LEFT JOIN tblHostelGeneralItems g ON i.ItemType = 'G' AND g.ItemId = d.ItemId LEFT JOIN tblHostelSpecialMenuItems m ON i.ItemType <> 'G' AND m.ItemId = d.ItemId
-  WHERE (p_itemid IS NULL OR d.ItemId = p_itemid) AND (p_fromdate IS NULL OR i.IssueDate BETWEEN DATE(fnP12DateTime(p_fromdate)) AND DATE(fnP12DateTime(p_todate)))
+  WHERE (p_itemid IS NULL OR d.ItemId = p_itemid) AND (p_fromdate IS NULL OR i.IssueDate BETWEEN DATE(fnDateTime(p_fromdate)) AND DATE(fnDateTime(p_todate)))
   GROUP BY d.ItemId, ItemName ORDER BY ItemName;
 END//
 -- the stock of the general items of the categories given (comma list; empty or 0: all): received, issued and in hand

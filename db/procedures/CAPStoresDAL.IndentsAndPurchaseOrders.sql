@@ -86,14 +86,14 @@ BEGIN
 END//
 -- goods received against a stores purchase order (no central Category) add to the stock issues take from; a receipt's lines taken away take it off again
 -- (@capRestoring: set by a restore's copy, db/master.sql, which gives back the stock as it was)
-DROP TRIGGER IF EXISTS trgP12ReceiptDetailIns//
-CREATE TRIGGER trgP12ReceiptDetailIns AFTER INSERT ON tblReceiptDetails FOR EACH ROW
+DROP TRIGGER IF EXISTS trgReceiptDetailIns//
+CREATE TRIGGER trgReceiptDetailIns AFTER INSERT ON tblReceiptDetails FOR EACH ROW
   IF @capRestoring IS NULL AND EXISTS (SELECT 1 FROM tblReceipts r JOIN tblPurchaseOrders p ON p.POId = r.POId WHERE r.ReceiptId = NEW.ReceiptID AND p.Category IS NULL)
     AND EXISTS (SELECT 1 FROM tblStoresItems WHERE ItemId = NEW.ItemId) THEN
     INSERT INTO tblStoresStock (ItemId, Quantity) VALUES (NEW.ItemId, NEW.Quantity) ON DUPLICATE KEY UPDATE Quantity = Quantity + VALUES(Quantity);
   END IF//
-DROP TRIGGER IF EXISTS trgP12ReceiptDetailDel//
-CREATE TRIGGER trgP12ReceiptDetailDel AFTER DELETE ON tblReceiptDetails FOR EACH ROW
+DROP TRIGGER IF EXISTS trgReceiptDetailDel//
+CREATE TRIGGER trgReceiptDetailDel AFTER DELETE ON tblReceiptDetails FOR EACH ROW
   IF @capRestoring IS NULL AND EXISTS (SELECT 1 FROM tblReceipts r JOIN tblPurchaseOrders p ON p.POId = r.POId WHERE r.ReceiptId = OLD.ReceiptID AND p.Category IS NULL) THEN
     UPDATE tblStoresStock SET Quantity = Quantity - OLD.Quantity WHERE ItemId = OLD.ItemId;
   END IF//

@@ -17,7 +17,7 @@ CREATE PROCEDURE uspGetExamExpenditures(IN p_FromDate VARCHAR(30), IN p_ToDate V
 BEGIN
   SELECT e.ExpId, e.ExpDate, e.ExpAmount, e.PayMethod, e.BankId, b.BankName, e.DDNo, e.Branch, e.DDDate, e.Narration, e.PaidTo, e.PaidFrom
   FROM tblExamExpenditures e LEFT JOIN tblBanks b ON b.BankId = e.BankId
-  WHERE (p_FromDate IS NULL OR e.ExpDate >= DATE(fnP12DateTime(p_FromDate))) AND (p_ToDate IS NULL OR e.ExpDate <= DATE(fnP12DateTime(p_ToDate)))
+  WHERE (p_FromDate IS NULL OR e.ExpDate >= DATE(fnDateTime(p_FromDate))) AND (p_ToDate IS NULL OR e.ExpDate <= DATE(fnDateTime(p_ToDate)))
     AND (p_PaidFrom IS NULL OR e.PaidFrom = p_PaidFrom) ORDER BY e.ExpDate, e.ExpId;
 END//
 DROP PROCEDURE IF EXISTS uspSaveRefundDetails//
@@ -30,8 +30,8 @@ END//
 DROP PROCEDURE IF EXISTS uspGetCarryForwardAmount//
 CREATE PROCEDURE uspGetCarryForwardAmount(IN p_date VARCHAR(30))
 BEGIN
-  SELECT IFNULL((SELECT SUM(Amount) FROM tblAccReceipts WHERE DOP < DATE(fnP12DateTime(p_date))), 0)
-    - IFNULL((SELECT SUM(Amount) FROM tblAccExpenditures WHERE DOP < DATE(fnP12DateTime(p_date))), 0) CarryForward;
+  SELECT IFNULL((SELECT SUM(Amount) FROM tblAccReceipts WHERE DOP < DATE(fnDateTime(p_date))), 0)
+    - IFNULL((SELECT SUM(Amount) FROM tblAccExpenditures WHERE DOP < DATE(fnDateTime(p_date))), 0) CarryForward;
 END//
 DROP PROCEDURE IF EXISTS uspGetCollegeBanks//
 CREATE PROCEDURE uspGetCollegeBanks()

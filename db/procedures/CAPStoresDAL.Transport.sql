@@ -320,8 +320,8 @@ BEGIN
       (SELECT GROUP_CONCAT(RouteNo) FROM tblRoutes WHERE DriverId = d.DriverId) AS Routes
     FROM tblDrivers d LEFT JOIN tblEmployees e ON e.EmployeeId = d.EmployeeId WHERE p_departmentid IS NULL OR e.DepartmentId = p_departmentid ORDER BY DriverName;
   ELSE
-    DROP TEMPORARY TABLE IF EXISTS tmpP11BusStudents;
-    CREATE TEMPORARY TABLE tmpP11BusStudents AS
+    DROP TEMPORARY TABLE IF EXISTS tmpBusStudents;
+    CREATE TEMPORARY TABLE tmpBusStudents AS
     SELECT rn.StudentId, rn.RollNo, rn.StudentName, b.ShortName AS Branch, rn.SemesterId, rn.SectionId, r.RouteId, r.RouteNo, v.RegNumber, sh.HaltId, h.HaltName, sh.Amount,
       DATE_FORMAT(sh.JoinDate, '%d-%b-%Y') AS JoinDate
     FROM tblStudentHalts sh JOIN tblRollNumbers rn ON rn.StudentId = sh.StudentId JOIN tblBranches b ON b.BranchId = rn.BranchId
@@ -330,9 +330,9 @@ BEGIN
       AND (p_SearchBy <> 'C' OR (rn.CId = p_CourseId AND (IFNULL(p_BranchId, 0) = 0 OR rn.BranchId = p_BranchId) AND (p_SemesterId IS NULL OR rn.SemesterId = p_SemesterId)))
       AND (p_SearchBy <> 'B' OR r.VehicleId = p_VehicleId)
       AND (p_SearchBy <> 'H' OR ((p_HaltId IS NULL OR sh.HaltId = p_HaltId) AND (p_RouteId IS NULL OR sh.RouteId = p_RouteId)));
-    SELECT * FROM tmpP11BusStudents ORDER BY RouteNo, HaltName, RollNo;
-    SELECT RouteNo, HaltName, COUNT(*) AS Students FROM tmpP11BusStudents GROUP BY RouteNo, HaltName ORDER BY RouteNo, HaltName;
-    DROP TEMPORARY TABLE tmpP11BusStudents;
+    SELECT * FROM tmpBusStudents ORDER BY RouteNo, HaltName, RollNo;
+    SELECT RouteNo, HaltName, COUNT(*) AS Students FROM tmpBusStudents GROUP BY RouteNo, HaltName ORDER BY RouteNo, HaltName;
+    DROP TEMPORARY TABLE tmpBusStudents;
   END IF;
 END//
 DELIMITER ;

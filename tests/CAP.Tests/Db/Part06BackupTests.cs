@@ -15,11 +15,11 @@ namespace CAP.Tests
     {
         static string Master => General.DecryptFromBase64String(ConfigurationManager.ConnectionStrings["ConMaster"].ToString(), "KEY_HERE");
 
-        /// <summary>A statement run in master as is (through uspP6Exec: the stand-in leaves it untranslated); gives the first value.</summary>
+        /// <summary>A statement run in master as is (through uspExec: the stand-in leaves it untranslated); gives the first value.</summary>
         static object Sql(string sql)
         {
             using (var con = new SqlConnection(Master))
-            using (var cmd = new SqlCommand("uspP6Exec", con) { CommandType = CommandType.StoredProcedure })
+            using (var cmd = new SqlCommand("uspExec", con) { CommandType = CommandType.StoredProcedure })
             {
                 cmd.Parameters.AddWithValue("@Sql", sql);
                 con.Open();
@@ -95,7 +95,7 @@ namespace CAP.Tests
                 Part01Db.Exec("insert into tblHostelItemCategories (CategoryId, CategoryName) values (@p0, @p1)", cat, "P6C" + sfx);
                 Part01Db.Exec("insert into tblHostelGeneralItems (ItemId, ItemName, CategoryId, CurrentStock) values (@p0, @p1, @p2, 30)", item, "P6 Rice " + sfx, cat);
                 Sql("CREATE DATABASE bk_hostel" + sfx);
-                Proc("uspP6CopyTables", "ecapdb", "bk_hostel" + sfx, "^tblhostel(generalitems|issues|issuedetails)$");
+                Proc("uspCopyTables", "ecapdb", "bk_hostel" + sfx, "^tblhostel(generalitems|issues|issuedetails)$");
                 Sql("INSERT INTO master.tblBackups (BackupDb, SourceDb, DBPath) VALUES ('bk_hostel" + sfx + "', 'ecapdb', '/tmp/p6/hostel" + sfx + ".bak')");
                 Ok(new CAPStoresDAL().HostelItemsIssue(0, "06-Nov-2037", 'G', Part01Db.Tbl("IssueId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 20.0, 40.0)));
                 Assert.Equal(10, Part01Db.Int("select CurrentStock from tblHostelGeneralItems where ItemId=@p0", item));

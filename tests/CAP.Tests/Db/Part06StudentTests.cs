@@ -147,7 +147,7 @@ namespace CAP.Tests
         public void MarksSubjectsPreviousAttendanceAndStatusAsTheScreensGiveThem()
         {
             var dal = new CAPAdminDAL();
-            string roll, table = "tblP6PrevAttendance" + f.Sfx;
+            string roll, table = "tblPrevAttendance" + f.Sfx;
             int sid = f.Student("V1", out roll), subject = f.Subject("VM");
             Assert.Equal(subject, Int(dal.GetSubjectsForMarks(f.C, f.B, f.S).Select("SubjectCode='VM" + f.Sfx + "'")[0]["SubjectId"]));
             Assert.True(dal.GetStudentsMarks(f.C, f.B, f.S, f.S, 'E', 2023).Tables.Count > 0);
