@@ -32,9 +32,9 @@ BEGIN
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
   -- a table dropped while the copy runs (other sessions make and drop per-class tables) is left out
   DECLARE CONTINUE HANDLER FOR 1146 SET v_Gone = 1;
-  DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN SET foreign_key_checks = @p6fk, @capRestoring = NULL; RESIGNAL; END;
+  DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN SET foreign_key_checks = @savedForeignKeyChecks, @capRestoring = NULL; RESIGNAL; END;
   -- the rows are copied as they are: the college database's triggers (stock moves, date forms, ...) do nothing while @capRestoring is set
-  SET @p6fk = @@foreign_key_checks, foreign_key_checks = 0, @capRestoring = 1;
+  SET @savedForeignKeyChecks = @@foreign_key_checks, foreign_key_checks = 0, @capRestoring = 1;
   OPEN c;
   l: LOOP
     FETCH c INTO v_T;
@@ -52,7 +52,7 @@ BEGIN
     END IF;
   END LOOP;
   CLOSE c;
-  SET foreign_key_checks = @p6fk, @capRestoring = NULL;
+  SET foreign_key_checks = @savedForeignKeyChecks, @capRestoring = NULL;
 END//
 -- a backup of database p_dbname (Kind D: all its tables, L: the library's) to backup database p_DBPath names
 DROP PROCEDURE IF EXISTS uspBackUp//

@@ -383,11 +383,11 @@ BEGIN
     CALL uspLoadClassAttendance(p_CourseId, p_BranchId, p_SemesterId, v_Sec, DATE_SUB(v_D, INTERVAL 120 DAY), v_D);
     DROP TEMPORARY TABLE IF EXISTS tmpAttendanceDays, tmpPresent;
     CREATE TEMPORARY TABLE tmpAttendanceDays ENGINE=MEMORY SELECT DISTINCT DOA FROM tmpHeldPeriods ORDER BY DOA DESC LIMIT v_N;
-    SELECT COUNT(*), MIN(DOA), MAX(DOA) INTO @p6n, @p6from, @p6to FROM tmpAttendanceDays;
-    CREATE TEMPORARY TABLE tmpPresent ENGINE=MEMORY SELECT DISTINCT RollNo FROM tmpAttendanceMarks WHERE Status = 'P' AND DOA >= @p6from;
-    IF @p6n = v_N THEN
-      INSERT INTO tmpSectionAbsentees SELECT st.StudentId, v_Sec, @p6from, @p6to FROM tmpStudentsOnRolls st
-        WHERE NOT EXISTS (SELECT 1 FROM tmpPresent p WHERE p.RollNo = st.RollNo) AND (st.JoinDate IS NULL OR st.JoinDate <= @p6from);
+    SELECT COUNT(*), MIN(DOA), MAX(DOA) INTO @daysCount, @daysFrom, @daysTo FROM tmpAttendanceDays;
+    CREATE TEMPORARY TABLE tmpPresent ENGINE=MEMORY SELECT DISTINCT RollNo FROM tmpAttendanceMarks WHERE Status = 'P' AND DOA >= @daysFrom;
+    IF @daysCount = v_N THEN
+      INSERT INTO tmpSectionAbsentees SELECT st.StudentId, v_Sec, @daysFrom, @daysTo FROM tmpStudentsOnRolls st
+        WHERE NOT EXISTS (SELECT 1 FROM tmpPresent p WHERE p.RollNo = st.RollNo) AND (st.JoinDate IS NULL OR st.JoinDate <= @daysFrom);
     END IF;
   END LOOP;
   CLOSE c;

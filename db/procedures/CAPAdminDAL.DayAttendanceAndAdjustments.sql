@@ -12,10 +12,10 @@ BEGIN
   ELSE
     CALL uspExecSql(CONCAT('DELETE FROM ', p_TableName, '_AttendancePeriods WHERE DOAttendance = ''', v_D, ''''));
   END IF;
-  SET @p3Serial = NULL;
-  CALL uspExecSql(CONCAT('SELECT MAX(SerialNo) INTO @p3Serial FROM ', p_TableName, '_AttendanceHeld WHERE MonthNYear = ''', DATE_FORMAT(v_D, '%m-%Y'), ''''));
-  IF @p3Serial IS NULL THEN CALL uspExecSql(CONCAT('SELECT IFNULL(MAX(SerialNo), 0) + 1 INTO @p3Serial FROM ', p_TableName, '_AttendanceHeld')); END IF;
-  SET p_SerialNo = @p3Serial;
+  SET @heldSerial = NULL;
+  CALL uspExecSql(CONCAT('SELECT MAX(SerialNo) INTO @heldSerial FROM ', p_TableName, '_AttendanceHeld WHERE MonthNYear = ''', DATE_FORMAT(v_D, '%m-%Y'), ''''));
+  IF @heldSerial IS NULL THEN CALL uspExecSql(CONCAT('SELECT IFNULL(MAX(SerialNo), 0) + 1 INTO @heldSerial FROM ', p_TableName, '_AttendanceHeld')); END IF;
+  SET p_SerialNo = @heldSerial;
 END//
 -- a class's attendance on a day (DOA: its periods, marks and students), or for the general report (FromDate..ToDate): the periods held a day
 -- and batch (BatchId 0 the whole class), the periods each student was absent, and the students with their lab batch

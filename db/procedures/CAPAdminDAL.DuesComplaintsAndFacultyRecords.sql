@@ -206,14 +206,14 @@ BEGIN
     FETCH cur INTO v_Sub, v_Sec, v_T, v_Att, v_Marks;
     IF v_Done = 1 THEN LEAVE l; END IF;
     IF v_Att = 1 THEN
-      CALL uspExecSql(CONCAT('SELECT IFNULL(SUM(ClassesHeld), 0) INTO @p5Held FROM ', v_T, '_AttendanceHeld WHERE SubjectId = ', v_Sub));
-      UPDATE tmpPerf SET ClassesTaken = @p5Held WHERE SubjectId = v_Sub AND SectionId = v_Sec;
+      CALL uspExecSql(CONCAT('SELECT IFNULL(SUM(ClassesHeld), 0) INTO @subjectClassesHeld FROM ', v_T, '_AttendanceHeld WHERE SubjectId = ', v_Sub));
+      UPDATE tmpPerf SET ClassesTaken = @subjectClassesHeld WHERE SubjectId = v_Sub AND SectionId = v_Sec;
     END IF;
     IF v_Marks = 1 THEN
-      CALL uspExecSql(CONCAT('SELECT COUNT(Marks), MAX(Marks) INTO @p5App, @p5Top FROM ', v_T, '_FinalMarks WHERE SubjectId = ', v_Sub));
-      CALL uspExecSql(CONCAT('SELECT COUNT(*) INTO @p5Pass FROM ', v_T, '_FinalMarks f, tmpPerf p WHERE f.SubjectId = ', v_Sub,
+      CALL uspExecSql(CONCAT('SELECT COUNT(Marks), MAX(Marks) INTO @subjectAppeared, @subjectTop FROM ', v_T, '_FinalMarks WHERE SubjectId = ', v_Sub));
+      CALL uspExecSql(CONCAT('SELECT COUNT(*) INTO @subjectPassed FROM ', v_T, '_FinalMarks f, tmpPerf p WHERE f.SubjectId = ', v_Sub,
         ' AND p.SubjectId = ', v_Sub, ' AND p.SectionId = ', v_Sec, ' AND f.Marks >= p.PassMarks'));
-      UPDATE tmpPerf SET AppearedStudents = @p5App, PassStudents = @p5Pass, TopMarks = @p5Top WHERE SubjectId = v_Sub AND SectionId = v_Sec;
+      UPDATE tmpPerf SET AppearedStudents = @subjectAppeared, PassStudents = @subjectPassed, TopMarks = @subjectTop WHERE SubjectId = v_Sub AND SectionId = v_Sec;
     END IF;
   END LOOP;
   CLOSE cur;

@@ -191,16 +191,16 @@ BEGIN
   DECLARE v_T VARCHAR(50);
   IF v_Sem IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such subject'; END IF;
   CALL uspMarksTable(NULL, NULL, NULL, p_tablename, NULL, v_T);
-  SET @p7s = p_studentid, @p7sem = v_Sem, @p7sub = p_subjectid, @p7i = NULLIF(p_imarks, ''), @p7e = NULLIF(p_emarks, ''), @p7g = NULLIF(p_grade, ''),
-      @p7c = NULLIF(p_credits, ''), @p7r = NULLIF(p_result, ''), @p7m = p_heldmonth, @p7y = p_heldyear;
+  SET @resStudent = p_studentid, @resSemester = v_Sem, @resSubject = p_subjectid, @resInternal = NULLIF(p_imarks, ''), @resExternal = NULLIF(p_emarks, ''), @resGrade = NULLIF(p_grade, ''),
+      @resCredits = NULLIF(p_credits, ''), @resResult = NULLIF(p_result, ''), @resMonth = p_heldmonth, @resYear = p_heldyear;
   IF p_examsystem = 'M' THEN
-    SET @p7q = CONCAT('INSERT INTO ', v_T, ' (StudentId, SemesterId, SubjectId, MarksType, Marks, HeldMonth, HeldYear) VALUES (?, ?, ?, ''I'', ?, ?, ?)',
+    SET @resSql = CONCAT('INSERT INTO ', v_T, ' (StudentId, SemesterId, SubjectId, MarksType, Marks, HeldMonth, HeldYear) VALUES (?, ?, ?, ''I'', ?, ?, ?)',
       ' ON DUPLICATE KEY UPDATE Marks = VALUES(Marks), HeldMonth = VALUES(HeldMonth), HeldYear = VALUES(HeldYear)');
-    PREPARE st FROM @p7q; EXECUTE st USING @p7s, @p7sem, @p7sub, @p7i, @p7m, @p7y; DEALLOCATE PREPARE st;
+    PREPARE st FROM @resSql; EXECUTE st USING @resStudent, @resSemester, @resSubject, @resInternal, @resMonth, @resYear; DEALLOCATE PREPARE st;
   END IF;
-  SET @p7q = CONCAT('INSERT INTO ', v_T, ' (StudentId, SemesterId, SubjectId, MarksType, Marks, Grade, Credits, Result, HeldMonth, HeldYear) VALUES (?, ?, ?, ''E'', ?, ?, ?, ?, ?, ?)',
+  SET @resSql = CONCAT('INSERT INTO ', v_T, ' (StudentId, SemesterId, SubjectId, MarksType, Marks, Grade, Credits, Result, HeldMonth, HeldYear) VALUES (?, ?, ?, ''E'', ?, ?, ?, ?, ?, ?)',
     ' ON DUPLICATE KEY UPDATE Marks = VALUES(Marks), Grade = VALUES(Grade), Credits = VALUES(Credits), Result = VALUES(Result), HeldMonth = VALUES(HeldMonth), HeldYear = VALUES(HeldYear)');
-  PREPARE st FROM @p7q; EXECUTE st USING @p7s, @p7sem, @p7sub, @p7e, @p7g, @p7c, @p7r, @p7m, @p7y; DEALLOCATE PREPARE st;
+  PREPARE st FROM @resSql; EXECUTE st USING @resStudent, @resSemester, @resSubject, @resExternal, @resGrade, @resCredits, @resResult, @resMonth, @resYear; DEALLOCATE PREPARE st;
   IF p_result = 'F' THEN
     INSERT IGNORE INTO tblFailedStudents (StudentId, SubjectId, Semester) VALUES (p_studentid, p_subjectid, v_Sem);
   ELSE

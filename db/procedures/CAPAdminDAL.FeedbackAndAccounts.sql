@@ -289,14 +289,14 @@ BEGIN
         AND (p_ReceiptNo IS NULL OR e.VoucherNo = p_ReceiptNo)) t
   ORDER BY t.DOP, t.TransTableType, t.SlNo, t.FeeSerialNo;
 END//
--- a fee receipt's line (its number in the receipt) and the due it paid (temporary values @p6Rev, @p6Year, @p6Amt, @p6Due, @p6Stu)
+-- a fee receipt's line (its number in the receipt) and the due it paid (temporary values @lineRevenue, @lineYear, @lineAmount, @lineDue, @lineStudent)
 DROP PROCEDURE IF EXISTS uspFeeLine//
 CREATE PROCEDURE uspFeeLine(IN p_SlNo INT, IN p_Line INT)
 BEGIN
-  SET @p6Rev = NULL, @p6Year = NULL, @p6Amt = NULL, @p6Due = NULL, @p6Stu = NULL;
-  SELECT RevenueId, YearId, Amount, DueSlNo INTO @p6Rev, @p6Year, @p6Amt, @p6Due FROM
+  SET @lineRevenue = NULL, @lineYear = NULL, @lineAmount = NULL, @lineDue = NULL, @lineStudent = NULL;
+  SELECT RevenueId, YearId, Amount, DueSlNo INTO @lineRevenue, @lineYear, @lineAmount, @lineDue FROM
     (SELECT RevenueId, YearId, Amount, DueSlNo, ROW_NUMBER() OVER (ORDER BY RevenueId, YearId) rn FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo) x WHERE rn = p_Line;
-  SELECT StudentId INTO @p6Stu FROM tblFeesPayments WHERE SlNo = p_SlNo;
+  SELECT StudentId INTO @lineStudent FROM tblFeesPayments WHERE SlNo = p_SlNo;
 END//
 -- what a fee receipt line paid changes by p_Delta on the student's due
 DROP PROCEDURE IF EXISTS uspApplyToDue//
@@ -304,7 +304,7 @@ CREATE PROCEDURE uspApplyToDue(IN p_Delta DOUBLE)
 BEGIN
   -- MariaDB applies SET left to right: BalanceAmount reads the AmountPaid already raised
   UPDATE tblFeesDues SET AmountPaid = AmountPaid + p_Delta, BalanceAmount = Amount - AmountPaid
-    WHERE IF(@p6Due IS NOT NULL, SlNo = @p6Due, StudentId = @p6Stu AND RevenueId = @p6Rev AND YearId = @p6Year AND IsDetainedYearFee = 0);
+    WHERE IF(@lineDue IS NOT NULL, SlNo = @lineDue, StudentId = @lineStudent AND RevenueId = @lineRevenue AND YearId = @lineYear AND IsDetainedYearFee = 0);
 END//
 -- a receipt changed: a fee receipt (F: its date, payment, remarks, and the amount of line FeeSerialNo, the due following) or an account receipt (A)
 DROP PROCEDURE IF EXISTS uspUpdateAccountReceipt//
@@ -322,9 +322,9 @@ BEGIN
         ReceiptRemarks = p_Narration WHERE SlNo = p_SlNo;
     IF p_FeeSerialNo IS NOT NULL THEN
       CALL uspFeeLine(p_SlNo, p_FeeSerialNo);
-      IF @p6Rev IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
-      SET v_Old = @p6Amt;
-      UPDATE tblFeesPaymentDetails SET Amount = p_Amount WHERE SlNo = p_SlNo AND RevenueId = @p6Rev AND YearId = @p6Year;
+      IF @lineRevenue IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
+      SET v_Old = @lineAmount;
+      UPDATE tblFeesPaymentDetails SET Amount = p_Amount WHERE SlNo = p_SlNo AND RevenueId = @lineRevenue AND YearId = @lineYear;
       CALL uspApplyToDue(p_Amount - v_Old);
     END IF;
   ELSE
@@ -362,15 +362,15 @@ BEGIN
     SELECT COUNT(*), SUM(Amount + FineAmount) INTO v_Lines, v_Old FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo;
     IF p_FeeSlNo IS NOT NULL THEN
       CALL uspFeeLine(p_SlNo, p_FeeSlNo);
-      IF @p6Rev IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
-      SET v_Old = @p6Amt;
-      CALL uspApplyToDue(-@p6Amt);
-      DELETE FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo AND RevenueId = @p6Rev AND YearId = @p6Year;
+      IF @lineRevenue IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such fee in the receipt'; END IF;
+      SET v_Old = @lineAmount;
+      CALL uspApplyToDue(-@lineAmount);
+      DELETE FROM tblFeesPaymentDetails WHERE SlNo = p_SlNo AND RevenueId = @lineRevenue AND YearId = @lineYear;
       IF v_Lines = 1 THEN DELETE FROM tblFeesPayments WHERE SlNo = p_SlNo; END IF;
     ELSE
       WHILE v_Lines > 0 DO
         CALL uspFeeLine(p_SlNo, v_Lines);
-        CALL uspApplyToDue(-@p6Amt);
+        CALL uspApplyToDue(-@lineAmount);
         SET v_Lines = v_Lines - 1;
       END WHILE;
       DELETE FROM tblFeesPayments WHERE SlNo = p_SlNo;

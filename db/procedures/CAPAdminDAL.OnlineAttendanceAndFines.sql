@@ -37,9 +37,9 @@ BEGIN
   DECLARE v_T VARCHAR(100) DEFAULT IF(p_TableName LIKE '%\_attendanceperiods', p_TableName, CONCAT(p_TableName, '_AttendancePeriods'));
   SET p_RowCount = 0;
   IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = LOWER(v_T)) THEN
-    SET @p3Count = 0;
-    CALL uspExecSql(CONCAT('SELECT COUNT(*) INTO @p3Count FROM ', v_T, ' WHERE DOAttendance = ''', IFNULL(fnToDate(p_DOA), '1900-01-01'), ''''));
-    SET p_RowCount = LEAST(@p3Count, 1);
+    SET @dayRows = 0;
+    CALL uspExecSql(CONCAT('SELECT COUNT(*) INTO @dayRows FROM ', v_T, ' WHERE DOAttendance = ''', IFNULL(fnToDate(p_DOA), '1900-01-01'), ''''));
+    SET p_RowCount = LEAST(@dayRows, 1);
   END IF;
 END//
 -- Student fines

@@ -20,18 +20,18 @@ BEGIN
   DECLARE cur CURSOR FOR SELECT m.TableName, m.BranchId FROM tblMarksTables m JOIN information_schema.tables t ON t.table_schema = DATABASE() AND t.table_name = LOWER(m.TableName)
     WHERE m.CourseId = p_courseid AND m.Batch = p_batch;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_Done = 1;
-  SET @p8S = p_markssemester, @p8M = p_heldmonth, @p8Y = p_heldyear;
+  SET @stmtArg1 = p_markssemester, @stmtArg2 = p_heldmonth, @stmtArg3 = p_heldyear;
   OPEN cur;
   l: LOOP
     FETCH cur INTO v_T, v_B;
     IF v_Done = 1 THEN LEAVE l; END IF;
     IF v_B = p_branchid THEN
       SET @uspSql = CONCAT('DELETE FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
-      PREPARE st FROM @uspSql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
+      PREPARE st FROM @uspSql; EXECUTE st USING @stmtArg1, @stmtArg2, @stmtArg3; DEALLOCATE PREPARE st;
     ELSE
-      SET @uspSql = CONCAT('SELECT COUNT(*) INTO @p8N FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
-      PREPARE st FROM @uspSql; EXECUTE st USING @p8S, @p8M, @p8Y; DEALLOCATE PREPARE st;
-      SET v_Left = v_Left + @p8N;
+      SET @uspSql = CONCAT('SELECT COUNT(*) INTO @stmtCount FROM `', v_T, '` WHERE SemesterId = ? AND HeldMonth = ? AND HeldYear = ?');
+      PREPARE st FROM @uspSql; EXECUTE st USING @stmtArg1, @stmtArg2, @stmtArg3; DEALLOCATE PREPARE st;
+      SET v_Left = v_Left + @stmtCount;
     END IF;
   END LOOP;
   CLOSE cur;
@@ -127,13 +127,13 @@ DROP PROCEDURE IF EXISTS uspgetlplan_previous//
 CREATE PROCEDURE uspgetlplan_previous(IN p_lptable VARCHAR(50), IN p_subjectid INT, IN p_sectionid INT)
 BEGIN
   IF EXISTS (SELECT 1 FROM information_schema.columns WHERE table_schema = DATABASE() AND table_name = LOWER(p_lptable) AND column_name = 'SubjectId') THEN
-    SET @p8S = p_subjectid, @p8K = IFNULL(p_sectionid, 1);
+    SET @stmtArg1 = p_subjectid, @stmtArg2 = IFNULL(p_sectionid, 1);
     IF EXISTS (SELECT 1 FROM information_schema.columns WHERE table_schema = DATABASE() AND table_name = LOWER(p_lptable) AND column_name = 'SectionId') THEN
       SET @uspSql = CONCAT('SELECT * FROM `', p_lptable, '` WHERE SubjectId = ? AND SectionId = ?');
-      PREPARE st FROM @uspSql; EXECUTE st USING @p8S, @p8K; DEALLOCATE PREPARE st;
+      PREPARE st FROM @uspSql; EXECUTE st USING @stmtArg1, @stmtArg2; DEALLOCATE PREPARE st;
     ELSE
       SET @uspSql = CONCAT('SELECT * FROM `', p_lptable, '` WHERE SubjectId = ?');
-      PREPARE st FROM @uspSql; EXECUTE st USING @p8S; DEALLOCATE PREPARE st;
+      PREPARE st FROM @uspSql; EXECUTE st USING @stmtArg1; DEALLOCATE PREPARE st;
     END IF;
   ELSE
     SELECT NULL SubjectId, NULL UnitNo, NULL Topic FROM DUAL WHERE 1 = 0;

@@ -319,12 +319,12 @@ BEGIN
   rd: LOOP
     FETCH cur INTO v_T, v_S;
     IF v_Done = 1 THEN LEAVE rd; END IF;
-    SET @p4R = p_RollNo;
-    SET @p4Q = CONCAT('INSERT IGNORE INTO tmpSM SELECT ', v_S, ', ExamId, SubjectId, Marks FROM ', v_T, '_Marks WHERE RollNo = ?');
-    PREPARE st FROM @p4Q; EXECUTE st USING @p4R; DEALLOCATE PREPARE st;
+    SET @reportArg = p_RollNo;
+    SET @reportSql = CONCAT('INSERT IGNORE INTO tmpSM SELECT ', v_S, ', ExamId, SubjectId, Marks FROM ', v_T, '_Marks WHERE RollNo = ?');
+    PREPARE st FROM @reportSql; EXECUTE st USING @reportArg; DEALLOCATE PREPARE st;
     IF EXISTS (SELECT 1 FROM information_schema.TABLES t WHERE t.TABLE_SCHEMA = DATABASE() AND t.TABLE_NAME = LOWER(CONCAT(v_T, '_finalmarks'))) THEN
-      SET @p4Q = CONCAT('INSERT IGNORE INTO tmpSF SELECT ', v_S, ', SubjectId, Marks FROM ', v_T, '_FinalMarks WHERE RollNo = ?');
-      PREPARE st FROM @p4Q; EXECUTE st USING @p4R; DEALLOCATE PREPARE st;
+      SET @reportSql = CONCAT('INSERT IGNORE INTO tmpSF SELECT ', v_S, ', SubjectId, Marks FROM ', v_T, '_FinalMarks WHERE RollNo = ?');
+      PREPARE st FROM @reportSql; EXECUTE st USING @reportArg; DEALLOCATE PREPARE st;
     END IF;
   END LOOP;
   CLOSE cur;
@@ -340,9 +340,9 @@ BEGIN
   DROP TEMPORARY TABLE IF EXISTS tmpMk;
   CREATE TEMPORARY TABLE tmpMk (RollNo VARCHAR(15), ExamId INT, SubjectId INT, Marks DOUBLE, PRIMARY KEY (RollNo, ExamId, SubjectId)) ENGINE=MEMORY;
   IF v_T IS NOT NULL THEN
-    SET @p4E = IFNULL(p_ExamIds, '');
-    SET @p4Q = CONCAT('INSERT IGNORE INTO tmpMk SELECT RollNo, ExamId, SubjectId, Marks FROM ', v_T, '_Marks WHERE ? = '''' OR FIND_IN_SET(ExamId, ?)');
-    PREPARE st FROM @p4Q; EXECUTE st USING @p4E, @p4E; DEALLOCATE PREPARE st;
+    SET @reportExamIds = IFNULL(p_ExamIds, '');
+    SET @reportSql = CONCAT('INSERT IGNORE INTO tmpMk SELECT RollNo, ExamId, SubjectId, Marks FROM ', v_T, '_Marks WHERE ? = '''' OR FIND_IN_SET(ExamId, ?)');
+    PREPARE st FROM @reportSql; EXECUTE st USING @reportExamIds, @reportExamIds; DEALLOCATE PREPARE st;
   END IF;
 END//
 -- the maximum marks of a subject in an internal exam: the batch's own, the semester's, or the exam's theory/lab maximum
@@ -364,10 +364,10 @@ BEGIN
   FROM tblBranches b JOIN tblSemesters m ON m.SemesterId = p_SemesterId LEFT JOIN tblSections k ON k.SectionId = p_Section WHERE b.BranchId = p_BranchId;
   SELECT GROUP_CONCAT(CONCAT(', MAX(IF(m.SubjectId = ', SubjectId, ', CAST(ROUND(GREATEST(m.Marks, 0)) AS SIGNED), NULL)) `', REPLACE(IFNULL(ShortForm, SubjectCode), '`', ''), '`')
     ORDER BY DisplayOrder, SubjectId SEPARATOR '') INTO v_Cols FROM tblSubjects WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId;
-  SET @p4Q = CONCAT('SELECT r.RollNo, r.StudentName', IFNULL(v_Cols, ''), ' FROM tblRollNumbers r LEFT JOIN tmpMk m ON m.RollNo = r.RollNo',
+  SET @reportSql = CONCAT('SELECT r.RollNo, r.StudentName', IFNULL(v_Cols, ''), ' FROM tblRollNumbers r LEFT JOIN tmpMk m ON m.RollNo = r.RollNo',
     ' WHERE r.BranchId = ? AND r.SemesterId = ? AND r.SectionId = ? GROUP BY r.RollNo, r.StudentName ORDER BY r.RollNo');
-  SET @p4B = p_BranchId, @p4S = p_SemesterId, @p4C = p_Section;
-  PREPARE st FROM @p4Q; EXECUTE st USING @p4B, @p4S, @p4C; DEALLOCATE PREPARE st;
+  SET @reportBranch = p_BranchId, @reportSemester = p_SemesterId, @reportSection = p_Section;
+  PREPARE st FROM @reportSql; EXECUTE st USING @reportBranch, @reportSemester, @reportSection; DEALLOCATE PREPARE st;
   SELECT r.RollNo, CAST(ROUND(IFNULL(SUM(GREATEST(m.Marks, 0)), 0)) AS SIGNED) TotalMarks FROM tblRollNumbers r LEFT JOIN tmpMk m ON m.RollNo = r.RollNo
   WHERE r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND r.SectionId = p_Section GROUP BY r.RollNo ORDER BY TotalMarks DESC, r.RollNo;
   SELECT SubjectId, REPLACE(IFNULL(ShortForm, SubjectCode), '`', '') ShortForm, SubjectName FROM tblSubjects WHERE BranchId = p_BranchId AND SemesterId = p_SemesterId
@@ -443,10 +443,10 @@ BEGIN
   CREATE TEMPORARY TABLE tmpSems ENGINE=MEMORY SELECT SemesterId, SemesterName, SemesterNo FROM tblSemesters WHERE CourseId = v_C AND SemesterNo < v_No;
   CREATE TEMPORARY TABLE tmpExt (SemesterId INT, SubjectId INT PRIMARY KEY, IMarks DOUBLE, EMarks DOUBLE, Credits DOUBLE, Grade VARCHAR(3), Result CHAR(1)) ENGINE=MEMORY;
   IF p_MarksTableName IS NOT NULL THEN
-    SET @p4Q = CONCAT('INSERT INTO tmpExt SELECT MAX(SemesterId), SubjectId, MAX(IF(MarksType = ''I'', Marks, NULL)), MAX(IF(MarksType = ''E'', Marks, NULL)),',
+    SET @reportSql = CONCAT('INSERT INTO tmpExt SELECT MAX(SemesterId), SubjectId, MAX(IF(MarksType = ''I'', Marks, NULL)), MAX(IF(MarksType = ''E'', Marks, NULL)),',
       ' MAX(IF(MarksType = ''E'', Credits, NULL)), MAX(IF(MarksType = ''E'', Grade, NULL)), MAX(IF(MarksType = ''E'', Result, NULL)) FROM ', p_MarksTableName,
-      ' WHERE StudentId = ? GROUP BY SubjectId'), @p4R = v_Id;
-    PREPARE st FROM @p4Q; EXECUTE st USING @p4R; DEALLOCATE PREPARE st;
+      ' WHERE StudentId = ? GROUP BY SubjectId'), @reportArg = v_Id;
+    PREPARE st FROM @reportSql; EXECUTE st USING @reportArg; DEALLOCATE PREPARE st;
   END IF;
   CALL uspStudentMarks(p_RollNo, v_B, NULL);
   SELECT s.FullName StudentName, c.CourseName Course, b.BranchName Branch, m.SemesterName Semester, v_C CourseId, v_B BranchId, v_S SemesterId, v_Batch Batch,
@@ -481,8 +481,8 @@ BEGIN
     SET v_Cols = NULL;
     SELECT GROUP_CONCAT(CONCAT(', MAX(IF(a.SubjectId = ', SubjectId, ', CONCAT(a.Attended, ''\\\\'', a.Held), NULL)) `', REPLACE(IFNULL(ShortForm, SubjectCode), '`', ''), '`')
       ORDER BY DisplayOrder, SubjectId SEPARATOR '') INTO v_Cols FROM tblSubjects WHERE BranchId = v_B AND SemesterId = v_Sem;
-    SET @p4Q = CONCAT('SELECT ? RollNo', IFNULL(v_Cols, ''), ' FROM tmpAtt a WHERE a.RollNo = ? HAVING COUNT(*) > 0'), @p4R = p_RollNo;
-    PREPARE st FROM @p4Q; EXECUTE st USING @p4R, @p4R; DEALLOCATE PREPARE st;
+    SET @reportSql = CONCAT('SELECT ? RollNo', IFNULL(v_Cols, ''), ' FROM tmpAtt a WHERE a.RollNo = ? HAVING COUNT(*) > 0'), @reportArg = p_RollNo;
+    PREPARE st FROM @reportSql; EXECUTE st USING @reportArg, @reportArg; DEALLOCATE PREPARE st;
     SET v_Done = 0;
   END LOOP;
   CLOSE cur;

@@ -373,20 +373,20 @@ BEGIN
   IF v_D IS NULL THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invalid date of attendance'; END IF;
   SET v_Month = DATE_FORMAT(v_D, '%m-%Y');
   CALL uspSlots(p_TableName, DATE_SUB(v_D, INTERVAL DAY(v_D) - 1 DAY), LAST_DAY(v_D), p_BranchId, p_SemesterId, p_Section);
-  SET @p3Serial = NULL;
-  CALL uspExecSql(CONCAT('SELECT MAX(SerialNo) INTO @p3Serial FROM ', p_TableName, '_AttendanceHeld WHERE MonthNYear = ''', v_Month, ''''));
-  IF @p3Serial IS NULL THEN
-    CALL uspExecSql(CONCAT('SELECT IFNULL(MAX(SerialNo), 0) + 1 INTO @p3Serial FROM ', p_TableName, '_AttendanceHeld'));
+  SET @heldSerial = NULL;
+  CALL uspExecSql(CONCAT('SELECT MAX(SerialNo) INTO @heldSerial FROM ', p_TableName, '_AttendanceHeld WHERE MonthNYear = ''', v_Month, ''''));
+  IF @heldSerial IS NULL THEN
+    CALL uspExecSql(CONCAT('SELECT IFNULL(MAX(SerialNo), 0) + 1 INTO @heldSerial FROM ', p_TableName, '_AttendanceHeld'));
   END IF;
-  CALL uspExecSql(CONCAT('DELETE FROM ', p_TableName, '_AttendanceAttend WHERE SerialNo = ', @p3Serial));
-  CALL uspExecSql(CONCAT('DELETE FROM ', p_TableName, '_AttendanceHeld WHERE SerialNo = ', @p3Serial));
+  CALL uspExecSql(CONCAT('DELETE FROM ', p_TableName, '_AttendanceAttend WHERE SerialNo = ', @heldSerial));
+  CALL uspExecSql(CONCAT('DELETE FROM ', p_TableName, '_AttendanceHeld WHERE SerialNo = ', @heldSerial));
   DROP TEMPORARY TABLE IF EXISTS tmpCount;
   CREATE TEMPORARY TABLE tmpCount ENGINE=MEMORY
     SELECT SubjectId, BatchId, COUNT(DISTINCT DOA, Period) Held FROM tmpHeldPeriods WHERE SubjectId IS NOT NULL GROUP BY SubjectId, BatchId;
-  CALL uspExecSql(CONCAT('INSERT INTO ', p_TableName, '_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) SELECT ', @p3Serial, ', ''', v_Month,
+  CALL uspExecSql(CONCAT('INSERT INTO ', p_TableName, '_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) SELECT ', @heldSerial, ', ''', v_Month,
     ''', SubjectId, SUM(IF(BatchId = 0, Held, 0)) + MAX(IF(BatchId > 0, Held, 0)) FROM tmpCount GROUP BY SubjectId'));
   CALL uspClassStudents(p_BranchId, p_SemesterId, p_Section);
-  CALL uspExecSql(CONCAT('INSERT INTO ', p_TableName, '_AttendanceAttend (SerialNo, RollNo, SubjectId, ClassesAttended) SELECT ', @p3Serial,
+  CALL uspExecSql(CONCAT('INSERT INTO ', p_TableName, '_AttendanceAttend (SerialNo, RollNo, SubjectId, ClassesAttended) SELECT ', @heldSerial,
     ', m.RollNo, h.SubjectId, COUNT(DISTINCT m.DOA, m.Period) FROM tmpAttendanceMarks m LEFT JOIN tmpStudentsOnRolls st ON st.RollNo = m.RollNo',
     ' JOIN tmpHeldPeriods h ON h.DOA = m.DOA AND h.Period = m.Period AND (h.BatchId = 0 OR st.BatchId IS NULL OR h.BatchId = st.BatchId)',
     ' WHERE h.SubjectId IS NOT NULL AND m.Status = ''P'' GROUP BY m.RollNo, h.SubjectId'));

@@ -231,7 +231,7 @@ BEGIN
       SET i = i + 1;
     END WHILE;
     SET p_MaxAccNo = n - 1;
-    SELECT v_Sl INTO @p9BookSlNo;
+    SELECT v_Sl INTO @bookSlNo;
   END IF;
 END//
 -- a row of an imported book list: subject, supplier and publisher place by name (added when new), department and course by name
@@ -257,12 +257,12 @@ BEGIN
   SET v_Dept = NULLIF(p_departmentid, 0);
   IF v_Dept IS NULL THEN SELECT DepartmentId INTO v_Dept FROM tblDepartments WHERE DepartmentName = TRIM(p_DepartmentName) OR DepartmentCode = TRIM(p_DepartmentName) LIMIT 1; END IF;
   SELECT CourseId INTO v_Course FROM tblCourses WHERE CourseName = TRIM(p_Course) LIMIT 1;
-  SET @p9BookSlNo = NULL;
+  SET @bookSlNo = NULL;
   CALL uspInsertUpdateBook(0, p_ClassNo, p_Title, p_NoOfIssueBooks, p_NoOfRefBooks, NULL, p_Edition, p_Volume, p_Year, p_Publisher, v_Supplier, p_ISBN, p_Cost,
     p_RackNo, p_SubRackNo, p_Category, NULL, p_Remarks, NULL, NULL, NULL, v_Max, v_Dept, p_StartAccNo, p_InvoiceNo, p_InvoiceDate, p_NoOfPages, p_Discount,
     p_SizeAndBindingType, p_Language, v_Subject, NULL, p_Prefix, p_BookType, v_Course, p_EncloseType, p_NoOfEncloseItems, p_Currency, p_CallNo, NULL, p_StrAuthorNames,
     p_IsApplySuffix, p_StrDeptIds, NULL, p_publisherplace);
-  SET p_SlNo = @p9BookSlNo;
+  SET p_SlNo = @bookSlNo;
 END//
 -- a copy goes (refused while its lendings are on record); its title entry goes with the last copy
 DROP PROCEDURE IF EXISTS uspDeleteLibraryBookByAccNo//
