@@ -1,4 +1,4 @@
--- Part 1: core
+-- core
 CREATE TABLE IF NOT EXISTS tblCourses (CourseId INT AUTO_INCREMENT PRIMARY KEY, CourseName VARCHAR(50) NOT NULL, Duration INT NOT NULL DEFAULT 4,
   UNIQUE KEY uqCourseName (CourseName)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblDepartments (DepartmentId INT AUTO_INCREMENT PRIMARY KEY, DepartmentCode VARCHAR(20) NOT NULL, DepartmentName VARCHAR(100) NOT NULL,
@@ -177,8 +177,7 @@ CREATE TABLE IF NOT EXISTS tblFacultyAssignments (SubjectId INT NOT NULL, Employ
 -- detained students taken back on the rolls (PromoteDetainedStudents)
 CREATE TABLE IF NOT EXISTS tblRejoinedStudents (SerialNo INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, RollNo VARCHAR(15) NOT NULL, DetainedSemesterId INT NULL,
   JoinedSemesterId INT NOT NULL, JoinDate DATE NULL, UserId INT NULL, CONSTRAINT fkRejoinedStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
--- end of Part 1
--- Part 9: staff records, allowances and deductions, library books, issues, journals
+-- staff records, allowances and deductions, library books, issues, journals
 CREATE TABLE IF NOT EXISTS tblDesignations (
   DesignationId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   Designation VARCHAR(50) NOT NULL,
@@ -451,8 +450,7 @@ CREATE TABLE IF NOT EXISTS tblLibraryExpenditure (SerialNo INT AUTO_INCREMENT PR
 CREATE TABLE IF NOT EXISTS tblLibraryEquipment (EquipId INT AUTO_INCREMENT PRIMARY KEY, EquipDesc VARCHAR(100) NOT NULL, EquipSpec VARCHAR(50) NULL, Supplier VARCHAR(50) NULL,
   SupplierNo VARCHAR(20) NULL, DeptInvNo VARCHAR(20) NULL, InUse TINYINT(1) NOT NULL DEFAULT 1, InstallDate DATE NULL, Remarks VARCHAR(200) NULL,
   UNIQUE KEY uqLibEquipInv (DeptInvNo)) ENGINE=InnoDB;
--- end of Part 9
--- Part 6: projects, circulars, accounts transactions, feedback settings, news, SMTP, sections, agents
+-- projects, circulars, accounts transactions, feedback settings, news, SMTP, sections, agents
 -- mail server settings a module sends from (Module A admin, ...); SMTPPassword as the page stores it (encrypted)
 CREATE TABLE IF NOT EXISTS tblSMTPDetails (Module CHAR(1) NOT NULL PRIMARY KEY, SMTPAddress VARCHAR(75) NOT NULL, SMTPUserId VARCHAR(100) NOT NULL, SMTPPassword VARCHAR(100) NULL) ENGINE=InnoDB;
 -- academic projects of a class (ProjectType I in-house / O outside), their students and the guide's reviews
@@ -560,15 +558,14 @@ INSERT IGNORE INTO tblLicense (Id, LicenseEndDate) VALUES (1, NULL);
 -- supplementary exam marks of failed students (SqlBulkCopy: StudentId, SubjectId, HeldMonth, HeldYear, MarksObtained; -1 absent, -2 not available)
 CREATE TABLE IF NOT EXISTS tblSupplyMarks (StudentId INT NOT NULL, SubjectId INT NOT NULL, HeldMonth INT NOT NULL, HeldYear INT NOT NULL, MarksObtained DOUBLE NULL,
   PRIMARY KEY (StudentId, SubjectId, HeldMonth, HeldYear), CONSTRAINT fkSupplyStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
--- the certificate types' last serial numbers (UpdateCertificateTypeSerialno): an invisible column added to Part 1's table, so its inserts stay as they are
+-- the certificate types' last serial numbers (UpdateCertificateTypeSerialno): an invisible column added to the table, so its inserts stay as they are
 ALTER TABLE tblCertificateTypes ADD COLUMN IF NOT EXISTS SerialNo INT NOT NULL DEFAULT 0 INVISIBLE;
--- changes and removals made through the accounts transactions screen to fee receipts and to Part 12's tblAccReceipts / tblAccExpenditures
+-- changes and removals made through the accounts transactions screen to fee receipts and to tblAccReceipts / tblAccExpenditures
 -- (TransType R receipt / E expenditure; TransTableType F fee receipt, A account receipt, E expenditure; Action U changed / D deleted)
 CREATE TABLE IF NOT EXISTS tblAccountsHistory (SerialNo INT AUTO_INCREMENT PRIMARY KEY, TransType CHAR(1) NOT NULL, TransTableType VARCHAR(2) NOT NULL, SlNo INT NOT NULL,
   RefNo VARCHAR(20) NULL, Particulars VARCHAR(100) NULL, Action CHAR(1) NOT NULL, OldAmount DOUBLE NULL, NewAmount DOUBLE NULL, OldDate DATE NULL, NewDate DATE NULL,
   Reason VARCHAR(100) NULL, UserId INT NULL, ActionDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixAccHistoryDate (ActionDate)) ENGINE=InnoDB;
--- end of Part 6
--- Part 3: log-in and permissions, timetable, attendance entry
+-- log-in and permissions, timetable, attendance entry
 -- user levels (1 the administrator: sees every screen)
 CREATE TABLE IF NOT EXISTS tblUserLevels (LevelId INT AUTO_INCREMENT PRIMARY KEY, LevelName VARCHAR(30) NOT NULL, UNIQUE KEY uqLevelName (LevelName)) ENGINE=InnoDB;
 INSERT IGNORE INTO tblUserLevels VALUES (1,'Administrator'),(2,'Principal'),(3,'HOD'),(4,'Faculty'),(5,'Office');
@@ -643,8 +640,7 @@ CREATE TABLE IF NOT EXISTS tblExamRegistrationAmount (StudentId INT NOT NULL, Se
 -- staff biometric attendance a day, from the device's punches (ExportBioAttendance)
 CREATE TABLE IF NOT EXISTS tblBioAttendance (EmployeeId INT NOT NULL, AttendanceDate DATE NOT NULL, InTime DATETIME NULL, OutTime DATETIME NULL, Punches INT NOT NULL DEFAULT 0,
   PRIMARY KEY (EmployeeId, AttendanceDate), CONSTRAINT fkBioAttendanceEmployee FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId) ON DELETE CASCADE) ENGINE=InnoDB;
--- end of Part 3
--- Part 4: placements, student search, profile and performance reports
+-- placements, student search, profile and performance reports
 -- companies that recruit (CompanyType as the page sends it, e.g. S software / C core)
 CREATE TABLE IF NOT EXISTS tblCompanies (CompanyId INT AUTO_INCREMENT PRIMARY KEY, CompanyName VARCHAR(100) NOT NULL, Division VARCHAR(50) NOT NULL DEFAULT '',
   Address VARCHAR(200) NULL, Location VARCHAR(100) NULL, ContactPerson VARCHAR(50) NULL, Designation VARCHAR(50) NULL, ContactNumber VARCHAR(10) NULL,
@@ -679,8 +675,7 @@ CREATE TABLE IF NOT EXISTS tblAttendanceAttended (SerialNo INT NOT NULL, RollNo 
 -- backlogs: subjects a student has still to pass (SqlBulkCopy: StudentId, SubjectId, Semester the SemesterId of the subject)
 CREATE TABLE IF NOT EXISTS tblFailedStudents (StudentId INT NOT NULL, SubjectId INT NOT NULL, Semester INT NOT NULL, PRIMARY KEY (StudentId, SubjectId),
   KEY ixFailedSemester (Semester), CONSTRAINT fkFailedStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
--- end of Part 4
--- Part 5: complaints, events, faculty achievements, college set-up, settings
+-- complaints, events, faculty achievements, college set-up, settings
 CREATE TABLE IF NOT EXISTS tblCollegeDetails (Id INT NOT NULL DEFAULT 1 PRIMARY KEY, CollegeName VARCHAR(100) NULL, CollegeAddress VARCHAR(200) NULL,
   ContactNumber VARCHAR(15) NULL, WebSite VARCHAR(50) NULL, EMailId VARCHAR(50) NULL, AffiliatedTo VARCHAR(50) NULL, CollegeCode VARCHAR(3) NULL,
   ShortName VARCHAR(10) NULL, ApprovedBy VARCHAR(50) NULL, UniversityPlace VARCHAR(50) NULL, SubHeading VARCHAR(100) NULL) ENGINE=InnoDB;
@@ -749,9 +744,8 @@ CREATE TABLE IF NOT EXISTS tblSettings (Id INT NOT NULL DEFAULT 1 PRIMARY KEY, A
 -- fines (FineId 1: the attendance fine, with its amount, due day of the month and late fine)
 CREATE TABLE IF NOT EXISTS tblFines (FineId INT NOT NULL PRIMARY KEY, FineType VARCHAR(20) NOT NULL, FineAmount INT NOT NULL DEFAULT 0, DueDay INT NOT NULL DEFAULT 0,
   LateFine INT NOT NULL DEFAULT 0, UNIQUE KEY uqFineType (FineType)) ENGINE=InnoDB;
--- end of Part 5
--- Part 2: exams and marks
--- the given SQL (SaveSemesterInternalMaxMarks, GetSubjectsForMarks) names the subjects tbljntusubjects: Part 5's tblSubjects under that name
+-- exams and marks
+-- the given SQL (SaveSemesterInternalMaxMarks, GetSubjectsForMarks) names the subjects tbljntusubjects: tblSubjects under that name
 CREATE OR REPLACE VIEW tblJNTUSubjects AS SELECT * FROM tblSubjects;
 CREATE TABLE IF NOT EXISTS tblBanks (BankId INT AUTO_INCREMENT PRIMARY KEY, BankName VARCHAR(100) NOT NULL, UNIQUE KEY uqBankName (BankName)) ENGINE=InnoDB;
 -- counselling (convener) fees received by DD for a batch's students (details by SqlBulkCopy: SerialNo, StudentId, Amount)
@@ -845,8 +839,7 @@ CREATE TABLE IF NOT EXISTS tblInternalAttendanceDetails (SerialNo INT NOT NULL, 
 CREATE TABLE IF NOT EXISTS tblCertificateReceipts (SerialNo INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, Certificate CHAR(1) NOT NULL, Amount DOUBLE NOT NULL DEFAULT 0,
   DOP DATE NOT NULL, Remarks VARCHAR(100) NULL, CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, KEY ixCertificateDOP (DOP),
   CONSTRAINT fkCertificateReceiptStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
--- end of Part 2
--- Part 7: results, invigilation, counselling, assignments, faculty requests and leaves
+-- results, invigilation, counselling, assignments, faculty requests and leaves
 -- external marks of a course's branch and batch: uspSaveMarks registers (and makes) tblExtMarks_<course>_<branch>_<batch> with its
 -- tblExtCredits_<..> (SqlBulkCopy: StudentId, SemesterId, SubjectId, MarksType I internal / E external, Marks (-1 absent), Grade, Credits, Result P/F,
 -- HeldMonth, HeldYear; credits: StudentId, SemesterId, Credits, SGPA)
@@ -913,8 +906,7 @@ CREATE TABLE IF NOT EXISTS tblStudentAssignmentDetails (ANumber INT NOT NULL, St
 CREATE TABLE IF NOT EXISTS tblStudentAssignmentResponses (RNumber INT NOT NULL PRIMARY KEY, ANumber INT NOT NULL, StudentId INT NOT NULL, Attachments VARCHAR(200) NULL,
   Notes VARCHAR(200) NULL, ResponseDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
   CONSTRAINT fkStudentResponseDetail FOREIGN KEY (ANumber, StudentId) REFERENCES tblStudentAssignmentDetails (ANumber, StudentId)) ENGINE=InnoDB;
--- end of Part 7
--- SMS log (issue 5): one row a message, written by SqlBulkCopy in the column order of SMSProcess's table
+-- SMS log: one row a message, written by SqlBulkCopy in the column order of SMSProcess's table
 CREATE TABLE IF NOT EXISTS tblSMSLog (Code VARCHAR(20) NULL, ReceipName VARCHAR(100) NULL, MobileNo VARCHAR(15) NOT NULL,
   SendingMessage VARCHAR(1000) NOT NULL, SendStatus TINYINT(1) NOT NULL DEFAULT 0, DOS DATETIME NOT NULL, SendBy INT NULL,
   SMSLogId INT AUTO_INCREMENT PRIMARY KEY, KEY ixSMSLogDOS (DOS)) ENGINE=InnoDB;
@@ -922,7 +914,7 @@ CREATE TABLE IF NOT EXISTS tblSMSLog (Code VARCHAR(20) NULL, ReceipName VARCHAR(
 CREATE TABLE IF NOT EXISTS tblSMSSendStatus (SendStatusId INT AUTO_INCREMENT PRIMARY KEY, SMSFor CHAR(1) NOT NULL, BranchId INT NOT NULL,
   SemesterId INT NOT NULL, SectionId INT NOT NULL, ExamId INT NULL, DateOfAttendance DATE NULL, EmployeeId INT NOT NULL, SentOn DATETIME NOT NULL,
   CONSTRAINT fkSMSSendBranch FOREIGN KEY (BranchId) REFERENCES tblBranches (BranchId)) ENGINE=InnoDB;
--- Part 8: certificates, alumni, conferences, workshops, internships, locations, academic calendar, periods, class rooms
+-- certificates, alumni, conferences, workshops, internships, locations, academic calendar, periods, class rooms
 -- certificates asked of a course's students (SqlBulkCopy: CourseId, CId)
 CREATE TABLE IF NOT EXISTS tblCoursesWithCertificates (CourseId INT NOT NULL, CId INT NOT NULL, PRIMARY KEY (CourseId, CId),
   CONSTRAINT fkCourseCertCourse FOREIGN KEY (CourseId) REFERENCES tblCourses (CourseId) ON DELETE CASCADE,
@@ -1044,10 +1036,9 @@ CREATE TABLE IF NOT EXISTS tblClassRooms (SNo INT AUTO_INCREMENT PRIMARY KEY, Ro
 -- ('09:00 AM', '13:30') and are kept as HH:MM:SS text (trgPeriods*)
 CREATE TABLE IF NOT EXISTS tblPeriods (PeriodId INT AUTO_INCREMENT PRIMARY KEY, YearId INT NULL, BranchId INT NOT NULL, PeriodNo INT NOT NULL, StartTime VARCHAR(11) NULL, EndTime VARCHAR(11) NULL,
   UNIQUE KEY uqPeriod (BranchId, YearId, PeriodNo)) ENGINE=InnoDB;
--- the name SaveUserLevelsAndPermissions' SqlBulkCopy gives Part 3's tblUserLevelPermissions
+-- the name SaveUserLevelsAndPermissions' SqlBulkCopy gives tblUserLevelPermissions
 CREATE OR REPLACE VIEW tblUserLevelsPermissions AS SELECT * FROM tblUserLevelPermissions;
--- end of Part 8
--- Part 10: bank and cash, salary heads and payslips, lesson plans, staff leaves, increments and promotions
+-- bank and cash, salary heads and payslips, lesson plans, staff leaves, increments and promotions
 CREATE TABLE IF NOT EXISTS tblAccountTransactions (TransId INT AUTO_INCREMENT PRIMARY KEY, TransType CHAR(1) NOT NULL, TransName VARCHAR(50) NOT NULL, TransDate DATE NOT NULL,
   Amount INT NOT NULL DEFAULT 0, Narration VARCHAR(100) NULL, KEY ixAccTransDate (TransType, TransDate)) ENGINE=InnoDB;
 -- bills to clear (BillType P payable / R receivable), paid in part by BillClearing2
@@ -1143,8 +1134,7 @@ CREATE TABLE IF NOT EXISTS tblemployeepromotion (SerialNo INT NOT NULL PRIMARY K
   Remarks VARCHAR(200) NULL, CONSTRAINT fkPromotionEmp FOREIGN KEY (EmployeeId) REFERENCES tblEmployees (EmployeeId)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblBookReservations (SlNo INT AUTO_INCREMENT PRIMARY KEY, RollNo VARCHAR(15) NULL, EmployeeId INT NULL, TitleId INT NOT NULL, AuthorId INT NULL,
   ReservedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, Remarks VARCHAR(200) NULL) ENGINE=InnoDB;
--- end of Part 10
--- Part 12: hostel outings and mess, revenue and expenditure heads, accounts receipts and expenditures, day book, labs and consumables
+-- hostel outings and mess, revenue and expenditure heads, accounts receipts and expenditures, day book, labs and consumables
 CREATE TABLE IF NOT EXISTS tblHostels (HostelId INT AUTO_INCREMENT PRIMARY KEY, HostelName VARCHAR(150) NOT NULL, HostelType VARCHAR(25) NULL,
   UNIQUE KEY uqHostelName (HostelName)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblHostelRoomTypes (TypeId INT AUTO_INCREMENT PRIMARY KEY, RoomType VARCHAR(20) NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
@@ -1186,7 +1176,7 @@ CREATE TABLE IF NOT EXISTS tblTempHostelReceipts (StudentId INT NOT NULL, MonthN
 -- exam cell payments (PaidFrom U university grant / C college)
 CREATE TABLE IF NOT EXISTS tblExamExpenditures (ExpId INT AUTO_INCREMENT PRIMARY KEY, ExpAmount DOUBLE NOT NULL DEFAULT 0, ExpDate DATE NOT NULL, PayMethod CHAR(2) NULL, BankId INT NULL,
   DDNo VARCHAR(20) NULL, Branch VARCHAR(50) NULL, DDDate DATE NULL, Narration VARCHAR(200) NULL, PaidTo VARCHAR(50) NULL, PaidFrom CHAR(1) NULL) ENGINE=InnoDB;
--- laboratories of departments and the consumables their equipment (Part 11's tblLabEquipment) uses (SqlBulkCopy: equipmentid, consumableid)
+-- laboratories of departments and the consumables their equipment (tblLabEquipment) uses (SqlBulkCopy: equipmentid, consumableid)
 CREATE TABLE IF NOT EXISTS tblLabs (LabId INT AUTO_INCREMENT PRIMARY KEY, DepartmentId INT NOT NULL, LabName VARCHAR(100) NOT NULL, UNIQUE KEY uqLabName (DepartmentId, LabName),
   CONSTRAINT fkLabDepartment FOREIGN KEY (DepartmentId) REFERENCES tblDepartments (DepartmentId)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblStoresUnits (UnitId INT AUTO_INCREMENT PRIMARY KEY, UnitName VARCHAR(200) NOT NULL, UNIQUE KEY uqUnitName (UnitName)) ENGINE=InnoDB;
@@ -1216,9 +1206,8 @@ CREATE TABLE IF NOT EXISTS tblStoresIssues (SerialNo INT AUTO_INCREMENT PRIMARY 
 CREATE TABLE IF NOT EXISTS tbldeptconsumes (ConsumptionId INT AUTO_INCREMENT PRIMARY KEY, DepartmentId INT NOT NULL, ConsumedOn DATE NOT NULL) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tbldeptconsumesdetails (ConsumptionId INT NOT NULL, ItemId INT NOT NULL, Quantity DOUBLE NOT NULL DEFAULT 0, PRIMARY KEY (ConsumptionId, ItemId),
   CONSTRAINT fkConsumeDet FOREIGN KEY (ConsumptionId) REFERENCES tbldeptconsumes (ConsumptionId) ON DELETE CASCADE) ENGINE=InnoDB;
--- end of Part 12
 
--- Part 11: stores, transport, hostel rooms and bills
+-- stores, transport, hostel rooms and bills
 CREATE TABLE IF NOT EXISTS tblStationeryTypes (StationeryId INT NOT NULL PRIMARY KEY, StationeryType VARCHAR(100) NOT NULL, UNIQUE KEY uqStationeryType (StationeryType)) ENGINE=InnoDB;
 CREATE TABLE IF NOT EXISTS tblItems (ItemId INT NOT NULL, ItemType CHAR(1) NOT NULL, ItemName VARCHAR(100) NOT NULL, PRIMARY KEY (ItemId, ItemType), UNIQUE KEY uqItemName (ItemType, ItemName)) ENGINE=InnoDB;
 -- Category: S stationery, F furniture, O other items, C computers; CatId/SubCatId/ItemId: what a supplier of the categorised stores supplies
@@ -1352,4 +1341,3 @@ CREATE TABLE IF NOT EXISTS tblHostelMonthlyBills (StudentId INT NOT NULL, MonthN
 CREATE TABLE IF NOT EXISTS tblHostelFeePayments (ReceiptId INT AUTO_INCREMENT PRIMARY KEY, StudentId INT NOT NULL, MonthName VARCHAR(5) NULL, TotalAmount INT NOT NULL DEFAULT 0,
   AmountPaid INT NOT NULL DEFAULT 0, CautionDeposit INT NOT NULL DEFAULT 0, PaidOn DATE NOT NULL, Cleared TINYINT(1) NOT NULL DEFAULT 0,
   CONSTRAINT fkHPStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
--- end of Part 11

@@ -222,7 +222,7 @@ BEGIN
       AND (p_branchid IS NULL OR s.BranchId = p_branchid) AND (p_agentid IS NULL OR s.AgentId = p_agentid)
     ORDER BY a.AgentName, r.RollNo;
 END//
--- Attendance reports. A class's attendance for a date range (not given: all of it), from Part 3's per-class tables: temporary
+-- Attendance reports. A class's attendance for a date range (not given: all of it), from the per-class tables: temporary
 -- tmpHeldPeriods (DOA, Period, SubjectId, BatchId), tmpAttendanceMarks (RollNo, DOA, Period, Status), tmpStudentsOnRolls (StudentId, RollNo, StudentName, JoinDate, BatchId);
 -- JoinDate also from SaveRejoinDate's tblLateJoinStudents
 DROP PROCEDURE IF EXISTS uspLoadClassAttendance//

@@ -289,7 +289,7 @@ BEGIN
     LEFT JOIN tblRollNumbers rn ON rn.RollNo = t.RollNo ORDER BY t.DOR, t.ReceiptNo;
   DROP TEMPORARY TABLE tmpDayReg;
 END//
--- the table of a branch's batch's external marks (Part 7's: registered in tblMarksTables, made where missing by uspMarksTable)
+-- the table of a branch's batch's external marks (registered in tblMarksTables, made where missing by uspMarksTable)
 DROP PROCEDURE IF EXISTS uspGetExternalMarksTable//
 CREATE PROCEDURE uspGetExternalMarksTable(IN p_CourseId INT, IN p_BranchId INT, IN p_Batch INT, OUT p_TableName VARCHAR(50))
 BEGIN

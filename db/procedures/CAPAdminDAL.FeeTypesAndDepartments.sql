@@ -20,7 +20,7 @@ BEGIN
     GROUP BY r.StudentId, r.RollNo, r.StudentName, c.CourseName, b.ShortName, s.SemesterName, r.Batch, d.YearId, y.YearName
     HAVING SUM(d.Amount - d.AmountPaid) > 0 ORDER BY c.CourseName, b.ShortName, r.RollNo, d.YearId;
 END//
--- designations (table of part 9): I new, U change, D remove
+-- designations: I new, U change, D remove
 DROP PROCEDURE IF EXISTS uspInsertUpdateDesignation//
 CREATE PROCEDURE uspInsertUpdateDesignation(IN p_Mode CHAR(1), IN p_DesigId INT, IN p_Designation VARCHAR(50), IN p_DesigType CHAR(1), IN p_Hierarchy INT,
   IN p_spancontrol CHAR(1))

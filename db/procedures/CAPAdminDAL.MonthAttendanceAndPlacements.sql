@@ -143,7 +143,7 @@ BEGIN
     ORDER BY c.AcadamicYear DESC LIMIT 1);
 END//
 -- a class's attendance between two dates, a student and subject (temporary tmpAtt: RollNo, SubjectId, Held, Attended): the periods marked day by day
--- (Part 3's uspSlots), the months entered as totals (SaveMonthAttendance: held rows with MonthNYear 'mm-yyyy', months without day rows) and the months
+-- (uspSlots), the months entered as totals (SaveMonthAttendance: held rows with MonthNYear 'mm-yyyy', months without day rows) and the months
 -- entered cumulatively (tblCumulativeAttendance);
 -- a lateral-entry student's held classes of a month come from tblLateralAttendanceHeld. tmpClass: the class's students now.
 DROP PROCEDURE IF EXISTS uspClassAttendanceTotals//

@@ -10,7 +10,7 @@ CREATE PROCEDURE uspsaveexamhelddetails(IN p_courseid INT, IN p_batch INT, IN p_
 BEGIN
   INSERT INTO tblExamHeldDetails (CourseId, Batch, SemesterId, ExamType, HeldMonth, HeldYear) VALUES (p_courseid, p_batch, p_semesterid, IFNULL(p_examtype, 'R'), p_heldmonth, p_heldyear);
 END//
--- external marks of a batch's semester held in a month and year taken out of its marks table (part 7's tblExtMarks_<course>_<branch>_<batch>)
+-- external marks of a batch's semester held in a month and year taken out of its marks table (tblExtMarks_<course>_<branch>_<batch>)
 DROP PROCEDURE IF EXISTS uspdeleteexternalmarks//
 CREATE PROCEDURE uspdeleteexternalmarks(IN p_courseid INT, IN p_branchid INT, IN p_batch INT, IN p_markssemester INT, IN p_heldmonth INT, IN p_heldyear INT, IN p_userid INT, IN p_examtype CHAR(1))
 BEGIN

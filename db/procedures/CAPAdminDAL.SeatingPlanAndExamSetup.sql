@@ -76,7 +76,7 @@ BEGIN
   SELECT d.CourseId, d.YearId, y.YearName, DATE_FORMAT(d.DueDate, '%d-%b-%Y') DueDate, d.FineAmount FROM tblExamDueDates d JOIN tblYears y ON y.YearId = d.YearId
     WHERE d.CourseId = p_CourseId AND (p_YearId IS NULL OR d.YearId = p_YearId) ORDER BY y.YearNo, d.DueDate;
 END//
--- invigilation duties (Part 7's tblInvigilations) between two dates, of a department or an employee: the duties, then their count an employee
+-- invigilation duties (tblInvigilations) between two dates, of a department or an employee: the duties, then their count an employee
 DROP PROCEDURE IF EXISTS uspShowInvigilations//
 CREATE PROCEDURE uspShowInvigilations(IN p_DepartmentId INT, IN p_EmployeeId INT, IN p_FromDate DATETIME, IN p_ToDate DATETIME)
 BEGIN

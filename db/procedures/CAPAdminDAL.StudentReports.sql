@@ -421,7 +421,7 @@ BEGIN
     JOIN tblExamNames n ON n.SerialNo = x.ExamId JOIN tblInternalTypes t ON t.ExamType = n.ExamType ORDER BY t.InternalId, x.SequenceOrder, x.ExamId;
 END//
 -- a student's earlier semesters: particulars with tenth and inter marks, the semesters, their subjects, backlogs a semester, marks a subject (the
--- external results of his course, branch and batch (Part 7's tblMarksTables: internal I and external E rows); without them the final internal marks,
+-- external results of his course, branch and batch (tblMarksTables: internal I and external E rows); without them the final internal marks,
 -- result F while a backlog), internal exam marks, then the attendance of each semester ('attended\held' a subject). examsystem G when the course
 -- has external grades, else M; MarksTableName: his batch's external marks table
 DROP PROCEDURE IF EXISTS uspGetStudentPastPerformance//

@@ -293,7 +293,7 @@ BEGIN
   SELECT ScreenId, ScreenName, LinkPage, IsShow FROM tblStudentScreens ORDER BY ScreenId;
 END//
 -- Attendance
--- the base name of a class's attendance tables; the tables are made when missing (Part 1's uspCreateAttendanceTables)
+-- the base name of a class's attendance tables; the tables are made when missing (uspCreateAttendanceTables)
 DROP PROCEDURE IF EXISTS uspEnsureClassTable//
 CREATE PROCEDURE uspEnsureClassTable(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_SectionId INT, OUT p_TableName VARCHAR(50))
 BEGIN

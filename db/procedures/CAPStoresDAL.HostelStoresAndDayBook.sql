@@ -161,7 +161,7 @@ BEGIN
   SELECT (SELECT COUNT(*) FROM tblHostelStudents WHERE HostelId = p_HostelId AND RoomNo = p_RoomNo AND Status = 'A')
     + (SELECT COUNT(*) FROM tblEmpHostelRegistration WHERE HostelId = p_HostelId AND RoomNo = p_RoomNo AND Status = 'A') INTO p_CurOcc;
 END//
--- the mess stores (Part 11's tables): receipts from suppliers and issues, with their items (G general items, else special menu items)
+-- the mess stores: receipts from suppliers and issues, with their items (G general items, else special menu items)
 DROP PROCEDURE IF EXISTS uspsearchhostelreceipts//
 CREATE PROCEDURE uspsearchhostelreceipts(IN p_fromdate VARCHAR(30), IN p_todate VARCHAR(30))
 BEGIN
