@@ -17,7 +17,7 @@ namespace CAP.Tests
         [Fact]
         public void AStudentsPhotoIsFoundByTheCodeOfTheRollNumberThenOfTheId()
         {
-            string roll = "PH" + Part01Db.Suffix(), id = Part01Db.Suffix();
+            string roll = "PH" + TestDb.Suffix(), id = TestDb.Suffix();
             Assert.Equal(Code(roll.ToUpper()), Code(roll.ToUpper()));
             Assert.NotEqual(Code(roll.ToUpper()), Code(id));
             Assert.DoesNotContain(roll, Code(roll.ToUpper()));

@@ -24,7 +24,7 @@ namespace CAP.Tests
         [Fact]
         public void SettingsAreLoadedAtStart()
         {
-            string name = "College " + Part01Db.Suffix();
+            string name = "College " + TestDb.Suffix();
             Assert.Equal("", Get("ajax/call.ashx?class=CAPAdminDAL&method=InsertCollegeDetails&CollegeName=" + name + "&CollegeAddress=Main Road"
                 + "&ContactNumber=0861&Website=c.in&EmailId=a@c.in&AffiliatedTo=JNTU&CollegeCode=STC&ShortName=STC&ApprovedBy=AICTE"
                 + "&UniversityPlace=Anantapur&SubHeading=Autonomous"));
@@ -34,7 +34,7 @@ namespace CAP.Tests
                 System.Threading.Thread.Sleep(500);
             Assert.Contains("<span class='reportHeading1'>" + name + "::", Get("ajax/call.ashx?method=JNTUReportHead"));
             Assert.Equal("127.0.0.1:8025/sendsms", Get("ajax/call.ashx?method=get_SMSUrl"));
-            Assert.Equal(Part01Db.Scalar("select max(GradePoints) from tblGradeList").ToString(), Get("ajax/call.ashx?method=get_FeedbackMaxPoints"));
+            Assert.Equal(TestDb.Scalar("select max(GradePoints) from tblGradeList").ToString(), Get("ajax/call.ashx?method=get_FeedbackMaxPoints"));
         }
 
         [Fact]
@@ -58,7 +58,7 @@ namespace CAP.Tests
         [Fact]
         public void TheAjaxEntryRunsAReportADalListAndGivesOutValues()
         {
-            using (var made = new Part01Class())
+            using (var made = new CourseBranch())
             {
                 Assert.Contains(">Branch " + made.Sfx + "</option>", Get("ajax/call.ashx?method=ShowBranchAndYear&CourseId=" + made.CourseId));
                 Assert.Contains("<td>Branch " + made.Sfx + "</td>", Get("ajax/call.ashx?class=CAPAdminDAL&method=GetBranches&CourseId=" + made.CourseId));
@@ -73,13 +73,13 @@ namespace CAP.Tests
         [Fact]
         public void TheAjaxEntryTakesRowsAsAPageBuildsThem()
         {
-            string level = "Site level " + Part01Db.Suffix();
-            int module = Part01Db.Int("select ModuleId from tblScreens where LinkPage='LeaveRequest.aspx'");
-            int leave = Part01Db.Int("select ScreenId from tblScreens where LinkPage='LeaveRequest.aspx'"), pending = Part01Db.Int("select ScreenId from tblScreens where LinkPage='ViewPendingLeaves.aspx'");
+            string level = "Site level " + TestDb.Suffix();
+            int module = TestDb.Int("select ModuleId from tblScreens where LinkPage='LeaveRequest.aspx'");
+            int leave = TestDb.Int("select ScreenId from tblScreens where LinkPage='LeaveRequest.aspx'"), pending = TestDb.Int("select ScreenId from tblScreens where LinkPage='ViewPendingLeaves.aspx'");
             string rows = "[{\"@LevelId\":0,\"ScreenId\":" + leave + ",\"IsAdd\":1,\"IsEdit\":0,\"IsDelete\":0},{\"@LevelId\":0,\"ScreenId\":" + pending + ",\"IsAdd\":0,\"IsEdit\":1,\"IsDelete\":0}]";
             Assert.Equal("", Get("ajax/call.ashx?class=CAPAdminDAL&method=InsertUserLevelsAndPermissions&LevelId=0&LevelName=" + level + "&ModuleId=" + module
                 + "&dtPermissions=" + Uri.EscapeDataString(rows)));
-            int id = Part01Db.Int("select LevelId from tblUserLevels where LevelName=@p0", level);
+            int id = TestDb.Int("select LevelId from tblUserLevels where LevelName=@p0", level);
             try
             {
                 string permissions = Get("ajax/call.ashx?class=CAPAdminDAL&method=GetPermissionsByModuleAndLevel&ModuleId=" + module + "&LevelId=" + id);
@@ -88,16 +88,16 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("delete from tblUserLevels where LevelId=@p0", id);
+                TestDb.Exec("delete from tblUserLevels where LevelId=@p0", id);
             }
         }
 
         [Fact]
         public void TheAdmissionRegisterPdfHoldsTheRowsUnderTheRegistersPageHeading()
         {
-            using (var made = new Part01Class())
+            using (var made = new CourseBranch())
             {
-                Part01Db.Exec("insert into tblStudents (FullName, CourseId, BranchId, Gender, JoinedBatch) select concat('Student ', seq), @p0, @p1, 'M', 2024 from seq_1_to_70",
+                TestDb.Exec("insert into tblStudents (FullName, CourseId, BranchId, Gender, JoinedBatch) select concat('Student ', seq), @p0, @p1, 'M', 2024 from seq_1_to_70",
                     made.CourseId, made.BranchId);
                 var reader = new iTextSharp.text.pdf.PdfReader(new WebClient().DownloadData("http://127.0.0.1:8080/admissionregister.ashx?CourseId=" + made.CourseId
                     + "&BranchId=" + made.BranchId + "&Year=2024&EntryType=A"));

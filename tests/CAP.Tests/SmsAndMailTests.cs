@@ -18,7 +18,7 @@ namespace CAP.Tests
 
         static string Mobile()
         {
-            return "9" + Part01Db.Suffix() + "123";
+            return "9" + TestDb.Suffix() + "123";
         }
 
         [Fact]
@@ -33,7 +33,7 @@ namespace CAP.Tests
             string[] sent = File.ReadAllLines("/tmp/cap-gsm-outbox.txt");
             Assert.Equal(2, sent.Count(line => line.StartsWith("COM3\t" + first + "\t")));
             Assert.Contains(sent, line => line.StartsWith("COM3\t" + second + "\t") && line.EndsWith(" end"));
-            Assert.Equal(1, Part01Db.Int("select count(*) from tblSMSLog where MobileNo=@p0 and Code='R1' and SendStatus=1", first));
+            Assert.Equal(1, TestDb.Int("select count(*) from tblSMSLog where MobileNo=@p0 and Code='R1' and SendStatus=1", first));
         }
 
         [Fact]
@@ -48,7 +48,7 @@ namespace CAP.Tests
             Assert.Contains("<td>Message sent to " + mobile + "</td>", status);
             Assert.Contains(File.ReadAllLines(Path.Combine(Run(), "sms-gateway.log")), line => line.Contains("\t" + mobile + "\tFee due COLLEGE"));
             Assert.Equal(before - 1, int.Parse(site("method=SMSCreditBalance")));
-            Assert.Equal(1, Part01Db.Int("select count(*) from tblSMSLog where MobileNo=@p0 and SendStatus=1", mobile));
+            Assert.Equal(1, TestDb.Int("select count(*) from tblSMSLog where MobileNo=@p0 and SendStatus=1", mobile));
 
             string today = DateTime.Now.ToString("dd-MMM-yyyy");
             Assert.Contains("<td>" + mobile + "</td>", web.DownloadString("http://127.0.0.1:8080/ajax/call.ashx?class=CAPAdminDAL&method=ShowSMSLog&SendDate=" + today + "&Code=R7&ToDate=" + today));
@@ -67,9 +67,9 @@ namespace CAP.Tests
             to.Columns.Add("EmailId");
             to.Rows.Add("parent@home.in");
             to.Rows.Add("not an address");
-            string subject = "Mail test " + Part01Db.Suffix();
+            string subject = "Mail test " + TestDb.Suffix();
 
-            Part01Db.Exec("delete from tblSMTPDetails where Module='A'");
+            TestDb.Exec("delete from tblSMTPDetails where Module='A'");
             Assert.Contains("Please set SMTP details in admin module", new SMSProcess().SendMail(to, "Dues", subject));
 
             Assert.Equal("", new CAPAdminDAL().SaveSMTPDetails("localhost", "office@college.in", General.EncryptFromBase64String("mail@1234"), 'A'));

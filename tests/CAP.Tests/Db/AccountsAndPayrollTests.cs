@@ -6,14 +6,14 @@ using Xunit;
 
 namespace CAP.Tests;
 
-[Collection("Part09")]
-public class Part10AccountsTests : Part09T
+[Collection("StaffOffice")]
+public class AccountsAndPayrollTests : TableAssertBase
 {
     [Fact]
     public void ReceiptsAndPaymentsAreTotalledForTheMonthAndByHead()
     {
         WebRequest.Begin();
-        string s = Part01Db.Suffix();
+        string s = TestDb.Suffix();
         var dal = new CAPEmpDAL();
         try
         {
@@ -28,26 +28,26 @@ public class Part10AccountsTests : Part09T
             Eq(1000m, D(r["Income"]));
             Eq(200m, D(r["Expenditure"]));
         }
-        finally { Part01Db.Exec("delete from tblAccountTransactions where TransName=@p0", "Rent " + s); }
+        finally { TestDb.Exec("delete from tblAccountTransactions where TransName=@p0", "Rent " + s); }
     }
 
     [Fact]
     public void FeeReceiptsOfAMonthAreTotalledByPaymentDateFeeTypeAndClass()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int st = o.Student("FR" + o.Sfx), ft = 0;
         string head = "Tuition " + o.Sfx;
-        Part01Db.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
+        TestDb.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
             "select RevenueId from tblRevenueHeads) t where not exists (select 1 from tblRevenueHeads u where u.RevenueId = t.RevenueId + 1)", head);
-        int rev = Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", head);
+        int rev = TestDb.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", head);
         try
         {
             Ok(new CAPAdminDAL().InsertUpdateFeeTypes('I', 0, o.Cls.CourseId, 40000, 10, o.Cls.Year1, 0, 'S', rev, 'A', 2023, 0));
-            ft = Part01Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
-            Part01Db.Exec("insert into tblFeesPayments (ReceiptNo, StudentId, RollNo, DOP, CreatedDate) values (@p0, @p1, @p2, '2024-03-10', '2024-06-01')", "FR" + o.Sfx, st, "FR" + o.Sfx);
-            int sl = Part01Db.Int("select SlNo from tblFeesPayments where ReceiptNo=@p0", "FR" + o.Sfx);
-            Part01Db.Exec("insert into tblFeesPaymentDetails (SlNo, RevenueId, YearId, Amount) values (@p0, @p1, @p2, 2500)", sl, rev, o.Cls.Year1);
+            ft = TestDb.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
+            TestDb.Exec("insert into tblFeesPayments (ReceiptNo, StudentId, RollNo, DOP, CreatedDate) values (@p0, @p1, @p2, '2024-03-10', '2024-06-01')", "FR" + o.Sfx, st, "FR" + o.Sfx);
+            int sl = TestDb.Int("select SlNo from tblFeesPayments where ReceiptNo=@p0", "FR" + o.Sfx);
+            TestDb.Exec("insert into tblFeesPaymentDetails (SlNo, RevenueId, YearId, Amount) values (@p0, @p1, @p2, 2500)", sl, rev, o.Cls.Year1);
             var dal = new CAPEmpDAL();
             Eq(2500.0, dal.GetReceiptsAmount('F', 3, ft, o.Cls.CourseId, o.Cls.BranchId, o.Cls.Sem1));
             Eq(2500.0, dal.GetReceiptsAmount('F', 3, o.Cls.CourseId, o.Cls.BranchId, 0));
@@ -56,10 +56,10 @@ public class Part10AccountsTests : Part09T
         }
         finally
         {
-            Part01Db.Exec("delete from tblFeesPaymentDetails where SlNo in (select SlNo from tblFeesPayments where ReceiptNo=@p0)", "FR" + o.Sfx);
-            Part01Db.Exec("delete from tblFeesPayments where ReceiptNo=@p0", "FR" + o.Sfx);
-            Part01Db.Exec("delete from tblFeeTypes where FeeTypeId=@p0", ft);
-            Part01Db.Exec("delete from tblRevenueHeads where RevenueId=@p0", rev);
+            TestDb.Exec("delete from tblFeesPaymentDetails where SlNo in (select SlNo from tblFeesPayments where ReceiptNo=@p0)", "FR" + o.Sfx);
+            TestDb.Exec("delete from tblFeesPayments where ReceiptNo=@p0", "FR" + o.Sfx);
+            TestDb.Exec("delete from tblFeeTypes where FeeTypeId=@p0", ft);
+            TestDb.Exec("delete from tblRevenueHeads where RevenueId=@p0", rev);
         }
     }
 
@@ -67,9 +67,9 @@ public class Part10AccountsTests : Part09T
     public void BalanceSheetShowsEachAccountsOpeningPlusDepositsLessWithdrawals()
     {
         WebRequest.Begin();
-        string s = Part01Db.Suffix(), acc = "BS" + s;
-        Part01Db.Exec("insert into tblBanks (BankName) values (@p0)", "Bank " + s);
-        int bank = Part01Db.Int("select BankId from tblBanks where BankName=@p0", "Bank " + s);
+        string s = TestDb.Suffix(), acc = "BS" + s;
+        TestDb.Exec("insert into tblBanks (BankName) values (@p0)", "Bank " + s);
+        int bank = TestDb.Int("select BankId from tblBanks where BankName=@p0", "Bank " + s);
         var dal = new CAPEmpDAL();
         try
         {
@@ -82,9 +82,9 @@ public class Part10AccountsTests : Part09T
         }
         finally
         {
-            Part01Db.Exec("delete from tblBankCashTransactions where AccNo=@p0", acc);
-            Part01Db.Exec("delete from tblBankAccounts where AccNo=@p0", acc);
-            Part01Db.Exec("delete from tblBanks where BankId=@p0", bank);
+            TestDb.Exec("delete from tblBankCashTransactions where AccNo=@p0", acc);
+            TestDb.Exec("delete from tblBankAccounts where AccNo=@p0", acc);
+            TestDb.Exec("delete from tblBanks where BankId=@p0", bank);
         }
     }
 
@@ -92,12 +92,12 @@ public class Part10AccountsTests : Part09T
     public void UnclearedBillsAreListedByTypeAndDepartmentTillCleared()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         try
         {
-            Part01Db.Exec("insert into tblBills (BillType, DepartmentId, BillNo, BillDate, PartyName, Amount, Balance) values ('P', @p0, @p1, '2024-03-05', @p2, 900, 900)",
+            TestDb.Exec("insert into tblBills (BillType, DepartmentId, BillNo, BillDate, PartyName, Amount, Balance) values ('P', @p0, @p1, '2024-03-05', @p2, 900, 900)",
                 o.DeptId, "BL" + o.Sfx, "Party " + o.Sfx);
-            int id = Part01Db.Int("select BillId from tblBills where BillNo=@p0", "BL" + o.Sfx);
+            int id = TestDb.Int("select BillId from tblBills where BillNo=@p0", "BL" + o.Sfx);
             var dal = new CAPEmpDAL();
             DataRow r = Row(dal.GetUnClearedBills('P', o.DeptId), "BillId", id);
             Eq("05-Mar-2024", r["BillDate"].ToString());
@@ -108,18 +108,18 @@ public class Part10AccountsTests : Part09T
             Ok(dal.BillClearing('P', id));
             Assert.False(Has(dal.GetUnClearedBills('P', o.DeptId), "BillId", id));
         }
-        finally { Part01Db.Exec("delete from tblBills where BillNo=@p0", "BL" + o.Sfx); }
+        finally { TestDb.Exec("delete from tblBills where BillNo=@p0", "BL" + o.Sfx); }
     }
 
     [Fact]
     public void ReceivedChequesAreListedTillUpdatedAndCashOnHandIsKept()
     {
         WebRequest.Begin();
-        string s = Part01Db.Suffix();
+        string s = TestDb.Suffix();
         var dal = new CAPEmpDAL();
         try
         {
-            Part01Db.Exec("insert into tblReceivedCheques (ChequeNo, ChequeDate, BankName, Amount, ReceivedFrom, ReceivedOn) values (@p0, '2024-03-05', 'SBI', 2500, @p1, '2024-03-06')",
+            TestDb.Exec("insert into tblReceivedCheques (ChequeNo, ChequeDate, BankName, Amount, ReceivedFrom, ReceivedOn) values (@p0, '2024-03-05', 'SBI', 2500, @p1, '2024-03-06')",
                 "CQ" + s, "Firm " + s);
             DataRow r = Row(dal.GetReceivedCheques(), "ChequeNo", "CQ" + s);
             Eq("05-Mar-2024", r["ChequeDate"].ToString());
@@ -133,8 +133,8 @@ public class Part10AccountsTests : Part09T
         }
         finally
         {
-            Part01Db.Exec("delete from tblReceivedCheques where ChequeNo=@p0", "CQ" + s);
-            Part01Db.Exec("delete from tblcashonhand where Amount=@p0", int.Parse(s));
+            TestDb.Exec("delete from tblReceivedCheques where ChequeNo=@p0", "CQ" + s);
+            TestDb.Exec("delete from tblcashonhand where Amount=@p0", int.Parse(s));
         }
     }
 
@@ -143,20 +143,20 @@ public class Part10AccountsTests : Part09T
         foreach (string sql in new[] { "delete from tblEmployeeSalaryDeductions where EmployeeId=@p0 or DeductionId=@p1", "delete from tblEmployeesRelaxationDays where EmployeeId=@p0",
             "delete from tblEmployeeSalary where EmployeeId=@p0", "delete from tblSalaryHeads where DesignationId=@p2", "delete from tblDeductionCriteria where DeductionId=@p1",
             "delete from tblDeductionHeads where DeductionId=@p1" })
-            Part01Db.Exec(sql, emp, ded, desig);
+            TestDb.Exec(sql, emp, ded, desig);
     }
 
     [Fact]
     public void DeductionSlabsAreKeptInOrderChangedAndRemoved()
     {
         WebRequest.Begin();
-        string s = Part01Db.Suffix();
+        string s = TestDb.Suffix();
         var dal = new CAPEmpDAL();
         int ded = 0;
         try
         {
             Ok(dal.InsertUpdateDeductionHead('I', 0, "PTax " + s, "A"));
-            ded = Part01Db.Int("select DeductionId from tblDeductionHeads where DeductionHead=@p0", "PTax " + s);
+            ded = TestDb.Int("select DeductionId from tblDeductionHeads where DeductionHead=@p0", "PTax " + s);
             Ok(dal.InsertUpdateDeductionMaster('I', 0, "15001", "20000", "200", "0", ded));
             Ok(dal.InsertUpdateDeductionMaster('I', 0, "10000", "15000", "150", "0", ded));
             Assert.NotEqual("", dal.InsertUpdateDeductionMaster('I', 0, "9000", "100", "0", "0", ded));
@@ -175,13 +175,13 @@ public class Part10AccountsTests : Part09T
     public void RelaxDaysAreSavedForTheListedStaffAndShownByDepartment()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int a = o.Employee("Ravi " + o.Sfx), b = o.Employee("Rani " + o.Sfx);
         var dal = new CAPEmpDAL();
         try
         {
-            Ok(dal.SaveEmployeesRelaxDays(a + "," + b + ",", Part01Db.Tbl("EmployeeId:i,RelaxDays:i", a, 3, b, 5)));
-            Ok(dal.SaveEmployeesRelaxDays(a + ",", Part01Db.Tbl("EmployeeId:i,RelaxDays:i", a, 4)));
+            Ok(dal.SaveEmployeesRelaxDays(a + "," + b + ",", TestDb.Tbl("EmployeeId:i,RelaxDays:i", a, 3, b, 5)));
+            Ok(dal.SaveEmployeesRelaxDays(a + ",", TestDb.Tbl("EmployeeId:i,RelaxDays:i", a, 4)));
             DataTable t = dal.GetEmployeesRelaxDaysByDepartment(o.DeptId, 'T');
             Eq(4, I(Row(t, "EmployeeId", a)["RelaxDays"]));
             Eq(5, I(Row(t, "EmployeeId", b)["RelaxDays"]));
@@ -194,15 +194,15 @@ public class Part10AccountsTests : Part09T
     public void SalaryHeadsOfADesignationAndItsStaffsAmountsAreReplacedTogether()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int a = o.Employee("Suma " + o.Sfx);
         var dal = new CAPEmpDAL();
         try
         {
-            int h = Part01Db.Int("select ifnull(max(SalaryHeadId), 0) + 1 from tblSalaryHeads");
-            DataTable heads = Part01Db.Tbl("SalaryHeadId:i,SalaryHead,Amount:d,DesignationId:i", h, "Basic", 20000.0, o.DesigId, h + 1, "HRA", 4000.0, o.DesigId);
-            Ok(dal.InsertUpdateSalaryHeads(heads, Part01Db.Tbl("EmployeeId:i,SalaryHeadId:i,Amount:d", a, h, 21000.0, a, h + 1, 4200.0), o.DesigId));
-            Ok(dal.InsertUpdateSalaryHeads(heads, Part01Db.Tbl("EmployeeId:i,SalaryHeadId:i,Amount:d", a, h, 22000.0), o.DesigId));
+            int h = TestDb.Int("select ifnull(max(SalaryHeadId), 0) + 1 from tblSalaryHeads");
+            DataTable heads = TestDb.Tbl("SalaryHeadId:i,SalaryHead,Amount:d,DesignationId:i", h, "Basic", 20000.0, o.DesigId, h + 1, "HRA", 4000.0, o.DesigId);
+            Ok(dal.InsertUpdateSalaryHeads(heads, TestDb.Tbl("EmployeeId:i,SalaryHeadId:i,Amount:d", a, h, 21000.0, a, h + 1, 4200.0), o.DesigId));
+            Ok(dal.InsertUpdateSalaryHeads(heads, TestDb.Tbl("EmployeeId:i,SalaryHeadId:i,Amount:d", a, h, 22000.0), o.DesigId));
             DataSet ds = dal.GetSalaryHeads(o.DesigId);
             Eq(new[] { "Basic", "HRA" }, ds.Tables[0].All().Select(r => r["SalaryHead"].ToString()).ToArray());
             Assert.True(Has(ds.Tables[1], "EmployeeId", a));
@@ -219,15 +219,15 @@ public class Part10AccountsTests : Part09T
     public void EmployeeDeductionsAreReplacedForTheListedStaffAndShownByDepartment()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int a = o.Employee("Vani " + o.Sfx), ded = 0;
         var dal = new CAPEmpDAL();
         try
         {
             Ok(dal.InsertUpdateDeductionHead('I', 0, "PF " + o.Sfx, "A"));
-            ded = Part01Db.Int("select DeductionId from tblDeductionHeads where DeductionHead=@p0", "PF " + o.Sfx);
-            Ok(dal.InsertEmployeeDeductions(a + ",", Part01Db.Tbl("EmployeeId:i,DeductionId:i,Amount:d", a, ded, 1800.0)));
-            Ok(dal.InsertEmployeeDeductions(a + ",", Part01Db.Tbl("EmployeeId:i,DeductionId:i,Amount:d", a, ded, 1900.0)));
+            ded = TestDb.Int("select DeductionId from tblDeductionHeads where DeductionHead=@p0", "PF " + o.Sfx);
+            Ok(dal.InsertEmployeeDeductions(a + ",", TestDb.Tbl("EmployeeId:i,DeductionId:i,Amount:d", a, ded, 1800.0)));
+            Ok(dal.InsertEmployeeDeductions(a + ",", TestDb.Tbl("EmployeeId:i,DeductionId:i,Amount:d", a, ded, 1900.0)));
             DataSet ds = dal.GetDeductionHeadsByDept(o.DeptId, "T");
             Assert.True(Has(ds.Tables[0], "DeductionId", ded));
             Assert.True(Has(ds.Tables[1], "EmployeeId", a));
@@ -241,12 +241,12 @@ public class Part10AccountsTests : Part09T
     public void BooksAreFoundByTitleAuthorAndAccessionAndReservedTillRemoved()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int emp = o.Employee("Kiran " + o.Sfx);
         string title = "Optics " + o.Sfx;
         o.Book(title, 2, 0);
-        int tid = Part01Db.Int("select TitleId from tblLibraryBookTitles where Title=@p0", title);
-        int aid = Part01Db.Int("select AuthorId from tblLibraryBookAuthor where AuthorName=@p0", "Author " + o.Sfx);
+        int tid = TestDb.Int("select TitleId from tblLibraryBookTitles where Title=@p0", title);
+        int aid = TestDb.Int("select AuthorId from tblLibraryBookAuthor where AuthorName=@p0", "Author " + o.Sfx);
         var dal = new CAPEmpDAL();
         try
         {
@@ -266,27 +266,27 @@ public class Part10AccountsTests : Part09T
             Ok(dal.SaveBookReservation(I(r["SlNo"]), 0, "", 0, 0, "", 'D'));
             Assert.False(Has(dal.GetBookReservations(), "TitleId", tid));
         }
-        finally { Part01Db.Exec("delete from tblBookReservations where TitleId=@p0", tid); }
+        finally { TestDb.Exec("delete from tblBookReservations where TitleId=@p0", tid); }
     }
 
     [Fact]
     public void StaffAreSubscribedToTransportAndHostelAndUnsubscribed()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int a = o.Employee("Mohan " + o.Sfx), b = o.Employee("Meena " + o.Sfx);
         var dal = new CAPEmpDAL();
         try
         {
             Eq(2, dal.getEmployeesNotSubScribedForTransport(o.DeptId, o.DesigId, "").Rows.Count);
             Eq(1, dal.getEmployeesNotSubScribedForTransport(o.DeptId, o.DesigId, b.ToString()).Rows.Count);
-            Ok(dal.InsertEmployeeSubscriptions(Part01Db.Tbl("EmployeeId:i,Route,Halt,FromDate:t,Status", a, "R" + o.Sfx, "Halt 1", new DateTime(2024, 6, 1), "A")));
+            Ok(dal.InsertEmployeeSubscriptions(TestDb.Tbl("EmployeeId:i,Route,Halt,FromDate:t,Status", a, "R" + o.Sfx, "Halt 1", new DateTime(2024, 6, 1), "A")));
             Assert.False(Has(dal.getEmployeesNotSubScribedForTransport(o.DeptId, 0, ""), "EmployeeId", a));
             Ok(dal.UnsubscribeEmployees(a + ",", "R" + o.Sfx, "Halt 1", "Left " + o.Sfx));
             Assert.True(Has(dal.getEmployeesNotSubScribedForTransport(o.DeptId, 0, ""), "EmployeeId", a));
-            Eq("U", Part01Db.Scalar("select Status from tblEmployeeHalts where EmployeeId=@p0", a).ToString());
+            Eq("U", TestDb.Scalar("select Status from tblEmployeeHalts where EmployeeId=@p0", a).ToString());
 
-            Ok(dal.InsertEmployeeSubscriptions_Hostel(1, "101", Part01Db.Tbl("EmployeeId:i,HostelId:i,RoomNo,FromDate:t,Status", b, 1, "101", new DateTime(2024, 6, 1), "A")));
+            Ok(dal.InsertEmployeeSubscriptions_Hostel(1, "101", TestDb.Tbl("EmployeeId:i,HostelId:i,RoomNo,FromDate:t,Status", b, 1, "101", new DateTime(2024, 6, 1), "A")));
             DataTable t = dal.getEmployeesNotSubScribedForHostel(o.DeptId, o.DesigId);
             Assert.False(Has(t, "EmployeeId", b));
             Assert.True(Has(t, "EmployeeId", a));
@@ -295,13 +295,13 @@ public class Part10AccountsTests : Part09T
             Ok(dal.UnsubscribeEmployees_Hostel(b.ToString(), "1", "101", "Vacated"));
             Assert.True(Has(dal.getEmployeesNotSubScribedForHostel(o.DeptId, 0), "EmployeeId", b));
         }
-        finally { foreach (int e in new[] { a, b }) { Part01Db.Exec("delete from tblEmployeeHalts where EmployeeId=@p0", e); Part01Db.Exec("delete from tblEmpHostelRegistration where EmployeeId=@p0", e); } }
+        finally { foreach (int e in new[] { a, b }) { TestDb.Exec("delete from tblEmployeeHalts where EmployeeId=@p0", e); TestDb.Exec("delete from tblEmpHostelRegistration where EmployeeId=@p0", e); } }
     }
 
     static int LeaveType(string sfx)
     {
-        Part01Db.Exec("insert into tblLeaveTypes (LName, LSName) values (@p0, @p1)", "Earned " + sfx, "E" + sfx);
-        return Part01Db.Int("select LId from tblLeaveTypes where LName=@p0", "Earned " + sfx);
+        TestDb.Exec("insert into tblLeaveTypes (LName, LSName) values (@p0, @p1)", "Earned " + sfx, "E" + sfx);
+        return TestDb.Int("select LId from tblLeaveTypes where LName=@p0", "Earned " + sfx);
     }
 
     static void CleanLeaves(int lid, params int[] emps)
@@ -309,23 +309,23 @@ public class Part10AccountsTests : Part09T
         foreach (int e in emps)
             foreach (string sql in new[] { "delete from tblSubstituteFaculty where EmployeeId=@p0 or LeaveSlno in (select SlNo from tblLeaveRequests where EmployeeId=@p0)",
                 "delete from tblLeaveRequests where EmployeeId=@p0", "delete from tblstaffopeningleaves where EmployeeId=@p0", "delete from tblStaffLeaves where EmployeeId=@p0" })
-                Part01Db.Exec(sql, e);
-        Part01Db.Exec("delete from tblLeaveTypes where LId=@p0", lid);
+                TestDb.Exec(sql, e);
+        TestDb.Exec("delete from tblLeaveTypes where LId=@p0", lid);
     }
 
     [Fact]
     public void LeaveWithSubstitutesIsPendingTillApprovedAndItsSubstitutesAreAdjusted()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int a = o.Employee("Lata " + o.Sfx), b = o.Employee("Gopi " + o.Sfx), lid = LeaveType(o.Sfx);
         var dal = new CAPEmpDAL();
         try
         {
-            DataTable subs = Part01Db.Tbl("ID:i,LeaveSlno:i,ClassDate:t,Period:i,SubjectId:i,EmployeeId:i,Status", 0, 0, new DateTime(2024, 3, 4), 2, DBNull.Value, b, "P",
+            DataTable subs = TestDb.Tbl("ID:i,LeaveSlno:i,ClassDate:t,Period:i,SubjectId:i,EmployeeId:i,Status", 0, 0, new DateTime(2024, 3, 4), 2, DBNull.Value, b, "P",
                 0, 0, new DateTime(2024, 3, 5), 3, DBNull.Value, b, "P");
             Ok(dal.InsertUpdateStaffLeave(0, a, lid, "04-Mar-2024", "05-Mar-2024", "", 'P', subs, "Fever " + o.Sfx, ""));
-            int slno = Part01Db.Int("select SlNo from tblLeaveRequests where EmployeeId=@p0", a);
+            int slno = TestDb.Int("select SlNo from tblLeaveRequests where EmployeeId=@p0", a);
             DataRow sub = Row(dal.GetSubstituteFaculty(slno), "Period", 2);
             Eq("Gopi " + o.Sfx, sub["EmployeeName"].ToString());
             Eq("04-Mar-2024", sub["ClassDate"].ToString());
@@ -349,12 +349,12 @@ public class Part10AccountsTests : Part09T
     public void ConsolidatedLeavesShowEachEmployeesOpeningAndUsedLeavesOfTheYear()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int a = o.Employee("Usha " + o.Sfx), lid = LeaveType(o.Sfx);
         var dal = new CAPEmpDAL();
         try
         {
-            Ok(dal.saveEmployeeLeaves("2024", Part01Db.Tbl("Year:i,EmployeeId:i,LId:i,NoOfLeaves:d", 2024, a, lid, 10.0), o.DeptId));
+            Ok(dal.saveEmployeeLeaves("2024", TestDb.Tbl("Year:i,EmployeeId:i,LId:i,NoOfLeaves:d", 2024, a, lid, 10.0), o.DeptId));
             Ok(dal.InsertUpdateStaffLeave(0, a, lid, "04-Mar-2024", "06-Mar-2024", "", 'A', "Trip", ""));
             Ok(dal.InsertUpdateStaffLeave(0, a, lid, "08-Mar-2024", "08-Mar-2024", "F", 'A', "Bank", ""));
             DataSet ds = dal.GetEmployeeConsLeaves(2024, o.DeptId, "T");
@@ -372,7 +372,7 @@ public class Part10AccountsTests : Part09T
     public void BirthdayListGivesTheStudentsAndStaffBornOnTheDay()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int e = o.Employee("Bala " + o.Sfx), s = o.Student("BD" + o.Sfx);
         var dal = new CAPEmpDAL();
         DataSet both = dal.getStudentAndStatffDetailsByBirthDate(1, 12, "");

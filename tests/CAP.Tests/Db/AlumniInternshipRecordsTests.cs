@@ -7,41 +7,41 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>Certificates a course asks for, alumni histories, internships, locations, faculty additional work.</summary>
-    [Collection("Part08")]
-    public class Part08RecordsTests
+    [Collection("DepartmentRecords")]
+    public class AlumniInternshipRecordsTests
     {
-        readonly Part08Env f;
-        public Part08RecordsTests(Part08Env f) { this.f = f; WebRequest.Begin(); }
+        readonly DepartmentRecordsEnv f;
+        public AlumniInternshipRecordsTests(DepartmentRecordsEnv f) { this.f = f; WebRequest.Begin(); }
 
         [Fact]
         public void CourseCertificatesAndAStudentsCheckList()
         {
             var dal = new CAPAdminDAL();
             int c = f.Cls.CourseId, s = f.Student("C1");
-            Part01Db.Exec("insert into tblCertificates (CName, CType) values (@p0,'S')", "TC " + f.Sfx);
-            int cid = Part01Db.Int("select CId from tblCertificates where CName=@p0", "TC " + f.Sfx);
+            TestDb.Exec("insert into tblCertificates (CName, CType) values (@p0,'S')", "TC " + f.Sfx);
+            int cid = TestDb.Int("select CId from tblCertificates where CName=@p0", "TC " + f.Sfx);
             try
             {
-                Assert.Equal("", dal.InsertUpdateCourseCertificates(Part01Db.Tbl("CourseId:i,CId:i", c, cid), "delete from tblCoursesWithCertificates where courseid=" + c));
+                Assert.Equal("", dal.InsertUpdateCourseCertificates(TestDb.Tbl("CourseId:i,CId:i", c, cid), "delete from tblCoursesWithCertificates where courseid=" + c));
                 Assert.Equal(cid, Convert.ToInt32(dal.GetCertificatesByCourse(c).Rows.Cast<DataRow>().Single()["CId"]));
-                var tr = Part01Db.Tbl("serialno:i,StudentId:i,CId:i,TransactionType,TransactionDate,Remarks", 0, s, cid, "R", "01-Jan-2024", "given back");
-                Assert.Equal("", dal.InsertUpdateStudentCertificates(Part01Db.Tbl("StudentId:i,CId:i,OriginalZerox,DOS", s, cid, "O", "01-Aug-2023"),
+                var tr = TestDb.Tbl("serialno:i,StudentId:i,CId:i,TransactionType,TransactionDate,Remarks", 0, s, cid, "R", "01-Jan-2024", "given back");
+                Assert.Equal("", dal.InsertUpdateStudentCertificates(TestDb.Tbl("StudentId:i,CId:i,OriginalZerox,DOS", s, cid, "O", "01-Aug-2023"),
                     "delete from tblchecklist where studentid=" + s, tr));
                 DataSet ds = dal.GetStudentCertificates("C1" + f.Sfx);
                 Assert.Equal("O", ds.Tables[1].Rows.Cast<DataRow>().Single()["OriginalZerox"]);
                 Assert.Equal("given back", ds.Tables[2].Rows[0]["Remarks"]);
                 Assert.Equal("", dal.DeleteStudentCertificates(s));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblCheckList where StudentId=@p0", s));
+                Assert.Equal(0, TestDb.Int("select count(*) from tblCheckList where StudentId=@p0", s));
                 // a certificate a course asks for is not removed
-                Assert.Equal(Part01Db.InUse, new CAPAdminDAL().DeleteCertificate(cid));
+                Assert.Equal(TestDb.InUse, new CAPAdminDAL().DeleteCertificate(cid));
                 dal.DeleteCertificateswithCourses(c);
                 Assert.Empty(dal.GetCertificatesByCourse(c).Rows);
             }
             finally
             {
-                Part01Db.Exec("delete from tblCheckListOriginalsTransactions where StudentId=@p0", s);
-                Part01Db.Exec("delete from tblCoursesWithCertificates where CId=@p0", cid);
-                Part01Db.Exec("delete from tblCertificates where CId=@p0", cid);
+                TestDb.Exec("delete from tblCheckListOriginalsTransactions where StudentId=@p0", s);
+                TestDb.Exec("delete from tblCoursesWithCertificates where CId=@p0", cid);
+                TestDb.Exec("delete from tblCertificates where CId=@p0", cid);
             }
         }
 
@@ -53,8 +53,8 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertUpdateAlumniHistory(0, s, 'W', 0, "Acme " + f.Sfx, 0, "Engineer " + f.Sfx, 2, 6.5, 0, "", 0, "", 0, "Pune " + f.Sfx, "01-Jul-2022", 1));
             Assert.Equal("", dal.InsertUpdateAlumniHistory(0, s, 'S', 0, "", 0, "", 0, 0, 0, "MTech " + f.Sfx, 0, "IIT " + f.Sfx, 0, "Pune " + f.Sfx, "01-Jul-2024", 1));
             DataTable m = dal.GetAlumniMasters();
-            int company = Convert.ToInt32(Part01Db.Rows(m, "MasterName", "Acme " + f.Sfx).Single()["MasterId"]);
-            Assert.Single(Part01Db.Rows(m, "MasterName", "Pune " + f.Sfx));
+            int company = Convert.ToInt32(TestDb.Rows(m, "MasterName", "Acme " + f.Sfx).Single()["MasterId"]);
+            Assert.Single(TestDb.Rows(m, "MasterName", "Pune " + f.Sfx));
             string err;
             DataSet ds = dal.GetAlumniHistory("A1" + f.Sfx, out err);
             Assert.Equal("", err);
@@ -73,12 +73,12 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int s = f.Student("I1");
-            var rows = Part01Db.Tbl("SerialNo:i,StudentId:i", 0, s);
+            var rows = TestDb.Tbl("SerialNo:i,StudentId:i", 0, s);
             Assert.Equal("", dal.SaveStudentInternship(0, "Summer " + f.Sfx, "Good", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023, rows, 0));
             int serial = Convert.ToInt32(rows.Rows[0]["SerialNo"]);
             Assert.Single(dal.ShowStudentsForInternship(serial).Rows);
-            Assert.Contains("Summer " + f.Sfx, Part01Db.Rows(dal.ShowStudentsForInternship(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023), "StudentId", s)[0]["Internships"].ToString());
-            Assert.Single(Part01Db.Rows(dal.SearchInternship(0, "Summer"), "SerialNo", serial));
+            Assert.Contains("Summer " + f.Sfx, TestDb.Rows(dal.ShowStudentsForInternship(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023), "StudentId", s)[0]["Internships"].ToString());
+            Assert.Single(TestDb.Rows(dal.SearchInternship(0, "Summer"), "SerialNo", serial));
             Assert.Single(dal.SearchInternshipByCourse(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 2023, 0, "").Rows);
             Assert.Empty(dal.SearchInternshipByCourse(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem2, 2023, 0, "").Rows);
             Assert.Single(dal.ShowInternshipReport(2023, f.Cls.CourseId, 0, -1, 0).Tables[1].Rows);
@@ -95,23 +95,23 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string st = "State" + f.Sfx, di = "Dist" + f.Sfx;
             Assert.Equal("", dal.InsertUpdateLocation('I', 0, st, 'S', 0));
-            int sid = Part01Db.Int("select LocationId from tblLocations where LocationName=@p0", st);
+            int sid = TestDb.Int("select LocationId from tblLocations where LocationName=@p0", st);
             try
             {
-                Assert.Equal(Part01Db.Dup, dal.InsertUpdateLocation('I', 0, st, 'S', 0));
-                Assert.Equal("", dal.ImportLocations(Part01Db.Tbl("LocationId:i,LocationName,LocationType,ParentId:i", 0, di, "D", sid)));
-                int did = Part01Db.Int("select LocationId from tblLocations where LocationName=@p0", di);
+                Assert.Equal(TestDb.Dup, dal.InsertUpdateLocation('I', 0, st, 'S', 0));
+                Assert.Equal("", dal.ImportLocations(TestDb.Tbl("LocationId:i,LocationName,LocationType,ParentId:i", 0, di, "D", sid)));
+                int did = TestDb.Int("select LocationId from tblLocations where LocationName=@p0", di);
                 Assert.Contains("<option value='" + did + "'>" + di + "</option>", new General().FillLocationsDropDown('D', sid, ""));
                 Assert.Contains(st, new General().FillLocationsTable('S', 0));
                 Assert.Equal("", dal.InsertUpdateLocation('U', did, di + "X", 'D', sid));
                 Assert.Equal(di + "X", dal.GetLocations('D', sid).Rows[0]["LocationName"]);
                 // a state with districts under it is not removed
-                Assert.Equal(Part01Db.InUse, dal.DeleteLocation(sid));
-                Part01Db.Exec("update tblStudents set PAStateId=@p0, PADistrictId=@p1 where StudentId=@p2", sid, did, f.Student("L1"));
+                Assert.Equal(TestDb.InUse, dal.DeleteLocation(sid));
+                TestDb.Exec("update tblStudents set PAStateId=@p0, PADistrictId=@p1 where StudentId=@p2", sid, did, f.Student("L1"));
                 Assert.Single(dal.getStudentLocations(sid, did, 0, 0, "P", f.Cls.CourseId, 0).Tables[0].Rows);
-                Assert.Equal(Part01Db.InUse, dal.DeleteLocation(did));
+                Assert.Equal(TestDb.InUse, dal.DeleteLocation(did));
             }
-            finally { Part01Db.Exec("delete from tblLocations where LocationName like @p0", "%" + f.Sfx + "%"); }
+            finally { TestDb.Exec("delete from tblLocations where LocationName like @p0", "%" + f.Sfx + "%"); }
         }
 
         [Fact]
@@ -125,9 +125,9 @@ namespace CAP.Tests
             Assert.Contains("01-Jun-2024 To 30-Jun-2024", html);
             Assert.Contains("For the year 2024", html);
             Assert.Equal(2, dal.GetFacultyAdditionalWorkByDepartment(f.Cls.DepartmentId).Rows.Count);
-            int serial = Convert.ToInt32(Part01Db.Rows(dal.GetFacultyAdditionalWork(e), "NameOfWork", "Exam cell")[0]["SerialNo"]);
+            int serial = Convert.ToInt32(TestDb.Rows(dal.GetFacultyAdditionalWork(e), "NameOfWork", "Exam cell")[0]["SerialNo"]);
             Assert.Equal("", dal.SaveFacultyAdditionalWork(serial, e, 'S', 'A', "", "", 2023, "Exam cell", "Chief"));
-            Assert.Equal("Chief", Part01Db.Rows(dal.GetFacultyAdditionalWork(), "SerialNo", serial)[0]["WorkDescription"]);
+            Assert.Equal("Chief", TestDb.Rows(dal.GetFacultyAdditionalWork(), "SerialNo", serial)[0]["WorkDescription"]);
             Assert.Equal("", dal.DeleteFacultyAdditionalWork(serial));
             Assert.Single(dal.GetFacultyAdditionalWork(e).Rows);
         }

@@ -6,10 +6,10 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part03AttendanceTests : IClassFixture<Part03Class>
+    public class AttendanceEntryTests : IClassFixture<TaughtClass>
     {
-        readonly Part03Class c;
-        public Part03AttendanceTests(Part03Class c) { this.c = c; WebRequest.Begin(); }
+        readonly TaughtClass c;
+        public AttendanceEntryTests(TaughtClass c) { this.c = c; WebRequest.Begin(); }
 
         static void Add(DataTable t, params object[] values)
         {
@@ -27,7 +27,7 @@ namespace CAP.Tests
         }
 
         static DataRow[] Rows(DataTable t) { return t.Rows.Cast<DataRow>().ToArray(); }
-        int Count(string sql, params object[] args) { return Convert.ToInt32(Part01Db.Scalar(sql, args)); }
+        int Count(string sql, params object[] args) { return Convert.ToInt32(TestDb.Scalar(sql, args)); }
 
         /// <summary>The day's periods and marks tables as the entry screen gets them (their columns), with the rows given:
         /// periods: the subject of each period; marks: roll number, then a mark a period.</summary>
@@ -115,7 +115,7 @@ namespace CAP.Tests
             topics.Rows[0]["SerialNo"] = topic; topics.Rows[0]["Topics"] = "Optics and lenses";
             day[1].Rows[2]["Period1"] = "P";
             Assert.Equal("", dal.SaveAttendance(day[0], day[1], table + "_AttendancePeriods", "11/03/2024", topics, "Update", c.Faculty2));
-            Assert.Equal("Optics and lenses", Part01Db.Scalar("SELECT Topics FROM tblUnitsCovered WHERE SubjectId = @p0", c.Physics));
+            Assert.Equal("Optics and lenses", TestDb.Scalar("SELECT Topics FROM tblUnitsCovered WHERE SubjectId = @p0", c.Physics));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblecaphistory WHERE HistoryType = 'A' AND HistoryMode = 'U' AND UserId = @p0", c.Faculty2));
             Assert.Equal(c.PhysicsShort, dal.GetDayAttendanceHeld(c.CourseId, c.BranchId, c.SemesterId, 1, "11/03/2024", out string same).Tables[0].Rows[0]["Period2"]);
             // a date that does not parse, on this instance after a read: the message comes back
@@ -200,7 +200,7 @@ namespace CAP.Tests
             Assert.Equal(0, dal.GetDetailsToFacultyAdjustments(c.CourseId, c.BranchId, c.SemesterId, 1, "13-May-2024").Tables[1].Rows.Count);
 
             // Physics taught as an elective (type Z): its sections' slots that day, then the elective's attendance
-            Part01Db.Exec("UPDATE tblSubjects SET SubjectType = 'Z' WHERE SubjectId = @p0", c.Physics);
+            TestDb.Exec("UPDATE tblSubjects SET SubjectType = 'Z' WHERE SubjectId = @p0", c.Physics);
             DataSet elective = dal.ShowFacultyElectiveSubjectsOnDay(c.CourseId, c.BranchId, c.SemesterId, "13-May-2024", c.Faculty2, out msg, out table);
             Assert.Equal(c.Physics, Convert.ToInt32(elective.Tables[0].Rows[0]["SubjectId"]));
             var day = Day(new DateTime(2024, 5, 13), out table, new object[] { "-", "-SPZ-" }, new object[] { c.RollNos[0], null, "P" });
@@ -208,7 +208,7 @@ namespace CAP.Tests
             Assert.Equal("", dal.SaveElectiveAttendance(new[] { day[0] }, new[] { day[1] }, new[] { table + "_AttendancePeriods" }, "", new[] { topics }, new[] { 1 }));
             Assert.Equal("", dal.SaveElectiveAttendance(new[] { day[0] }, new[] { day[1] }, new[] { table + "_AttendancePeriods" }, "13/05/2024", new[] { topics }, new[] { 1 }));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM " + table + "_Attendance WHERE DOAttendance = '2024-05-13'"));
-            Part01Db.Exec("UPDATE tblSubjects SET SubjectType = 'T' WHERE SubjectId = @p0", c.Physics);
+            TestDb.Exec("UPDATE tblSubjects SET SubjectType = 'T' WHERE SubjectId = @p0", c.Physics);
         }
 
         [Fact]
@@ -246,7 +246,7 @@ namespace CAP.Tests
         public void AnExamFeeOwedIsShownAndTakenOnAReceipt()
         {
             var dal = new CAPAdminDAL();
-            Part01Db.Exec("INSERT INTO tblExamRegistrationAmount (StudentId, SemesterId, Amount) VALUES (@p0, @p1, 750)", c.StudentIds[0], c.SemesterId);
+            TestDb.Exec("INSERT INTO tblExamRegistrationAmount (StudentId, SemesterId, Amount) VALUES (@p0, @p1, 750)", c.StudentIds[0], c.SemesterId);
             Assert.Equal(750, Convert.ToInt32(Rows(dal.GetStudentExamFees(c.RollNos[0])).Single()["Amount"]));
             Assert.Equal("", dal.SaveExamFeeReceipt(c.StudentIds[0], c.SemesterId + ",", "10-Jun-2024", c.RollNos[0], 750, out string receipt, 1));
             Assert.NotEqual("", receipt);
@@ -274,11 +274,11 @@ namespace CAP.Tests
             Assert.Equal(0, dal.GetExtraClassWorks(c.CourseId, c.BranchId, c.SemesterId, 1, "15/06/2024").Rows.Count);
 
             string device = "9" + c.Tag.Substring(1);
-            Part01Db.Exec("UPDATE tblEmployees SET DeviceId = @p0 WHERE EmployeeId = @p1", device, c.Faculty1);
-            Part01Db.Exec("INSERT INTO Checkinout (USERID, CHECKTIME) VALUES (@p0, '2024-06-10 09:05:00'), (@p0, '2024-06-10 16:55:00')", Convert.ToInt32(device));
+            TestDb.Exec("UPDATE tblEmployees SET DeviceId = @p0 WHERE EmployeeId = @p1", device, c.Faculty1);
+            TestDb.Exec("INSERT INTO Checkinout (USERID, CHECKTIME) VALUES (@p0, '2024-06-10 09:05:00'), (@p0, '2024-06-10 16:55:00')", Convert.ToInt32(device));
             Assert.Equal("", dal.ExportBioAttendance("10-Jun-2024", "10-Jun-2024"));
             Assert.Equal(2, Count("SELECT Punches FROM tblBioAttendance WHERE EmployeeId = @p0 AND AttendanceDate = '2024-06-10'", c.Faculty1));
-            Part01Db.Exec("DELETE FROM Checkinout WHERE USERID = @p0", Convert.ToInt32(device));
+            TestDb.Exec("DELETE FROM Checkinout WHERE USERID = @p0", Convert.ToInt32(device));
         }
     }
 }

@@ -3,15 +3,15 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.P6;
+using static CAP.Tests.TableHelpers;
 
 namespace CAP.Tests
 {
-    /// <summary>Attendance reports over a class (Part 3's) whose attendance is posted here by faculty: Maths periods 1-2 and the lab (batch 1)
+    /// <summary>Attendance reports over a class (TaughtClass) whose attendance is posted here by faculty: Maths periods 1-2 and the lab (batch 1)
     /// periods 3-4 on Monday 12 Feb 2024, Physics period 1 on Tuesday 13 Feb; the time table has Maths and Physics on Mondays.</summary>
-    public class Part06AttendanceTests : IClassFixture<Part06AttendanceTests.Posted>
+    public class AttendanceReportTests : IClassFixture<AttendanceReportTests.Posted>
     {
-        public class Posted : Part03Class
+        public class Posted : TaughtClass
         {
             public Posted()
             {
@@ -34,7 +34,7 @@ namespace CAP.Tests
 
         readonly Posted c;
         readonly int co, b, s;
-        public Part06AttendanceTests(Posted c) { this.c = c; co = c.CourseId; b = c.BranchId; s = c.SemesterId; WebRequest.Begin(); }
+        public AttendanceReportTests(Posted c) { this.c = c; co = c.CourseId; b = c.BranchId; s = c.SemesterId; WebRequest.Begin(); }
 
         [Fact]
         public void ClassAttendanceCountsHeldAndAttendedByBatchAndShowsInTheReports()
@@ -46,7 +46,7 @@ namespace CAP.Tests
             Assert.Equal(1, Int(ds.Tables[4].Select("StudentId=" + s0 + " and SubjectId=" + c.Maths)[0]["AttendCount"]));
 
             DataTable report = new General().GetClassAttendance(co, b, s, 1, 0, "01/02/2024", "29/02/2024", false);
-            DataRow r0 = Part01Db.Row(report, "rollno", c.RollNos[0]), r2 = Part01Db.Row(report, "rollno", c.RollNos[2]);
+            DataRow r0 = TestDb.Row(report, "rollno", c.RollNos[0]), r2 = TestDb.Row(report, "rollno", c.RollNos[2]);
             Assert.Equal("1", r0[c.MathsShort]); Assert.Equal("2", r0["LB" + c.Tag]); Assert.Equal(80.0, Dbl(r0["Percent"]));
             Assert.Equal("2", r2[c.MathsShort]); Assert.Equal(100.0, Dbl(r2["Percent"]));
             string html = new General().ShowClassAtendance(co, b, s, 1, 0, "01/02/2024", "29/02/2024", true, true, "P3C", "P3B", "I-I", "A", true, false);
@@ -63,10 +63,10 @@ namespace CAP.Tests
             DataSet subject = dal.GetClassSubjectAttendance(0, 0, -1, 1, "01-Feb-2024", "29-Feb-2024", c.Physics);
             Assert.Equal(c.Physics, Int(subject.Tables[0].Select().Single()["SubjectId"]));
             DataTable subjectReport = new General().GetClassAttendance(co, b, s, 1, c.Physics, "01/02/2024", "29/02/2024", false);
-            Assert.Equal("1", Part01Db.Row(subjectReport, "rollno", c.RollNos[0])[c.PhysicsShort]);
+            Assert.Equal("1", TestDb.Row(subjectReport, "rollno", c.RollNos[0])[c.PhysicsShort]);
 
             DataTable totals = dal.ShowStudentsTotalAttendance(co, b, s, 1);
-            Assert.Equal(100.0, Dbl(Part01Db.Row(totals, "RollNo", c.RollNos[2])["Percentage"]));
+            Assert.Equal(100.0, Dbl(TestDb.Row(totals, "RollNo", c.RollNos[2])["Percentage"]));
         }
 
         [Fact]
@@ -126,7 +126,7 @@ namespace CAP.Tests
         {
             var g = new General();
             string fr = "01/02/2024", to = "29/02/2024", r = c.RollNos[2];
-            Part01Db.Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
+            TestDb.Exec("update tblStudents set HostelId=1, RoomNo='101' where StudentId=@p0", c.StudentIds[2]);
             Assert.Contains(r, g.ShowClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false));
             Assert.Contains(r, g.ShowHostlersClassAtendance_Old(co, b, s, 1, 0, fr, to, true, true, "C", "B", "S", "A", true, false, false, 0));
             Assert.Contains(r, g.ShowClassSubjectAtendance_Old(co, b, s, 1, c.Maths, fr, to, true, true, "C", "B", "S", "A", true));
@@ -152,7 +152,7 @@ namespace CAP.Tests
             finally
             {
                 Ok(dal.DeleteClassAttendance(co, b, s, 1, "04-Mar-2024", "04-Mar-2024", 0, 0, c.Faculty1));
-                Part01Db.Exec("delete from tblLabsHeld where SubjectId=@p0 and DOL='2024-03-04'", c.Lab);
+                TestDb.Exec("delete from tblLabsHeld where SubjectId=@p0 and DOL='2024-03-04'", c.Lab);
             }
         }
     }

@@ -6,17 +6,17 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part04AttendanceTests
+    public class AttendanceTotalsTests
     {
         /// <summary>The class's attendance tables (CreateAttendanceTables) with two days marked: 06-Jan-2025 periods 1, 2 Maths;
         /// 07-Jan-2025 period 1 Maths, period 2 the lab. Student 1 present throughout, student 2 only in the second period of the 6th.</summary>
-        static string MarkTwoDays(Part04Class c)
+        static string MarkTwoDays(TwoYearClass c)
         {
-            Part04Class.Assert(new CAPAdminDAL().CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
-            string t = Part01Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
+            TwoYearClass.Assert(new CAPAdminDAL().CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
+            string t = TestDb.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
             string m = "M" + c.Tag.Substring(0, 3), l = "L" + c.Tag.Substring(0, 3);
-            Part01Db.Exec("insert into " + t + "_AttendancePeriods (DOAttendance, Period1, Period2) values ('2025-01-06', @p0, @p0), ('2025-01-07', @p0, @p1)", m, l);
-            Part01Db.Exec("insert into " + t + "_Attendance (RollNo, DOAttendance, Period1, Period2) values (@p0, '2025-01-06', 'P', 'P'), (@p0, '2025-01-07', 'P', 'P')," +
+            TestDb.Exec("insert into " + t + "_AttendancePeriods (DOAttendance, Period1, Period2) values ('2025-01-06', @p0, @p0), ('2025-01-07', @p0, @p1)", m, l);
+            TestDb.Exec("insert into " + t + "_Attendance (RollNo, DOAttendance, Period1, Period2) values (@p0, '2025-01-06', 'P', 'P'), (@p0, '2025-01-07', 'P', 'P')," +
                 " (@p1, '2025-01-06', 'A', 'P'), (@p1, '2025-01-07', 'A', 'A')", c.RollNos[0], c.RollNos[1]);
             return t;
         }
@@ -24,7 +24,7 @@ namespace CAP.Tests
         [Fact]
         public void DayAttendance_StudentClassAndSubjectReports()
         {
-            using (var c = new Part04Class())
+            using (var c = new TwoYearClass())
             {
                 MarkTwoDays(c);
                 var dal = new CAPAdminDAL();
@@ -38,9 +38,9 @@ namespace CAP.Tests
                 Assert.NotEqual("", sem);
 
                 DataSet all = dal.GetAllStudentsAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "01-Jan-2025", "31-Jan-2025", c.Course, "B" + c.Tag);
-                Assert.Equal(3, Convert.ToInt32(Part01Db.Row(all.Tables[1], "SubjectId", c.Sub1)["Held"]));
-                Assert.Equal(4, Convert.ToInt32(Part01Db.Row(all.Tables[2], "RollNo", r0)["Attended"]));
-                Assert.Equal(25.0, Convert.ToDouble(Part01Db.Row(all.Tables[2], "RollNo", r1)["Percentage"]));
+                Assert.Equal(3, Convert.ToInt32(TestDb.Row(all.Tables[1], "SubjectId", c.Sub1)["Held"]));
+                Assert.Equal(4, Convert.ToInt32(TestDb.Row(all.Tables[2], "RollNo", r0)["Attended"]));
+                Assert.Equal(25.0, Convert.ToDouble(TestDb.Row(all.Tables[2], "RollNo", r1)["Percentage"]));
 
                 DataTable master = dal.ShowStudentMasterAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "06-Jan-2025", "12-Jan-2025", 7, out int working);
                 Assert.Equal(2, working);
@@ -53,19 +53,19 @@ namespace CAP.Tests
                 Assert.Equal(1, batches);
                 Assert.Equal(2, cls.Tables[0].Rows.Count);
                 DataSet sub = dal.ShowSubjectAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "01-Jan-2025", "31-Jan-2025", c.Sub1, out batches);
-                Assert.Equal((3, 1), (Convert.ToInt32(Part01Db.Row(sub.Tables[2], "RollNo", r1)["Held"]), Convert.ToInt32(Part01Db.Row(sub.Tables[2], "RollNo", r1)["Attended"])));
+                Assert.Equal((3, 1), (Convert.ToInt32(TestDb.Row(sub.Tables[2], "RollNo", r1)["Held"]), Convert.ToInt32(TestDb.Row(sub.Tables[2], "RollNo", r1)["Attended"])));
 
                 DataSet st = dal.ShowStudentAttendance(r0, "06-Jan-2025", "06-Jan-2025");
-                Assert.Equal(2, Convert.ToInt32(Part01Db.Row(st.Tables[1], "SubjectId", c.Sub1)["Held"]));
+                Assert.Equal(2, Convert.ToInt32(TestDb.Row(st.Tables[1], "SubjectId", c.Sub1)["Held"]));
                 st = dal.ShowStudentAttendance(r1, "01-2025");
-                Assert.Equal(1, Convert.ToInt32(Part01Db.Row(st.Tables[1], "SubjectId", c.Sub1)["Attended"]));
-                Assert.Equal(0, Convert.ToInt32(Part01Db.Row(st.Tables[1], "SubjectId", c.Sub2)["Attended"]));
+                Assert.Equal(1, Convert.ToInt32(TestDb.Row(st.Tables[1], "SubjectId", c.Sub1)["Attended"]));
+                Assert.Equal(0, Convert.ToInt32(TestDb.Row(st.Tables[1], "SubjectId", c.Sub2)["Attended"]));
                 Assert.Equal(4, dal.ShowStudentAttendance(r1, "01-2025", true).Tables[2].Rows.Count);
                 Assert.Equal(2, dal.ShowStudentAttendance(r1, "01-2025", false).Tables.Count);
                 Assert.DoesNotContain(dal.ShowStudentAttendance(r1, "02-2025").Tables[1].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["Held"]) > 0);
 
                 DataSet month = dal.ShowSubjectAttendance(c.Sub2, 1, "01-2025");
-                Assert.Equal(1, Convert.ToInt32(Part01Db.Row(month.Tables[1], "RollNo", r0)["Attended"]));
+                Assert.Equal(1, Convert.ToInt32(TestDb.Row(month.Tables[1], "RollNo", r0)["Attended"]));
                 DataSet onDay = dal.ShowSubjectAttendance(c.CourseId, c.BranchId, c.Sem1, 1, c.Sub1, "06-Jan-2025", "07-Jan-2025");
                 Assert.Equal(3, onDay.Tables[0].Rows.Count);
                 Assert.Equal(6, onDay.Tables[1].Rows.Count);
@@ -82,7 +82,7 @@ namespace CAP.Tests
         [Fact]
         public void MonthTotals_SavedAsMonth_AndAsCumulative_ThenRemoved()
         {
-            using (var c = new Part04Class())
+            using (var c = new TwoYearClass())
             {
                 string t = MarkTwoDays(c);
                 var dal = new CAPAdminDAL();
@@ -100,16 +100,16 @@ namespace CAP.Tests
                 lateral.Rows.Add(0, r1, c.Sub1, 12);
                 Assert.Equal("", dal.SaveMonthAttendance(held, att, labs, t, lateral, 0, c.Sub2.ToString(), 1, 100, 2, 2025));
                 DataTable feb = dal.ShowStudentAttendance(r1, "02-2025").Tables[1];
-                Assert.Equal((12, 10), (Convert.ToInt32(Part01Db.Row(feb, "SubjectId", c.Sub1)["Held"]), Convert.ToInt32(Part01Db.Row(feb, "SubjectId", c.Sub1)["Attended"])));
-                Assert.Equal(1, Part01Db.Int("select count(*) from tblLabsHeld where SubjectId=@p0", c.Sub2));
+                Assert.Equal((12, 10), (Convert.ToInt32(TestDb.Row(feb, "SubjectId", c.Sub1)["Held"]), Convert.ToInt32(TestDb.Row(feb, "SubjectId", c.Sub1)["Attended"])));
+                Assert.Equal(1, TestDb.Int("select count(*) from tblLabsHeld where SubjectId=@p0", c.Sub2));
 
                 // saved again under its serial: replaced
-                int serial = Part01Db.Int("select max(SerialNo) from " + t + "_AttendanceHeld");
+                int serial = TestDb.Int("select max(SerialNo) from " + t + "_AttendanceHeld");
                 foreach (DataTable d in new[] { held, att }) foreach (DataRow r in d.Rows) r["SerialNo"] = serial;
                 att.Rows[0]["ClassesAttended"] = 15;
                 Assert.Equal("", dal.SaveMonthAttendance(held, att, labs.Clone(), t, lateral.Clone(), serial, c.Sub2.ToString(), 1, 100, 2, 2025));
-                Assert.Equal(15, Convert.ToInt32(Part01Db.Row(dal.ShowStudentAttendance(r0, "02-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblLabsHeld where SubjectId=@p0", c.Sub2));
+                Assert.Equal(15, Convert.ToInt32(TestDb.Row(dal.ShowStudentAttendance(r0, "02-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
+                Assert.Equal(0, TestDb.Int("select count(*) from tblLabsHeld where SubjectId=@p0", c.Sub2));
 
                 // March entered cumulatively, twice: the second replaces the first
                 for (int i = 0; i < 2; i++)
@@ -120,15 +120,15 @@ namespace CAP.Tests
                     Assert.Equal("", dal.SaveCumulativeAttendance(c.CourseId, c.BranchId, c.Sem1, 1, 0, 3, 2025, "01-Mar-2025", "31-Mar-2025", h, a, lateral.Clone()));
                 }
                 DataTable mar = dal.ShowStudentAttendance(r0, "01-Mar-2025", "31-Mar-2025").Tables[1];
-                Assert.Equal((10, 8), (Convert.ToInt32(Part01Db.Row(mar, "SubjectId", c.Sub1)["Held"]), Convert.ToInt32(Part01Db.Row(mar, "SubjectId", c.Sub1)["Attended"])));
-                Assert.Equal(0, Convert.ToInt32(Part01Db.Row(dal.ShowStudentAttendance(r1, "03-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
+                Assert.Equal((10, 8), (Convert.ToInt32(TestDb.Row(mar, "SubjectId", c.Sub1)["Held"]), Convert.ToInt32(TestDb.Row(mar, "SubjectId", c.Sub1)["Attended"])));
+                Assert.Equal(0, Convert.ToInt32(TestDb.Row(dal.ShowStudentAttendance(r1, "03-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
 
                 // the month's attendance taken away: March's totals; January's with its days
                 Assert.Equal("", dal.DeleteMonthAttendance(c.CourseId, c.BranchId, c.Sem1, 1, 3, 2025, "03-2025", false));
-                Assert.Equal(0, Convert.ToInt32(Part01Db.Row(dal.ShowStudentAttendance(r0, "03-2025").Tables[1], "SubjectId", c.Sub1)["Held"]));
+                Assert.Equal(0, Convert.ToInt32(TestDb.Row(dal.ShowStudentAttendance(r0, "03-2025").Tables[1], "SubjectId", c.Sub1)["Held"]));
                 Assert.Equal("", dal.DeleteMonthAttendance(c.CourseId, c.BranchId, c.Sem1, 1, 1, 2025, "01-2025", true));
                 Assert.Empty(dal.GetStudentAttendance(r0, "01-Jan-2025", "31-Jan-2025", out _, out _, out _, out _).Rows);
-                Assert.Equal(15, Convert.ToInt32(Part01Db.Row(dal.ShowStudentAttendance(r0, "02-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
+                Assert.Equal(15, Convert.ToInt32(TestDb.Row(dal.ShowStudentAttendance(r0, "02-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
             }
         }
 
@@ -136,11 +136,11 @@ namespace CAP.Tests
         [Fact]
         public void MonthlyAttendanceReport_OfAMonthEnteredAsTotals()
         {
-            using (var c = new Part04Class())
+            using (var c = new TwoYearClass())
             {
                 string t = MarkTwoDays(c);
-                Part01Db.Exec("insert into " + t + "_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) values (90, '02-2025', @p0, 20)", c.Sub1);
-                Part01Db.Exec("insert into " + t + "_AttendanceAttend (SerialNo, RollNo, SubjectId, ClassesAttended) values (90, @p0, @p1, 18)", c.RollNos[0], c.Sub1);
+                TestDb.Exec("insert into " + t + "_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) values (90, '02-2025', @p0, 20)", c.Sub1);
+                TestDb.Exec("insert into " + t + "_AttendanceAttend (SerialNo, RollNo, SubjectId, ClassesAttended) values (90, @p0, @p1, 18)", c.RollNos[0], c.Sub1);
                 var dal = new CAPAdminDAL();
                 DataSet ds = dal.ShowMonthlyAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "02-2025", out int batches);
                 Assert.Equal(1, batches);

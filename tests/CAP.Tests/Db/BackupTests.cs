@@ -4,14 +4,14 @@ using System.Data;
 using System.Data.SqlClient;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.P6;
+using static CAP.Tests.TableHelpers;
 
 namespace CAP.Tests
 {
     /// <summary>Backup and restore through the master database's procedures (db/master.sql). Restores are tried on scratch databases,
     /// so the shared college database is only read.</summary>
-    [Collection("Part11")] // a restore of the hostel's stock tables runs apart from the other tests of those tables
-    public class Part06BackupTests
+    [Collection("StoresAndHostel")] // a restore of the hostel's stock tables runs apart from the other tests of those tables
+    public class BackupTests
     {
         static string Master => General.DecryptFromBase64String(ConfigurationManager.ConnectionStrings["ConMaster"].ToString(), "KEY_HERE");
 
@@ -50,7 +50,7 @@ namespace CAP.Tests
         public void TheCollegeDatabaseIsBackedUpUnderTheFilesName()
         {
             WebRequest.Begin();
-            string sfx = Part01Db.Suffix(), news = "Backed up " + sfx;
+            string sfx = TestDb.Suffix(), news = "Backed up " + sfx;
             new CAPAdminDAL().InsertUpdateDeleteNewsEvent(0, news, "I");
             try
             {
@@ -62,7 +62,7 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("delete from tblNewsEvents where EventDesc=@p0", news);
+                TestDb.Exec("delete from tblNewsEvents where EventDesc=@p0", news);
                 Drop("bk_ecapdb_p6" + sfx);
             }
         }
@@ -71,8 +71,8 @@ namespace CAP.Tests
         public void ADatabaseAndItsLibraryAreRestoredFromTheirBackups()
         {
             WebRequest.Begin();
-            string sfx = Part01Db.Suffix(), scratch = "p6scratch" + sfx, path = "/tmp/p6/college" + sfx + ".bak", lib = "/tmp/p6/library" + sfx + ".bak";
-            int cat = Part12HostelJobsTests.Free("tblHostelItemCategories", "CategoryId"), item = Part12HostelJobsTests.Free("tblHostelGeneralItems", "ItemId");
+            string sfx = TestDb.Suffix(), scratch = "p6scratch" + sfx, path = "/tmp/p6/college" + sfx + ".bak", lib = "/tmp/p6/library" + sfx + ".bak";
+            int cat = HostelAllotmentAndMessTests.Free("tblHostelItemCategories", "CategoryId"), item = HostelAllotmentAndMessTests.Free("tblHostelGeneralItems", "ItemId");
             try
             {
                 foreach (string sql in new[] { "CREATE DATABASE {0}", "CREATE TABLE {0}.tblNotes (Id INT PRIMARY KEY, Note VARCHAR(20))",
@@ -92,22 +92,22 @@ namespace CAP.Tests
 
                 // the college database's mess stock as backed up (its stock tables only), a mess issue after the backup, a restore: the
                 // stock is the backed-up stock (ecapdb's triggers do not move it again while the rows are copied back)
-                Part01Db.Exec("insert into tblHostelItemCategories (CategoryId, CategoryName) values (@p0, @p1)", cat, "P6C" + sfx);
-                Part01Db.Exec("insert into tblHostelGeneralItems (ItemId, ItemName, CategoryId, CurrentStock) values (@p0, @p1, @p2, 30)", item, "P6 Rice " + sfx, cat);
+                TestDb.Exec("insert into tblHostelItemCategories (CategoryId, CategoryName) values (@p0, @p1)", cat, "P6C" + sfx);
+                TestDb.Exec("insert into tblHostelGeneralItems (ItemId, ItemName, CategoryId, CurrentStock) values (@p0, @p1, @p2, 30)", item, "P6 Rice " + sfx, cat);
                 Sql("CREATE DATABASE bk_hostel" + sfx);
                 Proc("uspCopyTables", "ecapdb", "bk_hostel" + sfx, "^tblhostel(generalitems|issues|issuedetails)$");
                 Sql("INSERT INTO master.tblBackups (BackupDb, SourceDb, DBPath) VALUES ('bk_hostel" + sfx + "', 'ecapdb', '/tmp/p6/hostel" + sfx + ".bak')");
-                Ok(new CAPStoresDAL().HostelItemsIssue(0, "06-Nov-2037", 'G', Part01Db.Tbl("IssueId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 20.0, 40.0)));
-                Assert.Equal(10, Part01Db.Int("select CurrentStock from tblHostelGeneralItems where ItemId=@p0", item));
+                Ok(new CAPStoresDAL().HostelItemsIssue(0, "06-Nov-2037", 'G', TestDb.Tbl("IssueId:i,ItemId:i,Quantity:d,Rate:d", 0, item, 20.0, 40.0)));
+                Assert.Equal(10, TestDb.Int("select CurrentStock from tblHostelGeneralItems where ItemId=@p0", item));
                 Ok(new CAPAdminDAL().RestoreDatabase("/tmp/p6/hostel" + sfx + ".bak"));
-                Assert.Equal(30, Part01Db.Int("select CurrentStock from tblHostelGeneralItems where ItemId=@p0", item));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblHostelIssueDetails where ItemId=@p0", item));
+                Assert.Equal(30, TestDb.Int("select CurrentStock from tblHostelGeneralItems where ItemId=@p0", item));
+                Assert.Equal(0, TestDb.Int("select count(*) from tblHostelIssueDetails where ItemId=@p0", item));
             }
             finally
             {
-                Part01Db.Exec("delete from tblHostelIssues where IssueId in (select IssueId from tblHostelIssueDetails where ItemId=@p0)", item);
-                Part01Db.Exec("delete from tblHostelGeneralItems where ItemId=@p0", item);
-                Part01Db.Exec("delete from tblHostelItemCategories where CategoryId=@p0", cat);
+                TestDb.Exec("delete from tblHostelIssues where IssueId in (select IssueId from tblHostelIssueDetails where ItemId=@p0)", item);
+                TestDb.Exec("delete from tblHostelGeneralItems where ItemId=@p0", item);
+                TestDb.Exec("delete from tblHostelItemCategories where CategoryId=@p0", cat);
                 Drop(scratch, "bk_college" + sfx, "bk_library" + sfx, "bk_hostel" + sfx);
             }
         }
@@ -116,7 +116,7 @@ namespace CAP.Tests
         public void TheLibraryIsBackedUp()
         {
             WebRequest.Begin();
-            string bk = "bk_library" + Part01Db.Suffix();
+            string bk = "bk_library" + TestDb.Suffix();
             try
             {
                 Ok(new CAPAdminDAL().LibraryDataBackUp(@"E:\lib\" + bk.Substring(3) + ".bak"));

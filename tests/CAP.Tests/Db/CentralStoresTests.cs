@@ -3,16 +3,16 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
     /// <summary>Central stores: stationery, items, suppliers, indents, purchase orders, receipts, lab equipment, computer systems.</summary>
-    [Collection("Part11")]
-    public class Part11StoresTests
+    [Collection("StoresAndHostel")]
+    public class CentralStoresTests
     {
         readonly string S = Suffix();
-        public Part11StoresTests() { WebRequest.Begin(); }
+        public CentralStoresTests() { WebRequest.Begin(); }
         static int Id(string sql, params object[] a) => Int(sql, a);
 
         [Fact]

@@ -3,15 +3,15 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
-    [Collection("Part01")]
-    public class Part01CheckListTests
+    [Collection("SharedCourse")]
+    public class CertificateCheckListTests
     {
-        readonly Part01Class c;
-        public Part01CheckListTests(Part01Class c) { this.c = c; WebRequest.Begin(); }
+        readonly CourseBranch c;
+        public CertificateCheckListTests(CourseBranch c) { this.c = c; WebRequest.Begin(); }
 
         static int Certificate(string name, char type)
         {

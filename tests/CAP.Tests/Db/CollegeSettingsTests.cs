@@ -8,24 +8,24 @@ namespace CAP.Tests
 {
     /// <summary>College set-up and settings: one-row tables other tests read too (the site's start, SMS, attendance fines), so these
     /// run alone, after the parallel tests, and each puts back what it found.</summary>
-    [CollectionDefinition("Part05Settings", DisableParallelization = true)]
-    public class Part05SettingsCollection { }
+    [CollectionDefinition("CollegeSettings", DisableParallelization = true)]
+    public class CollegeSettingsCollection { }
 
-    [Collection("Part05Settings")]
-    public class Part05SettingsTests
+    [Collection("CollegeSettings")]
+    public class CollegeSettingsTests
     {
-        public Part05SettingsTests() { WebRequest.Begin(); }
+        public CollegeSettingsTests() { WebRequest.Begin(); }
 
-        static DataTable Saved(string table) => Part01Db.Table("select * from " + table);
+        static DataTable Saved(string table) => TestDb.Table("select * from " + table);
 
         static void Restore(string table, DataTable saved)
         {
-            Part01Db.Exec("delete from " + table);
+            TestDb.Exec("delete from " + table);
             foreach (DataRow r in saved.Rows)
             {
                 var cols = new string[saved.Columns.Count];
                 for (int i = 0; i < cols.Length; i++) cols[i] = "@p" + i;
-                Part01Db.Exec("insert into " + table + " values (" + string.Join(",", cols) + ")", r.ItemArray);
+                TestDb.Exec("insert into " + table + " values (" + string.Join(",", cols) + ")", r.ItemArray);
             }
         }
 
@@ -70,7 +70,7 @@ namespace CAP.Tests
                 Assert.Equal(new[] { 7, 9600, 300 }, dal.GetModemData());
                 Assert.Equal("7~9600~300", dal.GetModemDetails());
 
-                string mobile = "98" + Part01Db.Suffix() + "55";
+                string mobile = "98" + TestDb.Suffix() + "55";
                 new SMSProcess().SendSMS(new[] { mobile }, new[] { "R1" }, "Fee due");
                 Assert.Contains("COM7\t" + mobile, File.ReadAllText(GsmComm.GsmCommunication.GsmCommMain.OutboxPath));
             }
@@ -86,9 +86,9 @@ namespace CAP.Tests
             try
             {
                 var dal = new CAPAdminDAL();
-                Part01Db.Exec("delete from tblSettings");
-                Part01Db.Exec("delete from tblModemSettings");
-                Part01Db.Exec("delete from tblFines where FineId=1");
+                TestDb.Exec("delete from tblSettings");
+                TestDb.Exec("delete from tblModemSettings");
+                TestDb.Exec("delete from tblFines where FineId=1");
                 Assert.Equal('N', dal.GetAttendanceType());
                 Assert.Equal(0, dal.GetAttendance());
                 Assert.Equal("-|-|-|-|-|-|-", dal.GetSettings());
@@ -111,9 +111,9 @@ namespace CAP.Tests
             {
                 Restore("tblSettings", settings);
                 Restore("tblModemSettings", modem);
-                Part01Db.Exec("delete from tblFines where FineId=1");
+                TestDb.Exec("delete from tblFines where FineId=1");
                 foreach (DataRow r in fines.Select("FineId=1"))
-                    Part01Db.Exec("insert into tblFines values (@p0,@p1,@p2,@p3,@p4)", r.ItemArray);
+                    TestDb.Exec("insert into tblFines values (@p0,@p1,@p2,@p3,@p4)", r.ItemArray);
             }
         }
 
@@ -121,15 +121,15 @@ namespace CAP.Tests
         public void FinesAreKeptRenamedAndRemoved()
         {
             var dal = new CAPAdminDAL();
-            string name = "P5 Fine " + Part01Db.Suffix(), renamed = name + "X";
+            string name = "P5 Fine " + TestDb.Suffix(), renamed = name + "X";
             Assert.Equal("", dal.SaveFine(0, name));
-            int id = Convert.ToInt32(Part01Db.Row(dal.GetFines(), "FineType", name)["FineId"]);
+            int id = Convert.ToInt32(TestDb.Row(dal.GetFines(), "FineType", name)["FineId"]);
             Assert.True(id > 1);
             Assert.Equal("Duplicate data not allowed..", dal.SaveFine(0, name));
             Assert.Equal("", dal.SaveFine(id, renamed));
-            Assert.True(Part01Db.Has(dal.GetFines(), "FineType", renamed));
+            Assert.True(TestDb.Has(dal.GetFines(), "FineType", renamed));
             Assert.Equal("", dal.DeleteFine(id));
-            Assert.False(Part01Db.Has(dal.GetFines(), "FineId", id));
+            Assert.False(TestDb.Has(dal.GetFines(), "FineId", id));
         }
     }
 }

@@ -2,15 +2,15 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
-    [Collection("Part01")]
-    public class Part01StructureTests
+    [Collection("SharedCourse")]
+    public class CollegeStructureTests
     {
-        readonly Part01Class c;
-        public Part01StructureTests(Part01Class c) { this.c = c; }
+        readonly CourseBranch c;
+        public CollegeStructureTests(CourseBranch c) { this.c = c; }
 
         [Fact]
         public void CourseDepartmentAndBranchArePutInListedChangedAndRemoved()

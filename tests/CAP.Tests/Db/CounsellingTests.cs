@@ -6,11 +6,11 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>Counsellors of students, their notes and the student's counselling report.</summary>
-    [Collection("Part07")]
-    public class Part07CounsellingTests
+    [Collection("FacultyWork")]
+    public class CounsellingTests
     {
-        readonly Part07Env f;
-        public Part07CounsellingTests(Part07Env f) { this.f = f; WebRequest.Begin(); }
+        readonly FacultyWorkEnv f;
+        public CounsellingTests(FacultyWorkEnv f) { this.f = f; WebRequest.Begin(); }
 
         static DataTable Assigned(params int[] students)
         {
@@ -28,16 +28,16 @@ namespace CAP.Tests
             DataTable dt = Assigned(s1);
             dt.Rows[0]["StaffId"] = staff;
             string err;
-            Assert.Contains(s2, Part01Db.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s2).Select(r => (int)r["StudentId"]));
+            Assert.Contains(s2, TestDb.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s2).Select(r => (int)r["StudentId"]));
             Assert.Equal("", dal.SaveCounsAssignedStudents(dt, staff, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1));
-            Assert.Single(Part01Db.Rows(dal.getStudentsWithCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, staff), "StudentId", s1));
-            Assert.Single(Part01Db.Rows(dal.getCounsellingStudentsByEmployee(staff, out err), "StudentId", s1));
-            Assert.Empty(Part01Db.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s1));
+            Assert.Single(TestDb.Rows(dal.getStudentsWithCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, staff), "StudentId", s1));
+            Assert.Single(TestDb.Rows(dal.getCounsellingStudentsByEmployee(staff, out err), "StudentId", s1));
+            Assert.Empty(TestDb.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s1));
 
             Assert.Equal("", dal.InsertUpdateComments(0, s1, staff, "Attendance is low <b>", "", "05-Feb-2024"));
-            int id = Part01Db.Int("select CommentId from tblCounsellingComments where StudentId=@p0", s1);
+            int id = TestDb.Int("select CommentId from tblCounsellingComments where StudentId=@p0", s1);
             Assert.Equal("", dal.InsertUpdateComments(id, s1, staff, "Attendance is low <b>", "Will attend", "05-Feb-2024"));
-            DataRow c = Part01Db.Rows(dal.getCounsellingComments(staff, 0, out err), "CommentId", id)[0];
+            DataRow c = TestDb.Rows(dal.getCounsellingComments(staff, 0, out err), "CommentId", id)[0];
             Assert.Equal("05-Feb-2024", c["CouDate"]);
             Assert.Equal("Will attend", c["StdComments"]);
 
@@ -52,7 +52,7 @@ namespace CAP.Tests
             Assert.Equal(staff, (int)byClass.Tables[0].Rows[0]["EmployeeId"]);
             Assert.Single(byClass.Tables[1].Rows);
             DataSet byStaff = dal.getCounsellingReportByEmployee(staff, out err);
-            Assert.Equal(1L, System.Convert.ToInt64(Part01Db.Rows(byStaff.Tables[0], "StudentId", s1)[0]["Counsellings"]));
+            Assert.Equal(1L, System.Convert.ToInt64(TestDb.Rows(byStaff.Tables[0], "StudentId", s1)[0]["Counsellings"]));
 
             Assert.Equal("", dal.DeleteComments(id));
             Assert.Contains("No counseling data", new General().ShowStudentCounselings(s1));
@@ -68,9 +68,9 @@ namespace CAP.Tests
             Assert.Equal("", dal.SaveCounsAssignedStudents(dt, a, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1));
             dt.Rows[0]["StaffId"] = b;
             Assert.NotEqual("", dal.SaveCounsAssignedStudents(dt, b, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1));
-            Assert.Equal(a, Part01Db.Int("select StaffId from tblStudentCounselling where StudentId=@p0", s));
+            Assert.Equal(a, TestDb.Int("select StaffId from tblStudentCounselling where StudentId=@p0", s));
             Assert.Equal("", dal.SaveCounsAssignedStudents(Assigned(), a, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1));
-            Assert.Equal(0, Part01Db.Int("select count(*) from tblStudentCounselling where StudentId=@p0", s));
+            Assert.Equal(0, TestDb.Int("select count(*) from tblStudentCounselling where StudentId=@p0", s));
         }
     }
 }

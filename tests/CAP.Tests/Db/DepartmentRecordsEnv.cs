@@ -4,21 +4,21 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    [CollectionDefinition("Part08")]
-    public class Part08Collection : ICollectionFixture<Part08Env> { }
+    [CollectionDefinition("DepartmentRecords")]
+    public class DepartmentRecordsCollection : ICollectionFixture<DepartmentRecordsEnv> { }
 
-    /// <summary>Part 8's fixture: Part 1's course, branch and department, with employees and students; Dispose removes them with what the tests hung on them.</summary>
-    public class Part08Env : IDisposable
+    /// <summary>The records tests' fixture: the shared course, branch and department, with employees and students; Dispose removes them with what the tests hung on them.</summary>
+    public class DepartmentRecordsEnv : IDisposable
     {
-        public readonly Part01Class Cls = new Part01Class();
+        public readonly CourseBranch Cls = new CourseBranch();
         public string Sfx => Cls.Sfx;
         readonly List<int> emps = new List<int>();
 
         public int Employee(string name)
         {
             string code; lock (emps) code = "P8" + (emps.Count + 10) + Sfx;
-            Part01Db.Exec("insert into tblEmployees (EmployeeCode, EmployeeName, DepartmentId) values (@p0,@p1,@p2)", code, name + " " + Sfx, Cls.DepartmentId);
-            int id = Part01Db.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
+            TestDb.Exec("insert into tblEmployees (EmployeeCode, EmployeeName, DepartmentId) values (@p0,@p1,@p2)", code, name + " " + Sfx, Cls.DepartmentId);
+            int id = TestDb.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
             lock (emps) emps.Add(id);
             return id;
         }
@@ -45,7 +45,7 @@ namespace CAP.Tests
                 "delete from tblAcadamicCalender where SemesterId in (select SemesterId from tblSemesters where CourseId=" + Cls.CourseId + ")",
                 "delete from tblExamRegistrations where BranchId=" + b,
                 "delete from tblEmployees where EmployeeId in (" + ids + ")" })
-                Part01Db.Exec(sql);
+                TestDb.Exec(sql);
             Cls.Dispose();
         }
     }

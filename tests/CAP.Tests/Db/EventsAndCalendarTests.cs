@@ -7,11 +7,11 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>Faculty conferences, workshops and visits; conferences, workshops and tours a department holds; calendar, holidays, rooms, periods, receipts.</summary>
-    [Collection("Part08")]
-    public class Part08EventsTests
+    [Collection("DepartmentRecords")]
+    public class EventsAndCalendarTests
     {
-        readonly Part08Env f;
-        public Part08EventsTests(Part08Env f) { this.f = f; WebRequest.Begin(); }
+        readonly DepartmentRecordsEnv f;
+        public EventsAndCalendarTests(DepartmentRecordsEnv f) { this.f = f; WebRequest.Begin(); }
         static readonly string[] NoFiles = { "", "" };
 
         [Fact]
@@ -23,14 +23,14 @@ namespace CAP.Tests
             DataRow r = dal.GetFacultyConferences(e).Rows.Cast<DataRow>().Single();
             Assert.Equal("IEEE " + f.Sfx, r["Organization"]);
             Assert.Equal("05-Jan-2024", r["FromDate"]);
-            Assert.Single(Part01Db.Rows(dal.GetVenues(), "VenueName", "Hall " + f.Sfx));
+            Assert.Single(TestDb.Rows(dal.GetVenues(), "VenueName", "Hall " + f.Sfx));
             Assert.Contains("Duplicate", dal.InsertUpdateFacultyConference(0, e, "AI " + f.Sfx, "05-Jan-2024", "06-Jan-2024", 0, "", 0, "", "Paper", 'N', NoFiles, NoFiles));
-            int org = Convert.ToInt32(Part01Db.Rows(dal.GetOrganizations(), "OrganizationName", "IEEE " + f.Sfx)[0]["OrganizationId"]);
+            int org = Convert.ToInt32(TestDb.Rows(dal.GetOrganizations(), "OrganizationName", "IEEE " + f.Sfx)[0]["OrganizationId"]);
             Assert.Equal("", dal.InsertUpdateFacultyWorkshop(0, e, "Cloud " + f.Sfx, "01-Feb-2024", "03-Feb-2024", org, "", 0, "", 'A', ""));
             Assert.Equal("IEEE " + f.Sfx, dal.GetFacultyWorkshops(e).Rows[0]["Organization"]);
             Assert.Equal("", dal.InsertUpdateFacultyResourceVisit(0, e, "Robotics " + f.Sfx, "Acme", "Pune", "10-Mar-2024", "", ""));
             int visit = Convert.ToInt32(dal.GetFacultyResourceVisits(e).Rows[0]["SerialNo"]);
-            Assert.Single(Part01Db.Rows(dal.GetResourceSpecializations(), "Specialization", "Robotics " + f.Sfx));
+            Assert.Single(TestDb.Rows(dal.GetResourceSpecializations(), "Specialization", "Robotics " + f.Sfx));
             Assert.Equal("", dal.InsertUpdateFacultyResourceVisit(visit, e, "Robotics " + f.Sfx, "Acme", "Mumbai", "10-Mar-2024", "", ""));
             Assert.Equal("Mumbai", dal.GetFacultyResourceVisits(e).Rows[0]["Place"]);
             Assert.Equal("", dal.DeleteFacultyResourceVisit(visit));
@@ -44,10 +44,10 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int e = f.Employee("Convener"), s = f.Student("K1");
-            var com = Part01Db.Tbl("serialno:i,comitteno:i,comittename", 0, 1, "Organizing");
-            var staff = Part01Db.Tbl("serialno:i,comitteno:i,staffid:i,designation", 0, 1, e, "Convener");
-            var stud = Part01Db.Tbl("serialno:i,comitteno:i,studentid:i,designation", 0, 1, s, "Member");
-            var papers = Part01Db.Tbl("serialno:i,paperno:i,title,presentedby,institution", 0, 1, "Paper one", "X", "Y", 0, 2, "Paper two", "Z", "W");
+            var com = TestDb.Tbl("serialno:i,comitteno:i,comittename", 0, 1, "Organizing");
+            var staff = TestDb.Tbl("serialno:i,comitteno:i,staffid:i,designation", 0, 1, e, "Convener");
+            var stud = TestDb.Tbl("serialno:i,comitteno:i,studentid:i,designation", 0, 1, s, "Member");
+            var papers = TestDb.Tbl("serialno:i,paperno:i,title,presentedby,institution", 0, 1, "Paper one", "X", "Y", 0, 2, "Paper two", "Z", "W");
             Assert.Equal("", dal.InsertUpdateInHouseConference(0, f.Cls.DepartmentId, "Conf " + f.Sfx, "Theme", "Learn", "01-Mar-2024", "02-Mar-2024", "Went well", com, staff, stud, 50, 2, "", papers));
             int serial = Convert.ToInt32(dal.GetInHouseConferences(f.Cls.DepartmentId).Rows[0]["SerialNo"]);
             DataSet ds = dal.GetInHouseConferenceDetails(serial);
@@ -65,9 +65,9 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int e = f.Employee("Organizer"), s = f.Student("W1");
-            var com = Part01Db.Tbl("serialno:i,comitteno:i,comittename", 0, 1, "Hospitality");
+            var com = TestDb.Tbl("serialno:i,comitteno:i,comittename", 0, 1, "Hospitality");
             Assert.Equal("", dal.InsertUpdateInHouseWorkshop(0, f.Cls.DepartmentId, "IoT " + f.Sfx, "Hands on", "04-Apr-2024", "05-Apr-2024", "Fine", com,
-                Part01Db.Tbl("serialno:i,comitteno:i,staffid:i,designation", 0, 1, e, "Member"), Part01Db.Tbl("serialno:i,comitteno:i,studentid:i,designation", 0, 1, s, "Volunteer"), 40, ""));
+                TestDb.Tbl("serialno:i,comitteno:i,staffid:i,designation", 0, 1, e, "Member"), TestDb.Tbl("serialno:i,comitteno:i,studentid:i,designation", 0, 1, s, "Volunteer"), 40, ""));
             int serial = Convert.ToInt32(dal.GetInHouseWorkshops(f.Cls.DepartmentId).Rows[0]["SerialNo"]);
             Assert.Equal("Volunteer", dal.GetInHouseWorkshopDetails(serial).Tables[3].Rows[0]["Designation"]);
             Assert.Equal("", dal.DeleteInHouseWorkshop(serial));
@@ -84,7 +84,7 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             f.Student("H1");
-            var cal = Part01Db.Tbl("SemesterId:i,StartDate,EndDate,InstructionDescription,AcademicYear:i", f.Cls.Sem1, "01-Aug-2024", "30-Nov-2024", "Instruction " + f.Sfx, 2024);
+            var cal = TestDb.Tbl("SemesterId:i,StartDate,EndDate,InstructionDescription,AcademicYear:i", f.Cls.Sem1, "01-Aug-2024", "30-Nov-2024", "Instruction " + f.Sfx, 2024);
             Assert.Equal("", dal.InsertAcademicCalendar(cal, f.Cls.Sem1.ToString()));
             Assert.Single(dal.GetAcademicCalender(f.Cls.CourseId, f.Cls.Sem1).Tables[1].Rows);
             string err;
@@ -99,13 +99,13 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertUpdateHoliDay('I', 0, name, day, 3));
             try
             {
-                Assert.Equal(Part01Db.Dup, dal.InsertUpdateHoliDay('I', 0, name + "2", day, 1));
+                Assert.Equal(TestDb.Dup, dal.InsertUpdateHoliDay('I', 0, name + "2", day, 1));
                 Assert.Equal(2, dal.GetNoOfHolidays(DateTime.Parse(day).AddDays(1).ToString("dd-MMM-yyyy"), "31-Jan-2071"));
-                int id = Convert.ToInt32(Part01Db.Rows(dal.GetHolidaysList(), "HolidayName", name)[0]["HolidayId"]);
-                Assert.Single(Part01Db.Rows(dal.GetHolidaysList(day, day), "HolidayId", id));
+                int id = Convert.ToInt32(TestDb.Rows(dal.GetHolidaysList(), "HolidayName", name)[0]["HolidayId"]);
+                Assert.Single(TestDb.Rows(dal.GetHolidaysList(day, day), "HolidayId", id));
                 Assert.Equal("", dal.DeleteHoliDay(id));
             }
-            finally { Part01Db.Exec("delete from tblHolidays where HolidayName like @p0", "Fest " + f.Sfx + "%"); }
+            finally { TestDb.Exec("delete from tblHolidays where HolidayName like @p0", "Fest " + f.Sfx + "%"); }
         }
 
         [Fact]
@@ -116,19 +116,19 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertUpdateClassRoom(0, room, f.Cls.CourseId, f.Cls.Year1, 'L', "L1", 30, 5, 6, f.Cls.BranchId, "", 1));
             try
             {
-                Assert.Equal(Part01Db.Dup, dal.InsertUpdateClassRoom(0, room, f.Cls.CourseId, f.Cls.Year1, 'L', "L1", 30, 5, 6, f.Cls.BranchId, "", 1));
-                int sno = Convert.ToInt32(Part01Db.Rows(dal.GetClassRooms('L'), "RoomNo", room)[0]["SNo"]);
-                Assert.Single(Part01Db.Rows(dal.GetLabRooms().Tables[0], "SNo", sno));
-                Part01Db.Exec("insert into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF, RoomNo) values (@p0,@p1,@p2,1,'2091-01-01',@p3)", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, room);
+                Assert.Equal(TestDb.Dup, dal.InsertUpdateClassRoom(0, room, f.Cls.CourseId, f.Cls.Year1, 'L', "L1", 30, 5, 6, f.Cls.BranchId, "", 1));
+                int sno = Convert.ToInt32(TestDb.Rows(dal.GetClassRooms('L'), "RoomNo", room)[0]["SNo"]);
+                Assert.Single(TestDb.Rows(dal.GetLabRooms().Tables[0], "SNo", sno));
+                TestDb.Exec("insert into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF, RoomNo) values (@p0,@p1,@p2,1,'2091-01-01',@p3)", f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, room);
                 string old;
                 Assert.Equal("", dal.CheckingBeforePeriodsUpdate(f.Cls.Year1 + ",0", out old));
                 Assert.Equal(f.Cls.Year1.ToString(), old);
                 // a room a timetable names is not removed
-                Assert.Equal(Part01Db.InUse, dal.DeleteClassRoom(sno, room));
-                Part01Db.Exec("delete from tblTimeTable where BranchId=@p0", f.Cls.BranchId);
+                Assert.Equal(TestDb.InUse, dal.DeleteClassRoom(sno, room));
+                TestDb.Exec("delete from tblTimeTable where BranchId=@p0", f.Cls.BranchId);
                 Assert.Equal("", dal.DeleteClassRoom(sno, room));
 
-                var p = Part01Db.Tbl("PeriodID:i,YearId:i,BranchId:i,PeriodNo:i,StartTime,EndTime", 0, f.Cls.Year1, f.Cls.BranchId, 1, "09:00", "09:50", 0, f.Cls.Year1, f.Cls.BranchId, 2, "09:50", "10:40");
+                var p = TestDb.Tbl("PeriodID:i,YearId:i,BranchId:i,PeriodNo:i,StartTime,EndTime", 0, f.Cls.Year1, f.Cls.BranchId, 1, "09:00", "09:50", 0, f.Cls.Year1, f.Cls.BranchId, 2, "09:50", "10:40");
                 Assert.Equal("", dal.InsertPeriods(f.Cls.CourseId, f.Cls.Year1.ToString(), p, 2, f.Cls.BranchId));
                 Assert.Equal("", dal.InsertPeriods(f.Cls.CourseId, f.Cls.Year1.ToString(), p, 2, f.Cls.BranchId));
                 Assert.Equal(2, dal.GetPeriodsByBranch(f.Cls.Year1, f.Cls.BranchId).Tables[0].Rows.Count);
@@ -137,9 +137,9 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("delete from tblTimeTable where BranchId=@p0", f.Cls.BranchId);
-                Part01Db.Exec("delete from tblPeriods where BranchId=@p0", f.Cls.BranchId);
-                Part01Db.Exec("delete from tblClassRooms where RoomNo=@p0", room);
+                TestDb.Exec("delete from tblTimeTable where BranchId=@p0", f.Cls.BranchId);
+                TestDb.Exec("delete from tblPeriods where BranchId=@p0", f.Cls.BranchId);
+                TestDb.Exec("delete from tblClassRooms where RoomNo=@p0", room);
             }
         }
 
@@ -147,7 +147,7 @@ namespace CAP.Tests
         public void ExamFeeReceiptAndEmployeeClassesShow()
         {
             int s = f.Student("E1");
-            Part01Db.Exec("insert into tblExamRegistrations (StudentId, RollNo, CourseId, BranchId, SemesterId, Amount, FineAmount, ReceiptNo, DOR) values (@p0,@p1,@p2,@p3,@p4,650,100,@p5,'2024-03-05')",
+            TestDb.Exec("insert into tblExamRegistrations (StudentId, RollNo, CourseId, BranchId, SemesterId, Amount, FineAmount, ReceiptNo, DOR) values (@p0,@p1,@p2,@p3,@p4,650,100,@p5,'2024-03-05')",
                 s, "E1" + f.Sfx, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 900000 + int.Parse(f.Sfx) % 99999);
             string html = General.GenerateExamFeeReceipt(900000 + int.Parse(f.Sfx) % 99999, 'S');
             Assert.Contains("05-Mar-2024", html);
@@ -158,7 +158,7 @@ namespace CAP.Tests
             int e = f.Employee("Teacher");
             string all = new General().ShowEmployeeBranchAndYear(f.Cls.CourseId, "x", "", "", e).ToString();
             Assert.Contains("Branch " + f.Sfx, all);
-            Part01Db.Exec("insert into tblEmployeeAssignedCourses (SerialNo, EmployeeId, CourseId, BranchId, SemesterId) select ifnull(max(SerialNo),0)+1, @p0, @p1, null, @p2 from tblEmployeeAssignedCourses",
+            TestDb.Exec("insert into tblEmployeeAssignedCourses (SerialNo, EmployeeId, CourseId, BranchId, SemesterId) select ifnull(max(SerialNo),0)+1, @p0, @p1, null, @p2 from tblEmployeeAssignedCourses",
                 e, f.Cls.CourseId, f.Cls.Sem2);
             string mine = new General().ShowEmployeeBranchAndYear(f.Cls.CourseId, "x", "", "", e).ToString().Split('~')[1]; // the semesters' list
             Assert.Contains("value='" + f.Cls.Sem2 + "'", mine);

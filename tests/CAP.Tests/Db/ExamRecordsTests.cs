@@ -8,24 +8,24 @@ namespace CAP.Tests
 {
     /// <summary>Banks, counselling fees, detaining, certificate receipts, question papers, attendance at internals, grades, attendance
     /// entered as a month's totals, and the students' lists for external marks.</summary>
-    public class Part02RecordsTests : IClassFixture<Part02Class>
+    public class ExamRecordsTests : IClassFixture<ExamClass>
     {
-        readonly Part02Class c;
-        public Part02RecordsTests(Part02Class c) { this.c = c; WebRequest.Begin(); }
+        readonly ExamClass c;
+        public ExamRecordsTests(ExamClass c) { this.c = c; WebRequest.Begin(); }
 
         [Fact]
         public void BanksAreKeptAndOneInUseStays()
         {
             var dal = new CAPAdminDAL();
             string name = "Bank " + c.Sfx;
-            Part01Db.Ok(dal.InsertBank(name));
+            TestDb.Ok(dal.InsertBank(name));
             Assert.Equal("Duplicate data not allowed..", dal.InsertBank(name));
-            int id = Convert.ToInt32(Part01Db.Row(dal.GetBanks(), "BankName", name)["BankId"]);
-            Part01Db.Ok(dal.UpdateBank(id, name + "X"));
-            Part01Db.Exec("insert into tblFeesPayments (ReceiptNo, StudentId, RollNo, DOP, BankId) values (@p0, @p1, @p2, '2024-03-01', @p3)", "P2" + c.Sfx, c.Students[0], c.Rolls[0], id);
+            int id = Convert.ToInt32(TestDb.Row(dal.GetBanks(), "BankName", name)["BankId"]);
+            TestDb.Ok(dal.UpdateBank(id, name + "X"));
+            TestDb.Exec("insert into tblFeesPayments (ReceiptNo, StudentId, RollNo, DOP, BankId) values (@p0, @p1, @p2, '2024-03-01', @p3)", "P2" + c.Sfx, c.Students[0], c.Rolls[0], id);
             try { Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteBank(id)); }
-            finally { Part01Db.Exec("delete from tblFeesPayments where ReceiptNo=@p0", "P2" + c.Sfx); }
-            Part01Db.Ok(dal.DeleteBank(id));
+            finally { TestDb.Exec("delete from tblFeesPayments where ReceiptNo=@p0", "P2" + c.Sfx); }
+            TestDb.Ok(dal.DeleteBank(id));
             Assert.DoesNotContain(dal.GetBanks().Rows.Cast<DataRow>(), r => r["BankName"].ToString() == name + "X");
         }
 
@@ -36,14 +36,14 @@ namespace CAP.Tests
             var dt = new DataTable();
             dt.Columns.Add("SerialNo", typeof(int)); dt.Columns.Add("StudentId", typeof(int)); dt.Columns.Add("Amount", typeof(double));
             dt.Rows.Add(0, c.Students[0], 35000); dt.Rows.Add(0, c.Students[1], 35000);
-            Part01Db.Ok(dal.SaveCouncilingPayments(0, "DD" + c.Sfx, "01-Mar-2024", "05-Mar-2024", "State Bank", dt, 2023));
+            TestDb.Ok(dal.SaveCouncilingPayments(0, "DD" + c.Sfx, "01-Mar-2024", "05-Mar-2024", "State Bank", dt, 2023));
             DataSet ds = dal.GetCouncilingPayments(2023, c.CourseId, c.BranchId);
             Assert.Equal(2, ds.Tables[0].Rows.Count);
             Assert.Equal("01-Mar-2024", ds.Tables[0].Rows[0]["DDDate"]);
             Assert.Equal(70000.0, Convert.ToDouble(ds.Tables[1].Rows[0]["Amount"]));
-            Part01Db.Ok(dal.UpdateDeleteCouncilingPayments("delete from tblCouncilingPaymentDetails where StudentId=" + c.Students[1]));
+            TestDb.Ok(dal.UpdateDeleteCouncilingPayments("delete from tblCouncilingPaymentDetails where StudentId=" + c.Students[1]));
             Assert.Single(dal.GetCouncilingPayments(2023, c.CourseId, 0).Tables[0].Rows);
-            Part01Db.Exec("delete from tblCouncilingPayments where DDNo=@p0", "DD" + c.Sfx);
+            TestDb.Exec("delete from tblCouncilingPayments where DDNo=@p0", "DD" + c.Sfx);
         }
 
         [Fact]
@@ -51,15 +51,15 @@ namespace CAP.Tests
         {
             try
             {
-                Part01Db.Ok(new CAPAdminDAL().StudentsDetaining("", "'" + c.Rolls[2] + "'", ""));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblRollNumbers where RollNo=@p0", c.Rolls[2]));
-                Assert.Equal("C", Part01Db.Scalar("select DetainedBy from tblDetainedStudents where RollNo=@p0", c.Rolls[2]));
+                TestDb.Ok(new CAPAdminDAL().StudentsDetaining("", "'" + c.Rolls[2] + "'", ""));
+                Assert.Equal(0, TestDb.Int("select count(*) from tblRollNumbers where RollNo=@p0", c.Rolls[2]));
+                Assert.Equal("C", TestDb.Scalar("select DetainedBy from tblDetainedStudents where RollNo=@p0", c.Rolls[2]));
             }
             finally
             {
-                Part01Db.Exec("insert into tblRollNumbers select StudentId, RollNo, StudentName, BranchId, SemesterId, TotalPercentage, Distinction, SectionId, BookBank, Batch, " +
+                TestDb.Exec("insert into tblRollNumbers select StudentId, RollNo, StudentName, BranchId, SemesterId, TotalPercentage, Distinction, SectionId, BookBank, Batch, " +
                     "StudentType, AdmissionNo, CId, AcadamicBatch from tblDetainedStudents where RollNo=@p0", c.Rolls[2]);
-                Part01Db.Exec("delete from tblDetainedStudents where RollNo=@p0", c.Rolls[2]);
+                TestDb.Exec("delete from tblDetainedStudents where RollNo=@p0", c.Rolls[2]);
             }
         }
 
@@ -67,7 +67,7 @@ namespace CAP.Tests
         public void CertificateReceiptsAreKept()
         {
             var dal = new CAPAdminDAL();
-            Part01Db.Ok(dal.SaveCertificateReceipt(0, c.Students[0], 100, 'B', "05-Mar-2024", "for a bank loan"));
+            TestDb.Ok(dal.SaveCertificateReceipt(0, c.Students[0], 100, 'B', "05-Mar-2024", "for a bank loan"));
             DataSet ds = dal.GetStudentCertificateReceipts(c.Rolls[0], "-");
             Assert.Equal(c.Rolls[0], ds.Tables[0].Rows[0]["RollNo"]);
             DataRow r = ds.Tables[1].Rows.Cast<DataRow>().Single();
@@ -75,10 +75,10 @@ namespace CAP.Tests
             int serial = Convert.ToInt32(r["SerialNo"]);
             Assert.Single(dal.GetStudentCertificateReceipts(c.Rolls[0], "'B','T'").Tables[1].Rows);
             Assert.Empty(dal.GetStudentCertificateReceipts(c.Rolls[0], "T").Tables[1].Rows);
-            Part01Db.Ok(dal.SaveCertificateReceipt(serial, c.Students[0], 150, 'B', "06-Mar-2024", "again"));
-            Assert.Equal(150.0, Convert.ToDouble(Part01Db.Row(dal.GetIssuedCertificates("06-Mar-2024", "06-Mar-2024", "B"), "SerialNo", serial)["Amount"]));
+            TestDb.Ok(dal.SaveCertificateReceipt(serial, c.Students[0], 150, 'B', "06-Mar-2024", "again"));
+            Assert.Equal(150.0, Convert.ToDouble(TestDb.Row(dal.GetIssuedCertificates("06-Mar-2024", "06-Mar-2024", "B"), "SerialNo", serial)["Amount"]));
             Assert.StartsWith("Invalid date of payment", dal.SaveCertificateReceipt(0, c.Students[0], 100, 'T', "someday", ""));
-            Part01Db.Ok(dal.DeleteCertificateReceipt(serial));
+            TestDb.Ok(dal.DeleteCertificateReceipt(serial));
             Assert.Empty(dal.GetStudentCertificateReceipts(c.Rolls[0], "-").Tables[1].Rows);
         }
 
@@ -86,15 +86,15 @@ namespace CAP.Tests
         public void QuestionPapersAreKept()
         {
             var dal = new CAPAdminDAL();
-            Part01Db.Ok(dal.InsertUpdateExamPaper("10-Mar-2024", c.Mid1, c.T1, "Define a set.", "2"));
+            TestDb.Ok(dal.InsertUpdateExamPaper("10-Mar-2024", c.Mid1, c.T1, "Define a set.", "2"));
             dal.GetExamPaperDetails(c.Mid1, c.T1, out string date, out int serial);
             Assert.Equal("10/03/2024", date);
-            Part01Db.Ok(dal.InsertUpdateExamQuestion(serial, 0, "Prove the theorem.", "10", 0));
-            Part01Db.Ok(dal.InsertUpdateExamQuestion(serial, 0, "Its converse.", "5", 2));
-            Part01Db.Ok(dal.InsertUpdateExamQuestion(serial, 1, "Define a group.", "2", 0));
+            TestDb.Ok(dal.InsertUpdateExamQuestion(serial, 0, "Prove the theorem.", "10", 0));
+            TestDb.Ok(dal.InsertUpdateExamQuestion(serial, 0, "Its converse.", "5", 2));
+            TestDb.Ok(dal.InsertUpdateExamQuestion(serial, 1, "Define a group.", "2", 0));
             DataTable q = dal.GetExamPaperDetails(c.Mid1, c.T1, out date, out serial);
             Assert.Equal(new[] { "Define a group.", "Prove the theorem.", "Its converse." }, q.Rows.Cast<DataRow>().Select(x => x["Question"].ToString()));
-            Part01Db.Ok(dal.DeleteExamQuestion(serial, 2));
+            TestDb.Ok(dal.DeleteExamQuestion(serial, 2));
             Assert.Single(dal.GetExamPaperDetails(c.Mid1, c.T1, out date, out serial).Rows);
         }
 
@@ -105,13 +105,13 @@ namespace CAP.Tests
             var dt = new DataTable();
             dt.Columns.Add("SerialNo", typeof(int)); dt.Columns.Add("StudentId", typeof(int)); dt.Columns.Add("Status");
             dt.Rows.Add(0, c.Students[0], "P"); dt.Rows.Add(0, c.Students[1], "A"); dt.Rows.Add(0, c.Students[2], "P");
-            Part01Db.Ok(dal.SaveInternalAttendance(0, "10-Mar-2024", c.Mid1, c.T1, 1, dt));
+            TestDb.Ok(dal.SaveInternalAttendance(0, "10-Mar-2024", c.Mid1, c.T1, 1, dt));
             DataSet ds = dal.GetInternalAttendance(c.BranchId, c.Sem1, 1, c.T1, c.Mid1);
-            Assert.Equal("A", Part01Db.Row(ds.Tables[0], "RollNo", c.Rolls[1])["Status"]);
+            Assert.Equal("A", TestDb.Row(ds.Tables[0], "RollNo", c.Rolls[1])["Status"]);
             Assert.Equal(1, Convert.ToInt32(ds.Tables[1].Rows[0]["Absentees"]));
             int serial = Convert.ToInt32(ds.Tables[1].Rows[0]["SerialNo"]);
             foreach (DataRow r in dt.Rows) { r["SerialNo"] = serial; r["Status"] = "P"; }
-            Part01Db.Ok(dal.SaveInternalAttendance(serial, "11-Mar-2024", c.Mid1, c.T1, 1, dt));
+            TestDb.Ok(dal.SaveInternalAttendance(serial, "11-Mar-2024", c.Mid1, c.T1, 1, dt));
             ds = dal.GetInternalAttendance(c.BranchId, c.Sem1, 1, 0, c.Mid1);
             Assert.Equal(0, Convert.ToInt32(ds.Tables[1].Rows.Cast<DataRow>().Single()["Absentees"]));
             Assert.Equal("11-Mar-2024", ds.Tables[1].Rows[0]["ExamDate"]);
@@ -121,19 +121,19 @@ namespace CAP.Tests
         public void GradesOfExternalMarksAreKept()
         {
             var dal = new CAPAdminDAL();
-            Part01Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 90, 100, 10, "O", "Outstanding", c.Regulation));
-            Part01Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 80, 89.99, 9, "A+", "Excellent", c.Regulation));
+            TestDb.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 90, 100, 10, "O", "Outstanding", c.Regulation));
+            TestDb.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 80, 89.99, 9, "A+", "Excellent", c.Regulation));
             Assert.StartsWith("The percentage range overlaps another grade", dal.InsertUpdateExternalGrade(0, c.CourseId, 85, 95, 9, "A", "", c.Regulation));
             Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateExternalGrade(0, c.CourseId, 70, 79.99, 8, "O", "", c.Regulation));
             DataTable grades = dal.GetExternalGrades(c.CourseId, c.Regulation);
             Assert.Equal(2, grades.Rows.Count);
             Assert.Equal(2, dal.GetExternalGrades(c.CourseId, 2023).Rows.Count);
-            int id = Convert.ToInt32(Part01Db.Row(grades, "GradeLetter", "A+")["GradeId"]);
-            Part01Db.Ok(dal.InsertUpdateExternalGrade(id, c.CourseId, 75, 89.99, 9, "A+", "Excellent", c.Regulation));
+            int id = Convert.ToInt32(TestDb.Row(grades, "GradeLetter", "A+")["GradeId"]);
+            TestDb.Ok(dal.InsertUpdateExternalGrade(id, c.CourseId, 75, 89.99, 9, "A+", "Excellent", c.Regulation));
             Assert.Single(dal.GetExternalGrades(c.CourseId, c.Regulation).Select("68>=frompercent and 68<=topercent or 76>=frompercent and 76<=topercent"));
-            Part01Db.Ok(dal.DeleteExternalGrade(id, c.CourseId, c.Regulation));
+            TestDb.Ok(dal.DeleteExternalGrade(id, c.CourseId, c.Regulation));
             Assert.Single(dal.GetExternalGrades(c.CourseId, c.Regulation).Rows);
-            Part01Db.Ok(dal.DeleteExternalGrade(0, c.CourseId, c.Regulation));
+            TestDb.Ok(dal.DeleteExternalGrade(0, c.CourseId, c.Regulation));
             Assert.Empty(dal.GetExternalGrades(c.CourseId, c.Regulation).Rows);
         }
 
@@ -141,16 +141,16 @@ namespace CAP.Tests
         public void PastPerformanceCountsTheCoursesGradePoints()
         {
             var dal = new CAPAdminDAL();
-            Part01Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 90, 100, 10, "O", "Outstanding", c.Regulation));
-            Part01Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 80, 89.99, 9, "A", "Excellent", c.Regulation));
-            Part01Db.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 0, 79.99, 5, "C", "Pass", c.Regulation));
-            Part01Db.Exec("update tblSubjects set TotalMaxMarks = 100 where CourseId=@p0", c.CourseId);
-            Part01Db.Exec("update tblRollNumbers set SemesterId=@p0 where StudentId=@p1", c.Sem2, c.Students[1]);
+            TestDb.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 90, 100, 10, "O", "Outstanding", c.Regulation));
+            TestDb.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 80, 89.99, 9, "A", "Excellent", c.Regulation));
+            TestDb.Ok(dal.InsertUpdateExternalGrade(0, c.CourseId, 0, 79.99, 5, "C", "Pass", c.Regulation));
+            TestDb.Exec("update tblSubjects set TotalMaxMarks = 100 where CourseId=@p0", c.CourseId);
+            TestDb.Exec("update tblRollNumbers set SemesterId=@p0 where StudentId=@p1", c.Sem2, c.Students[1]);
             try
             {
                 dal.GetExamRegisteredStudents(c.CourseId, c.BranchId, c.Sem2, 1, c.Sem1, out string table, 2023);
                 foreach (int s in new[] { c.T1, c.T2, c.L1 })
-                    Part01Db.Exec("insert into " + table + " (StudentId, SemesterId, SubjectId, MarksType, Marks, Grade, Credits, Result) values (@p0, @p1, @p2, 'I', 20, null, null, null), " +
+                    TestDb.Exec("insert into " + table + " (StudentId, SemesterId, SubjectId, MarksType, Marks, Grade, Credits, Result) values (@p0, @p1, @p2, 'I', 20, null, null, null), " +
                         "(@p0, @p1, @p2, 'E', 65, 'A', 3, 'P')", c.Students[1], c.Sem1, s);
                 string report = new General().StudentPastPerformance(c.Rolls[1], true, false, false, true, out char system);
                 Assert.Equal('G', system);
@@ -159,9 +159,9 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("update tblRollNumbers set SemesterId=@p0 where StudentId=@p1", c.Sem1, c.Students[1]);
-                Part01Db.Exec("delete from tblExtMarks_" + c.CourseId + "_" + c.BranchId + "_2023 where StudentId=@p0", c.Students[1]);
-                Part01Db.Exec("delete from tblExternalGrades where CourseId=@p0", c.CourseId);
+                TestDb.Exec("update tblRollNumbers set SemesterId=@p0 where StudentId=@p1", c.Sem1, c.Students[1]);
+                TestDb.Exec("delete from tblExtMarks_" + c.CourseId + "_" + c.BranchId + "_2023 where StudentId=@p0", c.Students[1]);
+                TestDb.Exec("delete from tblExternalGrades where CourseId=@p0", c.CourseId);
             }
         }
 
@@ -177,14 +177,14 @@ namespace CAP.Tests
             var att = new DataTable();
             att.Columns.Add("SerialNo", typeof(int)); att.Columns.Add("RollNo"); att.Columns.Add("SubjectId", typeof(int)); att.Columns.Add("ClassesAttended", typeof(int));
             for (int i = 0; i < 3; i++) att.Rows.Add(0, c.Rolls[i], c.T1, 20 - 5 * i);
-            Part01Db.Ok(dal.SavePastAttendance(table, att, "03-2024", 0, held));
+            TestDb.Ok(dal.SavePastAttendance(table, att, "03-2024", 0, held));
             ds = dal.GetMonthlyAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "03-2024", out table);
             int serial = Convert.ToInt32(ds.Tables[1].Rows.Cast<DataRow>().Single()["SerialNo"]);
             Assert.Equal(3, ds.Tables[0].Rows.Count);
             att.Rows[2]["ClassesAttended"] = 18;
-            Part01Db.Ok(dal.SavePastAttendance(table, att, "03-2024", serial, held));
+            TestDb.Ok(dal.SavePastAttendance(table, att, "03-2024", serial, held));
             DataSet cum = dal.GetMonthlyAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "31/03/2024");
-            Assert.Equal(90.0, Convert.ToDouble(Part01Db.Row(cum.Tables[3], "RollNo", c.Rolls[2])["Percentage"]));
+            Assert.Equal(90.0, Convert.ToDouble(TestDb.Row(cum.Tables[3], "RollNo", c.Rolls[2])["Percentage"]));
             Assert.Empty(dal.GetMonthlyAttendance(c.CourseId, c.BranchId, c.Sem1, 1, "28/02/2024").Tables[3].Rows);
         }
 
@@ -192,18 +192,18 @@ namespace CAP.Tests
         public void InvigilationDutiesAreShown()
         {
             string code = "I" + c.Sfx;
-            Part01Db.Exec("insert into tblEmployees (EmployeeCode, EmployeeName) values (@p0, @p1)", code, "Invigilator " + c.Sfx);
-            int emp = Part01Db.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
+            TestDb.Exec("insert into tblEmployees (EmployeeCode, EmployeeName) values (@p0, @p1)", code, "Invigilator " + c.Sfx);
+            int emp = TestDb.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", code);
             try
             {
-                Part01Db.Exec("insert into tblInvigilations (SerialNo, InvDate, SubjectId, EmployeeId, FromTime, ToTime, RoomNo) select ifnull(max(SerialNo), 0) + 1, '2024-03-12', @p0, @p1, " +
+                TestDb.Exec("insert into tblInvigilations (SerialNo, InvDate, SubjectId, EmployeeId, FromTime, ToTime, RoomNo) select ifnull(max(SerialNo), 0) + 1, '2024-03-12', @p0, @p1, " +
                     "'10:00 AM', '01:00 PM', 'R101' from tblInvigilations", c.T1, emp);
                 DataSet ds = new CAPAdminDAL().ShowInvigilations(0, emp, "01-Mar-2024", "31-Mar-2024");
                 Assert.Equal("12-Mar-2024", ds.Tables[0].Rows.Cast<DataRow>().Single()["InvDate"]);
                 Assert.Equal(1, Convert.ToInt32(ds.Tables[1].Rows[0]["Duties"]));
                 Assert.Empty(new CAPAdminDAL().ShowInvigilations(0, emp, "13-Mar-2024", "31-Mar-2024").Tables[0].Rows);
             }
-            finally { Part01Db.Exec("delete from tblInvigilations where EmployeeId=@p0", emp); Part01Db.Exec("delete from tblEmployees where EmployeeId=@p0", emp); }
+            finally { TestDb.Exec("delete from tblInvigilations where EmployeeId=@p0", emp); TestDb.Exec("delete from tblEmployees where EmployeeId=@p0", emp); }
         }
 
         [Fact]
@@ -212,7 +212,7 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             DataSet ds = dal.GetExamRegisteredStudents(c.CourseId, c.BranchId, c.Sem1, 1, c.Sem1, out string table, 2023);
             Assert.Equal("tblExtMarks_" + c.CourseId + "_" + c.BranchId + "_2023", table);
-            Part01Db.Exec("insert into " + table + " (StudentId, SemesterId, SubjectId, MarksType, Marks) values (@p0, @p1, @p2, 'E', 61)", c.Students[0], c.Sem1, c.T1);
+            TestDb.Exec("insert into " + table + " (StudentId, SemesterId, SubjectId, MarksType, Marks) values (@p0, @p1, @p2, 'E', 61)", c.Students[0], c.Sem1, c.T1);
             Assert.Equal(3, ds.Tables[0].Rows.Count);
             Assert.Equal(4, ds.Tables[1].Rows.Count);
             ds = dal.GetExamRegisteredStudents(c.CourseId, c.BranchId, c.Sem1, 1, c.Sem1, out table, 2023);
@@ -228,14 +228,14 @@ namespace CAP.Tests
 
             Assert.Equal(3, dal.GetDistinctStudents(c.CourseId, c.BranchId, 2023, 1, true, "A", false).Tables[0].Rows.Count);
             Assert.Equal(c.Rolls[2], dal.GetDistinctStudents(c.CourseId, c.BranchId, 2023, 0, true, "F", false).Tables[0].Rows.Cast<DataRow>().Single()["RollNo"]);
-            Part01Db.Exec("insert into tblFailedStudents (StudentId, SubjectId, Semester) values (@p0, @p1, @p2)", c.Students[0], c.T1, c.Sem1);
+            TestDb.Exec("insert into tblFailedStudents (StudentId, SubjectId, Semester) values (@p0, @p1, @p2)", c.Students[0], c.T1, c.Sem1);
             try
             {
-                Assert.Equal(1, Convert.ToInt32(Part01Db.Row(dal.GetDistinctStudents(c.CourseId, c.BranchId, 2023, 1, true, "A", false).Tables[0], "RollNo", c.Rolls[0])["Backlogs"]));
+                Assert.Equal(1, Convert.ToInt32(TestDb.Row(dal.GetDistinctStudents(c.CourseId, c.BranchId, 2023, 1, true, "A", false).Tables[0], "RollNo", c.Rolls[0])["Backlogs"]));
                 Assert.Equal(2, dal.GetDistinctStudents(c.CourseId, c.BranchId, 2023, 1, false, "A", false).Tables[0].Rows.Count);
                 Assert.Equal(2, dal.GetDistinctStudents(c.CourseId, c.BranchId, 2023, 1, true, "A", true).Tables[0].Rows.Count);
             }
-            finally { Part01Db.Exec("delete from tblFailedStudents where StudentId=@p0", c.Students[0]); }
+            finally { TestDb.Exec("delete from tblFailedStudents where StudentId=@p0", c.Students[0]); }
         }
     }
 }

@@ -9,11 +9,11 @@ namespace CAP.Tests
 {
     /// <summary>External marks of a batch (regular and supplementary), their analysis and toppers, max marks of a regulation,
     /// and the previous years' data read from the database SaveRemoteDetails names.</summary>
-    [Collection("Part07")]
-    public class Part07ResultsTests
+    [Collection("FacultyWork")]
+    public class ExternalResultsTests
     {
-        readonly Part07Env f;
-        public Part07ResultsTests(Part07Env f) { this.f = f; WebRequest.Begin(); }
+        readonly FacultyWorkEnv f;
+        public ExternalResultsTests(FacultyWorkEnv f) { this.f = f; WebRequest.Begin(); }
 
         static DataTable Table(params string[] cols)
         {
@@ -30,63 +30,63 @@ namespace CAP.Tests
         {
             var dal = new CAPAdminDAL();
             int c = f.Cls.CourseId, b = f.Cls.BranchId, s1 = f.Cls.Sem1, sub = f.Subject("EX1", s1), a = f.Student("EX1"), z = f.Student("EX2");
-            int bt = Part01Db.Int("select ifnull(AcadamicBatch, Batch) from tblRollNumbers where StudentId=@p0", a);
+            int bt = TestDb.Int("select ifnull(AcadamicBatch, Batch) from tblRollNumbers where StudentId=@p0", a);
             DataTable m = Marks(), im = Marks(), cr = Credits(), fl = Failed();
             m.Rows.Add(a, s1, sub, "E", 50, "A", 3, "P", 11, 2031); m.Rows.Add(z, s1, sub, "E", 10, "F", 0, "F", 11, 2031);
             im.Rows.Add(a, s1, sub, "I", 20, null, null, null, 11, 2031);
             cr.Rows.Add(a, s1, 3, 9); cr.Rows.Add(z, s1, 0, 0);
             fl.Rows.Add(z, sub, s1);
             Assert.Equal("", dal.SaveJNTUMarks(c, b, s1, s1, m, "EX1", 'R', cr, im, fl, bt));
-            string table = Part01Db.Scalar("select TableName from tblMarksTables where CourseId=@p0 and Batch=@p1", c, bt).ToString();
-            Assert.Equal(1, Part01Db.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
+            string table = TestDb.Scalar("select TableName from tblMarksTables where CourseId=@p0 and Batch=@p1", c, bt).ToString();
+            Assert.Equal(1, TestDb.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
             Assert.Equal("", dal.SaveJNTUMarks(c, b, s1, s1, m, "EX1", 'R', cr, im, Failed(), bt));
 
             Assert.Equal(3, dal.GetAluminiMarks(c, b, s1, bt).Tables[2].Rows.Count);
             DataSet all = dal.GetAllYearsMarks(c, b, s1, bt);
-            Assert.Single(Part01Db.Rows(all.Tables[0], "SubjectId", sub));
-            Assert.Equal(3, Part01Db.Rows(all.Tables[2], "SubjectId", sub).Length);
+            Assert.Single(TestDb.Rows(all.Tables[0], "SubjectId", sub));
+            Assert.Equal(3, TestDb.Rows(all.Tables[2], "SubjectId", sub).Length);
             Assert.Equal(2, all.Tables[3].Rows.Count);
             string tn;
-            DataRow an = Part01Db.Rows(dal.GetFacultyAnalysis(c, b, s1, 0, 0, 'F', bt, out tn), "SubjectId", sub)[0];
+            DataRow an = TestDb.Rows(dal.GetFacultyAnalysis(c, b, s1, 0, 0, 'F', bt, out tn), "SubjectId", sub)[0];
             Assert.Equal("tblFacultyAnalysis", tn);
             Assert.Equal(new[] { 2L, 1L }, new[] { Convert.ToInt64(an["Appeared"]), Convert.ToInt64(an["Passed"]) });
             DataTable fa = Table("SemesterId", "SectionId", "SubjectId", "EmployeeId", "Appeared", "Passed", "PassPercent");
             fa.Rows.Add(s1, 1, sub, null, an["Appeared"], an["Passed"], an["PassPercent"]);
             Assert.Equal("", dal.SaveFacultyAnalysys(fa, tn, s1, 1));
             Assert.Equal("", dal.SaveFacultyAnalysys(fa, tn, s1, 1));
-            Assert.Equal(50.0, Convert.ToDouble(Part01Db.Scalar("select PassPercent from tblFacultyAnalysis where SubjectId=@p0", sub)));
+            Assert.Equal(50.0, Convert.ToDouble(TestDb.Scalar("select PassPercent from tblFacultyAnalysis where SubjectId=@p0", sub)));
             DataTable top = dal.GetToppers(c, bt, b, s1, 0);
             Assert.Equal(a, Convert.ToInt32(top.Rows[0]["StudentId"]));
-            DataRow col = Part01Db.Rows(dal.GetCollegeResultAnalysis(c, 11, 2031), "BranchId", b)[0];
+            DataRow col = TestDb.Rows(dal.GetCollegeResultAnalysis(c, 11, 2031), "BranchId", b)[0];
             Assert.Equal(new[] { 2L, 1L }, new[] { Convert.ToInt64(col["Appeared"]), Convert.ToInt64(col["Passed"]) });
 
             DataTable sup = Table("StudentId", "SubjectId", "HeldMonth", "HeldYear", "MarksObtained");
             sup.Rows.Add(z, sub, 5, 2032, 30);
             Assert.Equal("", dal.SaveStudentSupplyMarks("delete from tblSupplyMarks where StudentId=" + z));
             Assert.Equal("", dal.SaveExternalMarks(Marks(), sup, table, "delete from tblSupplyMarks where StudentId=" + z, 'S', bt));
-            Assert.Equal("P", Part01Db.Scalar("select Result from " + table + " where StudentId=@p0 and MarksType='E'", z));
-            Assert.Equal(0, Part01Db.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
+            Assert.Equal("P", TestDb.Scalar("select Result from " + table + " where StudentId=@p0 and MarksType='E'", z));
+            Assert.Equal(0, TestDb.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
 
             Assert.Equal("", dal.SaveStudentMarks(a, 11, 2031, 'M', 'R', table, new[] { sub }, new[] { 22 }, new[] { 55 }, new[] { "3" }, new string[1], new[] { "P" }));
-            Assert.Equal(55.0, Convert.ToDouble(Part01Db.Scalar("select Marks from " + table + " where StudentId=@p0 and MarksType='E'", a)));
-            Assert.Equal(22.0, Convert.ToDouble(Part01Db.Scalar("select Marks from " + table + " where StudentId=@p0 and MarksType='I'", a)));
+            Assert.Equal(55.0, Convert.ToDouble(TestDb.Scalar("select Marks from " + table + " where StudentId=@p0 and MarksType='E'", a)));
+            Assert.Equal(22.0, Convert.ToDouble(TestDb.Scalar("select Marks from " + table + " where StudentId=@p0 and MarksType='I'", a)));
             int w = f.Student("EX3");   // a save that fails on its second subject keeps none of its rows
             Assert.Contains("No such subject", dal.SaveStudentMarks(w, 11, 2031, 'M', 'R', table, new[] { sub, 0 }, new[] { 1, 1 }, new[] { 60, 1 }, new[] { "3", "3" }, new string[2], new[] { "P", "P" }));
-            Assert.Equal(0, Part01Db.Int("select count(*) from " + table + " where StudentId=@p0", w));
+            Assert.Equal(0, TestDb.Int("select count(*) from " + table + " where StudentId=@p0", w));
             DataTable cr2 = Credits();
             cr2.Rows.Add(a, s1, 3, 9.5);
             Assert.Equal("", dal.UpdateCredits(table, cr2));
-            Assert.Equal(1, Part01Db.Int("select count(*) from " + table.Replace("Marks", "Credits")));
+            Assert.Equal(1, TestDb.Int("select count(*) from " + table.Replace("Marks", "Credits")));
 
             int sub2 = f.Subject("EX2", f.Cls.Sem2);
             DataTable m2 = Marks(), f2 = Failed();
             m2.Rows.Add(z, f.Cls.Sem2, sub2, "E", 5, null, 0, "F", 5, 2032);
             f2.Rows.Add(z, sub2, f.Cls.Sem2);
             Assert.Equal("", dal.InsertExternalMarks(table, m2, Credits(), 0, z.ToString(), f2, f.Cls.Sem2, "EX2", 'R', bt));
-            Assert.Equal(1, Part01Db.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
+            Assert.Equal(1, TestDb.Int("select count(*) from tblFailedStudents where StudentId=@p0", z));
             m2.Rows[0]["Marks"] = 40; m2.Rows[0]["Result"] = "P";
             Assert.Equal("", dal.ImportJNTUSupplyMarks(table, m2, Credits(), "delete from " + table + " where SemesterId=" + f.Cls.Sem2, bt));
-            Assert.Equal("P", Part01Db.Scalar("select Result from " + table + " where SubjectId=@p0", sub2));
+            Assert.Equal("P", TestDb.Scalar("select Result from " + table + " where SubjectId=@p0", sub2));
             Assert.NotEqual("", dal.ImportJNTUSupplyMarks(table, m2, Credits(), "", bt));
         }
 
@@ -165,13 +165,13 @@ namespace CAP.Tests
                 fa.Rows.Add(200, 1, 200, null, 1, 1, 100);
                 Assert.Equal("", old.SaveFacultyAnalysys(fa, "tblFacultyAnalysis"));
                 Assert.Equal("", old.SaveFacultyAnalysys(fa, OldDb + ".dbo.tblFacultyAnalysis"));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblMarksTables where TableName='tblExtMarks_200_200_2015'"));
+                Assert.Equal(0, TestDb.Int("select count(*) from tblMarksTables where TableName='tblExtMarks_200_200_2015'"));
             }
             finally
             {
                 string[] r = before.Split('~');
                 if (r.Length == 4) dal.SaveRemoteDetails(r[0], r[1], r[2], r[3]);
-                else Part01Db.Exec("update tblSettings set IPAddress=null, DBName=null, DBUserId=null, DBPwd=null where Id=1");
+                else TestDb.Exec("update tblSettings set IPAddress=null, DBName=null, DBUserId=null, DBPwd=null where Id=1");
             }
         }
     }

@@ -8,10 +8,10 @@ namespace CAP.Tests
 {
     /// <summary>Faculty achievements, research papers and the performance report; special assignments, work orders and the day's schedule;
     /// free faculty and teaching load.</summary>
-    public class Part05StaffTests : IClassFixture<Part05Class>
+    public class FacultyAchievementAndLoadTests : IClassFixture<ClassWithTeachers>
     {
-        readonly Part05Class c;
-        public Part05StaffTests(Part05Class c) { this.c = c; WebRequest.Begin(); }
+        readonly ClassWithTeachers c;
+        public FacultyAchievementAndLoadTests(ClassWithTeachers c) { this.c = c; WebRequest.Begin(); }
 
         [Fact]
         public void AchievementsAndPapersFeedThePerformanceReport()
@@ -21,9 +21,9 @@ namespace CAP.Tests
             c.TimeTable(sub, c.Teacher1);
             Assert.Equal("", dal.CreateAttendanceTables(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1));
             Assert.Equal("", dal.CreateMarksTables(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1));
-            string t = Part01Db.Scalar("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1 and SectionId=1", c.C.BranchId, c.C.Sem1).ToString();
-            Part01Db.Exec("insert into " + t + "_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) values (1, '01-2024', @p0, 7), (2, '02-2024', @p0, 5)", sub);
-            Part01Db.Exec("insert into " + t + "_FinalMarks (RollNo, SubjectId, Marks) values (@p0, @p2, 25), (@p1, @p2, 8)", c.Rolls[0], c.Rolls[1], sub);
+            string t = TestDb.Scalar("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1 and SectionId=1", c.C.BranchId, c.C.Sem1).ToString();
+            TestDb.Exec("insert into " + t + "_AttendanceHeld (SerialNo, MonthNYear, SubjectId, ClassesHeld) values (1, '01-2024', @p0, 7), (2, '02-2024', @p0, 5)", sub);
+            TestDb.Exec("insert into " + t + "_FinalMarks (RollNo, SubjectId, Marks) values (@p0, @p2, 25), (@p1, @p2, 8)", c.Rolls[0], c.Rolls[1], sub);
 
             Assert.Equal("", dal.InsertUpdateFacultyAchievement(0, c.Teacher1, "Best teacher award", "05-Sep-2023"));
             Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateFacultyAchievement(0, c.Teacher1, "Best teacher award", "05-Sep-2023"));
@@ -60,7 +60,7 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             int sub = c.Subject("WO", 'T', "R20", 40);
             c.TimeTable(sub, c.Teacher1, 1, 1, 1, 3, 3, 2);   // Monday periods 1 and 3, Wednesday period 2
-            Part01Db.Exec("insert into tblPeriods (YearId, BranchId, PeriodNo, StartTime, EndTime) values (@p0, @p1, 1, '09:30', '10:20'), (@p0, @p1, 2, '10:20', '11:10'), " +
+            TestDb.Exec("insert into tblPeriods (YearId, BranchId, PeriodNo, StartTime, EndTime) values (@p0, @p1, 1, '09:30', '10:20'), (@p0, @p1, 2, '10:20', '11:10'), " +
                 "(@p0, @p1, 3, '11:20', '12:10')", c.C.Year1, c.C.BranchId);
             int periods;
             DataTable order = dal.GetEmployeeWorkOrder(c.Code1, out periods, "");
@@ -100,15 +100,15 @@ namespace CAP.Tests
             Assert.Single(dal.GetEmployeeWorkOrder(c.Teacher1, "15-Jan-2024", "15-Jan-2024", 'F', out err).Select("Period=1"));
 
             DataSet free = dal.GetLeaserFaculty(c.C.DepartmentId, "15-Jan-2024", "09:10 AM", "09:40 AM");
-            Assert.True(Part01Db.Has(free.Tables[0], "EmployeeId", c.Teacher2));
-            Assert.False(Part01Db.Has(free.Tables[0], "EmployeeId", c.Teacher1));
-            Assert.True(Part01Db.Has(dal.GetLeaserFaculty(c.C.DepartmentId, "15-Jan-2024", "03:00 PM", "03:30 PM").Tables[0], "EmployeeId", c.Teacher1));
+            Assert.True(TestDb.Has(free.Tables[0], "EmployeeId", c.Teacher2));
+            Assert.False(TestDb.Has(free.Tables[0], "EmployeeId", c.Teacher1));
+            Assert.True(TestDb.Has(dal.GetLeaserFaculty(c.C.DepartmentId, "15-Jan-2024", "03:00 PM", "03:30 PM").Tables[0], "EmployeeId", c.Teacher1));
 
-            Assert.Equal(3, Convert.ToInt32(Part01Db.Row(dal.TeachingDistributionLoad(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1), "SubjectId", sub)["PeriodsPerWeek"]));
+            Assert.Equal(3, Convert.ToInt32(TestDb.Row(dal.TeachingDistributionLoad(c.C.CourseId, c.C.BranchId, c.C.Sem1, 1), "SubjectId", sub)["PeriodsPerWeek"]));
             DataSet load = dal.TeachingDistributionLoad(c.C.DepartmentId);
-            Assert.Equal(3, Convert.ToInt32(Part01Db.Row(load.Tables[0], "EmployeeId", c.Teacher1)["TotalPeriods"]));
-            Assert.Equal(0, Convert.ToInt32(Part01Db.Row(load.Tables[0], "EmployeeId", c.Teacher2)["TotalPeriods"]));
-            Assert.Equal(3, Convert.ToInt32(Part01Db.Row(dal.TeachingDistributionLoadByEmployee(c.Teacher1).Tables[1], "SubjectId", sub)["Periods"]));
+            Assert.Equal(3, Convert.ToInt32(TestDb.Row(load.Tables[0], "EmployeeId", c.Teacher1)["TotalPeriods"]));
+            Assert.Equal(0, Convert.ToInt32(TestDb.Row(load.Tables[0], "EmployeeId", c.Teacher2)["TotalPeriods"]));
+            Assert.Equal(3, Convert.ToInt32(TestDb.Row(dal.TeachingDistributionLoadByEmployee(c.Teacher1).Tables[1], "SubjectId", sub)["Periods"]));
         }
     }
 }

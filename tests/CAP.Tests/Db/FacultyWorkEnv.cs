@@ -5,28 +5,28 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    [CollectionDefinition("Part07")]
-    public class Part07Collection : ICollectionFixture<Part07Env> { }
+    [CollectionDefinition("FacultyWork")]
+    public class FacultyWorkCollection : ICollectionFixture<FacultyWorkEnv> { }
 
-    /// <summary>Part 7's fixture: Part 1's course, branch and department, with subjects, employees and students made by plain SQL
+    /// <summary>The faculty work tests' fixture: the shared course, branch and department, with subjects, employees and students made by plain SQL
     /// or the admission form; Dispose removes them with what the tests hung on them.</summary>
-    public class Part07Env : IDisposable
+    public class FacultyWorkEnv : IDisposable
     {
-        public readonly Part01Class Cls = new Part01Class();
+        public readonly CourseBranch Cls = new CourseBranch();
         public string Sfx => Cls.Sfx;
         readonly List<int> emps = new List<int>();
 
         public int Subject(string code, int semesterId, int extPass = 24)
         {
-            Part01Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, ShortForm, ExtMaxMarks, ExtPassMarks, Credits) values (@p0,@p1,@p2,@p3,@p4,@p0,60,@p5,3)",
+            TestDb.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, ShortForm, ExtMaxMarks, ExtPassMarks, Credits) values (@p0,@p1,@p2,@p3,@p4,@p0,60,@p5,3)",
                 code + Sfx, Cls.CourseId, Cls.BranchId, semesterId, "Subject " + code + Sfx, extPass);
-            return Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0 and BranchId=@p1", code + Sfx, Cls.BranchId);
+            return TestDb.Int("select SubjectId from tblSubjects where SubjectCode=@p0 and BranchId=@p1", code + Sfx, Cls.BranchId);
         }
 
         public int Employee(string name, int dept = -1)
         {
-            Part01Db.Exec("insert into tblEmployees (EmployeeCode, EmployeeName, DepartmentId) values (@p0,@p1,@p2)", Code(name), name + " " + Sfx, dept < 0 ? Cls.DepartmentId : (object)null);
-            int id = Part01Db.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", Code(name));
+            TestDb.Exec("insert into tblEmployees (EmployeeCode, EmployeeName, DepartmentId) values (@p0,@p1,@p2)", Code(name), name + " " + Sfx, dept < 0 ? Cls.DepartmentId : (object)null);
+            int id = TestDb.Int("select EmployeeId from tblEmployees where EmployeeCode=@p0", Code(name));
             emps.Add(id);
             return id;
         }
@@ -64,10 +64,10 @@ namespace CAP.Tests
                 "delete from tblExamSchedule where SerialNo in (select SerialNo from tblExamScheduleDetails where SubjectId in (select SubjectId from tblSubjects where BranchId=" + b + "))",
                 "delete from tblFacultyAnalysis where SemesterId in (select SemesterId from tblSemesters where CourseId=" + c + ")",
                 "delete from tblExternalMaxMarks where CourseId=" + c })
-                Part01Db.Exec(sql);
-            foreach (DataRow r in Part01Db.Table("select TableName from tblMarksTables where CourseId=@p0", c).Rows)
-                Part01Db.Exec("drop table if exists " + r[0] + ", " + r[0].ToString().Replace("Marks", "Credits"));
-            Part01Db.Exec("delete from tblMarksTables where CourseId=@p0", c);
+                TestDb.Exec(sql);
+            foreach (DataRow r in TestDb.Table("select TableName from tblMarksTables where CourseId=@p0", c).Rows)
+                TestDb.Exec("drop table if exists " + r[0] + ", " + r[0].ToString().Replace("Marks", "Credits"));
+            TestDb.Exec("delete from tblMarksTables where CourseId=@p0", c);
             Cls.Dispose();
         }
     }

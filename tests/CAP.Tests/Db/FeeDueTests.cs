@@ -3,16 +3,16 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
-    [Collection("Part01")]
-    public class Part01FeeTests : IDisposable
+    [Collection("SharedCourse")]
+    public class FeeDueTests : IDisposable
     {
-        readonly Part01Class c;
+        readonly CourseBranch c;
         readonly System.Collections.Generic.List<string> heads = new System.Collections.Generic.List<string>();
-        public Part01FeeTests(Part01Class c) { this.c = c; WebRequest.Begin(); }
+        public FeeDueTests(CourseBranch c) { this.c = c; WebRequest.Begin(); }
 
         public void Dispose()
         {

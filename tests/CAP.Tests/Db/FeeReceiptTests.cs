@@ -3,16 +3,16 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.P6;
+using static CAP.Tests.TableHelpers;
 
 namespace CAP.Tests
 {
     /// <summary>Fee defaulters, previous years' dues, the day's receipts, receipt search and print, staff-wise collection, and the accounts
     /// transactions screen (receipts and expenditures corrected and removed, with their history).</summary>
-    public class Part06FeeTests : IClassFixture<Part06Fixture>
+    public class FeeReceiptTests : IClassFixture<StaffedClass>
     {
-        readonly Part06Fixture f;
-        public Part06FeeTests(Part06Fixture f) { this.f = f; WebRequest.Begin(); }
+        readonly StaffedClass f;
+        public FeeReceiptTests(StaffedClass f) { this.f = f; WebRequest.Begin(); }
 
         /// <summary>A fee head with a fee type of the course's first year (the FeeTypeId comes out).</summary>
         int Head(string name, int amount, out int feeType)
@@ -20,11 +20,11 @@ namespace CAP.Tests
             name += " " + f.Sfx;
             f.Cleanup.Add("delete from tblRevenueHeads where RevenueName='" + name + "'");
             f.Cleanup.Insert(0, "delete from tblFeeTypes where RevenueId=(select RevenueId from tblRevenueHeads where RevenueName='" + name + "')");
-            Part01Db.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
+            TestDb.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
                 "select RevenueId from tblRevenueHeads) t where not exists (select 1 from tblRevenueHeads u where u.RevenueId = t.RevenueId + 1)", name);
-            int rev = Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
+            int rev = TestDb.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
             Ok(new CAPAdminDAL().InsertUpdateFeeTypes('I', 0, f.C, amount, 10, f.Y, 0, 'S', rev, 'A', 2023, 0));
-            feeType = Part01Db.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
+            feeType = TestDb.Int("select FeeTypeId from tblFeeTypes where RevenueId=@p0", rev);
             return rev;
         }
 
@@ -53,7 +53,7 @@ namespace CAP.Tests
 
             // defaulters: both owe the course fee past its due date (one in part)
             DataSet def = dal.GetFeeDefaultersNew(f.C, f.B, f.S, 0, 'A', ft);
-            Assert.Equal(new[] { 10000.0, 40000.0 }, new[] { roll, roll2 }.Select(r => Dbl(Part01Db.Row(def.Tables[0], "RollNo", r)["Balance"])).ToArray());
+            Assert.Equal(new[] { 10000.0, 40000.0 }, new[] { roll, roll2 }.Select(r => Dbl(TestDb.Row(def.Tables[0], "RollNo", r)["Balance"])).ToArray());
             Assert.Equal(2, Int(def.Tables[1].Rows[0]["NoOfStudents"]));
 
             // the receipt found by number and printed; the due line shows what is still owed
@@ -66,20 +66,20 @@ namespace CAP.Tests
             html = new System.Net.WebClient().DownloadString("http://127.0.0.1:8080/ajax/call.ashx?method=ReceiptOnWhitePaper&DsReceiptDetails=CAPAdminDAL.SearchReceipts&ReceiptNo="
                 + receipt + "&ReceiptDate=10-Oct-2023&FromDate=10-Oct-2023&ToDate=");
             foreach (string s in new[] { roll, "Course Fee " + f.Sfx, "30000.00", "DD No:" + dd, "first term" }) Assert.Contains(s, html);
-            Assert.False(Part01Db.Has(dal.SearchReceipts("", "11-Oct-2023", "", out due).Tables[0], "ReceiptNo", receipt));
-            Assert.True(Part01Db.Has(dal.SearchReceipts("", "01-Oct-2023", "31-Oct-2023", out due).Tables[0], "ReceiptNo", receipt));
+            Assert.False(TestDb.Has(dal.SearchReceipts("", "11-Oct-2023", "", out due).Tables[0], "ReceiptNo", receipt));
+            Assert.True(TestDb.Has(dal.SearchReceipts("", "01-Oct-2023", "31-Oct-2023", out due).Tables[0], "ReceiptNo", receipt));
 
             // the day's receipts by head, receipt by receipt, and by the user who took them
-            Assert.Equal(30000.0, Dbl(Part01Db.Row(dal.GetAggregateReceiptsReport("10/10/2023"), "RevenueId", rev)["Amount"]));
+            Assert.Equal(30000.0, Dbl(TestDb.Row(dal.GetAggregateReceiptsReport("10/10/2023"), "RevenueId", rev)["Amount"]));
             DataSet day = dal.GetFeeParticularsOnDay("10/10/2023");
-            Assert.True(Part01Db.Has(day.Tables[0], "ReceiptNo", receipt) && Part01Db.Has(day.Tables[1], "RevenueId", rev));
-            Assert.Equal(30000.0, Dbl(Part01Db.Row(day.Tables[2], "ReceiptNo", receipt)["Amount"]));
+            Assert.True(TestDb.Has(day.Tables[0], "ReceiptNo", receipt) && TestDb.Has(day.Tables[1], "RevenueId", rev));
+            Assert.Equal(30000.0, Dbl(TestDb.Row(day.Tables[2], "ReceiptNo", receipt)["Amount"]));
             DataSet staff = dal.StaffFeeCollection("10-Oct-2023", "10-Oct-2023");
-            Assert.True(Dbl(Part01Db.Row(staff.Tables[0], "UserId", 1)["Amount"]) >= 30000 && Part01Db.Has(staff.Tables[1], "ReceiptNo", receipt));
+            Assert.True(Dbl(TestDb.Row(staff.Tables[0], "UserId", 1)["Amount"]) >= 30000 && TestDb.Has(staff.Tables[1], "ReceiptNo", receipt));
 
             // last year's library fee entered for the class: "-" leaves a student out; saved again it takes the new amount
             DataSet prev = dal.GetPreviousFeeDues(f.C, f.B, f.S, 0, f.Y);
-            Assert.True(Part01Db.Has(prev.Tables[0], "RollNo", roll2) && Part01Db.Has(prev.Tables[1], "FeeTypeId", libFt));
+            Assert.True(TestDb.Has(prev.Tables[0], "RollNo", roll2) && TestDb.Has(prev.Tables[1], "FeeTypeId", libFt));
             Ok(dal.SavePreviousDues(new[] { sid, sid2 }, f.Y, new[] { libFt }, new[] { "1500", "-" }));
             Ok(dal.SavePreviousDues(new[] { sid, 0 }, f.Y, new[] { libFt }, new[] { "1800", "-" }));
             DataTable dues = dal.GetPreviousFeeDues(f.C, f.B, f.S, 0, f.Y).Tables[2];
@@ -96,7 +96,7 @@ namespace CAP.Tests
             string roll, ar = "AR" + f.Sfx, vr = "VR" + f.Sfx, today = DateTime.Today.ToString("dd-MMM-yyyy");
             int sid = f.Student("X1", out roll);
             string receipt = ChargeAndPay(ft, rev, roll, "12-Oct-2023", "CA", "");
-            Func<double> balance = () => Dbl(Part01Db.Scalar("select BalanceAmount from tblFeesDues where StudentId=@p0 and RevenueId=@p1", sid, rev));
+            Func<double> balance = () => Dbl(TestDb.Scalar("select BalanceAmount from tblFeesDues where StudentId=@p0 and RevenueId=@p1", sid, rev));
             DataRow line = dal.GetAccountTransactions('R', "12-Oct-2023", "12-Oct-2023", roll, "").Select().Single();
             int slno = Int(line["SlNo"]);
             Assert.Equal("F", line["TransTableType"]);
@@ -106,8 +106,8 @@ namespace CAP.Tests
             Assert.Empty(dal.GetAccountTransactions('E', "13-Oct-2023", "13-Oct-2023", roll, "").Rows);
 
             // an account receipt and an expenditure, as the receipt and expenditure screens leave them
-            Part01Db.Exec("insert into tblAccReceipts (ReceiptNo, RevenueId, Amount, DOP, PayMethod, ReceivedFrom) values (@p0, @p1, 500, '2023-10-13', 'CA', 'Visitor')", ar, rev);
-            Part01Db.Exec("insert into tblAccExpenditures (VoucherNo, ExpenditureId, Amount, DOP, PayMethod, PaidTo) values (@p0, 1, 900, '2023-10-13', 'CA', 'Plumber')", vr);
+            TestDb.Exec("insert into tblAccReceipts (ReceiptNo, RevenueId, Amount, DOP, PayMethod, ReceivedFrom) values (@p0, @p1, 500, '2023-10-13', 'CA', 'Visitor')", ar, rev);
+            TestDb.Exec("insert into tblAccExpenditures (VoucherNo, ExpenditureId, Amount, DOP, PayMethod, PaidTo) values (@p0, 1, 900, '2023-10-13', 'CA', 'Plumber')", vr);
             f.Cleanup.Insert(0, "delete from tblAccReceipts where ReceiptNo='" + ar + "'");
             f.Cleanup.AddRange(new[] { "delete from tblAccExpenditures where VoucherNo='" + vr + "'", "delete from tblAccountsHistory where RefNo in ('" + receipt + "', '" + ar + "', '" + vr + "')" });
             int acc = Int(dal.GetAccountTransactions('R', "13-Oct-2023", "13-Oct-2023", "", ar).Rows[0]["SlNo"]);
@@ -123,7 +123,7 @@ namespace CAP.Tests
             Assert.Equal("paid by mistake", hist.Select("RefNo='" + receipt + "' and Action='Deleted'")[0]["Reason"]);
             Assert.Equal(30000.0, Dbl(hist.Select("RefNo='" + receipt + "' and Action='Changed'")[0]["OldAmount"]));
             DataSet byUser = dal.GetAccountTransactionsHistory('A', today, today, true);
-            Assert.True(Int(Part01Db.Row(byUser.Tables[0], "UserId", 1)["NoOfDeletions"]) >= 3 && Part01Db.Has(byUser.Tables[1], "RefNo", vr));
+            Assert.True(Int(TestDb.Row(byUser.Tables[0], "UserId", 1)["NoOfDeletions"]) >= 3 && TestDb.Has(byUser.Tables[1], "RefNo", vr));
         }
     }
 }

@@ -6,29 +6,29 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part04FeeReportTests
+    public class FeeReportTests
     {
         static string[] Rolls(DataTable dt) => dt.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).Distinct().ToArray();
 
         [Fact]
         public void Dues_Defaulters_FeeReport_DuesList_Scholars()
         {
-            using (var c = new Part04Class(3))
+            using (var c = new TwoYearClass(3))
             {
                 var dal = new CAPAdminDAL();
                 string fee = "Fee " + c.Tag;
-                Part01Db.Exec("insert into tblRevenueHeads (RevenueName) values (@p0)", fee);
-                int rev = Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", fee);
-                int ft = Part04Class.Insert("tblFeeTypes", "FeeTypeId", "insert into tblFeeTypes (FeeTypeId, CourseId, RevenueId, Amount, YearId) values (@p0, @p1, @p2, 1000, @p3)",
+                TestDb.Exec("insert into tblRevenueHeads (RevenueName) values (@p0)", fee);
+                int rev = TestDb.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", fee);
+                int ft = TwoYearClass.Insert("tblFeeTypes", "FeeTypeId", "insert into tblFeeTypes (FeeTypeId, CourseId, RevenueId, Amount, YearId) values (@p0, @p1, @p2, 1000, @p3)",
                     c.CourseId, rev, c.Year1);
                 try
                 {
                     // student 1 owes 800 since January 2025; student 2 has paid; student 3, a scholar, owes 500 due in 2099
                     string due = "insert into tblFeesDues (StudentId, RollNo, FeeTypeId, RevenueId, YearId, Amount, AmountPaid, DueDate, AcadamicYear) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, 2024)";
-                    Part01Db.Exec(due, c.StudentIds[0], c.RollNos[0], ft, rev, c.Year1, 1000, 200, "2025-01-10");
-                    Part01Db.Exec(due, c.StudentIds[1], c.RollNos[1], ft, rev, c.Year1, 1000, 1000, "2025-01-10");
-                    Part01Db.Exec(due, c.StudentIds[2], c.RollNos[2], ft, rev, c.Year1, 500, 0, "2099-01-10");
-                    Part01Db.Exec("update tblStudents set Scholarship=1, Caste='SC' where StudentId=@p0", c.StudentIds[2]);
+                    TestDb.Exec(due, c.StudentIds[0], c.RollNos[0], ft, rev, c.Year1, 1000, 200, "2025-01-10");
+                    TestDb.Exec(due, c.StudentIds[1], c.RollNos[1], ft, rev, c.Year1, 1000, 1000, "2025-01-10");
+                    TestDb.Exec(due, c.StudentIds[2], c.RollNos[2], ft, rev, c.Year1, 500, 0, "2099-01-10");
+                    TestDb.Exec("update tblStudents set Scholarship=1, Caste='SC' where StudentId=@p0", c.StudentIds[2]);
 
                     DataTable def = dal.GetFeeDefaulters(c.CourseId, c.BranchId, c.Sem1, 0, 'A', ft).Tables[0];
                     Assert.Equal(new[] { c.RollNos[0] }, Rolls(def));
@@ -56,9 +56,9 @@ namespace CAP.Tests
                 }
                 finally
                 {
-                    Part01Db.Exec("delete from tblFeesDues where RevenueId=@p0", rev);
-                    Part01Db.Exec("delete from tblFeeTypes where RevenueId=@p0", rev);
-                    Part01Db.Exec("delete from tblRevenueHeads where RevenueId=@p0", rev);
+                    TestDb.Exec("delete from tblFeesDues where RevenueId=@p0", rev);
+                    TestDb.Exec("delete from tblFeeTypes where RevenueId=@p0", rev);
+                    TestDb.Exec("delete from tblRevenueHeads where RevenueId=@p0", rev);
                 }
             }
         }

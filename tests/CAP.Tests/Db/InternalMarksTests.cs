@@ -7,10 +7,10 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>Internal exams of a semester, marks entry, the final internal marks (best of internals) and the reports of them.</summary>
-    public class Part02MarksTests : IClassFixture<Part02Class>
+    public class InternalMarksTests : IClassFixture<ExamClass>
     {
-        readonly Part02Class c;
-        public Part02MarksTests(Part02Class c) { this.c = c; WebRequest.Begin(); }
+        readonly ExamClass c;
+        public InternalMarksTests(ExamClass c) { this.c = c; WebRequest.Begin(); }
 
         string Enter(int exam, string[] marks)
         {
@@ -21,10 +21,10 @@ namespace CAP.Tests
 
         void EnterAll()
         {
-            Part01Db.Ok(c.SaveSemesterExams());
-            Part01Db.Ok(Enter(c.Mid1, new[] { "15|12|30|18|", "-1|10|35|-2|", "20|20|40|-2|" }));
-            Part01Db.Ok(Enter(c.Mid2, new[] { "19|14|32|16|", "11|9|-2|-2|", "18|20|38|-2|" }));
-            Part01Db.Ok(Enter(c.Asg, new[] { "4|5|8|3|", "3|3|6|-2|", "5|5|10|-2|" }));
+            TestDb.Ok(c.SaveSemesterExams());
+            TestDb.Ok(Enter(c.Mid1, new[] { "15|12|30|18|", "-1|10|35|-2|", "20|20|40|-2|" }));
+            TestDb.Ok(Enter(c.Mid2, new[] { "19|14|32|16|", "11|9|-2|-2|", "18|20|38|-2|" }));
+            TestDb.Ok(Enter(c.Asg, new[] { "4|5|8|3|", "3|3|6|-2|", "5|5|10|-2|" }));
         }
 
         [Fact]
@@ -38,8 +38,8 @@ namespace CAP.Tests
 
             DataSet ds = new CAPAdminDAL().GetInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1, out string table);
             Assert.Equal(5, ds.Tables.Count);
-            Assert.Equal(20.0, Convert.ToDouble(Part01Db.Row(ds.Tables[0], "SubjectId", c.T1)["MaxMarks"]));
-            Assert.Equal(40.0, Convert.ToDouble(Part01Db.Row(ds.Tables[0], "SubjectId", c.L1)["MaxMarks"]));
+            Assert.Equal(20.0, Convert.ToDouble(TestDb.Row(ds.Tables[0], "SubjectId", c.T1)["MaxMarks"]));
+            Assert.Equal(40.0, Convert.ToDouble(TestDb.Row(ds.Tables[0], "SubjectId", c.L1)["MaxMarks"]));
             Assert.Equal(c.Z1, Convert.ToInt32(ds.Tables[4].Rows.Cast<DataRow>().Single()["ElectiveId"]));
             Assert.Equal(-1.0, Convert.ToDouble(ds.Tables[3].Select("RollNo='" + c.Rolls[1] + "' and SubjectId=" + c.T1)[0]["Marks"]));
 
@@ -70,7 +70,7 @@ namespace CAP.Tests
             var again = new DataTable();
             again.Columns.Add("RollNo"); again.Columns.Add("ExamId", typeof(int)); again.Columns.Add("SubjectId", typeof(int)); again.Columns.Add("Marks", typeof(double));
             again.Rows.Add(c.Rolls[0], c.Mid1, c.T1, 16);
-            Part01Db.Ok(new CAPAdminDAL().SaveInternalMarks(table, c.Mid1, again));
+            TestDb.Ok(new CAPAdminDAL().SaveInternalMarks(table, c.Mid1, again));
             Assert.Single(new CAPAdminDAL().GetInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1, out table, 0).Tables[3].Rows);
             Assert.StartsWith("Error : Invalid table name", new CAPAdminDAL().SaveInternalMarks("tblNoSuch" + c.Sfx, c.Mid1, again));
         }
@@ -91,7 +91,7 @@ namespace CAP.Tests
             foreach (string col in new[] { "SemesterId", "InternalId", "NoOfBestOfs" }) best.Columns.Add(col, typeof(int));
             best.Columns.Add("CalculationType");
             best.Rows.Add(c.Sem1, 1, 1, "A");
-            Part01Db.Ok(dal.SaveBestOfInternals("delete from tblBestOfInternals where SemesterId=" + c.Sem1, best));
+            TestDb.Ok(dal.SaveBestOfInternals("delete from tblBestOfInternals where SemesterId=" + c.Sem1, best));
             Assert.Equal(1, Convert.ToInt32(dal.GetSemesterBestOfs(c.Sem1).Select("InternalId=1")[0]["NoOfBestOfs"]));
             Assert.Contains(dal.GetBestOfInternalSemesters(c.CourseId).Rows.Cast<DataRow>(), r => Convert.ToInt32(r["SemesterId"]) == c.Sem1);
 
@@ -102,7 +102,7 @@ namespace CAP.Tests
             var g = new General();
             Assert.Contains("value='23'", g.ShowStudentsFinalMarks(c.CourseId, c.BranchId, c.Sem1, 1));
 
-            Part01Db.Ok(g.SaveFinalMarks(table, new[] { c.T1 }, c.Rolls, new[] { "24|", "10|", "22|" }));
+            TestDb.Ok(g.SaveFinalMarks(table, new[] { c.T1 }, c.Rolls, new[] { "24|", "10|", "22|" }));
             string report = g.ShowSemesterFinalInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, "", "", c.Course, c.Branch, "I Sem", "A", true, "");
             Assert.Contains("Mid1 " + c.Sfx, report);
             Assert.Contains("Mid Exams", report);
@@ -115,7 +115,7 @@ namespace CAP.Tests
             DataTable one = new DataTable();
             one.Columns.Add("RollNo"); one.Columns.Add("ExamId", typeof(int)); one.Columns.Add("SubjectId", typeof(int)); one.Columns.Add("Marks", typeof(double));
             one.Rows.Add(c.Rolls[0], c.Mid2, c.T1, 10);
-            Part01Db.Ok(dal.InsertInternalMarks(table.Replace("_FinalMarks", "_Marks"), one, c.Mid2, c.CourseId, c.Course, c.BranchId, c.Branch.Substring(0, 2), c.Sem1,
+            TestDb.Ok(dal.InsertInternalMarks(table.Replace("_FinalMarks", "_Marks"), one, c.Mid2, c.CourseId, c.Course, c.BranchId, c.Branch.Substring(0, 2), c.Sem1,
                 "'" + c.Rolls[0] + "',", true));
             ds = dal.GetFinalMarks(c.CourseId, c.BranchId, c.Sem1, 1, out table, out exists, out err);
             Assert.Equal(19.0, Convert.ToDouble(ds.Tables[0].Select("RollNo='" + c.Rolls[0] + "' and SubjectId=" + c.T1)[0]["Marks"]));
@@ -125,7 +125,7 @@ namespace CAP.Tests
             // marks of an exam imported from a sheet replace that exam's marks
             DataTable sheet = one.Clone();
             sheet.Rows.Add(c.Rolls[1], c.Asg, c.T2, 4);
-            Part01Db.Ok(dal.ImportMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Asg, sheet));
+            TestDb.Ok(dal.ImportMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Asg, sheet));
             DataSet asg = dal.GetInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Asg, out table, 0);
             Assert.Single(asg.Tables[3].Rows);
             Assert.Equal("", dal.ImportMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Asg, sheet.Clone()));
@@ -134,7 +134,7 @@ namespace CAP.Tests
         [Fact]
         public void MaxMarksOfABatchOverTheSemesters()
         {
-            Part01Db.Ok(c.SaveSemesterExams());
+            TestDb.Ok(c.SaveSemesterExams());
             var dal = new CAPAdminDAL();
             DataSet ds = dal.GetSemesterInternalMaxMarks(c.CourseId, c.Sem1, c.BranchId);
             Assert.Equal(4, ds.Tables[0].Rows.Count);
@@ -143,12 +143,12 @@ namespace CAP.Tests
             foreach (string col in new[] { "SubjectId", "ExamId" }) mm.Columns.Add(col, typeof(int));
             mm.Columns.Add("MaxMarks", typeof(double)); mm.Columns.Add("Batch", typeof(int));
             mm.Rows.Add(c.T1, c.Mid1, 30, 2023);
-            Part01Db.Ok(dal.SaveSemesterInternalMaxMarks(c.BranchId, c.Sem1, mm));
-            Part01Db.Ok(dal.SaveSemesterInternalMaxMarks(c.BranchId, c.Sem1, mm));
+            TestDb.Ok(dal.SaveSemesterInternalMaxMarks(c.BranchId, c.Sem1, mm));
+            TestDb.Ok(dal.SaveSemesterInternalMaxMarks(c.BranchId, c.Sem1, mm));
             Assert.Single(dal.GetSemesterInternalMaxMarks(c.CourseId, c.Sem1, c.BranchId).Tables[2].Select("Batch=2023"));
             DataSet marks = dal.GetInternalMarks(c.CourseId, c.BranchId, c.Sem1, 1, c.Mid1, out string table, 0);
-            Assert.Equal(30.0, Convert.ToDouble(Part01Db.Row(marks.Tables[0], "SubjectId", c.T1)["MaxMarks"]));
-            Part01Db.Exec("delete from tblInternalMaxMarks where SubjectId=@p0 and Batch=2023", c.T1);
+            Assert.Equal(30.0, Convert.ToDouble(TestDb.Row(marks.Tables[0], "SubjectId", c.T1)["MaxMarks"]));
+            TestDb.Exec("delete from tblInternalMaxMarks where SubjectId=@p0 and Batch=2023", c.T1);
 
             var cols = new DataTable().Columns;
             foreach (string col in new[] { "RollNo", "Name", "TA_1_T", "LA_2_L", "ZA_3_Z", "ZB_4_Z" }) cols.Add(col);
@@ -157,14 +157,14 @@ namespace CAP.Tests
             Assert.Equal(300.0, g.ExamTotalMaxMarks(c.CourseId, c.Sem1, c.Sem1, c.BranchId, cols));
             dal.GetMaxMarksByBatch(c.CourseId, 2023, c.Sem1, out int electives);
             Assert.Equal(1, electives);
-            Part01Db.Exec("insert into tblBatchRegulation (CourseId, Batch, Regulation, ExtTheory, IntTheory, ExtLab, IntLab) values (@p0, 2023, @p1, 60, 40, 50, 25)",
+            TestDb.Exec("insert into tblBatchRegulation (CourseId, Batch, Regulation, ExtTheory, IntTheory, ExtLab, IntLab) values (@p0, 2023, @p1, 60, 40, 50, 25)",
                 c.CourseId, c.Regulation);
             Assert.Equal(275.0, g.ExamTotalMaxMarks(c.CourseId, 2023, cols, c.Sem1));
             Assert.Equal(275.0, g.ExamTotalMaxMarks(c.CourseId, c.Sem1, c.Sem1, c.BranchId, cols));
             Assert.Equal(60, Convert.ToInt32(dal.GetMaxMarksByBatch(c.CourseId, 2023).Rows[0]["ExtTheory"]));
             Assert.Equal(4, dal.GetMaxMarksByBatch(c.CourseId, 2023, c.BranchId, c.Sem1).Tables[1].Rows.Count);
             Assert.Single(dal.GetMaxMarksBySemester(c.CourseId, c.Sem1).Rows);
-            Part01Db.Exec("delete from tblBatchRegulation where CourseId=@p0", c.CourseId);
+            TestDb.Exec("delete from tblBatchRegulation where CourseId=@p0", c.CourseId);
         }
 
         [Fact]
@@ -173,18 +173,18 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             int id = c.ExamName("Quiz " + c.Sfx, 'Q');
             Assert.Equal("Duplicate data not allowed..", dal.SaveExamName(0, "Quiz " + c.Sfx, 'Q'));
-            Part01Db.Ok(dal.SaveExamName(id, "Quiz1 " + c.Sfx, 'Q'));
-            Assert.Equal("Quiz", Part01Db.Row(dal.GetExamNames(), "SerialNo", id)["InternalType"]);
+            TestDb.Ok(dal.SaveExamName(id, "Quiz1 " + c.Sfx, 'Q'));
+            Assert.Equal("Quiz", TestDb.Row(dal.GetExamNames(), "SerialNo", id)["InternalType"]);
             Assert.Contains(dal.GetInternalTypes().Rows.Cast<DataRow>(), r => r["InternalType"].ToString() == "Assignments");
 
-            Part01Db.Ok(c.SaveSemesterExams());
+            TestDb.Ok(c.SaveSemesterExams());
             DataSet se = dal.GetSemestersAndExams(c.CourseId);
             Assert.Equal(8, se.Tables[0].Rows.Count);
             Assert.Equal(3, se.Tables[2].Select("SemesterId=" + c.Sem1).Length);
             Assert.Equal(3, dal.GetInternalExams(c.Rolls[0]).Rows.Count);
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteExamName(c.Asg));
-            Part01Db.Ok(dal.DeleteExamName(id));
-            Part01Db.Ok(dal.DeleteSemesterInternalExams(c.Sem2));
+            TestDb.Ok(dal.DeleteExamName(id));
+            TestDb.Ok(dal.DeleteSemesterInternalExams(c.Sem2));
             Assert.Equal(3, dal.GetInternalExams(c.CourseId, c.Sem1).Tables[0].Rows.Count);
         }
     }

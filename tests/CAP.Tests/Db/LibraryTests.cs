@@ -6,11 +6,11 @@ using Xunit;
 
 namespace CAP.Tests;
 
-[CollectionDefinition("Part09", DisableParallelization = true)]
-public class Part09Collection { }
+[CollectionDefinition("StaffOffice", DisableParallelization = true)]
+public class StaffOfficeCollection { }
 
-[Collection("Part09")]
-public class Part09LibraryTests : Part09T
+[Collection("StaffOffice")]
+public class LibraryTests : TableAssertBase
 {
     static void StandardFines(CAPEmpDAL dal) =>
         Ok(dal.UpdateLibraryFines(2, 14, 7, 1, 14, 2, 5, 100, 180, 1, 180, 1, 30, 30, false));
@@ -19,7 +19,7 @@ public class Part09LibraryTests : Part09T
     public void SubjectsTicketRulesAndFineSettingsAreKept()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         Ok(dal.InsertUpdateLibrarySubjects(0, "Sub " + o.Sfx, "004"));
         Eq(Dup, dal.InsertUpdateLibrarySubjects(0, "Sub " + o.Sfx, "004"));
@@ -52,7 +52,7 @@ public class Part09LibraryTests : Part09T
     public void SuppliersAndProjectReportsArePutInListedChangedAndRemoved()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         Ok(dal.InsertUpdateBooksSupplier(0, "Books Co " + o.Sfx, "Hyd", "040", "b@c.in", "Rao", 'B', '-'));
         Eq(Dup, dal.InsertUpdateBooksSupplier(0, "Books Co " + o.Sfx, "", "", "", "", 'B', '-'));
@@ -82,7 +82,7 @@ public class Part09LibraryTests : Part09T
     public void BooksAreEnteredImportedFoundChangedAndMerged()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         string t = "Compilers " + o.Sfx, a1 = o.Prefix + "1";
         Eq(0, dal.GetCurrentAccNumber(o.Prefix));
@@ -104,7 +104,7 @@ public class Part09LibraryTests : Part09T
             titleId, authorId, 0, out max, a1, o.DeptId, "INV" + o.Sfx, "06-Mar-2024", "330", 0, "A4", 1, 0, o.Prefix, "BK", o.Cls.CourseId, "", 0, "INR",
             "005.13", "", "Author " + o.Sfx, o.DeptId.ToString(), 0, "Delhi"));
         Eq("3rd", dal.GetBookDetails(a1).Rows[0]["Edition"]);
-        Eq(sl, Part01Db.Int("select SlNo from tblLibraryAccNumbers where AccNo=@p0", a1));
+        Eq(sl, TestDb.Int("select SlNo from tblLibraryAccNumbers where AccNo=@p0", a1));
 
         int imported;
         Ok(dal.ImportBooks("006", "Networks " + o.Sfx, "1st", "1", 2021, "Pub " + o.Sfx, "ISBN2", "300", "R3", "S3", "GN", "", "INV" + o.Sfx,
@@ -132,7 +132,7 @@ public class Part09LibraryTests : Part09T
         Eq(3, dal.ShowEntryTypes('J').Rows.Count);
 
         int copy = o.Book("Compilers copy " + o.Sfx, 1, 0, "GN", 20);
-        int dupTitle = Part01Db.Int("select TitleId from tblLibraryBooks where SlNo=@p0", copy);
+        int dupTitle = TestDb.Int("select TitleId from tblLibraryBooks where SlNo=@p0", copy);
         Eq(InUse, dal.DeleteBookTitleAuthor('T', dupTitle));
         Ok(dal.DeleteDuplicateTitles('T', titleId, dupTitle + ","));
         Eq(4, dal.GetAccNos(titleId, 0, 0).Rows.Count);
@@ -147,7 +147,7 @@ public class Part09LibraryTests : Part09T
         Eq(InUse, dal.DeleteBookTitleAuthor('P', pub));
 
         Ok(dal.DeleteBookByAccNo(o.Prefix + "20"));
-        Eq(0, Part01Db.Int("select count(*) from tblLibraryBooks where SlNo=@p0", copy));
+        Eq(0, TestDb.Int("select count(*) from tblLibraryBooks where SlNo=@p0", copy));
         Ok(dal.DeleteLibraryBooksAndAccNos("delete from tblLibraryAccNumbers where AccNo='" + o.Prefix + "2'"));
         Eq(10, dal.GetCurrentAccNumber(o.Prefix));
         Assert.False(Has(dal.GetAccNos(), "AccNo", o.Prefix + "2"));
@@ -157,7 +157,7 @@ public class Part09LibraryTests : Part09T
     public void StudentBorrowsRenewsReturnsLosesAndPaysFines()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         StandardFines(dal);
         string roll = "L" + o.Sfx, a1 = o.Prefix + "1", a2 = o.Prefix + "2", a3 = o.Prefix + "3", a4 = o.Prefix + "4";
@@ -217,7 +217,7 @@ public class Part09LibraryTests : Part09T
         Eq(40m, D(dues.Tables[2].Rows[0]["Amount"]));
 
         Ok(dal.SaveBulkBookRenewal(new[] { i3 }, new[] { "0" }, new[] { s }, "", new[] { "0" }, 1));
-        Eq(2, Part01Db.Int("select Renewals from tblLibraryIssues where IssueId=@p0", i3));
+        Eq(2, TestDb.Int("select Renewals from tblLibraryIssues where IssueId=@p0", i3));
         Assert.NotEqual("", dal.SaveBulkBookRenewal(new[] { i3 }, new[] { "0" }, new[] { s }, "", new[] { "0" }, 1));
         Assert.StartsWith("No more renewals allowed", dal.BookRenewal(i3, 0));
         Ok(dal.InsertLostBook(s, i3, a3, false, 0, 450, 450, true));
@@ -251,7 +251,7 @@ public class Part09LibraryTests : Part09T
     public void StaffBorrowWithinTheirDesignationsTickets()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         StandardFines(dal);
         int e = o.Employee("Reader " + o.Sfx);
@@ -275,7 +275,7 @@ public class Part09LibraryTests : Part09T
     public void JournalsAreSubscribedReceivedSearchedAndBoundIntoBackVolumes()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         string jt = "Journal " + o.Sfx, from = DateTime.Today.AddDays(-40).ToString("dd-MMM-yyyy"), to = DateTime.Today.AddDays(320).ToString("dd-MMM-yyyy");
         Eq(8, dal.GetPeriodicities().Rows.Count);
@@ -328,7 +328,7 @@ public class Part09LibraryTests : Part09T
     public void RequisitionBecomesAnOrderAndBooksAreReceivedAgainstIt()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int e = o.Employee("Hod " + o.Sfx);
         Ok(dal.InsertUpdateBooksSupplier(0, "PO Supplier " + o.Sfx, "", "", "", "", 'B', '-'));
@@ -366,7 +366,7 @@ public class Part09LibraryTests : Part09T
     public void BooksLentToADepartmentAreListedAndTakenBack()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         string a1 = o.Prefix + "1", a2 = o.Prefix + "2";
         o.Book("Dept Book " + o.Sfx, 3, 0);
@@ -375,14 +375,14 @@ public class Part09LibraryTests : Part09T
         dt.Rows.Add(0, a1); dt.Rows.Add(0, a2);
         Ok(dal.SaveDepartmentIssues(o.DeptId, "01-Mar-2024", dt));
         Assert.NotEqual("", dal.SaveDepartmentIssues(o.DeptId, "02-Mar-2024", dt));
-        Eq(1, Part01Db.Int("select count(*) from tblLibraryDeptIssues where DepartmentId=@p0", o.DeptId));
+        Eq(1, TestDb.Int("select count(*) from tblLibraryDeptIssues where DepartmentId=@p0", o.DeptId));
         DataSet ds = dal.ShowDepartmentBooks(o.DeptId, "", "");
         Eq(2, ds.Tables[0].Rows.Count);
         Eq(2, I(ds.Tables[1].Rows[0]["NoOfBooks"]));
         Eq(0, dal.ShowDepartmentBooks(o.DeptId, "02-Mar-2024", "31-Mar-2024").Tables[0].Rows.Count);
         Eq("Department " + o.Sfx, dal.GetDeptIssueBookDetails(a1).Rows[0]["DepartmentName"]);
         Eq(o.Prefix + "3", One(dal.ShowMissiongDepartmentAccNos('N', o.DeptId))["AccNo"]);
-        Part01Db.Exec("update tblLibraryAccNumbers set BookStatus='M' where AccNo=@p0", a2);
+        TestDb.Exec("update tblLibraryAccNumbers set BookStatus='M' where AccNo=@p0", a2);
         Eq(a2, One(dal.ShowMissiongDepartmentAccNos('M', o.DeptId))["AccNo"]);
         Ok(dal.ReturnDepartmentBooks(a1 + "," + a2));
         Eq(0, dal.ShowDepartmentBooks(o.DeptId, "", "").Tables[0].Rows.Count);
@@ -392,28 +392,28 @@ public class Part09LibraryTests : Part09T
     public void BookBankMembersOweTheBookBankFeeAndAreListed()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int s1 = o.Student("K1" + o.Sfx), s2 = o.Student("K2" + o.Sfx);
-        Part01Db.Exec("insert ignore into tblRevenueHeads (RevenueName) values ('Book Bank')");
-        int rev = Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName='Book Bank'");
-        Part01Db.Exec("insert into tblFeeTypes (CourseId, RevenueId, Amount, YearId) values (@p0, @p1, 500, 0)", o.Cls.CourseId, rev);
+        TestDb.Exec("insert ignore into tblRevenueHeads (RevenueName) values ('Book Bank')");
+        int rev = TestDb.Int("select RevenueId from tblRevenueHeads where RevenueName='Book Bank'");
+        TestDb.Exec("insert into tblFeeTypes (CourseId, RevenueId, Amount, YearId) values (@p0, @p1, 500, 0)", o.Cls.CourseId, rev);
         Ok(dal.SaveBookbankStudents(o.Cls.BranchId, o.Cls.Sem1, 1, s1 + ",", false));
         Eq("K1" + o.Sfx, One(dal.ShowBookBankStudents(o.Cls.CourseId, o.Cls.BranchId, o.Cls.Sem1, 0))["RollNo"]);
-        Eq(500, Part01Db.Int("select sum(Amount) from tblFeesDues where StudentId=@p0 and RevenueId=@p1", s1, rev));
-        Eq(0, Part01Db.Int("select count(*) from tblFeesDues where StudentId=@p0 and RevenueId=@p1", s2, rev));
+        Eq(500, TestDb.Int("select sum(Amount) from tblFeesDues where StudentId=@p0 and RevenueId=@p1", s1, rev));
+        Eq(0, TestDb.Int("select count(*) from tblFeesDues where StudentId=@p0 and RevenueId=@p1", s2, rev));
         Ok(dal.SaveBookbankStudents(o.Cls.BranchId, o.Cls.Sem1, 1, "", false));
         Eq(2, dal.ShowBookBankStudents(o.Cls.CourseId, 0, -1, 0).Rows.Count);
         Ok(dal.SaveBookbankStudents(o.Cls.BranchId, o.Cls.Sem1, 1, "", true));
         Eq(0, dal.ShowBookBankStudents(o.Cls.CourseId, o.Cls.BranchId, o.Cls.Sem1, 0).Rows.Count);
-        Eq(0, Part01Db.Int("select count(*) from tblFeesDues where StudentId in (@p0,@p1) and RevenueId=@p2", s1, s2, rev));
+        Eq(0, TestDb.Int("select count(*) from tblFeesDues where StudentId in (@p0,@p1) and RevenueId=@p2", s1, s2, rev));
     }
 
     [Fact]
     public void BudgetsExpensesAndEquipmentAreKept()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         Ok(dal.SaveLibraryBudget(0, 50000, "01-Apr-2024", o.DeptId, 'D', 'N', "Budget " + o.Sfx));
         int b = Id(dal.GetLibraryBudget("01-Apr-2024", "30-Apr-2024"), "Remarks", "Budget " + o.Sfx, "SerialNo");
@@ -445,12 +445,12 @@ public class Part09LibraryTests : Part09T
     public void CatalogueRegistersAndPurchaseReportsShowTheBooks()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         string t = "Catalogue " + o.Sfx, a1 = o.Prefix + "1";
         int sl = o.Book(t, 2, 1, "GN", 1, "CD");
         o.Book("Second " + o.Sfx, 1, 0, "GN", 6);
-        int titleId = Part01Db.Int("select TitleId from tblLibraryBooks where SlNo=@p0", sl);
+        int titleId = TestDb.Int("select TitleId from tblLibraryBooks where SlNo=@p0", sl);
         int s = o.Student("U" + o.Sfx);
 
         double n;

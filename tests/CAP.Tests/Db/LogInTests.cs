@@ -9,10 +9,10 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part03LogInTests : IClassFixture<Part03Class>
+    public class LogInTests : IClassFixture<TaughtClass>
     {
-        readonly Part03Class c;
-        public Part03LogInTests(Part03Class c) { this.c = c; }
+        readonly TaughtClass c;
+        public LogInTests(TaughtClass c) { this.c = c; }
 
         [Fact]
         public void TheSeededAdministratorLogsInAndAWrongPasswordIsRefused()
@@ -36,8 +36,8 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string tag = Part01Db.Suffix();
-            int emp = Part03Class.Employee("P3 User " + c.Tag + tag), other = Part03Class.Employee("P3 Other " + c.Tag + tag);
+            string tag = TestDb.Suffix();
+            int emp = TaughtClass.Employee("P3 User " + c.Tag + tag), other = TaughtClass.Employee("P3 Other " + c.Tag + tag);
             Assert.Contains(dal.GetUserLevels().All(), r => r["LevelName"].ToString() == "Faculty");
 
             Assert.Equal("", dal.UpdateUserPassword(emp, "pw" + tag, 4, "u" + tag));
@@ -76,7 +76,7 @@ namespace CAP.Tests
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
             int student = c.StudentIds[0];
-            string roll = c.RollNos[0], tag = Part01Db.Suffix();
+            string roll = c.RollNos[0], tag = TestDb.Suffix();
             string err;
             Assert.Equal("", dal.ResetStudentPassword(student, "s" + tag));
             var dt = dal.CheckStudentLogIn(roll, "s" + tag, out err, 'S');
@@ -99,7 +99,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string tag = Part01Db.Suffix();
+            string tag = TestDb.Suffix();
             Assert.Equal("", dal.UpdateChairmanCredentials("ch" + tag, "pw" + tag));
             Assert.Equal("ch" + tag, dal.GetChairmanCredentials().Rows[0]["LoginId"]);
             Assert.Equal("", dal.CheckChairmanCredentials("ch" + tag, "pw" + tag));
@@ -122,17 +122,17 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string tag = Part01Db.Suffix();
+            string tag = TestDb.Suffix();
             // the seeded Staff module and its screens; a new level is given two of them as the permissions screen hands them over
             DataRow leave = dal.GetScreenDetailsByLinkPage("LeaveRequest.aspx").Rows[0];
             int module = Convert.ToInt32(leave["ModuleId"]), open = Convert.ToInt32(leave["ScreenId"]);
             int view = Convert.ToInt32(dal.GetScreenDetailsByLinkPage("ViewPendingLeaves.aspx").Rows[0]["ScreenId"]);
             int all = dal.GetUserScreensByModule(1, module).Rows.Count;
             Assert.True(all >= 6);
-            var perm = Part01Db.Tbl("@LevelId:i,ScreenId:i,IsAdd:i,IsEdit:i,IsDelete:i", 0, open, 1, 0, 0, 0, view, 0, 1, 0);
+            var perm = TestDb.Tbl("@LevelId:i,ScreenId:i,IsAdd:i,IsEdit:i,IsDelete:i", 0, open, 1, 0, 0, 0, view, 0, 1, 0);
             Assert.Equal("", dal.InsertUserLevelsAndPermissions(0, "P3 Level " + tag, module, perm));
-            int level = Part01Db.Int("SELECT LevelId FROM tblUserLevels WHERE LevelName = @p0", "P3 Level " + tag);
-            int emp = Part03Class.Employee("P3 Screens " + c.Tag + tag);
+            int level = TestDb.Int("SELECT LevelId FROM tblUserLevels WHERE LevelName = @p0", "P3 Level " + tag);
+            int emp = TaughtClass.Employee("P3 Screens " + c.Tag + tag);
             try
             {
                 Assert.Equal("", dal.UpdateUserPassword(emp, "x", level, "s" + tag));
@@ -147,12 +147,12 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("DELETE FROM tblUsers WHERE EmployeeId = @p0", emp);
-                Part01Db.Exec("DELETE FROM tblUserLevelPermissions WHERE LevelId = @p0", level);
-                Part01Db.Exec("DELETE FROM tblUserLevels WHERE LevelId = @p0", level);
+                TestDb.Exec("DELETE FROM tblUsers WHERE EmployeeId = @p0", emp);
+                TestDb.Exec("DELETE FROM tblUserLevelPermissions WHERE LevelId = @p0", level);
+                TestDb.Exec("DELETE FROM tblUserLevels WHERE LevelId = @p0", level);
             }
 
-            Part01Db.Exec("INSERT IGNORE INTO tblStudentScreens (ScreenId, ScreenName, IsShow) VALUES (9301, 'P3 marks', 1)");
+            TestDb.Exec("INSERT IGNORE INTO tblStudentScreens (ScreenId, ScreenName, IsShow) VALUES (9301, 'P3 marks', 1)");
             Assert.Equal("", dal.UpdateStudentScreenPermissions("Update tblStudentScreens Set IsShow=0 Where ScreenId=9301"));
             Assert.Contains(dal.GetStudentScreens().All(), r => Convert.ToInt32(r["ScreenId"]) == 9301 && Convert.ToInt32(r["IsShow"]) == 0);
         }

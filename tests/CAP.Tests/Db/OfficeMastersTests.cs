@@ -7,11 +7,11 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>Government scholarship receipts, kinds of staff leave, user levels and their permissions.</summary>
-    [Collection("Part08")]
-    public class Part08OfficeTests
+    [Collection("DepartmentRecords")]
+    public class OfficeMastersTests
     {
-        readonly Part08Env f;
-        public Part08OfficeTests(Part08Env f) { this.f = f; WebRequest.Begin(); }
+        readonly DepartmentRecordsEnv f;
+        public OfficeMastersTests(DepartmentRecordsEnv f) { this.f = f; WebRequest.Begin(); }
 
         [Fact]
         public void GovernmentReceiptsAreTakenShownAndRemoved()
@@ -19,7 +19,7 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             int s1 = f.Student("G1"), s2 = f.Student("G2");
             string refNo = "PR" + f.Sfx;
-            var rows = Part01Db.Tbl("SerialNo:i,StudentId:i,YearId:i,RevenueId:i,Amount:d", 0, s1, f.Cls.Year1, 1, 30000.0, 0, s2, f.Cls.Year1, 1, 20000.0);
+            var rows = TestDb.Tbl("SerialNo:i,StudentId:i,YearId:i,RevenueId:i,Amount:d", 0, s1, f.Cls.Year1, 1, 30000.0, 0, s2, f.Cls.Year1, 1, 20000.0);
             Assert.Equal("", dal.InsertGovtReceipts(0, "05-Mar-2024", 50000, refNo, rows, "DD1", "01-Mar-2024", "SBI", 'F', 1));
             try
             {
@@ -27,7 +27,7 @@ namespace CAP.Tests
                 DataRow r = dal.GetGovtReceipts(refNo, "").Rows.Cast<DataRow>().Single();
                 int serial = Convert.ToInt32(r["SerialNo"]);
                 Assert.Equal(2, Convert.ToInt32(r["NoOfStudents"]));
-                Assert.Single(Part01Db.Rows(dal.GetProceedingsList("05-Mar-2024", "05-Mar-2024"), "SerialNo", serial));
+                Assert.Single(TestDb.Rows(dal.GetProceedingsList("05-Mar-2024", "05-Mar-2024"), "SerialNo", serial));
                 Assert.Equal(2, dal.GetGovtReceiptDetails(serial, true).Rows.Count);
                 Assert.Equal(2, dal.ShowGovtReceiptsReport(refNo).Rows.Count);
                 Assert.Equal("", dal.UpdateGovtReceipts(serial, "06-Mar-2024", 50000, refNo, "DD2", "01-Mar-2024", "SBI", "", rows.Clone(), 1));
@@ -36,9 +36,9 @@ namespace CAP.Tests
                 Assert.Single(dal.GetGovtReceiptDetails(serial).Rows);
                 Assert.Equal("", dal.DeleteGovtReceipt(serial));
                 Assert.Empty(dal.GetGovtReceipts(refNo, "").Rows);
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblGovtReceiptDetails where SerialNo=@p0", serial));
+                Assert.Equal(0, TestDb.Int("select count(*) from tblGovtReceiptDetails where SerialNo=@p0", serial));
             }
-            finally { Part01Db.Exec("delete from tblGovtReceipts where RefNo=@p0", refNo); }
+            finally { TestDb.Exec("delete from tblGovtReceipts where RefNo=@p0", refNo); }
         }
 
         [Fact]
@@ -47,40 +47,40 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             string ln = "Leave " + f.Sfx, sn = "L" + f.Sfx;
             Assert.Equal("", dal.InsertUpdateLeaveType('I', 0, ln, sn, 2, 'A', 'N', 'Y', 'N'));
-            int lid = Part01Db.Int("select LId from tblLeaveTypes where LName=@p0", ln);
+            int lid = TestDb.Int("select LId from tblLeaveTypes where LName=@p0", ln);
             try
             {
-                Assert.Equal(Part01Db.Dup, dal.InsertUpdateLeaveType('I', 0, ln, sn + "x", 2, 'A', 'N', 'Y', 'N'));
+                Assert.Equal(TestDb.Dup, dal.InsertUpdateLeaveType('I', 0, ln, sn + "x", 2, 'A', 'N', 'Y', 'N'));
                 Assert.Equal("", dal.InsertUpdateLeaveType('U', lid, ln, sn, 3, 'A', 'N', 'Y', 'Y'));
                 Assert.Equal(3, Convert.ToInt32(dal.GetLeaveTypes(lid).Rows.Cast<DataRow>().Single()["HODLimit"]));
                 Assert.Equal("", dal.DeleteLeaveType(lid));
                 Assert.Empty(dal.GetLeaveTypes(lid).Rows);
             }
-            finally { Part01Db.Exec("delete from tblLeaveTypes where LId=@p0", lid); }
+            finally { TestDb.Exec("delete from tblLeaveTypes where LId=@p0", lid); }
 
             string level = "Lv" + f.Sfx, module = "Mod " + f.Sfx;
             Assert.Equal("", dal.InsertUserLevel(0, level));
-            int lv = Part01Db.Int("select LevelId from tblUserLevels where LevelName=@p0", level);
-            Part01Db.Exec("insert into tblModules (ModuleName) values (@p0)", module);
-            int mid = Part01Db.Int("select ModuleId from tblModules where ModuleName=@p0", module);
+            int lv = TestDb.Int("select LevelId from tblUserLevels where LevelName=@p0", level);
+            TestDb.Exec("insert into tblModules (ModuleName) values (@p0)", module);
+            int mid = TestDb.Int("select ModuleId from tblModules where ModuleName=@p0", module);
             try
             {
-                Assert.Equal(Part01Db.Dup, dal.InsertUserLevel(0, level));
-                Part01Db.Exec("insert into tblScreens (ModuleId, ScreenName, LinkPage) values (@p0, 'Screen', @p1)", mid, "p8" + f.Sfx + ".aspx");
+                Assert.Equal(TestDb.Dup, dal.InsertUserLevel(0, level));
+                TestDb.Exec("insert into tblScreens (ModuleId, ScreenName, LinkPage) values (@p0, 'Screen', @p1)", mid, "p8" + f.Sfx + ".aspx");
                 int sid = Convert.ToInt32(dal.GetScreensByModule(mid).Rows[0]["ScreenId"]);
-                Assert.Single(Part01Db.Rows(dal.GetModules(), "ModuleId", mid));
-                var perm = Part01Db.Tbl("LevelId:i,ScreenId:i,IsAdd:i,IsEdit:i,IsDelete:i", lv, sid, 1, 0, 0);
+                Assert.Single(TestDb.Rows(dal.GetModules(), "ModuleId", mid));
+                var perm = TestDb.Tbl("LevelId:i,ScreenId:i,IsAdd:i,IsEdit:i,IsDelete:i", lv, sid, 1, 0, 0);
                 Assert.Equal("", dal.InsertUserLevelsAndPermissions(lv, level, mid, perm));
                 Assert.Equal("", dal.InsertUserLevelsAndPermissions(lv, level, mid, perm));
-                Assert.Equal(0, Part01Db.Int("select IsEdit from tblUserLevelPermissions where LevelId=@p0 and ScreenId=@p1", lv, sid));
+                Assert.Equal(0, TestDb.Int("select IsEdit from tblUserLevelPermissions where LevelId=@p0 and ScreenId=@p1", lv, sid));
                 Assert.Equal("", dal.DeleteUserLevel(lv));
-                Assert.Equal(0, Part01Db.Int("select count(*) from tblUserLevels where LevelId=@p0", lv));
+                Assert.Equal(0, TestDb.Int("select count(*) from tblUserLevels where LevelId=@p0", lv));
             }
             finally
             {
-                Part01Db.Exec("delete from tblUserLevels where LevelId=@p0", lv);
-                Part01Db.Exec("delete from tblScreens where ModuleId=@p0", mid);
-                Part01Db.Exec("delete from tblModules where ModuleId=@p0", mid);
+                TestDb.Exec("delete from tblUserLevels where LevelId=@p0", lv);
+                TestDb.Exec("delete from tblScreens where ModuleId=@p0", mid);
+                TestDb.Exec("delete from tblModules where ModuleId=@p0", mid);
             }
         }
     }

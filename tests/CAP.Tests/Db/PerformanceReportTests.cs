@@ -6,33 +6,33 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part04PerformanceTests
+    public class PerformanceReportTests
     {
         /// <summary>The class's marks tables and an internal exam of its first semester (max 30 theory, 50 lab), with marks:
         /// student 1 25 + 40, student 2 28 + 37 (the same total), student 3 20 + 30. Gives the exam's id and the marks table.</summary>
-        static (int, string) Marks(Part04Class c)
+        static (int, string) Marks(TwoYearClass c)
         {
-            Part04Class.Assert(new CAPAdminDAL().CreateMarksTables(c.CourseId, c.BranchId, c.Sem1, 1));
-            string t = Part01Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
-            int exam = Part04Class.Insert("tblExamNames", "SerialNo", "insert into tblExamNames (SerialNo, ExamName, ExamType) values (@p0, @p1, 'M')", "Mid " + c.Tag);
-            Part01Db.Exec("insert into tblInternalExams (SemesterId, ExamNameId, SequenceOrder, TheoryMaxMarks, LabMaxMarks) values (@p0, @p1, 1, 30, 50)", c.Sem1, exam);
+            TwoYearClass.Assert(new CAPAdminDAL().CreateMarksTables(c.CourseId, c.BranchId, c.Sem1, 1));
+            string t = TestDb.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
+            int exam = TwoYearClass.Insert("tblExamNames", "SerialNo", "insert into tblExamNames (SerialNo, ExamName, ExamType) values (@p0, @p1, 'M')", "Mid " + c.Tag);
+            TestDb.Exec("insert into tblInternalExams (SemesterId, ExamNameId, SequenceOrder, TheoryMaxMarks, LabMaxMarks) values (@p0, @p1, 1, 30, 50)", c.Sem1, exam);
             int[,] m = { { 25, 40 }, { 28, 37 }, { 20, 30 } };
             for (int i = 0; i < 3; i++)
-                Part01Db.Exec("insert into " + t + "_Marks (RollNo, ExamId, SubjectId, Marks) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)",
+                TestDb.Exec("insert into " + t + "_Marks (RollNo, ExamId, SubjectId, Marks) values (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)",
                     c.RollNos[i], exam, c.Sub1, m[i, 0], c.Sub2, m[i, 1]);
             return (exam, t);
         }
 
         static void Drop(int exam)
         {
-            Part01Db.Exec("delete from tblInternalExams where ExamNameId=@p0", exam);
-            Part01Db.Exec("delete from tblExamNames where SerialNo=@p0", exam);
+            TestDb.Exec("delete from tblInternalExams where ExamNameId=@p0", exam);
+            TestDb.Exec("delete from tblExamNames where SerialNo=@p0", exam);
         }
 
         [Fact]
         public void RankAndProgressReport_OfAnInternalExam()
         {
-            using (var c = new Part04Class(3))
+            using (var c = new TwoYearClass(3))
             {
                 var (exam, t) = Marks(c);
                 try
@@ -47,7 +47,7 @@ namespace CAP.Tests
                     Assert.Equal(new[] { c.RollNos[1], c.RollNos[0], c.RollNos[2] }, rank.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).ToArray());
                     Assert.Equal(new[] { 65, 65, 50 }, rank.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["TotalMarks"])).ToArray());
                     // student 3 now ties student 1 on every subject: the three-way tie is ranked, the full tie in roll order
-                    Part01Db.Exec("update " + t + "_Marks set Marks = case SubjectId when @p1 then 25 else 40 end where RollNo = @p0", c.RollNos[2], c.Sub1);
+                    TestDb.Exec("update " + t + "_Marks set Marks = case SubjectId when @p1 then 25 else 40 end where RollNo = @p0", c.RollNos[2], c.Sub1);
                     rank = new General().ShowStudentsRank(c.CourseId, c.BranchId, c.Sem1, 1, exam);
                     Assert.Equal(new[] { c.RollNos[1], c.RollNos[0], c.RollNos[2] }, rank.Rows.Cast<DataRow>().Select(r => r["RollNo"].ToString()).ToArray());
                     Assert.Equal(new[] { 65, 65, 65 }, rank.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["TotalMarks"])).ToArray());
@@ -69,7 +69,7 @@ namespace CAP.Tests
         [Fact]
         public void PresentAndPastPerformance_WithBacklogs()
         {
-            using (var c = new Part04Class(3))
+            using (var c = new TwoYearClass(3))
             {
                 var (exam, _) = Marks(c);
                 try
@@ -85,14 +85,14 @@ namespace CAP.Tests
                     Assert.Contains("40/50", html);
 
                     // attended one of the two Maths periods held on 06-Jan-2025
-                    Part04Class.Assert(dal.CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
-                    string t = Part01Db.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
+                    TwoYearClass.Assert(dal.CreateAttendanceTables(c.CourseId, c.BranchId, c.Sem1, 1));
+                    string t = TestDb.Table("select TableName from tblClassTables where BranchId=@p0 and SemesterId=@p1", c.BranchId, c.Sem1).Rows[0][0].ToString();
                     string m = "M" + c.Tag.Substring(0, 3);
-                    Part01Db.Exec("insert into " + t + "_AttendancePeriods (DOAttendance, Period1, Period2) values ('2025-01-06', @p0, @p0)", m);
-                    Part01Db.Exec("insert into " + t + "_Attendance (RollNo, DOAttendance, Period1, Period2) values (@p0, '2025-01-06', 'P', 'A')", c.RollNos[0]);
+                    TestDb.Exec("insert into " + t + "_AttendancePeriods (DOAttendance, Period1, Period2) values ('2025-01-06', @p0, @p0)", m);
+                    TestDb.Exec("insert into " + t + "_Attendance (RollNo, DOAttendance, Period1, Period2) values (@p0, '2025-01-06', 'P', 'A')", c.RollNos[0]);
 
-                    // a semester on: the first semester's results (Part 7's SaveJNTUMarks: Maths 24 + 46 passed, the lab 20 + absent) and the lab a backlog
-                    Part01Db.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem2);
+                    // a semester on: the first semester's results (SaveJNTUMarks: Maths 24 + 46 passed, the lab 20 + absent) and the lab a backlog
+                    TestDb.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem2);
                     var ext = new DataTable();
                     foreach (var col in new[] { "StudentId", "SemesterId", "SubjectId" }) ext.Columns.Add(col, typeof(int));
                     ext.Columns.Add("MarksType"); ext.Columns.Add("Marks", typeof(double)); ext.Columns.Add("Grade"); ext.Columns.Add("Credits", typeof(double));
@@ -145,13 +145,13 @@ namespace CAP.Tests
                 }
                 finally
                 {
-                    Part01Db.Exec("delete from tblFailedStudents where StudentId=@p0", c.StudentIds[0]);
-                    foreach (DataRow m in Part01Db.Table("select TableName from tblMarksTables where BranchId=@p0", c.BranchId).Rows)
+                    TestDb.Exec("delete from tblFailedStudents where StudentId=@p0", c.StudentIds[0]);
+                    foreach (DataRow m in TestDb.Table("select TableName from tblMarksTables where BranchId=@p0", c.BranchId).Rows)
                     {
-                        Part01Db.Exec("drop table " + m[0]);
-                        Part01Db.Exec("drop table " + m[0].ToString().Replace("Marks", "Credits"));
+                        TestDb.Exec("drop table " + m[0]);
+                        TestDb.Exec("drop table " + m[0].ToString().Replace("Marks", "Credits"));
                     }
-                    Part01Db.Exec("delete from tblMarksTables where BranchId=@p0", c.BranchId);
+                    TestDb.Exec("delete from tblMarksTables where BranchId=@p0", c.BranchId);
                     Drop(exam);
                 }
             }

@@ -6,9 +6,9 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part04PlacementTests
+    public class PlacementTests
     {
-        static int CompanyId(string name) => Part01Db.Int("select CompanyId from tblCompanies where CompanyName=@p0", name);
+        static int CompanyId(string name) => TestDb.Int("select CompanyId from tblCompanies where CompanyName=@p0", name);
 
         static int Count(DataTable dt, string column, object value) => dt.Rows.Cast<DataRow>().Count(r => r[column].ToString() == value.ToString());
 
@@ -17,7 +17,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string name = "Company " + Part01Db.Suffix();
+            string name = "Company " + TestDb.Suffix();
             Assert.Equal("", dal.InsertUpdateCompany(0, name, "R&D", "1 Road", "Hyderabad", "Ravi", "HR", "9000000002", "hr@x.in", "Software", "Written test", "4-6 L", "Bus", 'S'));
             int id = CompanyId(name);
             Assert.True(id > 0);
@@ -40,7 +40,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            string name = "Company " + Part01Db.Suffix();
+            string name = "Company " + TestDb.Suffix();
             dal.InsertUpdateCompany(0, name, "", "", "Pune", "", "", "", "", "", "", "", "", 'S');
             int id = CompanyId(name);
             try
@@ -62,7 +62,7 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("delete from tblCompanyCorrespondence where CompanyId=@p0", id);
+                TestDb.Exec("delete from tblCompanyCorrespondence where CompanyId=@p0", id);
                 dal.DeleteCompany(id);
             }
         }
@@ -70,7 +70,7 @@ namespace CAP.Tests
         [Fact]
         public void CampusSelections_Shortlist_ThenPlacements_And_OffersReport()
         {
-            using (var c = new Part04Class(3))
+            using (var c = new TwoYearClass(3))
             {
                 var dal = new CAPAdminDAL();
                 string name = "Company " + c.Tag;
@@ -78,9 +78,9 @@ namespace CAP.Tests
                 int id = CompanyId(name);
                 try
                 {
-                    Part01Db.Exec("update tblStudents set TenthMarks=@p1, InterMarks=80, DegreeMarks=70 where StudentId=@p0", c.StudentIds[0], 90);
-                    Part01Db.Exec("update tblStudents set TenthMarks=@p1, InterMarks=80, DegreeMarks=70 where StudentId=@p0", c.StudentIds[1], 50);
-                    Part01Db.Exec("update tblStudents set TenthMarks=@p1, InterMarks=80, DegreeMarks=70 where StudentId=@p0", c.StudentIds[2], 75);
+                    TestDb.Exec("update tblStudents set TenthMarks=@p1, InterMarks=80, DegreeMarks=70 where StudentId=@p0", c.StudentIds[0], 90);
+                    TestDb.Exec("update tblStudents set TenthMarks=@p1, InterMarks=80, DegreeMarks=70 where StudentId=@p0", c.StudentIds[1], 50);
+                    TestDb.Exec("update tblStudents set TenthMarks=@p1, InterMarks=80, DegreeMarks=70 where StudentId=@p0", c.StudentIds[2], 75);
 
                     // tenth 60% and more: students 1 and 3 of the branch's first year
                     DataTable eligible = dal.GetStudentsForCampusSelection(c.BranchId, 60, 60, 60, c.Year1, id);
@@ -123,8 +123,8 @@ namespace CAP.Tests
                 }
                 finally
                 {
-                    Part01Db.Exec("delete from tblPlacements where CompanyId=@p0", id);
-                    Part01Db.Exec("delete from tblCampusSelections where CompanyId=@p0", id);
+                    TestDb.Exec("delete from tblPlacements where CompanyId=@p0", id);
+                    TestDb.Exec("delete from tblCampusSelections where CompanyId=@p0", id);
                     dal.DeleteCompany(id);
                 }
             }

@@ -3,15 +3,15 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.P6;
+using static CAP.Tests.TableHelpers;
 
 namespace CAP.Tests
 {
     /// <summary>Academic projects and reviews, achievements and presentations, staff shifts, SMS groups, circulars, letters to parents.</summary>
-    public class Part06ProjectTests : IClassFixture<Part06Fixture>
+    public class ProjectsAndCircularsTests : IClassFixture<StaffedClass>
     {
-        readonly Part06Fixture f;
-        public Part06ProjectTests(Part06Fixture f) { this.f = f; WebRequest.Begin(); }
+        readonly StaffedClass f;
+        public ProjectsAndCircularsTests(StaffedClass f) { this.f = f; WebRequest.Begin(); }
 
         [Fact]
         public void ProjectsAreKeptWithTheirStudentsReviewedAndFound()
@@ -24,7 +24,7 @@ namespace CAP.Tests
             DataTable det = Tbl("ProjectId:int,StudentId:int", new object[] { 0, s1 }, new object[] { 0, s2 });
             string title = "Solar dryer " + f.Sfx;
             Ok(dal.InsertUpdateAcademicProject(0, title, f.C, b, sem, 2, guide, det, 2023, "pdf", out id, 'I', ""));
-            DataRow p = Part01Db.Row(dal.GetProjects(f.C, b, sem, 0, out err), "ProjectId", id);
+            DataRow p = TestDb.Row(dal.GetProjects(f.C, b, sem, 0, out err), "ProjectId", id);
             Assert.Equal(2, Int(p["NoOfStudents"]));
             Assert.Equal(2, Int(p["SectionId"]));   // saved in section 2 (B), as given
             // the same title again in the class is refused; a change keeps only the students now given
@@ -33,7 +33,7 @@ namespace CAP.Tests
             DataTable d = dal.GetProjectDetails(id, out err);
             Assert.Equal(r1, d.Select().Single()["RollNo"]); Ok(dal.UpdateProjectFileExtension(id, "docx", 'A'));
             Ok(dal.UpdateProjectsStatus(id + ",x"));
-            Assert.Equal("docx", Part01Db.Row(dal.ProjectSearch("dryer " + f.Sfx, r2), "ProjectId", id)["AbstractFileExtension"]);
+            Assert.Equal("docx", TestDb.Row(dal.ProjectSearch("dryer " + f.Sfx, r2), "ProjectId", id)["AbstractFileExtension"]);
 
             // the guide's reviews: put in, listed, changed, removed; a second review the same day is refused
             Ok(dal.InsertUpdateDeleteProjectReview(0, id, guide, "10-Jan-2024", 30, "design done", 'I'));
@@ -43,9 +43,9 @@ namespace CAP.Tests
             Assert.Equal(new[] { "10-Jan-2024", "10-Feb-2024" }, Col(reviews, "DOR"));
             int rev = Int(reviews.Rows[1]["ReviewId"]);
             Ok(dal.InsertUpdateDeleteProjectReview(rev, id, guide, "12-Feb-2024", 65, "more", 'U'));
-            Assert.Equal("12-Feb-2024", Part01Db.Row(dal.GetRecentProjectByDeptId(f.D, out err), "ProjectId", id)["DOR"]);
+            Assert.Equal("12-Feb-2024", TestDb.Row(dal.GetRecentProjectByDeptId(f.D, out err), "ProjectId", id)["DOR"]);
             Ok(dal.InsertUpdateDeleteProjectReview(rev, 0, 0, "", 0, "", 'D')); Assert.Single(dal.GetProjectReviews(guide, id, out err).Rows);
-            Assert.True(Part01Db.Has(dal.GetProjectsByGuideId(guide, out err), "ProjectId", id) && dal.GetProjectReviews(guide, out err).Rows.Count == 1);
+            Assert.True(TestDb.Has(dal.GetProjectsByGuideId(guide, out err), "ProjectId", id) && dal.GetProjectReviews(guide, out err).Rows.Count == 1);
         }
 
         [Fact]
@@ -62,8 +62,8 @@ namespace CAP.Tests
             int serial = Int(a.Rows[0]["SerialNo"]), pp = Int(p.Rows[0]["PPId"]);
             Ok(dal.InsertUpdateStudentAchievement(serial, roll, "07-Mar-2024", "Won the national chess title"));
             DataTable rep = dal.GetStudentsAchievementsOrPresentation(f.C, f.B, -1, 0, 0, "01-Mar-2024", "31-Mar-2024", 'A');
-            Assert.Equal("Won the national chess title", Part01Db.Row(rep, "RollNo", roll)["Remarks"]);
-            Assert.True(Part01Db.Has(dal.GetStudentsAchievementsOrPresentation(f.C, 0, f.S, 1, 0, "", "", 'P'), "RollNo", roll));
+            Assert.Equal("Won the national chess title", TestDb.Row(rep, "RollNo", roll)["Remarks"]);
+            Assert.True(TestDb.Has(dal.GetStudentsAchievementsOrPresentation(f.C, 0, f.S, 1, 0, "", "", 'P'), "RollNo", roll));
             Ok(dal.deleteStudentAchievement(serial)); Ok(dal.deleteStudentPresentation(pp)); Assert.Empty(dal.getStudentAchievements(roll).Rows);
             Assert.Empty(dal.getStudentPresentations(roll).Rows);
         }
@@ -91,12 +91,12 @@ namespace CAP.Tests
             f.Cleanup.Insert(0, "delete from tblGroupMembers where GroupName" + like);
             f.Cleanup.Insert(0, "delete from tblGroupMembers where ParentId in (select GroupId from (select GroupId from tblGroupMembers where GroupName" + like + ") x)");
             Ok(dal.InsertUpdateGroup(0, g)); Assert.Equal("Duplicate data not allowed..", dal.InsertUpdateGroup(0, g));
-            int gid = Int(Part01Db.Row(dal.GetGroups(), "GroupName", g)["GroupId"]);
+            int gid = Int(TestDb.Row(dal.GetGroups(), "GroupName", g)["GroupId"]);
             Ok(dal.InsertUpdateMember(0, "Ravi " + f.Sfx, gid, "9000011111")); Ok(dal.InsertUpdateMember(0, "Sita " + f.Sfx, gid, "9000022222"));
-            int ravi = Int(Part01Db.Row(dal.GetMembers(gid), "MemberName", "Ravi " + f.Sfx)["MemberId"]);
+            int ravi = Int(TestDb.Row(dal.GetMembers(gid), "MemberName", "Ravi " + f.Sfx)["MemberId"]);
             Ok(dal.InsertUpdateMember(ravi, "Ravi Kumar " + f.Sfx, gid, "9000044444"));
-            Assert.Equal("9000044444", Part01Db.Row(dal.GetMembers(gid), "MemberId", ravi)["MobileNo"]); Ok(dal.InsertUpdateGroup(gid, "Guardians " + f.Sfx));
-            Assert.Equal(2, Int(Part01Db.Row(dal.GetGroups(), "GroupId", gid)["NoOfMembers"]));
+            Assert.Equal("9000044444", TestDb.Row(dal.GetMembers(gid), "MemberId", ravi)["MobileNo"]); Ok(dal.InsertUpdateGroup(gid, "Guardians " + f.Sfx));
+            Assert.Equal(2, Int(TestDb.Row(dal.GetGroups(), "GroupId", gid)["NoOfMembers"]));
             Assert.Equal("Can't be deleted as it is using by other tables", dal.DeleteGroupMember(gid)); Ok(dal.DeleteGroupMember(ravi));
             Assert.Single(dal.GetMembers(gid).Rows);
         }
@@ -110,22 +110,22 @@ namespace CAP.Tests
             f.Student("C1", out roll);
             f.Cleanup.Insert(0, "delete from tblCirculars where Subject like '%" + f.Sfx + "'");
             Ok(dal.InsertUpdateCircular(0, "Staff meeting " + f.Sfx, "At 3 PM", "12-Mar-2024", 'P', dept.ToString(), 'E', dept, out sl, "", 'T'));
-            Assert.True(Part01Db.Has(dal.GetEmployeeCirculars(t1), "SerialNo", sl)); Assert.False(Part01Db.Has(dal.GetEmployeeCirculars(n1), "SerialNo", sl));
-            Func<int> read = () => Int(Part01Db.Row(dal.GetEmployeeCirculars(t1), "SerialNo", sl)["ReadStatus"]);
+            Assert.True(TestDb.Has(dal.GetEmployeeCirculars(t1), "SerialNo", sl)); Assert.False(TestDb.Has(dal.GetEmployeeCirculars(n1), "SerialNo", sl));
+            Func<int> read = () => Int(TestDb.Row(dal.GetEmployeeCirculars(t1), "SerialNo", sl)["ReadStatus"]);
             Assert.Equal(0, read()); Ok(dal.UpdateCircularReadStatus(sl, t1)); Assert.Equal(1, read());
             // for all staff of the department now: the clerk gets it too
             Ok(dal.InsertUpdateCircular(sl, "Staff meeting " + f.Sfx, "At 4 PM", "12-Mar-2024", 'P', dept.ToString(), 'E', dept, out _, "pdf", 'A'));
-            Assert.True(Part01Db.Has(dal.GetEmployeeCirculars(n1), "SerialNo", sl)); Assert.Equal("pdf", dal.GetCirculars(sl).Rows[0]["FileExtension"]);
+            Assert.True(TestDb.Has(dal.GetEmployeeCirculars(n1), "SerialNo", sl)); Assert.Equal("pdf", dal.GetCirculars(sl).Rows[0]["FileExtension"]);
             Ok(dal.UpdateCircularFileExtension(sl));
 
             Ok(dal.InsertUpdateCircular(0, "Sports day " + f.Sfx, "On Friday", "13-Mar-2024", 'P', f.B.ToString(), 'S', 0, out st, "", 'A'));
-            Assert.True(Part01Db.Has(dal.GetCirculars(roll, 0), "SerialNo", st));
+            Assert.True(TestDb.Has(dal.GetCirculars(roll, 0), "SerialNo", st));
             WebRequest.Begin(5, 2, dept);
-            Assert.True(Part01Db.Has(dal.GetCirculars(), "SerialNo", sl));
+            Assert.True(TestDb.Has(dal.GetCirculars(), "SerialNo", sl));
             WebRequest.Begin();
-            Assert.True(Part01Db.Has(dal.GetCirculars("12/03/2024"), "SerialNo", st));
+            Assert.True(TestDb.Has(dal.GetCirculars("12/03/2024"), "SerialNo", st));
             Assert.StartsWith("Invalid circular date", dal.InsertUpdateCircular(0, "Bad " + f.Sfx, "", "", 'P', "", 'S', 0, out _, "", 'A'));
-            Ok(dal.DeleteCircular(sl)); Assert.Empty(dal.GetCirculars(sl).Rows); Assert.False(Part01Db.Has(dal.GetEmployeeCirculars(t1), "SerialNo", sl));
+            Ok(dal.DeleteCircular(sl)); Assert.Empty(dal.GetCirculars(sl).Rows); Assert.False(TestDb.Has(dal.GetEmployeeCirculars(t1), "SerialNo", sl));
         }
 
         [Fact]

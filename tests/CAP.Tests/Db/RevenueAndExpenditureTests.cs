@@ -3,11 +3,11 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
-    public class Part12AccountsTests
+    public class RevenueAndExpenditureTests
     {
         static int HeadId(string name) => Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
 
@@ -119,7 +119,7 @@ namespace CAP.Tests
         }
     }
 
-    public class Part12HostelTests
+    public class HostelsAndOutingsTests
     {
         [Fact]
         public void OutingsAreEnteredReturnedAndShown()
@@ -191,7 +191,7 @@ namespace CAP.Tests
         }
     }
 
-    public class Part12StoresTests
+    public class CategorisedStoresTests
     {
         [Fact]
         public void CategoriesUnitsItemsAndStock()

@@ -7,8 +7,8 @@ using NsCAPDAL;
 
 namespace CAP.Tests
 {
-    /// <summary>Part 9's short test helpers.</summary>
-    public abstract class Part09T
+    /// <summary>The staff tests' short helpers.</summary>
+    public abstract class TableAssertBase
     {
         protected const string Dup = "Data already existing", InUse = "Can't be deleted as it is using by other tables";
         protected static void Ok(string err) => Assert.Equal("", err);
@@ -27,23 +27,23 @@ namespace CAP.Tests
         protected static int Id(DataTable t, string col, object val, string idCol) => I(Row(t, col, val)[idCol]);
     }
 
-    /// <summary>Part 9's fixture: a course, branch and department (Part 1's), a designation, and employees and library books
+    /// <summary>The staff tests' fixture: a course, branch and department (the shared ones), a designation, and employees and library books
     /// made with unique names; Dispose removes them with what tests hung on them.</summary>
-    public class Part09Office : IDisposable
+    public class StaffAndBooks : IDisposable
     {
-        public readonly Part01Class Cls = new Part01Class();
+        public readonly CourseBranch Cls = new CourseBranch();
         public readonly string Sfx;
         public readonly int DesigId;
         public readonly string Prefix;
         readonly List<int> emps = new List<int>();
         readonly List<int> students = new List<int>();
 
-        public Part09Office()
+        public StaffAndBooks()
         {
             Sfx = Cls.Sfx;
             Prefix = "Q" + Sfx.Substring(3);
             Check(new CAPAdminDAL().InsertUpdateDesignation('I', 0, "Desig" + Sfx, 'T', 0, '0'));
-            DesigId = Part01Db.Int("select DesignationId from tblDesignations where Designation=@p0", "Desig" + Sfx);
+            DesigId = TestDb.Int("select DesignationId from tblDesignations where Designation=@p0", "Desig" + Sfx);
         }
 
         public int DeptId => Cls.DepartmentId;
@@ -79,7 +79,7 @@ namespace CAP.Tests
             Check(new CAPEmpDAL().InsertUpdateBook(0, "005", title, issue, reference, "Author " + Sfx, "2nd", "1", 2020, "Pub " + Sfx, 0, "ISBN" + Sfx, "450",
                 "R1", "S1", category, 'G', "", 0, 0, 0, out max, start, DeptId, "INV" + Sfx, "05-Mar-2024", "320", 0, "A4", 1, 0, Prefix, "BK", Cls.CourseId,
                 enclose, 1, "INR", "005.13", "", "Author " + Sfx, false, DeptId.ToString(), 0, "Delhi"));
-            return Part01Db.Int("select SlNo from tblLibraryAccNumbers where AccNo=@p0", Prefix + start);
+            return TestDb.Int("select SlNo from tblLibraryAccNumbers where AccNo=@p0", Prefix + start);
         }
 
         public void Dispose()
@@ -92,14 +92,14 @@ namespace CAP.Tests
                 "delete from tblLostBooks where AccNo in (select AccNo from tblLibraryAccNumbers where Prefix=@p0)",
                 "delete from tblLibraryIssues where AccNo in (select AccNo from tblLibraryAccNumbers where Prefix=@p0)",
                 "delete from tblLibraryAccNumbers where Prefix=@p0" })
-                Part01Db.Exec(sql, pre);
+                TestDb.Exec(sql, pre);
             foreach (string sql in new[] {
                 "delete from tblLibraryBooks where InvoiceNo=@p0 or TitleId in (select TitleId from tblLibraryBookTitles where Title like @p1)",
                 "delete from tblLibraryDeptIssues where DepartmentId=@p2",
                 "delete from tblLibraryBookTitles where Title like @p1",
                 "delete from tblLibraryBookAuthor where AuthorName like @p1",
                 "delete from tblLibraryProjects where CourseId=@p3" })
-                Part01Db.Exec(sql, "INV" + Sfx, "%" + Sfx + "%", DeptId, Cls.CourseId);
+                TestDb.Exec(sql, "INV" + Sfx, "%" + Sfx + "%", DeptId, Cls.CourseId);
             foreach (string sql in new[] {
                 "delete from tblLibraryReceiptDetails where ReceiptId in (select r.ReceiptId from tblLibraryReceipts r join tblLibraryPO p on p.POId=r.POId where p.PONumber like @p0)",
                 "delete from tblLibraryReceipts where POId in (select POId from tblLibraryPO where PONumber like @p0)",
@@ -114,16 +114,16 @@ namespace CAP.Tests
                 "delete from tblLibrarySubjects where SubjectName like @p0",
                 "delete from tblLibraryBudgets where DeptId=@p1", "delete from tblLibraryExpenditure where DeptId=@p1",
                 "delete from tblLibraryEquipment where EquipDesc like @p0" })
-                Part01Db.Exec(sql, "%" + Sfx + "%", DeptId);
+                TestDb.Exec(sql, "%" + Sfx + "%", DeptId);
             foreach (int s in students)
                 foreach (string sql in new[] { "delete from tblLibraryFinePayments where StudentId=@p0", "delete from tblExtraIssueBooks where StudentId=@p0 and StudentOrStaff='S'",
                     "delete from tblParentsCorrespondence where StudentId=@p0", "delete from tblFeesDues where StudentId=@p0" })
-                    Part01Db.Exec(sql, s);
+                    TestDb.Exec(sql, s);
             foreach (int e in emps) DropEmployee(e);
-            Part01Db.Exec("delete from tblLibraryRules where DesignationId=@p0 or CourseId=@p1", DesigId, Cls.CourseId);
-            Part01Db.Exec("delete from tblLeaveRules where DesigId=@p0", DesigId);
-            Part01Db.Exec("delete from tblSalaryHeads where DesignationId=@p0", DesigId);
-            Part01Db.Exec("delete from tblDesignations where DesignationId=@p0", DesigId);
+            TestDb.Exec("delete from tblLibraryRules where DesignationId=@p0 or CourseId=@p1", DesigId, Cls.CourseId);
+            TestDb.Exec("delete from tblLeaveRules where DesigId=@p0", DesigId);
+            TestDb.Exec("delete from tblSalaryHeads where DesignationId=@p0", DesigId);
+            TestDb.Exec("delete from tblDesignations where DesignationId=@p0", DesigId);
             Cls.Dispose();
         }
 
@@ -137,7 +137,7 @@ namespace CAP.Tests
                 "delete from tblLibraryRenewals where IssueId in (select IssueId from tblLibraryIssues where EmployeeId=@p0)",
                 "delete from tblLibraryReturns where EmployeeId=@p0", "delete from tblLostBooks where EmployeeId=@p0", "delete from tblLibraryIssues where EmployeeId=@p0",
                 "delete from tblExtraIssueBooks where StudentId=@p0 and StudentOrStaff='E'", "delete from tblEmployees where EmployeeId=@p0" })
-                Part01Db.Exec(sql, id);
+                TestDb.Exec(sql, id);
         }
     }
 }

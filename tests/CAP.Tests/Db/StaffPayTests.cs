@@ -6,24 +6,24 @@ using Xunit;
 
 namespace CAP.Tests;
 
-[Collection("Part09")]
-public class Part10StaffPayTests : Part09T
+[Collection("StaffOffice")]
+public class StaffPayTests : TableAssertBase
 {
     static void Clean(int emp)
     {
         foreach (string sql in new[] { "delete from tblSubstituteFaculty where EmployeeId=@p0", "delete from tblLeaveRequests where EmployeeId=@p0",
             "delete from tblstaffopeningleaves where EmployeeId=@p0", "delete from tblStaffLeaves where EmployeeId=@p0", "delete from tblEmployeeSalary where EmployeeId=@p0",
             "delete from tblEmployeeIncrements where EmployeeId=@p0" })
-            Part01Db.Exec(sql, emp);
+            TestDb.Exec(sql, emp);
     }
 
     [Fact]
     public void BankAccountIsPutInListedChangedAndRemovedWithItsTransactions()
     {
         WebRequest.Begin();
-        string s = Part01Db.Suffix(), acc = "AC" + s;
-        Part01Db.Exec("insert into tblBanks (BankName) values (@p0)", "Bank " + s);
-        int bank = Part01Db.Int("select BankId from tblBanks where BankName=@p0", "Bank " + s);
+        string s = TestDb.Suffix(), acc = "AC" + s;
+        TestDb.Exec("insert into tblBanks (BankName) values (@p0)", "Bank " + s);
+        int bank = TestDb.Int("select BankId from tblBanks where BankName=@p0", "Bank " + s);
         var dal = new CAPEmpDAL();
         try
         {
@@ -44,9 +44,9 @@ public class Part10StaffPayTests : Part09T
         }
         finally
         {
-            Part01Db.Exec("delete from tblBankCashTransactions where AccNo like @p0", acc + "%");
-            Part01Db.Exec("delete from tblBankAccounts where AccNo like @p0", acc + "%");
-            Part01Db.Exec("delete from tblBanks where BankId=@p0", bank);
+            TestDb.Exec("delete from tblBankCashTransactions where AccNo like @p0", acc + "%");
+            TestDb.Exec("delete from tblBankAccounts where AccNo like @p0", acc + "%");
+            TestDb.Exec("delete from tblBanks where BankId=@p0", bank);
         }
     }
 
@@ -54,14 +54,14 @@ public class Part10StaffPayTests : Part09T
     public void LeavesAreOpenedAppliedAndShownInTheHistoryAndRegister()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         int emp = o.Employee("Leela " + o.Sfx), lid = 0;
         var dal = new CAPEmpDAL();
         try
         {
-            Part01Db.Exec("insert into tblLeaveTypes (LName, LSName) values (@p0, @p1)", "Casual " + o.Sfx, "C" + o.Sfx);
-            lid = Part01Db.Int("select LId from tblLeaveTypes where LName=@p0", "Casual " + o.Sfx);
-            DataTable grant = Part01Db.Tbl("Year:i,EmployeeId:i,LId:i,NoOfLeaves:d", 2024, emp, lid, 12.0);
+            TestDb.Exec("insert into tblLeaveTypes (LName, LSName) values (@p0, @p1)", "Casual " + o.Sfx, "C" + o.Sfx);
+            lid = TestDb.Int("select LId from tblLeaveTypes where LName=@p0", "Casual " + o.Sfx);
+            DataTable grant = TestDb.Tbl("Year:i,EmployeeId:i,LId:i,NoOfLeaves:d", 2024, emp, lid, 12.0);
             Ok(dal.saveEmployeeLeaves("2024", grant, o.DeptId));
             Ok(dal.InsertUpdateStaffLeave(0, emp, lid, "04-Mar-2024", "06-Mar-2024", "", 'A', "Family " + o.Sfx, ""));
             Assert.Contains("leave already applied", dal.InsertUpdateStaffLeave(0, emp, lid, "05-Mar-2024", "05-Mar-2024", "", 'P', "Again", ""));
@@ -82,7 +82,7 @@ public class Part10StaffPayTests : Part09T
         finally
         {
             Clean(emp);
-            Part01Db.Exec("delete from tblLeaveTypes where LId=@p0", lid);
+            TestDb.Exec("delete from tblLeaveTypes where LId=@p0", lid);
         }
     }
 
@@ -90,16 +90,16 @@ public class Part10StaffPayTests : Part09T
     public void PayslipsAreSavedAndTheStaffPayslipShowsThem()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         string name = "Pavan " + o.Sfx;
         int emp = o.Employee(name);
-        string code = o.Code(name), dcode = Part01Db.Scalar("select DepartmentCode from tblDepartments where DepartmentId=@p0", o.DeptId).ToString();
+        string code = o.Code(name), dcode = TestDb.Scalar("select DepartmentCode from tblDepartments where DepartmentId=@p0", o.DeptId).ToString();
         var dal = new CAPEmpDAL();
         try
         {
-            DataTable master = Part01Db.Tbl("EmpCode,EmpName,EmpType,Department,DOJ,Designation,LOPDays,NoOfDaysPaid",
+            DataTable master = TestDb.Tbl("EmpCode,EmpName,EmpType,Department,DOJ,Designation,LOPDays,NoOfDaysPaid",
                 code, name, "Teaching", dcode, "01-Jun-2010", "Desig" + o.Sfx, "0", "31");
-            DataTable lines = Part01Db.Tbl("EmpCode,HeadName,Amount,Type,SeqNo", code, "Basic", "30000", "E", "1", code, "HRA", "6000", "E", "2", code, "PF", "1800", "D", "1");
+            DataTable lines = TestDb.Tbl("EmpCode,HeadName,Amount,Type,SeqNo", code, "Basic", "30000", "E", "1", code, "HRA", "6000", "E", "2", code, "PF", "1800", "D", "1");
             Ok(dal.SavePaySlipDetails(master, lines, "3/2024", o.DeptId.ToString()));
             Ok(dal.SavePaySlipDetails(master, lines, "3/2024", o.DeptId.ToString()));
             DataSet ds = dal.getPaySlipDetails("3/2024", o.DeptId.ToString(), emp.ToString(), 'A');
@@ -119,7 +119,7 @@ public class Part10StaffPayTests : Part09T
         }
         finally
         {
-            Part01Db.Exec("delete from tblPaySlipMaster where EmpCode=@p0", code);
+            TestDb.Exec("delete from tblPaySlipMaster where EmpCode=@p0", code);
             Clean(emp);
         }
     }
@@ -128,7 +128,7 @@ public class Part10StaffPayTests : Part09T
     public void SalaryHeadNamesAreKeptAndADuplicateIsRefused()
     {
         WebRequest.Begin();
-        string s = Part01Db.Suffix();
+        string s = TestDb.Suffix();
         var dal = new CAPEmpDAL();
         try
         {
@@ -140,6 +140,6 @@ public class Part10StaffPayTests : Part09T
             Ok(dal.InsertUpdateSalaryHeadsMaster('D', id, ""));
             Assert.False(Has(dal.GetSalaryHeadsMaster(), "SalHeadId", id));
         }
-        finally { Part01Db.Exec("delete from tblSalaryHeadsMaster where SalHeadName like @p0", "%" + s); }
+        finally { TestDb.Exec("delete from tblSalaryHeadsMaster where SalHeadName like @p0", "%" + s); }
     }
 }

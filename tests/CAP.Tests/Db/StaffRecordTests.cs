@@ -6,14 +6,14 @@ using Xunit;
 
 namespace CAP.Tests;
 
-[Collection("Part09")]
-public class Part09StaffTests : Part09T
+[Collection("StaffOffice")]
+public class StaffRecordTests : TableAssertBase
 {
     [Fact]
     public void EmployeeRecordIsPutInWithQualificationsExperienceFamilyAndChanged()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int id = o.Employee("Ravi " + o.Sfx);
         string code = o.Code("Ravi " + o.Sfx);
@@ -77,7 +77,7 @@ public class Part09StaffTests : Part09T
     public void StaffListsFollowDepartmentTypeAndResignationAndFeedTheDropDowns()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int t = o.Employee("Teacher " + o.Sfx);
         int n = o.Employee("Clerk " + o.Sfx, 'N');
@@ -112,21 +112,21 @@ public class Part09StaffTests : Part09T
     public void EmployeeStillReferredToIsNotDeletedAndOthersAre()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int a = o.Employee("Busy " + o.Sfx), b = o.Employee("Free " + o.Sfx), c = o.Employee("Gone " + o.Sfx);
         Ok(dal.InsertUpdateLoan(0, a, 10000, 0, "01-Jan-2024", "House", 1000, "Feb24", 10));
         Eq(InUse, dal.DeleteEmployee(a, "D", ""));
         Ok(dal.DeleteEmployee(b, "D", ""));
         Ok(dal.DeleteEmployees(c + ","));
-        Eq(1, Part01Db.Int("select count(*) from tblEmployees where EmployeeId in (@p0,@p1,@p2)", a, b, c));
+        Eq(1, TestDb.Int("select count(*) from tblEmployees where EmployeeId in (@p0,@p1,@p2)", a, b, c));
     }
 
     [Fact]
     public void CoursesAssignedToStaffAreSavedListedAndRemoved()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int e = o.Employee("Coord " + o.Sfx);
         DataTable dt = dal.GetEmployeeAssignedCourses(0).Copy();
@@ -146,7 +146,7 @@ public class Part09StaffTests : Part09T
     public void DeductionAndAllowanceHeadsAndAnEmployeesAmountsAreKept()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int e = o.Employee("Paid " + o.Sfx);
         Ok(dal.InsertUpdateDeductionHead('I', 0, "Ded " + o.Sfx));
@@ -175,8 +175,8 @@ public class Part09StaffTests : Part09T
         Eq(20450m, D(Row(slip.Tables[0], "EmployeeId", e)["NetPay"]));
         Eq("Basic", slip.Tables[1].Rows[0]["SalaryHead"]);
         Eq(2, slip.Tables[2].Rows.Count + slip.Tables[3].Rows.Count);
-        Part01Db.Exec("delete from tblSalaryDeductions where EmployeeId=@p0", e);
-        Part01Db.Exec("delete from tblOtherAllowanceDetails where EmployeeId=@p0", e);
+        TestDb.Exec("delete from tblSalaryDeductions where EmployeeId=@p0", e);
+        TestDb.Exec("delete from tblOtherAllowanceDetails where EmployeeId=@p0", e);
         Ok(dal.DeleteDeductionHead(d));
         Ok(dal.DeleteAllowanceHead(a));
         Assert.DoesNotContain(dal.GetAllowances().Rows.Cast<DataRow>(), r => r["AllowanceName"].ToString() == "Alw " + o.Sfx);
@@ -186,7 +186,7 @@ public class Part09StaffTests : Part09T
     public void LoanIsGivenChangedAndItsInstalmentsListed()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int e = o.Employee("Loanee " + o.Sfx);
         Ok(dal.InsertUpdateLoan(0, e, 10000, 0, "15-Jan-2024", "House", 3000, "Feb24", 4));
@@ -204,7 +204,7 @@ public class Part09StaffTests : Part09T
     public void LeaveRulesLeavesAndCompensationLeavesAreKept()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int e = o.Employee("Leaver " + o.Sfx);
         Ok(dal.InsertUpdateLeaveRule(0, 12, 6, 10, 2, o.DesigId, 'T'));
@@ -238,7 +238,7 @@ public class Part09StaffTests : Part09T
     public void MessagesReachListedStaffAndDepartmentsAndAreReadAndRemoved()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int from = o.Employee("Sender " + o.Sfx), to = o.Employee("Reader " + o.Sfx, 'T', 0);
         int dept = o.Employee("Member " + o.Sfx);
@@ -262,20 +262,20 @@ public class Part09StaffTests : Part09T
     public void LettersToParentsGoToTheListedStudentsOrTheWholeClass()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int s1 = o.Student("P1" + o.Sfx), s2 = o.Student("P2" + o.Sfx);
         Ok(dal.InsertParentsCorrespondence("P1" + o.Sfx, 'L', "Fees", "Pay", o.Cls.CourseId, o.Cls.BranchId, o.Cls.Sem1, "Father"));
         Ok(dal.InsertParentsCorrespondence("", 'S', "Exams", "From Monday", o.Cls.CourseId, o.Cls.BranchId, o.Cls.Sem1, "Both"));
-        Eq(2, Part01Db.Int("select count(*) from tblParentsCorrespondence where StudentId=@p0", s1));
-        Eq(1, Part01Db.Int("select count(*) from tblParentsCorrespondence where StudentId=@p0", s2));
+        Eq(2, TestDb.Int("select count(*) from tblParentsCorrespondence where StudentId=@p0", s1));
+        Eq(1, TestDb.Int("select count(*) from tblParentsCorrespondence where StudentId=@p0", s2));
     }
 
     [Fact]
     public void StaffPunchesAreRecordedAndReportedByDayAndLoginsListed()
     {
         WebRequest.Begin();
-        using var o = new Part09Office();
+        using var o = new StaffAndBooks();
         var dal = new CAPEmpDAL();
         int e = o.Employee("Punch " + o.Sfx);
         Ok(dal.InsertStaffAttendance(o.Code("Punch " + o.Sfx)));
@@ -293,9 +293,9 @@ public class Part09StaffTests : Part09T
         Eq("09:05 AM", rep.Rows[0]["InTime"]);
         Eq("04:40 PM", rep.Rows[0]["OutTime"]);
         Eq("08:00", rep.Rows[1]["WorkedHours"]);
-        Eq(1, Part01Db.Int("select count(*) from Checkinout where USERID=@p0 and DATE(CHECKTIME)=CURDATE()", e));
+        Eq(1, TestDb.Int("select count(*) from Checkinout where USERID=@p0 and DATE(CHECKTIME)=CURDATE()", e));
 
-        Part01Db.Exec("insert into tblLoginTimes (EmployeeId, LoginTime) values (@p0, '2024-03-04 10:00:00')", e);
+        TestDb.Exec("insert into tblLoginTimes (EmployeeId, LoginTime) values (@p0, '2024-03-04 10:00:00')", e);
         Eq(1, dal.GetStaffLogins(0, "01-Mar-2024", "31-Mar-2024", e).Rows.Count);
         Eq(1, dal.GetStaffLogins(o.DeptId, "01-Mar-2024", "31-Mar-2024", 0).Rows.Count);
         Eq(0, dal.GetStaffLogins(o.DeptId, "01-Apr-2024", "30-Apr-2024", 0).Rows.Count);

@@ -6,11 +6,11 @@ using Xunit;
 
 namespace CAP.Tests;
 
-/// <summary>Part 10's fixture: Part 9's office (course, branch, department, designation, employees) with a subject of the branch;
+/// <summary>The staff report tests' fixture: the staff office (StaffAndBooks) (course, branch, department, designation, employees) with a subject of the branch;
 /// Dispose removes what the tests hung on its employees and subject.</summary>
-public class Part10Staff : IDisposable
+public class StaffWithSubject : IDisposable
 {
-    public readonly Part09Office O = new Part09Office();
+    public readonly StaffAndBooks O = new StaffAndBooks();
     public string Sfx => O.Sfx;
     public int Dept => O.DeptId;
     int subject;
@@ -19,17 +19,17 @@ public class Part10Staff : IDisposable
     {
         if (subject == 0)
         {
-            Part01Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, Sessions) values (@p0, @p1, @p2, @p3, @p4, @p5)",
+            TestDb.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, Sessions) values (@p0, @p1, @p2, @p3, @p4, @p5)",
                 "S" + Sfx, O.Cls.CourseId, O.Cls.BranchId, O.Cls.Sem1, "Optics " + Sfx, sessions);
-            subject = Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0 and CourseId=@p1", "S" + Sfx, O.Cls.CourseId);
+            subject = TestDb.Int("select SubjectId from tblSubjects where SubjectCode=@p0 and CourseId=@p1", "S" + Sfx, O.Cls.CourseId);
         }
         return subject;
     }
 
     public int LeaveType(string name)
     {
-        Part01Db.Exec("insert into tblLeaveTypes (LName, LSName) values (@p0, @p1)", name + " " + Sfx, name.Substring(0, 1) + Sfx);
-        return Part01Db.Int("select LId from tblLeaveTypes where LName=@p0", name + " " + Sfx);
+        TestDb.Exec("insert into tblLeaveTypes (LName, LSName) values (@p0, @p1)", name + " " + Sfx, name.Substring(0, 1) + Sfx);
+        return TestDb.Int("select LId from tblLeaveTypes where LName=@p0", name + " " + Sfx);
     }
 
     public void Dispose()
@@ -37,29 +37,29 @@ public class Part10Staff : IDisposable
         foreach (string sql in new[] { "delete from tblLessonPlan where SubjectId=@p0", "delete from tblLPlan where SubjectId=@p0", "delete from tblSessionConduct where SubjectId=@p0",
             "delete from tblLPParts where SubjectId=@p0", "delete from tblLPChapters where SubjectId=@p0", "delete from tblTeachingPlan where SubjectId=@p0",
             "delete from tblUnitsCovered where SubjectId=@p0" })
-            Part01Db.Exec(sql, subject);
-        foreach (int e in Part01Db.Table("select EmployeeId from tblEmployees where DepartmentId=@p0", Dept).All().Select(r => Convert.ToInt32(r[0])))
+            TestDb.Exec(sql, subject);
+        foreach (int e in TestDb.Table("select EmployeeId from tblEmployees where DepartmentId=@p0", Dept).All().Select(r => Convert.ToInt32(r[0])))
             foreach (string sql in new[] { "delete from tblSubstituteFaculty where EmployeeId=@p0", "delete from tblLeaveRequests where EmployeeId=@p0",
                 "delete from tblstaffopeningleaves where EmployeeId=@p0", "delete from tblStaffLeaves where EmployeeId=@p0", "delete from tblEmployeeIncrements where EmployeeId=@p0",
                 "delete from tblemployeepromotion where EmployeeId=@p0", "delete from tblLOPStaff where EmployeeId=@p0", "delete from tblEmployeeSalary where EmployeeId=@p0" })
-                Part01Db.Exec(sql, e);
-        Part01Db.Exec("delete from tblPaySlipMaster where EmpName like @p0", "%" + Sfx);
-        Part01Db.Exec("update tblEmployees set DesignationId=@p0 where DepartmentId=@p1", O.DesigId, Dept);
+                TestDb.Exec(sql, e);
+        TestDb.Exec("delete from tblPaySlipMaster where EmpName like @p0", "%" + Sfx);
+        TestDb.Exec("update tblEmployees set DesignationId=@p0 where DepartmentId=@p1", O.DesigId, Dept);
         O.Dispose();
-        Part01Db.Exec("delete from tblLeaveTypes where LName like @p0", "%" + Sfx);
-        Part01Db.Exec("delete from tblStaffWorkingHours where ShiftId=@p0", int.Parse(Sfx));
-        Part01Db.Exec("delete from tblDesignations where Designation like @p0", "%" + Sfx);
+        TestDb.Exec("delete from tblLeaveTypes where LName like @p0", "%" + Sfx);
+        TestDb.Exec("delete from tblStaffWorkingHours where ShiftId=@p0", int.Parse(Sfx));
+        TestDb.Exec("delete from tblDesignations where Designation like @p0", "%" + Sfx);
     }
 }
 
-[Collection("Part09")]
-public class Part10ReportsTests : Part09T
+[Collection("StaffOffice")]
+public class StaffReportTests : TableAssertBase
 {
     [Fact]
     public void StaffLeaveRegisterShowsTheEmployeesLeavesOfTheTypeAsked()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Ravi " + f.Sfx), cl = f.LeaveType("Casual"), ml = f.LeaveType("Medical");
         var dal = new CAPEmpDAL();
         Ok(dal.InsertUpdateStaffLeave(0, emp, cl, "04-Mar-2024", "06-Mar-2024", "", 'A', null, "Wedding", ""));
@@ -77,12 +77,12 @@ public class Part10ReportsTests : Part09T
     [Fact]
     public void FacultySubjectsListShowsTheSubjectsAssignedToTheUser()
     {
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Sita " + f.Sfx), sub = f.Subject();
-        Part01Db.Exec("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0, @p1, 2, @p2, @p3)", sub, emp, f.O.Cls.BranchId, f.O.Cls.Sem1);
+        TestDb.Exec("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0, @p1, 2, @p2, @p3)", sub, emp, f.O.Cls.BranchId, f.O.Cls.Sem1);
         WebRequest.Begin(emp);
         string html = General.LoadFacultySubjects();
-        string shortName = Part01Db.Scalar("select ShortName from tblBranches where BranchId=@p0", f.O.Cls.BranchId).ToString();
+        string shortName = TestDb.Scalar("select ShortName from tblBranches where BranchId=@p0", f.O.Cls.BranchId).ToString();
         Assert.Contains("<option value='" + sub + "' name='2'>Optics " + f.Sfx + " (" + shortName + ")- B</option>", html);
         WebRequest.Begin(f.O.Employee("Gita " + f.Sfx));
         Eq("<select id='ddlsubject'><option value='0'>-Select-</option></select>", General.LoadFacultySubjects());
@@ -92,14 +92,14 @@ public class Part10ReportsTests : Part09T
     public void StaffAttendanceRegisterShowsPunchesLeavesAndAbsences()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Mohan " + f.Sfx), shift = int.Parse(f.Sfx), cl = f.LeaveType("Casual");
-        Part01Db.Exec("update tblEmployees set ShiftId=@p0 where EmployeeId=@p1", shift, emp);
-        DataTable hours = Part01Db.Tbl("ShiftId:i,DayId:i,OnDutyTime,OffDutyTime,LateInAllowance:i,Duration:i");
+        TestDb.Exec("update tblEmployees set ShiftId=@p0 where EmployeeId=@p1", shift, emp);
+        DataTable hours = TestDb.Tbl("ShiftId:i,DayId:i,OnDutyTime,OffDutyTime,LateInAllowance:i,Duration:i");
         for (int d = 0; d < 7; d++) hours.Rows.Add(shift, d, d == 6 ? "01:00 PM" : "09:00 AM", d == 6 ? "09:00 PM" : "05:00 PM", 10, 6);
         Ok(new CAPAdminDAL().SaveStaffWorkingHours("delete from tblStaffWorkingHours where ShiftId=" + shift, hours));
         foreach (string t in new[] { "2024-03-04 09:30:00", "2024-03-05 09:05:00", "2024-03-05 13:00:00", "2024-03-05 17:10:00", "2024-03-07 09:00:00", "2024-03-07 16:00:00", "2024-03-09 13:05:00", "2024-03-09 20:00:00" })
-            Part01Db.Exec("insert into Checkinout (USERID, CHECKTIME) values (@p0, @p1)", emp, t);
+            TestDb.Exec("insert into Checkinout (USERID, CHECKTIME) values (@p0, @p1)", emp, t);
         Ok(new CAPEmpDAL().InsertUpdateStaffLeave(0, emp, cl, "06-Mar-2024", "06-Mar-2024", "", 'A', null, "Errand", ""));
 
         string html = new General().GenerateStaffAttendanceRegistr(emp, 0, "Mohan " + f.Sfx, "04/03/2024", "08/03/2024");
@@ -114,7 +114,7 @@ public class Part10ReportsTests : Part09T
         Assert.Contains("Absent (A)", html);
         Assert.DoesNotContain("Please set shift", html);
         // department report: an unshifted employee listed first, then Mohan on his Saturday afternoon shift
-        Part01Db.Exec("update tblEmployees set EmployeeCode=@p0 where EmployeeId=@p1", "A" + f.Sfx, f.O.Employee("Anil " + f.Sfx));
+        TestDb.Exec("update tblEmployees set EmployeeCode=@p0 where EmployeeId=@p1", "A" + f.Sfx, f.O.Employee("Anil " + f.Sfx));
         html = new General().GenerateStaffAttendanceRegistr(0, f.Dept, "", "09/03/2024", "09/03/2024");
         Assert.Contains("Mohan " + f.Sfx, html);
         Assert.Contains("<td  class='cellBorder'>01:05:00</td>", html);
@@ -124,15 +124,15 @@ public class Part10ReportsTests : Part09T
     public void SalarySummaryTotalsTheYearsPayslipsOfTheEmployee()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         string name = "Kiran " + f.Sfx;
         int emp = f.O.Employee(name);
         string code = f.O.Code(name);
         var dal = new CAPEmpDAL();
         foreach (string ym in new[] { "4/2024", "5/2024" })
         {
-            DataTable master = Part01Db.Tbl("EmpCode,EmpName,EmpType,Department,DOJ,Designation,LOPDays,NoOfDaysPaid", code, name, "Teaching", "D" + f.Sfx, "01-Jun-2010", "Desig" + f.Sfx, "0", ym == "5/2024" ? "0" : "30");
-            DataTable lines = Part01Db.Tbl("EmpCode,HeadName,Amount,Type,SeqNo", code, "Basic", "30000", "E", "1", code, "HRA", "6000", "E", "2", code, "PF", "1800", "D", "1");
+            DataTable master = TestDb.Tbl("EmpCode,EmpName,EmpType,Department,DOJ,Designation,LOPDays,NoOfDaysPaid", code, name, "Teaching", "D" + f.Sfx, "01-Jun-2010", "Desig" + f.Sfx, "0", ym == "5/2024" ? "0" : "30");
+            DataTable lines = TestDb.Tbl("EmpCode,HeadName,Amount,Type,SeqNo", code, "Basic", "30000", "E", "1", code, "HRA", "6000", "E", "2", code, "PF", "1800", "D", "1");
             Ok(dal.SavePaySlipDetails(master, lines, ym, f.Dept.ToString()));
         }
         string html = new General().ShowSalarySummary(f.Dept, 0, code, "01/04/2024", "31/03/2025", true);
@@ -151,9 +151,9 @@ public class Part10ReportsTests : Part09T
     public void LessonPlanIsSavedShownListedReportedAndCopied()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Uma " + f.Sfx), sub = f.Subject(2);
-        DataTable plan = Part01Db.Table("select * from tblLessonPlan where 1=0");
+        DataTable plan = TestDb.Table("select * from tblLessonPlan where 1=0");
         DataRow r = plan.NewRow();
         r["SubjectId"] = sub; r["SessionId"] = 1; r["SectionId"] = 1; r["FacultyId"] = emp; r["Unit"] = "Unit I"; r["Chapter"] = "Lenses " + f.Sfx; r["Part"] = "Convex";
         r["Introduction"] = "Why lenses"; r["KA"] = "Focal length"; r["BL1_Sec1"] = "Hecht " + f.Sfx; r["BL1Pages"] = "12-20"; r["HO"] = "lenses.pdf"; r["CRQA"] = "Define focus";
@@ -188,12 +188,12 @@ public class Part10ReportsTests : Part09T
     public void SessionWisePlanGridShowsEverySessionToPlanWithItsDates()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Hari " + f.Sfx), sub = f.Subject(3);
-        Part01Db.Exec("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0, @p1, 1, @p2, @p3)", sub, emp, f.O.Cls.BranchId, f.O.Cls.Sem1);
+        TestDb.Exec("insert into tblFacultyAssignments (SubjectId, EmployeeId, SectionName, BranchId, SemesterId) values (@p0, @p1, 1, @p2, @p3)", sub, emp, f.O.Cls.BranchId, f.O.Cls.Sem1);
         var dal = new CAPEmpDAL();
         Assert.True(Has(dal.GetLessonPlanNotUploadedFaculty(f.O.Cls.CourseId, f.O.Cls.BranchId, f.O.Cls.Sem1), "SubjectId", sub));
-        DataTable plan = Part01Db.Tbl("SubjectId:i,EmployeeId:i,SectionId:i,SessionNo:i,UnitNo,Topics,PDate:t",
+        DataTable plan = TestDb.Tbl("SubjectId:i,EmployeeId:i,SectionId:i,SessionNo:i,UnitNo,Topics,PDate:t",
             sub, emp, 1, 1, "1", "Snell's law", new DateTime(2024, 3, 5), sub, emp, 1, 2, "1", "Total internal reflection", new DateTime(2024, 3, 7));
         string del = "delete from tblLPlan where SubjectId=" + sub + " and EmployeeId=" + emp + " and SectionId=1";
         Ok(dal.SaveLPlan(del, plan));
@@ -214,7 +214,7 @@ public class Part10ReportsTests : Part09T
     public void BirthdayGreetingIsShownOnceADay()
     {
         WebRequest.Begin();
-        string number = "98" + Part01Db.Suffix();
+        string number = "98" + TestDb.Suffix();
         try
         {
             var g = new General();
@@ -225,6 +225,6 @@ public class Part10ReportsTests : Part09T
             Eq("", g.greet(number, "12-Jan-1980", "Anil"));
             Eq("Data already existing", g.InsertGreetingViewedStatus(number));
         }
-        finally { Part01Db.Exec("delete from tblGreetingViewStatus where Number like @p0", number + "%"); }
+        finally { TestDb.Exec("delete from tblGreetingViewStatus where Number like @p0", number + "%"); }
     }
 }

@@ -6,25 +6,25 @@ using Xunit;
 
 namespace CAP.Tests;
 
-[Collection("Part09")]
-public class Part10StaffJobsTests : Part09T
+[Collection("StaffOffice")]
+public class StaffServiceAndTeachingPlanTests : TableAssertBase
 {
     static DataTable Grants(int year, int emp, params object[] lidDays)
     {
-        var t = Part01Db.Tbl("Year:i,EmployeeId:i,LId:i,NoOfLeaves:d");
+        var t = TestDb.Tbl("Year:i,EmployeeId:i,LId:i,NoOfLeaves:d");
         for (int i = 0; i < lidDays.Length; i += 2) t.Rows.Add(year, emp, lidDays[i], lidDays[i + 1]);
         return t;
     }
 
-    static string Grant(int emp, int year) => string.Join(",", Part01Db.Table("select concat(s.LId, ':', s.NoOfLeaves, '/', o.OpeningLeaves) from tblStaffLeaves s " +
+    static string Grant(int emp, int year) => string.Join(",", TestDb.Table("select concat(s.LId, ':', s.NoOfLeaves, '/', o.OpeningLeaves) from tblStaffLeaves s " +
         "left join tblstaffopeningleaves o on o.EmployeeId=s.EmployeeId and o.LId=s.LId and o.AcademicYear=s.Year where s.EmployeeId=@p0 and s.Year=@p1 order by s.LId", emp, year)
-        .All().Select(r => r[0].ToString())) + "|" + Part01Db.Int("select count(*) from tblstaffopeningleaves where EmployeeId=@p0 and AcademicYear=@p1", emp, year);
+        .All().Select(r => r[0].ToString())) + "|" + TestDb.Int("select count(*) from tblstaffopeningleaves where EmployeeId=@p0 and AcademicYear=@p1", emp, year);
 
     [Fact]
     public void LeavesGrantedForAYearAreReplacedWhenSavedAgainAndCanBeAdjusted()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int a = f.O.Employee("Anand " + f.Sfx), b = f.O.Employee("Bala " + f.Sfx), cl = f.LeaveType("Casual"), ml = f.LeaveType("Medical");
         var dal = new CAPEmpDAL();
         Ok(dal.saveEmployeeLeaves("2031", Grants(2031, a, cl, 12.0, ml, 10.0), f.Dept, a));
@@ -44,7 +44,7 @@ public class Part10StaffJobsTests : Part09T
         Eq(11m, D(adj["OpeningLeaves"]));
         Eq(2m, D(adj["UsedLeaves"]));
         Ok(dal.UpdateStaffLeaves("delete from tblstaffopeningleaves where AcademicYear=2031 and EmployeeId=" + a + " and LId=" + cl,
-            Part01Db.Tbl("AcademicYear:i,EmployeeId:i,LId:i,OpeningLeaves:d", 2031, a, cl, 13.0)));
+            TestDb.Tbl("AcademicYear:i,EmployeeId:i,LId:i,OpeningLeaves:d", 2031, a, cl, 13.0)));
         double open, used;
         dal.GetEmployeeLeaves(a, cl, out open, out used, 2031);
         Eq(13.0, open);
@@ -55,7 +55,7 @@ public class Part10StaffJobsTests : Part09T
     public void IncrementsAreRecordedChangedListedByMonthAndRemoved()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         string name = "Indu " + f.Sfx;
         int emp = f.O.Employee(name);
         var dal = new CAPEmpDAL();
@@ -74,13 +74,13 @@ public class Part10StaffJobsTests : Part09T
     public void PromotionIsSavedShownAndUndone()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Prasad " + f.Sfx);
-        Part09Office.Check(new CAPAdminDAL().InsertUpdateDesignation('I', 0, "Prof" + f.Sfx, 'T', 0, '0'));
-        int prof = Part01Db.Int("select DesignationId from tblDesignations where Designation=@p0", "Prof" + f.Sfx);
+        StaffAndBooks.Check(new CAPAdminDAL().InsertUpdateDesignation('I', 0, "Prof" + f.Sfx, 'T', 0, '0'));
+        int prof = TestDb.Int("select DesignationId from tblDesignations where Designation=@p0", "Prof" + f.Sfx);
         var dal = new CAPEmpDAL();
         Assert.True(Has(dal.GetEmployeesListForPromotion(f.Dept, f.O.DesigId), "EmployeeId", emp));
-        DataTable p = Part01Db.Tbl("serialno:i,EmployeeId:i,OldDesignationId:i,NewDesignationId:i,PromotionDate:t,Remarks", 0, emp, f.O.DesigId, prof, new DateTime(2024, 6, 1), "Ph.D");
+        DataTable p = TestDb.Tbl("serialno:i,EmployeeId:i,OldDesignationId:i,NewDesignationId:i,PromotionDate:t,Remarks", 0, emp, f.O.DesigId, prof, new DateTime(2024, 6, 1), "Ph.D");
         Ok(dal.SaveEmployeesPromotion("update tblEmployees set DesignationId=" + prof + " where EmployeeId=" + emp, p));
         DataRow r = One(dal.GetEmployeePromotionDetails(emp));
         Eq("Prof" + f.Sfx, r["NewDesignation"].ToString());
@@ -88,16 +88,16 @@ public class Part10StaffJobsTests : Part09T
         Assert.False(Has(dal.GetEmployeesListForPromotion(f.Dept, f.O.DesigId), "EmployeeId", emp));
         Ok(dal.DeleteEmployeePromotion(I(r["SerialNo"])));
         Eq(0, dal.GetEmployeePromotionDetails(emp).Rows.Count);
-        Eq(f.O.DesigId, Part01Db.Int("select DesignationId from tblEmployees where EmployeeId=@p0", emp));
+        Eq(f.O.DesigId, TestDb.Int("select DesignationId from tblEmployees where EmployeeId=@p0", emp));
     }
 
     [Fact]
     public void StaffListsFilterByStatusTypeAndDepartment()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int t = f.O.Employee("Teja " + f.Sfx), n = f.O.Employee("Naidu " + f.Sfx, 'N');
-        Part01Db.Exec("update tblEmployees set Status='R' where EmployeeId=@p0", n);
+        TestDb.Exec("update tblEmployees set Status='R' where EmployeeId=@p0", n);
         var dal = new CAPEmpDAL();
         DataTable all = dal.GetEmployeesList_ForFilter(f.Dept, 0, 'A', '-');
         Assert.True(Has(all, "EmployeeId", t) && Has(all, "EmployeeId", n));
@@ -113,7 +113,7 @@ public class Part10StaffJobsTests : Part09T
     public void DownloadedPunchesAreReadByTheMusterTheDayPunchesAndTheWorkDuration()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Dev " + f.Sfx);
         var dal = new CAPEmpDAL();
         string err;
@@ -121,7 +121,7 @@ public class Part10StaffJobsTests : Part09T
         Ok(err);
         try
         {
-            DataTable log = Part01Db.Tbl("USERID:i,CHECKTIME:t", emp, new DateTime(2024, 3, 5, 9, 5, 0), emp, new DateTime(2024, 3, 5, 17, 35, 0));
+            DataTable log = TestDb.Tbl("USERID:i,CHECKTIME:t", emp, new DateTime(2024, 3, 5, 9, 5, 0), emp, new DateTime(2024, 3, 5, 17, 35, 0));
             Ok(dal.DownloadAttendanceRecords("2024-03-05 17:35:00", log));
             Eq(new DateTime(2024, 3, 5, 17, 35, 0), dal.GetLastDownloadDate(out err));
             DataSet m = dal.GetStaffAttendanceMaster(emp, 0, "01-Mar-2024", "31-Mar-2024", "T");
@@ -132,18 +132,18 @@ public class Part10StaffJobsTests : Part09T
             DataRow p = One(dal.GetStaffDayPunches(f.Dept, "05/03/2024", 'T'));
             Eq(2, I(p["Punches"]));
             Eq(510, I(One(dal.GetStaffWorkDurationData(f.Dept, "2024-03-01", "2024-03-31").Tables[1])["Duration"]));
-            Ok(dal.SaveLOPStaff("delete from tblLOPStaff where EmployeeId=" + emp, Part01Db.Tbl("EmployeeId:i,LOPDate:t,NoOfDays:d", emp, new DateTime(2024, 3, 6), 1.0)));
+            Ok(dal.SaveLOPStaff("delete from tblLOPStaff where EmployeeId=" + emp, TestDb.Tbl("EmployeeId:i,LOPDate:t,NoOfDays:d", emp, new DateTime(2024, 3, 6), 1.0)));
             Eq(1, I(One(dal.GetLOPStaffList(f.Dept, "06/03/2024"))["IsLOP"]));
             Eq(0, I(One(dal.GetLOPStaffList(f.Dept, "05/03/2024"))["IsLOP"]));
         }
-        finally { Part01Db.Exec("update tblDownloadDate set LastDownLoad=@p0", last); }
+        finally { TestDb.Exec("update tblDownloadDate set LastDownLoad=@p0", last); }
     }
 
     [Fact]
     public void LessonPlanChaptersAndPartsAreKeptAndAChapterWithPartsStays()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Lata " + f.Sfx), sub = f.Subject();
         var dal = new CAPEmpDAL();
         Ok(dal.SaveDeleteLPChapter(emp, 1, sub, 2, "Waves"));
@@ -162,7 +162,7 @@ public class Part10StaffJobsTests : Part09T
     public void SessionsConductedAreRecordedListedByDayAndVerified()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Vani " + f.Sfx), sub = f.Subject();
         var dal = new CAPEmpDAL();
         Ok(dal.SaveSubjectSessionConductedOn(0, sub, emp, 1, 1, "05-Mar-2024"));
@@ -180,10 +180,10 @@ public class Part10StaffJobsTests : Part09T
     public void TeachingPlanAndTheUnitsCoveredAreKept()
     {
         WebRequest.Begin();
-        using var f = new Part10Staff();
+        using var f = new StaffWithSubject();
         int emp = f.O.Employee("Ram " + f.Sfx), sub = f.Subject();
         var dal = new CAPEmpDAL();
-        DataTable plan = Part01Db.Tbl("EmployeeId:i,SubjectId:i,SectionId:i,UnitNo:i,ProbableDates,CompletedDates,Remarks", emp, sub, 1, 1, "04/03/2024", "", "Optics", emp, sub, 1, 2, "11/03/2024", "", "Waves");
+        DataTable plan = TestDb.Tbl("EmployeeId:i,SubjectId:i,SectionId:i,UnitNo:i,ProbableDates,CompletedDates,Remarks", emp, sub, 1, 1, "04/03/2024", "", "Optics", emp, sub, 1, 2, "11/03/2024", "", "Waves");
         Ok(dal.SaveTeachingPlan(emp, sub, 1, plan));
         Ok(dal.SaveTeachingPlan(emp, sub, 1, plan));
         Eq("Waves", dal.getTeachingPlan(emp, sub, 1).Rows[1]["Remarks"].ToString());

@@ -6,8 +6,8 @@ using NsCAPDAL;
 
 namespace CAP.Tests
 {
-    /// <summary>Part 6's short helpers over result tables.</summary>
-    public static class P6
+    /// <summary>Short helpers over result tables.</summary>
+    public static class TableHelpers
     {
         public static int Int(object v) => Convert.ToInt32(v);
         public static double Dbl(object v) => Convert.ToDouble(v);
@@ -28,23 +28,23 @@ namespace CAP.Tests
         }
     }
 
-    public static class Part06Web
+    public static class RepoPaths
     {
         /// <summary>The repository's folder.</summary>
         public static string RepoDir([System.Runtime.CompilerServices.CallerFilePath] string here = "") =>
             System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", ".."));
     }
 
-    /// <summary>Part 6's fixture: Part 1's course, branch and department, with students and staff made for a test class under
+    /// <summary>A fixture: the shared course, branch and department, with students and staff made for a test class under
     /// unique names; Dispose removes them and what the tests hung on them.</summary>
-    public class Part06Fixture : IDisposable
+    public class StaffedClass : IDisposable
     {
-        public readonly Part01Class Cls;
+        public readonly CourseBranch Cls;
 
-        public Part06Fixture()
+        public StaffedClass()
         {
             WebRequest.Begin();
-            Cls = new Part01Class();
+            Cls = new CourseBranch();
         }
         public readonly List<string> Cleanup = new List<string>();
         readonly List<int> emps = new List<int>();
@@ -76,7 +76,7 @@ namespace CAP.Tests
         {
             Check(new CAPAdminDAL().InsertUpdateSubject(0, tag + Sfx, C, B, S, "Subject " + tag + Sfx, 'T', 3, 4, tag + Sfx.Substring(0, 3), 5, 0, "", 0,
                 30, 12, 30, 12, 70, 28, 100, 40, 1));
-            int id = Part01Db.Int("select SubjectId from tblSubjects where SubjectCode=@p0", tag + Sfx);
+            int id = TestDb.Int("select SubjectId from tblSubjects where SubjectCode=@p0", tag + Sfx);
             Cleanup.Add("delete from tblSubjects where SubjectId=" + id);
             return id;
         }
@@ -87,7 +87,7 @@ namespace CAP.Tests
             if (desigId == 0)
             {
                 Check(new CAPAdminDAL().InsertUpdateDesignation('I', 0, "Desig6" + Sfx, 'T', 0, '0'));
-                desigId = Part01Db.Int("select DesignationId from tblDesignations where Designation=@p0", "Desig6" + Sfx);
+                desigId = TestDb.Int("select DesignationId from tblDesignations where Designation=@p0", "Desig6" + Sfx);
             }
             int id;
             Check(new CAPEmpDAL().InsertUpdateEmployee(0, type, name + Sfx, "AB", desigId, Cls.DepartmentId, 'M', "12-Jan-1980", "01-Jun-2010",
@@ -109,7 +109,7 @@ namespace CAP.Tests
         static void Try(IEnumerable<string> sqls)
         {
             foreach (string sql in sqls)
-                try { Part01Db.Exec(sql); } catch (System.Data.SqlClient.SqlException) { }
+                try { TestDb.Exec(sql); } catch (System.Data.SqlClient.SqlException) { }
         }
     }
 }

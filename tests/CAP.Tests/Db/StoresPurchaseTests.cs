@@ -3,18 +3,18 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
     /// <summary>A category, subcategory, unit and item of the categorised stores, made through the DAL and removed with what refers to them.</summary>
-    public sealed class Part12Item : IDisposable
+    public sealed class StoresItem : IDisposable
     {
         public readonly string S = Suffix();
         public int Cat, Sub, Unit, Item;
         public readonly int Dept = Int("select min(DepartmentId) from tblDepartments");
 
-        public Part12Item(CAPStoresDAL dal)
+        public StoresItem(CAPStoresDAL dal)
         {
             Assert.Equal("", dal.InsertUpdateDeleteCategory(0, "P12 Cat " + S, "I"));
             Cat = I(Row(dal.getCategories(), "CatName", "P12 Cat " + S)["CatId"]);
@@ -42,14 +42,14 @@ namespace CAP.Tests
         }
     }
 
-    public class Part12PurchaseTests
+    public class StoresPurchaseTests
     {
         [Fact]
         public void SuppliersPurchaseOrdersAndGoodsReceived()
         {
             WebRequest.Begin();
             var dal = new CAPStoresDAL();
-            using (var st = new Part12Item(dal))
+            using (var st = new StoresItem(dal))
             {
                 string sup = "P12 Sup " + st.S, po = "P" + st.S, from = "01-Jun-2037", to = "30-Jun-2037";
                 Assert.Equal("", dal.InsertUpdateSupplier(0, sup, "Town", "Main Road", "Ravi", "9000", "s@p12.in", "p12.in", st.Cat, 0, 0));
@@ -109,7 +109,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPStoresDAL();
-            using (var st = new Part12Item(dal))
+            using (var st = new StoresItem(dal))
             {
                 string today = DateTime.Today.ToString("dd-MMM-yyyy");
                 var lines = Tbl("IndentId:i,ItemId:i,Quantity:i,IssuedQuantity:i,Remarks", 0, st.Item, 5, 0, "P12 lab");
@@ -167,7 +167,7 @@ namespace CAP.Tests
         }
     }
 
-    public class Part12AccountJobsTests
+    public class BankBookAndRefundTests
     {
         static int Head(CAPStoresDAL dal, string name)
         {
@@ -291,7 +291,7 @@ namespace CAP.Tests
             WebRequest.Begin();
             var dal = new CAPStoresDAL();
             string s = Suffix(), grp = "P12 G" + s, rev = "P12 Rev " + s;
-            using (var cls = new Part01Class())
+            using (var cls = new CourseBranch())
             try
             {
                 int sem = cls.Sem1, course = cls.CourseId;
@@ -319,8 +319,8 @@ namespace CAP.Tests
         }
     }
 
-    [Collection("Part11")]
-    public class Part12HostelJobsTests
+    [Collection("StoresAndHostel")]
+    public class HostelAllotmentAndMessTests
     {
         internal static int Free(string table, string col) => Int("select min(v.n) from (select 100 n union all select " + col + " + 1 from " + table + " where " + col +
             " between 100 and 254) v where not exists (select 1 from " + table + " x where x." + col + " = v.n)");
@@ -330,7 +330,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPStoresDAL();
-            var cls = new Part01Class();
+            var cls = new CourseBranch();
             string hostel = "P12 H" + cls.Sfx, roll = "P12L" + cls.Sfx;
             int hid = 0;
             try
@@ -443,7 +443,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPStoresDAL();
-            using (var office = new Part09Office())
+            using (var office = new StaffAndBooks())
             {
                 string hostel = "P12 SH" + office.Sfx;
                 int emp = office.Employee("P12 Warden"), hid = 0, route = Free("tblRoutes", "RouteId");
@@ -477,14 +477,14 @@ namespace CAP.Tests
         }
     }
 
-    public class Part12LabJobsTests
+    public class LabEquipmentConsumablesTests
     {
         [Fact]
         public void LabEquipmentAndItsConsumables()
         {
             WebRequest.Begin();
             var dal = new CAPStoresDAL();
-            int dept = Int("select min(DepartmentId) from tblDepartments"), eq = Part12HostelJobsTests.Free("tblLabEquipment", "EquipmentId"), lab = 0;
+            int dept = Int("select min(DepartmentId) from tblDepartments"), eq = HostelAllotmentAndMessTests.Free("tblLabEquipment", "EquipmentId"), lab = 0;
             string s = Suffix(), cons = "P12 Cons " + s;
             try
             {

@@ -3,15 +3,15 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
-    [Collection("Part01")]
-    public class Part01StudentTests
+    [Collection("SharedCourse")]
+    public class StudentAdmissionTests
     {
-        readonly Part01Class c;
-        public Part01StudentTests(Part01Class c) { this.c = c; }
+        readonly CourseBranch c;
+        public StudentAdmissionTests(CourseBranch c) { this.c = c; }
 
         [Fact]
         public void AdmissionIsCompletedGivenARollNumberAndFound()
@@ -110,7 +110,7 @@ namespace CAP.Tests
         {
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
-            var p = new Part01Class();
+            var p = new CourseBranch();
             try
             {
                 int s1 = p.Admit("P1" + p.Sfx, "One"), s2 = p.Admit("P2" + p.Sfx, "Two"), s3 = p.Admit("P3" + p.Sfx, "Three");

@@ -7,10 +7,10 @@ using Xunit;
 namespace CAP.Tests
 {
     /// <summary>Events, disciplinary actions, complaints and suggestions, and the fee card, collection and dues reports.</summary>
-    public class Part05StudentAffairsTests : IClassFixture<Part05Class>
+    public class StudentAffairsTests : IClassFixture<ClassWithTeachers>
     {
-        readonly Part05Class c;
-        public Part05StudentAffairsTests(Part05Class c) { this.c = c; WebRequest.Begin(); }
+        readonly ClassWithTeachers c;
+        public StudentAffairsTests(ClassWithTeachers c) { this.c = c; WebRequest.Begin(); }
 
         [Fact]
         public void EventsOfADayAreKept()
@@ -21,14 +21,14 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertEvent(day, "02:00 PM", "Prizes " + c.Sfx, 0));
             Assert.Equal("Duplicate data not allowed..", dal.InsertEvent(day, "04:00 PM", name, 0));
             Assert.StartsWith("Invalid event date", dal.InsertEvent("31-Feb-2031", "04:00 PM", name, 0));
-            DataRow r = Part01Db.Row(dal.GetEvents(day), "EventName", name);
+            DataRow r = TestDb.Row(dal.GetEvents(day), "EventName", name);
             Assert.Equal(day, r["EventDate"]);
             int serial = Convert.ToInt32(r["SerialNo"]);
             Assert.Equal("", dal.InsertEvent(day, "11:00 AM", name, serial));
-            Assert.Equal("11:00 AM", Part01Db.Row(dal.GetEvents(day), "SerialNo", serial)["EventTime"]);
+            Assert.Equal("11:00 AM", TestDb.Row(dal.GetEvents(day), "SerialNo", serial)["EventTime"]);
             foreach (DataRow e in dal.GetEvents(day).Select("EventName like '%" + c.Sfx + "'"))
                 Assert.Equal("", dal.DeleteEvent(day, Convert.ToInt32(e["SerialNo"])));
-            Assert.False(Part01Db.Has(dal.GetEvents(day), "EventName", name));
+            Assert.False(TestDb.Has(dal.GetEvents(day), "EventName", name));
         }
 
         [Fact]
@@ -52,9 +52,9 @@ namespace CAP.Tests
             Assert.Equal("Late to the lab " + c.Sfx, dal.GetDesciplainaryActions(false, c.Code1).Tables[1].Rows[0]["Complaint"]);
 
             DataTable students = dal.GetDesciplainaryActions('S', c.C.CourseId, c.C.BranchId, c.C.Sem1, "01-Jan-2024", "31-Jan-2024", 0);
-            Assert.Equal(c.Rolls[0], Part01Db.Row(students, "ComplaintId", id)["RollNo"]);
+            Assert.Equal(c.Rolls[0], TestDb.Row(students, "ComplaintId", id)["RollNo"]);
             Assert.Equal(0, dal.GetDesciplainaryActions('S', c.C.CourseId, c.C.BranchId, c.C.Sem1, "01-Feb-2024", "", 0).Rows.Count);
-            Assert.True(Part01Db.Has(dal.GetDesciplainaryActions('E', 0, 0, -1, "", "", c.C.DepartmentId), "EmployeeCode", c.Code1));
+            Assert.True(TestDb.Has(dal.GetDesciplainaryActions('E', 0, 0, -1, "", "", c.C.DepartmentId), "EmployeeCode", c.Code1));
             Assert.Equal("", dal.DeleteDesciplinaryAction(id));
             Assert.Equal("<span>No complaints !</span>", new General().ShowStudentDisciplinaryAction(c.Rolls[0]));
         }
@@ -74,8 +74,8 @@ namespace CAP.Tests
             Assert.Equal(c.Code1, dal.GetEmployeeComplaintsAndSuggestions(c.Teacher1).Tables[1].Rows[0]["Code"]);
             string today = DateTime.Today.ToString("dd-MMM-yyyy");
             DataSet all = dal.GetAllCompalintsAndSuggestions(today, today);
-            Assert.True(Part01Db.Has(all.Tables[0], "Code", c.Rolls[0]) && Part01Db.Has(all.Tables[0], "Code", c.Code1));
-            Assert.False(Part01Db.Has(dal.GetAllCompalintsAndSuggestions("01-Jan-2020", "02-Jan-2020").Tables[0], "Code", c.Rolls[0]));
+            Assert.True(TestDb.Has(all.Tables[0], "Code", c.Rolls[0]) && TestDb.Has(all.Tables[0], "Code", c.Code1));
+            Assert.False(TestDb.Has(dal.GetAllCompalintsAndSuggestions("01-Jan-2020", "02-Jan-2020").Tables[0], "Code", c.Rolls[0]));
             int id = Convert.ToInt32(mine.Tables[0].Rows[0]["TransId"]);
             Assert.Equal("", dal.DeleteComplaintOrSuggestion("Delete From tblComplaints Where TransId In(" + id + ")"));
             Assert.Equal(0, dal.GetStudentComplaintsAndSuggestions(c.Students[0]).Tables[0].Rows.Count);
@@ -83,9 +83,9 @@ namespace CAP.Tests
 
         int Head(string name)
         {
-            Part01Db.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
+            TestDb.Exec("insert into tblRevenueHeads (RevenueId, RevenueName) select ifnull(min(t.RevenueId + 1), 1), @p0 from (select 0 RevenueId union all " +
                 "select RevenueId from tblRevenueHeads) t where not exists (select 1 from tblRevenueHeads u where u.RevenueId = t.RevenueId + 1)", name);
-            return Part01Db.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
+            return TestDb.Int("select RevenueId from tblRevenueHeads where RevenueName=@p0", name);
         }
 
         [Fact]
@@ -121,34 +121,34 @@ namespace CAP.Tests
                 Assert.Contains(">10/10/2023</td>", html);
                 Assert.Contains(">18,000.00</td>", html);   // due: 10,000 tuition and 8,000 bus
                 // a refund of tuition, kept by the refund screen in tblRefundDetails, shows in the card's Refund column
-                int due = Part01Db.Int("select SlNo from tblFeesDues where StudentId=@p0 and RevenueId=@p1", c.Students[1], rev);
+                int due = TestDb.Int("select SlNo from tblFeesDues where StudentId=@p0 and RevenueId=@p1", c.Students[1], rev);
                 Assert.Equal("", new CAPStoresDAL().SaveRefundFee(roll, 1500, "", "Update tblRefunds Set Narration=Narration Where RefId=0", 1, c.Students[1],
-                    Part01Db.Tbl("SerialNo:i,RefundAmount:d,Narration,RefNo:i", due, 1500.0, "Tuition", 0), "CH", "Q" + roll, 0, "11-Oct-2023", "11-Oct-2023", "P5 refund"));
-                Assert.Equal(1500.0, Convert.ToDouble(Part01Db.Row(dal.ShowStudentFeeCard(roll, out err).Tables[2], "RevenueId", rev)["refundamount"]));
+                    TestDb.Tbl("SerialNo:i,RefundAmount:d,Narration,RefNo:i", due, 1500.0, "Tuition", 0), "CH", "Q" + roll, 0, "11-Oct-2023", "11-Oct-2023", "P5 refund"));
+                Assert.Equal(1500.0, Convert.ToDouble(TestDb.Row(dal.ShowStudentFeeCard(roll, out err).Tables[2], "RevenueId", rev)["refundamount"]));
                 Assert.Contains(">1,500.00</td>", new General().ShowStudentFeeCard(roll, true, true, true));
                 dal.ShowStudentFeeCard("NOSUCH" + c.Sfx, out err);
                 Assert.StartsWith("Invalid Roll No", err);
                 Assert.Contains("Invalid Roll No", new General().ShowStudentFeeCard("NOSUCH" + c.Sfx, true, true, true));
 
                 DataSet coll = dal.ShowFeeCollection(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, "10-Oct-2023", "10-Oct-2023");
-                Assert.Equal(30000, Convert.ToDouble(Part01Db.Row(coll.Tables[0], "ReceiptNo", receipt)["Amount"]));
-                Assert.Equal(30000, Convert.ToDouble(Part01Db.Row(coll.Tables[1], "RevenueId", rev)["Amount"]));
+                Assert.Equal(30000, Convert.ToDouble(TestDb.Row(coll.Tables[0], "ReceiptNo", receipt)["Amount"]));
+                Assert.Equal(30000, Convert.ToDouble(TestDb.Row(coll.Tables[1], "RevenueId", rev)["Amount"]));
                 Assert.Equal(0, dal.ShowFeeCollection(c.C.CourseId, c.C.BranchId, c.C.Sem1, rev2, "10-Oct-2023", "10-Oct-2023").Tables[0].Rows.Count);
-                Assert.True(Part01Db.Has(dal.ShowFeeCollection(rev + "," + rev2, "01-Oct-2023", "31-Oct-2023", "CA", c.C.CourseId.ToString()).Tables[0], "ReceiptNo", receipt));
-                Assert.False(Part01Db.Has(dal.ShowFeeCollection(rev.ToString(), "01-Oct-2023", "31-Oct-2023", "DD", "").Tables[0], "ReceiptNo", receipt));
+                Assert.True(TestDb.Has(dal.ShowFeeCollection(rev + "," + rev2, "01-Oct-2023", "31-Oct-2023", "CA", c.C.CourseId.ToString()).Tables[0], "ReceiptNo", receipt));
+                Assert.False(TestDb.Has(dal.ShowFeeCollection(rev.ToString(), "01-Oct-2023", "31-Oct-2023", "DD", "").Tables[0], "ReceiptNo", receipt));
 
                 string first, last;
                 DataSet day = dal.ShowDayReport("10-Oct-2023", "10-Oct-2023", out first, out last, c.C.CourseId);
                 Assert.Equal(receipt, first);
                 Assert.Equal(receipt, last);
-                Assert.Equal(30000, Convert.ToDouble(Part01Db.Row(day.Tables[0], "RevenueId", rev)["Amount"]));
+                Assert.Equal(30000, Convert.ToDouble(TestDb.Row(day.Tables[0], "RevenueId", rev)["Amount"]));
                 Assert.True(dal.ShowDayReport("10-Oct-2023", "10-Oct-2023").Tables[1].Rows.Count > 0);
 
-                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev.ToString(), 0, 0, 0, 0, false, false, false).Tables[0], "RollNo", roll));
-                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 0, c.C.Year1, false).Tables[0], "RollNo", roll));
-                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "").Tables[0], "RollNo", roll));
-                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "", false).Tables[0], "RollNo", roll));
-                Assert.True(Part01Db.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, rev2, c.C.Year1, false, false).Tables[0], "RollNo", roll));
+                Assert.True(TestDb.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev.ToString(), 0, 0, 0, 0, false, false, false).Tables[0], "RollNo", roll));
+                Assert.True(TestDb.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 0, c.C.Year1, false).Tables[0], "RollNo", roll));
+                Assert.True(TestDb.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "").Tables[0], "RollNo", roll));
+                Assert.True(TestDb.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.Sem1, c.C.BranchId, rev2, 'A', c.C.Year1, "", false).Tables[0], "RollNo", roll));
+                Assert.True(TestDb.Has(dal.ShowStudentsDuesList(c.C.CourseId, c.C.BranchId, c.C.Sem1, 0, rev2, c.C.Year1, false, false).Tables[0], "RollNo", roll));
 
                 // the older card: tuition (the later head) overpaid by 5,000 keeps that excess in the year's due, beside bus's 8,000 unpaid
                 fees = fees.Copy();
@@ -158,11 +158,11 @@ namespace CAP.Tests
             }
             finally
             {
-                Part01Db.Exec("delete from tblRefunds where ChequeNo=@p0", "Q" + roll);
-                Part01Db.Exec("delete from tblAccExpenditures where PaidTo=@p0 and ExpenditureId=255", roll);
-                Part01Db.Exec("delete from tblFeesPayments where StudentId=@p0", c.Students[1]);
-                Part01Db.Exec("delete from tblFeesDues where StudentId=@p0", c.Students[1]);
-                Part01Db.Exec("delete from tblRevenueHeads where RevenueId in (@p0, @p1)", rev, rev2);
+                TestDb.Exec("delete from tblRefunds where ChequeNo=@p0", "Q" + roll);
+                TestDb.Exec("delete from tblAccExpenditures where PaidTo=@p0 and ExpenditureId=255", roll);
+                TestDb.Exec("delete from tblFeesPayments where StudentId=@p0", c.Students[1]);
+                TestDb.Exec("delete from tblFeesDues where StudentId=@p0", c.Students[1]);
+                TestDb.Exec("delete from tblRevenueHeads where RevenueId in (@p0, @p1)", rev, rev2);
             }
         }
     }

@@ -6,14 +6,14 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part04StudentReportTests
+    public class StudentReportTests
     {
         static string[] Rolls(DataTable dt, string column = "RollNo") => dt.Rows.Cast<DataRow>().Select(r => r[column].ToString()).ToArray();
 
         [Fact]
         public void Search_ByWord_Paged_AndStudentsOnly()
         {
-            using (var c = new Part04Class(3))
+            using (var c = new TwoYearClass(3))
             {
                 var dal = new CAPAdminDAL();
                 DataTable page = dal.GetSearchResults("T" + c.Tag, 1, out int total);
@@ -28,11 +28,11 @@ namespace CAP.Tests
         [Fact]
         public void AdmissionRegister_ListAndOneStudent_ShownAsProfileAndDetails()
         {
-            using (var c = new Part04Class())
+            using (var c = new TwoYearClass())
             {
                 var dal = new CAPAdminDAL();
-                Part01Db.Exec("update tblStudents set Gender='F', DOB='2006-02-03', Religion='Hindu', AdmissionType='L', Scholarship=1 where StudentId=@p0", c.StudentIds[1]);
-                Part01Db.Exec("insert into tblStudentAcadamicRecord (StudentId, THTNo, TBoard, TYOP, TTotalMarks, TObtained) values (@p0, 'HT77', 'SSC', 2021, 600, 540)", c.StudentIds[1]);
+                TestDb.Exec("update tblStudents set Gender='F', DOB='2006-02-03', Religion='Hindu', AdmissionType='L', Scholarship=1 where StudentId=@p0", c.StudentIds[1]);
+                TestDb.Exec("insert into tblStudentAcadamicRecord (StudentId, THTNo, TBoard, TYOP, TTotalMarks, TObtained) values (@p0, 'HT77', 'SSC', 2021, 600, 540)", c.StudentIds[1]);
                 Assert.Equal(c.RollNos, Rolls(dal.GetAdmissionRegister(c.CourseId, 0, 2024, "All").Tables[0]));
                 Assert.Equal(new[] { c.RollNos[1] }, Rolls(dal.GetAdmissionRegister(c.CourseId, c.BranchId, 2024, "L").Tables[0]));
                 Assert.Empty(dal.GetAdmissionRegister(c.CourseId, 0, 2023, "All").Tables[0].Rows);
@@ -53,23 +53,23 @@ namespace CAP.Tests
                 Assert.Contains("<td class='cellBorder'>Yes&nbsp;</td>", html);
 
                 // a student no longer on the rolls (passed out)
-                Part01Db.Exec("insert into tblRollNumbers_alumini (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) " +
+                TestDb.Exec("insert into tblRollNumbers_alumini (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) " +
                     "select StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId from tblRollNumbers where StudentId=@p0", c.StudentIds[0]);
-                Part01Db.Exec("delete from tblRollNumbers where StudentId=@p0", c.StudentIds[0]);
+                TestDb.Exec("delete from tblRollNumbers where StudentId=@p0", c.StudentIds[0]);
                 dal.ShowStudentProfile(c.RollNos[0], out current);
                 Assert.False(current);
                 Assert.Single(dal.GetAdmissionRegister(c.RollNos[0]).Rows);
-                Part01Db.Exec("delete from tblRollNumbers_alumini where StudentId=@p0", c.StudentIds[0]);
+                TestDb.Exec("delete from tblRollNumbers_alumini where StudentId=@p0", c.StudentIds[0]);
             }
         }
 
         [Fact]
         public void Admissions_ReportGraphStrengthCategoriesFinalYear()
         {
-            using (var c = new Part04Class(3))
+            using (var c = new TwoYearClass(3))
             {
                 var dal = new CAPAdminDAL();
-                Part01Db.Exec("update tblStudents set Caste='SC' where StudentId=@p0", c.StudentIds[2]);
+                TestDb.Exec("update tblStudents set Caste='SC' where StudentId=@p0", c.StudentIds[2]);
                 Assert.Equal(c.RollNos, Rolls(dal.AdmissionsReport(c.CourseId, 0, "31-Dec-2024", 0, "-", 2024, '-', 0, '-')));
                 Assert.Equal(new[] { c.RollNos[1] }, Rolls(dal.AdmissionsReport(c.CourseId, c.BranchId, "", 0, "", 2024, 'F', 0, '-')));
                 Assert.Equal(new[] { c.RollNos[2] }, Rolls(dal.AdmissionsReport(c.CourseId, 0, "", 0, "SC", 0, '-', 0, 'R')));
@@ -86,7 +86,7 @@ namespace CAP.Tests
                 Assert.Equal(2, dal.GetCollegeStrength(true).Tables[0].Rows.Cast<DataRow>().Count(r => r["Branch"].ToString() == "B" + c.Tag));
 
                 // final year: the course's last year of study
-                Part01Db.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem3);
+                TestDb.Exec("update tblRollNumbers set SemesterId=@p1 where StudentId=@p0", c.StudentIds[0], c.Sem3);
                 DataTable final = dal.GetFinalYearStudentsList(c.CourseId, out string year);
                 Assert.Equal(new[] { c.RollNos[0] }, Rolls(final));
                 Assert.Matches(@"^(\d{4}-\d{4})?$", year);
@@ -96,14 +96,14 @@ namespace CAP.Tests
         [Fact]
         public void CurrentSchedule_ShowsTheClassInItsRoomNow()
         {
-            using (var c = new Part04Class(1))
+            using (var c = new TwoYearClass(1))
             {
                 // the class's timetable from 2024 puts Maths in room R-tag in period 1 of this week day; period 1 runs all day
-                Part01Db.Exec("insert into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF, RoomNo) values (@p0, @p1, @p2, 1, '2024-06-01', @p3)",
+                TestDb.Exec("insert into tblTimeTable (CourseId, BranchId, SemesterId, SectionId, WEF, RoomNo) values (@p0, @p1, @p2, 1, '2024-06-01', @p3)",
                     c.CourseId, c.BranchId, c.Sem1, "R" + c.Tag.Substring(0, 4));
-                int sel = Part01Db.Int("select SelectionId from tblTimeTable where BranchId=@p0", c.BranchId);
-                Part01Db.Exec("insert into tblTimeTableDetails (SelectionId, DayId, Period, SubjectId, BatchId) values (@p0, weekday(curdate()) + 1, 1, @p1, 0)", sel, c.Sub1);
-                Part01Db.Exec("insert into tblPeriods (YearId, BranchId, PeriodNo, StartTime, EndTime) values (@p0, @p1, 1, '00:00:00', '23:59:59')", c.Year1, c.BranchId);
+                int sel = TestDb.Int("select SelectionId from tblTimeTable where BranchId=@p0", c.BranchId);
+                TestDb.Exec("insert into tblTimeTableDetails (SelectionId, DayId, Period, SubjectId, BatchId) values (@p0, weekday(curdate()) + 1, 1, @p1, 0)", sel, c.Sub1);
+                TestDb.Exec("insert into tblPeriods (YearId, BranchId, PeriodNo, StartTime, EndTime) values (@p0, @p1, 1, '00:00:00', '23:59:59')", c.Year1, c.BranchId);
                 try
                 {
                     DataTable now = new CAPAdminDAL().GetCurrentSchedule(out string err);
@@ -113,8 +113,8 @@ namespace CAP.Tests
                 }
                 finally
                 {
-                    Part01Db.Exec("delete from tblPeriods where BranchId=@p0", c.BranchId);
-                    Part01Db.Exec("delete from tblTimeTable where BranchId=@p0", c.BranchId);
+                    TestDb.Exec("delete from tblPeriods where BranchId=@p0", c.BranchId);
+                    TestDb.Exec("delete from tblTimeTable where BranchId=@p0", c.BranchId);
                 }
             }
         }

@@ -7,9 +7,9 @@ namespace CAP.Tests
 {
     /// <summary>A class of three students (a course, its branch, the first semester, section 1; two lab batches), two faculty,
     /// two theory subjects and a lab (taught by Faculty1, Faculty2, Faculty1), with unique names; removed at the end.</summary>
-    public class Part03Class : IDisposable
+    public class TaughtClass : IDisposable
     {
-        public readonly string Tag = Part01Db.Suffix();
+        public readonly string Tag = TestDb.Suffix();
         public int CourseId, BranchId, SemesterId, Faculty1, Faculty2, Maths, Physics, Lab;
         public readonly int[] StudentIds = new int[3];
         public readonly string[] RollNos = new string[3];
@@ -17,7 +17,7 @@ namespace CAP.Tests
 
         static readonly object Making = new object();
 
-        public Part03Class()
+        public TaughtClass()
         {
             lock (Making) Make();
         }
@@ -28,17 +28,17 @@ namespace CAP.Tests
             var dal = new CAPAdminDAL();
             // course ids are taken lowest-free: another part's tests may take the same one at the same time
             for (int i = 0; i < 5 && dal.InsertCourses("P3C" + Tag) != ""; i++) System.Threading.Thread.Sleep(200);
-            CourseId = Part01Db.Int("SELECT CourseId FROM tblCourses WHERE CourseName = @p0", "P3C" + Tag);
+            CourseId = TestDb.Int("SELECT CourseId FROM tblCourses WHERE CourseName = @p0", "P3C" + Tag);
             Check(dal.InsertUpdateBranch(0, "P3 Branch " + Tag, "P3B", CourseId, 0));
-            BranchId = Part01Db.Int("SELECT BranchId FROM tblBranches WHERE CourseId = @p0", CourseId);
-            SemesterId = Part01Db.Int("SELECT SemesterId FROM tblSemesters WHERE CourseId = @p0 AND SemesterNo = 1", CourseId);
+            BranchId = TestDb.Int("SELECT BranchId FROM tblBranches WHERE CourseId = @p0", CourseId);
+            SemesterId = TestDb.Int("SELECT SemesterId FROM tblSemesters WHERE CourseId = @p0 AND SemesterNo = 1", CourseId);
             for (int i = 0; i < 3; i++)
             {
                 RollNos[i] = "P3" + Tag + "0" + (i + 1);
-                Part01Db.Exec("INSERT INTO tblStudents (FullName, StudentName, CourseId, BranchId, SemesterId, SectionId) VALUES (@p0, @p0, @p1, @p2, @p3, 1)",
+                TestDb.Exec("INSERT INTO tblStudents (FullName, StudentName, CourseId, BranchId, SemesterId, SectionId) VALUES (@p0, @p0, @p1, @p2, @p3, 1)",
                     "P3 Student " + RollNos[i], CourseId, BranchId, SemesterId);
-                StudentIds[i] = Part01Db.Int("SELECT MAX(StudentId) FROM tblStudents WHERE FullName = @p0", "P3 Student " + RollNos[i]);
-                Part01Db.Exec("INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, CId) VALUES (@p0, @p1, @p2, @p3, @p4, 1, @p5)",
+                StudentIds[i] = TestDb.Int("SELECT MAX(StudentId) FROM tblStudents WHERE FullName = @p0", "P3 Student " + RollNos[i]);
+                TestDb.Exec("INSERT INTO tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, CId) VALUES (@p0, @p1, @p2, @p3, @p4, 1, @p5)",
                     StudentIds[i], RollNos[i], "P3 Student " + RollNos[i], BranchId, SemesterId, CourseId);
             }
             Faculty1 = Employee("P3 Faculty One " + Tag);
@@ -55,7 +55,7 @@ namespace CAP.Tests
         {
             Check(new CAPAdminDAL().InsertUpdateSubject(0, code, CourseId, BranchId, SemesterId, name, type, 3, 4, shortForm, 5, labId, "R1", 0,
                 30, 12, 30, 12, 70, 28, 100, 40, 1));
-            return Part01Db.Int("SELECT SubjectId FROM tblSubjects WHERE SubjectCode = @p0", code);
+            return TestDb.Int("SELECT SubjectId FROM tblSubjects WHERE SubjectCode = @p0", code);
         }
 
         static void Check(string error) { if (error != "") throw new InvalidOperationException(error); }
@@ -63,21 +63,21 @@ namespace CAP.Tests
         /// <summary>A working employee of the seed's department; returns his id.</summary>
         public static int Employee(string name, char type = 'T')
         {
-            Part01Db.Exec("INSERT INTO tblEmployees (EmployeeCode, EmployeeName, EmployeeType, DepartmentId) SELECT @p0, @p1, @p2, DepartmentId FROM tblDepartments WHERE DepartmentCode = 'ADMIN'",
-                "P3" + Part01Db.Suffix(), name, type.ToString());
-            return Convert.ToInt32(Part01Db.Scalar("SELECT MAX(EmployeeId) FROM tblEmployees WHERE EmployeeName = @p0", name));
+            TestDb.Exec("INSERT INTO tblEmployees (EmployeeCode, EmployeeName, EmployeeType, DepartmentId) SELECT @p0, @p1, @p2, DepartmentId FROM tblDepartments WHERE DepartmentCode = 'ADMIN'",
+                "P3" + TestDb.Suffix(), name, type.ToString());
+            return Convert.ToInt32(TestDb.Scalar("SELECT MAX(EmployeeId) FROM tblEmployees WHERE EmployeeName = @p0", name));
         }
 
         /// <summary>The class's attendance table base name.</summary>
-        public string AttendanceTable => Part01Db.Scalar("SELECT TableName FROM tblClassTables WHERE BranchId = @p0 AND SemesterId = @p1 AND SectionId = 1", BranchId, SemesterId)?.ToString();
+        public string AttendanceTable => TestDb.Scalar("SELECT TableName FROM tblClassTables WHERE BranchId = @p0 AND SemesterId = @p1 AND SectionId = 1", BranchId, SemesterId)?.ToString();
 
         public void Dispose()
         {
             try
             {
-                foreach (DataRow t in Part01Db.Table("SELECT TableName FROM tblClassTables WHERE BranchId = @p0", BranchId).Rows)
+                foreach (DataRow t in TestDb.Table("SELECT TableName FROM tblClassTables WHERE BranchId = @p0", BranchId).Rows)
                     foreach (string x in new[] { "_AttendancePeriods", "_Attendance", "_AttendanceHeld", "_AttendanceAttend", "_Marks", "_FinalMarks" })
-                        Part01Db.Exec("DROP TABLE IF EXISTS " + t[0] + x);
+                        TestDb.Exec("DROP TABLE IF EXISTS " + t[0] + x);
             }
             catch (SqlException) { }
             string subjects = "(SELECT SubjectId FROM tblSubjects WHERE BranchId = " + BranchId + ")";
@@ -91,7 +91,7 @@ namespace CAP.Tests
                 "DELETE FROM tblBranches WHERE BranchId = @p0", "DELETE FROM tblCourses WHERE CourseId = @p1",
                 "DELETE FROM tblEmployees WHERE EmployeeName LIKE CONCAT('P3 %', @p2, '%')" })
             {
-                try { Part01Db.Exec(sql, BranchId, CourseId, Tag); } catch (SqlException) { }
+                try { TestDb.Exec(sql, BranchId, CourseId, Tag); } catch (SqlException) { }
             }
         }
     }

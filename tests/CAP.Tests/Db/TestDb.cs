@@ -13,7 +13,7 @@ using NsCAPDAL;
 namespace CAP.Tests
 {
     /// <summary>Plain SQL through the stand-in: ids of rows made by name, rows of other parts' tables a test needs, clean-up.</summary>
-    public static class Part01Db
+    public static class TestDb
     {
         static readonly Random Rnd = new Random();
 
@@ -107,17 +107,17 @@ namespace CAP.Tests
         }
     }
 
-    [Xunit.CollectionDefinition("Part01")]
-    public class Part01Collection : Xunit.ICollectionFixture<Part01Class> { }
+    [Xunit.CollectionDefinition("SharedCourse")]
+    public class SharedCourseCollection : Xunit.ICollectionFixture<CourseBranch> { }
 
     /// <summary>A course (with its years and semesters), a department and a branch of the course, with unique names.</summary>
-    public class Part01Class : IDisposable
+    public class CourseBranch : IDisposable
     {
-        public readonly string Sfx = Part01Db.Suffix();
+        public readonly string Sfx = TestDb.Suffix();
         public int CourseId, DepartmentId, BranchId, Sem1, Sem2, Year1;
         public string BranchCode;
 
-        public Part01Class()
+        public CourseBranch()
         {
             try { Make(out CourseId, out DepartmentId, out BranchId, out Sem1, out Sem2, out Year1, out BranchCode); }
             catch { Dispose(); throw; }
@@ -129,15 +129,15 @@ namespace CAP.Tests
             WebRequest.Begin();
             var dal = new CAPAdminDAL();
             Check(dal.InsertCourses("C" + Sfx));
-            CourseId = Part01Db.Int("select CourseId from tblCourses where CourseName=@p0", "C" + Sfx);
+            CourseId = TestDb.Int("select CourseId from tblCourses where CourseName=@p0", "C" + Sfx);
             Check(dal.InsertUpdateDepartment('I', 0, "D" + Sfx, "Department " + Sfx, 0, 0));
-            DepartmentId = Part01Db.Int("select DepartmentId from tblDepartments where DepartmentCode=@p0", "D" + Sfx);
+            DepartmentId = TestDb.Int("select DepartmentId from tblDepartments where DepartmentCode=@p0", "D" + Sfx);
             BranchCode = "B" + Sfx.Substring(0, 2);
             Check(dal.InsertUpdateBranch(0, "Branch " + Sfx, BranchCode + Sfx.Substring(2), CourseId, DepartmentId));
-            BranchId = Part01Db.Int("select BranchId from tblBranches where BranchName=@p0", "Branch " + Sfx);
-            Sem1 = Part01Db.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=1", CourseId);
-            Sem2 = Part01Db.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=2", CourseId);
-            Year1 = Part01Db.Int("select YearId from tblSemesters where SemesterId=@p0", Sem1);
+            BranchId = TestDb.Int("select BranchId from tblBranches where BranchName=@p0", "Branch " + Sfx);
+            Sem1 = TestDb.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=1", CourseId);
+            Sem2 = TestDb.Int("select SemesterId from tblSemesters where CourseId=@p0 and SemesterNo=2", CourseId);
+            Year1 = TestDb.Int("select YearId from tblSemesters where SemesterId=@p0", Sem1);
         }
 
         static void Check(string err)
@@ -164,10 +164,10 @@ namespace CAP.Tests
 
         public void Dispose()
         {
-            if (CourseId == 0) CourseId = Part01Db.Int("select CourseId from tblCourses where CourseName=@p0", "C" + Sfx);
-            if (DepartmentId == 0) DepartmentId = Part01Db.Int("select DepartmentId from tblDepartments where DepartmentCode=@p0", "D" + Sfx);
-            Part01Db.DropCourse(CourseId);
-            Part01Db.Exec("delete from tblDepartments where DepartmentId=@p0", DepartmentId);
+            if (CourseId == 0) CourseId = TestDb.Int("select CourseId from tblCourses where CourseName=@p0", "C" + Sfx);
+            if (DepartmentId == 0) DepartmentId = TestDb.Int("select DepartmentId from tblDepartments where DepartmentCode=@p0", "D" + Sfx);
+            TestDb.DropCourse(CourseId);
+            TestDb.Exec("delete from tblDepartments where DepartmentId=@p0", DepartmentId);
         }
     }
 }

@@ -6,10 +6,10 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    public class Part03TimeTableTests : IClassFixture<Part03Class>
+    public class TimeTableTests : IClassFixture<TaughtClass>
     {
-        readonly Part03Class c;
-        public Part03TimeTableTests(Part03Class c) { this.c = c; WebRequest.Begin(); }
+        readonly TaughtClass c;
+        public TimeTableTests(TaughtClass c) { this.c = c; WebRequest.Begin(); }
 
         /// <summary>Slots as the timetable screen hands them over (SelectionId, DayId, Period, SubjectId, BatchId).</summary>
         static DataTable Slots(params int[][] rows)
@@ -39,8 +39,8 @@ namespace CAP.Tests
             Assert.Contains("LB" + c.Tag + "\\LB" + c.Tag, html);
             Assert.Contains("P3 Faculty Two " + c.Tag, html);
             // the branch's period timings head the periods, a gap between two is a break
-            int year = Part01Db.Int("SELECT YearId FROM tblSemesters WHERE SemesterId = @p0", c.SemesterId);
-            Assert.Equal("", dal.InsertPeriods(c.CourseId, year.ToString(), Part01Db.Tbl("PeriodId:i,YearId:i,BranchId:i,PeriodNo:i,StartTime,EndTime",
+            int year = TestDb.Int("SELECT YearId FROM tblSemesters WHERE SemesterId = @p0", c.SemesterId);
+            Assert.Equal("", dal.InsertPeriods(c.CourseId, year.ToString(), TestDb.Tbl("PeriodId:i,YearId:i,BranchId:i,PeriodNo:i,StartTime,EndTime",
                 0, year, c.BranchId, 1, "09:00 AM", "09:50 AM", 0, year, c.BranchId, 2, "10:00 AM", "10:50 AM", 0, year, c.BranchId, 3, "13:30", "14:20"), 3, c.BranchId));
             html = new General().ShowTimeTable(dal.GetTimeTableDetails(c.CourseId, c.BranchId, c.SemesterId, 2, out wef, out room), "", "", "", 2, wef);
             Assert.Contains("Period 1<br/>09:00 AM<br/>09:50 AM</td><td style='width:8%' class='cellBorder'>09:50 AM<br/>10:00 AM</td>", html);
@@ -75,7 +75,7 @@ namespace CAP.Tests
             Assert.Equal("", dal.InsertTimeTable(selection, c.CourseId, c.BranchId, c.SemesterId, 1, Slots(new[] { 3, 1, c.Maths, 0 }, new[] { 3, 2, c.Lab, 1 })));
             Assert.Equal(0, dal.GetTimeTable(c.CourseId, c.SemesterId, c.BranchId, 1, 4, "").Tables[0].Rows.Count);
             Assert.Equal("", dal.UpdateTimeTable(selection, c.MathsShort + ",LB" + c.Tag));
-            Assert.Equal(c.MathsShort + ",LB" + c.Tag, Part01Db.Scalar("SELECT SubjectCodes FROM tblTimeTable WHERE SelectionId = @p0", selection));
+            Assert.Equal(c.MathsShort + ",LB" + c.Tag, TestDb.Scalar("SELECT SubjectCodes FROM tblTimeTable WHERE SelectionId = @p0", selection));
 
             DataSet mine = dal.GetTimeTable(c.RollNos[0]);
             Assert.Equal(2, mine.Tables[2].Rows.Count);

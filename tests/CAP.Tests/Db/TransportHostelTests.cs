@@ -3,16 +3,16 @@ using System.Data;
 using System.Linq;
 using NsCAPDAL;
 using Xunit;
-using static CAP.Tests.Part01Db;
+using static CAP.Tests.TestDb;
 
 namespace CAP.Tests
 {
     /// <summary>Transport (vehicles, routes and halts, students' subscriptions and dues, running costs) and the hostel (rooms, registration, stores, bills).</summary>
-    [Collection("Part11")]
-    public class Part11TransportHostelTests
+    [Collection("StoresAndHostel")]
+    public class TransportHostelTests
     {
         readonly string S = Suffix();
-        public Part11TransportHostelTests() { WebRequest.Begin(); }
+        public TransportHostelTests() { WebRequest.Begin(); }
 
         int Vehicle(CAPStoresDAL dal, int capacity)
         {
@@ -39,7 +39,7 @@ namespace CAP.Tests
         {
             var dal = new CAPStoresDAL();
             int v = 0;
-            using (var c = new Part01Class())
+            using (var c = new CourseBranch())
             {
                 try
                 {
@@ -178,7 +178,7 @@ namespace CAP.Tests
             var dal = new CAPStoresDAL();
             int hostel = 254;
             string room = "H" + S.Substring(0, 3);
-            using (var c = new Part01Class())
+            using (var c = new CourseBranch())
             {
                 try
                 {

@@ -9,9 +9,9 @@ namespace CAP.Tests
     /// <summary>A course of two years (semesters 1, 2 in the first, 3 in the second), a branch, two subjects of the first semester
     /// (a theory and a lab), and the students asked for on the rolls of its first semester, section A (roll numbers T + tag + n).
     /// The ids are the smallest free ones: the DAL sends course, branch, year and semester ids as TinyInt.</summary>
-    public class Part04Class : IDisposable
+    public class TwoYearClass : IDisposable
     {
-        public readonly string Tag = Part01Db.Suffix();
+        public readonly string Tag = TestDb.Suffix();
         public readonly int CourseId, BranchId, Sem1, Sem2, Sem3, Year1, Year2, Sub1, Sub2;
         public readonly int[] StudentIds;
         public readonly string[] RollNos;
@@ -22,17 +22,17 @@ namespace CAP.Tests
         {
             for (int i = 0; ; i++)
             {
-                int id = Part01Db.Int("select min(x) from (select 1 x union select " + idColumn + " + 1 from " + table + ") f where x not in (select " + idColumn + " from " + table + ")");
+                int id = TestDb.Int("select min(x) from (select 1 x union select " + idColumn + " + 1 from " + table + ") f where x not in (select " + idColumn + " from " + table + ")");
                 try
                 {
-                    Part01Db.Exec(sql, new object[] { id }.Concat(args).ToArray());
+                    TestDb.Exec(sql, new object[] { id }.Concat(args).ToArray());
                     return id;
                 }
                 catch (SqlException) when (i < 5) { }
             }
         }
 
-        public Part04Class(int students = 2)
+        public TwoYearClass(int students = 2)
         {
             WebRequest.Begin();
             CourseId = Insert("tblCourses", "CourseId", "insert into tblCourses (CourseId, CourseName, Duration) values (@p0, @p1, 2)", Course);
@@ -45,9 +45,9 @@ namespace CAP.Tests
             BranchId = Insert("tblBranches", "BranchId", "insert into tblBranches (BranchId, CourseId, BranchName, ShortName) values (@p0, @p1, @p2, @p3)",
                 CourseId, "Branch " + Tag, "B" + Tag);
             // class tables left by an earlier class under these ids (the ids are reused) would count in this one's reports
-            foreach (DataRow t in Part01Db.Table("select TABLE_NAME from information_schema.TABLES where TABLE_SCHEMA = database() and TABLE_NAME regexp @p0",
+            foreach (DataRow t in TestDb.Table("select TABLE_NAME from information_schema.TABLES where TABLE_SCHEMA = database() and TABLE_NAME regexp @p0",
                 "^tblclass[0-9]+_" + BranchId + "_(" + Sem1 + "|" + Sem2 + "|" + Sem3 + ")_").Rows)
-                Part01Db.Exec("drop table " + t[0]);
+                TestDb.Exec("drop table " + t[0]);
             Sub1 = Subject("M" + Tag.Substring(0, 3), "Maths", 'T');
             Sub2 = Subject("L" + Tag.Substring(0, 3), "Physics Lab", 'L');
             StudentIds = new int[students];
@@ -61,17 +61,17 @@ namespace CAP.Tests
 
         public int Subject(string shortForm, string name, char type, int semesterId = 0)
         {
-            Part01Db.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, SubjectType, ShortForm, Credits, TotalMaxMarks) " +
+            TestDb.Exec("insert into tblSubjects (SubjectCode, CourseId, BranchId, SemesterId, SubjectName, SubjectType, ShortForm, Credits, TotalMaxMarks) " +
                 "values (@p0, @p1, @p2, @p3, @p4, @p5, @p0, 4, 100)", shortForm, CourseId, BranchId, semesterId == 0 ? Sem1 : semesterId, name, type.ToString());
-            return Part01Db.Int("select SubjectId from tblSubjects where BranchId=@p0 and SubjectCode=@p1", BranchId, shortForm);
+            return TestDb.Int("select SubjectId from tblSubjects where BranchId=@p0 and SubjectCode=@p1", BranchId, shortForm);
         }
 
         public int Student(string rollNo, string name, char gender, int semesterId = 0)
         {
-            Part01Db.Exec("insert into tblStudents (FullName, CourseId, BranchId, SemesterId, SectionId, Gender, DOA, Caste, SeatType, MobileNo, FatherName, JoinedBatch) " +
+            TestDb.Exec("insert into tblStudents (FullName, CourseId, BranchId, SemesterId, SectionId, Gender, DOA, Caste, SeatType, MobileNo, FatherName, JoinedBatch) " +
                 "values (@p0, @p1, @p2, @p3, 1, @p4, '2024-08-01', 'BC', NULL, '9000000001', 'Father', 2024)", name, CourseId, BranchId, semesterId == 0 ? Sem1 : semesterId, gender.ToString());
-            int id = Part01Db.Int("select max(StudentId) from tblStudents where FullName=@p0", name);
-            Part01Db.Exec("insert into tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) values (@p0, @p1, @p2, @p3, @p4, 1, 2024, @p5)",
+            int id = TestDb.Int("select max(StudentId) from tblStudents where FullName=@p0", name);
+            TestDb.Exec("insert into tblRollNumbers (StudentId, RollNo, StudentName, BranchId, SemesterId, SectionId, Batch, CId) values (@p0, @p1, @p2, @p3, @p4, 1, 2024, @p5)",
                 id, rollNo, name, BranchId, semesterId == 0 ? Sem1 : semesterId, CourseId);
             return id;
         }
@@ -83,9 +83,9 @@ namespace CAP.Tests
 
         public void Dispose()
         {
-            foreach (DataRow t in Part01Db.Table("select t.TABLE_NAME from information_schema.TABLES t join tblClassTables c on t.TABLE_NAME like concat(lower(c.TableName), '\\_%')" +
+            foreach (DataRow t in TestDb.Table("select t.TABLE_NAME from information_schema.TABLES t join tblClassTables c on t.TABLE_NAME like concat(lower(c.TableName), '\\_%')" +
                 " where t.TABLE_SCHEMA = database() and c.CourseId=@p0", CourseId).Rows)
-                Part01Db.Exec("drop table " + t[0]);
+                TestDb.Exec("drop table " + t[0]);
             foreach (string sql in new[] {
                 "delete from tblLateralAttendanceHeld where RollNo like concat('T', @p1, '%')",
                 "delete from tblCumulativeAttendance where BranchId=@p2",
@@ -102,7 +102,7 @@ namespace CAP.Tests
                 "delete from tblSemesters where CourseId=@p0",
                 "delete from tblYears where CourseId=@p0",
                 "delete from tblCourses where CourseId=@p0" })
-                Part01Db.Exec(sql, CourseId, Tag, BranchId);
+                TestDb.Exec(sql, CourseId, Tag, BranchId);
         }
     }
 }
