@@ -54,7 +54,8 @@ namespace CAP.Tests
             // defaulters: both owe the course fee past its due date (one in part)
             DataSet def = dal.GetFeeDefaultersNew(f.C, f.B, f.S, 0, 'A', ft);
             Assert.Equal(new[] { 10000.0, 40000.0 }, new[] { roll, roll2 }.Select(r => Dbl(TestDb.Row(def.Tables[0], "RollNo", r)["Balance"])).ToArray());
-            Assert.Equal(2, Int(def.Tables[1].Rows[0]["NoOfStudents"]));
+            // the count is of the students listed (a student the class's other test made may owe it too)
+            Assert.Equal(def.Tables[0].Select().Select(r => r["RollNo"]).Distinct().Count(), Int(def.Tables[1].Rows[0]["NoOfStudents"]));
 
             // the receipt found by number and printed; the due line shows what is still owed
             double due;
