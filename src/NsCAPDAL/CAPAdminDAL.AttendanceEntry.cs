@@ -339,8 +339,6 @@ namespace NsCAPDAL
                     {
                         try
                         {
-                            tranCAP = null;
-
                             ConCAP.Open();
 
                             tranCAP = ConCAP.BeginTransaction();

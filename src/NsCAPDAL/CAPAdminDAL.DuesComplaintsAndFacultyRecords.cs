@@ -370,7 +370,6 @@ namespace NsCAPDAL
         public string InsertFacultySpecialAssignments(int EmployeeId, string AssignmentDate, DataTable dtAssignments)
         {
             ErrorMessage = "";
-            tranCAP = null;
             using (ConCAP = new SqlConnection(this.ConStrng))
             {
                 try

@@ -391,8 +391,8 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    // Rollback runs only when this call's connection began the transaction.
-                    if (tranCAP != null && tranCAP.Connection == ConCAP)
+                    // Rollback runs only when a transaction is still open.
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }
@@ -483,7 +483,7 @@ namespace NsCAPDAL
                 }
                 catch (Exception ex)
                 {
-                    if (tranCAP != null && tranCAP.Connection == ConCAP)
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

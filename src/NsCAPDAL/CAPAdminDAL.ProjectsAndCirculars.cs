@@ -43,7 +43,6 @@ namespace NsCAPDAL
         {
             ErrorMessage = string.Empty;
             CmdCAP = new SqlCommand();
-            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -117,7 +116,6 @@ namespace NsCAPDAL
             ErrorMessage = string.Empty;
             ReturnId = 0;
             CmdCAP = new SqlCommand();
-            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -691,7 +689,6 @@ namespace NsCAPDAL
             DataTable dtStudents, string RefNo)
         {
             ErrorMessage = "";
-            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try

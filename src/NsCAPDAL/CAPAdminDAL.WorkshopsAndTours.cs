@@ -28,10 +28,8 @@ namespace NsCAPDAL
             // its committee, staff and student rows together.
             using (ConCAP = new SqlConnection(ConStrng))
             {
-                bool committed = false;
                 try
                 {
-                    tranCAP = null;
                     ConCAP.Open();
                     tranCAP = ConCAP.BeginTransaction();
                     CmdCAP.Connection = ConCAP;
@@ -103,7 +101,6 @@ namespace NsCAPDAL
                         }
                     }
                     tranCAP.Commit();
-                    committed = true;
                     // The file is saved only after the commit, so a file failure cannot undo the
                     // database rows; its message is returned in ErrorMessage and replaces the
                     // empty value.
@@ -118,9 +115,9 @@ namespace NsCAPDAL
                 catch (Exception ex)
                 {
                     ErrorMessage = ex.Message;
-                    // Rollback is attempted whenever a transaction was started in this call and
-                    // not yet committed; a failure before BeginTransaction leaves nothing to undo.
-                    if (tranCAP != null && !committed)
+                    // Rollback is attempted whenever a transaction is still open; a failure before
+                    // BeginTransaction, or after the commit, leaves nothing to undo.
+                    if (tranCAP != null && tranCAP.Connection != null)
                     {
                         tranCAP.Rollback();
                     }

@@ -154,7 +154,6 @@ namespace NsCAPDAL
         {
             ErrorMessage = string.Empty;
             int EmployeeId;
-            tranEmp = null;
             using (ConEmp = new SqlConnection(ConStrng))
             {
                 try

@@ -35,8 +35,6 @@ namespace NsCAPDAL
                 try
                 {
 
-                    tranEmp = null;
-
                     ConEmp.Open();
 
                     // The header insert and the detail bulk copy share one transaction, so an
@@ -149,8 +147,6 @@ namespace NsCAPDAL
             {
                 try
                 {
-                    tranEmp = null;
-
                     ConEmp.Open();
 
                     tranEmp = ConEmp.BeginTransaction();

@@ -22,7 +22,6 @@ namespace NsCAPDAL
 
             ErrorMessage = "";
             int PayslipID = 0;
-            tranEmp = null;
             // The command is created before the connection exists. It is bound to the connection
             // and the transaction once they open, so that the delete, every save and every bulk
             // copy take part in the same transaction.
@@ -610,7 +609,6 @@ namespace NsCAPDAL
       public string saveLPDetails(int SubjectId, int SessionId, DataTable _dtLP, int SectionId)
       {
           ErrorMessage = "";
-          tranEmp = null;
           using (ConEmp = new SqlConnection(ConStrng))
           {
               try

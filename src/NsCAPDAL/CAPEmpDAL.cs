@@ -163,7 +163,6 @@ namespace NsCAPDAL
             {
                 // Each query is allowed 60 seconds rather than the default command timeout.
                 CmdEmp.CommandTimeout = 60;
-                tranEmp = null;
                 try
                 {
                     ConEmp.Open();
@@ -196,7 +195,6 @@ namespace NsCAPDAL
                 CmdEmp.CommandTimeout = 60;
                 daEmp = new SqlDataAdapter(CmdEmp);
                 dtEmp = new DataTable();
-                tranEmp = null;
                 try
                 {
                     ConEmp.Open();
@@ -422,7 +420,6 @@ namespace NsCAPDAL
             {
                 try
                 {
-                    tranEmp = null;
                     ConEmp.Open();
                     tranEmp = ConEmp.BeginTransaction();
                     CmdEmp.Connection = ConEmp;
@@ -518,7 +515,6 @@ namespace NsCAPDAL
             {
                 try
                 {
-                    tranEmp = null;
                     ConEmp.Open();
                     tranEmp = ConEmp.BeginTransaction();
                     CmdEmp.Connection = ConEmp;

@@ -260,7 +260,6 @@ namespace NsCAPDAL
             DataTable dtFailedStudents,int MarksSemester,string ColumnNames, char EntryType,int Batch)
         {
             string StrResult = "";
-            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
@@ -445,7 +444,6 @@ namespace NsCAPDAL
             string ShortNames, char ExamType, DataTable dtCredits, DataTable dtInternalMarks, DataTable dtFailed,int Batch)
         {
             string Result = "";
-            tranCAP = null;
             CmdCAP = new SqlCommand();
             CmdCAP.CommandType = CommandType.StoredProcedure;
             AddParameter("@CourseId", SqlDbType.TinyInt, 0, CourseId);
@@ -543,7 +541,6 @@ namespace NsCAPDAL
         public string ImportJNTUSupplyMarks(string TableName, DataTable dtMarks, DataTable dtCredits,string StrDeleteQuery, int Batch)
         {
             string StrResult = "";
-            tranCAP = null;
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try
