@@ -150,7 +150,7 @@ public partial class General
                                     yrAmt = yrAmt + Convert.ToDouble(dr4["Amount"]);
                                 }
                             }
-                            // yrTotal runs across heads, so the excess test compares this head's
+                            // yrTotal runs across heads; the excess test compares this head's
                             // payment with this head's payable alone.
                             yrTotal = yrTotal + feeheadAmount;
                             if (totalpaid > feeheadAmount)
