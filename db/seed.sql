@@ -8,10 +8,10 @@ INSERT IGNORE INTO tblEmployees (EmployeeId, EmployeeCode, EmployeeName, Employe
 INSERT IGNORE INTO tblUserLevels (LevelId, LevelName) VALUES (1, 'Administrator');
 INSERT IGNORE INTO tblUsers (EmployeeId, UserName, Password, LevelId)
   SELECT EmployeeId, 'admin', 'admin', 1 FROM tblEmployees WHERE EmployeeCode = 'ADMIN';
--- The SMS HTTP gateway (the gateway stand-in on loopback): address without http://, parameter names and values.
+-- The SMS HTTPS gateway (the gateway stand-in on loopback): address without https://, parameter names and values.
 INSERT IGNORE INTO tblSMSLoginDetails (Id, smsurl, uidparamname, uidparamvalue, pwdparamname, pwdparamvalue, sidparamname, sidparamvalue,
   mobileparamname, msgparamname, otherparams, balancelink)
-  VALUES (1, '127.0.0.1:8025/sendsms', 'user', 'cap', 'password', 'cap', 'sender', 'COLLEGE', 'mobile', 'message', '', 'http://127.0.0.1:8025/balance?user=cap&password=cap');
+  VALUES (1, 'localhost:8025/sendsms', 'user', 'cap', 'password', 'cap', 'sender', 'COLLEGE', 'mobile', 'message', '', 'https://localhost:8025/balance?user=cap&password=cap');
 -- The college's SMTP server for the admin module's mail (the SMTP stand-in on loopback, which scripts/outside.sh
 -- starts with this user and the password mail@123). The password is kept as General.EncryptFromBase64String gives it.
 INSERT IGNORE INTO tblSMTPDetails (Module, SMTPAddress, SMTPUserId, SMTPPassword) VALUES ('A', 'localhost', 'office@college.in', 'zALLa790NSWxnJFI8uoisg==');

@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
-# Starts the stand-ins for the outside services, where not already running: the SMS HTTP gateway
+# Starts the stand-ins for the outside services, where not already running: the SMS HTTPS gateway
 # (stubs/SmsGateway, 127.0.0.1:8025, messages in .run/sms-gateway.log) and the SMTP server
 # (stubs/Smtp, 127.0.0.1:587 with STARTTLS, log-in office@college.in / mail@123, mails in
-# .run/mail/). The SMTP certificate is made here once and added to Mono's trusted certificates.
+# .run/mail/). The certificate both use is made here once and added to Mono's trusted certificates.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 mkdir -p .run
@@ -13,7 +13,7 @@ if [ ! -f .run/smtp.crt ]; then
     cert-sync --quiet .run/smtp.crt
 fi
 if ! ss -ltn | grep -q '127.0.0.1:8025 '; then
-    nohup python3 stubs/SmsGateway/sms_gateway.py 8025 .run/sms-gateway.log > .run/sms-gateway.out 2>&1 &
+    nohup python3 stubs/SmsGateway/sms_gateway.py 8025 .run/smtp.crt .run/smtp.key .run/sms-gateway.log > .run/sms-gateway.out 2>&1 &
 fi
 if ! ss -ltn | grep -q '127.0.0.1:587 '; then
     nohup python3 stubs/Smtp/smtp_server.py 587 .run/smtp.crt .run/smtp.key .run/mail office@college.in mail@123 > .run/smtp.out 2>&1 &

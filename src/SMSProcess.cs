@@ -605,7 +605,7 @@ public class SMSProcess
 
         try
         {
-            String url = "http://" + General.SMSUrl + "?" + General.UserIdParamName + "=" + General.UserIdParamValue
+            String url = "https://" + General.SMSUrl + "?" + General.UserIdParamName + "=" + General.UserIdParamValue
                       + "&" + General.PasswordParamName + "=" + General.PasswordParamValue
                       + "&" + General.MobileParamName + "=" + Mobile_Number + "&" + General.SenderIdParamName
                           + "=" + General.SenderIdParamValue + "&" + General.MessageParamName + "=" + Message +

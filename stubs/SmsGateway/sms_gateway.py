@@ -1,22 +1,23 @@
 #!/usr/bin/env python3
-"""Stand-in for the HTTP SMS gateway that SMSProcess calls (none can be reached from here).
+"""Stand-in for the HTTPS SMS gateway that SMSProcess calls (none can be reached from here).
 
 GET /<any path>?<user>=..&<password>=..&<mobile>=..&<message>=..  "sends" one message: it is kept,
 one line a message, in the log file, the balance falls by one, and the answer names the number.
 GET /balance answers the credits left. The parameter names are the ones the site's SMS settings
 (tblsmslogindetails) give; pass them if they differ from the defaults.
-Usage: sms_gateway.py PORT LOGFILE [CREDITS] [MOBILE_PARAM] [MESSAGE_PARAM]
+Usage: sms_gateway.py PORT CERTFILE KEYFILE LOGFILE [CREDITS] [MOBILE_PARAM] [MESSAGE_PARAM]
 """
+import ssl
 import sys
 import threading
 from datetime import datetime
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, urlparse
 
-port, log_path = int(sys.argv[1]), sys.argv[2]
-credits = int(sys.argv[3]) if len(sys.argv) > 3 else 1000
-mobile_param = sys.argv[4] if len(sys.argv) > 4 else 'mobile'
-message_param = sys.argv[5] if len(sys.argv) > 5 else 'message'
+port, cert, key, log_path = int(sys.argv[1]), sys.argv[2], sys.argv[3], sys.argv[4]
+credits = int(sys.argv[5]) if len(sys.argv) > 5 else 1000
+mobile_param = sys.argv[6] if len(sys.argv) > 6 else 'mobile'
+message_param = sys.argv[7] if len(sys.argv) > 7 else 'message'
 lock = threading.Lock()
 
 
@@ -51,4 +52,8 @@ class Gateway(BaseHTTPRequestHandler):
         pass
 
 
-ThreadingHTTPServer(('127.0.0.1', port), Gateway).serve_forever()
+server = ThreadingHTTPServer(('127.0.0.1', port), Gateway)
+context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+context.load_cert_chain(cert, key)
+server.socket = context.wrap_socket(server.socket, server_side=True)
+server.serve_forever()

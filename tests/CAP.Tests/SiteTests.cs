@@ -33,7 +33,7 @@ namespace CAP.Tests
             for (int i = 0; i < 60 && Get("ajax/call.ashx?method=get_CollegeName") != name; i++)
                 System.Threading.Thread.Sleep(500);
             Assert.Contains("<span class='reportHeading1'>" + name + "::", Get("ajax/call.ashx?method=JNTUReportHead"));
-            Assert.Equal("127.0.0.1:8025/sendsms", Get("ajax/call.ashx?method=get_SMSUrl"));
+            Assert.Equal("localhost:8025/sendsms", Get("ajax/call.ashx?method=get_SMSUrl"));
             Assert.Equal(TestDb.Scalar("select max(GradePoints) from tblGradeList").ToString(), Get("ajax/call.ashx?method=get_FeedbackMaxPoints"));
         }
 

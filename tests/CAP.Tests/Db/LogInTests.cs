@@ -114,7 +114,7 @@ namespace CAP.Tests
             Assert.Equal(1, dt.Rows.Count);
             foreach (var col in new[] { "smsurl", "uidparamname", "uidparamvalue", "pwdparamname", "pwdparamvalue", "sidparamname", "sidparamvalue", "mobileparamname", "msgparamname", "otherparams", "balancelink" })
                 Assert.True(dt.Columns.Contains(col), col);
-            Assert.StartsWith("127.0.0.1", dt.Rows[0]["smsurl"].ToString());
+            Assert.StartsWith("localhost:", dt.Rows[0]["smsurl"].ToString());
         }
 
         [Fact]
