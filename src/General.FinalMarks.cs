@@ -329,7 +329,7 @@ public partial class General
     {
         string retMessage = string.Empty;
 
-        if (TableName == null || !Regex.IsMatch(TableName, @"^[A-Za-z0-9_.]+$"))
+        if (TableName == null || !Regex.IsMatch(TableName, @"^[A-Za-z0-9_]+_FinalMarks$"))
         {
             retMessage = "Invalid table name";
             return retMessage;
