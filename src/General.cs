@@ -286,7 +286,7 @@ public partial class General
 
     public static string DecryptFromBase64String(string strToDecrypt)
     {
-        string strKey = "CHANGEME";
+        string strKey = ConfigurationManager.AppSettings["EncryptionKey"];
         byte[] inputByteArray = new byte[strToDecrypt.Length];
         byte[] key = new byte[0];
         byte[] myCheck = { 8, 18, 7, 5, 1, 12, 7, 8 };
@@ -312,7 +312,7 @@ public partial class General
     {
         try
         {
-            string strKey = "CHANGEME";
+            string strKey = ConfigurationManager.AppSettings["EncryptionKey"];
             byte[] key = new byte[0];
             byte[] myCheck = { 8, 18, 7, 5, 1, 12, 7, 8 };
             key = System.Text.Encoding.UTF8.GetBytes(strKey);

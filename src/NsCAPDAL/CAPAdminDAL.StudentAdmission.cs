@@ -151,7 +151,7 @@ namespace NsCAPDAL
             }
             if (StudentPassword != "")
             {
-                AddParameter("@studentpassword",System.Data.SqlDbType.VarChar,100,General.EncryptFromBase64String(StudentPassword, "CHANGEME"));
+                AddParameter("@studentpassword",System.Data.SqlDbType.VarChar,100,General.EncryptFromBase64String(StudentPassword));
             }
             AddParameter("@passportno", System.Data.SqlDbType.VarChar,20, PassportNo);
 
