@@ -287,7 +287,7 @@ public partial class General
                     int SemesterID = Convert.ToInt16(drSem["SemesterId"]);
                     if (colCount > 1 && dt.Rows.Count > 0)
                     {
-                        double TotalExamMaxToper = 0;
+                        double TotalExamMaxToper = ExamTotalMaxMarks(CourseId, SemesterId, SemesterID, BranchId, dt.Columns);
                         IsShowing = true;
                         DataRow ddrr = dt.Rows[0];
 
