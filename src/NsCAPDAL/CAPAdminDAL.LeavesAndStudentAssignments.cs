@@ -14,8 +14,8 @@ namespace NsCAPDAL
     public partial class CAPAdminDAL : IDisposable
     {
         /// <summary>
-        /// Optional filters: BranchId is sent only when positive, and SectionId only when greater
-        /// than 1. For example, SecId = 1 sends no section, the same as 0.
+        /// Optional filters: BranchId and SectionId are sent only when positive, so SecId = 0 lists
+        /// every section.
         /// </summary>
         public DataTable getStudentsWithCounsStaffAssigned(int CId, int BId, int SId, int SecId, int StaffId)
         {
@@ -27,7 +27,7 @@ namespace NsCAPDAL
                 AddParameter("@BranchId", SqlDbType.Int, 0, BId);
             }
             AddParameter("@SemesterId", SqlDbType.Int, 0, SId);
-            if (SecId > 1)
+            if (SecId > 0)
             {
                 AddParameter("@SectionId", SqlDbType.Int,0, SecId);
             }

@@ -31,6 +31,10 @@ namespace CAP.Tests
             Assert.Contains(s2, TestDb.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s2).Select(r => (int)r["StudentId"]));
             Assert.Equal("", dal.SaveCounsAssignedStudents(dt, staff, f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1));
             Assert.Single(TestDb.Rows(dal.getStudentsWithCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 0, staff), "StudentId", s1));
+            // section 1 asked for: a student moved to section 2 is not listed
+            TestDb.Exec("update tblRollNumbers set SectionId=2 where StudentId=@p0", s1);
+            Assert.Empty(TestDb.Rows(dal.getStudentsWithCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, f.Cls.Sem1, 1, staff), "StudentId", s1));
+            TestDb.Exec("update tblRollNumbers set SectionId=1 where StudentId=@p0", s1);
             Assert.Single(TestDb.Rows(dal.getCounsellingStudentsByEmployee(staff, out err), "StudentId", s1));
             Assert.Empty(TestDb.Rows(dal.getStudentsWithNoCounsStaffAssigned(f.Cls.CourseId, f.Cls.BranchId, 1, out err, f.Cls.Sem1), "StudentId", s1));
 
