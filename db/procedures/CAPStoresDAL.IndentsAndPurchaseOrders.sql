@@ -233,6 +233,15 @@ BEGIN
     LEFT JOIN tblDepartments d ON d.DepartmentId = de.DepartmentId
   WHERE p_deptid IS NULL OR de.DepartmentId = p_deptid ORDER BY d.DepartmentName, l.LabName, e.EquipmentType;
 END//
+-- the indents of a department (or of all) with their items, asked for and issued
+DROP PROCEDURE IF EXISTS uspGetIndentReportDetails//
+CREATE PROCEDURE uspGetIndentReportDetails(IN p_deptid INT)
+BEGIN
+  SELECT n.DepartmentId, d.DepartmentName, n.IndentId, n.IndentDate, n.Status, x.ItemId, i.ItemName, u.UnitName, x.Quantity, x.IssuedQuantity, x.Remarks
+  FROM tblIndents n JOIN tblIndentsDetails x ON x.IndentId = n.IndentId LEFT JOIN tblDepartments d ON d.DepartmentId = n.DepartmentId
+    LEFT JOIN tblStoresItems i ON i.ItemId = x.ItemId LEFT JOIN tblStoresUnits u ON u.UnitId = i.UnitId
+  WHERE p_deptid IS NULL OR n.DepartmentId = p_deptid ORDER BY d.DepartmentName, n.IndentDate, n.IndentId, i.ItemName;
+END//
 DROP PROCEDURE IF EXISTS uspGetSystemsPos_OR_PoDetails//
 CREATE PROCEDURE uspGetSystemsPos_OR_PoDetails(IN p_DeptId INT, IN p_ProdType VARCHAR(1), IN p_SupId INT, IN p_PoNumber VARCHAR(20))
 BEGIN

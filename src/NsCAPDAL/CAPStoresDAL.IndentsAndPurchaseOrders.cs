@@ -463,7 +463,7 @@ namespace NsCAPDAL
             CmdCAP = new SqlCommand();
             if(DeptId>0)
                 AddParameter("@deptid", SqlDbType.Int, 0, DeptId);
-            FillDataTable("uspGetLabequipmentReportDetails");
+            FillDataTable("uspGetIndentReportDetails");
             return dt;
         }
 

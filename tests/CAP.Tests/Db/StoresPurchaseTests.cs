@@ -91,6 +91,7 @@ namespace CAP.Tests
                 Assert.Equal("", dal.InsertUpdateIndent(0, st.Cat, st.Sub, 'G', st.Dept, "15-Jun-2037", Tbl("IndentId:i,ItemId:i,Quantity:i,IssuedQuantity:i,Remarks", 0, st.Item, 8, 0, "")));
                 int indent = Int("select IndentId from tblIndentsDetails where ItemId=@p0", st.Item);
                 Assert.Equal("P12 Item " + st.S, Row(dal.GetIndentDetails(indent), "ItemId", st.Item)["ItemName"]);
+                Assert.Equal(8, I(Row(dal.getIndentReportDetails(st.Dept), "IndentId", indent)["Quantity"]));
                 Assert.Equal("", dal.IssuesToDepartment(indent, st.Item.ToString(), "8", ""));
                 Assert.Equal(2d, Convert.ToDouble(Row(dal.getItemWiseStock(st.Item), "ItemId", st.Item)["Stock"]));
 
@@ -497,7 +498,6 @@ namespace CAP.Tests
                 Assert.True(Has(dal.GetEquipmentListForAllDepartments(), "EquipmentId", eq));
                 Assert.Equal(3, I(Row(dal.GetEquipmentListByDepartment(dept), "EquipmentId", eq)["Quantity"]));
                 Assert.True(Has(dal.getEquipmentReportDetails(dept), "EquipmentId", eq));
-                Assert.True(Has(dal.getIndentReportDetails(0), "EquipmentId", eq));
 
                 Assert.Equal("", dal.InsertUpdateDeleteConsumables(0, cons, 0, new[] { eq.ToString() }, "I"));
                 int id = I(Row(dal.GetConsumables(eq), "ConsumableName", cons)["ConsumableId"]);
