@@ -196,11 +196,12 @@ BEGIN
 END//
 -- the students of a class, to be promoted (or detained)
 DROP PROCEDURE IF EXISTS uspGetStudentsListForPromotions//
-CREATE PROCEDURE uspGetStudentsListForPromotions(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT)
+CREATE PROCEDURE uspGetStudentsListForPromotions(IN p_CourseId INT, IN p_BranchId INT, IN p_SemesterId INT, IN p_Section INT)
 BEGIN
   SELECT r.StudentId, r.RollNo, r.StudentName, r.SectionId, x.SectionName, r.TotalPercentage, r.Distinction, r.StudentType, r.Batch
     FROM tblRollNumbers r LEFT JOIN tblSections x ON x.SectionId = r.SectionId
-    WHERE r.CId = p_CourseId AND r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId ORDER BY r.SectionId, r.RollNo;
+    WHERE r.CId = p_CourseId AND r.BranchId = p_BranchId AND r.SemesterId = p_SemesterId AND (IFNULL(p_Section, 0) = 0 OR r.SectionId = p_Section)
+    ORDER BY r.SectionId, r.RollNo;
 END//
 -- moves a class (Section 0: every section) to the next semester of the course; the students in DetainedStudentsList
 -- (XML DsStudents/TblStudents: StudentId, optional DetainedBy A/C/B) are taken off the rolls as detained; after the last semester the class passes out.

@@ -457,6 +457,7 @@ namespace NsCAPDAL
             AddParameter("@CourseId", System.Data.SqlDbType.TinyInt, 0, CourseId);
             AddParameter("@BranchId", System.Data.SqlDbType.TinyInt, 0, BranchId);
             AddParameter("@SemesterId", System.Data.SqlDbType.TinyInt, 0, SemesterId);
+            AddParameter("@Section", System.Data.SqlDbType.TinyInt, 0, Section);
             CmdCAP.CommandText = "uspGetStudentsListForPromotions";
             SetToDataTable();
             return dt;

@@ -115,6 +115,10 @@ namespace CAP.Tests
             {
                 int s1 = p.Admit("P1" + p.Sfx, "One"), s2 = p.Admit("P2" + p.Sfx, "Two"), s3 = p.Admit("P3" + p.Sfx, "Three");
                 Assert.Equal(3, dal.GetStudentsForPromotions(p.CourseId, p.BranchId, p.Sem1, 0).Rows.Count);
+                // one section asked for: a student of section 2 is not listed
+                Exec("update tblRollNumbers set SectionId=2 where StudentId=@p0", s2);
+                Assert.Equal(2, dal.GetStudentsForPromotions(p.CourseId, p.BranchId, p.Sem1, 1).Rows.Count);
+                Exec("update tblRollNumbers set SectionId=1 where StudentId=@p0", s2);
                 var detained = Tbl("StudentId:i", s3);
                 string table; int sections;
                 Assert.Equal("", dal.StudentsPromotion(p.CourseId, p.Sem1, p.BranchId, 0, detained, true, out table, out sections, true, 2024));
