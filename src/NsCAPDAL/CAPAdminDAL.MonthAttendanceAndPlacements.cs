@@ -59,11 +59,12 @@ namespace NsCAPDAL
                     }
                     else
                     {
-                        // Both deletes run as one batch, attended rows before held rows. This runs
-                        // before the try block, so an exception here leaves the method without the
-                        // catch. The uncommitted transaction is then rolled back when the using
-                        // block disposes the connection.
-                        CmdCAP.CommandText = "Delete From " + TableName + "_AttendanceAttend Where SerialNo=" + SerialNo + " Delete From " +
+                        // The deletes run as one batch: the lateral rows of this record's students,
+                        // then attended rows, then held rows. This runs before the try block, so an
+                        // exception here leaves the method without the catch. The uncommitted
+                        // transaction is then rolled back when the using block disposes the connection.
+                        CmdCAP.CommandText = "Delete From tblLateralAttendanceHeld Where RefNo=" + SerialNo + " And RollNo In(Select RollNo From " + TableName +
+                                                "_AttendanceAttend Where SerialNo=" + SerialNo + ") Delete From " + TableName + "_AttendanceAttend Where SerialNo=" + SerialNo + " Delete From " +
                                                 TableName + "_AttendanceHeld WHere SerialNo=" + SerialNo;
                         CmdCAP.ExecuteNonQuery();
 

@@ -107,9 +107,11 @@ namespace CAP.Tests
                 int serial = TestDb.Int("select max(SerialNo) from " + t + "_AttendanceHeld");
                 foreach (DataTable d in new[] { held, att }) foreach (DataRow r in d.Rows) r["SerialNo"] = serial;
                 att.Rows[0]["ClassesAttended"] = 15;
-                Assert.Equal("", dal.SaveMonthAttendance(held, att, labs.Clone(), t, lateral.Clone(), serial, c.Sub2.ToString(), 1, 100, 2, 2025));
+                lateral.Rows[0]["RefNo"] = serial;
+                Assert.Equal("", dal.SaveMonthAttendance(held, att, labs.Clone(), t, lateral, serial, c.Sub2.ToString(), 1, 100, 2, 2025));
                 Assert.Equal(15, Convert.ToInt32(TestDb.Row(dal.ShowStudentAttendance(r0, "02-2025").Tables[1], "SubjectId", c.Sub1)["Attended"]));
                 Assert.Equal(0, TestDb.Int("select count(*) from tblLabsHeld where SubjectId=@p0", c.Sub2));
+                Assert.Equal(1, TestDb.Int("select count(*) from tblLateralAttendanceHeld where RefNo=@p0 and RollNo=@p1", serial, r1));
 
                 // March entered cumulatively, twice: the second replaces the first
                 for (int i = 0; i < 2; i++)
