@@ -308,7 +308,7 @@ BEGIN
 END//
 -- a receipt changed: a fee receipt (F: its date, payment, remarks, and the amount of line FeeSerialNo, the due following) or an account receipt (A)
 DROP PROCEDURE IF EXISTS uspUpdateAccountReceipt//
-CREATE PROCEDURE uspUpdateAccountReceipt(IN p_SlNo INT, IN p_Amount INT, IN p_TransDate VARCHAR(11), IN p_PayMethod VARCHAR(2), IN p_BankId INT, IN p_DDNo VARCHAR(20),
+CREATE PROCEDURE uspUpdateAccountReceipt(IN p_SlNo INT, IN p_Amount DOUBLE, IN p_TransDate VARCHAR(11), IN p_PayMethod VARCHAR(2), IN p_BankId INT, IN p_DDNo VARCHAR(20),
   IN p_Branch VARCHAR(50), IN p_DDDate VARCHAR(11), IN p_Narration VARCHAR(200), IN p_RefId INT, IN p_FeeSerialNo INT, IN p_TransTableType VARCHAR(2), IN p_UserId INT,
   IN p_updatereason VARCHAR(100))
 BEGIN

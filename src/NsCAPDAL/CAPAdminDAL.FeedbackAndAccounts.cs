@@ -543,7 +543,7 @@ namespace NsCAPDAL
         {
             CmdCAP = new SqlCommand();
             AddParameter("@SlNo", SqlDbType.Int, 0, SerialNo);
-            AddParameter("@Amount", SqlDbType.Int, 0, Amount);
+            AddParameter("@Amount", SqlDbType.Float, 0, Amount);
             AddParameter("@TransDate", SqlDbType.VarChar, 11, TransDate);
             AddParameter("@PayMethod", SqlDbType.VarChar, 2, Paymethod);
             AddParameter("@BankId", SqlDbType.TinyInt, 0, BankId);

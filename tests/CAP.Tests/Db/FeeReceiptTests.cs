@@ -101,9 +101,9 @@ namespace CAP.Tests
             DataRow line = dal.GetAccountTransactions('R', "12-Oct-2023", "12-Oct-2023", roll, "").Select().Single();
             int slno = Int(line["SlNo"]);
             Assert.Equal("F", line["TransTableType"]);
-            Ok(dal.UpdateAccountReceipt(slno, sid, 25000, "13-Oct-2023", "CH", 0, "CH1", "Main", "13-Oct-2023", "cheque", 1, "F", 1, "amount typed wrong"));
-            Assert.Equal(15000.0, balance());
-            Assert.Equal(25000.0, Dbl(dal.GetAccountTransactions('R', "13-Oct-2023", "13-Oct-2023", "", receipt).Select().Single()["Amount"]));
+            Ok(dal.UpdateAccountReceipt(slno, sid, 25000.5, "13-Oct-2023", "CH", 0, "CH1", "Main", "13-Oct-2023", "cheque", 1, "F", 1, "amount typed wrong"));
+            Assert.Equal(14999.5, balance());
+            Assert.Equal(25000.5, Dbl(dal.GetAccountTransactions('R', "13-Oct-2023", "13-Oct-2023", "", receipt).Select().Single()["Amount"]));
             Assert.Empty(dal.GetAccountTransactions('E', "13-Oct-2023", "13-Oct-2023", roll, "").Rows);
 
             // an account receipt and an expenditure, as the receipt and expenditure screens leave them
