@@ -37,6 +37,7 @@ namespace NsCAPDAL
 
         void FillDataTable()
         {
+            dtCAP = new DataTable();
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try

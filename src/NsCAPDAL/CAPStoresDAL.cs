@@ -704,12 +704,12 @@ namespace NsCAPDAL
             return DsCAP;
         }
         /// <summary>
-        /// dt is not cleared at the start. On failure it keeps whatever an earlier call on this
-        /// instance left there, or null on the first call, and ErrorMessage holds the reason.
+        /// On failure this returns an empty table and ErrorMessage holds the reason.
         /// </summary>
         private DataTable FillDataTable(String CommandText)
         {
             ErrorMessage = "";
+            dt = new DataTable();
             using (ConCAP = new SqlConnection(ConStrng))
             {
                 try

@@ -76,6 +76,8 @@ namespace CAP.Tests
                 Assert.False(string.IsNullOrEmpty(voucher));
                 DataRow r = Row(dal.GetExpenditureReport("01-Mar-2031", "31-Mar-2031", id), "SlNo", slNo);
                 Assert.Equal("P12 Shop", r["PaidTo"].ToString());
+                // a date that does not exist: no rows, not the report asked for before
+                Assert.Empty(dal.GetExpenditureReport("31-Feb-2031", "31-Mar-2031", id).Rows);
                 Assert.Equal("", dal.UpdateIssuedCheques(slNo));
 
                 // an earlier receipt of the revenue head of the same number is no part of this head's opening
