@@ -578,7 +578,7 @@ CREATE TABLE IF NOT EXISTS tblStudentLogId (StudentId INT NOT NULL PRIMARY KEY, 
   CONSTRAINT fkLogIdStudent FOREIGN KEY (StudentId) REFERENCES tblStudents (StudentId) ON DELETE CASCADE) ENGINE=InnoDB;
 -- the management (chairman) log-in: one row
 CREATE TABLE IF NOT EXISTS tblMgmtLogin (LoginId VARCHAR(11) NOT NULL PRIMARY KEY, Pwd VARCHAR(50) NOT NULL) ENGINE=InnoDB;
--- the SMS HTTP gateway: address and parameter names/values (one row)
+-- the SMS HTTPS gateway: address and parameter names/values (one row)
 CREATE TABLE IF NOT EXISTS tblSMSLoginDetails (Id INT NOT NULL DEFAULT 1 PRIMARY KEY, smsurl VARCHAR(200) NOT NULL, uidparamname VARCHAR(30) NULL, uidparamvalue VARCHAR(50) NULL,
   pwdparamname VARCHAR(30) NULL, pwdparamvalue VARCHAR(50) NULL, sidparamname VARCHAR(30) NULL, sidparamvalue VARCHAR(50) NULL, mobileparamname VARCHAR(30) NULL,
   msgparamname VARCHAR(30) NULL, otherparams VARCHAR(200) NULL, balancelink VARCHAR(300) NULL) ENGINE=InnoDB;

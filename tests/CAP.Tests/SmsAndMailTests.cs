@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CAP.Tests
 {
-    /// <summary>SMS through the GSM modem stand-in and the HTTP gateway stand-in, and their log.</summary>
+    /// <summary>SMS through the GSM modem stand-in and the HTTPS gateway stand-in, and their log.</summary>
     [Collection("Site")]
     public class SmsTests
     {
