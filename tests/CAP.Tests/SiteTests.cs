@@ -21,6 +21,12 @@ namespace CAP.Tests
                 return reader.ReadToEnd();
         }
 
+        private string Answer(string pathAndQuery)
+        {
+            try { return Get(pathAndQuery); }
+            catch (WebException) { return null; }
+        }
+
         [Fact]
         public void SettingsAreLoadedAtStart()
         {
@@ -30,7 +36,8 @@ namespace CAP.Tests
                 + "&UniversityPlace=Anantapur&SubHeading=Autonomous"));
             // A changed Web.config restarts the site, as a new start would.
             File.SetLastWriteTimeUtc(Path.Combine(SmsTests.Run(), "..", "site", "Web.config"), DateTime.UtcNow);
-            for (int i = 0; i < 60 && Get("ajax/call.ashx?method=get_CollegeName") != name; i++)
+            // while the host restarts, a request can end in 500 or 504: it is asked again
+            for (int i = 0; i < 60 && Answer("ajax/call.ashx?method=get_CollegeName") != name; i++)
                 System.Threading.Thread.Sleep(500);
             Assert.Contains("<span class='reportHeading1'>" + name + "::", Get("ajax/call.ashx?method=JNTUReportHead"));
             Assert.Equal("localhost:8025/sendsms", Get("ajax/call.ashx?method=get_SMSUrl"));
