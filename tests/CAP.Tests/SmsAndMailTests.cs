@@ -50,7 +50,7 @@ namespace CAP.Tests
             Assert.Equal(before - 1, int.Parse(site("method=SMSCreditBalance")));
             Assert.Equal(1, TestDb.Int("select count(*) from tblSMSLog where MobileNo=@p0 and SendStatus=1", mobile));
 
-            string today = DateTime.Now.ToString("dd-MMM-yyyy");
+            string today = General.ConvertUTCTimeToIndianTime().ToString("dd-MMM-yyyy"); // the log is stamped in Indian time
             Assert.Contains("<td>" + mobile + "</td>", web.DownloadString("http://127.0.0.1:8080/ajax/call.ashx?class=CAPAdminDAL&method=ShowSMSLog&SendDate=" + today + "&Code=R7&ToDate=" + today));
         }
     }
